@@ -1,0 +1,9 @@
+namespace TocExtractor {
+    class Program {
+        /// <summary>
+        /// The entry point does nothing.
+        /// </summary>
+        static void Main(string[] args) {
+        }
+    }
+}

@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Printing;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using DevExpress.Xpf.Bars;
+using DevExpress.Xpf.Core;
+using DevExpress.Xpf.Docking;
+using DevExpress.Xpf.Editors.Settings;
+using DevExpress.Xpf.Ribbon;
+using GalaSoft.MvvmLight.Messaging;
+using SafePLC;
+using SafePLC.Core;
+using SafePLC.Core.Interfaces;
+using SafePLC.MVVM.Converters;
+using SafePLCApp.Core.Settings;
+
+namespace SafePLCApp
+{
+    /// Interaction logic for MainWindow.xaml
+    public partial class MainWindow : DXRibbonWindow
+    {
+        /// List with all diagnosis panels.
+        private readonly List<LayoutPanel> _diagnosisPanels = new List<LayoutPanel>();
+
+        /// Initializes a new instance of the  class.
+        public MainWindow()
+        {
+            InitializeComponent();
+            SafePLCApp.Core.LayoutHandler.Init(this._dockLayoutManager);
+
+            // register for notification messages
+            Messenger.Default.Register<NotificationMessage>(this, this.NotificationMessageReceived);
+
+            // Set explicitly so code reaching Application.Current.MainWindow gets this instance
+            // from construction on.
+            Application.Current.MainWindow = this;
+            this.rDebug.IsVisible = false;
+
+            if (SafePlcApi.Current.ShowAppOutputAfterStart)
+            {
+                this.ShowMessageWindow(MessageWindowOutputType.Application);
+            }
+        }
+
+        /// Handles the OnLoaded event of the mainWindow control.
+        /// The source of the event.
+        /// The  instance containing the event data.
+        private void EventMainWindowLoaded(object sender, EventArgs e)
+        {
+            SafePLCApp.Core.LayoutHandler.LoadUserNormalLayout(this._dockLayoutManager, this._ribbonControl, false);
+            // The splash screen closes only after the user layout has been applied, so the window
+            // never shows the default arrangement first.
+            DXSplashScreen.Close();
+
+            this.Activate();
+
+            var messageinfo = Path.Combine(AppInfo.Paths.ExecutingDir + "\\Library", "ReleaseNotesHaveBeenDisplayed");
+            var messageinfo2 = Path.Combine(AppInfo.Paths.ExecutingDir, "ReleaseNotesHaveBeenDisplayed");
+            
+            // Either marker file, in the Library subfolder or in the executable folder, suppresses
+            // the release notes; only the Library one is written below.
+            if (!File.Exists(messageinfo) && !File.Exists(messageinfo2))
+            {
+                NotificationMessage message = new NotificationMessage("ShowReleaseDialog");
+                this.NotificationMessageReceived(message);
+                // The marker only needs to exist; its content is never read.
+                File.Create(messageinfo);
+            }
+        }
+
+        /// Fired, when the main window is loaded and visible to the user
+        ///  Argument, ignored
+        private void MainWindow_OnContentRendered(object sender, EventArgs e)
+        {
+            // Raised after the first render, later than Loaded, for listeners that need the
+            // visible window.
+            Messenger.Default.Send(new NotificationMessage("WindowContentRendered"));
+        }
+
+        /// Reets the current layout to default.
+        /// The sender.
+        /// The  instance containing the event data.
+        private void EventResetLayoutClick(object sender, ItemClickEventArgs e)
+        {
+            SafePLCApp.Core.LayoutHandler.ResetLayout(this._dockLayoutManager, this._ribbonControl);
+        }
+
+        /// Saves the current layout. The layout is saved with the user name.
+        /// The sender.
+        /// The  instance containing the event data.
+        private void EventSaveUserLayoutClick(object sender, RoutedEventArgs e)
+        {
+            SafePLCApp.Core.LayoutHandler.SaveUserLayoutToFile(this._dockLayoutManager);
+        }
+
+        /// Loads the layout if it exist otherwise it will reset the layout to the default layout.
+        /// The sender.
+        /// The  instance containing the event data.
+        private void EventLoadUserLayoutClick(object sender, RoutedEventArgs e)
+        {
+            SafePLCApp.Core.LayoutHandler.LoadUserLayout(this._dockLayoutManager, this._ribbonControl, false);
+        }
+
+        /// Handles the OnClosed event of the mainWindow control.
+        /// The source of the event.
+        /// The  instance containing the event data.
+        private void EventMainWindowClosed(object sender, EventArgs e)
+        {
+            // Settings are saved before Shutdown is requested, so the saved file reflects the
+            // state at close.
+            AppSettingFile.Current.Save();
+            Application.Current.Shutdown();
+
+            // extra thread to kill the application for sure after five seconds. 
+            new Thread(() =>
+            {
+                // Background thread, so this watchdog never keeps the process alive by itself once
+                // shutdown completes normally.
+                Thread.CurrentThread.IsBackground = true;
+                Thread.Sleep(5000);
+                // Forces exit with code 0 if Shutdown has not ended the process within 5000 ms,
+                // for example when foreground threads are still running.
+                Environment.Exit(0);
+            }).Start();
+        }
+
+        /// Collect the garbage.
+        /// The sender.
+        /// The  instance containing the event data.
+        private void EventGcCollectClick(object sender, RoutedEventArgs e)
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
+        /// The printers updated
+        private void BPrintPrinter_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            PrintQueue defaultQueue = LocalPrintServer.GetDefaultPrintQueue();
+            defaultQueue.Refresh();
+            PrintQueueCollection allPrinter = ((ComboBoxEditSettings)this.bPrintPrinter.EditSettings).ItemsSource as PrintQueueCollection;
+            // Cleared before the lookup so a previous selection never survives a failed match.
+            this.bPrintPrinter.EditValue = null;
+
+            try
+            {
+                // First throws when no queue matches the default printer's FullName; the catch
+                // below then leaves the selection empty.
+                if (allPrinter != null
+                    && allPrinter.First(t => t.FullName == defaultQueue.FullName) != null)
+                {
+                    this.bPrintPrinter.EditValue = allPrinter.First(t => t.FullName == defaultQueue.FullName);
+                }
+            }
+            catch (Exception)
+            {
+                this.bPrintPrinter.EditValue = null;
+            }
+        }
+
+        /// Add the diagnosis panels.
+        private void AddDiagnosisPanels()
+        {
+            ILogicalDeviceVM[] logicalDevices = SafePlcApi.Current.Main.Document.LogicalTree.LogicalDevices;
+            int i = 0;
+            foreach (ILogicalDeviceVM logicalDeviceVM in logicalDevices)
+            {
+                LayoutPanel panel = new LayoutPanel
+                {
+                    Name = "DiagnosisPanel" + i++,
+                    Style = this.Resources["DiagnosisPanelStyle"] as Style,
+                    AllowDockToDocumentGroup = false
+                };
+                panel.SetBinding(BaseLayoutItem.CaptionProperty, new Binding("Name") { Source = logicalDeviceVM });
+                // Inverted and two-way: the panel is closed exactly when IsDiagnosisVisible is
+                // false, and closing the panel sets it to false.
+                panel.SetBinding(BaseLayoutItem.ClosedProperty, new Binding("IsDiagnosisVisible") { Source = logicalDeviceVM.DeviceInterface, Mode = BindingMode.TwoWay, Converter = new InvertedBooleanConverter() });
+                panel.Content = logicalDeviceVM.DeviceInterface.DiagnosisControl;
+                this._diagnosisPanels.Add(panel);
+                // Each panel is inserted at index 0, so the last logical device ends up first in
+                // the group.
+                this._dockLayoutManager.DockController.Insert(this.DiagnosisLayoutGroup, panel, 0);
+                DockLayoutManagerExtension.Update(this._dockLayoutManager);
+            }
+        }
+
+        /// Remove the diagnosis panels.
+        private void RemoveDiagnosisPanels()
+        {
+            foreach (LayoutPanel panel in this._diagnosisPanels)
+            {
+                // Detaches the device's DiagnosisControl so it can become the content of a new
+                // panel on the next AddDiagnosisPanels.
+                panel.Content = null;
+                this._dockLayoutManager.DockController.RemovePanel(panel);
+            }
+
+            this._diagnosisPanels.Clear();
+            foreach (ILogicalDeviceVM logicalDeviceVM in SafePlcApi.Current.Main.Document.LogicalTree.LogicalDevices)
+            {
+                // Keeps the view models consistent with the removed panels, since the panels no
+                // longer exist to bind against.
+                logicalDeviceVM.DeviceInterface.IsDiagnosisVisible = false;
+            }
+        }
+
+        /// The execute copy event.
+        private void EventListViewCopyExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            ListView control = (ListView)sender;
+            string copyValue = string.Empty;
+            foreach (object item in control.SelectedItems)
+            {
+                // One line per selected item, each ending with a newline; e.g. two items give
+                // "a\r\nb\r\n".
+                copyValue += item.ToString();
+                copyValue += Environment.NewLine;
+            }
+
+            // Nothing is written to the clipboard when the text is empty, so existing clipboard
+            // content is kept.
+            if (!string.IsNullOrEmpty(copyValue))
+            {
+                Clipboard.SetText(copyValue);
+            }
+        }
+
+        /// The command copy can execute.
+        private void EventListViewCopyCanExecuted(object sender, CanExecuteRoutedEventArgs e)
+        {
+            ListView control = (ListView)sender;
+            // Copy is only offered while at least one item is selected.
+            e.CanExecute = control.SelectedItems.Count > 0;
+        }
+
+        /// Shows the message window in the selected mode.
+        /// The mode.
+        private void ShowMessageWindow(MessageWindowOutputType mode)
+        {
+            // Restore first so a hidden or auto-hidden pane exists in the layout before it is
+            // activated.
+            this._dockLayoutManager.DockController.Restore(this.paneMessageWindow);
+            this._dockLayoutManager.DockController.Activate(this.paneMessageWindow);
+            SafePlcApi.Current.Main.MessageWindow.SetActiveOutputType(mode);
+        }
+    }
+}

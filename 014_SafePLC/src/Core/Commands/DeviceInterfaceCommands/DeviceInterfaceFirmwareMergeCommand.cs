@@ -1,0 +1,29 @@
+using SafePLC.MVVM.ViewModel;
+
+namespace SafePLC.Core.Commands.DeviceInterfaceCommands
+{
+    class DeviceInterfaceFirmwareMergeCommand : DeviceInterfaceBaseCommand
+    {
+        /// <summary>
+        /// Determine whether we can execute the <see cref="P:DeviceInterfaceFirmwareMergeCommand" /> command
+        /// </summary>
+        /// <returns>Whether the command can execute or not</returns>
+        public override bool CanExecute(object parameter)
+        {
+            // Any active device interface is enough, including the dummy one, so no connected
+            // controller is needed.
+            return IsAnyActiveDiVM;
+        }
+
+        /// <summary>
+        /// Implemented action on execute
+        /// </summary>
+        /// <param name="parameter">Parameter</param>
+        /// <returns>Return value</returns>
+        protected override bool OnExecute(object parameter)
+        {
+            ActiveDiVM.FirmwareMerge();
+            return true;
+        }
+    }
+}

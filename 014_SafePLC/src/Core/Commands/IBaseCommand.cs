@@ -1,0 +1,12 @@
+using System.Windows.Input;
+
+namespace SafePLC.Core.Commands
+{
+    public interface IBaseCommand : ICommand
+    {
+        bool TryExecute(object parameter);
+        bool IsExecuting { get; }
+        void RaiseCanExecuteChanged();
+        KeyGesture Gesture { get; }
+    }
+}

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Windows.Input;
+using SafePLC.Core.Utilities;
+using SafePLC.MVVM.ViewModel.Document.Base;
+
+namespace SafePLC.Core.Commands.TracingCommands
+{
+    class TraceBackwardCommand : BaseCommand
+    {
+        public TraceBackwardCommand()
+        {
+            Gesture = new KeyGesture(Key.Left, ModifierKeys.Alt, LocalizationMgr.GetString("IDS_Key_Alt", true) + "+" + LocalizationMgr.GetString("IDS_Key_Left", true));
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            // An element passed directly takes priority; the "GlobalKeybinding" parameter falls
+            // back to the current selection.
+            VisualElementVM parameterElem = parameter as VisualElementVM;
+            if ((parameterElem == null) && (parameter as string == "GlobalKeybinding"))
+            {
+                parameterElem = Utils.GetVisEleFromSelectionForTrace();
+            }
+
+            return ((parameterElem != null) && parameterElem.CanBeTraced);
+        }
+
+        protected override bool OnExecute(object parameter)
+        {
+            VisualElementVM parameterElem = parameter as VisualElementVM;
+            if ((parameterElem == null) && (parameter as string == "GlobalKeybinding"))
+            {
+                parameterElem = Utils.GetVisEleFromSelectionForTrace();
+            }
+
+            if (parameterElem == null)
+                return false;
+
+            // The list holds what has already been visited during the trace and is filled by the
+            // element; it is discarded once the trace is done.
+            var traced = new List<string>();
+            parameterElem.OnTraceBackward(traced);
+            traced.Clear();
+
+            return true;
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace SafePLC.Core
+{
+    interface ICloneableObj
+    {
+        ICloneableObj Clone(CloneMgr mgr);
+    }
+}

@@ -1,0 +1,7 @@
+namespace SafePLC.Core.Interfaces
+{
+    interface IBaseTerminalInOutVM
+    {
+        double TextSize { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using SafePLC.MVVM.ViewModel.Browser;
+
+namespace SafePLC.Core.Interfaces
+{
+    public interface IBrowserVM
+    {
+        IBrowserItemVM Root { get; }
+    }
+}

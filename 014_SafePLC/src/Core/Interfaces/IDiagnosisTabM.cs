@@ -1,0 +1,7 @@
+namespace SafePLC.Core.Interfaces
+{
+    interface IDiagnosisTabM
+    {
+        byte[] Data { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SafePLC.Core.Interfaces
+{
+    interface IDraggable
+    {
+        string KeyToDragDataTemplate { get; }
+        object PreviewObjectForDragTemplate { get; }
+    }
+}

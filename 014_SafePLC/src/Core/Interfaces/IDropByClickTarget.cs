@@ -1,0 +1,8 @@
+namespace SafePLC.Core.Interfaces
+{
+    interface IDropByClickTarget
+    {
+        IDraggable ObjectToDropByClick { get; }
+        bool IsDraggingObjectByClick { get; }
+    }
+}

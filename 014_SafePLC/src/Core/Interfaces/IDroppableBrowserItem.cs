@@ -1,0 +1,9 @@
+using System;
+
+namespace SafePLC.Core.Interfaces
+{
+    interface IDroppableBrowserItem
+    {
+        bool CanAttachTypeInBrowser(Type type);
+    }
+}

@@ -1,0 +1,7 @@
+namespace SafePLC.Core.Interfaces
+{
+    public interface ILogVM
+    {
+        string Text { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SafePLC.Core.Interfaces
+{
+    public interface ILogicalDeviceVM
+    {
+        string Name { get; }
+        IDeviceInterfaceVM DeviceInterface { get; }
+    }
+}

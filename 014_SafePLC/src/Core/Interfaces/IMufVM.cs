@@ -1,0 +1,8 @@
+namespace SafePLC.Core.Interfaces
+{
+    public interface IMufVM
+    {
+        string TopOfUndoStack { get; }
+        string TopOfRedoStack { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SafePLC.Core.Interfaces
+{
+    public interface IUserSettings
+    {
+        bool IsAutoArrange { get; set; }
+    }
+}

@@ -1,0 +1,72 @@
+namespace SafePLC.Core.UndoFw
+{
+    /// <summary>
+    /// Entry points for recording changes; every call is ignored while undo or redo is running or
+    /// undo is disabled, so replayed changes are never recorded again.
+    /// </summary>
+    static class Undo
+    {
+        public static void NewUndoCommand(string idsCommandName)
+        {
+            if (UndoRoot.Current.IsUndoingOrRedoing || !UndoRoot.Current.IsUndoEnabled)
+                return;
+
+            UndoRoot.Current.NewUndoCommand(idsCommandName);
+        }
+
+        public static void BeginCommandBatch(string idsCommandBatchName)
+        {
+            if (UndoRoot.Current.IsUndoingOrRedoing || !UndoRoot.Current.IsUndoEnabled)
+                return;
+
+            UndoRoot.Current.BeginCommandBatch(idsCommandBatchName);
+        }
+
+
+        /// <summary>
+        /// Returns false when the call is ignored; otherwise returns whatever the undo root reports
+        /// for closing the batch.
+        /// </summary>
+        public static bool EndCommandBatch(string idsCommandBatchName = null)
+        {
+            if (UndoRoot.Current.IsUndoingOrRedoing || !UndoRoot.Current.IsUndoEnabled)
+                return false;
+
+            return UndoRoot.Current.EndCommandBatch(idsCommandBatchName);
+        }
+
+        #region Change methods
+
+
+        /// <summary>
+        /// Records a property change under the property name, with the old and new value kept for
+        /// undo and redo.
+        /// </summary>
+        public static void OnChangingProperty(object instance, string propertyName, object oldValue, object newValue, bool makeDocumentDirty = true, bool makeCompilationDirty = true)
+        {
+            if (UndoRoot.Current.IsUndoingOrRedoing || !UndoRoot.Current.IsUndoEnabled)
+                return;
+
+            UndoRoot.Current.AddChange(instance, propertyName, new UndoPropertyChange(oldValue, newValue), makeDocumentDirty, makeCompilationDirty);
+        }
+
+        /// <summary>
+        /// Raise event that some field has been changed and save field new and old value for undo and redo.
+        /// </summary>
+        /// <param name="instance">The object that contains modified field.</param>
+        /// <param name="fieldName">The name of modified field.</param>
+        /// <param name="oldValue">Old field value.</param>
+        /// <param name="newValue">New field value.</param>
+        /// <param name="makeDocumentDirty">When set to true - mark document is dirty after changes</param>
+        /// <param name="makeCompilationDirty">When set to true - mark document for recompilation after changes</param>
+        public static void OnChangingField(object instance, string fieldName, object oldValue, object newValue, bool makeDocumentDirty = true, bool makeCompilationDirty = true)
+        {
+            if (UndoRoot.Current.IsUndoingOrRedoing || !UndoRoot.Current.IsUndoEnabled)
+                return;
+
+            UndoRoot.Current.AddChange(instance, fieldName, new UndoFieldChange(oldValue, newValue), makeDocumentDirty, makeCompilationDirty);
+        }
+
+        #endregion
+    }
+}

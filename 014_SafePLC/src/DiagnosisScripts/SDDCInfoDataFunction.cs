@@ -1,0 +1,28 @@
+using ConnectionClassLibrary;
+using SMXDeviceInterface;
+using AlneZo;
+using static AlneZo.DynEnums;
+
+namespace DiagnosisScripts
+{
+    /// <summary>
+    /// Data function to get SDDC Info 
+    /// </summary>
+    public class SDDCInfoDataFunction
+    {
+        /// <summary>
+        /// Gets the data
+        /// </summary>
+        /// <returns>Value of channel</returns>
+        public static byte[] GetData(object viewModel, ConnectClass connectClass)
+        {
+            // The command code is looked up for the connected device's id rather than being a
+            // fixed value.
+            DeviceId deviceType = (DeviceId)connectClass.DeviceId;
+            // get the diaginfo object and the byte array
+            return connectClass.GetDiagData(Command_Code.FL_DIAG_SDDC.ValueOf(deviceType), 60);
+
+        }
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace SafePLC.MVVM.Model
+{
+    interface IConItem
+    {
+        ConnectionM ConnectionM { get; }
+        bool IsRigid { get; }
+        bool CanConnectTo(IConItem item);
+        bool ConnectTo(IConItem item);
+    }
+}

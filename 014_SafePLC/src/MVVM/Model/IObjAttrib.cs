@@ -1,0 +1,10 @@
+using SafePLC.Core;
+
+namespace SafePLC.MVVM.Model
+{
+    interface IObjAttrib : SafePLC.Core.ICloneableObj
+    {
+        IAttribContainer Parent { get; set; }
+        void Disconnect();
+    }
+}

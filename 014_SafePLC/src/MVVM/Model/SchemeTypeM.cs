@@ -1,0 +1,17 @@
+namespace SafePLC.MVVM.Model
+{
+    public enum SchemeTypeM
+    {
+        NotDefined,
+        GlobalNetwork,
+        Network,
+        FastChannel,
+        Terminal,
+        Wiring,
+        Functional,
+        /// <summary>Group uses the same structure as functional scheme structure</summary>
+        Groups,
+        /// <summary>SDBusGroups uses the same structure as functional scheme structure</summary>
+        SDBusGroups
+    }
+}

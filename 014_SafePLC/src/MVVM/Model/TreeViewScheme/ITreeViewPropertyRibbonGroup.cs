@@ -1,0 +1,7 @@
+namespace SafePLC.MVVM.Model.TreeViewScheme
+{
+    internal interface ITreeViewPropertyRibbonGroup
+    {
+        string Name { get; }
+    }
+}

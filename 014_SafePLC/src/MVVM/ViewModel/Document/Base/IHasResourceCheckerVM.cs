@@ -1,0 +1,9 @@
+using SafePLC.MVVM.Model.ResourceChecker;
+
+namespace SafePLC.MVVM.ViewModel.Document.Base
+{
+    interface IHasResourceCheckerVM
+    {
+        ResourceCheckerM ResourceChecker { get; }
+    }
+}

@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+namespace LorbeRex
+{
+    public partial class DialogForm : Form
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Forms;
+
+namespace LorbeRex
+{
+    public partial class DialogForm : System.Windows.Forms.Form
+    {
+        /// <summary>
+        /// Authentication state
+        /// </summary>
+        public enum Authenticate_States { None = 0, Check, Allow, Deny };
+    }
+}

@@ -1,0 +1,41 @@
+using Microsoft.Extensions.Configuration;
+using Prism.Ioc;
+using Prism.Modularity;
+using SafePlc.Common.Localization.Manager;
+using SafePlc.Common.Localization.Translators;
+using SafePLC.Common.Settings;
+
+namespace SafePlc.Common.Localization
+{
+    /// <summary>
+    /// Registers the translator and manager as singletons, then binds its options section once the
+    /// container can resolve the configuration root.
+    /// </summary>
+    public class CommonLocalizationModule : IModule
+    {
+        private IContainerRegistry _containerRegistry;
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // Kept because options registration needs the registry, which is only resolvable later
+            // in OnInitialized.
+            _containerRegistry = containerRegistry;
+
+            containerRegistry.RegisterSingleton<ITranslator, ResourceFileTranslator>()
+                .RegisterSingleton<ILocalizationManager, LocalizationManager>();
+        }
+
+        public void OnInitialized(IContainerProvider containerProvider)
+        {
+            InitializeModuleConfiguration(containerProvider);
+        }
+
+        private void InitializeModuleConfiguration(IContainerProvider containerProvider)
+        {
+            var configurationRoot = containerProvider.Resolve<IConfigurationRoot>();
+            // Binds the "CommonLocalizationModule" section to the options read by the translator
+            // and manager.
+            _containerRegistry.RegisterConfigurationOptions<CommonLocalizationModuleOptions>(configurationRoot.GetSection("CommonLocalizationModule"));
+        }
+    }
+}

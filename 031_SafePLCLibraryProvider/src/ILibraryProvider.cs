@@ -1,0 +1,25 @@
+using System;
+using SafePLC.LibraryProvider.LibraryObjects.Interfaces;
+
+namespace SafePLC.LibraryProvider
+{
+    /// <summary>
+    /// Loads, saves and reloads the library, and exposes the root of its slave devices.
+    /// </summary>
+    public interface ILibraryProvider
+    {
+        event Action Loaded;
+
+        bool HasUnsavedChanges { get; }
+
+        void LoadLibrary(string libraryPath);
+        void ReloadLibrary();
+        void SaveLibrary();
+
+        void RaiseLibraryChanged();
+
+        void CancelLibraryPendingChanges();
+
+        ILibraryObject GetSlaveDevicesRootObject();
+    }
+}

@@ -1,0 +1,6 @@
+namespace SafePmt.Application.Core
+{
+	public class ApplicationCoreModuleOptions
+	{
+	}
+}

@@ -1,0 +1,19 @@
+using System.Windows.Media;
+
+namespace SafePmt.Application.Core.ShellInterfaces
+{
+    public enum IconSource
+    {
+        Static,
+        FileResource,
+    }
+
+    /// <summary>
+    /// The overload without a source leaves the choice of icon source to the implementation.
+    /// </summary>
+    public interface IIconProvider
+    {
+        ImageSource GetIcon(string key);
+        ImageSource GetIcon(string key, IconSource source);
+    }
+}
