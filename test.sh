@@ -1,0 +1,31 @@
+#!/usr/bin/env bash
+# Builds SafePLC.sln and runs every test assembly under Mono; ends with "N passed, N failed".
+set -u
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+need=""
+command -v mono >/dev/null 2>&1 || need="$need mono-devel"
+command -v xvfb-run >/dev/null 2>&1 || need="$need xvfb xauth"
+if [ -n "$need" ]; then
+  apt-get update >/dev/null && DEBIAN_FRONTEND=noninteractive apt-get install -y $need >/dev/null || { echo "install of$need failed"; exit 1; }
+fi
+dotnet build SafePLC.sln -nologo -v q -clp:ErrorsOnly || { echo "0 passed, 1 failed"; exit 1; }
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe 2>/dev/null | head -1)
+passed=0; failed=0
+for dir in tests/*.Tests; do
+  [ -d "$dir" ] || continue
+  name=$(basename "$dir")
+  dll="$dir/bin/Debug/net48/$name.dll"
+  [ -f "$dll" ] || { echo "missing $dll"; failed=$((failed+1)); continue; }
+  out=$(xvfb-run -a mono "$runner" "$dll" -noshadow -nocolor 2>&1); rc=$?
+  echo "$out" | tail -n 40
+  line=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)
+  if [ -z "$line" ]; then echo "$name: runner gave no totals (exit $rc)"; failed=$((failed+1)); continue; fi
+  t=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')
+  e=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
+  f=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
+  s=$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
+  passed=$((passed + t - f - s)); failed=$((failed + f + e))
+done
+echo "$passed passed, $failed failed"
+[ "$failed" -eq 0 ]
