@@ -41,7 +41,7 @@ namespace IPAddressAdministrator
         private int PortToListenTo;
         private uint xid_PN;
         private int packetSize;
-        private ICaptureDevice _device;
+        private ILiveDevice _device;
         private string _deviceIP;
         private ushort ipIdentification;
         private bool packetSizeInProgress;
@@ -358,15 +358,16 @@ namespace IPAddressAdministrator
         }
 
 
-        private void device_OnPacketArrival(object sender, CaptureEventArgs packet)
+        private void device_OnPacketArrival(object sender, PacketCapture capture)
         {
-            DateTime time = packet.Packet.Timeval.Date;
+            RawCapture packet = capture.GetPacket();
+            DateTime time = packet.Timeval.Date;
             try
             {
-                packetSize += packet.Packet.Data.Length;
+                packetSize += packet.Data.Length;
             }
             catch (Exception ex) { }
-            dpacketS = new cEthernetStack(packet.Packet.Data, 0);
+            dpacketS = new cEthernetStack(packet.Data, 0);
 
             if (dpacketS.type == "arp")
             {
@@ -390,6 +391,7 @@ namespace IPAddressAdministrator
                             EthernetDevice newProfu = new EthernetDevice();
                             newProfu.ip = targetAdress.ToString();
                             newProfu.mac = rDMac;
+                            DeviceList_EI.RemoveAll(o => o.mac == rDMac);
                             DeviceList_EI.Add(newProfu);
                             CheckAlive(targetAdress);
                         }
@@ -601,8 +603,8 @@ namespace IPAddressAdministrator
             dcp.ipStruct.TOS = 0x00;
 
             dcp.ipStruct.TotalLength = new byte[2];
-            dcp.ipStruct.TotalLength[0] = 0x01;
-            dcp.ipStruct.TotalLength[1] = 0x34;
+            dcp.ipStruct.TotalLength[0] = (byte)((20 + 8 + dhcpData.Length) >> 8);
+            dcp.ipStruct.TotalLength[1] = (byte)(20 + 8 + dhcpData.Length);
 
             dcp.ipStruct.Identification = new byte[2];
             ipIdentification++;
@@ -639,13 +641,13 @@ namespace IPAddressAdministrator
 
             dcp.udpStruct.src_port = new byte[2];
             dcp.udpStruct.src_port[0] = 0x00;
-            dcp.udpStruct.src_port[1] = 0x44;
+            dcp.udpStruct.src_port[1] = 0x43;
             dcp.udpStruct.dest_port = new byte[2];
             dcp.udpStruct.dest_port[0] = 0x00;
             dcp.udpStruct.dest_port[1] = 0x44;
             dcp.udpStruct.length = new byte[2];
-            dcp.udpStruct.length[0] = 0x01;
-            dcp.udpStruct.length[1] = 0x20;
+            dcp.udpStruct.length[0] = (byte)((8 + dhcpData.Length) >> 8);
+            dcp.udpStruct.length[1] = (byte)(8 + dhcpData.Length);
             dcp.udpStruct.checksum = new byte[2];
             dcp.udpStruct.checksum[0] = 0x00;
             dcp.udpStruct.checksum[1] = 0x00;
@@ -745,6 +747,38 @@ namespace IPAddressAdministrator
                 retDcp = null;
             }
         }
+        /// <summary>
+        /// Lists the capture adapters of this machine; startCapture takes an index into this list.
+        /// </summary>
+        public CaptureDeviceList getAdapters()
+        {
+            devices = CaptureDeviceList.New();
+            return devices;
+        }
+
+        /// <summary>
+        /// Opens the adapter promiscuously and starts capture and the one-second traffic count.
+        /// The adapter's first IPv4 address becomes the source of the DHCP replies and is returned.
+        /// </summary>
+        public string startCapture(int adapterIndex)
+        {
+            stopCapture();
+            _device = devices[adapterIndex];
+            SharpPcap.LibPcap.LibPcapLiveDevice pcapDevice = _device as SharpPcap.LibPcap.LibPcapLiveDevice;
+            SharpPcap.LibPcap.PcapAddress address = pcapDevice == null ? null : pcapDevice.Addresses.FirstOrDefault(a => a.Addr != null && a.Addr.ipAddress != null && a.Addr.ipAddress.AddressFamily == AddressFamily.InterNetwork);
+            _deviceIP = address == null ? "0.0.0.0" : address.Addr.ipAddress.ToString();
+            _device.OnPacketArrival -= device_OnPacketArrival;
+            _device.OnPacketArrival += device_OnPacketArrival;
+            _device.Open(DeviceModes.Promiscuous, 100);
+            _device.StartCapture();
+            _winPCAPinstalled = true;
+            trafficTimer.Tick -= TimerEventTraffic;
+            trafficTimer.Tick += TimerEventTraffic;
+            trafficTimer.Interval = 1000;
+            trafficTimer.Start();
+            return _deviceIP;
+        }
+
         public void stopCapture()
         {
             if (devices != null)
@@ -1024,7 +1058,7 @@ namespace IPAddressAdministrator
                             dt = IPAddress.Parse(ddHcps.dhcpData.MyIP).GetAddressBytes();
                             break;
                         case DHCPOptionEnum.LogServer:
-                            dt = System.Text.Encoding.ASCII.GetBytes(ddHcps.dhcpData.LogServerIP);
+                            dt = IPAddress.Parse(ddHcps.dhcpData.LogServerIP).GetAddressBytes();
                             break;
                         case DHCPOptionEnum.NetBIOSoverTCPIPNameServer:
                             break;

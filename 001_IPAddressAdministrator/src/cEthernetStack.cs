@@ -280,8 +280,8 @@ namespace IPAddressAdministrator
                     }
                     else
                                 if (ethStruct.E_ptype[0] == 0x81 && ethStruct.E_ptype[1] == 0x00 &&
-                        ethStruct.E_dest[0] != 0x01 && ethStruct.E_dest[1] != 0x0e && ethStruct.E_dest[2] != 0xcf &&
-                        ethStruct.E_dest[3] != 0x00 && ethStruct.E_dest[4] != 0x00 && ethStruct.E_dest[5] != 0x00)
+                        !(ethStruct.E_dest[0] == 0x01 && ethStruct.E_dest[1] == 0x0e && ethStruct.E_dest[2] == 0xcf &&
+                        ethStruct.E_dest[3] == 0x00 && ethStruct.E_dest[4] == 0x00 && ethStruct.E_dest[5] == 0x00))
 
                     {
 

@@ -25,7 +25,7 @@ namespace Configuration
             bool isSetOldValue = false;
             int newMachineOffset = 0;
             // If no Value is stored yet, the encoder default is validated instead (see below).
-            if (GetValue<int>(DefaultOffset_PropertyName, variables, out newMachineOffset))
+            if (GetValue<int>(DefaultOffset_PropertyName, variables, ref newMachineOffset))
             {
                 isSetOldValue = true;
             }
@@ -33,7 +33,7 @@ namespace Configuration
             int axisConfigurationId = 0;
             // Without an axis configuration id, the method returns before Minimum, Maximum or any
             // validation key is written.
-            if (!GetValue<int>(DefaultOffset_UpperRangeSpecificEncoder_PropertyName, variables, out axisConfigurationId))
+            if (!GetValue<int>(DefaultOffset_UpperRangeSpecificEncoder_PropertyName, variables, ref axisConfigurationId))
             {
                 return "";
             }
@@ -93,7 +93,7 @@ namespace Configuration
 
             bool isSetOldValue = false;
             int newMachineOffset = 0;
-            if (GetValue<int>(DefaultOffset_PropertyName, variables, out newMachineOffset))
+            if (GetValue<int>(DefaultOffset_PropertyName, variables, ref newMachineOffset))
             {
                 isSetOldValue = true;
             }
@@ -159,7 +159,7 @@ namespace Configuration
 
             double value = 0.0;
             bool isSetOldValue = false;
-            if (GetValue<double>(Value_PropertyName, variables, out value))
+            if (GetValue<double>(Value_PropertyName, variables, ref value))
             {
                 isSetOldValue = true;
             }
@@ -168,14 +168,14 @@ namespace Configuration
             int i_fkt_output = 0;
             // range is filled by the wrapper. Any failure is signalled through the Error key, not
             // by an exception here.
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, out i_fkt_output);
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref i_fkt_output);
 
             //damit eine undefinierte Anzeige vermieden wird, wenn die Achse nicht connected ist, liefert die Funktion für Position in rev die Werte 0 ... 1
             string error = null;
             // Error is cleared after it is handled, so a later call on the same dictionary only
             // reports a fresh error. Enable is set false, and this branch returns before Enable
             // becomes true.
-            if (GetValue<string>(Error_PropertyName, variables, out error) && !String.IsNullOrEmpty(error))
+            if (GetValue<string>(Error_PropertyName, variables, ref error) && !String.IsNullOrEmpty(error))
             {
                 variables["Minimum"] = 0d;
                 variables["Maximum"] = 1d;
@@ -213,7 +213,7 @@ namespace Configuration
 
             string myAxisPositionUnit = null;
             // If the axis reports no position unit, revolutions are used as the fallback unit key.
-            if (!GetValue<string>(MyAxis_Position_Unit_PropertyName, variables, out myAxisPositionUnit))
+            if (!GetValue<string>(MyAxis_Position_Unit_PropertyName, variables, ref myAxisPositionUnit))
             {
                 variables["Unit"] = "IDS_rev";
             }
@@ -271,7 +271,7 @@ namespace Configuration
 
             double value = 0.0;
             bool isSetOldValue = false;
-            if (GetValue<double>(Value_PropertyName, variables, out value))
+            if (GetValue<double>(Value_PropertyName, variables, ref value))
             {
                 isSetOldValue = true;
             }
@@ -279,13 +279,13 @@ namespace Configuration
             Config.Range_typ range = new Config.Range_typ();
             int i_fkt_output = 0;
             // Unlike the MyAxis form, this call passes 1 and true explicitly.
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, out i_fkt_output, 1, true);
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref i_fkt_output, 1, true);
 
             //damit eine undefinierte Anzeige vermieden wird, wenn die Achse nicht connected ist, liefert die Funktion für Position in rev die Werte 0 ... 1
             string error = null;
             // After the error branch, Error is reset to "", and the method returns with Enable
             // false. Range values from the call above are ignored in that case.
-            if (GetValue<string>(Error_PropertyName, variables, out error) && !String.IsNullOrEmpty(error))
+            if (GetValue<string>(Error_PropertyName, variables, ref error) && !String.IsNullOrEmpty(error))
             {
                 variables["Minimum"] = 0d;
                 variables["Maximum"] = 1d;
@@ -317,7 +317,7 @@ namespace Configuration
             variables["DefaultValue"] = (double)denormalizedValue;
 
             string myAxisPositionUnit = null;
-            if (!GetValue<string>(MyAxis_Position_Unit_PropertyName, variables, out myAxisPositionUnit))
+            if (!GetValue<string>(MyAxis_Position_Unit_PropertyName, variables, ref myAxisPositionUnit))
             {
                 variables["Unit"] = "IDS_rev";
             }
@@ -369,18 +369,18 @@ namespace Configuration
 
             double value = 0.0;
             bool isSetOldValue = false;
-            if (GetValue<double>(Value_PropertyName, variables, out value))
+            if (GetValue<double>(Value_PropertyName, variables, ref value))
             {
                 isSetOldValue = true;
             }
 
             Config.Range_typ range = new Config.Range_typ();
             int i_fkt_output = 0;
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, out i_fkt_output);
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref i_fkt_output);
 
             //damit eine undefinierte Anzeige vermieden wird, wenn die Achse nicht connected ist, liefert die Funktion für Position in rev die Werte 0 ... 1
             string error = null;
-            if (GetValue<string>(Error_PropertyName, variables, out error) && !String.IsNullOrEmpty(error))
+            if (GetValue<string>(Error_PropertyName, variables, ref error) && !String.IsNullOrEmpty(error))
             {
                 variables["Minimum"] = 0d;
                 variables["Maximum"] = 1d;
@@ -409,7 +409,7 @@ namespace Configuration
             variables["DefaultValue"] = (double)denormalizedValue;
 
             string myAxisPositionUnit = null;
-            if (!GetValue<string>(MyAxis_Position_Unit_PropertyName, variables, out myAxisPositionUnit))
+            if (!GetValue<string>(MyAxis_Position_Unit_PropertyName, variables, ref myAxisPositionUnit))
             {
                 variables["Unit"] = "IDS_rev";
             }
@@ -477,18 +477,18 @@ namespace Configuration
 
             double value = 0.0;
             bool isSetOldValue = false;
-            if (GetValue<double>(Value_PropertyName, variables, out value))
+            if (GetValue<double>(Value_PropertyName, variables, ref value))
             {
                 isSetOldValue = true;
             }
 
             Config.Range_typ range = new Config.Range_typ();
             int i_fkt_output = 0;
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, out i_fkt_output, 1, true);
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref i_fkt_output, 1, true);
 
             //damit eine undefinierte Anzeige vermieden wird, wenn die Achse nicht connected ist, liefert die Funktion für Position in rev die Werte 0 ... 1
             string error = null;
-            if (GetValue<string>(Error_PropertyName, variables, out error) && !String.IsNullOrEmpty(error))
+            if (GetValue<string>(Error_PropertyName, variables, ref error) && !String.IsNullOrEmpty(error))
             {
                 variables["Minimum"] = 0d;
                 variables["Maximum"] = 1d;
@@ -516,7 +516,7 @@ namespace Configuration
             variables["DefaultValue"] = (double)denormalizedValue;
 
             string myAxisPositionUnit = null;
-            if (!GetValue<string>(MyAxis_Position_Unit_PropertyName, variables, out myAxisPositionUnit))
+            if (!GetValue<string>(MyAxis_Position_Unit_PropertyName, variables, ref myAxisPositionUnit))
             {
                 variables["Unit"] = "IDS_rev";
             }
@@ -585,19 +585,19 @@ namespace Configuration
 
             double value = 0.0;
             bool isSetOldValue = false;
-            if (GetValue<double>(Value_PropertyName, variables, out value))
+            if (GetValue<double>(Value_PropertyName, variables, ref value))
             {
                 isSetOldValue = true;
             }
 
             Config.Range_typ range = new Config.Range_typ();
             int i_fkt_output = 0;
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, out i_fkt_output);
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref i_fkt_output);
 
             //damit eine undefinierte Anzeige vermieden wird, wenn die Achse nicht connected ist, liefert die Funktion für Position in rev die Werte 0 ... 1
             string error = null;
             // Speed uses the same fixed 0..1 fallback range when the axis reports an error.
-            if (GetValue<string>(Error_PropertyName, variables, out error) && !string.IsNullOrEmpty(error))
+            if (GetValue<string>(Error_PropertyName, variables, ref error) && !string.IsNullOrEmpty(error))
             {
                 variables["Minimum"] = 0d;
                 variables["Maximum"] = 1d;
@@ -630,7 +630,7 @@ namespace Configuration
 
             string myAxisPositionUnit = null;
             // If the axis gives no speed unit, rpm is the fallback unit key.
-            if (!GetValue<string>(MyAxis_Speed_Unit_PropertyName, variables, out myAxisPositionUnit))
+            if (!GetValue<string>(MyAxis_Speed_Unit_PropertyName, variables, ref myAxisPositionUnit))
             {
                 variables["Unit"] = "IDS_rpm";
             }
@@ -681,18 +681,18 @@ namespace Configuration
 
             double value = 0.0;
             bool isSetOldValue = false;
-            if (GetValue<double>(Value_PropertyName, variables, out value))
+            if (GetValue<double>(Value_PropertyName, variables, ref value))
             {
                 isSetOldValue = true;
             }
 
             Config.Range_typ range = new Config.Range_typ();
             int i_fkt_output = 0;
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, out i_fkt_output, 1, true);
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref i_fkt_output, 1, true);
 
             //damit eine undefinierte Anzeige vermieden wird, wenn die Achse nicht connected ist, liefert die Funktion für Position in rev die Werte 0 ... 1
             string error = null;
-            if (GetValue<string>(Error_PropertyName, variables, out error) && !string.IsNullOrEmpty(error))
+            if (GetValue<string>(Error_PropertyName, variables, ref error) && !string.IsNullOrEmpty(error))
             {
 
                 variables["Minimum"] = 0d;
@@ -725,7 +725,7 @@ namespace Configuration
             variables["DefaultValue"] = (double)denormalizedValue;
 
             string myAxisPositionUnit = null;
-            if (!GetValue<string>(MyAxis_Speed_Unit_PropertyName, variables, out myAxisPositionUnit))
+            if (!GetValue<string>(MyAxis_Speed_Unit_PropertyName, variables, ref myAxisPositionUnit))
             {
                 variables["Unit"] = "IDS_rpm";
             }
@@ -776,18 +776,18 @@ namespace Configuration
 
             double value = 0.0;
             bool isSetOldValue = false;
-            if (GetValue<double>(Value_PropertyName, variables, out value))
+            if (GetValue<double>(Value_PropertyName, variables, ref value))
             {
                 isSetOldValue = true;
             }
             
             Config.Range_typ range = new Config.Range_typ();
             int i_fkt_output = 0;
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, out i_fkt_output);
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref i_fkt_output);
 
             //damit eine undefinierte Anzeige vermieden wird, wenn die Achse nicht connected ist, liefert die Funktion für Position in rev die Werte 0 ... 1
             string error = null;
-            if (GetValue<string>(Error_PropertyName, variables, out error) && !string.IsNullOrEmpty(error))
+            if (GetValue<string>(Error_PropertyName, variables, ref error) && !string.IsNullOrEmpty(error))
             {
                 variables["Minimum"] = 0d;
                 variables["Maximum"] = 1d;
@@ -816,7 +816,7 @@ namespace Configuration
 
             string myAxisPositionUnit = null;
             // If no acceleration unit is found, rpm per second is the fallback unit key.
-            if (!GetValue<string>(MyAxis_Acceleration_Unit_PropertyName, variables, out myAxisPositionUnit))
+            if (!GetValue<string>(MyAxis_Acceleration_Unit_PropertyName, variables, ref myAxisPositionUnit))
             {
                 variables["Unit"] = "IDS_rpm_s";
             }
@@ -863,22 +863,22 @@ namespace Configuration
         {
             const string Value_PropertyName = "Value";
             const string Error_PropertyName = "Error";
-            const string MyAxis_Acceleration_Unit_PropertyName = "MyAxis.IDP_Acceleration_Unit";
+            const string MyAxis_Acceleration_Unit_PropertyName = "LogicalParent.Children[IDCH_Axis_1].IDP_Acceleration_Unit";
 
             double value = 0.0;
             bool isSetOldValue = false;
-            if (GetValue<double>(Value_PropertyName, variables, out value))
+            if (GetValue<double>(Value_PropertyName, variables, ref value))
             {
                 isSetOldValue = true;
             }
 
             Config.Range_typ range = new Config.Range_typ();
             int i_fkt_output = 0;
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, out i_fkt_output, 1, true);
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref i_fkt_output, 1, true);
 
             //damit eine undefinierte Anzeige vermieden wird, wenn die Achse nicht connected ist, liefert die Funktion für Position in rev die Werte 0 ... 1
             string error = null;
-            if (GetValue<string>(Error_PropertyName, variables, out error) && !string.IsNullOrEmpty(error))
+            if (GetValue<string>(Error_PropertyName, variables, ref error) && !string.IsNullOrEmpty(error))
             {
                 variables["Minimum"] = 0d;
                 variables["Maximum"] = 1d;
@@ -905,7 +905,7 @@ namespace Configuration
             variables["DefaultValue"] = (double)denormalizedValue;
 
             string myAxisPositionUnit = null;
-            if (!GetValue<string>(MyAxis_Acceleration_Unit_PropertyName, variables, out myAxisPositionUnit))
+            if (!GetValue<string>(MyAxis_Acceleration_Unit_PropertyName, variables, ref myAxisPositionUnit))
             {
                 variables["Unit"] = "IDS_rpm_s";
             }
@@ -958,13 +958,13 @@ namespace Configuration
 
             double value = 0.0;
             bool isSetOldValue = false;
-            if (GetValue<double>(Value_PropertyName, variables, out value))
+            if (GetValue<double>(Value_PropertyName, variables, ref value))
             {
                 isSetOldValue = true;
             }
 
             double max_acceleration = 0.0;
-            if (!GetValue<double>(MyAxis_Max_Acceleration_PropertyName, variables, out max_acceleration))
+            if (!GetValue<double>(MyAxis_Max_Acceleration_PropertyName, variables, ref max_acceleration))
                 return "";
 
             // The maximum acceleration is normalized first because the range call takes it as an
@@ -984,10 +984,10 @@ namespace Configuration
             int i_fkt_output = 0;
             // The normalized maximum acceleration is passed where the other checks pass 1 or
             // nothing.
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, out i_fkt_output, normalizedMaxAcceleration);
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref i_fkt_output, normalizedMaxAcceleration);
             //damit eine undefinierte Anzeige vermieden wird, wenn die Achse nicht connected ist, liefert die Funktion für Position in rev die Werte 0 ... 1
             string error = null;
-            if (GetValue<string>(Error_PropertyName, variables, out error) && !string.IsNullOrEmpty(error))
+            if (GetValue<string>(Error_PropertyName, variables, ref error) && !string.IsNullOrEmpty(error))
             {
                 variables["Minimum"] = 0d;
                 variables["Maximum"] = 1d;
@@ -1064,7 +1064,7 @@ namespace Configuration
 
             double value = 0.0;
             bool isSetOldValue = false;
-            if (GetValue<double>(Value_PropertyName, variables, out value))
+            if (GetValue<double>(Value_PropertyName, variables, ref value))
             {
                 isSetOldValue = true;
             }
@@ -1072,7 +1072,7 @@ namespace Configuration
             double max_acceleration = 0.0;
             // If IDP_Max_Acceleration is missing, nothing is written and the previous Minimum,
             // Maximum and validation keys stay as they were.
-            if (!GetValue<double>(MyAxis_Max_Acceleration_PropertyName, variables, out max_acceleration))
+            if (!GetValue<double>(MyAxis_Max_Acceleration_PropertyName, variables, ref max_acceleration))
                 return "";
 
             variables["Input"] = max_acceleration;
@@ -1088,10 +1088,10 @@ namespace Configuration
             Config.Range_typ range = new Config.Range_typ();
             int i_fkt_output = 0;
             // The normalized maximum acceleration and true are both passed to the range call.
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, out i_fkt_output, normalizedMaxAcceleration, true);
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref i_fkt_output, normalizedMaxAcceleration, true);
             //damit eine undefinierte Anzeige vermieden wird, wenn die Achse nicht connected ist, liefert die Funktion für Position in rev die Werte 0 ... 1
             string error = null;
-            if (GetValue<string>(Error_PropertyName, variables, out error) && !string.IsNullOrEmpty(error))
+            if (GetValue<string>(Error_PropertyName, variables, ref error) && !string.IsNullOrEmpty(error))
             {
                 variables["Minimum"] = 0d;
                 variables["Maximum"] = 1d;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SMXDeviceInterface_Conf.Config;
+using static SMXDeviceInterface_Conf.Config;
 
 namespace Configuration
 {
@@ -443,7 +443,7 @@ namespace Configuration
             return SafetyFunctionCommonAccelerationComplexFunction(variables, 45);
         }
 
-        public static void ELC_AccMaxVariablesDCS(IDictionary<string, object> variables)
+        public static void ELC_AccMaxDCSVariables(IDictionary<string, object> variables)
         {
             SafetyFunctionCommonAccelerationComplexFunctionDCSVariables(variables);
         }
@@ -573,6 +573,8 @@ namespace Configuration
             // indexer leaves a single entry.
             variables["Connectors[AxisXInput].Connection.LogicalParent.IDP_Cfg_FactorPos"] = null;
             variables["Connectors[AxisXInput].Connection.LogicalParent.IDP_Position_Unit"] = null;
+            variables["Connectors[AxisXInput].Connection.LogicalParent.IDP_ExtendedMesslaenge"] = null;
+            variables["Connectors[AxisXInput].Connection.LogicalParent.MyEncoder1.IDP_AUFL_MAX"] = null;
         }
 
         /// <summary>
@@ -642,6 +644,8 @@ namespace Configuration
             // rewrites the same key with the same value.
             variables["MyAxis.IDP_Cfg_FactorPos"] = variables["Connectors[AxisXInput].Connection.LogicalParent.IDP_Cfg_FactorPos"];
             variables["MyAxis.IDP_Position_Unit"] = variables["Connectors[AxisXInput].Connection.LogicalParent.IDP_Position_Unit"];
+            variables["MyAxis.IDP_ExtendedMesslaenge"] = variables["Connectors[AxisXInput].Connection.LogicalParent.IDP_ExtendedMesslaenge"];
+            variables["MyAxis.MyEncoder1.IDP_AUFL_MAX"] = variables["Connectors[AxisXInput].Connection.LogicalParent.MyEncoder1.IDP_AUFL_MAX"];
 
             // The copied MyAxis entries sit in the same dictionary before the common position
             // function runs, which gets the same 51 as OLC_Pos.

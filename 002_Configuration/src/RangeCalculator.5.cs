@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SMXDeviceInterface_Conf.Config;
+using static SMXDeviceInterface_Conf.Config;
 
 namespace Configuration
 {
@@ -67,6 +67,8 @@ namespace Configuration
 			variables["Connectors[AxisYInput].Connection.LogicalParent.IDP_CycleTime"] = null;
 			variables["Connectors[AxisYInput].Connection.LogicalParent.IDP_Cfg_FactorPos"] = null;
 			variables["Connectors[AxisYInput].Connection.LogicalParent.IDP_Position_Unit"] = null;
+			variables["Connectors[AxisYInput].Connection.LogicalParent.IDP_ExtendedMesslaenge"] = null;
+			variables["Connectors[AxisYInput].Connection.LogicalParent.MyEncoder1.IDP_AUFL_MAX"] = null;
 		}
 
 		/// <summary>
@@ -131,6 +133,8 @@ namespace Configuration
 			variables["MyAxis.IDP_CycleTime"] = variables["Connectors[AxisYInput].Connection.LogicalParent.IDP_CycleTime"];
 			variables["MyAxis.IDP_Cfg_FactorPos"] = variables["Connectors[AxisYInput].Connection.LogicalParent.IDP_Cfg_FactorPos"];
 			variables["MyAxis.IDP_Position_Unit"] = variables["Connectors[AxisYInput].Connection.LogicalParent.IDP_Position_Unit"];
+			variables["MyAxis.IDP_ExtendedMesslaenge"] = variables["Connectors[AxisYInput].Connection.LogicalParent.IDP_ExtendedMesslaenge"];
+			variables["MyAxis.MyEncoder1.IDP_AUFL_MAX"] = variables["Connectors[AxisYInput].Connection.LogicalParent.MyEncoder1.IDP_AUFL_MAX"];
 			// The copies above must complete before this call, because the common function reads
 			// only the "MyAxis." names.
 			return SafetyFunctionCommonPositionComplexFunction(variables, 51, false);

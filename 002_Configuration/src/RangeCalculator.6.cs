@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using SMXDeviceInterface_Conf.Config;
+using static SMXDeviceInterface_Conf.Config;
 using ReadRange;
-using StringTable;
 
 #pragma warning disable 219
 

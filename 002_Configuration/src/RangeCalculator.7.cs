@@ -216,9 +216,7 @@ namespace Configuration
                     return null;
                 }
                 int IDP_Cfg_Resolution1 = 0;
-                // In the disabled branch, the resolution is read from the MyEncoder1 key, not the
-                // LogicalParent key read above.
-                if (!GetValue("MyEncoder1.IDP_Cfg_Resolution", variables, ref IDP_Cfg_Resolution1))
+                if (!GetValue("LogicalParent.Children[IDCH_Encoder_1].IDP_Cfg_Resolution", variables, ref IDP_Cfg_Resolution1))
                 {
                     return 1;
                 }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SMXDeviceInterface_Conf.Config;
+using static SMXDeviceInterface_Conf.Config;
 
 namespace Configuration
 {
@@ -75,7 +75,7 @@ namespace Configuration
                     variables["MyAxis.MyEncoder2.IDP_Cfg_ShiftSpeed"] = 0;
                     var rangeTyp2 = new Range_typ();
                     int factorSpeed2 = 0;
-                    var check2 = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, variableNo: 1, curValue: value, setValidRange: ref rangeTyp2, setFactorSpeed: ref factorSpeed2);
+                    var check2 = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 1, value, ref rangeTyp2, ref factorSpeed2);
                     // The native result's maximum is overridden unconditionally. Speeds are always
                     // offered up to 32000 regardless of what the routine computed.
                     rangeTyp2.max = 32000;
@@ -173,7 +173,7 @@ namespace Configuration
                     variables["LogicalParent.Children[IDCH_Encoder_2].IDP_Cfg_ShiftSpeed"] = 0;
                     var rangeTyp2 = new Range_typ();
                     int factorSpeed2 = 0;
-                    var check2 = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, variableNo: 1, curValue: value, setValidRange: ref rangeTyp2, setFactorSpeed: ref factorSpeed2, setAxis: 1, isDCS: true);
+                    var check2 = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 1, value, ref rangeTyp2, ref factorSpeed2, 1, true);
                     // This is the same unconditional 32000 upper limit as the plain variant.
                     rangeTyp2.max = 32000;
                     // The temporary inputs are removed before the results are stored, leaving only
@@ -260,7 +260,7 @@ namespace Configuration
             int check;
             try
             {
-                check = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, variableNo: 3, curValue: value, setValidRange: ref rangeTyp, setFactorSpeed: ref cutoffThresholdSpeed);
+                check = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 3, value, ref rangeTyp, ref cutoffThresholdSpeed);
             }
             catch(DivideByZeroException)
             {
@@ -374,7 +374,7 @@ namespace Configuration
             int check;
             try
             {
-                check = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, variableNo: 3, curValue: value, setValidRange: ref rangeTyp, setFactorSpeed: ref cutoffThresholdSpeed, setAxis: 1, isDCS: true);
+                check = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 3, value, ref rangeTyp, ref cutoffThresholdSpeed, 1, true);
             }
             catch(DivideByZeroException)
             {
@@ -473,7 +473,7 @@ namespace Configuration
             int cutoffThresholdSpeed = 0;
             try
             {
-                RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, variableNo: 3, curValue: value, setValidRange: ref rangeTyp, setFactorSpeed: ref cutoffThresholdSpeed);
+                RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 3, value, ref rangeTyp, ref cutoffThresholdSpeed);
             }
             catch(DivideByZeroException)
             {

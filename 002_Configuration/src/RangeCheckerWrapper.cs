@@ -10,22 +10,23 @@ namespace Configuration
         /// overload of the same name takes extra arguments and does not call into the DLL.
         /// </summary>
         [DllImport("dllsp100Norm.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int dllsp100NormCheck(int i_fkt, ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref int o_normVal, double i_Zykluszeit, int i_actAxis, short i_actAcc);
+        public static extern int dllsp100NormCheck(int i_fkt, ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref int o_normVal, double i_Zykluszeit, int i_actAxis, short i_actAcc);
 
-        public static int dllsp100NormCheckInterface(int i_fkt, ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref int o_normVal, int i_actAxis, short i_accMax, double i_Zykluszeit)
+        public static int dllsp100NormCheckInterface(int i_fkt, ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref int o_normVal, int i_actAxis, short i_accMax, double i_Zykluszeit)
         {
             return dllsp100NormCheck(i_fkt, ref io_pTyp, i_val, ref o_rangeTyp, ref o_normVal, i_Zykluszeit, i_actAxis, i_accMax);
         }
 
         /// <summary>
-        /// Registers the inputs this calculation reads, with the encoder maximum added as a null
-        /// placeholder so the key exists before values are supplied.
+        /// Registers the inputs this calculation reads, with the encoder maximum and the extended
+        /// measuring length added as null placeholders so the keys exist before values are supplied.
         /// </summary>
         public static void CallDllsp100NormDllFunctionVariables(IDictionary<string, object> variables)
         {
             SMXConfigPeripherie.FillConfigPeripherieStructureVariables(variables);
 
             variables["MyAxis.MyEncoder1.IDP_AUFL_MAX"] = null;
+            variables["MyAxis.IDP_ExtendedMesslaenge"] = null;
         }
 
         public static void CallDllsp100NormDllFunctionVariablesDCS(IDictionary<string, object> variables)
@@ -33,6 +34,7 @@ namespace Configuration
             SMXConfigPeripherie.FillConfigPeripherieStructureVariablesDCS(variables);
 
             variables["LogicalParent.Children[IDCH_Encoder_1].IDP_AUFL_MAX"] = null;
+            variables["LogicalParent.Children[IDCH_Axis_1].IDP_ExtendedMesslaenge"] = null;
         }
 
         /// <summary>
@@ -47,7 +49,7 @@ namespace Configuration
             range.def = 0;
             normInt = 0;
             int returnLocal = 0;
-            SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP pTypLocaltest = new SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP();
+            smx_cfg.SMXConfigPeripherie_TYP pTypLocaltest = new smx_cfg.SMXConfigPeripherie_TYP();
             pTypLocaltest.Initialize();
             // Default of 0.008 used when "IDP_SSX_Cycle_Time" is absent or null; a non-null entry
             // must be a boxed double or the cast throws. The fill call below may overwrite it
@@ -120,6 +122,14 @@ namespace Configuration
             returnLocal = dllsp100NormCheckInterface(variables, i_fkt, ref pTypLocaltest, value, ref range, ref normInt, curAxisPosition, accMax, cycletime, curIAUFL_MAX, curExtendedMesslaenge);
 
             return returnLocal;
+        }
+
+        /// <summary>
+        /// The same check for a value measured by the given device.
+        /// </summary>
+        public static int CallDllsp100NormDllFunction(IDictionary<string, object> variables, int i_fkt, double value, ref SMXDeviceInterface_Conf.Config.Range_typ range, ref int normInt, ReadRange.InputDevice device, bool dcs = false)
+        {
+            return CallDllsp100NormDllFunction(variables, i_fkt, value, ref range, ref normInt, (short)device, dcs);
         }
 
         /// <summary>
@@ -219,7 +229,7 @@ namespace Configuration
         }
 
 
-        public static int dllsp100NormCheckInterface(IDictionary<string, object> variables, int i_fkt, ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref int o_normVal, int i_actAxis, short i_accMax, double i_Zykluszeit, double i_AUFL_MAX, bool ExtendedMesslaenge)
+        public static int dllsp100NormCheckInterface(IDictionary<string, object> variables, int i_fkt, ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref int o_normVal, int i_actAxis, short i_accMax, double i_Zykluszeit, double i_AUFL_MAX, bool ExtendedMesslaenge)
         {
             return dllsp100NormCheck(variables, i_fkt, ref io_pTyp, i_val, ref o_rangeTyp, ref o_normVal, i_Zykluszeit, i_actAxis, i_accMax, i_AUFL_MAX, ExtendedMesslaenge);
         }
@@ -229,7 +239,7 @@ namespace Configuration
         /// and the normalized value into o_normVal. When the result is 0, io_pTyp is put back to
         /// the snapshot taken on entry, so a failed check leaves the caller's structure as it was.
         /// </summary>
-        public static int dllsp100NormCheck(IDictionary<string, object> variables, int i_fkt, ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref int o_normVal, double i_Zykluszeit, int i_actAxis, short i_actAcc, double i_AUFL_MAX, bool ExtendedMesslaenge)
+        public static int dllsp100NormCheck(IDictionary<string, object> variables, int i_fkt, ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref int o_normVal, double i_Zykluszeit, int i_actAxis, short i_actAcc, double i_AUFL_MAX, bool ExtendedMesslaenge)
         {
             int result = 0;
 
@@ -240,7 +250,7 @@ namespace Configuration
             m.ActAcc = i_actAcc;
             // Snapshot of io_pTyp before CHK_input can change it; restored below only when the
             // result is 0.
-            SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP tmp = new SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP();
+            smx_cfg.SMXConfigPeripherie_TYP tmp = new smx_cfg.SMXConfigPeripherie_TYP();
             tmp.Initialize();
             tmp.Set(ref io_pTyp);
             // Bit value 2 in the axis Modes selects linear movement; any Modes value without that

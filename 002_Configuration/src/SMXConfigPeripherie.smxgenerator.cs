@@ -135,7 +135,7 @@ namespace Configuration
         /// false at once. Fields written before that point keep their new values, so a false result
         /// can leave configPeripherie partly filled and cycleTime unchanged.
         /// </summary>
-        public static Boolean FillConfigPeripherieStructure(IDictionary<string, object> variables, ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP configPeripherie, ref Double cycleTime)
+        public static Boolean FillConfigPeripherieStructure(IDictionary<string, object> variables, ref smx_cfg.SMXConfigPeripherie_TYP configPeripherie, ref Double cycleTime)
         {
             int IDP_Cfg_ClassID_Val = 0;
             if (!RangeCalculator.GetValue<int>("MyAxis.IDP_Cfg_ClassID", variables, ref IDP_Cfg_ClassID_Val))
@@ -513,7 +513,7 @@ namespace Configuration
         /// "LogicalParent.Children[...]" scheme. A change to one method's fields, casts or defaults
         /// must be made in the other too, or the two schemes will fill the record differently.
         /// </summary>
-        public static Boolean FillConfigPeripherieStructureDCS(IDictionary<string, object> variables, ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP configPeripherie, ref Double cycleTime)
+        public static Boolean FillConfigPeripherieStructureDCS(IDictionary<string, object> variables, ref smx_cfg.SMXConfigPeripherie_TYP configPeripherie, ref Double cycleTime)
         {
             int IDP_Cfg_ClassID_Val = 0;
             if (!RangeCalculator.GetValue<int>("LogicalParent.Children[IDCH_Axis_1].IDP_Cfg_ClassID", variables, ref IDP_Cfg_ClassID_Val))

@@ -58,7 +58,7 @@ namespace Configuration
         /// o_rangeTyp always receives the permitted min, max and default. Codes 11/13 and 12/14, as
         /// well as 25/73, share one handler.
         /// </summary>
-        public int CHK_input(int i_fkt, ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp,
+        public int CHK_input(int i_fkt, ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp,
                      Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal,
                      double i_AUFL_MAX, bool ExtendedMesslaenge, double faktorT = 0.00800000037997961)
         {
@@ -274,7 +274,7 @@ namespace Configuration
         }// CHK_input()
         #region Grenzwertberechnungen
 
-        private void A_GrenzwertBerechnung(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp)
+        private void A_GrenzwertBerechnung(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp)
         {
             // These per-axis limits are taken from the axis record before every check, so the
             // range functions see the current length, speed and factors. They are indexed by
@@ -292,7 +292,7 @@ namespace Configuration
             pos_toleranz[ActAxis] = io_pTyp.Axis[ActAxis].Messlaenge / 5;
         }
 
-        public void getMeasureDistance(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp)
+        public void getMeasureDistance(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp)
         {
             _axisCfg.SetConfiguration(io_pTyp.Axis[ActAxis].AxisCfgId);
             switch (io_pTyp.Axis[ActAxis].Einheit)
@@ -320,7 +320,7 @@ namespace Configuration
         /// Raises the measuring length when the position resolution would round PVMin below the
         /// next usable power-of-two threshold. The result is written back into the axis record.
         /// </summary>
-        public void calcMeasureDistance(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp)
+        public void calcMeasureDistance(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp)
         {
             Int32 AufloesungA, pos_AB_Faktor, messlaenge, messlaenge1, i, j, pos_AB_Faktor1;
             double faktor, PVMin, PosMinSchwelle;
@@ -385,7 +385,7 @@ namespace Configuration
 
         // Geber-Parameter rechnen - Normierung usw.
         #region PosNorm
-        public bool MakePosNormData(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, 
+        public bool MakePosNormData(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, 
                              ref SMXDeviceInterface_Conf.SmxDefines.SMXNormInfo_typ[] io_normInfo, ref double o_x_10, bool ExtendedMesslaenge)
         {
             Int32 retVal = 1;
@@ -394,7 +394,7 @@ namespace Configuration
             double l_max_file;
             double PVMin;
 
-            SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP ePeriphery = new SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP();
+            smx_cfg.AXIS_TYP ePeriphery = new smx_cfg.AXIS_TYP();
             ePeriphery.Initialize();
             Int32[] iShiftval = { 0, 0 };
             double P_min;
@@ -519,7 +519,7 @@ namespace Configuration
         /// Unit scale factor. Rotary movement with unit 3 gives 1/360, linear movement with unit 1
         /// gives 0.001, and all other cases give 1.
         /// </summary>
-        public double getK_n_factor(ref SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP i_AxisRec)
+        public double getK_n_factor(ref smx_cfg.AXIS_TYP i_AxisRec)
         {
             double k_n;
 
@@ -549,7 +549,7 @@ namespace Configuration
         /// <summary>
         /// Returns 0 for any index other than 0 or 1.
         /// </summary>
-        public double getIncrFactor(ref SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP AxisRec, Int32 EncIdx)
+        public double getIncrFactor(ref smx_cfg.AXIS_TYP AxisRec, Int32 EncIdx)
         {
             double incrFactor = 0.0;
             AxisCfg oAxisCfg = new AxisCfg();
@@ -572,7 +572,7 @@ namespace Configuration
         /// io_PVMin is only passed through unchanged. Example: unit 1, Aufloesung 100 and ab_factor
         /// 1000 give max(10, 0.001) = 10, so the result is 1.
         /// </summary>
-        public double getX_10_factor(ref SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP AxisRec, double ab_factor,
+        public double getX_10_factor(ref smx_cfg.AXIS_TYP AxisRec, double ab_factor,
                                      Int32 posFlag, ref double io_PVMin, Int32 encIdx)
         {
            
@@ -638,7 +638,7 @@ namespace Configuration
         /// Largest shift so that 2^longbits times KnAufl still fits. Position is capped at 26 and
         /// speed at 24.
         /// </summary>
-        public double getShiftval(ref SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP AxisRec, double ab_factor, Int32 posFlag, Int32 encIdx)
+        public double getShiftval(ref smx_cfg.AXIS_TYP AxisRec, double ab_factor, Int32 posFlag, Int32 encIdx)
         {
             double n, w;
             double KnAufl;
@@ -702,7 +702,7 @@ namespace Configuration
         /// for position) × resolution × increment factor × k_n / ab_factor, rounded half away from
         /// zero.
         /// </summary>
-        public double getVP_norm(ref SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP AxisRec, double ab_factor,
+        public double getVP_norm(ref smx_cfg.AXIS_TYP AxisRec, double ab_factor,
                           double norVP, Int32 posFlag, Int32 encIdx)
         {
             double k_n = getK_n_factor(ref AxisRec);
@@ -881,11 +881,11 @@ namespace Configuration
         
         #region NormPos
         //normieren einer Position
-        public Int32 NormPos(double i_posValue, ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, ref double o_x_10, ref double o_PVMin, bool ExtendedMesslaenge)
+        public Int32 NormPos(double i_posValue, ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, ref double o_x_10, ref double o_PVMin, bool ExtendedMesslaenge)
         {
             double positionFactor, posValue;
 
-            SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP ePeriphery = new SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP();
+            smx_cfg.AXIS_TYP ePeriphery = new smx_cfg.AXIS_TYP();
             ePeriphery.Initialize();
 
             SMXDeviceInterface_Conf.SmxDefines.SMXNormInfo_typ[] posNormInfo = getNewSMXNormInfo();
@@ -916,7 +916,7 @@ namespace Configuration
         /// If neither encoder type is set, both are loaded with NC defaults. Unless bit 0 of axis
         /// 0's flags is set, the active axis is also mirrored into the other axis.
         /// </summary>
-        private void copyEncoderDataToNC(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp)
+        private void copyEncoderDataToNC(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp)
         {
                 AxisCfg axisCfg = new AxisCfg();
                 EncCfg encCfg = new EncCfg();
@@ -1006,7 +1006,7 @@ namespace Configuration
 
         #region protected SP100Norm_GEBER[]
         //Geber ueberpruefen
-        public Int32 GEBER_Speed(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
+        public Int32 GEBER_Speed(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
                                   ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -1029,7 +1029,7 @@ namespace Configuration
         /// is 16000 for acceleration and MaxSpeed otherwise. The 32000 maximum set first is always
         /// replaced.
         /// </summary>
-        public void getSpeedRange(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp,
+        public void getSpeedRange(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp,
                                   ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, Int32 i_accFlag)
         {
             SMXDeviceInterface_Conf.SmxDefines.SMXNormInfo_typ[] normInfoSpeed = getNewSMXNormInfo();
@@ -1061,7 +1061,7 @@ namespace Configuration
         /// gives x = 32000 / 2000 = 16, so l_max = 10. It writes Normierung_Speed, Shiftval_speed
         /// and FaktorSpeed back into the axis and always returns 1.
         /// </summary>
-        public Int32 MakeSpeedNormData(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp,
+        public Int32 MakeSpeedNormData(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp,
                                         ref SMXDeviceInterface_Conf.SmxDefines.SMXNormInfo_typ[] io_normInfo, ref double o_x_10)
         {
             Int32 retVal = 1;
@@ -1072,7 +1072,7 @@ namespace Configuration
             double x;
             double[] dtmp = new double[2];
             
-            SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP ePeriphery = new SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP();
+            smx_cfg.AXIS_TYP ePeriphery = new smx_cfg.AXIS_TYP();
             ePeriphery.Initialize();
 
             ePeriphery.Set(ref io_pTyp.Axis[ActAxis]);
@@ -1151,7 +1151,7 @@ namespace Configuration
         /// boundary with at least a factor of 1.8 headroom. Otherwise it falls back to the unit
         /// default. o_normVal is untouched when the scaled length is not positive.
         /// </summary>
-        public int calcPosRange(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, ref Int32 o_normVal, Double i_val, bool ExtendedMesslaenge)
+        public int calcPosRange(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, ref Int32 o_normVal, Double i_val, bool ExtendedMesslaenge)
         {
             int retVal = 0;
             int T_Wert = int.MaxValue;
@@ -1236,7 +1236,7 @@ namespace Configuration
         /// Range for the measuring length. Only with i_geberFlag 0 are the fixed 1 to 512×2048
         /// bounds replaced by the encoder-derived P_min and P_max.
         /// </summary>
-        public void getPosRange(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, Int32 i_geberFlag, bool ExtendedMesslaenge)
+        public void getPosRange(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, Int32 i_geberFlag, bool ExtendedMesslaenge)
         {
             double VMax_WG;
             double X_10 = 0;
@@ -1259,7 +1259,7 @@ namespace Configuration
             }
         }//getPosRange()
 
-        public Int32 GEBER_Messl(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
+        public Int32 GEBER_Messl(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
                                   ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -1292,7 +1292,7 @@ namespace Configuration
         /// Shutdown threshold: capped at the measuring length in position mode, or at 1.5 ×
         /// MaxSpeed otherwise. The normalised value must also reach 10^x_10.
         /// </summary>
-        public Int32 GEBER_AbschSchw(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, 
+        public Int32 GEBER_AbschSchw(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, 
                                      ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 1;
@@ -1328,7 +1328,7 @@ namespace Configuration
         /// still tested against 1.5 × MaxSpeed. The minimum is twice the larger V_min of the two
         /// encoders.
         /// </summary>
-        public Int32 GEBER_AbschSchwSpeed(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, 
+        public Int32 GEBER_AbschSchwSpeed(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, 
                                           ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 1;
@@ -1356,12 +1356,12 @@ namespace Configuration
         /// FaktorSpeed. Values above 1.5 × MaxSpeed are clamped. This overwrites the shared
         /// io_normInfo field.
         /// </summary>
-        public Int32 NormSpeed(Double i_speedValue, ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, ref double o_x_10, ref double o_PVMin)
+        public Int32 NormSpeed(Double i_speedValue, ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, ref double o_x_10, ref double o_PVMin)
         {
             double speedFactor, speedValue;
             Int32 encCnt = 0;
 
-            SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP ePeriphery = new SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP();
+            smx_cfg.AXIS_TYP ePeriphery = new smx_cfg.AXIS_TYP();
             ePeriphery.Initialize();
 
             // The returned array is discarded. The clearing that matters happens on io_normInfo.
@@ -1399,7 +1399,7 @@ namespace Configuration
         /// to 6144 and stored ×256. On success, both normalisations are rebuilt and the encoder
         /// data is copied.
         /// </summary>
-        public int GEBER_Aufl(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public int GEBER_Aufl(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                               ref Int32 o_normVal, double i_AUFL_MAX, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -1445,7 +1445,7 @@ namespace Configuration
             return (retVal);
         }//GEBER_Aufl()
 
-        public Int32 GEBER_Offset(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP i_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public Int32 GEBER_Offset(ref smx_cfg.SMXConfigPeripherie_TYP i_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                   ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -1464,13 +1464,13 @@ namespace Configuration
             return (retVal);
         }//GEBER_Offset()
 
-        public int GEBER_AnalSpeed(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public int GEBER_AnalSpeed(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                    ref Int32 o_normVal)
         {
             return (0);
         }//GEBER_AnalSpeed()
 
-        public int GEBER_MesslIS(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public int GEBER_MesslIS(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                  ref Int32 o_normVal)
         {
             return (0);
@@ -1536,7 +1536,7 @@ namespace Configuration
         /// The speed limit is accepted between the larger encoder V_min and vmax_ueberwachung /
         /// FaktorSpeed, and stored multiplied by FaktorSpeed. A FaktorSpeed of 0 throws here.
         /// </summary>
-        public Int32 PSC_Speed(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public Int32 PSC_Speed(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -1565,10 +1565,10 @@ namespace Configuration
         /// Returns the stricter minimum of the two encoders: P_min for flag 1 and V_min otherwise.
         /// A single-encoder axis uses encoder 0.
         /// </summary>
-        public double getPVMinVal(ref SMXDeviceInterface_Conf.SmxDefines.SMXNormInfo_typ[] i_normInfo, ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Int32 i_PVFlag)
+        public double getPVMinVal(ref SMXDeviceInterface_Conf.SmxDefines.SMXNormInfo_typ[] i_normInfo, ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Int32 i_PVFlag)
         {
             double PVMin = 0;
-            SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP ePeriphery = new SMXDeviceInterface_Conf.smx_cfg.AXIS_TYP();
+            smx_cfg.AXIS_TYP ePeriphery = new smx_cfg.AXIS_TYP();
             ePeriphery.Initialize();
 
             ePeriphery.Clear();
@@ -1595,7 +1595,7 @@ namespace Configuration
         /// Position limit between the encoder minimum and pos_ueberwachung / FaktorPos. A factor of
         /// 0 limits the maximum to 1.
         /// </summary>
-        public Int32 PSC_MinPosVal(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, 
+        public Int32 PSC_MinPosVal(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, 
                                    ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -1625,7 +1625,7 @@ namespace Configuration
             return (retVal);
         }//PSC_MinPosVal()
 
-        public Int32 PSC_MaxPosVal(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val,
+        public Int32 PSC_MaxPosVal(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val,
                                           ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -1657,7 +1657,7 @@ namespace Configuration
             return (retVal);
         }//PSC_MaxPosVal()
 
-        public Int32 PSC_AccMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val,
+        public Int32 PSC_AccMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val,
                                        ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -1686,7 +1686,7 @@ namespace Configuration
         /// Over-speed is normalised with the position factor. The maximum is 30000 / FaktorPos in
         /// integer division.
         /// </summary>
-        public int XSC_OverSpeed(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP i_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal, bool ExtendedMesslaenge)
+        public int XSC_OverSpeed(ref smx_cfg.SMXConfigPeripherie_TYP i_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             Int32 retVal = 0;
             double PVMin = 0;
@@ -1743,7 +1743,7 @@ namespace Configuration
             return (retVal);
         }//ESS_Latenztime()
 
-        public Int32 ESS_SpeedTol(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, 
+        public Int32 ESS_SpeedTol(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, 
                                   double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                   ref Int32 o_normVal)
         {
@@ -1775,7 +1775,7 @@ namespace Configuration
         /// 16384. Values below 1 are raised to 1. The ranges reported afterwards are given back in
         /// input units.
         /// </summary>
-        public Int32 ESS_AccMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, 
+        public Int32 ESS_AccMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, 
                                      ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal, double faktorT)
         {
             int retVal = 0;
@@ -1813,7 +1813,7 @@ namespace Configuration
         /// <summary>
         /// Accepts 8 to 1250 and stores the value divided by 8. Example: 100 becomes 12.
         /// </summary>
-        public Int32 ESS_AccDiffMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
+        public Int32 ESS_AccDiffMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
         {
             Int32 retVal = 0;
             o_rangeTyp.def = 8;
@@ -1835,7 +1835,7 @@ namespace Configuration
         }
         #endregion
         #region ELC
-        public Int32 ELC_PosMin(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
+        public Int32 ELC_PosMin(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
                                 ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -1860,7 +1860,7 @@ namespace Configuration
             return (retVal);
         }//ELC_PosMin()
 
-        public Int32 ELC_PosMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
+        public Int32 ELC_PosMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
                                 ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -1903,7 +1903,7 @@ namespace Configuration
             return (retVal);
         }//ELC_Latenztime()
 
-        public Int32 ELC_SpeedMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
+        public Int32 ELC_SpeedMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
                                   ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -1926,7 +1926,7 @@ namespace Configuration
             return (retVal);
         }//ELC_SpeedMax()
 
-        public Int32 ELC_AccMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
+        public Int32 ELC_AccMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
                                 ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -1956,7 +1956,7 @@ namespace Configuration
         /// 1000 / 32000, rounded up. An input of 0 is treated as 1 and the reported minimum is
         /// reset to 1.
         /// </summary>
-        public Int32 ELC_AccDiffMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public Int32 ELC_AccDiffMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                     ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -2000,7 +2000,7 @@ namespace Configuration
         }//ELC_AccDiffMax()
         #endregion
         #region OLC
-        public Int32 OLC_Pos(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
+        public Int32 OLC_Pos(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
                              ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -2040,7 +2040,7 @@ namespace Configuration
             return (retVal);
         }//OLC_Latenztime()
 
-        public Int32 OLC_SpeedMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
+        public Int32 OLC_SpeedMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
                                   ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -2063,7 +2063,7 @@ namespace Configuration
             return (retVal);
         }//OLC_SpeedMax()
 
-        public Int32 OLC_AccMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val,
+        public Int32 OLC_AccMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val,
                                 ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -2091,7 +2091,7 @@ namespace Configuration
         /// <summary>
         /// Same as the ELC variant, except that an input of 0 is rejected.
         /// </summary>
-        public Int32 OLC_AccDiffMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public Int32 OLC_AccDiffMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                     ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -2125,7 +2125,7 @@ namespace Configuration
         #endregion
 
         #region ZSC
-        public Int32 ZSC_LimitPos(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
+        public Int32 ZSC_LimitPos(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
                                   ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -2166,7 +2166,7 @@ namespace Configuration
             }
             return true;
         }
-        public Int32 ZSC_LimitSpeed(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public Int32 ZSC_LimitSpeed(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                     ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -2231,7 +2231,7 @@ namespace Configuration
             return (retVal);
         }//ZSC_LimitSpeed()
 
-        public Int32 ZSC_Acc(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public Int32 ZSC_Acc(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                             ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -2257,7 +2257,7 @@ namespace Configuration
         }//ZSC_Acc()
         #endregion
         #region MSC
-        public Int32 MSC_SpeedMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public Int32 MSC_SpeedMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                   ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -2284,7 +2284,7 @@ namespace Configuration
             return (retVal);
         }//MSC_SpeedMax()
 
-        public Int32 MSC_AccMax(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
+        public Int32 MSC_AccMax(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
                                 ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                 ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
@@ -2321,7 +2321,7 @@ namespace Configuration
         #endregion
 
         #region DMC
-        public Int32 DMC_LimitPos(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
+        public Int32 DMC_LimitPos(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
                                   ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -2357,7 +2357,7 @@ namespace Configuration
             return (retVal);
         }//DMC_LimitPos()
 
-        public Int32 DMC_LimitSpeed(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
+        public Int32 DMC_LimitSpeed(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
                                     ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -2398,7 +2398,7 @@ namespace Configuration
         #endregion
 
         #region PRF
-        public Int32 PRF_Pos(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
+        public Int32 PRF_Pos(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, 
                              ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -2425,7 +2425,7 @@ namespace Configuration
             return (retVal);
         }//PRF_Pos()
 
-        public Int32 PRF_Speed(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
+        public Int32 PRF_Speed(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,
                                ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -2452,7 +2452,7 @@ namespace Configuration
         #endregion
 
         #region AMC
-        public Int32 AMC_LimitMin(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
+        public Int32 AMC_LimitMin(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
                                   ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
         {
             int retVal = 0;
@@ -2503,7 +2503,7 @@ namespace Configuration
         #endregion
 
         #region JSS
-        public Int32 JSS_StepMeasure(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, 
+        public Int32 JSS_StepMeasure(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, 
                                      ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -2536,7 +2536,7 @@ namespace Configuration
             return (retVal);
         }//JSS_StepMeasure()
 
-        public Int32 JSS_Limit(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, 
+        public Int32 JSS_Limit(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, double i_val, 
                                ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp,  ref Int32 o_normVal, bool ExtendedMesslaenge)
         {
             int retVal = 0;
@@ -2577,7 +2577,7 @@ namespace Configuration
         /// Muting time of 100 to 25000 is divided by 100 and cast to a byte. Inputs above 25500
         /// would wrap, and the range keeps them below that.
         /// </summary>
-        public int PDM_MutingTime(ref SMXDeviceInterface_Conf.smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
+        public int PDM_MutingTime(ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val,
                                   ref SMXDeviceInterface_Conf.Config.Range_typ o_rangeTyp, ref Int32 o_normVal)
         {
             int retVal = 0;

@@ -59,6 +59,18 @@ namespace UserManagementService
             }
         }
 
+        /// <summary>
+        /// Logs in like OK; the service then opens the change dialog for this user, as the
+        /// DataContext asks.
+        /// </summary>
+        private void changePasswordButton_Click(object sender, RoutedEventArgs e)
+        {
+            DataContext = "newPassword";
+            okButton_Click(sender, e);
+            if (CurrentUser == null)
+                DataContext = null;
+        }
+
         private void cancelButton_Click(object sender, RoutedEventArgs e)
         {
             (Parent as Window).DialogResult = false;

@@ -9,6 +9,7 @@ using SafePLCBase.Interfaces;
 using UserManagementAPI;
 using System.Xml;
 using System.Windows.Interop;
+using ZipLib;
 
 namespace UserManagementService
 {
@@ -76,6 +77,21 @@ namespace UserManagementService
             }
 
             SaveEncryptedXml("userdatabase.xml", xmlDoc);
+        }
+
+        /// <summary>
+        /// Gives the user whose name and old password match the new password; without such a user
+        /// nothing changes.
+        /// </summary>
+        public void ChangePassword(string name, string oldPassword, string newPassword)
+        {
+            var user = GetUserList().FirstOrDefault(u => u.Name == name && u.Password == oldPassword);
+            if (user == null)
+                return;
+
+            var newUser = new UserDefinition(user.Name, user.GroupName, newPassword);
+            ChangeUser(user, newUser);
+            OnUserChanged(new UserChangedEventArgs(newUser));
         }
 
         public IEnumerable<GroupDefinition> GetGroupList()

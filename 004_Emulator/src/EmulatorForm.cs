@@ -181,13 +181,9 @@ namespace Emulator
             CoreCycle = new CoreCycle(8, this);
 
             // When Program.initialize is false, the arguments are stored through TestHelper
-            // instead and no configuration file is read here.
-            if (Program.initialize)
-            {
-                loadCfg();
-                configurationLoaded = true;
-            }
-            else
+            // instead and no configuration file is read (after the inputs and outputs are built, as
+            // loading adds to them).
+            if (!Program.initialize)
             {
                 TestHelper.cleanFolder();
                 TestHelper.storeForTest(names, images, inputs, relays, shift, devicesIds);
@@ -244,6 +240,11 @@ namespace Emulator
             outputImageList.Images.Add("input", emptyImage);
             inputsPanels = initializeInputs(inputs);
             relaysPanels = initializeOutputs(relays);
+            if (Program.initialize)
+            {
+                loadCfg();
+                configurationLoaded = true;
+            }
             for (int x = 0; x < inputs_tree.Count; x++)
             {
                 if (inputs_tree.ElementAt(x).Value.Checked)
@@ -1495,6 +1496,14 @@ namespace Emulator
             }
 
             return relayByte;
+        }
+
+        /// <summary>
+        /// Output names in the order the outputs were created.
+        /// </summary>
+        internal ICollection<string> RelayNames
+        {
+            get { return relays.Keys; }
         }
 
         internal void SetRelayValue(bool current, string name)

@@ -602,6 +602,18 @@ namespace Emulator {
             }
         }
 
+        // Name of the device this axis belongs to, for the tab title.
+        internal string SlaveString {
+            get {
+                Device device;
+                return Device._instances.TryGetValue(DeviceIndex, out device) ? device.deviceName : "";
+            }
+        }
+
+        internal string AxisString {
+            get { return "Axis " + Index; }
+        }
+
         internal static void reset() {
         }
     }

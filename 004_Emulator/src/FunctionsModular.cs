@@ -3571,7 +3571,7 @@ namespace Emulator
         static byte[] meisterschalter_ergebnis = new byte[8];
 
         /// <summary>
-        /// Table of fixed values; it is not read in the methods shown here.
+        /// Result of the enabling switch for each pattern of its three contacts (see Meisterschalter).
         /// </summary>
         static byte[] meisterschalter_funktion = { 10, 1, 2, 10, 4, 10, 10, 10 };
 

@@ -35,12 +35,11 @@ namespace TocExtractor {
                 }
             }
 
-            // IDs 1 to 4095 are added after the XML entries, so an XML ID in that range throws a
-            // duplicate-key error here.
-            ClassIdToClassNameMap.Add((ushort)1, "HEAD");
+            // IDs 1 to 4095 are always heads, so they replace any XML entry in that range.
+            ClassIdToClassNameMap[(ushort)1] = "HEAD";
             // The bound stays below ushort.MaxValue, so the loop ends.
             for (ushort i = 2; i <= 4095; i++) {
-                ClassIdToClassNameMap.Add(i, "HEAD");
+                ClassIdToClassNameMap[i] = "HEAD";
             }
         }
 

@@ -199,7 +199,7 @@ namespace LORRITORMergeTool
         /// </summary>
         private string formatDevices(string tag)
         {
-            return "\t\t" + Regex.Replace(Regex.Replace(tag, "  ", "\t"), "\r\n", "\r\n\t\t");
+            return "\t\t" + Regex.Replace(Regex.Replace(tag, "  ", "\t"), "\r?\n", "\r\n\t\t");
         }
         //ModuleIdent
         //Crc32
@@ -351,10 +351,10 @@ namespace LORRITORMergeTool
                         }
                     }
                 }
-                catch (System.Security.SecurityException)
+                catch (System.Security.SecurityException ex)
                 {
-                    MessageBox.Show("Security error.\n\nError message: {ex.Message}\n\n" +
-                    "Details:\n\n{ex.StackTrace}");
+                    MessageBox.Show($"Security error.\n\nError message: {ex.Message}\n\n" +
+                    $"Details:\n\n{ex.StackTrace}");
                 }
             }
         }
@@ -391,10 +391,10 @@ namespace LORRITORMergeTool
                         }
                     }
                 }
-                catch (System.Security.SecurityException)
+                catch (System.Security.SecurityException ex)
                 {
-                    MessageBox.Show("Security error.\n\nError message: {ex.Message}\n\n" +
-                    "Details:\n\n{ex.StackTrace}");
+                    MessageBox.Show($"Security error.\n\nError message: {ex.Message}\n\n" +
+                    $"Details:\n\n{ex.StackTrace}");
                 }
             }
         }

@@ -240,14 +240,15 @@ namespace LORRITORMergeTool
         }
 
         /// <summary>
-        /// Converts ToString output (CRLF, two spaces per level) into tabs at module depth. Each
+        /// Converts ToString output (two spaces per level; its line ends, LF or CRLF by platform,
+        /// become CRLF first) into tabs at module depth. Each
         /// line gets 8 spaces and space pairs become tabs; then one tab is taken off. A child line
         /// with 2 spaces becomes 10 spaces, then 5 tabs, then 4 tabs. "&lt;/Module&gt;" becomes 4
         /// tabs, then 3.
         /// </summary>
         private string formatModuleContent(string v)
         {
-            StringBuilder stb = new StringBuilder(v);
+            StringBuilder stb = new StringBuilder(v.Replace("\r\n", "\n").Replace("\n", "\r\n"));
 
 
             stb.Replace("\r\n", "\r\n        ");

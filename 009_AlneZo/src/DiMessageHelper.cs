@@ -40,7 +40,7 @@ namespace AlneZo
         /// <summary>
         /// Until called, the first message makes the helper initialize itself in stand-alone mode.
         /// </summary>
-        public static void Initialize(bool isLibrary)
+        public static void Initialize(bool isLibrary = true)
         {
             _isInitialized = true;
             _isLibrary = isLibrary;
@@ -49,6 +49,11 @@ namespace AlneZo
         public static void ShowMessage(string text)
         {
             ShowMessageInternal(text, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.None, SharedEnums.MessageKind.None);
+        }
+
+        public static DialogResult ShowMessage(string text, MessageBoxButtons MessageBoxButtons, MessageBoxIcon icon)
+        {
+            return ShowMessageInternal(text, string.Empty, MessageBoxButtons, icon, SharedEnums.MessageKind.None);
         }
 
         public static DialogResult ShowMessage(string message, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)

@@ -61,7 +61,7 @@ namespace AlneZo {
         /// Expects exactly "Enum.Entry"; a wrong token count returns -1 rather than NotFound, so
         /// callers cannot tell it apart from a real -1.
         /// </summary>
-        public static int ValueOf (string enumPath, string deviceId) {
+        public static int ValueOf (string enumPath, string deviceId = null) {
             if (null == enumPath) return NotFound;
 
             var tokens = enumPath.Split ('.').ToList();

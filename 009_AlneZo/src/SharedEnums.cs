@@ -16,11 +16,27 @@ namespace AlneZo {
             [Description("[W]")]      // Warning
             Warning,
             [Description("[E]")]      // Error
-            Error
+            Error,
+            [Description("[I]")]      // Info
+            Info,
+            [Description("[I]")]
+            Information,
+            [Description("[L]")]      // Compilation link line
+            LinkLine,
+            [Description("")]
+            Normal,
+            [Description("[E]")]
+            Failure,
+            [Description("[E]")]
+            mkError,
+            [Description("[A]")]      // Application message
+            ApplicationMessage,
+            [Description("[W]")]      // Application warning
+            ApplicationWarning
         }
 
         public enum ReportFileType {
-            Pdf, Excel
+            Pdf, Excel, CRD
         }
     }
 }

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using ConnectionClassLibrary;
-using SMX;
 using System.Text.RegularExpressions;
 
 namespace Diagnosis

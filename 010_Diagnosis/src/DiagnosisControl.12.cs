@@ -680,8 +680,113 @@ namespace Diagnosis
         }
 
 
+        /// <summary>
+        /// Shows on the UI thread what the refresh thread has read for the open tab. The tables are
+        /// first rebuilt when a device of another type is connected; without a connection, or
+        /// while a read failed, the tab shows "-".
+        /// </summary>
         private void Statustimer_Tick(object sender, EventArgs e)
         {
+            bool online = (ConnectClass != null) &&
+                (ConnectClass.Connection_State != AlneZo.DynEnums.ValueOf("Connect_State.Disconnected", DeviceId));
+            if (online && (InitCase != ConnectClass.ConnectedDeviceType))
+            {
+                if (IsDevice("Compact") || IsDevice("DCS")) init_Compact_Text();
+                else if (IsDevice("Modular")) init_Modular_Text();
+                else if (IsDevice("SCP") || IsDevice("Modular200")) init_SCP_Text();
+                else if (IsDevice("EncoderBox")) init_EncoderBox_Text();
+                InitCase = ConnectClass.ConnectedDeviceType;
+            }
+            bool compact = online && IsDevice("Compact");
+            bool modular = online && IsDevice("Modular");
+            bool scp = online && (IsDevice("SCP") || IsDevice("Modular200"));
+
+            void Show<T>(T data, Action<T> show, Action hide) where T : class
+            {
+                if (online && data != null) show(data); else hide();
+            }
+
+            switch (DisplayMode)
+            {
+                case DisplayModes.ProcessImage:
+                    if (compact && ExtendedPI) Show(PI_Compact_EX, ShowProcessImage_Compact, HideProcessImage);
+                    else if (compact) Show(PI_Compact, ShowProcessImage_Compact, HideProcessImage);
+                    else if (scp) Show(PI_SCP, ShowProcessImage_SCP, HideProcessImage);
+                    else HideProcessImage();
+                    break;
+                case DisplayModes.FunctionBlock:
+                    if (compact && ExtendedPI) Show(PI_Compact_EX, ShowFunctionBlock_Compact, HideFunctionBlock);
+                    else if (compact) Show(PI_Compact, ShowFunctionBlock_Compact, HideFunctionBlock);
+                    else if (modular) Show(PI_Modular, ShowFunctionBlock_Modular, HideFunctionBlock);
+                    else if (scp) Show(PI_SCP, ShowFunctionBlock_Modular200, HideFunctionBlock);
+                    else HideFunctionBlock();
+                    break;
+                case DisplayModes.SystemInfo:
+                    if (compact) Show(SI_Compact, ShowSystemInfo_Compact, HideSystemInfo);
+                    else if (online && IsDevice("DCS")) Show(SI_DCS, ShowSystemInfo_DCS, HideSystemInfo);
+                    else if (modular || (online && IsDevice("Modular200"))) Show(SI_Modular, ShowSystemInfo_Modular, HideSystemInfo);
+                    else if (online && IsDevice("SCP")) Show(SI_SCP, ShowSystemInfo_SCP, HideSystemInfo);
+                    else if (online && IsDevice("EncoderBox")) Show(SI_EncoderBox, ShowSystemInfo_EncoderBox, HideSystemInfo);
+                    else HideSystemInfo();
+                    break;
+                case DisplayModes.PMTInfo:
+                    if (compact) Show(PMT_CRC_Compact, ShowPMTInfo, HidePMTInfo);
+                    else if (modular) Show(PMT_CRC_Modular, ShowPMTInfo, HidePMTInfo);
+                    else HidePMTInfo();
+                    break;
+                case DisplayModes.EncoderPosition:
+                    Show(SpeedEncoder, ShowEncoderSpeed, HideEncoderSpeed);
+                    break;
+                case DisplayModes.EncoderInterface:
+                    Show(PicEncoder, ShowEncoderInterface, HideEncoderInterface);
+                    break;
+                case DisplayModes.AlarmMuting:
+                    Show(GAMData, ShowAlarmMuting, HideAlarmMuting);
+                    break;
+                case DisplayModes.PrfSmfCRC:
+                    if (online) ShowPrfSmfCRCInfo(); else HidePrfSmfCRCInfo();
+                    break;
+                case DisplayModes.FirmwareInfo:
+                    if (modular || (online && IsDevice("EncoderBox"))) Show(FirmwareInfo, ShowFirmwareInfo_Modular, HideFirmwareInfo);
+                    else if (scp) Show(FirmwareInfo_SCP, ShowFirmwareInfo_SCP, HideFirmwareInfo);
+                    else HideFirmwareInfo();
+                    break;
+                case DisplayModes.LogBook:
+                    Show(LogBook, x => ShowLogBookInfo(), HideLogBook);
+                    break;
+                case DisplayModes.FBus:
+                    Show(FBus, x => ShowFBusInfo(), HideFBus);
+                    break;
+                case DisplayModes.SDDC:
+                    Show(SDDC_Modular, x => ShowSDDCInfo(), HideSDDCInfo);
+                    break;
+                case DisplayModes.SMMC:
+                    Show(SMMC_DIAG, x => ShowSMMCInfo(), HideSMMCInfo);
+                    break;
+                case DisplayModes.BlinkDevice:
+                    if (online) ShowBlinkDevice(); else HideBlinkDevice();
+                    break;
+                case DisplayModes.FSoE_EncoderBox:
+                    Show(FSoE_EncoderBox, ShowFSoE_EncoderBoxInfo, HideFSoE_EncoderBox);
+                    break;
+                case DisplayModes.Diag_EncoderBox:
+                    Show(Diag_EncoderBox, ShowDiag_EncoderBoxInfo, HideDiag_EncoderBox);
+                    break;
+                case DisplayModes.Analog_EncoderBox:
+                    Show(Analog_EncoderBox, ShowAnalog_EncoderBoxInfo, HideAnalog_EncoderBox);
+                    break;
+                case DisplayModes.PerformanceTrace:
+                    Show(PerformanceTrace_EncoderBox, ShowPerformanceTrace, HidePerformanceTrace);
+                    break;
+                case DisplayModes.FC_SCU:
+                    Show(FC_SCU, ShowFC_SCU, HideFC_SCU);
+                    break;
+            }
+        }
+
+        private bool IsDevice(string deviceType)
+        {
+            return ConnectClass.ConnectedDeviceType == AlneZo.DynEnums.ValueOf("Connected_Device_Type." + deviceType, DeviceId);
         }
 
 

@@ -9,20 +9,6 @@ namespace Diagnosis
 {
     public partial class DiagnosisControl : UserControl
     {
-        enum DisplayModes
-        {
-            LogBook,
-            FBus,
-            SDDC,
-            BlinkDevice,
-            FSoE_EncoderBox,
-            Diag_EncoderBox,
-            Analog_EncoderBox,
-            PerformanceTrace,
-            SMMC,
-            FC_SCU
-        };
-
         public void AddFunctionBlock(FunctionBlockStruct FB)
         {
             FunctionBlockIndex newFunctionBlockIndex = new FunctionBlockIndex();

@@ -1,8 +1,6 @@
 using System.Net.Sockets;
 using System.Windows.Forms;
 
-using CalvidorSMX;
-using CalvidorDevice;
 
 
 namespace Diagnosis
@@ -21,10 +19,6 @@ namespace Diagnosis
 
 	public partial class DiagnosisControl : UserControl
 	{
-		public delegate void AxisEventHandler(byte AxisNo);
-		public delegate void DeviceEventHandler(byte DeviceNo);
-		public delegate void AccessIDEventHandler(byte AccessNo);
-
 		/// <summary>
 		/// ProcessImage is pinned to 0 and each later mode counts up by one, so inserting or
 		/// reordering entries changes the numeric value of every mode after it.

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Threading;
 using AlneZo;
 using ConnectionClassLibrary;
-using ConnectionClassLibrary.ConnectionConfig;
+using static ConnectionClassLibrary.ConnectionConfig;
 
 namespace Diagnosis
 {
@@ -24,28 +24,6 @@ namespace Diagnosis
     /// </summary>
     public partial class DiagnosisControl : UserControl, IDisposable
     {
-        private enum DisplayModes {
-            PreviouslyActive,
-            ProcessImage,
-            SystemInfo,
-            PMTInfo,
-            EncoderPosition,
-            EncoderInterface,
-            AlarmMuting,
-            PrfSmfCRC,
-            FunctionBlock,
-            LogBook,
-            FBus,
-            FirmwareInfo,
-            SDDC,
-            SMMC,
-            FSoE_EncoderBox,
-            Diag_EncoderBox,
-            Analog_EncoderBox,
-            PerformanceTrace,
-            FC_SCU
-        };
-
         /// <summary>
         /// 'RefreshHandle' ist die Funktion die im eigentliche Tread ausgeführt wird.
         /// </summary>

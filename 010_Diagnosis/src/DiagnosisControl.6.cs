@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Resources;
 using System.Windows.Forms;
-using ConnectionClass;
 using ConnectionClassLibrary;
 using AlneZo;
 

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Net.Sockets;
 
 
-using SLIB_BusinessLogic; 
 
 using ConnectionClassLibrary;
 

@@ -8,15 +8,8 @@ using System.Text;
 using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
-using ConnectionConfig;
-using dcsConfig;
-using SEWSocket;
+using static ConnectionClassLibrary.ConnectionConfig;
 using AlneZo;
-using AlneZo.Enums;
-using AlneZo.Errors;
-using AlneZo.Interfaces;
-using TMW = AlneZo.Tmw;
-using ModbusTCP;
 using System.Net.Sockets;
 
 namespace ConnectionClassLibrary
@@ -813,9 +806,44 @@ namespace ConnectionClassLibrary
         [STAThread]
         static void Main(String[] args)
         {
+            string error = LoadDynDefinitions();
+            if (error != "")
+            {
+                DiMessageHelper.ShowMessage(error);
+                return;
+            }
             var connect = new ConnectClass(null, true);
             connect.StartDialog();
             connect.Dispose();
+        }
+
+        /// <summary>
+        /// Loads the named numbers of the link (Devices/Connection/DiDyn/di_dyn_enums.xml and
+        /// di_dyn_dicts.xml beside the program) into DynEnums and DynDicts, as SafePLC does when
+        /// it starts; the hosts that run without it call this first. Returns "" or the errors,
+        /// a missing file included, since every lookup fails without them.
+        /// </summary>
+        public static string LoadDynDefinitions()
+        {
+            string error = "";
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Devices", "Connection", "DiDyn");
+            DynEnums.Reset();
+            DynDicts.Reset();
+            foreach (string name in new string[] { "di_dyn_enums.xml", "di_dyn_dicts.xml" })
+            {
+                string file = Path.Combine(folder, name);
+                if (!File.Exists(file))
+                {
+                    error += "File not found: " + file + Environment.NewLine;
+                    continue;
+                }
+                System.Xml.Linq.XElement root = System.Xml.Linq.XElement.Load(file);
+                if (name == "di_dyn_enums.xml")
+                    DynEnums.Parse(root, null, ref error);
+                else
+                    DynDicts.Parse(root, null, ref error);
+            }
+            return error;
         }
 
         #endregion

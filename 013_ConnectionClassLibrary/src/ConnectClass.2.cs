@@ -308,7 +308,7 @@ namespace ConnectionClassLibrary
                     else
                     {
                         byteCommand = Encoding.ASCII.GetBytes(CmdCode.ToString());
-                        EmulatorClient._ReadData(Length, byteCommand);
+                        DiagData = EmulatorClient._ReadData(Length, byteCommand);
                     }
                     Transmit_State = DynEnums.ValueOf("Transmit_State.Idle", DeviceId);
                     return DiagData;

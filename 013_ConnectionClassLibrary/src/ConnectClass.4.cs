@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using ConnectionConfig;
-using Logger;
+using static ConnectionClassLibrary.ConnectionConfig;
 using AlneZo;
 
 namespace ConnectionClassLibrary

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using ConnectionClassLibrary.ConnectionConfig;
+using static ConnectionClassLibrary.ConnectionConfig;
 using AlneZo;
 
 namespace ConnectionClassLibrary

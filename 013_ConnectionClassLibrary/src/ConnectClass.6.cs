@@ -5,8 +5,7 @@ using System.Management;
 using System.Runtime.InteropServices;
 
 using ConnectionClassLibrary;
-using ConnectionClassLibrary.Packet;
-using ConnectionConfig;
+using static ConnectionClassLibrary.ConnectionConfig;
 using AlneZo;
 
 

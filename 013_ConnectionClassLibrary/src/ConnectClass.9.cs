@@ -776,7 +776,10 @@ namespace ConnectionClassLibrary
                     }
                     else
                     {
-                        is_success = (writedata != null) && ((int)writedata((ushort)RPC_Data.Length, RPC_Data)) != 0;
+                        if (ExtendedReadWriteRPC)
+                            is_success = (writedataEx != null) && ((int)writedataEx(RPCAddress, (ushort)RPC_Data.Length, RPC_Data)) != 0;
+                        else
+                            is_success = (writedata != null) && ((int)writedata((ushort)RPC_Data.Length, RPC_Data)) != 0;
                     }
                     if (!is_success)
                         ErrorMessage = "RPC Write Error ";
@@ -859,7 +862,10 @@ namespace ConnectionClassLibrary
                     }
                     else
                     {
-                        is_success = (writedata != null) && ((int)writedata((ushort)RPC_Data.Length, RPC_Data)) != 0;
+                        if (ExtendedReadWriteRPC)
+                            is_success = (writedataEx != null) && ((int)writedataEx(RPCAddress, (ushort)RPC_Data.Length, RPC_Data)) != 0;
+                        else
+                            is_success = (writedata != null) && ((int)writedata((ushort)RPC_Data.Length, RPC_Data)) != 0;
                     }
                     if (!is_success)
                         ErrorMessage = "RPC Write Error ";

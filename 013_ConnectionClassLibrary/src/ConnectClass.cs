@@ -492,6 +492,10 @@ namespace ConnectionClassLibrary
                         {
                             CSharp_CloseConnection.Invoke(RPCClassObj, null);
                         }
+                        else if (SEW_RPC)
+                        {
+                            SEW_closeconnection();
+                        }
                         else
                         {
                             closeconnection();
@@ -601,17 +605,16 @@ namespace ConnectionClassLibrary
                         // seconds and 2500 ms gives 2 seconds.
                         if (TCPresult.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(ConnectionConfig.Command_Timeout_Interval / 1000)))
                         {                            
-                            // The receive thread is started before NS is assigned, so
-                            // TCP_DataReceived can run while NS is still null or still holds the
-                            // stream of a previous connection.
-                            RecieveThread = new Thread(TCP_DataReceived);
-                            RecieveThread.Start();
+                            // The stream is assigned before the receive thread starts, so
+                            // TCP_DataReceived never reads a null or previous stream.
                             if (NS != null)
                             {
                                 NS.Close();
                                 NS = null;
                             }
                             NS = TCPSocket.GetStream();
+                            RecieveThread = new Thread(TCP_DataReceived);
+                            RecieveThread.Start();
                             WasConnected = true;                            
                         }
                     }
@@ -1036,7 +1039,10 @@ namespace ConnectionClassLibrary
                         if (!IsRead)
                         {
                             r_Buffer = new byte[nToRead];
-                            IS_CSharp_RtnValueOK = readdata((ushort)nToRead, r_Buffer, ref r_BytesRead) != 0;
+                            if (ExtendedReadWriteRPC)
+                                IS_CSharp_RtnValueOK = readdataEx(RPCAddress, (ushort)nToRead, r_Buffer, ref r_BytesRead) != 0;
+                            else
+                                IS_CSharp_RtnValueOK = readdata((ushort)nToRead, r_Buffer, ref r_BytesRead) != 0;
                         }
                     }
 

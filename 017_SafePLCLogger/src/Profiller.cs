@@ -41,6 +41,11 @@ namespace SafePLCLogger
             this.countOfCalls = new Dictionary<string, int>();
 
             this.loopsCount = 0;
+
+            this.aTimer = new System.Timers.Timer(UptadeIntervalMS);
+            this.aTimer.Elapsed += snapshot;
+            this.aTimer.AutoReset = true;
+            this.aTimer.Enabled = true;
         }
 
         /// <summary>

@@ -2,10 +2,8 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using Mitov.PlotLab;
-using Mitov.PlotLab.SignalLabDataSources;
 using Mitov.SignalLab;
 
-using ConnectionManager;
 using AlneZo;
 
 namespace Scope

@@ -9,12 +9,17 @@ namespace Scope
 {
     public partial class ScopeControl : System.Windows.Forms.UserControl, IDisposable
     {
+        /// <summary>
+        /// Capture is started the same way as a click on the start/stop button; when it stops, the
+        /// recording is saved to recordingPath.
+        /// </summary>
         public void StartCapturing(string recordingPath)
         {
-            // The recording path is not used here. Capture is started the same way as a click on
-            // the start/stop button.
+            RecordingPath = recordingPath;
             SSbutton_Click(null, null);
         }
+
+        private string RecordingPath;
 
         public int LanguageID
         {

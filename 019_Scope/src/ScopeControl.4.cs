@@ -82,10 +82,6 @@ namespace Scope
             MoveToScalePoint(0);
         }
         
-        /// <summary>
-        /// Selects whether IDcomboBox lists access IDs or robot axes.
-        /// </summary>
-        public enum IDCase { AccessID, Robot }
         private void ShowAccessIDCase()
         {
             IDlabel.Visible = IDcomboBox.Visible = true;

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Xml;
-using System.Windows.Input;
 using Mitov;
 using Mitov.TimingLab;
 using Mitov.SignalLab;
@@ -31,6 +30,11 @@ namespace Scope
             Capturing = !Capturing;
             if (!Capturing && MitovScope.Hold)
                 MitovScope.Hold = false;
+            if (!Capturing && !string.IsNullOrEmpty(RecordingPath) && MitovScope.Channels.Count > 0)
+            {
+                SaveRecording(RecordingPath);
+                RecordingPath = null;
+            }
             CaptureLabel();
         }
 
@@ -66,8 +70,12 @@ namespace Scope
 
             if (File_Dialog.ShowDialog() == DialogResult.Cancel)
                 return;
+            SaveRecording(File_Dialog.FileName);
+        }
 
-            using (XmlWriter writer = XmlWriter.Create(File_Dialog.FileName))
+        void SaveRecording(string fileName)
+        {
+            using (XmlWriter writer = XmlWriter.Create(fileName))
             {
                 // Write the Document
                 writer.WriteStartDocument();

@@ -488,8 +488,8 @@ namespace Scope
 			if (saveFileDialog.ShowDialog() == DialogResult.Cancel)
 				return;
 
-			// Forces '.' as the decimal separator in the numbers written below. This changes the
-			// culture of the UI thread for the rest of the session.
+			// Forces '.' as the decimal separator in the numbers written below, until the export ends.
+			CultureInfo previousCulture = Thread.CurrentThread.CurrentCulture;
 			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
 
 			XmlWriterSettings settings = new XmlWriterSettings();
@@ -817,6 +817,7 @@ namespace Scope
 				// file may still be left on disk.
 				if (writer != null)
 					((IDisposable)writer).Dispose();
+				Thread.CurrentThread.CurrentCulture = previousCulture;
 			}
 		}
 		#endregion

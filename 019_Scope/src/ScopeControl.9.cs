@@ -41,9 +41,6 @@ namespace Scope
     /// </summary>
     private void ImportOldFile_Click(object sender, System.EventArgs e)
     {
-      // set the language to english
-      Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-
       // create and open the file dialog
       OpenFileDialog ofd = new OpenFileDialog();
       ofd.DefaultExt = "scpxml";
@@ -52,6 +49,10 @@ namespace Scope
       // if import was canceled nothing happens
       if (ofd.ShowDialog() == DialogResult.Cancel)
         return;
+
+      // set the language to english, until the import ends
+      CultureInfo previousCulture = Thread.CurrentThread.CurrentCulture;
+      Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
 
       // make all the file operations secure
       try
@@ -318,6 +319,8 @@ namespace Scope
       // error occured => scope file could not be loaded
       catch
       { MessageBox.Show("Cannot load scope file!"); }
+      finally
+      { Thread.CurrentThread.CurrentCulture = previousCulture; }
     }
     #endregion
     #endregion

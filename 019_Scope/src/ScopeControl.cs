@@ -50,7 +50,7 @@ namespace Scope
         private long TimePoint = 0;
         private long ReferenceTimePoint = 0;
 
-        public ScopeControl.IDCase CurrentIDCase = ScopeControl.IDCase.eRobot;
+        public ScopeControl.IDCase CurrentIDCase = ScopeControl.IDCase.Robot;
         public int Statustrigger = 0;
         public short CurrentOutputs = 0;
 

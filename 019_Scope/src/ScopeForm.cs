@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Mitov.PlotLab;
 
-using ConnectionManager;
 using AlneZo;
 namespace Scope
 {
@@ -107,6 +106,8 @@ namespace Scope
             // Reapplies the form's language over the 0 above. During construction CLanguageID is
             // still its default 0.
             this.ScopeControl.LanguageID = CLanguageID;
+            // Stand-alone, this form is the host that lets the control read from the device.
+            this.ScopeControl.Hold = false;
             ScopeControl.OnAxisChange += new ScopeControl.AxisEventHandler(ScopeControl_OnAxisChange);
             ScopeControl.OnAccessIDChange += new ScopeControl.AccessIDEventHandler(ScopeControl_OnAccessIDChange);
         }

@@ -156,12 +156,11 @@ namespace ZipLib
                     return true;
                 }
 
-                // The "Library" data is written as one entry of a new zip. When the entry cannot
-                // be found, directory is null.
-                var directory = GetBinaryData("Library", ref error);
+                // Every entry of the Library folder is copied into a new zip.
                 using (var zip = new ZipFile())
                 {
-                    zip.AddEntry("Library", directory);
+                    foreach (var entry in _zip.Entries.Where(e => e.FileName.StartsWith("Library/")).ToList())
+                        zip.AddEntry(entry.FileName, ExtractEntry(entry));
                     zip.Save(targetZipPath);
                 }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Ionic.Zip;
 using System.Linq;
-using Emulator;
+using SafePLCLogger;
 
 namespace ZipLib
 {
@@ -111,11 +111,9 @@ namespace ZipLib
                 {
                     using (var newZip = new ZipFile())
                     {
-                        using (MemoryStream ms = GetStreamFromZip(sourceZip, "Library", ref error))
-                        {
-                            newZip.AddEntry("Library", ms);
-                            newZip.Save(targetZipPath);
-                        }
+                        var list = CopyLibraryToZip(sourceZip, newZip);
+                        newZip.Save(targetZipPath);
+                        list.ForEach(s => s.Dispose());
                     }
                 }
 
@@ -213,6 +211,8 @@ namespace ZipLib
                                 // This archive is newly created, so it has no entries yet when
                                 // RemoveEntries runs.
                                 newZip.RemoveEntries(newZip.Entries);
+
+                                newZip.AddEntry("DocumentInfo.xml", docInfoXmlText);
 
                                 newZip.AddEntry("Document." + documentExtenstion, documentData);
 
@@ -510,7 +510,7 @@ namespace ZipLib
         /// Opens, reads and disposes the archive in a single call. It returns null on a missing
         /// entry, and on failure it sets the error text and logs it.
         /// </summary>
-        public static MemoryStream GetStreamFromZip(string zipPath, string fileRelPath, out string error)
+        public static MemoryStream GetStreamFromZip(string zipPath, string fileRelPath, ref string error)
         {
             error = "";
             try

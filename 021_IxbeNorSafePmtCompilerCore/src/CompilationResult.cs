@@ -22,8 +22,8 @@ namespace IxbeNor.SafePmt.Compiler.Core
             CompilationMessages = CompilationMessages ?? new List<CompilationMessage>();
             CompilationMessages.Add(message);
 
-            //Severity = 3 is a warning.
-            IsSuccessful = CompilationMessages.Any() && CompilationMessages.Any(r => r.Severity < 3);
+            //Severity = 3 is a warning, above it an error.
+            IsSuccessful = CompilationMessages.All(r => r.Severity <= 3);
             HasWarning = CompilationMessages.Any(r => r.Severity == 3);
         }
     }

@@ -5,6 +5,7 @@ using Microsoft.Extensions.Configuration;
 using Prism.Ioc;
 using SafePLC.Common.Logger;
 using SafePLC.Common.Logger.Interfaces;
+using SafePLC.Common.Logger.LoggerTransports;
 using SafePLC.Common.ServiceFactory;
 using SafePLC.Common.Settings;
 using SafePLC.Common.Settings.Interfaces;
@@ -33,6 +34,7 @@ namespace SafePLC.Common
             _containerRegistry
                 .RegisterSingleton<ISettingsService, SettingsService>()
                 .RegisterSingleton<ILoggerFactory, LoggerFactory>()
+                .RegisterSingleton<ILoggerTransport, SerilogFileLoggerTransport>()
                 .RegisterOptionServices();
             
             // The configuration is built lazily on first resolve. Command-line values are added

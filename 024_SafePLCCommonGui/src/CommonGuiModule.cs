@@ -1,9 +1,6 @@
 using SafePLC.Common.Gui.Interactions;
 using SafePLC.Common.Gui.Interactions.WaitIndicator;
-using SafePLC.Common.InformationLog;
-using SafePLC.Common.Logging;
 using SafePLC.Common.Modularity;
-using SafePLC.Common.WaitIndicator;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Services;

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Microsoft.Extensions.Configuration;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -28,6 +30,16 @@ namespace SafePlc.Common.Localization
         public void OnInitialized(IContainerProvider containerProvider)
         {
             InitializeModuleConfiguration(containerProvider);
+            RegisterDefaultLocalization(containerProvider);
+        }
+
+        /// <summary>
+        /// The program's own dictionaries ship in the Localization folder beside it.
+        /// </summary>
+        private static void RegisterDefaultLocalization(IContainerProvider containerProvider)
+        {
+            var localizationFolderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Localization");
+            containerProvider.Resolve<ILocalizationManager>().RegisterDefaultLocalizationGroup(localizationFolderPath);
         }
 
         private void InitializeModuleConfiguration(IContainerProvider containerProvider)

@@ -9,11 +9,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using SafePLCBase;
-using SafePLCBase.Core.Communications;
 using SafePLCBase.Core.RelayCommands;
-using SafePLCBase.Core.Storage;
 using SafePLCBase.Interfaces;
-using SafePLCBase.SafePlcBaseResources;
+using static SafePLCBase.SafePlcBaseResources;
 using SafePLCDialogs.Core.Enums;
 
 #endregion
@@ -238,9 +236,9 @@ namespace SafePLCDialogs.Dialogs
 
         private void StoreExecute()
         {
-            // Closes only once the provider has produced a double result; otherwise the command
-            // does nothing.
-            if (_provider != null && _provider.Data is double)
+            // The picture has no result to store, so the command closes once the provider was
+            // found.
+            if (_provider != null)
             {
                 CloseWindow(true);
             }

@@ -9,7 +9,7 @@ using System.Windows.Input;
 using SafePLCBase;
 using SafePLCBase.Core.RelayCommands;
 using SafePLCBase.Interfaces;
-using SafePLCBase.SafePlcBaseResources;
+using static SafePLCBase.SafePlcBaseResources;
 using SafePLCDialogs.Core.Enums;
 
 #endregion

@@ -8,7 +8,7 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using SafePLCBase;
 using SafePLCBase.Core.RelayCommands;
-using SafePLCBase.SafePlcBaseResources;
+using static SafePLCBase.SafePlcBaseResources;
 using SafePLCDialogs.Core.Enums;
 
 #endregion

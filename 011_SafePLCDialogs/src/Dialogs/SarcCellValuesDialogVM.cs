@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using SafePLCBase;
 using SafePLCBase.Interfaces;
-using SafePLCBase.SafePlcBaseResources;
+using static SafePLCBase.SafePlcBaseResources;
 
 #endregion
 

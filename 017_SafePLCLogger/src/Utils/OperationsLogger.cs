@@ -27,7 +27,7 @@ namespace SafePLCLogger.Utils
                 _logger.path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), branding, appName, "Log.txt");
 
                 // Folder path where logs will be stored
-                string LogDir = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), branding, "Logs");
+                string LogDir = System.IO.Path.GetDirectoryName(_logger.path);
                 if (!Directory.Exists(LogDir))
                 {
                     var dir = Directory.CreateDirectory(LogDir);

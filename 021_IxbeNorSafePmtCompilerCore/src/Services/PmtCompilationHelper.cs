@@ -1,11 +1,10 @@
 using IxbeNor.SafePmt.Compiler.Parser;
-using IxbeNor.SafePmt.Compiler.Resources;
 using IxbeNor.SafePmt.Compiler.Utilities;
 using IxbeNor.SafePmt.Compiler.Core.Extensions;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
-using SafePlc.Common.TocParser.Conversion;
-using SafePlc.Common.TocParser.Model;
+using DranoVex.Common.TocParser.Conversion;
+using DranoVex.Common.TocParser.Model;
 using SafePmt.Model.Normalization;
 using SafePmt.Model.Normalization.Interfaces;
 using System;
@@ -107,9 +106,6 @@ namespace IxbeNor.SafePmt.Compiler.Core.Services
                 Value = (uint) value
             };
 
-            // Count grows on every call, even when an existing index is replaced, so duplicate
-            // indices leave Count above the array length.
-            PmtConfig.Count++;
             if (PmtConfig.ParamValues == null)
             {
                 PmtConfig.ParamValues = new[] {insert};
@@ -145,6 +141,8 @@ namespace IxbeNor.SafePmt.Compiler.Core.Services
 
                 PmtConfig.ParamValues = values.ToArray();
             }
+            // A replaced index keeps the count, so Count always matches the table.
+            PmtConfig.Count = (short)PmtConfig.ParamValues.Length;
         }
 
         private uint GetConfigurationCrc()
@@ -198,6 +196,32 @@ namespace IxbeNor.SafePmt.Compiler.Core.Services
             {
                 _logger?.LogError(exception.Message);
                 throw;
+            }
+        }
+
+        /// <summary>
+        /// Takes one input file of the compilation: "config" (the TOC image), "structure" (the
+        /// structure definitions) or "normalization" (the Normalization element of the export tree).
+        /// </summary>
+        public void PackFileToLayout(string name, byte[] data)
+        {
+            switch (name)
+            {
+                case "config":
+                    _config.Clear();
+                    _config.AddRange(data);
+                    break;
+                case "structure":
+                    _structure.Clear();
+                    _structure.AddRange(data);
+                    break;
+                case "normalization":
+                    using (var stream = new System.IO.MemoryStream(data))
+                    {
+                        var serializer = new System.Xml.Serialization.XmlSerializer(typeof(NormalizationData), new System.Xml.Serialization.XmlRootAttribute("Normalization"));
+                        _normalizationData = (INormalizationData)serializer.Deserialize(stream);
+                    }
+                    break;
             }
         }
 
@@ -463,7 +487,10 @@ namespace IxbeNor.SafePmt.Compiler.Core.Services
                         userVariableHolder.UserVariableHandler;
 
                     // The formula result is rounded to the nearest integer before encoding.
-                    return ((long)Math.Round(expressionParser.Parse(exp), 0), string.Empty);
+                    var result = (long)Math.Round(expressionParser.Parse(exp), 0);
+                    // A variable the parser could not resolve rejects the value.
+                    if (!string.IsNullOrEmpty(userVariableHolder.Error)) return (0, userVariableHolder.Error);
+                    return (result, string.Empty);
                 }
                 catch (ArithmeticException e)
                 {

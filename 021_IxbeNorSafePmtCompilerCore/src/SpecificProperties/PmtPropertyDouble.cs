@@ -1,3 +1,5 @@
+using System;
+using IxbeNor.SafePmt.Compiler.Core.Exceptions;
 using SafePmt.Model;
 
 namespace IxbeNor.SafePmt.Compiler.Core.SpecificProperties
@@ -9,6 +11,13 @@ namespace IxbeNor.SafePmt.Compiler.Core.SpecificProperties
     {
         public PmtPropertyDouble(string id, string name, PropertyMetadataNumeric metadata, PmtExportableProperty associatedExportableProperty) : base(id, name, metadata, associatedExportableProperty)
         {
+        }
+
+        protected override void CheckMinMax<TT>(TT value)
+        {
+            // Bounds are inclusive, as for the int property.
+            if (!(Convert.ToDouble(value) <= NumMetadata.Max) || !(Convert.ToDouble(value) >= NumMetadata.Min))
+                throw new PmtPropValueException("WPF_Parameters_Value_is_not_Within_Min_Max_bounds");
         }
     }
 }

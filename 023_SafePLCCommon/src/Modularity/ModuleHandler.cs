@@ -26,9 +26,9 @@ namespace SafePLC.Common.Modularity
       var assembly = Assembly.Load(name);
       var types = assembly.GetTypes();
       var moduleInterface = typeof(IModule);
-      // Takes the first type assignable to IModule. If none exists, moduleType is null and
+      // Takes the first class implementing IModule. If none exists, moduleType is null and
       // CreateInstance fails.
-      var moduleType = types.FirstOrDefault(x=> moduleInterface.IsAssignableFrom(x));
+      var moduleType = types.FirstOrDefault(x=> moduleInterface.IsAssignableFrom(x) && !x.IsInterface && !x.IsAbstract);
       
       var module = (IModule)serviceFactory.CreateInstance(moduleType);
       // The casts require the factory to also implement the registry and provider interfaces, as

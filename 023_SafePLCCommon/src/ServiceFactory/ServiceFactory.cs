@@ -135,9 +135,14 @@ namespace SafePLC.Common.ServiceFactory
 
         public IContainerRegistry RegisterSingleton(Type type, Func<object> factoryMethod)
         {
-            // This overload always uses the local map, even when a Prism registry is present. In
-            // forwarding mode that map is null, so the call fails.
-            return RegisterCore(type, factoryMethod, ServiceProviderMode.Singleton);
+            if (_registry != null)
+            {
+                return _registry.RegisterSingleton(type, factoryMethod);
+            }
+            else
+            {
+                return RegisterCore(type, factoryMethod, ServiceProviderMode.Singleton);
+            }
         }
 
         public IContainerRegistry RegisterSingleton(Type type, Func<IContainerProvider, object> factoryMethod)

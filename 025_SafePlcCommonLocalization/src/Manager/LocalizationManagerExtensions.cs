@@ -41,7 +41,7 @@ namespace SafePlc.Common.Localization.Manager
             return _localizationDictionaryInternalNameRegex.Match(localizationResourceDictionaryValue!).Groups["culture"].Value;
         }
 
-        public static string GetInternalLocalizationResourceName(string localizationFileName)
+        public static string GetInternalLocalizationResourceName(this string localizationFileName)
         {
             var cultureName = _localizationFileNameRegex.Match(localizationFileName).Groups["culture"].Value;
             // Example: "Localization.en-US" gives "Localization-Default-en-US"; a non-matching

@@ -24,7 +24,7 @@ namespace DranoVex.Common.TocParser.Model
         /// <summary>
         /// TOC entry identifier
         /// </summary>
-        public Guid Id => Guid.NewGuid();
+        public Guid Id { get; } = Guid.NewGuid();
 
         /// <summary>
         /// Gets the class identifier.
@@ -119,10 +119,6 @@ namespace DranoVex.Common.TocParser.Model
             var unknownEntries = new List<TocEntryUnknown>();
             if (Children != null)
             {
-                // Direct children are added here and again by the recursive call below when they
-                // report themselves. For TocEntry children the same unknown entry can then appear
-                // twice in the result.
-                unknownEntries.AddRange(Children.OfType<TocEntryUnknown>());
                 foreach (var entry in Children)
                 {
                     // Recursion goes down every child, so nested unknown entries under structs and

@@ -109,13 +109,10 @@ namespace DranoVex.Common.TocParser.Model
         {
             // Unlike device and field versions, an unknown entry includes itself here.
             var result = new List<TocEntryUnknown>();
-            // Because each unknown entry adds itself and its parent also adds it by OfType, every
-            // unknown child shows up twice in the result.
+            // Each unknown entry adds itself, so its parent only collects what the children return.
             if (this is TocEntryUnknown self) result.Add(self);
             if (Children != null)
             {
-                // Direct unknown children, also counted again by the recursive call below.
-                result.AddRange(Children.OfType<TocEntryUnknown>());
                 foreach (var entry in Children)
                 {
                     // The recursive call also returns the child itself if it is unknown.

@@ -148,7 +148,7 @@ namespace DranoVex.Common.TocParser.Model
         /// <value>
         /// The identifier.
         /// </value>
-        public Guid Id => Guid.NewGuid();
+        public Guid Id { get; } = Guid.NewGuid();
 
         /// <summary>
         /// Gets or sets the head.
@@ -244,9 +244,6 @@ namespace DranoVex.Common.TocParser.Model
             var unknownEntries = new List<TocEntryUnknown>();
             if (Children != null)
             {
-                // Direct unknown children are also returned again by the recursive call when they
-                // are TocEntry instances.
-                unknownEntries.AddRange(Children.OfType<TocEntryUnknown>());
                 foreach (var entry in Children)
                 {
                     unknownEntries.AddRange(entry.GetUnknownEntries());

@@ -100,9 +100,10 @@ namespace SafePmt.Model.Helpers
 
         private class UnicodeStreamWriter : StreamWriter
         {
-            public UnicodeStreamWriter(string path) : base(path) { }
+            public UnicodeStreamWriter(string path) : base(path, false, _pmtFileEncoding) { }
             /// <summary>
-            /// Reports UTF-16 to the serializer, which writes that name into the XML declaration.
+            /// Reports UTF-16 to the serializer, which writes that name into the XML declaration;
+            /// the bytes are written in the same encoding.
             /// </summary>
             public override Encoding Encoding => _pmtFileEncoding;
         }

@@ -1,0 +1,9 @@
+namespace SafePLC.Common.Logger.Interfaces
+{
+    public interface ILoggerFactory
+    {
+        ILogger Create();
+
+        ILogger Create(string component);
+    }
+}

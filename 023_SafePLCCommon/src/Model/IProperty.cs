@@ -1,0 +1,9 @@
+namespace SafePLC.Common.Model
+{
+    /// <summary>
+    /// Marks a property that a grid cell can edit.
+    /// </summary>
+    public interface IProperty
+    {
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for Prism (Prism.Events): the event aggregator that hands out one event object per type.
+using System;
+using System.Collections.Generic;
+
+namespace Prism.Events
+{
+    public interface IEventAggregator
+    {
+        TEventType GetEvent<TEventType>() where TEventType : EventBase, new();
+    }
+
+    public class EventAggregator : IEventAggregator
+    {
+        private readonly Dictionary<Type, EventBase> _events = new Dictionary<Type, EventBase>();
+
+        public TEventType GetEvent<TEventType>() where TEventType : EventBase, new()
+        {
+            lock (_events)
+            {
+                if (!_events.TryGetValue(typeof(TEventType), out var existing))
+                {
+                    existing = new TEventType();
+                    _events[typeof(TEventType)] = existing;
+                }
+                return (TEventType)existing;
+            }
+        }
+    }
+}

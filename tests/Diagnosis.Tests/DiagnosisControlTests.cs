@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using AlneZo;
+using ConnectionClassLibrary;
+using Diagnosis;
+using Xunit;
+using static ConnectionClassLibrary.ConnectionConfig;
+
+namespace Diagnosis.Tests
+{
+    public class DiagnosisControlTests : IDisposable
+    {
+        readonly Form form = new Form();
+        readonly DiagnosisControl control;
+        readonly ConnectClass connection;
+
+        public DiagnosisControlTests()
+        {
+            DynEnums.Reset();
+            string error = "";
+            DynEnums.Parse(XElement.Parse(
+                "<Enums><E Name='Connected_Device_Type'><Unknown/><Compact/><Modular/><DCS/><SCP/><Modular200/><EncoderBox/></E>" +
+                "<E Name='Connect_State'><Disconnected/><Connected/></E><E Name='Connect_Media'><None/></E></Enums>"), null, ref error);
+            connection = new ConnectClass(null, false);
+            connection.Connection_State = DynEnums.ValueOf("Connect_State.Connected");
+            connection.ConnectedDeviceType = DynEnums.ValueOf("Connected_Device_Type.Compact");
+            control = new DiagnosisControl();
+            control.SetConnection = connection;
+            form.Controls.Add(control);
+            form.Show();
+        }
+
+        public void Dispose()
+        {
+            form.Dispose();
+            connection.Dispose();
+        }
+
+        static T Zeroed<T>() where T : new()
+        {
+            T value = new T();
+            IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(T)));
+            try
+            {
+                Marshal.Copy(new byte[Marshal.SizeOf(typeof(T))], 0, p, Marshal.SizeOf(typeof(T)));
+                Marshal.PtrToStructure(p, value);
+            }
+            finally { Marshal.FreeHGlobal(p); }
+            return value;
+        }
+
+        void Set(string field, object value)
+        {
+            FieldInfo f = typeof(DiagnosisControl).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
+            f.SetValue(control, value is string ? Enum.Parse(f.FieldType, (string)value) : value);
+        }
+
+        T Get<T>(string field)
+        {
+            return (T)typeof(DiagnosisControl).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
+        }
+
+        /// <summary>Lets the control's own status timer run until the condition holds.</summary>
+        void WaitFor(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(5);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        ProzessabbildA_Compact_Typ CompactImage()
+        {
+            ProzessabbildA_Compact_Typ pi = Zeroed<ProzessabbildA_Compact_Typ>();
+            pi.ID = 0x2A;
+            pi.Ticker = 7;
+            pi.PAE.Config_ID = 0x1B;
+            pi.PAE.DriveEMU = 0x02;
+            return pi;
+        }
+
+        [Fact]
+        public void TimerShowsTheProcessImageOfTheConnectedDevice()
+        {
+            Set("PI_Compact", CompactImage());
+            DataGridView inputs = Get<DataGridView>("PAEdataGridView");
+            WaitFor(() => "1B".Equals(inputs.Rows[0].Cells[2].Value));
+            Assert.Equal("1B", inputs.Rows[0].Cells[2].Value);
+            Assert.EndsWith("2A", Get<Label>("PIIDlabel").Text);
+            Assert.Equal("02", inputs.Rows[4].Cells[2].Value);
+        }
+
+        [Fact]
+        public void WithoutConnectionOrDataTheViewShowsDashes()
+        {
+            Set("PI_Compact", CompactImage());
+            DataGridView inputs = Get<DataGridView>("PAEdataGridView");
+            WaitFor(() => "1B".Equals(inputs.Rows[0].Cells[2].Value));
+            connection.Connection_State = DynEnums.ValueOf("Connect_State.Disconnected");
+            WaitFor(() => "-".Equals(inputs.Rows[0].Cells[2].Value));
+            Assert.Equal("-", inputs.Rows[0].Cells[2].Value);
+
+            connection.Connection_State = DynEnums.ValueOf("Connect_State.Connected");
+            Set("SI_Compact", null);
+            Set("DisplayMode", "SystemInfo");
+            DataGridView info = Get<DataGridView>("SystemInfodataGridView");
+            info.Rows[0].Cells[1].Value = "old";
+            WaitFor(() => "-".Equals(info.Rows[0].Cells[1].Value));
+            Assert.Equal("-", info.Rows[0].Cells[1].Value);
+        }
+
+        [Fact]
+        public void AnotherDeviceTypeRebuildsTheTables()
+        {
+            DataGridView inputs = Get<DataGridView>("PAEdataGridView");
+            int compactRows = inputs.Rows.Count;
+            connection.ConnectedDeviceType = DynEnums.ValueOf("Connected_Device_Type.Modular");
+            WaitFor(() => control.InitCase == connection.ConnectedDeviceType);
+            Assert.Equal(connection.ConnectedDeviceType, control.InitCase);
+            Assert.NotEqual(compactRows, inputs.Rows.Count);
+            Assert.Equal(1, inputs.Rows[0].Cells[0].Value);
+        }
+
+        class Listener : FunctionBlockEvent
+        {
+            public readonly Dictionary<string, short> Values = new Dictionary<string, short>();
+            public void OnValueReceive(FunctionBlockStruct Block) { Values[Block.SymbolAddress] = Block.Value; }
+            public void OnSelectBlock(FunctionBlockStruct Block) { }
+        }
+
+        [Fact]
+        public void FunctionBlocksGetTheirBitsFromThePlainCompactImage()
+        {
+            Listener listener = new Listener();
+            control.BlockValueAddListener(listener);
+            control.ActivateFunctionBlock();
+            control.AddFunctionBlock(new FunctionBlockStruct { BlockID = 1, SymbolAddress = "EMU.2", pCnctr = 1, Value = -1 });
+            control.AddFunctionBlock(new FunctionBlockStruct { BlockID = 2, SymbolAddress = "EMU.1", pCnctr = 2, Value = -1 });
+            control.AddFunctionBlock(new FunctionBlockStruct { BlockID = 3, SymbolAddress = "SMMC0.1", pCnctr = 3, Value = 5 });
+            Set("PI_Compact", CompactImage());
+            Set("DisplayMode", "FunctionBlock");
+            WaitFor(() => listener.Values.Count == 3);
+            Assert.Equal(1, listener.Values["EMU.2"]);
+            Assert.Equal(0, listener.Values["EMU.1"]);
+            Assert.Equal(-1, listener.Values["SMMC0.1"]);
+        }
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Ionic.Zip;
+using IxbeNor.SafePmt.Compiler.Core;
+using IxbeNor.SafePmt.Compiler.Core.Exceptions;
+using IxbeNor.SafePmt.Compiler.Core.Localization;
+using SafePmt.Model;
+using SafePmt.Model.Helpers;
+using TocExtractor;
+using Xunit;
+
+public class PmtFileTests : IDisposable
+{
+    private readonly string _dir = Path.Combine(Path.GetTempPath(), "pmt-" + Guid.NewGuid().ToString("N"));
+
+    public PmtFileTests()
+    {
+        Directory.CreateDirectory(_dir);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(_dir, true);
+    }
+
+    /// <summary>
+    /// A package with one int property (500, bounds 0..1000) on field Limit of PSC element 1.
+    /// </summary>
+    private PmtFile Create(ushort entryClassId = 0x7020, string normalization = "", string variables = "")
+    {
+        var property = new PmtExportablePropertyNumeric<int?>
+        {
+            Id = "IDP_Limit", ExportableName = "Limit", OriginalValue = 40, UserMinValue = 0, UserMaxValue = 1000,
+            CustomValue = 500, IsCustomValueProvided = true,
+            PMTOffsetTable = new PmtOffsetTable { TOCIndex = 1, EntryClassID = entryClassId, EntryIndex = 1, ByteOffset = 2, Encoding = 16, Normalization = normalization }
+        };
+        var sheet = new PmtExportableSheet { Name = "Sheet", NodeId = "Node", LogicalElements = new List<PmtExportableLogicalElement>
+            { new PmtExportableLogicalElement("Lib", "PSC1", "PSC", new List<PmtExportableProperty> { property }) } };
+        string path = Path.Combine(_dir, "test.pmt2");
+        using (var zip = new ZipFile())
+        {
+            zip.AddEntry("PMTMetaDataView.xml", Encoding.Unicode.GetBytes(new PmtData(new List<PmtExportableSheet> { sheet }).PmtToString()));
+            zip.AddEntry("Configuration.toc", TocImage.Sample());
+            zip.AddEntry("StructureDefinition.xml", Encoding.UTF8.GetBytes(TocImage.StructureXml));
+            zip.AddEntry("ExportTreeView.xml", Encoding.UTF8.GetBytes("<Tree><Normalization><Variables>" + variables + "</Variables><Definitions /></Normalization></Tree>"));
+            zip.AddEntry("Library/Dispatch.xml", Encoding.UTF8.GetBytes("<Dispatch />"));
+            zip.Save(path);
+        }
+        return new PmtFile(path, new DefaultPmtStringLocalizer(), null);
+    }
+
+    private static PmtProperty Limit(PmtFile file) => file.Elements.Single().Properties.Single();
+
+    [Fact]
+    public void SetValueChecksTheBoundsAndSaveKeepsTheValue()
+    {
+        PmtFile file = Create();
+        PmtProperty limit = Limit(file);
+        Assert.Equal(500, (int?)limit.Value);
+
+        limit.SetValue<int?>(600);
+        Assert.ThrowsAny<SetValueException>(() => limit.SetValue<int?>(1001));
+        Assert.Equal(600, (int?)limit.Value);
+
+        file.Save();
+        Assert.Equal(600, (int?)Limit(new PmtFile(Path.Combine(_dir, "test.pmt2"), new DefaultPmtStringLocalizer(), null)).Value);
+    }
+
+    [Fact]
+    public void CompileWritesTheValuesTableAndThePatchedToc()
+    {
+        PmtFile file = Create();
+        CompilationResult result = file.Compile(_dir);
+        Assert.True(result.IsSuccessful);
+
+        byte[] values = File.ReadAllBytes(Path.Combine(_dir, "PMTValues.bin"));
+        Assert.Equal(0x1004, BitConverter.ToInt16(values, 0));
+        Assert.Equal(3, BitConverter.ToInt16(values, 4));
+        Assert.Equal(1, BitConverter.ToUInt16(values, 8));
+        Assert.Equal(500u, BitConverter.ToUInt32(values, 12));
+        Assert.Equal(8 + 3 * 8 + 4, values.Length);
+        Assert.Equal(TocHead.CreateCRC_TOC(values, 0, values.Length - 4), BitConverter.ToInt32(values, values.Length - 4));
+
+        byte[] toc = File.ReadAllBytes(Path.Combine(_dir, "configNew.toc"));
+        Assert.Equal(toc, ((MemoryStream)result.PmtProgram).ToArray());
+        ClassIdToClassName.InitializeClassIdToClassNameMap();
+        ClassIdToClassName.InitializecHeaderParser();
+        var root = new TocHead();
+        Assert.True(root.ReadRecurently(new BinaryReader(new MemoryStream(toc)), 0));
+        TocHead master = root.Get_entries[0].Get_headers[0];
+        Assert.Equal(500, BitConverter.ToUInt16(toc, master.Get_entries[1].Get_cstruct[1].Offset + 2));
+        Assert.Equal((uint)TocHead.CreateCRC_TOC(toc, 32, toc.Length - 32), root.Get_CRC());
+        Assert.Equal(BitConverter.ToUInt32(values, 20), master.Get_CRC());
+        Assert.Equal(BitConverter.ToUInt32(values, 28), root.Get_CRC());
+    }
+
+    [Fact]
+    public void AValueWithoutTocEntryFailsTheCompilation()
+    {
+        CompilationResult result = Create(entryClassId: 0x7777).Compile(_dir);
+        Assert.False(result.IsSuccessful);
+        Assert.Contains(result.CompilationMessages, m => m.Severity == 4 && m.Message.Contains("7777"));
+    }
+
+    [Fact]
+    public void AnUnknownFormulaVariableFailsTheValue()
+    {
+        CompilationResult result = Create(normalization: "Scale", variables: "<Variable Name=\"Scale\" Formula=\"{Value}*k\" />").Compile(_dir);
+        Assert.False(result.IsSuccessful);
+        Assert.Contains(result.CompilationMessages, m => m.Severity == 4 && m.Message.Contains("variable k"));
+    }
+}
