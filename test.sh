@@ -1,11 +1,13 @@
 #!/usr/bin/env bash
-# Builds SafePLC.sln and runs every test assembly under Mono; ends with "N passed, N failed".
+# Installs what a new machine lacks, builds SafePLC.sln and runs every test assembly under Mono; ends with "N passed, N failed".
 set -u
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 need=""
 command -v mono >/dev/null 2>&1 || need="$need mono-devel"
 command -v xvfb-run >/dev/null 2>&1 || need="$need xvfb xauth"
+command -v ip >/dev/null 2>&1 || need="$need iproute2"
+ldconfig -p | grep -q libpcap.so.0.8 || need="$need libpcap0.8"
 if [ -n "$need" ]; then
   apt-get update >/dev/null && DEBIAN_FRONTEND=noninteractive apt-get install -y $need >/dev/null || { echo "install of$need failed"; exit 1; }
 fi

@@ -93,7 +93,9 @@ namespace IPAddressAdministrator
 
         private void stack_PNetDeviceUpdate()
         {
-            onWindow(() => fillList(pnListView, stack.DeviceList_PN.ToList(), d => new string[] {
+            // The copy is taken on the capture thread, which alone changes the list.
+            List<EthernetDevice> devices = stack.DeviceList_PN.ToList();
+            onWindow(() => fillList(pnListView, devices, d => new string[] {
                 d.mac, d.pdev.nameofstation, d.ip, "" + d.pdev.subnetmask, "" + d.pdev.gateway }));
         }
 

@@ -309,7 +309,7 @@ namespace Configuration
             variables["Maximum"] = range.max;
             variables["Input"] = range.def;
 
-            object denormalizedValue = DenormalizePositionValue(variables);
+            object denormalizedValue = DenormalizePositionValueDCS(variables);
 
             if (denormalizedValue == null || !(denormalizedValue is double))
                 return "";
@@ -897,7 +897,7 @@ namespace Configuration
             variables["Maximum"] = range.max;
             variables["Input"] = range.def;
 
-            object denormalizedValue = DenormalizeSpeedValue(variables);
+            object denormalizedValue = DenormalizeSpeedValueDCS(variables);
 
             if (denormalizedValue == null || !(denormalizedValue is double))
                 return "";

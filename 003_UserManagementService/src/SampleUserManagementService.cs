@@ -80,8 +80,8 @@ namespace UserManagementService
         }
 
         /// <summary>
-        /// Gives the user whose name and old password match the new password; without such a user
-        /// nothing changes.
+        /// Sets the new password of the user whose name and old password match; without such a
+        /// user nothing changes.
         /// </summary>
         public void ChangePassword(string name, string oldPassword, string newPassword)
         {

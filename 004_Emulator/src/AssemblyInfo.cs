@@ -35,3 +35,5 @@ using System.Runtime.InteropServices;
 // usando o "*" como mostrado abaixo:
 [assembly: AssemblyVersion("1.0.0.0")]
 [assembly: AssemblyFileVersion("1.0.0.0")]
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Emulator.Tests")]

@@ -167,7 +167,7 @@ namespace TocExtractor {
             node.SetAttribute("Size", Size.ToString());
             if (index >= 0)
                 node.SetAttribute("ArrayIndex", index.ToString());
-            if (Value != null)
+            if (Value != null && !(this is CStruct))
                 node.SetAttribute("Value", Value);
             if (parent == null)
                 doc.AppendChild(node);

@@ -181,6 +181,8 @@ namespace ConnectionClassLibrary
             ConnectionConfig.CalcTimeouts();
             
             Connection_Media = Properties.Settings.Default.ConnectOn;
+            // A saved emulator medium reconnects to the emulator, as the setup dialog chose it.
+            IsEmulatorChecked = Connection_Media == DynEnums.ValueOf("Connect_Media.EmulatorDLL", deviceId);
             if (Connection_Media == DynEnums.ValueOf("Connect_Media.None", deviceId))
             {
                 if (ShowSetup)

@@ -122,6 +122,12 @@ namespace Scope
         [STAThread]
         static void Main(string[] args)
         {
+            string error = ConnectClass.LoadDynDefinitions();
+            if (error != "")
+            {
+                AlneZo.DiMessageHelper.ShowMessage(error);
+                return;
+            }
             ScopeClass cls = new ScopeClass(null);
             cls.Monitoring = false;
             cls.StartDialog(true);

@@ -13,7 +13,7 @@ namespace SafePlc.Common.Localization
     /// Registers the translator and manager as singletons, then binds its options section once the
     /// container can resolve the configuration root.
     /// </summary>
-    public class CommonLocalizationModule : IModule
+    public class CommonLocalizationModule : SafePLC.Common.Modularity.IModule, IModule
     {
         private IContainerRegistry _containerRegistry;
 

@@ -77,6 +77,18 @@ public class PluginTests
         Assert.Equal("", result["Error"]);
         Assert.Equal(true, result["Enable"]);
         Assert.Equal("IDS_mm", result["Unit"]);
+
+        var dcs = Call("Configuration.RangeCalculator.ZSC_LimitPosDCS", new Dictionary<string, object> { ["Value"] = 1.0 });
+        Assert.Equal("", dcs["Error"]);
+        Assert.Equal(true, dcs["Enable"]);
+    }
+
+    [Fact]
+    public void AccelerationOfTheDcsAxisTakesItsUnit()
+    {
+        var result = Call("Configuration.RangeCalculator.ZSC_AccDCS", new Dictionary<string, object> { ["Value"] = 1.0 });
+        Assert.Equal("", result["Error"]);
+        Assert.Equal("IDS_mm", result["Unit"]);
     }
 
     [Fact]

@@ -55,8 +55,7 @@ namespace Diagnosis.Tests
 
         void Set(string field, object value)
         {
-            FieldInfo f = typeof(DiagnosisControl).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
-            f.SetValue(control, value is string ? Enum.Parse(f.FieldType, (string)value) : value);
+            typeof(DiagnosisControl).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(control, value);
         }
 
         T Get<T>(string field)
@@ -97,7 +96,7 @@ namespace Diagnosis.Tests
         }
 
         [Fact]
-        public void WithoutConnectionOrDataTheViewShowsDashes()
+        public void ViewFollowsTheTabAndShowsDashesWithoutConnectionOrData()
         {
             Set("PI_Compact", CompactImage());
             DataGridView inputs = Get<DataGridView>("PAEdataGridView");
@@ -108,7 +107,11 @@ namespace Diagnosis.Tests
 
             connection.Connection_State = DynEnums.ValueOf("Connect_State.Connected");
             Set("SI_Compact", null);
-            Set("DisplayMode", "SystemInfo");
+            TabControl tabs = Get<TabControl>("DiagtabControl");
+            tabs.Focus();
+            tabs.SelectedTab = Get<TabPage>("SystemInfotabPage");
+            Application.DoEvents();
+            Assert.Equal("SystemInfo", Get<object>("DisplayMode").ToString());
             DataGridView info = Get<DataGridView>("SystemInfodataGridView");
             info.Rows[0].Cells[1].Value = "old";
             WaitFor(() => "-".Equals(info.Rows[0].Cells[1].Value));
@@ -144,7 +147,8 @@ namespace Diagnosis.Tests
             control.AddFunctionBlock(new FunctionBlockStruct { BlockID = 2, SymbolAddress = "EMU.1", pCnctr = 2, Value = -1 });
             control.AddFunctionBlock(new FunctionBlockStruct { BlockID = 3, SymbolAddress = "SMMC0.1", pCnctr = 3, Value = 5 });
             Set("PI_Compact", CompactImage());
-            Set("DisplayMode", "FunctionBlock");
+            Get<TabControl>("DiagtabControl").Focus();
+            Get<TabControl>("DiagtabControl").SelectedTab = Get<TabPage>("FunctionBlocktabPage");
             WaitFor(() => listener.Values.Count == 3);
             Assert.Equal(1, listener.Values["EMU.2"]);
             Assert.Equal(0, listener.Values["EMU.1"]);

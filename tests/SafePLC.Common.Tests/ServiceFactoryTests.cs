@@ -75,6 +75,8 @@ namespace SafePLC.Common.Tests
             Assert.Contains("[I]\tTest: written 42", text);
             Assert.DoesNotContain("dropped", text);
             Assert.Same(factory, ((IContainerProvider)factory).Resolve<IServiceFactory>());
+            Assert.Same(factory.GetService<IOptions<CommonModuleOptions>>(), factory.GetService<IOptions<CommonModuleOptions>>());
+            Assert.NotNull(factory.GetService<IOptions<CommonModuleOptions>>().Value);
         }
 
         [Fact]

@@ -28,6 +28,7 @@ public class TocHeadTests
         Assert.Equal(new ushort[] { 0x3040, 0x7020 }, master.Get_entries.Select(e => e.ClassId));
         List<CStruct> psc = master.Get_entries[1].Get_cstruct;
         Assert.Equal(new[] { "10", "30" }, psc.Select(s => s.DataList[0].Value));
+        Assert.Equal("513,1027,134678021,202050057,269422093", master.Get_entries[0].Get_cstruct[0].Value);
         CData crc = master.Get_entries[0].Get_cstruct[0].DataList.Single(d => d.Name == "ulCrc");
         Assert.Equal(BitConverter.ToUInt32(new byte[] { 13, 14, 15, 16 }, 0).ToString(), crc.Value);
         Assert.Equal(image.Length, root.GetSize());

@@ -1,14 +1,12 @@
 namespace Emulator.Animations {
     /// <summary>
-    /// Operating state of the emulated device. The value is sent as the state byte of the status
-    /// packet. SLAVE: the process image is given from outside and the PLC stage does not run.
+    /// Operating state of the emulated device; the value is the state byte of the status packet
+    /// (the device's own state numbers). SLAVE: the process image is given from outside and the
+    /// PLC stage does not run; it has no device state number of its own.
     /// </summary>
     public enum OperatingState : byte {
-        INIT = 1,
         RUN = 4,
         STOP = 5,
-        FAILURE = 6,
-        ALARM = 7,
         SLAVE = 9
     }
 }

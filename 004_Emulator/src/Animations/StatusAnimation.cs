@@ -3,9 +3,9 @@ using System.Drawing;
 
 namespace Emulator.Animations {
     /// <summary>
-    /// The status lamp of the device picture: steady green in RUN, yellow in STOP, blue in SLAVE,
-    /// blinking red in ALARM and FAILURE, grey before the first state change. The alarm given to
-    /// changeState is shown with the state text.
+    /// The status lamp of the device picture: steady green in RUN, steady yellow in STOP (also
+    /// before a configuration is loaded), blinking blue in SLAVE. The alarm given to changeState
+    /// is shown with the state text.
     /// </summary>
     internal class StatusAnimation {
         private readonly EmulatorForm emuForm;
@@ -19,7 +19,7 @@ namespace Emulator.Animations {
             this.emuForm = emuForm;
             this.point = point;
             this.radius = radius;
-            changeState(OperatingState.INIT, null);
+            changeState(OperatingState.STOP, null);
         }
 
         internal OperatingState getState() {
@@ -31,7 +31,7 @@ namespace Emulator.Animations {
         }
 
         /// <summary>
-        /// For example "RUN", or "ALARM (1234)" with an alarm.
+        /// For example "RUN", or "STOP (1234)" with an alarm.
         /// </summary>
         internal string getStateWithAlarm() {
             return alarm == null ? state.ToString() : state + " (" + alarm + ")";
@@ -43,7 +43,7 @@ namespace Emulator.Animations {
                 alarm = newAlarm;
                 if (lamp != null)
                     lamp.Stop(false);
-                bool blink = newState == OperatingState.ALARM || newState == OperatingState.FAILURE;
+                bool blink = newState == OperatingState.SLAVE;
                 lamp = new BlinkAnimation(emuForm, point, new Pen(colorOf(newState), radius / 2f), 500);
                 lamp.IsVisible = true;
                 if (!blink)
@@ -55,10 +55,7 @@ namespace Emulator.Animations {
             switch (s) {
                 case OperatingState.RUN: return Color.LimeGreen;
                 case OperatingState.STOP: return Color.Gold;
-                case OperatingState.SLAVE: return Color.DodgerBlue;
-                case OperatingState.ALARM:
-                case OperatingState.FAILURE: return Color.Red;
-                default: return Color.Gray;
+                default: return Color.DodgerBlue;
             }
         }
     }

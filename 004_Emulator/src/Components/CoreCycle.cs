@@ -49,6 +49,8 @@ namespace Emulator.Components
         private byte[] lastImage = new byte[ModularImageSize];
         private readonly Dictionary<string, bool> relayStates = new Dictionary<string, bool>();
         private readonly List<int> axisKeys = new List<int>();
+        private readonly Dictionary<int, Control> panels = new Dictionary<int, Control>();
+        private readonly HashSet<int> ranged = new HashSet<int>();
         private readonly Dictionary<int, double> axisAcc = new Dictionary<int, double>();
         private object initializedFor;
         private volatile bool running;
@@ -167,25 +169,23 @@ namespace Emulator.Components
             int key = device.EncoderPanels.Keys.Max();
             int dev = Device.ActiveDeviceID;
             axisKeys.Add(key);
-            // The panel's fields are set through Invoke, which needs their window handles.
-            Control panel = device.EncoderPanels[key].EncoderSinglePanel;
-            form.Invoke(new Action(() => createHandles(panel)));
+            panels[key] = device.EncoderPanels[key].EncoderSinglePanel;
             form.setFactorPos(dev, key, factorPos == 0 ? 1 : factorPos);
             form.setFactorSpeed(dev, key, factorSpeed == 0 ? 1 : factorSpeed);
             if (sectorLength > 0)
                 form.setSectorLength(dev, key, sectorLength);
+        }
+
+        /// <summary>
+        /// The fields of an axis panel are set through Invoke, so only once its window exists.
+        /// </summary>
+        private void setRanges(int dev, int key)
+        {
             form.setPositionStepsEncoder(dev, key, -1000000, 1000000, "steps");
             form.setPositionSpeedEncoder(dev, key, 0, 100000, "steps/s");
             form.setPositionAccelerationEncoder(dev, key, 0, 1000000, "steps/s2");
             form.setSpeedSpeedEncoder(dev, key, -100000, 100000, "steps/s");
             form.setSpeedAccelerationEncoder(dev, key, 0, 1000000, "steps/s2");
-        }
-
-        private static void createHandles(Control control)
-        {
-            IntPtr handle = control.Handle;
-            foreach (Control child in control.Controls)
-                createHandles(child);
         }
 
         /// <summary>
@@ -459,6 +459,10 @@ namespace Emulator.Components
                 form.setEncoderSpeed(dev, key, newSpeed);
                 form.setEncoderPosition(dev, key, pos);
                 form.setEncoderRelPosition(dev, key, sector > 0 ? ((pos % sector) + sector) % sector : pos);
+                if (!panels[key].IsHandleCreated)
+                    continue;
+                if (ranged.Add(key))
+                    setRanges(dev, key);
                 if (ticker % DisplayEveryCycles == 0)
                 {
                     form.setCurrentSpeedEncoder(dev, key, Math.Round(newSpeed, 2), "steps/s");

@@ -31,6 +31,11 @@ namespace Emulator.Components
         private TcpListener listener;
         private volatile bool stopped;
         private ushort packetCounter;
+        private bool connectPending;
+
+        // Acknowledge codes of the status packet (the device's SYSTEM_CONNECT_ACK, SYSTEM_IDLE_ACK).
+        private const byte ConnectAck = 71;
+        private const byte IdleAck = 3;
 
         /// <summary>
         /// Standalone: StartServer fills Program's start data and sets Program.initialize.
@@ -156,6 +161,7 @@ namespace Emulator.Components
             switch (command)
             {
                 case "connect":
+                    connectPending = true;
                     return new byte[0];
                 case "start":
                     changeState(OperatingState.RUN);
@@ -245,8 +251,9 @@ namespace Emulator.Components
 
         /// <summary>
         /// The 32-byte status packet of a compact device: start sign, packet counter, command
-        /// acknowledge, operating state, alarm, error and ticker words (high byte first), one
-        /// reserved byte and the first 20 bytes of the process image.
+        /// acknowledge (connect once after "connect", else idle), operating state, alarm, error
+        /// and ticker words (high byte first), one reserved byte and the first 20 bytes of the
+        /// process image.
         /// </summary>
         private byte[] statusPacket()
         {
@@ -255,7 +262,11 @@ namespace Emulator.Components
             packetCounter++;
             packet[1] = (byte)packetCounter;
             packet[2] = (byte)(packetCounter >> 8);
-            OperatingState state = form.StatusAnimation == null ? OperatingState.INIT : form.StatusAnimation.getState();
+            // The first packet after "connect" acknowledges the connection, every other one is an
+            // idle acknowledge.
+            packet[3] = connectPending ? ConnectAck : IdleAck;
+            connectPending = false;
+            OperatingState state = form.StatusAnimation == null ? OperatingState.STOP : form.StatusAnimation.getState();
             packet[4] = (byte)state;
             ushort alarm = 0;
             if (form.StatusAnimation != null && form.StatusAnimation.getAlarm() != null)

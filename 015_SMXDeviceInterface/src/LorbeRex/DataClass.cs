@@ -14,7 +14,7 @@ using Command = ConnectionClassLibrary.ConnectionConfig.Command;
 using PmtCrcCompact = ConnectionClassLibrary.ConnectionConfig.PMT_CRC_Compact;
 using PmtCrcModular = ConnectionClassLibrary.ConnectionConfig.PMT_CRC_Modular;
 
-namespace LorbeRex
+namespace SMXDeviceInterface
 {
     public partial class DataClass : IDisposable
     {

@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-namespace LorbeRex
+namespace SMXDeviceInterface
 {
     public partial class DialogForm : Form
     {

@@ -2,7 +2,7 @@ using AlneZo;
 using System;
 using System.IO;
 using System.Windows.Forms;
-namespace LorbeRex
+namespace SMXDeviceInterface
 {
     public partial class DialogForm : Form
     {

@@ -4,13 +4,13 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.IO;
 using ConnectionClassLibrary;
-using ConnectionClassLibrary.ConnectionConfig;
-using LibLORLEVOReport;
+using static ConnectionClassLibrary.ConnectionConfig;
+using LibSMXReport;
 using AlneZo;
-using lorlevo_cfg;
-using LorbeRex.Properties;
+using smx_cfg;
+using SMXDeviceInterface.Properties;
 
-namespace LorbeRex
+namespace SMXDeviceInterface
 {
     public partial class DialogForm : Form
     {

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace LorbeRex
+namespace SMXDeviceInterface
 {
     public partial class DialogForm : System.Windows.Forms.Form
     {

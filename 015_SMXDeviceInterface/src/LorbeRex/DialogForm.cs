@@ -1,7 +1,7 @@
 using AlneZo;
 using System;
 using System.Windows.Forms;
-namespace LorbeRex
+namespace SMXDeviceInterface
 {
     public partial class DialogForm : Form
     {

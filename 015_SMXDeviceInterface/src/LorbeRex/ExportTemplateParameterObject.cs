@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-namespace LorbeRex
+namespace SMXDeviceInterface
 {
     public class ExportTemplateParameterObject
     {

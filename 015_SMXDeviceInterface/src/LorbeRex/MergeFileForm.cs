@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Globalization;
 
-namespace LorbeRex
+namespace SMXDeviceInterface
 {
     public class MergeFileForm : Form
     {

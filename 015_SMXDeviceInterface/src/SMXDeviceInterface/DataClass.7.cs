@@ -14,11 +14,7 @@ using System.Globalization;
 
 using Diagnosis;
 using ConnectionClassLibrary;
-using ConnectionDevice;
-using ConnectionUSB;
-using Device;
 using Scope;
-using TableParamTools;
 
 using TocExtractor;
 using LibSMXReport;

@@ -1,6 +1,5 @@
 namespace SMXDeviceInterface
 {
-    using SMXDeviceInterface.Events;
     using Diagnosis;
 
 
@@ -15,7 +14,6 @@ namespace SMXDeviceInterface
     using System.Collections.Generic;
     using System.Linq.Expressions;
 
-    using DataTable = SMXDeviceInterface.Events.SMXDataTable.DataTable;
 
     using ConnectionClassLibrary;
     using System.Globalization;

@@ -10,9 +10,6 @@ using ConnectionClassLibrary;
 using AlneZo;
 using TocExtractor;
 using SimplePackage;
-using Page = SimplePackage.Page;
-using Cell = SimplePackage.Cell;
-using Table = SimplePackage.Table;
 using LibSMXReport;
 using SMXDeviceInterface.Properties;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using smx100_cfg;
-using ConnectionClassLibrary.ConnectionConfig;
+using static ConnectionClassLibrary.ConnectionConfig;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;

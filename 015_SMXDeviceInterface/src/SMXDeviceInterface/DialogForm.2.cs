@@ -4,13 +4,9 @@ using System.Xml.XPath;
 using Microsoft.Win32;
 using System.Linq;
 using System.Windows.Forms;
-using Scan = DIAGNOSIS;
 using System.Drawing;
 using TocExtractor;
 using AlneZo;
-using FileUtil = AlneZo.FileUtil;
-using Packet = SimplePackage.Packet;
-using AmplifierType = AlneZo.DynEnum;
 
 namespace SMXDeviceInterface
 {

@@ -4,18 +4,12 @@ using System.Windows.Forms;
 using System.Resources;
 
 using System.Threading;
-using DataClass;
-using CommonClass;
-using MyXMLClass;
-using FileConv;
-using IProcess;
-using MyDiscretization;
+using static SMXDeviceInterface.DataClass;
 using TocExtractor;
 using Diagnosis;
 
 using LibSMXReport;
 using AlneZo;
-using GenPckg = SimplePackage;
 using SMXDeviceInterface.Properties;
 using ConnectionClassLibrary;
 

@@ -5,17 +5,11 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using DataClass;
-using MarkerClasses;
-using MathClass;
+using static SMXDeviceInterface.DataClass;
 using ConnectionClassLibrary;
 using SimplePackage;
-using SMXProject;
-using SMXProject.PMTFiles;
-using DitoTools;
 using SMXDeviceInterface.Tools;
 using Scope;
-using Transmit;
 using AlneZo;
 
 

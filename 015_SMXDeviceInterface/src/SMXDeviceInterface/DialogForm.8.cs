@@ -5,14 +5,11 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ConnectionClassLibrary;
-using ConnectionClassLibrary.ConnectionConfig;
-using ProfileGenerator;
-using SMXDeviceInterface.TemplateParameter;
+using static ConnectionClassLibrary.ConnectionConfig;
 using AlneZo;
 using SimplePackage;
 using TocExtractor;
 using Application = System.Windows.Forms.Application;
-using Config = AlneZo.Config;
 using Diagnosis;
 using Scope;
 

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ConnectionClassLibrary;
 using System.IO;
-using DataBits;
 using AlneZo;
 
 namespace SMXDeviceInterface

@@ -1,4 +1,3 @@
-using LibSMXReport.Handler.Events;
 using SMXDeviceInterface.Tools;
 using System;
 using System.Collections.Generic;
@@ -9,8 +8,6 @@ using System.Xml;
 using LibSMXReport;
 using LibSMXReport.Handler.Tools;
 using System.IO;
-using LibSMXReport.Handler.Structures;
-using TOC.LIB20;
 
 namespace SMXDeviceInterface
 {

@@ -5,17 +5,13 @@ using System.IO;
 using TocExtractor;
 using ConnectionClassLibrary;
 using System.Drawing;
-using AlneZo.Misc;
 using SMXDeviceInterface.Tools;
 using System.Collections.Generic;
-using DeviceLibrary.TransportSMX;
 using System.Runtime.InteropServices;
 using smx_cfg;
 using smx100_cfg;
-using SMXDeviceInterface.DataPackage;
 using SMXDeviceInterface;
 using AlneZo;
-using PictureSMX;
 
 namespace SMXDeviceInterface
 {

@@ -5,12 +5,11 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using ConnectionClassLibrary;
 using SimplePackage;
-using DataClass;
+using static SMXDeviceInterface.DataClass;
 using TocExtractor;
 using Diagnosis;
 using Scope;
-using ReportFileControl;
-using ConnectionClassLibrary.ConnectionConfig;
+using static ConnectionClassLibrary.ConnectionConfig;
 using System.Runtime.InteropServices;
 using AlneZo;
 

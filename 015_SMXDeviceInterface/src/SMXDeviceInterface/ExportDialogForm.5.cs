@@ -9,8 +9,6 @@ using System.Xml.Linq;
 using TocExtractor;
 using AlneZo;
 using LibSMXReport;
-using static LibSMXReport.Report;
-using static AlneZo.StaticClass;
 using SMXDeviceInterface.Properties;
 
 

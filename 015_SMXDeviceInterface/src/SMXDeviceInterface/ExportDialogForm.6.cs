@@ -3,19 +3,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Connection;
 using System.Linq;
 using System.Timers;
 using System.Threading;
-using globalDefs;
 using Diagnosis;
 using Scope;
-using PRF_SMF;
 using System.Reflection;
 using System.Media;
-using SMXReport;
-using InCommLib;
-using database;
 using LibSMXReport;
 
 namespace SMXDeviceInterface

@@ -1,5 +1,4 @@
 using ConnectionClassLibrary;
-using ControlLibrary;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using ConnectionClassLibrary;
 using AlneZo;
-using ConnectionClassLibrary.ConnectionConfig;
+using static ConnectionClassLibrary.ConnectionConfig;
 using LibSMXReport;
 
 namespace SMXDeviceInterface

@@ -94,7 +94,7 @@ namespace SafePLC.Common.ServiceFactory
             else
             {
                 // An unregistered interface throws here instead of returning null.
-                if (!_serviceProviders.TryGetValue(interfaceType, out var serviceProvider))
+                if (!TryGetServiceProvider(interfaceType, out var serviceProvider))
                 {
                     throw new ApplicationException($"Interface '{interfaceType}' is not registered");
                 }
@@ -327,9 +327,40 @@ namespace SafePLC.Common.ServiceFactory
             return this;
         }
 
+        /// <summary>
+        /// An open generic registration, such as IOptions&lt;&gt;, serves each of its closed types,
+        /// which are then kept like any other registration. A sequence of an item type holds its
+        /// one registration, or nothing.
+        /// </summary>
+        private bool TryGetServiceProvider(Type interfaceType, out IServiceProvider serviceProvider)
+        {
+            if (_serviceProviders.TryGetValue(interfaceType, out serviceProvider))
+                return true;
+            if (!interfaceType.IsGenericType)
+                return false;
+
+            var definition = interfaceType.GetGenericTypeDefinition();
+            if (_serviceProviders.TryGetValue(definition, out var openProvider) && openProvider is ServiceProvider open)
+            {
+                serviceProvider = open.MakeGenericProvider(interfaceType.GetGenericArguments());
+                _serviceProviders.Add(interfaceType, serviceProvider);
+                return true;
+            }
+            if (definition != typeof(IEnumerable<>))
+                return false;
+
+            var itemType = interfaceType.GetGenericArguments()[0];
+            var hasItem = TryGetServiceProvider(itemType, out var itemProvider);
+            var items = Array.CreateInstance(itemType, hasItem ? 1 : 0);
+            if (hasItem)
+                items.SetValue(itemProvider.ProvideService(), 0);
+            serviceProvider = new ServiceInstanceProvider(items);
+            return true;
+        }
+
         private object ProvideService(Type interfaceType)
         {
-            if (!_serviceProviders.TryGetValue(interfaceType, out IServiceProvider serviceProvider))
+            if (!TryGetServiceProvider(interfaceType, out IServiceProvider serviceProvider))
             {
                 throw new ApplicationException($"Interface '{interfaceType}' is not registered");
             }

@@ -31,6 +31,14 @@ namespace SafePLC.Common.ServiceFactory
             _mode = mode;
         }
 
+        /// <summary>
+        /// The provider of one closed type of an open generic implementation, in the same mode.
+        /// </summary>
+        public ServiceProvider MakeGenericProvider(Type[] typeArguments)
+        {
+            return new ServiceProvider(_serviceFactory, _implementationType.MakeGenericType(typeArguments), _mode);
+        }
+
         public object ProvideService()
         {
             if (_mode == ServiceProviderMode.Singleton &&

@@ -359,6 +359,7 @@ namespace DevExpress.Xpf.Docking
             _popup.Placement = Side == AutoHideType.Right ? PlacementMode.Left : Side == AutoHideType.Bottom ? PlacementMode.Top : Side == AutoHideType.Top ? PlacementMode.Bottom : PlacementMode.Right;
             _popup.PlacementTarget = strip;
             _popup.Child = null;
+            (_popup.Parent as Panel)?.Children.Remove(_popup);
             strip.Children.Add(_popup);
             Content = strip;
         }

@@ -162,8 +162,6 @@ namespace DevExpress.Xpf.Editors
 
         public void ShowPopup() => IsPopupOpen = true;
 
-        public void ClosePopup() => IsPopupOpen = false;
-
         protected override BaseEditSettings CreateEditorSettings() => new ComboBoxEditSettings();
     }
 }

@@ -422,9 +422,10 @@ namespace DevExpress.Xpf.Grid
             DataControl?.RaiseSelectionChanged();
         }
 
-        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        /// <summary>Up and Down move the selected cell to the row above or below.</summary>
+        protected override void OnKeyDown(KeyEventArgs e)
         {
-            base.OnPreviewKeyDown(e);
+            base.OnKeyDown(e);
             if (e.Handled || (e.Key != Key.Up && e.Key != Key.Down) || _selected.Count == 0)
                 return;
             var current = _selected[_selected.Count - 1];

@@ -53,10 +53,12 @@ namespace DevExpress.Xpf.Ribbon
         private readonly TabControl _tabs = new TabControl();
         private readonly Popup _menuPopup = new Popup { StaysOpen = false, Placement = PlacementMode.Bottom };
         private readonly DockPanel _header = new DockPanel();
+        private readonly RoutedEventHandler _closeMenu;
         private bool _updating;
 
         public RibbonControl()
         {
+            _closeMenu = (s, e) => _menuPopup.IsOpen = false;
             Categories = new ObservableCollection<RibbonPageCategoryBase>();
             Categories.CollectionChanged += OnCategoriesChanged;
             ToolbarItemLinks = new BarItemLinkCollection();
@@ -82,8 +84,6 @@ namespace DevExpress.Xpf.Ribbon
         public object ApplicationMenu { get { return GetValue(ApplicationMenuProperty); } set { SetValue(ApplicationMenuProperty, value); } }
 
         public RibbonPage SelectedPage { get { return (RibbonPage)GetValue(SelectedPageProperty); } set { SetValue(SelectedPageProperty, value); } }
-
-        public void CloseApplicationMenu() => _menuPopup.IsOpen = false;
 
         private void OnCategoriesChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -111,7 +111,7 @@ namespace DevExpress.Xpf.Ribbon
                         page.Ribbon = this;
                         var tab = new TabItem { Content = page };
                         tab.SetBinding(HeaderedContentControl.HeaderProperty, new Binding(nameof(RibbonPage.Caption)) { Source = page });
-                        tab.SetBinding(VisibilityProperty, new Binding(nameof(RibbonPage.IsVisible)) { Source = page, Converter = new BooleanToVisibilityConverter() });
+                        tab.SetBinding(VisibilityProperty, new Binding { Path = new PropertyPath(RibbonPage.IsVisibleProperty), Source = page, Converter = new BooleanToVisibilityConverter() });
                         _tabs.Items.Add(tab);
                     }
                 }
@@ -123,6 +123,9 @@ namespace DevExpress.Xpf.Ribbon
                     button.SetBinding(ToggleButton.IsCheckedProperty, new Binding(nameof(Popup.IsOpen)) { Source = _menuPopup, Mode = BindingMode.TwoWay });
                     _menuPopup.PlacementTarget = button;
                     _menuPopup.Child = menu;
+                    // A click on a menu entry closes the menu.
+                    menu.RemoveHandler(ButtonBase.ClickEvent, _closeMenu);
+                    menu.AddHandler(ButtonBase.ClickEvent, _closeMenu);
                     DockPanel.SetDock(button, Dock.Left);
                     _header.Children.Add(button);
                 }
