@@ -19,7 +19,7 @@ for dir in tests/*.Tests; do
   name=$(basename "$dir")
   dll="$dir/bin/Debug/net48/$name.dll"
   [ -f "$dll" ] || { echo "missing $dll"; failed=$((failed+1)); continue; }
-  out=$(xvfb-run -a mono "$runner" "$dll" -noshadow -nocolor 2>&1); rc=$?
+  out=$(timeout 900 xvfb-run -a mono "$runner" "$dll" -noshadow -nocolor 2>&1); rc=$?
   echo "$out" | tail -n 40
   line=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)
   if [ -z "$line" ]; then echo "$name: runner gave no totals (exit $rc)"; failed=$((failed+1)); continue; fi

@@ -180,9 +180,9 @@ namespace Emulator
             // CoreCycle must exist before loadCfg, which writes CoreCycle.CFGcompact.
             CoreCycle = new CoreCycle(8, this);
 
-            // When Program.initialize is false, the arguments are stored through TestHelper
-            // instead and no configuration file is read (after the inputs and outputs are built, as
-            // loading adds to them).
+            // When Program.initialize is false, the arguments are stored through TestHelper;
+            // otherwise the stored configuration is read once the inputs and outputs are built, as
+            // loading adds to them.
             if (!Program.initialize)
             {
                 TestHelper.cleanFolder();

@@ -3713,6 +3713,7 @@ namespace Emulator
             IEM_MET_Element();
             IEM_MEA_Element();
             IEM_MEZ_Element();
+            Meisterschalter();
 
             //update JSS Result 
             tempret = this.A_Get_JSS_result();
@@ -3817,6 +3818,11 @@ namespace Emulator
             tempret = this.Get_MEZ_Ergebnis();
             EmulatorForm.CoreCycle.setInternalBuferValueModular(78, (byte)(tempret & 0xFF));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(79, (byte)(tempret >> 8));
+            // update enabling switches, two per byte, in the bytes between the MET and MEA results
+            for (uint i = 0; i < 4; i++)
+            {
+                EmulatorForm.CoreCycle.setInternalBuferValueModular(66 + (int)i, this.Get_Meisterschalter_Result(i));
+            }
         }
 
         internal void ResetFunction()

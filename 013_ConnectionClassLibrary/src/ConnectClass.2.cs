@@ -260,9 +260,12 @@ namespace ConnectionClassLibrary
                 return !(item == null) && item.Cmd == Command;
             });
         }
+        /// <summary>
+        /// The alarm muting (GAM) block, read like any other diagnostic block.
+        /// </summary>
         public byte[] GetGAMDiagData()
         {
-            return null;
+            return GetDiagData(DynEnums.ValueOf("Command_Code.FL_EX_GAM", DeviceId), Marshal.SizeOf(typeof(ConnectionConfig.GAMDiagnosis_Typ)));
         }
 
         /// <summary>

@@ -50,6 +50,9 @@ namespace SEW_emulator_project
                         Close();
                         return false;
                     }
+                    // A reply that does not come within the timeout fails the request instead
+                    // of blocking the caller, for example while the emulator serves another client.
+                    _client.ReceiveTimeout = _client.SendTimeout = 3000;
                     _stream = _client.GetStream();
                     return true;
                 }

@@ -290,7 +290,7 @@ namespace ConnectionClassLibrary
                 // Disconnected branch.
                 if (this.DI_Devicelabel.Text == "")
                 {
-                    DI_Devicelabel.Text = FastTranslate.Translate("Device Type: ", CLanguageID) + "\t" + MyParentClass.ConnectedDeviceType.ToString();
+                    DI_Devicelabel.Text = FastTranslate.Translate("Device Type: ", CLanguageID) + "\t" + DynEnums.KeyOf("Connected_Device_Type", MyParentClass.ConnectedDeviceType, DeviceId);
                 }
 
                 // Device info is filled in only while the group box is hidden, so once shown it is
@@ -789,6 +789,8 @@ namespace ConnectionClassLibrary
 
         private void Serialbutton_Click(object sender, EventArgs e)
         {
+            // Asks for the serial number and sends it to the device.
+            MyParentClass.Request_SendSerial();
         }
 
         private void pRFToolStripMenuItem_Click(object sender, EventArgs e)

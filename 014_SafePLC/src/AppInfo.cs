@@ -5,6 +5,7 @@ using SafePLC.Core.Utilities;
 using SafePLC.Core.Settings;
 using SafePLCBase.Core.Utilities;
 using SafePLC.Core.Utilities.UserRights;
+using Utils = SafePLC.Core.Utilities.Utils;
 
 namespace SafePLC
 {

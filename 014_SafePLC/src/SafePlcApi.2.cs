@@ -4,9 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using ConnectionClassLibrary;
-using CyclicDataDefinitions;
-using DeviceInterface;
-using DeviceInterface.DataStructures;
 using GalaSoft.MvvmLight.Ioc;
 using SafePLC.Core;
 using SafePLC.Core.Interfaces;
@@ -19,19 +16,22 @@ using SafePLCBase.Core.Utilities;
 using SafePLCBase.Interfaces;
 using SMXDeviceInterface;
 using AlneZo;
-using AlneZo.Utilities;
 using Application = System.Windows.Application;
 using SafePLC.Core.Settings;
 using SafePLC.Core.Commands;
-using SafePLC.MVVM.View.Diagram;
 using Utilities = SafePLCBase.Core.Utilities.Utils;
 using System.IO;
 using Brushes = System.Windows.Media.Brushes;
-using SafePLCBase.Core.Editor;
 using System.ComponentModel;
 using SafePLC.MVVM.ViewModel.Document;
 using System.Dynamic;
-using SafePLCBase.Controls;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Security;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Text.RegularExpressions;
 
 
 namespace SafePLC
@@ -257,6 +257,59 @@ namespace SafePLC
             // Load the dongle
             this.Hardlock = new Core.Utilities.Licensing.Hardlock();
             this.Hardlock.Init();
+
+            try
+            {
+                // The presence of the marker file next to the executable selects the small display
+                // layout. Any failure during the check falls back to the normal display.
+                if (System.IO.File.Exists(AppInfo.Paths.ExecutingDir+ @"\issmalldisplay.txt"))
+                {
+                    AppInfo.SettingFile.UserSettings.IsNormalDisplay = false;
+                }
+                else { AppInfo.SettingFile.UserSettings.IsNormalDisplay = true; }
+            }
+            catch (Exception e) { AppInfo.SettingFile.UserSettings.IsNormalDisplay = true; }
+
+            //Update Checker
+            AppInfo.AppRevision = "_rev81";
+
+            AppInfo.SettingFile.UserSettings.CurrentUpdateVersion = 13;
+
+            if (AppInfo.SettingFile.UserSettings.CheckForUpdates)
+            {
+                //UpdateChecker asynchron starten, soll nicht auf Programmstart warten
+                System.Threading.Thread UpdateCheckerThread = new System.Threading.Thread(this.UpdateCheckerThread);
+                // This is a foreground thread. It keeps the process alive until the request
+                // completes or hits its 3000 ms timeout.
+                UpdateCheckerThread.Start();
+            }
+            else
+            {
+                // With checking disabled, both flags are cleared so that neither an update nor an
+                // error is reported.
+                AppInfo.SettingFile.UserSettings.IsUpdateAvailable = false;
+                AppInfo.SettingFile.UserSettings.IsUpdateCheckerError = false;
+            }
+
+            // The list must be reset before searching, because DirSearch only appends to it.
+            lstFilesFound = new List<string>();
+            DirSearch(AppInfo.Paths.DefaultUserGroupsDir);
+            // The default group is copied only when no definition file exists anywhere below the
+            // user groups folder. Files placed directly in that folder are not searched.
+            if(lstFilesFound.Count == 0) { 
+                DirectoryCopy(AppInfo.Paths.ExecutingDir + @"\Resources\Branding\Alleza\Universal_Input_Element", AppInfo.Paths.DefaultUserGroupsDir + @"\Universal_Input_Element", true);
+            }
+
+            // Each example group is copied only when its destination folder is missing. Edits in
+            // an existing folder are kept, but a partially copied folder is never completed.
+            if(!System.IO.Directory.Exists(AppInfo.Paths.DefaultExampleGroupsDir + @"\EDMv1_"))
+            {
+                DirectoryCopy(AppInfo.Paths.ExecutingDir + @"\Resources\Branding\Alleza\EDMv1_", AppInfo.Paths.DefaultExampleGroupsDir + @"\EDMv1_", true);
+            }
+            if(!System.IO.Directory.Exists(AppInfo.Paths.DefaultExampleGroupsDir + @"\Reset_"))
+            {
+                DirectoryCopy(AppInfo.Paths.ExecutingDir + @"\Resources\Branding\Alleza\Reset_", AppInfo.Paths.DefaultExampleGroupsDir + @"\Reset_", true);
+            }
 
             // Load the Library
             string errorOutput = "";
@@ -488,5 +541,300 @@ namespace SafePLC
         internal static string RPCcom;
         internal static string RPCaddr;
         #endregion
+
+        private List<string> lstFilesFound;
+
+        /// <summary>
+        /// Runs on a worker thread and only writes the two user-setting flags. It begins with the
+        /// flags in the error state, so any path that exits early reports an error.
+        /// </summary>
+        private void UpdateCheckerThread()
+        {
+            #region Definitions
+            // This number forms the probed file name. For example, 18 gives a name ending in
+            // "V18.zip".
+            int historyBaseNumber = 18;
+            bool stopProcess = false;
+            bool foundUpdate = false;
+            #endregion
+            AppInfo.SettingFile.UserSettings.IsUpdateAvailable = false;
+            AppInfo.SettingFile.UserSettings.IsUpdateCheckerError = true;
+            //Netzwerk ist verfügbar
+            if (IsNetworkAvailable())
+            {
+                ServicePointManager.Expect100Continue = true;
+                // This setting applies to the whole process, not just this request.
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+
+                string url = "https://updates.example/media/documents/DOC_PRO_SOF_SafePLC2_SALL_ADO_V" + historyBaseNumber + ".zip";
+
+                HttpWebRequest myReq = (HttpWebRequest)WebRequest.Create(url);
+
+                //wenn keine Verbindung möglich, dann FULL STOP
+                #region Check_Function_Blocks
+
+                try
+                {
+                    myReq = (HttpWebRequest)WebRequest.Create(url);
+                }
+                catch (Exception ex)
+                {
+                    stopProcess = true;
+                }
+
+                if (!stopProcess)
+                {
+                    try
+                    {
+                        myReq.Proxy = WebRequest.DefaultWebProxy;
+                        myReq.Proxy.Credentials = CredentialCache.DefaultCredentials as NetworkCredential;
+                        // The timeout is in milliseconds.
+                        myReq.Timeout = 3000;
+
+
+                        HttpWebResponse HttpWResp = myReq.GetResponse() as HttpWebResponse;
+                        // A 200 response means the file is published. Any other status that does
+                        // not throw leaves the error flag set from the start.
+                        if (HttpWResp.StatusCode == HttpStatusCode.OK)
+                        {
+                            AppInfo.SettingFile.UserSettings.IsUpdateAvailable = true;
+
+                            AppInfo.SettingFile.UserSettings.IsUpdateCheckerError = false;
+                            HttpWResp.Close();
+                            return;
+                        }
+                    }
+                    catch (WebException ex)
+                    {
+                        System.Console.Write(ex.Message);
+                        // A 404 is recognised from the message text. It means there is no newer
+                        // file, which is not a checker error.
+                        if (ex.Message.Contains("404"))
+                        {
+                            AppInfo.SettingFile.UserSettings.IsUpdateCheckerError = false;
+                            AppInfo.SettingFile.UserSettings.IsUpdateAvailable = false;
+                        }
+                        else
+                        {
+                            AppInfo.SettingFile.UserSettings.IsUpdateCheckerError = true;
+                            AppInfo.SettingFile.UserSettings.IsUpdateAvailable = false;
+                        }
+                        return;
+                    }
+                    catch (Exception ex)
+                    {
+                        AppInfo.SettingFile.UserSettings.IsUpdateCheckerError = true;
+                        AppInfo.SettingFile.UserSettings.IsUpdateAvailable = false;
+                        return;
+                    }
+
+                }
+                #endregion
+
+            }
+            else
+            {
+                // Having no usable network interface counts as a checker error.
+                AppInfo.SettingFile.UserSettings.IsUpdateCheckerError = true;
+                AppInfo.SettingFile.UserSettings.IsUpdateAvailable = false;
+            }
+        }
+
+        /// <summary>
+        /// Key size 0x100 is 256 bits, so KeyString must encode to exactly 32 UTF-8 bytes. Any
+        /// failure, such as a wrong key length, invalid Base64 or a padding mismatch, returns an
+        /// empty string.
+        /// </summary>
+        private static String Decrypt(string encryptedText, string KeyString)
+        {
+            try
+            {
+                RijndaelManaged rijndaelCipher = new RijndaelManaged();
+                rijndaelCipher.KeySize = 0x100;
+                rijndaelCipher.BlockSize = 0x80;
+                rijndaelCipher.Mode = CipherMode.ECB;
+                rijndaelCipher.Padding = PaddingMode.ISO10126;
+                byte[] key = Encoding.UTF8.GetBytes(KeyString);
+                rijndaelCipher.Key = key;
+                var transform = rijndaelCipher.CreateDecryptor();
+                byte[] plainText = Convert.FromBase64CharArray(encryptedText.ToCharArray(), 0, encryptedText.Length);
+                return Encoding.UTF8.GetString(transform.TransformFinalBlock(plainText, 0, plainText.Length));
+            }
+            catch (Exception e)
+            {
+                return "";
+            }
+        }
+
+        public bool AcceptAllCertifications(object sender, X509Certificate certification, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        {
+            // Returns true only when the policy reports no errors.
+            return sslPolicyErrors == SslPolicyErrors.None;
+        }
+
+        /// <summary>
+        /// Deterministic: the same passphrase always yields the same key, because it serves as both
+        /// the password and the salt.
+        /// </summary>
+        public string GenerateAPassKey(string passphrase)
+        {
+            var initialVector = passphrase;
+            var passPhrase = passphrase; // can be any string
+            var hashAlgorithm = "SHA1";
+            var passwordIterations = 2; // can be any number
+            var keySize = 256;
+
+            byte[] initialVectorBytes = Encoding.ASCII.GetBytes(passPhrase);
+
+            var password = new PasswordDeriveBytes(initialVector, initialVectorBytes, hashAlgorithm, passwordIterations);
+            // 256 / 11 is 23 under integer division. The 23 derived bytes encode to a 32-character
+            // Base64 string.
+            byte[] keyBytes = password.GetBytes(keySize / 11);
+
+            string key = (Convert.ToBase64String(keyBytes));
+            return key;
+        }
+
+        /// <summary>
+        /// Scans href attributes for links under the fixed download prefix. A link ending in
+        /// "SafePLC2_1.2.3.zip" yields "1.2.3". Returns an empty string when no link matches.
+        /// </summary>
+        private static string FindSafePLC2Version(string input)
+        {
+            var regex = new Regex("href\\s*=\\s*(?:\"(?<1>[^\"]*)\"|(?<1>\\S+))", RegexOptions.IgnoreCase);
+
+            for (var match = regex.Match(input); match.Success; match = match.NextMatch())
+            {
+                // Group 0 holds the whole "href=..." text, which never starts with the prefix.
+                // Only the captured URL group can match.
+                foreach (System.Text.RegularExpressions.Group group in match.Groups)
+                {
+                    if (group.ToString().StartsWith("http://downloads.example/Bilddata/software/protect_psc1/"))
+                    {
+
+                        string[] seperator = { "http://downloads.example/Bilddata/software/protect_psc1/" };
+                        string[] partText = group.ToString().Split(seperator, StringSplitOptions.RemoveEmptyEntries);
+                        if (partText.Length == 1)
+                        {
+                            string[] seperator2 = { "SafePLC2_", ".zip" };
+                            string[] partText2 = partText[0].Split(seperator2, StringSplitOptions.RemoveEmptyEntries);
+                            if (partText2.Length == 1)
+                            {
+                                return partText2[0];
+                            }
+                        }
+
+
+                    }
+                }
+            }
+
+            return "";
+        }
+
+        public static bool IsNetworkAvailable()
+        {
+            return IsNetworkAvailable(0);
+        }
+
+        /// <summary>
+        /// Indicates whether any network connection is available
+        /// Filter connections below a specified speed, as well as virtual network cards.
+        /// </summary>
+        /// <param name="minimumSpeed">The minimum speed required. Passing 0 will not filter connection using speed.</param>
+        /// <returns>
+        ///     <c>true</c> if a network connection is available; otherwise, <c>false</c>.
+        /// </returns>
+        public static bool IsNetworkAvailable(long minimumSpeed)
+        {
+            //Da erstmal geprüft werden muss, ob überhaupt ein Netzwerk vorhanden ist. 
+            if (!NetworkInterface.GetIsNetworkAvailable())
+                return false;
+
+            foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                // discard because of standard reasons
+                if ((ni.OperationalStatus != OperationalStatus.Up) ||
+                    (ni.NetworkInterfaceType == NetworkInterfaceType.Loopback) ||
+                    (ni.NetworkInterfaceType == NetworkInterfaceType.Tunnel))
+                    continue;
+
+                // this allow to filter modems, serial, etc.
+                if (ni.Speed < minimumSpeed)
+                    continue;
+
+                // discard virtual cards (virtual box, virtual pc, etc.)
+                if ((ni.Description.IndexOf("virtual", StringComparison.OrdinalIgnoreCase) >= 0) ||
+                    (ni.Name.IndexOf("virtual", StringComparison.OrdinalIgnoreCase) >= 0))
+                    continue;
+
+                // discard "Microsoft Loopback Adapter", it will not show as NetworkInterfaceType.Loopback but as Ethernet Card.
+                if (ni.Description.Equals("Microsoft Loopback Adapter", StringComparison.OrdinalIgnoreCase))
+                    continue;
+
+                // The first interface that passes every filter is enough.
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Recurses into subdirectories only, so files directly in sDir are never collected. An
+        /// exception at any level is only written to the console and ends the search at that level.
+        /// </summary>
+        private void DirSearch(string sDir)
+        {
+            try
+            {
+                foreach (string d in Directory.GetDirectories(sDir))
+                {
+                    foreach (string f in Directory.GetFiles(d, "def_Universal_Input_element.xml"))
+                    {
+                        lstFilesFound.Add(f);
+                    }
+                    DirSearch(d);
+                }
+            }
+            catch (System.Exception excpt)
+            {
+                System.Console.WriteLine(excpt.Message);
+            }
+        }
+
+        private static void DirectoryCopy(string sourceDirName, string destDirName, bool copySubDirs)
+        {
+            // Get information about the source directory
+            var dir = new DirectoryInfo(sourceDirName);
+
+            // A missing source is ignored silently. Nothing is created and no error is raised.
+            if (!dir.Exists)
+                return;
+
+
+            // Cache directories before we start copying
+            DirectoryInfo[] dirs = dir.GetDirectories();
+
+            // Create the destination directory
+            Directory.CreateDirectory(destDirName);
+
+            // Get the files in the source directory and copy to the destination directory
+            FileInfo[] files = dir.GetFiles();
+            foreach (FileInfo file in files)
+            {
+                string temppath = Path.Combine(destDirName, file.Name);
+                // Existing files in the destination are overwritten.
+                file.CopyTo(temppath, true);
+            }
+
+            // If recursive and copying subdirectories, recursively call this method
+            if (copySubDirs)
+            {
+                foreach (DirectoryInfo subdir in dirs)
+                {
+                    string temppath = Path.Combine(destDirName, subdir.Name);
+                    DirectoryCopy(subdir.FullName, temppath, copySubDirs);
+                }
+            }
+        }
     }
 }

@@ -106,8 +106,11 @@ namespace Scope
             // Reapplies the form's language over the 0 above. During construction CLanguageID is
             // still its default 0.
             this.ScopeControl.LanguageID = CLanguageID;
-            // Stand-alone, this form is the host that lets the control read from the device.
+            // Stand-alone, this form is the host that lets the control read from the device, one
+            // device with the access IDs a single device offers.
             this.ScopeControl.Hold = false;
+            this.ScopeControl.MaxDevice = 1;
+            this.ScopeControl.MaxAccessID = 64;
             ScopeControl.OnAxisChange += new ScopeControl.AxisEventHandler(ScopeControl_OnAxisChange);
             ScopeControl.OnAccessIDChange += new ScopeControl.AccessIDEventHandler(ScopeControl_OnAccessIDChange);
         }

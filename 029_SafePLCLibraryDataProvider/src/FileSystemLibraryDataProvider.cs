@@ -3,7 +3,6 @@ using System.Text;
 using System.IO;
 using System.Linq;
 using SafePLC.LibraryDataProvider.Shared;
-using SafePLC.LibraryDataProvider.Shared.Utils;
 using ZipLib;
 
 namespace SafePLC.LibraryDataProvider
@@ -17,7 +16,7 @@ namespace SafePLC.LibraryDataProvider
         public bool Register(string clientId, string uri)
         {
             // This throws when the path is not a directory, is not rooted or does not exist, and
-            // adds a trailing backslash so the moniker and path replacements below line up.
+            // adds a trailing separator so the moniker and path replacements below line up.
             EnsureUri(ref uri);
 
             _uri = uri;
@@ -114,7 +113,7 @@ namespace SafePLC.LibraryDataProvider
 
         private static string GetRootDirectoryMoniker(string path)
         {
-            // The URI ends in a backslash, so GetDirectoryName returns the folder itself. For
+            // The URI ends in a separator, so GetDirectoryName returns the folder itself. For
             // example, "C:\libs\Main\" gives the moniker "Main/".
             string name = Path.GetFileName(Path.GetDirectoryName(path));
 
@@ -197,9 +196,10 @@ namespace SafePLC.LibraryDataProvider
                 throw new ApplicationException("Directory path should be rooted for file system library data provider");
             }
 
-            if (!uri.EndsWith(@"\"))
+            // The platform's own separator, so that the paths the file system returns begin with the uri.
+            if (!uri.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                uri = uri + @"\";
+                uri = uri + Path.DirectorySeparatorChar;
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using SafePLC.LibraryDataProvider.Shared;
-using SafePLC.LibraryDataProvider.Shared.Utils;
 using ZipLib;
 
 namespace SafePLC.LibraryDataProvider

@@ -1,6 +1,6 @@
 using System;
 
-namespace DranoVex.LibraryDataProvider.Shared
+namespace SafePLC.LibraryDataProvider.Shared
 {
     public interface ILibraryDataProvider
     {

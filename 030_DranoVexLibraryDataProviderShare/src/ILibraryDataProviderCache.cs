@@ -1,4 +1,4 @@
-namespace DranoVex.LibraryDataProvider.Shared
+namespace SafePLC.LibraryDataProvider.Shared
 {
     public interface ILibraryDataProviderCache
     {

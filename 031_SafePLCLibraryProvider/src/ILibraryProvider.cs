@@ -20,6 +20,12 @@ namespace SafePLC.LibraryProvider
 
         void CancelLibraryPendingChanges();
 
+        /// <summary>
+        /// Counts a change made beside the library service (an import) as unsaved until the next
+        /// save or cancel, and rebuilds the tree so that it shows the change.
+        /// </summary>
+        void MarkAsUnsaved();
+
         ILibraryObject GetSlaveDevicesRootObject();
     }
 }

@@ -21,6 +21,7 @@ namespace SafePLC.LibraryProvider
         private DefinitionProvider _definitionProvider;
 
         private bool _isLibraryLoaded;
+        private bool _isMarkedAsUnsaved;
         private ILibraryObject? _slaveDevicesRootObject;
 
         public event Action Loaded = () => { };
@@ -41,10 +42,12 @@ namespace SafePLC.LibraryProvider
         /// Valid only after services are initialized; before the first load the service field is
         /// null.
         /// </summary>
-        public bool HasUnsavedChanges => _libraryService.HasPendingChanges;
+        public bool HasUnsavedChanges => _isMarkedAsUnsaved || _libraryService.HasPendingChanges;
 
         public void LoadLibrary(string libraryPath)
         {
+            // The service of a library loaded before is released, so the new path takes effect.
+            _libraryServiceFactory.DisposeService();
             _libraryServiceFactory.Initialize(libraryPath);
             InitializeLibraryServices();
         }
@@ -61,11 +64,19 @@ namespace SafePLC.LibraryProvider
         public void SaveLibrary()
         {
             _libraryService.SaveLibrary();
+            _isMarkedAsUnsaved = false;
         }
 
         public void CancelLibraryPendingChanges()
         {
             _libraryService.CancelPendingChanges();
+            _isMarkedAsUnsaved = false;
+        }
+
+        public void MarkAsUnsaved()
+        {
+            _isMarkedAsUnsaved = true;
+            InitializeLibraryServices();
         }
 
         public void RaiseLibraryChanged()

@@ -13,12 +13,13 @@ namespace SafePLC.LibrarySlaveDeviceEditor
     {
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
-            // Only these three types are registered here, so every other dependency they take must
-            // come from the container's other registrations.
+            // Every other dependency these types take must come from the container's other
+            // registrations.
             containerRegistry
                 .Register<LibrarySlaveDeviceEditorViewModel>()
                 .Register<SlaveDeviceViewModelFactory>()
-                .Register<SlaveDevicesViewModel>();
+                .Register<SlaveDevicesViewModel>()
+                .Register<LibraryPrilaVoAdapter>();
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

@@ -13,7 +13,7 @@ namespace SafePmt.Application.Core
 		// Must be triggered after open pmt file command
 		public class PmtFilePathChanged : PubSubEvent<string> { }
 		// Must by triggered after platform edit
-		public class PmtModelUserEdited : PubSubEvent<(bool isEdited, Guid? ownerId, string propertyId)> { }
+		public class PmtModelUserEdited : PubSubEvent<(bool isEdited, Guid? propertyOwnerId, string propertyId)> { }
 
 		public class PmtOpening : PubSubEvent { }
 		

@@ -89,9 +89,9 @@ namespace SimplePackage
             return 1;
         }
 
-        public string[] FileNames()
+        public List<string> FileNames()
         {
-            return _order.ToArray();
+            return new List<string>(_order);
         }
 
         /// <summary>The content of a file of the package, or null.</summary>

@@ -3,10 +3,14 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using System.Xml.Linq;
+using System.Configuration;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
 using AlneZo;
 using ConnectionClassLibrary;
 using Diagnosis;
+using SEW_emulator_project;
 using Xunit;
 using static ConnectionClassLibrary.ConnectionConfig;
 
@@ -20,11 +24,7 @@ namespace Diagnosis.Tests
 
         public DiagnosisControlTests()
         {
-            DynEnums.Reset();
-            string error = "";
-            DynEnums.Parse(XElement.Parse(
-                "<Enums><E Name='Connected_Device_Type'><Unknown/><Compact/><Modular/><DCS/><SCP/><Modular200/><EncoderBox/></E>" +
-                "<E Name='Connect_State'><Disconnected/><Connected/></E><E Name='Connect_Media'><None/></E></Enums>"), null, ref error);
+            Assert.Equal("", ConnectClass.LoadDynDefinitions());
             connection = new ConnectClass(null, false);
             connection.Connection_State = DynEnums.ValueOf("Connect_State.Connected");
             connection.ConnectedDeviceType = DynEnums.ValueOf("Connected_Device_Type.Compact");
@@ -66,11 +66,59 @@ namespace Diagnosis.Tests
         /// <summary>Lets the control's own status timer run until the condition holds.</summary>
         void WaitFor(Func<bool> done)
         {
-            DateTime end = DateTime.Now.AddSeconds(5);
+            DateTime end = DateTime.Now.AddSeconds(30);
             while (!done() && DateTime.Now < end)
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Starts Emulator.exe on the test port and hands it a compact configuration, as a user would.
+        /// </summary>
+        Process StartEmulator()
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
+            File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
+                + ConfigurationManager.AppSettings["EmulatorPort"] + "\" /></appSettings></configuration>");
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            Process process = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
+                { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(exe), RedirectStandardOutput = true });
+            process.BeginOutputReadLine();
+            EmulatorClient client = new EmulatorClient();
+            WaitFor(() => client._CheckConnection());
+            byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
+            Array.Resize(ref cfg, cfg.Length + 5464);
+            Assert.Equal(1, client._ReadData(1, cfg)[0]);
+            WaitFor(() => client._ReadData(32, Encoding.ASCII.GetBytes("info"))[0] == 0xC3);
+            typeof(EmulatorClient).GetMethod("Close", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);
+            return process;
+        }
+
+        [Fact]
+        public void ShowsTheProcessImageTheEmulatorSends()
+        {
+            Process emulator = StartEmulator();
+            try
+            {
+                ConnectClass link = new ConnectClass(null, false);
+                link.Connection_Media = DynEnums.ValueOf("Connect_Media.EmulatorDLL");
+                link.IsEmulatorChecked = true;
+                Assert.True(link.Connect());
+                control.SetConnection = link;
+                control.Hold = false;
+                Label ticker = Get<Label>("PITickerlabel");
+                WaitFor(() => ticker.Text != "Ticker: " && ticker.Text != "Ticker: 0");
+                control.CloseConnection();
+                link.Dispose();
+                Assert.Matches("^Ticker: [1-9][0-9]*$", ticker.Text);
+                Assert.Equal("0", Get<DataGridView>("PAEdataGridView").Rows[0].Cells[2].Value);
+            }
+            finally
+            {
+                emulator.Kill();
+                emulator.WaitForExit();
             }
         }
 

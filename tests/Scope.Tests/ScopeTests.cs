@@ -1,12 +1,14 @@
 using System;
-using System.Globalization;
+using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Threading;
+using System.Text;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using AlneZo;
 using ConnectionClassLibrary;
+using SEW_emulator_project;
 using Xunit;
 
 namespace Scope.Tests
@@ -19,11 +21,7 @@ namespace Scope.Tests
 
         public ScopeTests()
         {
-            DynEnums.Reset();
-            string error = "";
-            DynEnums.Parse(XElement.Parse(
-                "<Enums><E Name='Connected_Device_Type'><Unknown/><Compact/><Modular/><DCS/><SCP/><Modular200/><EncoderBox/></E>" +
-                "<E Name='Connect_State'><Disconnected/><Connected/></E><E Name='Connect_Media'><None/></E></Enums>"), null, ref error);
+            Assert.Equal("", ConnectClass.LoadDynDefinitions());
             connection = new ConnectClass(null, false);
             form = new ScopeForm(new ScopeClass(connection));
             form.Show();
@@ -41,38 +39,79 @@ namespace Scope.Tests
             return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
+        static void WaitFor(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                ConnectClass.Wait(20);
+            }
+        }
+
+        /// <summary>
+        /// Starts Emulator.exe on the test port and hands it a compact configuration, as a user would.
+        /// </summary>
+        static Process StartEmulator()
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
+            File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
+                + ConfigurationManager.AppSettings["EmulatorPort"] + "\" /></appSettings></configuration>");
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            Process process = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
+                { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(exe), RedirectStandardOutput = true });
+            process.BeginOutputReadLine();
+            EmulatorClient client = new EmulatorClient();
+            WaitFor(() => client._CheckConnection());
+            byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
+            Array.Resize(ref cfg, cfg.Length + 5464);
+            Assert.Equal(1, client._ReadData(1, cfg)[0]);
+            WaitFor(() => client._ReadData(32, Encoding.ASCII.GetBytes("info"))[0] == 0xC3);
+            typeof(EmulatorClient).GetMethod("Close", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);
+            return process;
+        }
+
         [Fact]
         public void StandAloneFormOpensReadyToCapture()
         {
             Assert.False(control.Hold);
+            Assert.Equal(1, control.DevicecomboBox.Items.Count);
             Assert.Equal(4, Get<ImageList>(form, "ButtonimageList").Images.Count);
             Assert.NotEqual(0, Get<Mitov.PlotLab.Scope>(control, "MitovScope").Channels.Count);
         }
 
         [Fact]
-        public void CaptureStartedWithAPathIsSavedThereWhenItStops()
+        public void CaptureFromTheEmulatorIsKeptAndSavedWhereAsked()
         {
-            Mitov.PlotLab.Scope scope = Get<Mitov.PlotLab.Scope>(control, "MitovScope");
+            Process emulator = StartEmulator();
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sxml");
-            control.StartCapturing(path);
-            Assert.True(control.IsCapturing);
-            foreach (Mitov.PlotLab.ScopeChannel channel in scope.Channels)
-            {
-                channel.Data.AddXYPoint(0, 1.5);
-                channel.Data.AddXYPoint(33, -2.25);
-            }
-            Get<Button>(control, "SSbutton").PerformClick();
-            Assert.False(control.IsCapturing);
             try
             {
+                connection.Connection_Media = DynEnums.ValueOf("Connect_Media.EmulatorDLL");
+                connection.IsEmulatorChecked = true;
+                Assert.True(connection.Connect());
+                WaitFor(() => connection.Device_State == DynEnums.ValueOf("Device_State.Run"));
+
+                Mitov.PlotLab.Scope scope = Get<Mitov.PlotLab.Scope>(control, "MitovScope");
+                control.StartCapturing(path);
+                WaitFor(() => scope.Channels[0].Data.GetXData().Length >= 10);
+                Get<Button>(control, "SSbutton").PerformClick();
+                Assert.False(control.IsCapturing);
+
+                double[] times = scope.Channels[0].Data.GetXData();
+                Assert.True(times.Length >= 10);
                 XElement saved = XElement.Load(path);
                 byte[] x = Convert.FromBase64String(saved.Element("XAxis").Element("Data").Value);
-                byte[] y = Convert.FromBase64String(saved.Element("Axis").Element("Data").Value);
-                Assert.Equal(33.0, BitConverter.ToDouble(x, 8));
-                Assert.Equal(-2.25, BitConverter.ToDouble(y, 8));
+                Assert.Equal(times.Length * 8, x.Length);
+                Assert.Equal(times[times.Length - 1], BitConverter.ToDouble(x, x.Length - 8));
                 Assert.Equal(scope.Channels[0].Name, (string)saved.Element("Axis").Attribute("Name"));
             }
-            finally { File.Delete(path); }
+            finally
+            {
+                File.Delete(path);
+                emulator.Kill();
+                emulator.WaitForExit();
+            }
         }
     }
 }

@@ -220,7 +220,7 @@ namespace Emulator.Components
                 }
                 return new byte[] { 1 };
             }
-            form.Invoke(new Action(() =>
+            Action load = () =>
             {
                 if (part == 0)
                     form.loadCfg(cfg);
@@ -229,7 +229,11 @@ namespace Emulator.Components
                 else
                     form.loadCfgModular2(cfg);
                 form.configurationLoaded = true;
-            }));
+            };
+            if (form.InvokeRequired)
+                form.Invoke(load);
+            else
+                load();
             return new byte[] { 1 };
         }
 

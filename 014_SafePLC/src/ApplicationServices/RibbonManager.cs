@@ -2,7 +2,6 @@ using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Ribbon;
 using SafePLC.Common.Gui.Commands;
 using SafePLC.Common.Gui.Interactions.Ribbon;
-using SafePLC.Common.Gui.Services;
 using SafePLC.Core;
 using System;
 using System.Collections.Generic;

@@ -884,5 +884,542 @@ namespace SafePLC.Core
         }
 
         #endregion
+
+        /// <summary>
+        /// Same window setup, with Create and Cancel buttons whose meaning is set by the caller's
+        /// handlers.
+        /// </summary>
+        protected virtual Window CreateDialogDescription(string title, object content,
+            out StackPanel okCancelStackPanel, out Button OkButton, out Button CancelButton)
+        {
+            var dialog = SafePlcApi.Current.WindowProvider.GetWindow();
+
+            dialog.Title = title;
+            dialog.Icon = Branding.Icon_SafePLC_16;
+            dialog.Content = content;
+            dialog.MinWidth = 400;
+            dialog.SizeToContent = SizeToContent.WidthAndHeight;
+            dialog.Owner = Application.Current.MainWindow;
+            dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            dialog.ResizeMode = ResizeMode.NoResize;
+            dialog.MaxHeight = SystemParameters.WorkArea.Height - 10;
+
+            OkButton = new Button { Content = LocalizationMgr.GetString("IDS_Group_Description_Create"), IsDefault = true, MinWidth = 65 };
+            CancelButton = new Button { Content = LocalizationMgr.GetString("IDS_Cancel"), IsDefault = true, MinWidth = 65 };
+            okCancelStackPanel = new StackPanel
+            {
+                Orientation = Orientation.Horizontal,
+                Margin = new Thickness(10, 10, 10, 10),
+                HorizontalAlignment = HorizontalAlignment.Left,
+            };
+            okCancelStackPanel.Children.Add(OkButton);
+            okCancelStackPanel.Children.Add(CancelButton);
+
+            return dialog;
+        }
+
+        /// <summary>
+        /// Same window setup as CreateDialogOkCancel, but with three buttons that carry no
+        /// DialogResult. The caller decides the outcome in their Click handlers.
+        /// </summary>
+        protected virtual Window CreateDialogTimerRound(string title, object content,
+            out StackPanel okCancelStackPanel, out Button floorButton, out Button ceilingButton, out Button ignoreButton, string val1, string val2, string unit)
+        {
+            var dialog = SafePlcApi.Current.WindowProvider.GetWindow();
+
+            dialog.Title = title;
+            dialog.Icon = Branding.Icon_SafePLC_16;
+            dialog.Content = content;
+            dialog.MinWidth = 400;
+            dialog.SizeToContent = SizeToContent.WidthAndHeight;
+            dialog.Owner = Application.Current.MainWindow;
+            dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            dialog.ResizeMode = ResizeMode.NoResize;
+            dialog.MaxHeight = SystemParameters.WorkArea.Height - 10;
+
+            floorButton = new Button { Content = LocalizationMgr.GetString("IDS_Timer_Floor") + " (" + val1 + unit + ")", IsDefault = true, MinWidth = 65 };
+            ceilingButton = new Button { Content = LocalizationMgr.GetString("IDS_Timer_Ceiling") + " (" + val2 + unit + ")", IsDefault = true, MinWidth = 65 };
+            ignoreButton = new Button { Content = LocalizationMgr.GetString("IDS_Timer_Ignore"), IsDefault = true, MinWidth = 65, Margin = new Thickness(10, 0, 0, 0) };
+            okCancelStackPanel = new StackPanel
+            {
+                Orientation = Orientation.Horizontal,
+                Margin = new Thickness(10, 10, 10, 10),
+                HorizontalAlignment = HorizontalAlignment.Left,
+            };
+            okCancelStackPanel.Children.Add(floorButton);
+            okCancelStackPanel.Children.Add(ceilingButton);
+            okCancelStackPanel.Children.Add(ignoreButton);
+
+            return dialog;
+        }
+
+        public virtual int ShowGroupOptionsMessageBox(string idsTitle, string name, string descPath, string groupname, string picpath)
+        {
+
+            int ret = 0;//1 is OK 2 is Cancel
+
+            var title = LocalizationMgr.GetString(idsTitle);
+            var labelinfo = LocalizationMgr.GetString("IDS_Group_Description_2");
+
+            var textBlock1 = new TextBlock { Text = labelinfo, Margin = new Thickness(10, 10, 10, 5) };
+
+            //combobox for selecting languages
+            var comboBoxLanguage = new ComboBox();
+            comboBoxLanguage.Items.Add("EN");
+            comboBoxLanguage.Items.Add("DE");
+            comboBoxLanguage.Items.Add("ES");
+            comboBoxLanguage.Items.Add("PT");
+            comboBoxLanguage.Items.Add("CN");
+
+            comboBoxLanguage.SelectedIndex = 0;
+
+            var grid = new Grid
+            {
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = new GridLength(1.0, GridUnitType.Star) },
+                    new RowDefinition { Height = GridLength.Auto }
+                },
+                Width = 300
+            };
+            Grid.SetRow(textBlock1, 0);
+            grid.Children.Add(textBlock1);
+            Grid.SetRow(comboBoxLanguage, 1);
+            grid.Children.Add(comboBoxLanguage);
+
+            var descriptionBoxEN = new System.Windows.Controls.TextBox();
+            descriptionBoxEN.Width = grid.Width;
+            descriptionBoxEN.Height = 200;
+            descriptionBoxEN.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxEN.AcceptsReturn = true;
+
+
+            var descriptionBoxDE = new System.Windows.Controls.TextBox();
+            descriptionBoxDE.Width = grid.Width;
+            descriptionBoxDE.Height = 200;
+            descriptionBoxDE.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxDE.AcceptsReturn = true;
+
+            var descriptionBoxES = new System.Windows.Controls.TextBox();
+            descriptionBoxES.Width = grid.Width;
+            descriptionBoxES.Height = 200;
+            descriptionBoxES.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxES.AcceptsReturn = true;
+
+            var descriptionBoxPT = new System.Windows.Controls.TextBox();
+            descriptionBoxPT.Width = grid.Width;
+            descriptionBoxPT.Height = 200;
+            descriptionBoxPT.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxPT.AcceptsReturn = true;
+
+            var descriptionBoxCN = new System.Windows.Controls.TextBox();
+            descriptionBoxCN.Width = grid.Width;
+            descriptionBoxCN.Height = 200;
+            descriptionBoxCN.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxCN.AcceptsReturn = true;
+
+            var descriptionBoxJP = new System.Windows.Controls.TextBox();
+            descriptionBoxJP.Width = grid.Width;
+            descriptionBoxJP.Height = 200;
+            descriptionBoxJP.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxJP.AcceptsReturn = true;
+
+
+            // Read Text of selected language and show content in textbox
+            XmlTextReader reader = null;
+            try
+            {
+                // Each language lives in its own file: descPath plus a suffix. For example,
+                // descPath "C:\g\desc" gives "C:\g\desc_EN.xml". A missing file leaves that box
+                // empty.
+                if (File.Exists(descPath + "_EN.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_EN.xml");
+                    // A null XmlResolver stops the reader from fetching external entities or DTDs
+                    // referenced by the file.
+                    reader.XmlResolver = null;
+                    // Later Text nodes overwrite earlier ones. In a file written by this method,
+                    // the only Text node is the description body, so that is what ends up in the
+                    // box. The line feeds the writer places around the body are stripped, along
+                    // with any line feeds inside it.
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxEN.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+            try
+            {
+                if (File.Exists(descPath + "_DE.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_DE.xml");
+                    reader.XmlResolver = null;
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxDE.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+
+            try
+            {
+                if (File.Exists(descPath + "_ES.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_ES.xml");
+                    reader.XmlResolver = null;
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxES.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+
+            try
+            {
+                if (File.Exists(descPath + "_PT.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_PT.xml");
+                    reader.XmlResolver = null;
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxPT.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+
+            try
+            {
+                if (File.Exists(descPath + "_CN.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_CN.xml");
+                    reader.XmlResolver = null;
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxCN.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+
+            try
+            {
+                if (File.Exists(descPath + "_JP.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_JP.xml");
+                    reader.XmlResolver = null;
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxJP.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+            Grid.SetRow(descriptionBoxEN, 2);
+            grid.Children.Add(descriptionBoxEN);
+
+
+            // Tracks which box is currently in the grid so the SelectionChanged handler can remove
+            // it before adding the next one.
+            System.Windows.Controls.TextBox selectedTextBox = descriptionBoxEN;
+
+            // Only one description box sits in grid row 2 at a time. The current one is removed
+            // before the chosen one is added. The boxes themselves persist, so text typed in one
+            // language survives switching to another.
+            comboBoxLanguage.SelectionChanged += (sender, args) =>
+            {
+                //selecting English  
+                if (comboBoxLanguage.SelectedIndex == 0)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxEN;
+                    Grid.SetRow(descriptionBoxEN, 2);
+                    grid.Children.Add(descriptionBoxEN);
+                }
+
+                //selecting German  
+                if (comboBoxLanguage.SelectedIndex == 1)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxDE;
+                    Grid.SetRow(descriptionBoxDE, 2);
+                    grid.Children.Add(descriptionBoxDE);
+                }
+
+                //selecting Spanish  
+                if (comboBoxLanguage.SelectedIndex == 2)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxES;
+                    Grid.SetRow(descriptionBoxES, 2);
+                    grid.Children.Add(descriptionBoxES);
+                }
+
+                //selecting Portuguese  
+                if (comboBoxLanguage.SelectedIndex == 3)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxPT;
+                    Grid.SetRow(descriptionBoxPT, 2);
+                    grid.Children.Add(descriptionBoxPT);
+                }
+
+                //selecting Chines  
+                if (comboBoxLanguage.SelectedIndex == 4)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxCN;
+                    Grid.SetRow(descriptionBoxCN, 2);
+                    grid.Children.Add(descriptionBoxCN);
+                }
+
+                //selecting Japanese 
+                if (comboBoxLanguage.SelectedIndex == 5)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxJP;
+                    Grid.SetRow(descriptionBoxJP, 2);
+                    grid.Children.Add(descriptionBoxJP);
+                }
+
+            };
+
+            StackPanel okCancelStackPanel;
+            Button okButton;
+            Button CancelButton;
+            var window = CreateDialogDescription(title, grid, out okCancelStackPanel, out okButton, out CancelButton);
+            okButton.Click += (sender, args) =>
+            {
+                // SecurityElement.Escape replaces &, <, >, " and ' with entities. Quotes or angle
+                // brackets in the group name, picture path or description therefore cannot break
+                // the generated XAML markup.
+                var safeGroupName = SecurityElement.Escape(groupname);
+                var safePicPath = SecurityElement.Escape(picpath);
+
+                // OK rewrites all six language files from the current box contents, including
+                // languages never selected. A box left empty produces a file whose description is
+                // empty.
+                File.WriteAllText(descPath + "_EN.xml", "<Grid xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                          "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                          "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                          "<ScrollViewer>\n" +
+                                                         "<StackPanel Margin = \"10\">\n" +
+                                                        "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                             "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                            "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                              SecurityElement.Escape(descriptionBoxEN.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                File.WriteAllText(descPath + "_DE.xml", "<Grid xmlns =\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                        "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                        "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                        "<ScrollViewer>\n" +
+                                                        "<StackPanel Margin = \"10\">\n" +
+                                                        "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                        "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                        "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                        SecurityElement.Escape(descriptionBoxDE.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                File.WriteAllText(descPath + "_ES.xml", "<Grid xmlns =\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                       "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                       "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                       "<ScrollViewer>\n" +
+                                                       "<StackPanel Margin = \"10\">\n" +
+                                                       "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                       "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                       "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                       SecurityElement.Escape(descriptionBoxES.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                File.WriteAllText(descPath + "_PT.xml", "<Grid xmlns =\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                       "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                       "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                       "<ScrollViewer>\n" +
+                                                       "<StackPanel Margin = \"10\">\n" +
+                                                       "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                       "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                       "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                       SecurityElement.Escape(descriptionBoxPT.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                File.WriteAllText(descPath + "_CN.xml", "<Grid xmlns =\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                       "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                       "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                       "<ScrollViewer>\n" +
+                                                       "<StackPanel Margin = \"10\">\n" +
+                                                       "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                       "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                       "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                       SecurityElement.Escape(descriptionBoxCN.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                File.WriteAllText(descPath + "_JP.xml", "<Grid xmlns =\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                       "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                       "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                       "<ScrollViewer>\n" +
+                                                       "<StackPanel Margin = \"10\">\n" +
+                                                       "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                       "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                       "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                       SecurityElement.Escape(descriptionBoxJP.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                ret = 1;
+                window.Close();
+            };
+            CancelButton.Click += (sender, args) =>
+            {
+                ret = 2;
+                window.Close();
+            };
+
+            Grid.SetRow(okCancelStackPanel, 3);
+
+            grid.Children.Add(okCancelStackPanel);
+
+
+
+            Cursor oldCursor;
+            BeforeShowing(out oldCursor);
+            window.ShowDialog();
+            AfterShowing(oldCursor);
+
+            return 1;
+        }
+
+        /// <summary>
+        /// Returns 1 for floor, 2 for ceiling, 3 for ignore, and 0 when the window is closed
+        /// without a button. selectAll is written back on every exit with the final state of the
+        /// "take selection" checkbox.
+        /// </summary>
+        public virtual int ShowSetTimerBox(string idsTitle, string name, string val1, string val2, string val3, string unit, ref bool selectAll, int cnt, int toevcnt)
+        {
+            bool _sA = false;
+
+            int ret = 0;
+
+            var title = LocalizationMgr.GetString(idsTitle);
+            var labelinfo = LocalizationMgr.GetStringFormat("IDS_Timer_Actual_CycleTime", name) + " " + val1 + unit;
+
+            var textBlock1 = new TextBlock { Text = labelinfo, Margin = new Thickness(10, 10, 10, 5) };
+
+            CheckBox selectAllcheckbox = null;
+
+            var subPanel = new StackPanel
+            {
+                Orientation = Orientation.Horizontal,
+                Margin = new Thickness(10, 5, 10, 5)
+            };
+            selectAllcheckbox = new CheckBox { IsChecked = false };
+            var checkboxLabel = new TextBlock { Text = LocalizationMgr.GetString("IDS_Take_Selection"), Margin = new Thickness(3, 0, 0, 0) };
+            subPanel.Children.Add(selectAllcheckbox);
+            subPanel.Children.Add(checkboxLabel);
+
+            selectAllcheckbox.Checked += (sender, args) =>
+            {
+                _sA = true;
+            };
+            selectAllcheckbox.Unchecked += (sender, args) =>
+            {
+                _sA = false;
+            };
+
+            var grid = new Grid
+            {
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = new GridLength(1.0, GridUnitType.Star) },
+                    new RowDefinition { Height = GridLength.Auto }
+                }
+            };
+            Grid.SetRow(textBlock1, 0);
+
+            grid.Children.Add(textBlock1);
+
+
+
+            StackPanel okCancelStackPanel;
+            Button FloorButton, CeilingButton, IgnoreButton;
+            // val2 and val3 become the floor and ceiling button captions. For example, val2 "10"
+            // and unit "ms" give "<floor text> (10ms)". val1 is the current value shown in the
+            // label.
+            var window = CreateDialogTimerRound(title, grid, out okCancelStackPanel, out FloorButton, out CeilingButton, out IgnoreButton, val2, val3, unit);
+            FloorButton.Click += (sender, args) =>
+            {
+                ret = 1;
+                window.Close();
+            };
+            CeilingButton.Click += (sender, args) =>
+            {
+                ret = 2;
+                window.Close();
+            };
+
+            IgnoreButton.Click += (sender, args) =>
+            {
+                ret = 3;
+                window.Close();
+            };
+
+
+            // The buttons take the star row and the checkbox sits below them in the last row.
+            Grid.SetRow(okCancelStackPanel, 1);
+
+            grid.Children.Add(okCancelStackPanel);
+
+            Grid.SetRow(subPanel, 2);
+            grid.Children.Add(subPanel);
+
+            Cursor oldCursor;
+            BeforeShowing(out oldCursor);
+            window.ShowDialog();
+            AfterShowing(oldCursor);
+
+            selectAll = _sA;
+            return ret;
+        }
     }
 }

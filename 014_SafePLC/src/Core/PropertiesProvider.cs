@@ -516,5 +516,33 @@ namespace SafePLC.Core
         }
 
 		#endregion
+
+		/// <summary>
+		/// Gets path of complex profiles
+		/// </summary>
+		public static string ProfilesLibraryPath
+		{
+			get
+			{
+				string retPath = AppInfo.PathSettings.ProfilesLibraryPath;
+				// An empty stored value falls back to the user complex profiles default directory.
+				return !string.IsNullOrEmpty(retPath) ? retPath : DefaultPathUserComplexProfiles;
+			}
+		}
+
+		/// <summary>
+		/// Shows if the Delete dialog should appear at deletion action.
+		/// </summary>
+		public static bool ShowDeleteDialog
+		{
+			get
+			{
+				return AppInfo.SettingFile.UserSettings.ShowDeleteDialog;
+			}
+			set
+			{
+				AppInfo.SettingFile.UserSettings.ShowDeleteDialog = value;
+			}
+		}
 	}
 }

@@ -1,11 +1,8 @@
 using ConnectionClassLibrary;
-using ENIP;
 using System.Windows;
 using AlneZo;
-using SafePLCDev;
 using ZipLib;
 using Microsoft.Win32.SafeHandles;
-using SafePLCTelegramView;
 using PdfSharp.Xps;
 using PdfSharp.Xps.Rendering;
 using System.Printing;

@@ -1,6 +1,5 @@
 using ConnectionClassLibrary;
 using SMXDeviceInterface;
-using AlneZo.Diag.SMXInfo;
 using AlneZo;
 
 namespace DiagnosisScripts

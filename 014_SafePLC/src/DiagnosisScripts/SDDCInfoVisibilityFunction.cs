@@ -1,6 +1,5 @@
 using ConnectionClassLibrary;
 using SMXDeviceInterface;
-using AlneZo.Diag.SMXInfo;
 
 namespace DiagnosisScripts
 {

@@ -138,7 +138,7 @@ namespace SMXDeviceInterface
             this.ReportGen.SetXML(GetReportDirPath() + FileConfig["ReportDef"][file_name]["xmlpmt"].InnerText);
             FileConfig = null;
             Stream oStream = new MemoryStream();
-            MyParentClass.LorbeRex_pmt_xml_org.Save(oStream);
+            MyParentClass.SMXDeviceInterface_pmt_xml_org.Save(oStream);
             // The original PMT XML is passed as the parameter description before the export is
             // loaded, because Get_Offset_Table relies on ReportGen being fully set up.
             this.ReportGen.SetParamDesc(StreamToByteArray(oStream), 1000);

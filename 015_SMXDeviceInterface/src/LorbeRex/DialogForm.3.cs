@@ -80,7 +80,7 @@ namespace SMXDeviceInterface
         public void Exe_GeneratePMTReport(bool useDynamicDesc = false, SharedEnums.ReportFileType? fileType = null)
         {
             if(!SetIdleCase(true)) return;
-            DataDoc.PMTValidation(LibLORLEVOReport.ReportGenerator.ReportType.Validation, out string PMT_content, true, false, useDynamicDesc, fileType);
+            DataDoc.PMTValidation(LibSMXReport.ReportGenerator.ReportType.Validation, out string PMT_content, true, false, useDynamicDesc, fileType);
         }
         private void generatePMTReportToolStripMenuItem_Click(object sender, EventArgs e)
         {
@@ -101,7 +101,7 @@ namespace SMXDeviceInterface
         public void Exe_GenerateReport(SharedEnums.ReportFileType? fileType = null)
         {
             if (!SetIdleCase(true)) return;
-            DataDoc.Validation(LibLORLEVOReport.ReportGenerator.ReportType.Validation, out string PMT_content, true, false, true, fileType);
+            DataDoc.Validation(LibSMXReport.ReportGenerator.ReportType.Validation, out string PMT_content, true, false, true, fileType);
         }
         /// <summary>
         /// Generate old report.
@@ -109,7 +109,7 @@ namespace SMXDeviceInterface
         public void Exe_GenerateReportOld(SharedEnums.ReportFileType? fileType = null)
         {
             if (!SetIdleCase(true)) return;
-            DataDoc.Validation(LibLORLEVOReport.ReportGenerator.ReportType.Validation, out string PMT_content, true, false, false, fileType);
+            DataDoc.Validation(LibSMXReport.ReportGenerator.ReportType.Validation, out string PMT_content, true, false, false, fileType);
         }
         private void generateReportToolStripMenuItem_Click(object sender, EventArgs e)
         {

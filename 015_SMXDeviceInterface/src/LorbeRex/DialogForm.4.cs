@@ -135,10 +135,10 @@ namespace SMXDeviceInterface
 
                     // Create the handle.
                     GCHandle handle = GCHandle.Alloc(ByteBuffer, GCHandleType.Pinned);
-                    // Only the first Marshal.SizeOf(Firmware_TYP) bytes of the file are read. The
+                    // Only the first Marshal.SizeOf(ConnectClass.Firmware_TYP) bytes of the file are read. The
                     // upload below sends the re-serialized struct, so any bytes past that size are
                     // not sent.
-                    Firmware_TYP temp = (Firmware_TYP)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(Firmware_TYP));
+                    ConnectClass.Firmware_TYP temp = (ConnectClass.Firmware_TYP)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(ConnectClass.Firmware_TYP));
                     handle.Free();
 
                     // The CRC field is zeroed before the checksum is computed, so the checksum
@@ -262,7 +262,7 @@ namespace SMXDeviceInterface
         private void oKToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Clears the stored trial serial and resets the device serial number to zero.
-            LorbeRex.Properties.Settings.Default.TrySerial = "";
+            Properties.Settings.Default.TrySerial = "";
             DataDoc.DeviceSerialNumber = 0;
         }
 
@@ -284,15 +284,15 @@ namespace SMXDeviceInterface
             byte[] SubPacket = new byte[Device.Cfg.Length - 500];
             Buffer.BlockCopy(Device.Cfg, 500, SubPacket, 0, SubPacket.Length);
 
-            int size = Marshal.SizeOf(typeof(LORLEVOTransfer_TYP_NoHeader));
+            int size = Marshal.SizeOf(typeof(smx_cfg.SMXTransfer_TYP_NoHeader));
             IntPtr tempBuffer = Marshal.AllocHGlobal(size);
 
 
-            // SubPacket must hold at least Marshal.SizeOf(LORLEVOTransfer_TYP_NoHeader) bytes, or
+            // SubPacket must hold at least Marshal.SizeOf(smx_cfg.SMXTransfer_TYP_NoHeader) bytes, or
             // Marshal.Copy throws.
             Marshal.Copy(SubPacket, 0, tempBuffer, size);
-            LORLEVOTransfer_TYP_NoHeader temp = (LORLEVOTransfer_TYP_NoHeader)Marshal.PtrToStructure(tempBuffer,
-                typeof(LORLEVOTransfer_TYP_NoHeader));
+            smx_cfg.SMXTransfer_TYP_NoHeader temp = (smx_cfg.SMXTransfer_TYP_NoHeader)Marshal.PtrToStructure(tempBuffer,
+                typeof(smx_cfg.SMXTransfer_TYP_NoHeader));
             Marshal.FreeHGlobal(tempBuffer);
 
             if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Compact",DeviceId))
@@ -479,7 +479,7 @@ namespace SMXDeviceInterface
 
                 // Create the handle.
                 GCHandle handle = GCHandle.Alloc(ByteBuffer, GCHandleType.Pinned);
-                Firmware_TYP temp = (Firmware_TYP)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(Firmware_TYP));
+                ConnectClass.Firmware_TYP temp = (ConnectClass.Firmware_TYP)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(ConnectClass.Firmware_TYP));
                 handle.Free();
 
                 DiMessageHelper.ShowMessage("FW CRC:" + temp.CRC.ToString());

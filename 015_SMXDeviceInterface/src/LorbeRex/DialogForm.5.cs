@@ -7,6 +7,6 @@ namespace SMXDeviceInterface
         /// <summary>
         /// Authentication state
         /// </summary>
-        public enum Authenticate_States { None = 0, Check, Allow, Deny };
+        public enum Authenticate_States { None = 0, Check, Allow, Deny, NotLogged = None, Authenticate_State_Succeeded = Allow };
     }
 }

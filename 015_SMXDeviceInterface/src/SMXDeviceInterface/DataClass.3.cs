@@ -14,7 +14,6 @@ namespace SMXDeviceInterface
     public partial class DataClass
     {
 
-        public ReportGenerator ReportGen;
 
         /// <summary>
         /// Shows a save dialog set up for the report type and returns the chosen full path. It

@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using ConnectionClassLibrary;
+using LibSMXReport;
 using Diagnosis;
 using AlneZo;
 

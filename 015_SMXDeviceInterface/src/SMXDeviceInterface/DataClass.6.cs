@@ -76,7 +76,7 @@ namespace SMXDeviceInterface {
 
 					// The class-id map and header parser must be initialised from the project XML
 					// before ReadRecurently walks the TOC tree.
-					ClassIdToClassName.InitializeClassIdToClassNameMap( MyParentClass.pmt_xml_org.DocumentElement );
+					ClassIdToClassName.InitializeClassIdToClassNameMap( MyParentClass.SMXDeviceInterface_pmt_xml_org.DocumentElement );
 					ClassIdToClassName.InitializecHeaderParser();
 
 					CRCTest.ReadRecurently( reader, ReportGen, 0 );
@@ -203,7 +203,7 @@ namespace SMXDeviceInterface {
 					Stream stream = new MemoryStream( Cfg, 0, Cfg.Length );
 					BinaryReader reader = new BinaryReader( stream );
 
-					ClassIdToClassName.InitializeClassIdToClassNameMap( MyParentClass.pmt_xml_org.DocumentElement );
+					ClassIdToClassName.InitializeClassIdToClassNameMap( MyParentClass.SMXDeviceInterface_pmt_xml_org.DocumentElement );
 					ClassIdToClassName.InitializecHeaderParser();
 
 					CRCTest.ReadRecurently( reader, ReportGen, 0 );
@@ -303,8 +303,8 @@ namespace SMXDeviceInterface {
 				MyParentClass.ValidationReportFileName = MyParentClass.GetDirectoryNameX( MyParentClass.outputFilename ) + Path.GetFileNameWithoutExtension( MyParentClass.outputFilename ) + Config.ValidationReport;
 
 			Stream ms = new MemoryStream();
-			if ( MyParentClass.pmt_xml_org != null ) {
-				MyParentClass.pmt_xml_org.Save(ms);
+			if ( MyParentClass.SMXDeviceInterface_pmt_xml_org != null ) {
+				MyParentClass.SMXDeviceInterface_pmt_xml_org.Save(ms);
 				// The project parameter XML is passed to the report as bytes. The stream is
 				// rewound inside StreamToByteArray, because Save leaves it positioned at the end.
 				ReportGen.SetParamDesc(StreamToByteArray(ms), 1000u);

@@ -485,7 +485,7 @@ namespace SMXDeviceInterface
         /// <param name="Filter">extension</param>
         /// <param name="headerlength">header length to be considered</param>
         /// <returns>array of bytes</returns>
-        public byte[] LoadfileRequest(string Filter, int headerlength)
+        public byte[] LoadfileRequest(string Filter, int headerlength = 0)
         {
             OpenFileDialog searchdialog = new OpenFileDialog();
             searchdialog.Filter = Filter;
@@ -516,7 +516,7 @@ namespace SMXDeviceInterface
         /// <param name="buffer">The Array</param>
         /// <param name="filter">file extension</param>
         /// <param name="headerlength">header length to be considered</param>
-        public void SavefileRequest(byte[] buffer, string filter, int headerlength, string DefaultFN = "")
+        public void SavefileRequest(byte[] buffer, string filter, int headerlength = 0, string DefaultFN = "")
         {
             if (buffer == null)
                 return;

@@ -28,17 +28,44 @@ namespace SMXDeviceInterface
 
         #region " imports "
 
-        [DllImport("dllsp100Norm.dll", EntryPoint = "dllsp100NormCheck")]
-        public static extern int dllsp100NormCheck(int i_fkt, Byte[] io_pTyp, Double i_val, out Config.Range_typ o_rangeTyp, out int o_normVal, Double i_Zykluszeit, int i_actAxis, Int16 i_actAcc);
+        // The sp100 normalisation (dllsp100Norm.dll) is the managed one of the Configuration part.
+        public static int dllsp100NormCheck(int i_fkt, Byte[] io_pTyp, Double i_val, out Config.Range_typ o_rangeTyp, out int o_normVal, Double i_Zykluszeit, int i_actAxis, Int16 i_actAcc)
+        {
+            GCHandle h = GCHandle.Alloc(io_pTyp, GCHandleType.Pinned);
+            smx_cfg.SMXConfigPeripherie_TYP typ = (smx_cfg.SMXConfigPeripherie_TYP)Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(smx_cfg.SMXConfigPeripherie_TYP));
+            h.Free();
+            o_rangeTyp = new Config.Range_typ();
+            o_normVal = 0;
+            int result = dllsp100NormCheck(i_fkt, ref typ, i_val, ref o_rangeTyp, ref o_normVal, i_Zykluszeit, i_actAxis, i_actAcc);
+            Device.StructureToByteArray(typ).CopyTo(io_pTyp, 0);
+            return result;
+        }
 
-        [DllImport("dllsp100Norm.dll", EntryPoint = "dllsp100NormCheck")]
-        public static extern int dllsp100NormCheck(int i_fkt, ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref Config.Range_typ o_rangeTyp, ref int o_normVal, Double i_Zykluszeit, int i_actAxis, Int16 i_actAcc);
+        public static int dllsp100NormCheck(int i_fkt, ref smx_cfg.SMXConfigPeripherie_TYP io_pTyp, Double i_val, ref Config.Range_typ o_rangeTyp, ref int o_normVal, Double i_Zykluszeit, int i_actAxis, Int16 i_actAcc)
+        {
+            SMXDeviceInterface_Conf.Config.Range_typ range = new SMXDeviceInterface_Conf.Config.Range_typ();
+            Dictionary<string, object> variables = new Dictionary<string, object> { { "IDP_SSX_Cycle_Time", i_Zykluszeit } };
+            int result = global::Configuration.RangeCheckerWrapper.dllsp100NormCheck(variables, i_fkt, ref io_pTyp, i_val, ref range, ref o_normVal, i_Zykluszeit, i_actAxis, i_actAcc, 2000000, false);
+            o_rangeTyp.min = range.min;
+            o_rangeTyp.max = range.max;
+            o_rangeTyp.def = range.def;
+            return result;
+        }
 
+        public static int dllNormGetVersionKey(Byte[] charBuff, int sizeOfBuffer)
+        {
+            byte[] text = System.Text.Encoding.ASCII.GetBytes("sp100Norm (Configuration " + typeof(global::Configuration.SP100Norm).Assembly.GetName().Version + ")");
+            int n = Math.Min(text.Length, sizeOfBuffer - 1);
+            Array.Copy(text, charBuff, n);
+            charBuff[n] = 0;
+            return n;
+        }
 
-        [DllImport("dllsp100Norm.dll", EntryPoint = "dllNormGetVersionKey")]
-        public static extern int dllNormGetVersionKey(Byte[] charBuff, int sizeOfBuffer);
-        [DllImport("dllAxisCfg.dll", EntryPoint = "?dllAxisCfgGetVersionKey@@YAHPADH@Z")]
-        public static extern int dllAxisCfgGetVersionKey(Byte[] charBuff, int sizeOfBuffer);
+        // The axis configuration library (dllAxisCfg.dll) is a stand-in, see stubs/dllAxisCfg.
+        public static int dllAxisCfgGetVersionKey(Byte[] charBuff, int sizeOfBuffer)
+        {
+            return dllAxisCfg.AxisCfgLibrary.dllAxisCfgGetVersionKey(charBuff, sizeOfBuffer);
+        }
         #endregion
 
         #region " Properties "

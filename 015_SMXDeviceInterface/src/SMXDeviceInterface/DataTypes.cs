@@ -67,10 +67,13 @@ namespace SMXDeviceInterface
     }
 
     /// <summary>
-    /// Reads values out of a configuration buffer: bytes, and bit fields.
+    /// Reads values out of a configuration buffer: bytes, and bit fields. Offsets count from the
+    /// end of the 500-byte header, as the offsets of the device description do (Parameter.Save
+    /// writes at ByteOffs + 500).
     /// </summary>
     public class BinFileHandler
     {
+        public const int HeaderLength = 500;
         private byte[] mData;
 
         public BinFileHandler(byte[] data)
@@ -89,19 +92,20 @@ namespace SMXDeviceInterface
 
         public Tools.BinData GetOffset(int offset, int length)
         {
-            return new Tools.BinData(ref mData, offset, length);
+            return new Tools.BinData(ref mData, HeaderLength + offset, length);
         }
 
         public byte[] Getbytes(int offset, int length)
         {
             byte[] result = new byte[length];
-            System.Array.Copy(mData, offset, result, 0, length);
+            System.Array.Copy(mData, HeaderLength + offset, result, 0, length);
             return result;
         }
 
         /// <summary>The bits are counted from the lowest bit of the byte at offset (little endian).</summary>
         public BitValue GetOffsetBit(int offset, int bitOffset, int bitLength)
         {
+            offset += HeaderLength;
             ulong raw = 0;
             int bytes = (bitOffset + bitLength + 7) / 8;
             for (int i = 0; i < bytes && i < 8 && offset + i < mData.Length; i++)
@@ -112,8 +116,4 @@ namespace SMXDeviceInterface
         }
     }
 
-    public partial class DataClass
-    {
-        public enum UploadState { None, Success, Error, NotCompatible }
-    }
 }

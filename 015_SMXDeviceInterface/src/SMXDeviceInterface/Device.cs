@@ -40,11 +40,23 @@ namespace SMXDeviceInterface
         private ICompilationHelper _compilationHelper;
 
         /// <summary>
-        /// The entry point is the decorated C++ name of GetEncCombinationTable, so it must match
-        /// the DLL export exactly.
+        /// The encoder combinations of the axis configuration library (a stand-in, see
+        /// stubs/dllAxisCfg).
         /// </summary>
-        [DllImport("dllAxisCfg.dll", EntryPoint = "?GetEncCombinationTable@@YAHAAUIF_ENC_COMB_TABLE@@@Z")]
-        public static extern int GetEncCombinationTable(ref Config.IF_ENC_COMB_TABLE table);
+        public static int GetEncCombinationTable(ref Config.IF_ENC_COMB_TABLE table)
+        {
+            dllAxisCfg.AxisCfgLibrary.Combination[] combinations;
+            int result = dllAxisCfg.AxisCfgLibrary.GetEncCombinationTable(out combinations);
+            table.m_CombRecords = new Config.IF_ENC_COMB_RECORD[Config.MAX_ENC_COMBINATIONS];
+            table.m_NbrOfCombinations = Math.Min(combinations.Length, Config.MAX_ENC_COMBINATIONS);
+            for (int i = 0; i < table.m_NbrOfCombinations; i++)
+            {
+                table.m_CombRecords[i].m_AxisCfgID = combinations[i].AxisCfgId;
+                table.m_CombRecords[i].m_EncA = combinations[i].EncoderA;
+                table.m_CombRecords[i].m_EncB = combinations[i].EncoderB;
+            }
+            return result;
+        }
 
         public ICompilationHelper CompilationHelper
         {
@@ -1344,7 +1356,7 @@ namespace SMXDeviceInterface
             int CRC = 0;
             CRC = CreateCRC(StructureToByteArray(PRFStruct.PositionTables), 0);
 
-            SMXConfigStruct.Config.Prf.PositionTableCRC = CRC;
+            SMXConfigStruct.Config.Prf.PositionTableCRC = (ushort)CRC;
             return SMXConfigStruct;
         }
 
@@ -1906,7 +1918,7 @@ namespace SMXDeviceInterface
             return StartDeviceInterfaceExPrivate(Parameters, connectClass, doNotShowDialog);
         }
 
-        public DialogForm StartExportFromSafePlc2(StartupParameters_Ex Parameters, ConnectClass connectClass)
+        public ExportDialogForm StartExportFromSafePlc2(StartupParameters_Ex Parameters, ConnectClass connectClass)
         {
             return StartExportPrivate_Ex(Parameters, connectClass);
         }
@@ -2011,10 +2023,10 @@ namespace SMXDeviceInterface
         }
 
    /// <summary>
-   /// Same preparation as StartDeviceInterfacePrivate, but it opens the export dialog. It always
-   /// returns null, because the created form is not assigned to form.
+   /// Same preparation as StartDeviceInterfacePrivate, but it opens the export dialog and returns
+   /// it (null when the project is incomplete or the encoder table fails).
    /// </summary>
-   private DialogForm StartExportPrivate(StartupParameters Parameters, ConnectClass connectClass = null)
+   private ExportDialogForm StartExportPrivate(StartupParameters Parameters, ConnectClass connectClass = null)
         {
             StartupParameter = Parameters;
             Device_Type = Parameters.Device_Type;
@@ -2040,7 +2052,7 @@ namespace SMXDeviceInterface
 
             if (inputFilename.Length == 0)
                 inputFilename = "Untitled";
-            DialogForm form = null;
+            ExportDialogForm form = null;
             try
             {
                 ReadProject();
@@ -2087,7 +2099,7 @@ namespace SMXDeviceInterface
                 if (DoIt)
                 {
 
-                    ShowExportDialog(connectClass);
+                    form = ShowExportDialog(connectClass);
 
                 
                 }
@@ -2143,7 +2155,7 @@ namespace SMXDeviceInterface
         /// Unlike the device path, a null parameter object is accepted; the earlier
         /// StartupParameter values are then reused.
         /// </summary>
-        private DialogForm StartExportPrivate_Ex(StartupParameters_Ex Parameters, ConnectClass connectClass = null)
+        private ExportDialogForm StartExportPrivate_Ex(StartupParameters_Ex Parameters, ConnectClass connectClass = null)
         {
             StartupParameter_Ex = Parameters;
             if (Parameters != null)
@@ -2969,6 +2981,13 @@ namespace SMXDeviceInterface
         [STAThread]
         static void Main(string[] args)
         {
+            // Standalone there is no host to load the named numbers of the link.
+            string dynError = ConnectClass.LoadDynDefinitions();
+            if (dynError != "")
+            {
+                DiMessageHelper.ShowMessage(dynError);
+                return;
+            }
             Config.FormCase = Config.ShowingCase.PMT;
            
             string inputargs="";

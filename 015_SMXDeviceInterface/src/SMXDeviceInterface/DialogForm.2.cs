@@ -45,9 +45,9 @@ namespace SMXDeviceInterface
                 // SCP devices use the parameter-list schema. Every other device type uses the
                 // internal schema.
                 if (MyParentClass.Device_Type == AlneZo.DynEnums.ValueOf("Connected_Device_Type.SCP", DeviceId))
-                    ScopeControl.CurrentSchema = Scope.ScopeControl.ScopeType.IDN_Parameterliste01_Idx015;
+                    ScopeControl.CurrentSchema = Scope.ScopeControl.ScopeType.eSpeedEncoderSCP;
                 else
-                    ScopeControl.CurrentSchema = Scope.ScopeControl.ScopeType.Intern;
+                    ScopeControl.CurrentSchema = Scope.ScopeControl.ScopeType.eSpeedEncoder;
 
                 ScopeControl.Dock = DockStyle.Fill;
                 ScopeControl.LanguageID = 0;

@@ -43,14 +43,14 @@ namespace SMXDeviceInterface
             //attach and examine device configuration
             if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Compact", DeviceId))
             {
-                if (this.Device.Cfg != null)
+                if (Device.Cfg != null)
                 {
                     // The raw configuration bytes are copied into unmanaged memory and read back
                     // as the typed struct. PtrToStructure fills a managed copy, so the buffer can
                     // be freed right away. If Cfg is null, Device.SMX keeps its earlier value.
-                    IntPtr StructPtr = Marshal.AllocHGlobal(this.Device.Cfg.Length);
-                    Marshal.Copy(this.Device.Cfg, 0, StructPtr, this.Device.Cfg.Length);
-                    this.Device.SMX = (smx_cfg.SMXTransfer_TYP)Marshal.PtrToStructure(StructPtr, typeof(smx_cfg.SMXTransfer_TYP));
+                    IntPtr StructPtr = Marshal.AllocHGlobal(Device.Cfg.Length);
+                    Marshal.Copy(Device.Cfg, 0, StructPtr, Device.Cfg.Length);
+                    Device.SMX = (smx_cfg.SMXTransfer_TYP)Marshal.PtrToStructure(StructPtr, typeof(smx_cfg.SMXTransfer_TYP));
                     Marshal.FreeHGlobal(StructPtr);
                 }
                 DataDoc.CompactCase = true;
@@ -58,24 +58,24 @@ namespace SMXDeviceInterface
             else
                 if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.DCS", DeviceId))
                 {
-                    if (this.Device.Cfg != null)
+                    if (Device.Cfg != null)
                     {
-                        IntPtr StructPtr = Marshal.AllocHGlobal(this.Device.Cfg.Length);
-                        Marshal.Copy(this.Device.Cfg, 0, StructPtr, this.Device.Cfg.Length);
-                        this.Device.SMX = (smx_cfg.SMXTransfer_TYP)Marshal.PtrToStructure(StructPtr, typeof(smx_cfg.SMXTransfer_TYP));
+                        IntPtr StructPtr = Marshal.AllocHGlobal(Device.Cfg.Length);
+                        Marshal.Copy(Device.Cfg, 0, StructPtr, Device.Cfg.Length);
+                        Device.SMX = (smx_cfg.SMXTransfer_TYP)Marshal.PtrToStructure(StructPtr, typeof(smx_cfg.SMXTransfer_TYP));
                         Marshal.FreeHGlobal(StructPtr);
                     }
                     DataDoc.dcsCase = true;
                 }
                 else if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Modular", DeviceId))
                 {
-                    if (this.Device.Cfg != null)
+                    if (Device.Cfg != null)
                     {
                         // This does the same unmanaged round trip as the compact case, but the
                         // bytes are read as the modular parameter struct and stored in SMX100.
-                        IntPtr StructPtr = Marshal.AllocHGlobal(this.Device.Cfg.Length);
-                        Marshal.Copy(this.Device.Cfg, 0, StructPtr, this.Device.Cfg.Length);
-                        this.Device.SMX100 = (smx100_cfg.SMX_PARAM1_TYP)Marshal.PtrToStructure(StructPtr, typeof(smx100_cfg.SMX_PARAM1_TYP));
+                        IntPtr StructPtr = Marshal.AllocHGlobal(Device.Cfg.Length);
+                        Marshal.Copy(Device.Cfg, 0, StructPtr, Device.Cfg.Length);
+                        Device.SMX100 = (smx100_cfg.SMX_PARAM1_TYP)Marshal.PtrToStructure(StructPtr, typeof(smx100_cfg.SMX_PARAM1_TYP));
                         Marshal.FreeHGlobal(StructPtr);
                     }
                     DataDoc.ModularCase = true;
@@ -86,14 +86,14 @@ namespace SMXDeviceInterface
                     // follows it. For example, a 1500 byte Cfg gives a 1000 byte TOC buffer copied
                     // from offset 500. A null or empty Cfg skips parsing, and Device.TOC keeps
                     // whatever it already held.
-                    if (this.Device.Cfg != null && this.Device.Cfg.Length != 0)
+                    if (Device.Cfg != null && Device.Cfg.Length != 0)
                     {
                         {
                             //TOC has added with the configuration data, split it and remove from configuration data
-                            byte[] TocDeviceConfig = new byte[this.Device.Cfg.Length - 500];
+                            byte[] TocDeviceConfig = new byte[Device.Cfg.Length - 500];
                             //normal unknown has no toc data and has only the 500 bytes device struct
                             //Copy the data following the device struct
-                            System.Buffer.BlockCopy(this.Device.Cfg, 500, TocDeviceConfig, 0, TocDeviceConfig.Length);
+                            System.Buffer.BlockCopy(Device.Cfg, 500, TocDeviceConfig, 0, TocDeviceConfig.Length);
                             //Install stream properties
                             Stream TocByteStream = new MemoryStream(TocDeviceConfig, 0, TocDeviceConfig.Length);
                             BinaryReader BinTocParser = new BinaryReader(TocByteStream);

@@ -583,8 +583,8 @@ namespace SMXDeviceInterface
 
             switch (Config.FormCase)
             {
-                case SimplePackage.Config.ShowingCase.Export:
-                case SimplePackage.Config.ShowingCase.PMT:
+                case Config.ShowingCase.Export:
+                case Config.ShowingCase.PMT:
                     // For export and PMT pages the project page is left first, so its pending
                     // edits are taken in before the sequence reads them.
                     ProjecttabPage_Leave(sender, e);
@@ -599,13 +599,13 @@ namespace SMXDeviceInterface
                 ConnectClass.Wait(500);
                 switch (Config.FormCase)
                 {
-                    case SimplePackage.Config.ShowingCase.Device:
+                    case Config.ShowingCase.Device:
                         D_SendSeq();
                         break;
-                    case SimplePackage.Config.ShowingCase.Export:
+                    case Config.ShowingCase.Export:
                         E_SendSeq();
                         break;
-                    case SimplePackage.Config.ShowingCase.PMT:
+                    case Config.ShowingCase.PMT:
                         P_SendSeq();
                         break;
                 }
@@ -843,7 +843,9 @@ namespace SMXDeviceInterface
         private void DialogForm_Shown(object sender, EventArgs e)
         {
             // The form is hidden and shown again with the main window as owner, so it stays tied
-            // to that window.
+            // to that window. Shown is handled once, as Windows raises it (Mono raises it on
+            // every Show).
+            Shown -= DialogForm_Shown;
             Hide();
             Show(MyParentClass.MainWindow());
             RefreshWindowsOwner(false);

@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ConnectionClassLibrary;
+using SafePLC.Core.Commands;
 using static ConnectionClassLibrary.ConnectionConfig;
 using AlneZo;
 using SimplePackage;
@@ -881,14 +882,12 @@ namespace SMXDeviceInterface
             string filePath = "";
             if(Device.Cfg!=null)
             {
-                // The first 500 config bytes are skipped, so a config shorter than 500 bytes makes
-                // the array size negative.
-                pg.Config_Buffer = new byte[Device.Cfg.Length - 500];
-                Buffer.BlockCopy(Device.Cfg, 500, pg.Config_Buffer, 0, pg.Config_Buffer.Length);
                 // The export is named after the input file without its extension; with no config
                 // no file is written and an empty path is returned.
                 string systemName = Path.GetFileNameWithoutExtension(MyParentClass.inputFilename);
-                filePath = pg.Export(systemName, MyParentClass.ExportBuffer, ConnectClass.ConnectedDeviceType, DeviceId);
+                pg.GetExportData(MyParentClass.ExportBuffer);
+                pg.Export(systemName);
+                filePath = pg.ProfilesFolder + systemName.Trim().Replace(' ', '_');
             }
             return filePath;
         }

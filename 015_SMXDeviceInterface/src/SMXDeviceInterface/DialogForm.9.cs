@@ -43,11 +43,11 @@ namespace SMXDeviceInterface
 										DataDoc.Boarding = FastTranslate.Translate("Sending PMT CRC", MyParentClass.languageID);
 										ConnectionClassLibrary.ConnectionConfig.Command cmd = new ConnectionClassLibrary.ConnectionConfig.Command(ConnectClass.ConnectedDeviceType, AlneZo.DynEnums.ValueOf("Command_Code.DL_PMT_CRC", DeviceId), 0, ConnectClass.CurrentSendMode, DeviceId, false);
 										byte[] pmtcrcbyteArr = package.GetFileContent("CRC.dat");
-										ProfileGeneratorClass.PMT_CRC_Modular Temp = new ProfileGeneratorClass.PMT_CRC_Modular();
+										ConnectionClassLibrary.ConnectionConfig.PMT_CRC_Modular Temp = new ConnectionClassLibrary.ConnectionConfig.PMT_CRC_Modular();
 										// Pinned so the address stays fixed while PtrToStructure
 										// reads; CRC.dat must hold at least one full structure.
 										GCHandle objHandle = GCHandle.Alloc(pmtcrcbyteArr, GCHandleType.Pinned);
-										Temp = (ProfileGeneratorClass.PMT_CRC_Modular)Marshal.PtrToStructure(objHandle.AddrOfPinnedObject(), typeof(ProfileGeneratorClass.PMT_CRC_Modular));
+										Temp = (ConnectionClassLibrary.ConnectionConfig.PMT_CRC_Modular)Marshal.PtrToStructure(objHandle.AddrOfPinnedObject(), typeof(ConnectionClassLibrary.ConnectionConfig.PMT_CRC_Modular));
 										objHandle.Free();
 										// Send_Mode is set and Checksum zeroed before the XOR, so
 										// the old checksum never feeds into the new one.

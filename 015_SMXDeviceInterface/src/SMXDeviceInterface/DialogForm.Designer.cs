@@ -23,8 +23,8 @@ namespace SMXDeviceInterface
             if (DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == DeviceNo * 2 + ScopeControl.CurrentActuallAxis) != null)
             {
                 DataClass.Element Itemp = DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == DeviceNo * 2 + ScopeControl.CurrentActuallAxis);
-                ScopeControl.PFactor = Itemp.FaktorPos;
-                ScopeControl.VFactor = Itemp.FaktorSpeed;
+                ScopeControl.PFactor = (long)Itemp.FaktorPos;
+                ScopeControl.VFactor = (long)Itemp.FaktorSpeed;
                 ScopeControl.Einheit = Itemp.Einheit;
             }
         }
@@ -42,8 +42,8 @@ namespace SMXDeviceInterface
             if (DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == DeviceNo * 2 + AxisNo) != null)
             {
                 DataClass.Element Itemp = DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == DeviceNo * 2 + AxisNo);
-                ScopeControl.PFactor = Itemp.FaktorPos;
-                ScopeControl.VFactor = Itemp.FaktorSpeed;
+                ScopeControl.PFactor = (long)Itemp.FaktorPos;
+                ScopeControl.VFactor = (long)Itemp.FaktorSpeed;
                 ScopeControl.Einheit = Itemp.Einheit;
             }
         }
@@ -58,8 +58,8 @@ namespace SMXDeviceInterface
             if (DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == DeviceNo * 2 + DiagnosisControl.CurrentActuallAxis) != null)
             {
                 DataClass.Element Itemp = DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == DeviceNo * 2 + DiagnosisControl.CurrentActuallAxis);
-                DiagnosisControl.PFactor = Itemp.FaktorPos;
-                DiagnosisControl.VFactor = Itemp.FaktorSpeed;
+                DiagnosisControl.PFactor = (long)Itemp.FaktorPos;
+                DiagnosisControl.VFactor = (long)Itemp.FaktorSpeed;
                 DiagnosisControl.Einheit = Itemp.Einheit;
             }
         }
@@ -75,8 +75,8 @@ namespace SMXDeviceInterface
             if (DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == DeviceNo * 2 + AxisNo) != null)
             {
                 DataClass.Element Itemp = DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == DeviceNo * 2 + AxisNo);
-                DiagnosisControl.PFactor = Itemp.FaktorPos;
-                DiagnosisControl.VFactor = Itemp.FaktorSpeed;
+                DiagnosisControl.PFactor = (long)Itemp.FaktorPos;
+                DiagnosisControl.VFactor = (long)Itemp.FaktorSpeed;
                 DiagnosisControl.Einheit = Itemp.Einheit;
             }
         }
@@ -87,10 +87,10 @@ namespace SMXDeviceInterface
             List<DataClass.Element> f = new List<DataClass.Element>();
             switch (Function)
             {
-                case Scope.ScopeControl.ScopeType.SLS:
+                case Scope.ScopeControl.ScopeType.eSLS_SCP:
                     f = DataDoc.Supervision.Elements.FindAll(item => item.Name == "SLS");
                     break;
-                case Scope.ScopeControl.ScopeType.Speed:
+                case Scope.ScopeControl.ScopeType.eSCA_SCP:
                     f = DataDoc.Supervision.Elements.FindAll(item => item.Name == "SCA");
                     break;
                 default: break;
@@ -253,8 +253,8 @@ namespace SMXDeviceInterface
                     SMFbuff = new smx_cfg.SMF_Transfer_Typ();
                 }
 
-                SMFbuff.Anzahl_X = (short)SMFdataGridView.ColumnCount;
-                SMFbuff.Anzahl_Y = (short)SMFdataGridView.RowCount;
+                SMFbuff.Anzahl_X = (ushort)SMFdataGridView.ColumnCount;
+                SMFbuff.Anzahl_Y = (ushort)SMFdataGridView.RowCount;
                 SMFbuff.Cellvalue = new byte[SMFbuff.Anzahl_X * SMFbuff.Anzahl_Y];
 
                 foreach (DataGridViewRow row in SMFdataGridView.Rows)
@@ -455,8 +455,8 @@ namespace SMXDeviceInterface
                             case "SMF":
                                 SMFStruct = new smx_cfg.SMF_Transfer_Typ();
                                 SMFStruct.Cellvalue = new byte[262144];
-                                if (short.TryParse(reader.GetAttribute("SizeX"), out SMFStruct.Anzahl_X) &&
-                                        short.TryParse(reader.GetAttribute("SizeY"), out SMFStruct.Anzahl_Y))
+                                if (ushort.TryParse(reader.GetAttribute("SizeX"), out SMFStruct.Anzahl_X) &&
+                                        ushort.TryParse(reader.GetAttribute("SizeY"), out SMFStruct.Anzahl_Y))
                                 {
                                     SMFStruct.General_flags = 1;
                                     for (int note = 0; note < SMFStruct.Anzahl_Y; note++)

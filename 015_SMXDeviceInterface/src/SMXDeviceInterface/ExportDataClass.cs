@@ -969,7 +969,7 @@ namespace SMXDeviceInterface
                     famData = reportGen.GetTocStructArrayWithOffset(classid, index, ref arrayoffset);
 
                 }
-                LibSMXReport.Handler.Tools.BinData data = new LibSMXReport.Handler.Tools.BinData(ref famData, offset, len);
+                Tools.BinData data = new Tools.BinData(ref famData, offset, len);
                 // entry_sign and entry_bswap are always null in this method. So the swap and the
                 // float branch never run, 2-byte fields read as unsigned, and 4- and 8-byte fields
                 // also read as unsigned.

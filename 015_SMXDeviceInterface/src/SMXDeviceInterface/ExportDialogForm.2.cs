@@ -416,7 +416,6 @@ namespace SMXDeviceInterface
                     MyParentClass.PictureBoxImage = Image.FromStream(picoStream);
                 }
                
-                Node p = new Node(null);
                 if (Config.FormCase == Config.ShowingCase.Device && MyParentClass.Standalone == false)
                     MyParentClass.Device_event.OnCompileRequest();
 

@@ -33,7 +33,7 @@ namespace SMXDeviceInterface
             StrCaption = FastTranslate.Translate(StrCaption, MyParentClass.languageID);
 
             if (ShouldClose == null)
-                if ((!DataClass.DataClass.ByteArrayCompare(Device.Cfg, Device.BakCfg)
+                if ((!DataClass.ByteArrayCompare(Device.Cfg, Device.BakCfg)
                     || MyParentClass.DataIsDirty) && Config.FormCase != Config.ShowingCase.Device)
                 {
                     DialogResult result;
@@ -958,7 +958,7 @@ namespace SMXDeviceInterface
 
             StoreGUItoSMFPRF(ref prf, ref smf);
 
-            return DataClass.DataClass.ByteArrayCompare(prf, PRFbuff) && DataClass.DataClass.ByteArrayCompare(smf, SMFbuff);
+            return DataClass.ByteArrayCompare(prf, PRFbuff) && DataClass.ByteArrayCompare(smf, SMFbuff);
 
         }
 

@@ -327,7 +327,7 @@ namespace SMXDeviceInterface
             // 
             // IconsimageList
             // 
-            this.IconsimageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("IconsimageList.ImageStream")));
+            this.IconsimageList.Images.AddStrip(new System.Drawing.Bitmap(64, 16));
             this.IconsimageList.TransparentColor = System.Drawing.Color.Transparent;
             this.IconsimageList.Images.SetKeyName(0, "Null");
             this.IconsimageList.Images.SetKeyName(1, "Pointer");
@@ -342,7 +342,7 @@ namespace SMXDeviceInterface
             // 
             // FlagsImageList
             // 
-            this.FlagsImageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("FlagsImageList.ImageStream")));
+            this.FlagsImageList.Images.AddStrip(new System.Drawing.Bitmap(32, 16));
             this.FlagsImageList.TransparentColor = System.Drawing.Color.Transparent;
             this.FlagsImageList.Images.SetKeyName(0, "deu.png");
             this.FlagsImageList.Images.SetKeyName(1, "Eng");
@@ -485,7 +485,7 @@ namespace SMXDeviceInterface
             // 
             // TabimageList
             // 
-            this.TabimageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("TabimageList.ImageStream")));
+            this.TabimageList.Images.AddStrip(new System.Drawing.Bitmap(128, 16));
             this.TabimageList.TransparentColor = System.Drawing.Color.Transparent;
             this.TabimageList.Images.SetKeyName(0, "Control");
             this.TabimageList.Images.SetKeyName(1, "Parameters");

@@ -452,11 +452,11 @@ namespace SMXDeviceInterface
                 // must be at least as long as PMT_CRC_Modular for the struct copy below.
                 byte[] tmp_pmt_idx = MyParentClass.CompilationHelper.GetFileFromLayout("PMT CRCs");
 
-                ProfileGeneratorClass.PMT_CRC_Modular tmp_pmt_idx_copy = new ProfileGeneratorClass.PMT_CRC_Modular();
+                ConnectionClassLibrary.ConnectionConfig.PMT_CRC_Modular tmp_pmt_idx_copy = new ConnectionClassLibrary.ConnectionConfig.PMT_CRC_Modular();
                 // The array is pinned so its address stays fixed while PtrToStructure reads from
                 // it. The handle is freed right after.
                 GCHandle pinnedPacket2 = GCHandle.Alloc(tmp_pmt_idx, GCHandleType.Pinned);
-                tmp_pmt_idx_copy = (ProfileGeneratorClass.PMT_CRC_Modular)Marshal.PtrToStructure(pinnedPacket2.AddrOfPinnedObject(), typeof(ProfileGeneratorClass.PMT_CRC_Modular));
+                tmp_pmt_idx_copy = (ConnectionClassLibrary.ConnectionConfig.PMT_CRC_Modular)Marshal.PtrToStructure(pinnedPacket2.AddrOfPinnedObject(), typeof(ConnectionClassLibrary.ConnectionConfig.PMT_CRC_Modular));
                 pinnedPacket2.Free();
 
                 // Send_Mode 3 is sent here, where the export path uses 1. The rest of the struct

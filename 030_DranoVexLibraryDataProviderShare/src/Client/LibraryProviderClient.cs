@@ -3,9 +3,9 @@ using System.Linq;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using LibraryProviderAccessInterface;
-using DranoVex.LibraryDataProvider.Shared.Connection;
+using SafePLC.LibraryDataProvider.Shared.Connection;
 
-namespace DranoVex.LibraryDataProvider.Shared.Client
+namespace SafePLC.LibraryDataProvider.Shared.Client
 {
     public class LibraryProviderClient : ILibraryDataProvider
     {
@@ -122,7 +122,7 @@ namespace DranoVex.LibraryDataProvider.Shared.Client
 
             var response = _communication.SendAndReceive(request);
 
-            return response.ResponseData.Unpack<DateTimeResponse>().Result.ToDateTime();
+            return response.ResponseData.Unpack<DateTimeResponse>().Result.ToDateTime().ToLocalTime();
         }
 
         public bool CreateFile(string moniker, byte[] content)

@@ -1,9 +1,10 @@
+using System.Net;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using LibraryProviderAccessInterface;
-using DranoVex.LibraryDataProvider.Shared.Connection;
+using SafePLC.LibraryDataProvider.Shared.Connection;
 
-namespace DranoVex.LibraryDataProvider.Shared.Connection
+namespace SafePLC.LibraryDataProvider.Shared.Connection
 {
     public class Communication
     {
@@ -25,6 +26,12 @@ namespace DranoVex.LibraryDataProvider.Shared.Connection
 
             Envelope responseEnvelope = new Envelope();
             responseEnvelope.MergeFrom(byteEnvelope);
+
+            // A request the server could not serve comes back with an error code and no message.
+            if (responseEnvelope.Confirm != ConfirmationCode.Ok)
+            {
+                throw new HttpException(HttpStatusCode.InternalServerError, "The library data provider failed the request", responseEnvelope.Confirm.ToString());
+            }
 
             Response response = null;
             if (responseEnvelope.Message != null)

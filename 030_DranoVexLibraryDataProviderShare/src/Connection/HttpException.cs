@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 
-namespace DranoVex.LibraryDataProvider.Shared.Connection
+namespace SafePLC.LibraryDataProvider.Shared.Connection
 {
     /// <summary>
     /// http/REST request errors thrown as exception

@@ -1,7 +1,7 @@
 using System.Net;
 using NetMQ;
 
-namespace DranoVex.LibraryDataProvider.Shared.Connection
+namespace SafePLC.LibraryDataProvider.Shared.Connection
 {
     public class ZmqConnection
     {
@@ -12,11 +12,6 @@ namespace DranoVex.LibraryDataProvider.Shared.Connection
         {
             _settings = settings;
             _requestConnector = new ZmqRequestConnector(_settings);
-        }
-
-        ~ZmqConnection()
-        {
-            NetMQConfig.Cleanup(false);
         }
 
         public byte[] Request(byte[] request)

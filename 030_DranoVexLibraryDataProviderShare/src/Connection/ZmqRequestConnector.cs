@@ -3,7 +3,7 @@ using NetMQ;
 using NetMQ.Sockets;
 using System.Net;
 
-namespace DranoVex.LibraryDataProvider.Shared.Connection
+namespace SafePLC.LibraryDataProvider.Shared.Connection
 {
     public class ZmqRequestConnector
     {

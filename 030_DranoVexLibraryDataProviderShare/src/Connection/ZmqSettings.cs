@@ -1,4 +1,4 @@
-namespace DranoVex.LibraryDataProvider.Shared.Connection
+namespace SafePLC.LibraryDataProvider.Shared.Connection
 {
     public class ZmqSettings
     {

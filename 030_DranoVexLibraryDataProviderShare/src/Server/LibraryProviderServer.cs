@@ -7,7 +7,7 @@ using LibraryProviderAccessInterface;
 using NetMQ;
 using NetMQ.Sockets;
 
-namespace DranoVex.LibraryDataProvider.Shared.Server
+namespace SafePLC.LibraryDataProvider.Shared.Server
 {
     public class LibraryProviderServer
     {
@@ -56,7 +56,22 @@ namespace DranoVex.LibraryDataProvider.Shared.Server
             Stopwatch stopWatch = new Stopwatch();
             stopWatch.Start();
 
-            Response response = _libraryProviderServiceFactory.Execute(request);
+            Response response;
+            try
+            {
+                response = _libraryProviderServiceFactory.Execute(request);
+            }
+            catch (Exception e)
+            {
+                // The client gets the failure as a confirmation code, and the server goes on
+                // serving.
+                Console.WriteLine($"[{DateTime.Now:T}] request failed: {e.Message}");
+                socket.SendFrame(new Envelope
+                {
+                    Confirm = ConfirmationCode.ErrorUnknown
+                }.ToByteArray());
+                return;
+            }
 
             stopWatch.Stop();
             long time = stopWatch.ElapsedMilliseconds;
@@ -71,7 +86,7 @@ namespace DranoVex.LibraryDataProvider.Shared.Server
             Console.CursorLeft = 0;
             Console.WriteLine(
                 $"[{DateTime.Now:T}] " +
-                $"'{Enum.GetName(typeof(MessageTypes), request.Type)}' request is received");
+                $"'{System.Enum.GetName(typeof(MessageTypes), request.Type)}' request is received");
 
             // Build the response packet
             var responseEnvelope = new Envelope

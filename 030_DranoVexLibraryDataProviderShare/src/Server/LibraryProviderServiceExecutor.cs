@@ -4,7 +4,7 @@ using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using LibraryProviderAccessInterface;
 
-namespace DranoVex.LibraryDataProvider.Shared.Server
+namespace SafePLC.LibraryDataProvider.Shared.Server
 {
     public class LibraryProviderServiceExecutor
     {
@@ -38,6 +38,8 @@ namespace DranoVex.LibraryDataProvider.Shared.Server
                     return ExecuteCreateFile(_libraryProvider, request);
                 case MessageTypes.SaveLibrary:
                     return ExecuteSaveLibrary(_libraryProvider, request);
+                case MessageTypes.UpdateLibraryRevision:
+                    return ExecuteUpdateLibraryRevision(_libraryProvider, request);
                 case MessageTypes.CreateDirectory:
                     return ExecuteCreateDirectory(_libraryProvider, request);
                 case MessageTypes.RemoveDirectory:
@@ -159,6 +161,18 @@ namespace DranoVex.LibraryDataProvider.Shared.Server
             InfoRequest infoRequest = request.Data.Unpack<InfoRequest>();
 
             bool result = provider.SaveLibrary();
+
+            StatusResponse response = new StatusResponse
+            {
+                Status = result ? ExecutionStatus.StatusOk : ExecutionStatus.StatusNotOk
+            };
+
+            return WrapResponse(request.Type, response);
+        }
+
+        private static Response ExecuteUpdateLibraryRevision(ILibraryDataProvider provider, Request request)
+        {
+            bool result = provider.UpdateLibraryRevision();
 
             StatusResponse response = new StatusResponse
             {

@@ -36,7 +36,7 @@ namespace SafePLC.LibrarySlaveDeviceEditor.View
         public bool ImportSlaveDevice()
         {
             ClearDataCollector();
-            return Import(PrilaVoViewMode.LORRITOR);
+            return Import(PrilaVoViewMode.Device);
         }
         /// <summary>
         /// Order matters: the collector is cleared, then the target device is added, and only then
@@ -46,7 +46,7 @@ namespace SafePLC.LibrarySlaveDeviceEditor.View
         {
             ClearDataCollector();
             IncludeDeviceIntoImport(device);
-            return Import(PrilaVoViewMode.ProfileEditor);
+            return Import(PrilaVoViewMode.Profiles);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace SafePLC.LibrarySlaveDeviceEditor.View
             var fileFilter = new FileFilter { Title = "LORRITOR File", Extension = ".xml" };
             var fileFilters = new List<FileFilter> { fileFilter };
 
-            var file = _interactionHandler.GetFilePath(GetFilePathReason.Open, fileFilters, null);
+            var file = _interactionHandler.GetFilePath(GetFilePathReason.OpenFile, fileFilters, null);
             if (string.IsNullOrEmpty(file))
             {
                 return false;

@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Localization;
 using System;
 using System.Collections.Generic;
-using SafePlc.Common.Localization.Extensions.Localization;
 
 namespace SafePmt.Application.Core.Localization
 {

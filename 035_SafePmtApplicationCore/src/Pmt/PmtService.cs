@@ -186,7 +186,7 @@ namespace SafePmt.Application.Core.Pmt
 
 				if (Pmt?.PmtFile == null)
 				{
-					throw new Exception(LocalizationManagerExtensions.L("DS_Pmt_File_Property_Unable_To_Set_Reason_4"));
+					throw new Exception(LocalizationManagerExtensions.L("IDS_Pmt_File_Property_Unable_To_Set_Reason_4"));
 				}
 			}
 			catch (Exception ex)

@@ -6,6 +6,9 @@ namespace SafePmt.Application.Core.ShellInterfaces
     {
         Static,
         FileResource,
+        // Both take the icon from the images of the open PMT file.
+        CurrentFile,
+        Library,
     }
 
     /// <summary>

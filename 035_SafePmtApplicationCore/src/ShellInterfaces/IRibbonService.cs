@@ -17,6 +17,7 @@ namespace SafePmt.Application.Core.ShellInterfaces
 
     /// <summary>
     /// Flags, so styles combine; All is 7 (1|2|4) and Default is 0, meaning no style bit is set.
+    /// Subtle marks a minor command and is not among All; the shell shows it small with its text.
     /// </summary>
     [Flags]
     public enum RibbonCommandStyle
@@ -26,6 +27,7 @@ namespace SafePmt.Application.Core.ShellInterfaces
         SmallWithText    = 1 << 1,
         SmallWithoutText = 1 << 2,
         All              = Large | SmallWithText | SmallWithoutText,
+        Subtle           = 1 << 3,
     }
     
     public interface IRibbonCommandTargetPlace

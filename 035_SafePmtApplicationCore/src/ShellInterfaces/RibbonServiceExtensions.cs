@@ -3,7 +3,7 @@ namespace SafePmt.Application.Core.ShellInterfaces
 	using System;
 	public static class RibbonServiceExtensions
 	{
-		public static IRibbonService RegisterCommand(this IRibbonService service, IRibbonCommand command, RibbonCommandTargetSection targetSection)
+		public static IRibbonService RegisterCommand(this IRibbonService service, IRibbonCommand command, RibbonCommandTargetSection targetSection = RibbonCommandTargetSection.MainArea)
 		{
 			switch(targetSection)
 			{

@@ -20,7 +20,8 @@ namespace SafePmt.Application.SafePlcAdapter.ViewAdapters
         }
 
         /// <summary>
-        /// Throws for any source other than Static or CurrentFile.
+        /// Throws for any source other than Static, CurrentFile or Library; the images of the file
+        /// are named by library id.
         /// </summary>
         public System.Windows.Media.ImageSource GetIcon(string key, IconSource source)
         {
@@ -29,6 +30,7 @@ namespace SafePmt.Application.SafePlcAdapter.ViewAdapters
                 case IconSource.Static:
                     return GetIconFromStaticSource(key);
                 case IconSource.CurrentFile:
+                case IconSource.Library:
                     return GetIconFromCurrentFile(key);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(source), source, null);

@@ -9,7 +9,7 @@ namespace SafePmt.Application.SafePlcAdapter.ViewAdapters
     public partial class MessagesViewAdapter : UserControl
     {
         /// <summary>
-        /// The view has no content of its own.
+        /// Shows the latest log line of its view model.
         /// </summary>
         public MessagesViewAdapter()
         {

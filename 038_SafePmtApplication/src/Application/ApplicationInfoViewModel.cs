@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using Prism.Events;
 using Prism.Mvvm;
+using SafePlc.Common.Localization.Extensions;
 using SafePmt.Application.Core;
+using SafePmt.Application.Core.Pmt;
 
 namespace SafePmt.Application.Application
 {
@@ -12,8 +14,16 @@ namespace SafePmt.Application.Application
     /// </summary>
     public class ApplicationInfoViewModel : BindableBase
     {
-        public ApplicationInfoViewModel(IEventAggregator eventAggregator)
+        public ApplicationInfoViewModel(IEventAggregator eventAggregator, IPmtService pmtService)
         {
+            // A Yes to the question on closing with unsaved edits saves the open file.
+            SaveProjectCallback = isSave =>
+            {
+                if (isSave && pmtService.SavePmtCommand.CanExecute(null))
+                {
+                    pmtService.SavePmtCommand.Execute(null);
+                }
+            };
             eventAggregator.GetEvent<ApplicationCoreModuleEvents.PmtFilePathChanged>()
                            .Subscribe(OnPmtProjectPathChanged);
             eventAggregator.GetEvent<ApplicationCoreModuleEvents.PmtModelUserEdited>()
@@ -30,6 +40,25 @@ namespace SafePmt.Application.Application
                 RaisePropertyChanged(nameof(Title));
             }
         }
+
+        public bool IsEdited
+        {
+            get => _isEdited;
+            private set
+            {
+                _isEdited = value;
+                RaisePropertyChanged(nameof(IsEdited));
+            }
+        }
+
+        public Action<bool> SaveProjectCallback { get; }
+
+        /// <summary>
+        /// The question asked on closing with unsaved edits, as the file commands ask it.
+        /// </summary>
+        public string ClosingCaption => "IDS_Application_Title".L();
+
+        public string ClosingMessage => "IDS_Save_Changes".L();
 
         public double Height => 900;
 
@@ -68,6 +97,7 @@ namespace SafePmt.Application.Application
         {
             // A new path also clears the asterisk, because the title is rebuilt from scratch.
             Title = Title.TrimEnd(_userEditedCharacter);
+            IsEdited = valueTuple.isModelEdited;
             if (valueTuple.isModelEdited)
             {
                 Title += _userEditedCharacter;
@@ -82,5 +112,7 @@ namespace SafePmt.Application.Application
         private const char _userEditedCharacter = '*';
 
         private string _title;
+
+        private bool _isEdited;
     }
 }

@@ -1,6 +1,5 @@
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Document.Elements;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

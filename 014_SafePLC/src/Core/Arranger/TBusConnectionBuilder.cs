@@ -1,4 +1,3 @@
-using SafePLC.Model.Document;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document;
 using System;

@@ -1,7 +1,5 @@
 namespace SafePLC.Core.Arranger
 {
-    using SafePLC.API.Extensions;
-    using SafePLC.API.Extensions.Helpers;
     using SafePLC.MVVM.Model;
     using SafePLC.MVVM.ViewModel.Document;
     using SafePLC.MVVM.ViewModel.Document.Base;

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.Model.Catalog.Module.Items;
 using System.Windows;
-using SafePLC.View.Document;
-using SafePLC.MVVM.Model.Catalog.Module.Items.Logics;
 
 namespace SafePLC.Core.Arranger
 {

@@ -5,7 +5,6 @@ using SafePLC.Core.Observers;
 using SafePLC.Core.Utilities;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
-using ConversionTools;
 
 namespace SafePLC.Core.Commands
 {

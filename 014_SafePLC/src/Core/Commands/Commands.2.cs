@@ -1,12 +1,10 @@
 using System.Linq;
 using SafePLC.MVVM.Model;
-using SafePLC.UI.Common;
 using System.Windows;
 using SafePLC.MVVM.ViewModel;
 using System.Windows.Xps.Packaging;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Aggregated;
 #pragma warning disable 112
 
 namespace SafePLC.Core.Commands
@@ -342,5 +340,44 @@ namespace SafePLC.Core.Commands
                     new GenerateExportCommand();
         public static readonly IBaseCommand ReleaseNotesCommand =
                     new ReleaseNotesCommand();
+
+        public static readonly IBaseCommand CopyToSDCardCommand = new CopyToSDCardCommand();
+
+        public static readonly IBaseCommand DeviceInterfaceShowIPAdministratorCommand = new DeviceInterfaceShowIPAdministratorCommand();
+
+        public static readonly IBaseCommand DonglelessCommand = new DonglelessCommand();
+
+        // GlobalSearch
+        public static readonly IBaseCommand GlobalSearchCommand = new GlobalSearchCommand();
+
+        public static readonly IBaseCommand GroupChangePictureCommand = new GroupChangePictureCommand();
+
+        public static readonly IBaseCommand GroupChangePictureToDefaultCommand = new GroupChangePictureToDefaultCommand();
+
+        public static readonly IBaseCommand GroupOptionsCommand = new GroupOptionsCommand();
+
+        public static readonly IBaseCommand InputAlignCommand = new InputAlignCommand();
+
+        // Alignment Commands with submenus
+        public static readonly IBaseCommand ItemLeftAlignCommand = new ItemLeftAlignCommand();
+
+        public static readonly IBaseCommand ItemRightAlignCommand = new ItemRightAlignCommand();
+
+        public static readonly IBaseCommand LockHideLibraryStoredObjectCommand = new LockHideLibraryStoredObjectCommand();
+
+        public static readonly IBaseCommand LockHideObjectVMCommand = new LockHideObjectVMCommand();
+
+        // PSC1Config
+        public static readonly IBaseCommand OpenPSC1ConfigCommand = new OpenPSC1ConfigCommand() ;
+
+        public static readonly IBaseCommand OutputAlignCommand = new OutputAlignCommand();
+
+        // DocumentPW
+        public static readonly IBaseCommand ShowDocumentPWCommand = new ShowDocumentPWCommand();
+
+        // Software Update
+        public static readonly IBaseCommand SoftwareUpdateCommand = new SoftwareUpdateCommand();
+
+        public static readonly IBaseCommand SoftwareUpdateErrorCommand = new SoftwareUpdateErrorCommand();
     }
 }

@@ -5,15 +5,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using GalaSoft.MvvmLight.Messaging;
-using AlneZo.SharedEnums;
+using static AlneZo.SharedEnums;
 using SafePLC.Core.Compiler;
 using SafePLC.Core.Compiler.LORRITOR;
 using SafePLC.Core.Configuration;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.Model.ResourceChecker;
-using SafePLC.MVVM.ViewModel.Dialogs;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Dialogs.BaseDialog;
 using SafePLC.MVVM.ViewModel;
 
 

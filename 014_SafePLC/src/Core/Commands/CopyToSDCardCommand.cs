@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.Core.Model.Settings;
 using Microsoft.Win32;
 using System.IO;
 using SafePLC.MVVM.ViewModel;

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Windows;
-using SafePLC.Core.Helpers;
-using SafePLC.Core.Identifiers;
 using SafePLC.Core.Interfaces;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel;

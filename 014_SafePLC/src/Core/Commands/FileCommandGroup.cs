@@ -3,24 +3,19 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 
-using LORRITORMergeTool.Core.Models;
 using SafePLC;
 using SafePLC.Core.Interfaces;
 using SafePLC.Core.Settings;
 using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Model.ProjectModel;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.Properties;
 using SafePLCBase.Core.Utilities;
 
-using SafePlc.Scope;
-using SafePlc.Scope.ScopeApp;
 using System;
 using SafePLC.MVVM.Model;
 using System.Linq;
-using SafePLC.Core.ExtensionMethods;
 using DevExpress.Mvvm.UI.Interactivity;
 using SafePLC.Core.Observers;
 

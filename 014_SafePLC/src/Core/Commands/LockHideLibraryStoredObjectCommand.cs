@@ -3,7 +3,6 @@ using System;
 using SafePLCBase.Core;
 using System.Collections.Generic;
 using System.IO.Compression;
-using SafePLCBase.BusinessModel;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Library;
 using SafePLC.MVVM.ViewModel;

@@ -1,9 +1,6 @@
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Document.Fb;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.MVVM.Model;
-using SafePLC.MVVM.ViewModel.SafetyLogic;
-using SafePLC.Core.MyException;
 using System.IO.Compression;
 using SafePLCBase.Core;
 using System.Windows;

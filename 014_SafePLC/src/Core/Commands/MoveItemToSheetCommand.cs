@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using SafePLC.Core.Arranger;
-using SafePLC.Core.Helpers;
 using SafePLC.Core.Utilities;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Aggregated;
 
 namespace SafePLC.Core.Commands
 {

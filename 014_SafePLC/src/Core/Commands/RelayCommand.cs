@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.Core.Document;
 using System.Collections.Concurrent;
 using SafePLC.Core.Utilities;
 

@@ -9,7 +9,6 @@ namespace SafePLC.Core.Commands
     using System.Text;
     using SafePLC.MVVM.ViewModel;
     using SafePLC.Core.Utilities;
-    using SafePLC.Core.ErrorHandling;
     using System.Xml;
     using System.Xml.Serialization;
     using SafePLC.MVVM.Model.Document;
@@ -25,6 +24,7 @@ namespace SafePLC.Core.Commands
     using SafePLC.MVVM.ViewModel.Document;
     using PdfSharp.Xps;
     using PdfSharp.Xps.XpsModel;
+    using Utils = SafePLC.Core.Utilities.Utils;
 
     /// <summary>
     /// Saves the open document under a chosen name, picking the file format from the extension; the

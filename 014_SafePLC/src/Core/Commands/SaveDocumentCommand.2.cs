@@ -7,7 +7,6 @@ namespace SafePLC.Core.Commands
     using System.IO;
     using System.Text;
     using SafePLC.MVVM.ViewModel;
-    using SafePLC.Core.ErrorHandling;
     using SafePLC.Core.Utilities;
     using SafePLC.MVVM.Model.Document;
     using SafePLC.Core.UndoFw;

@@ -2,9 +2,7 @@ using SafePLC.MVVM.Model;
 using System.Windows;
 using SafePLCBase.Core;
 using System.Xml.Serialization;
-using SafePLC.Core.Model.Settings;
 using SafePLC.MVVM.ViewModel;
-using SafePLCBase.Core.Xml;
 
 namespace SafePLC.Core.Commands
 {

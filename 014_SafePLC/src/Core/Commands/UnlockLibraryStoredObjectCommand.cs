@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Windows;
-using SafePLC.Core.Helpers;
-using SafePLC.Core.Identifiers;
 using SafePLC.Core.Interfaces;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel;

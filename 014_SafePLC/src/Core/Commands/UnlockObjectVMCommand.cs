@@ -1,6 +1,4 @@
 using System.Windows;
-using SafePLC.Core.Helpers;
-using SafePLC.Core.Identifiers;
 using SafePLC.Core.Interfaces;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document.Base;

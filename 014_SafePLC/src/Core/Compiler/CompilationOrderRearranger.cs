@@ -1,6 +1,6 @@
 using SafePLC.Core.Compiler.OpCode;
 using SafePLC.Core.Configuration;
-using SafePLC.MVVM.Model.ResourceChecker.ResourceCheckerM;
+using static SafePLC.MVVM.Model.ResourceChecker.ResourceCheckerM;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using SafePLC.MVVM.Model;
-using SafePLC.Parser.ATExpr;
 
 namespace SafePLC.Core.Configuration
 {

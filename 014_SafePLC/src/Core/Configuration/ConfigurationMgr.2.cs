@@ -8,17 +8,11 @@ using LORRITORMergeTool.Core;
 using SMXDeviceInterface;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.Core.Compiler;
-using SafePLC.Core.Compiler.Eplan;
 using SafePLC.Core.Configuration;
 using SafePLC.Core.Compiler.OpCode;
 using SafePLCBase.Core.Utilities;
-using SafePLCBase.Language;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.Document.NotifyPropertyCompilerDV;
-using SafePLC.MVVM.Model.Base;
-using SafePLC.Core.Configuration.Catalog;
 using SafePLC.MVVM.ViewModel.Library;
-using SafePLC.MVVM.ViewModel.Document.Layout;
 using SafePLC.MVVM.Model;
 using SafePLC.Core.Interfaces;
 

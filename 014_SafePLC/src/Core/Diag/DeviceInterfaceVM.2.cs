@@ -2861,7 +2861,7 @@ namespace SafePLC.Core.Diag
         /// Every notification also goes through OnPropertyChanged, giving one hook for all property
         /// changes.
         /// </summary>
-        protected override void RaisePropertyChanged(string propertyName)
+        public override void RaisePropertyChanged(string propertyName)
         {
             base.RaisePropertyChanged(propertyName);
             OnPropertyChanged(propertyName);

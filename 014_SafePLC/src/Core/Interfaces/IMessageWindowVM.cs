@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Documents;
-using AlneZo.SharedEnums;
+using static AlneZo.SharedEnums;
 
 namespace SafePLC.Core.Interfaces
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using SafePLC.AppInfo;
+using static SafePLC.AppInfo;
 using SafePLC.Common.Logger;
 
 using SafePLC.Core.Utilities;

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using SafePLC.Core.Utilities;
-using AlneZo.SharedEnums;
+using static AlneZo.SharedEnums;
 
 namespace SafePLC.Core.Log
 {

@@ -1,4 +1,4 @@
-using AlneZo.SharedEnums;
+using static AlneZo.SharedEnums;
 using System.Windows;
 using System.Windows.Documents;
 

@@ -146,5 +146,14 @@ namespace SafePLC.Core.Settings
             get { return _messageWindowFilePath; }
             set { _messageWindowFilePath = value; }
         }
+
+		[DataMember]
+		private string _exampleGroupsPath;
+
+		public string ExampleGroupsPath
+		{
+			get { return _exampleGroupsPath; }
+			set { _exampleGroupsPath = value; }
+		}
     }
 }

@@ -361,5 +361,14 @@ namespace SafePLC.Core.Settings
             get { return _diagnosisLogBookVisible;  }
             set { _diagnosisLogBookVisible = value; }
         }
+
+        [DataMemberAttribute]
+        private bool _showDeleteDialog;
+
+        public bool ShowDeleteDialog
+        {
+            get { return _showDeleteDialog; }
+            set { _showDeleteDialog = value; }
+        }
     }
 }

@@ -16,7 +16,7 @@ using SafePLC.MVVM.Model.TreeViewScheme;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.Providers;
-using LocalizationMgr = SafePLC.Core.Utilities.LocalizationMgr;
+using LocalizationMgr = SafePLC.Core.LocalizationMgr;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using SafePLC.Core.Communications;
 using SafePLC.Core.Configuration;
 using SafePLC.Common;
 

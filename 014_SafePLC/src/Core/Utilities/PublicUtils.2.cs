@@ -11,17 +11,13 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using SafePLC.Core.UI.ViewModels;
 using DevExpress.Xpf.Grid;
 using System.Security.Cryptography;
 using System.Collections;
 using System.ComponentModel;
 using SafePLC.Core.Settings;
-using SafePLC.Core.UI.Converters;
-using SafePLC.Core.UI.ViewServices;
 using SafePLC.Core.UndoFw;
 using SafePLCBase.Interfaces;
-using SafePLCBase.Managers;
 using SafePLC.MVVM.Model;
 namespace SafePLC.Core.Utilities
 {

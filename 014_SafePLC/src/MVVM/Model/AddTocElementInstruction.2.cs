@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using SafePLC.Core;
 using SafePLC.Core.Compiler.LORRITOR;
 using SafePLC.Core.Configuration;
-using SafePLC.Core.Configuration.Exp;
 using SafePLC.Core.Utilities;
 using SafePLC.Core.Xml;
 using SafePLC.MVVM.ViewModel;

@@ -7,7 +7,6 @@ using SafePLC.Core.Xml;
 using SafePLC.Core;
 using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
 using SafePLC.MVVM.ViewModel.Document;
-using Parser;
 using GalaSoft.MvvmLight.Messaging;
 using System.Diagnostics;
 using System.Xml;

@@ -4,11 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
-using AppInfo;
 using SafePLC.Core.Utilities;
 using SafePLC.Core.Xml;
 using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
 using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.Core;
 
 namespace SafePLC.MVVM.Model
 {

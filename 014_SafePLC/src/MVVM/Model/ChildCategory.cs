@@ -4,11 +4,8 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
 using SafePLC.Core;
-using SafePLC.Core.Properties;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Views.LibraryObjects;
-using SafePLC.Core.Scope;
 
 namespace SafePLC.MVVM.Model
 {

@@ -1,21 +1,15 @@
 using SafePLC.Core;
-using SafePLC.Core.ElementService;
 using SafePLC.Core.Interfaces;
 using SafePLC.Core.UndoFw;
-using SafePLC.Core.UndoFw.UndoHandlers;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.Dynamic;
-using SafePLC.MVVM.ViewModel.Static;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Controls;
-using SafePLC.MVVM.Model.Commands;
 using System.Printing;
-using SafePLC.MVVM.ViewModel.Dynamic.Manager;
 
 namespace SafePLC.MVVM.Model
 {
@@ -237,6 +231,16 @@ namespace SafePLC.MVVM.Model
     public void ResetPassword()
     {
       _complexDevice.ResetPassword();
+    }
+
+    public bool IsHide()
+    {
+      return _complexDevice.IsHide();
+    }
+
+    public void SetHide(bool val)
+    {
+      _complexDevice.SetHide(val);
     }
     public void SetCustomIconForVisuals(string pathToFolder, string nameWithExt)
     {

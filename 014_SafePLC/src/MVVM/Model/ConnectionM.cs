@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
-using SafePLC.Connection.Control;
 using SafePLC.Core;
 using SafePLC.Core.UndoFw;
 

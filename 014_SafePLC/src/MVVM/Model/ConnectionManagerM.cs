@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
-using SafePLC.Connection.Control;
 using SafePLC.Core;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;

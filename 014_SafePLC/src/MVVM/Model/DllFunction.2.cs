@@ -4,7 +4,6 @@ using System.Linq;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.Core;
-using SafePLC.MVVM.ViewModel.Document.MachineSafety.SafetyOperations;
 using System.Xml.Linq;
 using System.Reflection;
 using SafePLC.Core.Xml;

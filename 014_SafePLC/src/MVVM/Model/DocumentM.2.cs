@@ -7,12 +7,11 @@ using System.Xml;
 
 
 using SafePLC.Core;
-using SafePLC.MVVM.View.Collections;
-using SafePLC.MVVM.View.Enums;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities.UserRights;
 using SafePLC.Core.Settings;
 using SafePLC.Core.Utilities;
+using SafePLC.Core.Interfaces;
 
 
 namespace SafePLC.MVVM.Model
@@ -574,6 +573,15 @@ namespace SafePLC.MVVM.Model
             }
 
             return false;
+        }
+
+        public bool IsHide()
+        {
+            return false;
+        }
+
+        public void SetHide(bool val)
+        {
         }
     }
 }

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using SafePLC.Core;
-using SafePLC.Core.Plugins;
-using SafePLC.Core.Properties;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;
 

@@ -1,7 +1,6 @@
 using System.Runtime.Serialization;
 using SafePLC.Core;
 using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.Serialization;
 using System.Windows;
 
 

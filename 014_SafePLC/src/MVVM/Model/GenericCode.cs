@@ -4,10 +4,7 @@ using System.Reflection;
 using System.Xml.Linq;
 using SafePLC.Core;
 using SafePLC.Core.Compiler.LORRITOR;
-using SafePLC.Core.TextExpressions;
-using SafePLC.Core.Types;
 using SafePLC.Core.Xml;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.Logic;
 using SafePLC.MVVM.ViewModel.Document;
 
 namespace SafePLC.MVVM.Model

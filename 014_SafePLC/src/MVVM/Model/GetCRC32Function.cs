@@ -6,7 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using SafePLC.Core;
 using SafePLC.Core.Compiler.LORRITOR;
-using SafePLC.Core.Configuration.Exp;
 using SafePLC.Core.Utilities;
 using SafePLC.Core.Xml;
 using SafePLC.MVVM.ViewModel;

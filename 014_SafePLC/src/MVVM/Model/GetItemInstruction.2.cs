@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.Core;
 using SafePLC.Core.Configuration;
-using SafePLC.Core.SafetyRuntimeIfc;
 using SafePLC.Core.Xml;
 using System.Xml.Linq;
 using SafePLC.MVVM.ViewModel.Document.Base;

@@ -26,6 +26,10 @@ namespace SafePLC.MVVM.Model
 
         void ResetPassword();
 
+        bool IsHide();
+
+        void SetHide(bool val);
+
         Dictionary<string, List<IBaseProperty>> GetDictionaryOfProperties();
 
         List<string> AddProperties(Dictionary<string, List<IBaseProperty>> props);

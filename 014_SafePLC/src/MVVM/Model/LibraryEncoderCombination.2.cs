@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using PrilaVo;
-using PrilaVo.ModuleCatalog;
-using PrilaVo.MergeTool;
-using SafePLC.Core.ServiceContracts.LORRITOR;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
 namespace SafePLC.MVVM.Model {

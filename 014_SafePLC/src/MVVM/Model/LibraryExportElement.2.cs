@@ -3,26 +3,15 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Linq;
 using SafePLC.Core;
-using SafePLC.Core.AutoComplete;
-using SafePLC.Core.Constraints;
 using SafePLC.Core.Utilities;
 using SafePLC.Core.Xml;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Export;
 using SafePLC.MVVM.ViewModel.Library;
-using SafePLC.MVVM.ViewModel.Document.PLCEditor;
 
 using SafePLC.MVVM.View;
-using SafePLC.MVVM.View.Document;
-using SafePLC.MVVM.View.Document.Export;
 
-using SafePLC.MVVM.View.EditForms;
-using SafePLC.MVVM.View.EditForms.EditControls;
-using SafePLC.MVVM.View.HelperGraphics;
-using SafePLC.MVVM.View.Library;
-using SafePLC.MVVM.View.Library.ExportEditor;
-using SafePLC.MVVM.View.Document.Export.Dialogs;
 using SafePLC.MVVM.Model.Document.Export;
 using SafePLC.MVVM.Model.Library.Export;
 using SafePLC.MVVM.Model;

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SafePLC.Core.Interfaces;
 using System.Windows;
-using SafePLC.Communication;
-using SafePLC.Core.Misc;
 using SafePLC.Core;
-using SafePLC.Core.Misc.OpenDocxml;
 using System.Windows.Controls;
 using PrilaVo;
 using System.Xml.Serialization;
@@ -25,9 +22,7 @@ using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel;
 using Microsoft.Win32;
 using Ionic.Zip;
-using SafePLC.Communication.Enums;
 using System.Collections;
-using SafePLC.MVVM.ViewModel.DE_LORRITOR;
 
 namespace SafePLC.MVVM.Model
 {

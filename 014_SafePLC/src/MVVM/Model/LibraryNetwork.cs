@@ -1,5 +1,4 @@
 using System;
-using SafePLC.Core.Misc;
 using System.Windows;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document;

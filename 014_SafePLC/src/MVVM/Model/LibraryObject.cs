@@ -4,7 +4,7 @@ using System.Linq;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using System.Windows;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using SafePLC.Core;
 using SafePLC.Core.Interfaces;
 using System.Windows.Media;

@@ -5,7 +5,6 @@ using SafePLC;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
 using GalaSoft.MvvmLight.Command;
-using SafePLC.MVVM.Model.Compilation.Code;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.View;
 

@@ -1,9 +1,7 @@
 using SafePLC.Core;
-using SafePLC.Core.Constraints;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.Document.PLCEditor;
 using SafePLC.MVVM.ViewModel.Library;
 
 

@@ -471,6 +471,20 @@ namespace SafePLC.MVVM.Model
 			return false;
 		}
 		#endregion
+
+		public bool IsHide { get; set; }
+
+		public void setHide(bool val)
+		{
+			// Hiding goes through the same lockable interface. Without it, or before
+			// deserialization, IsHide is left unchanged.
+			var hidableObj = _deserializedObj as ILockableObjectM;
+			if (hidableObj != null)
+			{
+				this.IsHide = val;
+				hidableObj.SetHide(IsHide);
+			}
+		}
 	}
 
 

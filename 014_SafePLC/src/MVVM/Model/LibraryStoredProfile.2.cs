@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
-using AppInfo;
-using SafePLC.Core.ServiceContracts;
-using SafePLC.Core.Toolset;
 using System;
 using System.Windows.Controls;
 using SafePLC.Core;
@@ -12,12 +9,8 @@ using SafePLC.Core.Utilities;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-using ResourccesLib;
 using System.Collections;
-using PrilaVo.ModuleCatalog;
-using PrilaVo.Profiles;
 
-using SafePLC.Core.ComponentModel;
 
 namespace SafePLC.MVVM.Model
 {

@@ -490,5 +490,17 @@ namespace SafePLC.MVVM.Model
             
         }
         #endregion Dynamics properties support
+
+        public bool IsHide()
+        {
+            return false;   // устройства нельзя скрывать
+        }
+
+        /// <summary>
+        /// Nothing is stored. Devices ignore hide requests.
+        /// </summary>
+        public void SetHide(bool val)
+        {
+        }
     }
 }

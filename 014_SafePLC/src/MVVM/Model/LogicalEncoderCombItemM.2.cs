@@ -3,27 +3,17 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Windows;
 using SafePLC.Core;
-using SafePLC.Core.Environment;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Model.Library.AttribXml;
 using SafePLC.MVVM.Model.Library.LibraryObjects;
 using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-using SafePLC.MVVM.PEExport;
-using SafePLC.MVVM.PEImport;
 using SafePLC.Core.Xml;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.Document.ObjectsPropertyGrid.MultiselectToolbar;
-using SafePLC.XmlLoaders.Model;
-using SafePLC.XmlLoaders.Model.Reports;
-using SafePLC.XmlLoaders.Parsers;
 using Clipboard = System.Windows.Clipboard;
 using System.IO;
 using MessageBox = System.Windows.Forms.MessageBox;
-using SafePLC.Core.Cloner;
-using SafePLC.FormDialog;
 
 namespace SafePLC.MVVM.Model
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SafePLC.Core;
 using SafePLC.Core.Interfaces;
-using SafePLC.Core.Serialization;
 using SafePLC.Core.UndoFw;
-using SafePLC.View.Core;
 using SafePLC.Core.Utilities;
 using System.Runtime.Serialization;
 using System.CodeDom.Compiler;
@@ -694,5 +692,18 @@ namespace SafePLC.MVVM.Model
                 return _groupPropertiesEnumAllValuesDict[key];
             }
         }
+
+        public bool IsHide()
+        {
+            return _isHide;
+        }
+
+        public void SetHide(bool val)
+        {
+            _isHide = val;
+        }
+
+        [DataMember]
+        private bool _isHide;
     }
 }

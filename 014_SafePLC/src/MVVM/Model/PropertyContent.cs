@@ -2,7 +2,6 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Windows;
 using SafePLC.Core;
-using SafePLC.Core.ObjectBuilder2;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using SafePLC.Core;
-using SafePLC.Core.ObjectBuilder2;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.Properties;
-using SafePLC.Properties.Library;
-using SafePLC.Utilities;
 
 namespace SafePLC.MVVM.Model
 {

@@ -2,12 +2,10 @@ using System;
 using System.Globalization;
 using System.Runtime.Serialization;
 using SafePLC.Core;
-using SafePLC.Core.ObjectBuilder2;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.Properties;
-using SafePLC.Properties.Library;
 
 namespace SafePLC.MVVM.Model
 {

@@ -2,8 +2,6 @@ using System.Collections.ObjectModel;
 using System.Runtime.Serialization;
 using SafePLC.Core;
 using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.ViewModels.Document;
-using SafePLC.MVVM.Views.LibraryObjects;
 
 namespace SafePLC.MVVM.Model
 {

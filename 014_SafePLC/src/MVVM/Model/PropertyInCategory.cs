@@ -1,8 +1,6 @@
 using System.Runtime.Serialization;
 using SafePLC.Core;
-using SafePLC.Core.Properties;
 using SafePLC.Core.UndoFw;
-using SafePLC.Core.ValidationEngine;
 
 namespace SafePLC.MVVM.Model
 {

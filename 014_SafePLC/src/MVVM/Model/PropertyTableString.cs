@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.ViewModel.Tables;
 using SafePLC.Core;
 using SafePLC.Core.Utilities;
 using SafePLCBase.Interfaces;

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using SafePLC.Core;
 using SafePLC.Core.Utilities;
 using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.ViewModel.Log;
 
 namespace SafePLC.MVVM.Model
 {

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml;
+using System.Xml.Linq;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.Core.Xml;
 using SafePLC.Core;
 using SafePLC.Core.Utilities;
 
@@ -15,7 +17,7 @@ namespace SafePLC.MVVM.Model
         private string _targetVariable;
         private string[] _arguments;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
             if (string.IsNullOrEmpty(Right)) return null;
 
@@ -68,25 +70,25 @@ namespace SafePLC.MVVM.Model
         /// Arguments come from attributes Arg0, Arg1, … and are ordered by their number, not by
         /// attribute order. Names whose suffix after "Arg" is not an integer are ignored.
         /// </summary>
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static new BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
             StringFormatInstruction si = new StringFormatInstruction();
-            si._xmlPath = parentNode.GetXmlPath();
+            si.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            si.Right = parentNode.InnerText;
+            si.Right = parentNode.Value;
 
-            if ((parentNode.Attributes != null) && (parentNode.Attributes["To"] != null)) si._targetVariable = parentNode.Attributes["To"].InnerText;
+            if (parentNode.Attribute("To") != null) si._targetVariable = parentNode.Attribute("To").Value;
             if (string.IsNullOrEmpty(si._targetVariable)) si._targetVariable = "Acc";
 
-            if (parentNode.Attributes != null)
+            if (parentNode.HasAttributes)
             {
                 Dictionary<int, string> args = new Dictionary<int, string>();
-                foreach (XmlAttribute attr in parentNode.Attributes)
+                foreach (XAttribute attr in parentNode.Attributes())
                 {
-                    if (attr.Name.StartsWith("Arg"))
+                    if (attr.Name.LocalName.StartsWith("Arg"))
                     {
                         int index = -1;
-                        if (int.TryParse(attr.Name.Substring("Arg".Length), out index))
+                        if (int.TryParse(attr.Name.LocalName.Substring("Arg".Length), out index))
                         {
                             args.Add(index, attr.Value);
                             FillInputs(attr.Value, inputs, ref error, si);

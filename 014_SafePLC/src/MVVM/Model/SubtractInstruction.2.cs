@@ -4,7 +4,6 @@ using System.Linq;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.Core;
 using SafePLC.Core.Configuration;
-using SafePLC.Core.SafetyRuntimeIfc;
 using SafePLC.Core.Xml;
 using System.Xml.Linq;
 

@@ -4,7 +4,6 @@ using System.Text;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.Core;
 using SafePLC.Core.Configuration;
-using SafePLC.Core.SafetyRuntimeIfc;
 using System.Xml.Linq;
 using SafePLC.Core.Xml;
 

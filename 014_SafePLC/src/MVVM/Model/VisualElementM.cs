@@ -3,7 +3,6 @@ using System.Windows;
 using SafePLC.Core;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.Model.Document.Properties;
-using SafePLC.MVVM.ViewModel.Drawing;
 
 namespace SafePLC.MVVM.Model
 {

@@ -3,7 +3,6 @@ using SafePLC.Core.Interfaces;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.Static;
 using System.Runtime.Serialization;
 
 namespace SafePLC.MVVM.Model

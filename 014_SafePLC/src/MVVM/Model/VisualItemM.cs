@@ -3,10 +3,8 @@ using System.Collections.Generic;
 
 using System.Runtime.Serialization;
 using SafePLC.Core;
-using SafePLC.Driver;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.IDE;
 
 using System.Linq;
 using SafePLC.MVVM.Model.Document;

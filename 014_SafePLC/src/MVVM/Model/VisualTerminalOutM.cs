@@ -1,9 +1,7 @@
 using System.Runtime.Serialization;
 using SafePLC.Core;
-using SafePLC.Driver;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.IDE;
 
 
 namespace SafePLC.MVVM.Model

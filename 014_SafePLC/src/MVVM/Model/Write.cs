@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using SafePLC.Core;
 using SafePLC.Core.Configuration;
-using SafePLC.Core.Expressions;
 using SafePLC.Core.Xml;
 using SafePLC.MVVM.ViewModel.Document;
 

@@ -1,10 +1,7 @@
 using DevExpress.Xpf.Bars;
 using System.Windows;
 using SafePLC.Core;
-using SafePLC.Core.CPP;
-using SafePLC.Core.Enums;
 using SafePLC.Core.Interfaces;
-using SafePLC.MVVM.View.Ribbon.Pages;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
 

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using DevExpress.Xpf.Grid;
 using SafePLC.Core.Utilities;
 using SafePLC.MVVM.View.Canvas;
-using SafePLC.MVVM.View.Ribbon.Pages;
 using SafePLC.MVVM.View.Selectors;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;

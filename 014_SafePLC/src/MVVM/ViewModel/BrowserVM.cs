@@ -16,9 +16,9 @@ using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.Core.Interfaces;
 using SafePLC.Core.Commands;
 using SafePLC.Core.UndoFw;
-using SafePLC.Core.Extensions;
 using SafePLC.Core.Observers;
 using System.Windows;
+using GalaSoft.MvvmLight;
 
 namespace SafePLC.MVVM.ViewModel
 {

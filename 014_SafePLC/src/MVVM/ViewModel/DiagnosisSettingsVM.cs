@@ -1,6 +1,6 @@
 using SafePLC.Core;
 using SafePLC.Core.Interfaces;
-using SafePLC.Core.ViewModelBaseExtension;
+using GalaSoft.MvvmLight;
 
 
 

@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using GalaSoft.MvvmLight.Command;
 
 using SafePLC.Core.Interfaces;
-using SafePLC.Core.Extensions;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Commands;
 
@@ -17,6 +16,8 @@ using SafePLC.MVVM.Model;
 
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
+using GalaSoft.MvvmLight;
+using RelayCommand = GalaSoft.MvvmLight.Command.RelayCommand;
 
 namespace SafePLC.MVVM.ViewModel
 {

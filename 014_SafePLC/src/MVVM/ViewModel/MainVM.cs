@@ -1,15 +1,9 @@
-using ConvertWPFPrinterToPdf;
 using DevExpress.Xpf.Core;
 using GalaSoft.MvvmLight.Command;
-using SafePLC.Config;
-using SafePLC.Config.Providers;
 using SafePLC.Core;
 using SafePLC.Core.Commands;
 using SafePLC.Core.Diag;
 using SafePLC.Core.Interfaces;
-using SafePLC.Core.Printing;
-using SafePLC.Core.Utilities.PLCOpenExport;
-using SafePLC.Core.Utilities.ProjectExport;
 using SafePLC.Core.Utilities.ScriptCompiler;
 using SafePLC.MVVM.Messages;
 using SafePLC.MVVM.Model;
@@ -29,20 +23,12 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
-using SafePLC.Core.Navigation;
 using SafePLC.Core.Utilities;
-using SafePLC.Core.Utilities.AlgorithmsEditor;
-using SafePLC.Core.Utilities.ModuleProfiles;
-using SafePLC.Core.Utilities.NetworkTopology.Engineering;
-using SafePLC.Core.Utilities.NetworkTopology.Standard;
 using SafePLC.Core.Utilities.UserRights;
-using SafePLC.MVVM.Utilities;
-using SafePLC.MVVM.ViewModel.DebugVM;
 using UndoFramework = SafePLC.Core.UndoFw;
 using AppCommands = SafePLC.Core.Commands.Commands;
 using System.Windows.Threading;
 using System.IO;
-using SafePLC.Core.Utilities.Legacy;
 
 namespace SafePLC.MVVM.ViewModel
 {

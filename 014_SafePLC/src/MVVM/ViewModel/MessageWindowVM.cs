@@ -4,12 +4,9 @@ using Microsoft.Win32;
 using SafePLC.Core;
 using SafePLC.Core.Interfaces;
 using SafePLC.Core.Utilities;
-using SafePLC.EditorViewModels.ServiceFunctions;
-using SafePLC.InstanceManagement;
-using SafePLC.MVVM.Components;
 using SafePLC.MVVM.ViewModel.ContextMenu;
 using SafePLCBase.Core.Utilities;
-using AlneZo.SharedEnums;
+using static AlneZo.SharedEnums;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
@@ -27,6 +24,8 @@ using System.Windows.Media;
 using System.Windows.Xps;
 using System.Windows.Xps.Serialization;
 using Xceed.Wpf.Toolkit;
+using GalaSoft.MvvmLight;
+using Utils = SafePLC.Core.Utilities.Utils;
 #endregion
 
 namespace SafePLC.MVVM.ViewModel

@@ -1,8 +1,8 @@
 using SafePLC.Core.Utilities.UserRights;
-using SafePLC.Resources;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using GalaSoft.MvvmLight;
 
 namespace SafePLC.MVVM.ViewModel
 {

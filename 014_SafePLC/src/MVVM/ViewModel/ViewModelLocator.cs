@@ -1,8 +1,6 @@
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
-using SafePLC.MVVM.ViewModel.DebugVM;
+using CommonServiceLocator;
 using SafePLC.Core.Interfaces;
-using SafePLC.Core.CoreFw;
 
 namespace SafePLC.MVVM.ViewModel
 {

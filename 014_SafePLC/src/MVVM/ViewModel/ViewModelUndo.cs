@@ -32,7 +32,7 @@ namespace SafePLC.MVVM.ViewModel
             return this.GetType().GetProperty(propertyName) != null;
         }
 
-        protected override void RaisePropertyChanged(string propertyName)
+        public override void RaisePropertyChanged(string propertyName)
         {
             // During undo or redo, names that are not properties of this type are dropped
             // entirely. Outside undo, every name is raised.

@@ -13,6 +13,9 @@ namespace SMXDeviceInterface.Tools
         /// </summary>
         byte[] mData;
 
+        /// <summary>The copied bytes.</summary>
+        public byte[] Data { get { return mData; } }
+
         /// <summary>
         /// Copies len bytes starting at offset. The ref only requires an assignable variable; the
         /// array itself is never replaced. If data is null or the range runs past its end, the copy

@@ -15,7 +15,7 @@ namespace PrilaVo.View.Helpers
 			resultPreview = null;
 			resultPreviewPath = null;
 
-			var previewPath = interactionHandler?.GetFilePath(GetFilePathReason.Import);
+			var previewPath = interactionHandler?.GetFilePath(GetFilePathReason.OpenFile);
 			if (previewPath is null)
 			{
 				return false;

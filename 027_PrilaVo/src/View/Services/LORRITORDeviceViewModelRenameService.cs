@@ -1,6 +1,6 @@
 using System.Text.RegularExpressions;
 using PrilaVo.View.ViewModels.LORRITORStructureViewModels;
-using DranoVex.Common.Gui.Interactions;
+using SafePLC.Common.Gui.Interactions;
 
 namespace PrilaVo.View.Services
 {
@@ -65,7 +65,7 @@ namespace PrilaVo.View.Services
             {
                 Title = "Rename slave device",
                 Message = $"Do you want to rename \"{name}\" to \"{proposedName}\"?\r\n\r\nThere is already a slave device with the same name in this list.",
-                Options = RequestOptions.YesNo
+                Options = RequestOptions.Yes | RequestOptions.No
             };
 
             // Any result other than No counts as acceptance. The proposed name is not rechecked

@@ -1,7 +1,7 @@
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using DranoVex.LORRITOR.Model;
+using SafePLC.LORRITOR.Model;
 
 namespace PrilaVo.View.Services
 {

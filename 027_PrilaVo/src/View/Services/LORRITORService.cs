@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
-using DranoVex.LORRITOR.Import;
-using DranoVex.LORRITOR.Import.Model;
-using DranoVex.LORRITOR.Model;
-using DranoVex.LORRITOR.Model.Extensions;
-using DranoVex.LORRITOR.Model.Import.Model;
+using SafePLC.LORRITOR.Import;
+using SafePLC.LORRITOR.Import.Model;
+using SafePLC.LORRITOR.Model;
+using SafePLC.LORRITOR.Model.Extensions;
 using PrilaVo.View.Helpers;
 using PrilaVo.View.Services.Collector.Interfaces;
 
@@ -201,8 +200,8 @@ class LORRITORService : IESIService
         {
             // Both groups are built from the same analog outputs of the module and differ only in
             // their group type.
-            yield return new LORRITORAnalogOutputGroup(AnalogOutputGroupType.Handshake, module);
-            yield return new LORRITORAnalogOutputGroup(AnalogOutputGroupType.Bits, module);
+            yield return new LORRITORAnalogOutputGroup(AnalogOutputGroupType.Position, module);
+            yield return new LORRITORAnalogOutputGroup(AnalogOutputGroupType.Speed, module);
         }
     }
 

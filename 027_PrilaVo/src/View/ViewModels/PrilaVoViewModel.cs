@@ -28,7 +28,8 @@ namespace PrilaVo.View.ViewModels
         public PrilaVoViewModel(IESIService lorritorService,
                                   IESIDataCollector lorritorDataCollector,
                                   IInteractionHandler interactionHandler,
-                                  ISafePlcPrilaVoService safePlcPrilaVoService)
+                                  ISafePlcPrilaVoService safePlcPrilaVoService,
+                                  IESILibraryDataProvider libraryDataProvider)
         {
             _lorritorService = lorritorService;
             _lorritorDataCollector = lorritorDataCollector;
@@ -37,9 +38,11 @@ namespace PrilaVo.View.ViewModels
             _lorritorDataCollector.ImportingDataStatusChanged += PrilaVoService_OnImportingDataStatusChanged;
             _interactionHandler = interactionHandler;
             _safePlcPrilaVoService = safePlcPrilaVoService;
+            _libraryDataProvider = libraryDataProvider;
 
             _lorritorDevices = new ObservableCollection<LORRITORDeviceViewModel>();
             _librarySlaveDevices = new ObservableCollection<LibrarySlaveDeviceViewModel>();
+            LoadLibrarySlaveDevices();
 
             _isSlaveDeviceSelectionAllowed = true;
 
@@ -142,6 +145,19 @@ namespace PrilaVo.View.ViewModels
             LoadLORRITORStructure(settings.LORRITORFilePath);
         }
 
+        /// <summary>
+        /// Offers None and the slave devices the library holds now as targets for new profiles.
+        /// </summary>
+        private void LoadLibrarySlaveDevices()
+        {
+            _librarySlaveDevices.Add(LibrarySlaveDeviceViewModel.None);
+
+            foreach (var slaveDevice in _libraryDataProvider.GetSlaveDevices())
+            {
+                _librarySlaveDevices.Add(new LibrarySlaveDeviceViewModel(slaveDevice));
+            }
+        }
+
         internal IInteractionHandler GetInteractionHandler()
         {
             return _interactionHandler;
@@ -150,7 +166,7 @@ namespace PrilaVo.View.ViewModels
         private void ExecuteLoadLORRITORFileCommand()
         {
             // A canceled dialog, meaning a null or empty path, leaves the current list untouched.
-            var filePath = _interactionHandler.GetFilePath(GetFilePathReason.LoadSlaveDeviceProfile);
+            var filePath = _interactionHandler.GetFilePath(GetFilePathReason.OpenFile);
             if (string.IsNullOrEmpty(filePath))
             {
                 return;
@@ -233,6 +249,7 @@ namespace PrilaVo.View.ViewModels
         }
 
         private readonly ISafePlcPrilaVoService _safePlcPrilaVoService;
+        private readonly IESILibraryDataProvider _libraryDataProvider;
         private readonly ObservableCollection<LORRITORDeviceViewModel> _lorritorDevices;
         private readonly ObservableCollection<LibrarySlaveDeviceViewModel> _librarySlaveDevices;
         private LibrarySlaveDeviceViewModel _selectedSlaveDevice;

@@ -47,7 +47,7 @@ namespace SafePLC.LibrarySlaveDeviceEditor.View.SlaveDevices
                     {
                         case LibraryStructureObjectType.Folder:
                             return _slaveDeviceViewModelFactory.CreateFolderViewModel(this, x, _importProfileAction);
-                        case LibraryStructureObjectType.LogicalDevice:
+                        case LibraryStructureObjectType.Item:
                             // The wrapper y is passed as the device's parent collection, so
                             // deleting the device removes it from this folder's children.
                             return _slaveDeviceViewModelFactory.CreateDeviceViewModel(this,(ILibraryLogicalDevice)x, _importProfileAction, y);

@@ -32,7 +32,7 @@ namespace SafePLC.LibrarySlaveDeviceEditor.View.SlaveDevices
         /// again on each reload.
         /// </summary>
         public SlaveDevicesViewModel(ILibraryProvider libraryProvider, IInteractionHandler interactionHandler, LibraryPrilaVoAdapter libraryPrilaVoAdapter, SlaveDeviceViewModelFactory slaveDeviceViewModelFactory) 
-            :base(libraryProvider.GetRootFolder())
+            :base(libraryProvider.GetSlaveDevicesRootObject())
         {
             _libraryProvider = libraryProvider;
             _interactionHandler = interactionHandler;
@@ -67,18 +67,15 @@ namespace SafePLC.LibrarySlaveDeviceEditor.View.SlaveDevices
         private ICollection<SlaveDeviceObjectViewModel> GetFolders()
         {
             var observableCollection = new LibraryViewModelCollection<ILibraryObject, SlaveDeviceObjectViewModel>( 
-                () => _libraryProvider.GetRootFolder().Children,
+                () => _libraryProvider.GetSlaveDevicesRootObject().Children,
                 (model, parent) =>
                 {
                     switch (model.Type)
                     {
                         case LibraryStructureObjectType.Folder:
                             return _slaveDeviceViewModelFactory.CreateFolderViewModel(this, model, ImportProfile);
-                        case LibraryStructureObjectType.LogicalDevice:
-                            // No parent collection is passed here, so a device created at root
-                            // level does not get this collection for deleting itself or for
-                            // sibling name checks.
-                            return _slaveDeviceViewModelFactory.CreateDeviceViewModel(this,(ILibraryLogicalDevice)model, ImportProfile);
+                        case LibraryStructureObjectType.Item:
+                            return _slaveDeviceViewModelFactory.CreateDeviceViewModel(this,(ILibraryLogicalDevice)model, ImportProfile, parent);
                         default:
                             return null;
                     }
@@ -106,7 +103,7 @@ namespace SafePLC.LibrarySlaveDeviceEditor.View.SlaveDevices
             {
                 // The import stops at once if the user declines the confirmation; nothing is
                 // changed.
-                if (!_interactionHandler.OpenConfirmation(InteractionConst.InteractionCaption, "LIBRARY_EXPORT_QUESTION".L()))
+                if (!_interactionHandler.ShowEnquiry("IDS_Caption".L(), "LIBRARY_EXPORT_QUESTION".L()))
                 {
                     return;
                 }
@@ -116,7 +113,7 @@ namespace SafePLC.LibrarySlaveDeviceEditor.View.SlaveDevices
                     return;
                 }
 
-                _interactionHandler.OpenInformation("IDS_Caption".L(), "IDS_SLAVE_DEVICE_LIBRARY_IMPORT_EXPORT".L());
+                _interactionHandler.ShowMessage("IDS_Caption".L(), "IDS_SLAVE_DEVICE_LIBRARY_IMPORT_EXPORT".L());
                 
                 // The library is marked unsaved and rebuilt only after a successful import, so the
                 // tree shows the new device.
@@ -125,12 +122,12 @@ namespace SafePLC.LibrarySlaveDeviceEditor.View.SlaveDevices
             }
             catch (Exception exception)
             {
-                _interactionHandler.OpenError("IDS_Caption".L(), exception.Message);
+                _interactionHandler.ShowMessage("IDS_Caption".L(), exception.Message);
             }
         }
 
         /// <summary>
-        /// The library is marked unsaved on success, but the tree is not rebuilt.
+        /// The library is marked unsaved on success and the tree is rebuilt, so the new profiles show.
         /// </summary>
         private void ImportProfile(SlaveDeviceItemViewModel device)
         {
@@ -140,6 +137,7 @@ namespace SafePLC.LibrarySlaveDeviceEditor.View.SlaveDevices
             }
             
             _libraryProvider.MarkAsUnsaved();
+            UpdateSlaveDevices();
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Media;
 using SafePLC.Common.Logger.Interfaces;
-using SafePlc.LibraryProvider.Model.Interfaces;
 using SafePmt.Model.Interfaces;
 using IxbeNor.SafePmt.Compiler.Core;
 using SafePLC.LibraryProvider.Model.Descriptors.PmtExport;
@@ -45,7 +44,7 @@ namespace SafePmt.Application.Core.Pmt.Model
         /// <summary>
         /// Null until CreatePmtFile succeeds.
         /// </summary>
-        PmtFile PmtFile { get; }
+        IxbeNor.SafePmt.Compiler.Core.PmtFile PmtFile { get; }
         
         /// <summary>
         /// Call before CompilePmtFile; compiling without it returns false.

@@ -1,5 +1,4 @@
 using SafePLC.Common.Logger.Interfaces;
-using SafePlc.LibraryProvider.Model.Interfaces;
 using SafePmt.Model.Interfaces;
 using IxbeNor.SafePmt.Compiler.Core;
 using IxbeNor.SafePmt.Compiler.Core;
@@ -78,7 +77,7 @@ namespace SafePmt.Application.Core.Pmt.Model
         /// Null until CreatePmtFile succeeds; the constructor does not set it even though it
         /// receives a PmtFile.
         /// </summary>
-        public PmtFile PmtFile { get; private set; }
+        public IxbeNor.SafePmt.Compiler.Core.PmtFile PmtFile { get; private set; }
 
         private static ImageSource LoadIcon(byte[] content)
         {
@@ -109,7 +108,7 @@ namespace SafePmt.Application.Core.Pmt.Model
             _pmtFileLogger = new PmtFileLoggerAdapter(safeLogger);
             try
             {
-                PmtFile = new PmtFile(FilePath, new DefaultPmtStringLocalizer(null), _pmtFileLogger);
+                PmtFile = new IxbeNor.SafePmt.Compiler.Core.PmtFile(FilePath, new DefaultPmtStringLocalizer(null), _pmtFileLogger);
             }
             catch (Exception ex)
             {

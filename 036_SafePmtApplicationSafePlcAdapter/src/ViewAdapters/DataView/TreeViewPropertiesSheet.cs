@@ -14,7 +14,6 @@ using SafePLC.MVVM.Model.TreeViewScheme;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePmt.Application.Core;
-using SafePmt.Application.Core.Documents.ViewAdapter;
 using SafePmt.Application.Core.Pmt.Model;
 using SafePmt.Application.Core.ShellInterfaces;
 using SafePmt.Application.SafePlcAdapter.Helpers;

@@ -6,7 +6,6 @@ using SafePLC.Core.Interfaces;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.Model.TreeViewScheme;
 using SafePmt.Application.Core;
-using SafePmt.Application.Core.Documents.ViewAdapter;
 using SafePmt.Application.Core.Pmt.Model;
 using SafePmt.Application.SafePlcAdapter.ViewAdapters.Observable;
 using SafePmt.Model;

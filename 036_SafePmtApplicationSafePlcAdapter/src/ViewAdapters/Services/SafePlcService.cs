@@ -1,6 +1,6 @@
 using Prism.Events;
 using Prism.Ioc;
-using SafePmt.Application.Core.ApplicationCoreModuleEvents;
+using static SafePmt.Application.Core.ApplicationCoreModuleEvents;
 using SafePmt.Application.Core.Pmt.Model;
 using SafePLC;
 using SafePLC.Common.Logger.Interfaces;
@@ -14,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using SafePmt.Application.Core.Extensions;
 using SafePmt.Model;
 using SafePLC.Core;
 using SafePLC.MVVM.ViewModel.Document.Base;

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Input;
-using Microsoft.Xaml.Behaviors;
+using System.Windows.Interactivity;
 
 namespace SafePmt.Application.Views.Behaviors;
 

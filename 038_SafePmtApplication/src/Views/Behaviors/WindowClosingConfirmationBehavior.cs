@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using Microsoft.Xaml.Behaviors;
+using System.Windows.Interactivity;
 using SafePLC.Common.Gui.Interactions;
 
 namespace SafePmt.Application.Views.Behaviors;
@@ -79,7 +79,7 @@ class WindowClosingConfirmationBehavior : Behavior<Window>
             return;
         }
 
-        var interactionHandler = new InteractionHandler();
+        var interactionHandler = new InteractionHandler(new DialogProvider());
         ResultOptions result = interactionHandler.ShowWarningConfirmationMessage(Caption, MessageboxText);
         // The callback runs even on Cancel, with false, before the close is cancelled.
         SaveProjectCallback?.Invoke(result == ResultOptions.Yes);

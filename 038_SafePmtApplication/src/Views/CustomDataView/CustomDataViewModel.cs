@@ -109,6 +109,11 @@ namespace SafePmt.Application.Views.CustomDataView
                 // The null filter has no effect as written, since ToCustomProperties never yields
                 // null.
                 Properties = new KeyableObservableCollection<CustomProperty>(ToCustomProperties(selectedLogicalElementParams).Where(p => p != null));
+                // An edit reaches the compiler file and marks the project edited, as the data view's do.
+                foreach (var property in Properties)
+                {
+                    property.PropertyChanged += (s, e) => _pmtService.Pmt?.OnUserChangedPmtData(true, Guid.Parse(selectedNodeId), ((CustomProperty)s).Key);
+                }
                 SelectCustomPresentation(_associatedObjId);
             }
         }
@@ -209,6 +214,7 @@ namespace SafePmt.Application.Views.CustomDataView
                     {
                         _pmtExportableProperty.CustomValue = result;
                         _pmtExportableProperty.IsCustomValueProvided = true;
+                        RaisePropertyChanged();
                     }
                 }
             }
@@ -229,6 +235,7 @@ namespace SafePmt.Application.Views.CustomDataView
                     {
                         _pmtExportableProperty.CustomValue = result;
                         _pmtExportableProperty.IsCustomValueProvided = true;
+                        RaisePropertyChanged();
                     }
                 }
             }
@@ -251,6 +258,7 @@ namespace SafePmt.Application.Views.CustomDataView
                     {
                         _pmtExportableProperty.CustomValue = result;
                         _pmtExportableProperty.IsCustomValueProvided = true;
+                        RaisePropertyChanged();
                     }
                 }
             }
@@ -272,6 +280,7 @@ namespace SafePmt.Application.Views.CustomDataView
                 {
                     ((PmtExportablePropertyString)_exportableProperty).CustomValue = value;
                     ((PmtExportablePropertyString)_exportableProperty).IsCustomValueProvided = true;
+                    RaisePropertyChanged();
                 }
             }
 

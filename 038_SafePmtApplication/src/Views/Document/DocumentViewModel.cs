@@ -239,7 +239,7 @@ namespace SafePmt.Application.Views.Document
             {
                 { "ReportOutputFilesPaths", Directory.GetFiles(pmtReportOutputsDirectoryPath).ToList() }
             };
-            _regionManager.RequestNavigate(RegionNames.DocumentRegion, NavigationUris.PdfView, navigationParameters);
+            _regionManager.RequestNavigate(ViewRegions.DocumentRegion, NavigationUris.PdfView, navigationParameters);
         }
 
         private void OnPmtReportCreated(Stream stream)
@@ -260,13 +260,13 @@ namespace SafePmt.Application.Views.Document
                 {
                     { "ReportOutputFilesPaths", new List<string> { reportPath } }
                 };
-                _regionManager.RequestNavigate(RegionNames.DocumentRegion, NavigationUris.PdfView, navigationParameters);
+                _regionManager.RequestNavigate(ViewRegions.DocumentRegion, NavigationUris.PdfView, navigationParameters);
             }
         }
 
         private void CloseExistingValidationReport()
         {
-            foreach (var pdfViewModel in _regionManager.Regions[RegionNames.DocumentRegion].ActiveViews.OfType<PdfView>().Select(d => d.DataContext)
+            foreach (var pdfViewModel in _regionManager.Regions[ViewRegions.DocumentRegion].ActiveViews.OfType<PdfView>().Select(d => d.DataContext)
                 .OfType<PdfViewModel>().Where(s => !s.IsOriginalReport))
             {
                 pdfViewModel.CloseCommand.Execute(null);
@@ -275,7 +275,7 @@ namespace SafePmt.Application.Views.Document
 
         private bool IsPdfReportsPresented()
         {
-            return _regionManager.Regions[RegionNames.DocumentRegion].ActiveViews.OfType<PdfView>().Any();
+            return _regionManager.Regions[ViewRegions.DocumentRegion].ActiveViews.OfType<PdfView>().Any();
         }
     }
 }

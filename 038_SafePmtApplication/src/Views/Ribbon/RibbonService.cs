@@ -31,7 +31,9 @@ namespace SafePmt.Application.Views.Ribbon
                 Glyph = command.Glyph,
                 LargeGlyph = command.LargeGlyph,
                 Command = command.Command,
-                RibbonStyle = command.CommandStyle,
+                // The flags share their values with RibbonItemStyles; Subtle, which that lacks, is
+                // shown small with its text.
+                RibbonStyle = command.CommandStyle == RibbonCommandStyle.Subtle ? RibbonItemStyles.SmallWithText : (RibbonItemStyles)command.CommandStyle,
                 Key = command.Key 
             };
             // The key is not checked for uniqueness here, so a second registration with the same

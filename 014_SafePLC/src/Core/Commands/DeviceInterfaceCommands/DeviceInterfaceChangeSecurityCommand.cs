@@ -1,6 +1,5 @@
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {
-    using SafePLC.Core.Commands.Base;
 
     /// <summary>
     /// Changes the security password on the active device.

@@ -1,6 +1,5 @@
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {
-    using SafePLC.Core.Commands.Base;
 
     /// <summary>
     /// Writes the configuration to the SD card.

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
 using SafePLC.Core.Interfaces;
-using SafePLC.Core.Sheet;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
 

@@ -1,5 +1,4 @@
 using SafePLC.Common;
-using SafePLC.Core.Commands.Base;
 using SafePLC.Core.Utilities;
 
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands

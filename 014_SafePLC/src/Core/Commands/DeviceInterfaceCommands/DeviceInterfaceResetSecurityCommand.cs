@@ -1,6 +1,5 @@
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {
-    using SafePLC.Core.Commands.Base;
 
     /// <summary>
     /// Resets the security password of the active device.

@@ -1,10 +1,8 @@
 using DevExpress.Mvvm;
 using SafePLC.Common.Gui.Dialogs.ViewModels;
 using SafePLC.MVVM.ViewModel.DeviceInterface;
-using SafePLC.Resources.Extensions;
 using System;
 using System.Windows.Input;
-using SafePLCInterfaces.Threading;
 
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {

@@ -1,4 +1,3 @@
-using SafePLC.Core.Commands.Base;
 
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {

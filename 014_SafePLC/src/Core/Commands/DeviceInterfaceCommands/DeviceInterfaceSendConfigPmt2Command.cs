@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows;
-using SafePLC.Core.Commands.Base;
 using SafePLC.Core.Compiler;
 using SafePLC.MVVM.Model;
 

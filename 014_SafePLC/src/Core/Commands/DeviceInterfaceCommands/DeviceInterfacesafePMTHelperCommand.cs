@@ -1,6 +1,5 @@
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {
-    using SafePLC.Core.Commands.Base;
 
     /// <summary>
     /// Runs the SafePMT helper on the active device interface.

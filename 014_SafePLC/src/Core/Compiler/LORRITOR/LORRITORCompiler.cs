@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using SafePLC.Core.Configuration;
-using SafePLC.Core.Compiler.Compile;
 using SafePLC.Core.Utilities;
 using System.IO;
 using SafePLC.MVVM.Model;
@@ -11,8 +10,6 @@ using SafePLC.Core.Compiler;
 using System.Xml.Linq;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.Core.Configuration.XmlIO;
-using SafePLC.Core.Compiler.Download;
 using System.Text.RegularExpressions;
 
 namespace SafePLC.Core.Compiler.LORRITOR

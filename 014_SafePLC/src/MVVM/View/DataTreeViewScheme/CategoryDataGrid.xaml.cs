@@ -1,10 +1,6 @@
 using SafePLC.MVVM.View.DataTreeViewScheme.Behaviors;
 using System.Windows;
 using System.Windows.Controls;
-using SafePLC.MVVM.Model.ByteMapping;
-using SafePLC.MVVM.ModelBehavior.ByteMapping;
-using SafePLC.MVVM.Model.ByteArrayScheme;
-using SafePLC.MVVM.ViewModel.ByteMapping;
 
 namespace SafePLC.MVVM.View.DataTreeViewScheme
 {

@@ -6,7 +6,7 @@ using ConnectionClassLibrary;
 using Scope;
 
 using SMXDeviceInterface;
-using SMXDeviceInterface.DataClass;
+using static SMXDeviceInterface.DataClass;
 using AlneZo;
 using AppInfo = SMXDeviceInterface.AppInfo;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DevExpress.Xpf.Grid;
 using SafePLC.Core.Interfaces;
 using SafePLC.MVVM.Model.Document.Properties;
-using SafePLC.MVVM.Model.Document.SheetItems;
 using SafePLC.MVVM.Model.TreeViewScheme;
 
 namespace SafePLC.MVVM.View.Selectors

@@ -6,6 +6,7 @@ using SafePLC.MVVM.ViewModel.Document.Base;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GalaSoft.MvvmLight;
 
 namespace SafePLC.MVVM.ViewModel.DeviceDescription
 {

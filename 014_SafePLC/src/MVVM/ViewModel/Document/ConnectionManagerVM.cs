@@ -9,7 +9,6 @@ using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.Core;
 using System.ComponentModel;
-using SafePLC.Core.UI;
 using System.Collections;
 
 namespace SafePLC.MVVM.ViewModel.Document

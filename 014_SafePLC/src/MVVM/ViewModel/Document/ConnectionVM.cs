@@ -6,12 +6,10 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using SafePLC.Core;
 using SafePLC.Core.Interfaces;
-using SafePLC.Core.IO;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.Document.Base.VisualObjects;
 
 namespace SafePLC.MVVM.ViewModel.Document {
     internal class ConnectionVM : ConItemVM, IFilterable, ITraceable {

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Media;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using SafePLC.Core;
 using SafePLC.Core.Diag;
 using SafePLC.Core.Interfaces;
@@ -1796,5 +1796,16 @@ namespace SafePLC.MVVM.ViewModel.Document
         }
 
         #endregion Private instance methods
+
+        public bool IsHide
+        {
+            get { return false; }
+        }
+
+        public void setHide(bool val)
+        {
+            ModelAsDocumentM.SetHide(val);
+            OnLockedChanged();
+        }
     }
 }

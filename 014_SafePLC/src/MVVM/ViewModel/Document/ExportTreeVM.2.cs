@@ -1,7 +1,5 @@
 using SafePLC.Core;
-using SafePLC.Core.NotifyPropertyChanged;
 using SafePLC.Core.UndoFw;
-using SafePLC.Infra;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Browser;
 using SafePLC.MVVM.ViewModel.Document.Base;

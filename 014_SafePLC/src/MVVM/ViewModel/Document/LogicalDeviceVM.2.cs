@@ -21,9 +21,7 @@ using SafePLC.MVVM.ViewModel.Browser;
 using SafePLC.MVVM.ViewModel.ContextMenu;
 using SafePLC.MVVM.ViewModel.DeviceDescription;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.EMC;
 using SafePLC.Core.Utilities.UserRights;
-using SafePLC.MVVM.ViewModel.Document.Diag;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {
@@ -3701,5 +3699,41 @@ namespace SafePLC.MVVM.ViewModel.Document
             LogicalItemVM.WriteToConfigurationUtil(masterDevice, this, this.ModelAsLogicalElementM.GetDefinition() as LibraryLogicalElement, configurations, callConfigurationCRCFunction, usePresetValues, ref error);
         }
         #endregion
+
+		public bool IsHide
+		{
+			get
+			{
+				return ModelAsLogicalDeviceM.IsHide();
+			}
+		}
+
+		public void setHide(bool val)
+		{
+			this.ModelAsLogicalDeviceM.SetHide(val);
+			RaisePropertyChanged("IsHide");
+		}
+
+		protected override void OnDetachedWithoutComment(ObjectVM oldParent)
+		{
+			base.OnDetached(oldParent);
+
+			// SMMC adresses
+			DocumentVM doc = oldParent.RootDocument;
+			if (doc != null)
+			{
+				doc.UpdateSMMCAddresses();
+			}
+			// LogDevAdress
+			if (IsSlave)
+			{
+				LogicalDeviceVM parentDev = oldParent as LogicalDeviceVM;
+				if (parentDev != null)
+				{
+					parentDev.UpdateLogDevAdressesOfSlavesDet(false);
+					parentDev.UpdateLocalProperties();
+				}
+			}
+		}
     }
 }

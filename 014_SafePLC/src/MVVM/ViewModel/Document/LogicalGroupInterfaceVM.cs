@@ -6,7 +6,6 @@ using SafePLC.Core.Utilities;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.Model;
 using SafePLC.Core;
-using SafePLC.Core.UI;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
 namespace SafePLC.MVVM.ViewModel.Document

@@ -357,6 +357,12 @@ namespace SafePLC.MVVM.ViewModel.Document {
             VisualGroupVM.OnLockedChanged();
         }
 
+        public void setHide(bool val)
+        {
+            ModelAsLogicalGroupM.SetHide(val);
+            VisualGroupVM.OnLockedChanged();
+        }
+
         public bool UnLock(string password)
         {
             // A wrong password leaves the lock and every raised property untouched.

@@ -14,6 +14,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Media;
 using SafePLCBase.Core;
+using Utils = SafePLC.Core.Utilities.Utils;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {

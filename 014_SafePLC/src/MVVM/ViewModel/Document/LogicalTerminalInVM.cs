@@ -1,10 +1,9 @@
 using SafePLC.Core;
 using SafePLC.Core.Commands;
-using SafePLC.Core.Commands.Commands;
+using static SafePLC.Core.Commands.Commands;
 using SafePLC.MVVM.Model;
 using System;
 using System.Linq;
-using SafePLC.ExportImport;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using System.Collections.Generic;
 using SafePLC.Core.Arranger;
@@ -12,7 +11,6 @@ using SafePLC.Core.Observers;
 using System.Windows;
 using System.Text.RegularExpressions;
 using System.Collections.Specialized;
-using SafePLC.Document;
 using System.Globalization;
 
 namespace SafePLC.MVVM.ViewModel.Document
@@ -279,7 +277,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 this._showQuestionDialog = true;
             }
         }
-        public override void OnVisualConnectorChangedState(Base.VisualConnectorVM visualConnectorVM, Base.ConnectionVM oldConnection)
+        public override void OnVisualConnectorChangedState(VisualConnectorVM visualConnectorVM, ConnectionVM oldConnection)
 		{
 			base.OnVisualConnectorChangedState(visualConnectorVM, oldConnection);
 			var vConnIn = this.GetVisualConnector();

@@ -3,7 +3,7 @@ using System.Linq;
 using SafePLC.Core;
 using SafePLC.Core.Arranger;
 using SafePLC.Core.Commands;
-using SafePLC.Core.Commands.Commands;
+using static SafePLC.Core.Commands.Commands;
 using SafePLC.Core.Observers;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.Model;

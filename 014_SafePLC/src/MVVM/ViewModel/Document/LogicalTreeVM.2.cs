@@ -11,7 +11,6 @@ using SafePLC.Core.Interfaces;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.Model.ResourceChecker;
-using SafePLC.MVVM.Service;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
 namespace SafePLC.MVVM.ViewModel.Document

@@ -2524,5 +2524,14 @@ namespace SafePLC.MVVM.ViewModel.Document
                 #endregion
             }
         }
+
+    public virtual bool CanDropToFastChannelSheet(object sheetOwner)
+    {
+      return false; // Method for derived classes.
+    }
+
+    public virtual bool HasAddToFastChannelIcon { get { return false; } }  
+
+    public bool IsReplacing{ get; set; }
     }
 }

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using GalaSoft.MvvmLight.Command;
 using SafePLC.Core;
 using SafePLC.Core.Commands;
-using SafePLC.Core.Dialogs;
 using SafePLC.Core.Interfaces;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;
@@ -19,8 +18,6 @@ using SafePLC.MVVM.View;
 using SafePLC.MVVM.View.Canvas;
 using SafePLC.MVVM.ViewModel.ContextMenu;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.LogicalItems;
-using SafePLC.MVVM.ViewModel.VisualItems;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {

@@ -1,6 +1,5 @@
 using System.Linq;
 using SafePLC.Core.UndoFw;
-using SafePLC.Core.ProgressFw;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {
@@ -47,7 +46,7 @@ namespace SafePLC.MVVM.ViewModel.Document
         }
     }
 
-    class SignalTableVM : ViewModel.Base.ObservableObject
+    class SignalTableVM : GalaSoft.MvvmLight.ObservableObject
     {
         UndoObservableCollection<SignalTableRow> _signalList = new UndoObservableCollection<SignalTableRow>();
 

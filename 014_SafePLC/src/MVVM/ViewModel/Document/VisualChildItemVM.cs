@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.Core;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {

@@ -3,32 +3,18 @@ using System.Linq;
 using System.Windows.Data;
 using System.Collections.Generic;
 using GalaSoft.MvvmLight.Messaging;
-using SafePLC.Core.Messages;
 using SafePLC.Core.Commands;
 using SafePLC.Core;
-using SafePLC.Core.Geometry;
-using SafePLC.Core.PersistenceFw;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.MVVM.ViewModel.ContextMenu;
 using SafePLC.MVVM.Model;
-using SafePLC.MVVM.View.Controls.Rendering;
-using SafePLC.MVVM.View.Controls.Document;
-using SafePLC.Core.Geometry.Rendering;
-using SafePLC.MVVM.ViewModel.Document.SignalProcessing;
-using SafePLC.Global.BrushesAndPens;
 using System.Windows.Controls;
 using System.Windows;
 using System.ComponentModel;
-using SafePLC.SystemDefinition;
-using SafePLC.Core.Publication;
-using SafePLC.Core.SimulatorFw;
 using System.Windows.Media.Media3D;
-using SafePLC.Core.ProgressFw;
-using SafePLC.Core.Validation;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
-using SafePLC.MVVM.View.Dialogs;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {

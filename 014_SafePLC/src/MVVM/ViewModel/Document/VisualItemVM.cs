@@ -6,16 +6,9 @@ using System.Windows;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using System.Windows.Media;
 using SafePLC.Core.Utilities;
-using SafePLC.Core.LanguageResources;
-using SafePLC.MVVM.Model.DeviceInfo;
-using UserManagementAuthorizationAPI;
 using SafePLC.Core;
 using SafePLC.Core.UndoFw;
-using UserAccessProfileMcr.Base;
 using SafePLC.MVVM.ViewModel.Browser;
-using SafePLC.Engine.Services;
-using SafePLC.MVVM.ViewModel.Document.PrgFlow;
-using SafePLC.MVVM.ViewModel.Document.Base.ComparationRule;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {

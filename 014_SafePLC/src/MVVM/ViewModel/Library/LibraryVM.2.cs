@@ -7,14 +7,13 @@ using System.Windows.Forms;
 using SafePLC.Core;
 using SafePLC.Core.Interfaces;
 using SafePLC.Properties;
-using SafePLC.Core.Commands.ImportLORRITORCommand;
+using static SafePLC.Core.Commands.ImportLORRITORCommand;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.Model.ResourceChecker;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLCBase.Core.Utilities;
-using SafePLCBase.MathX;
 
 namespace SafePLC.MVVM.ViewModel.Library
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using SafePLC.Common.Layout;
 
 using SafePLC.Core;
 using SafePLC.MVVM.Messages;
@@ -12,7 +11,6 @@ using SafePLC.MVVM.Model;
 using SafePLC.MVVM.Model.TreeViewScheme;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.TreeBrowser;
 namespace SafePLC.MVVM.ViewModel.TreeViewScheme
 {
     abstract class TreeViewSchemeVM : SchemeVM, ITreeViewScheme, ITreeViewSchemePublic, INotifyPropertyChanged

@@ -10,28 +10,17 @@ using DevExpress.Mvvm.Native;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using Prism.Commands;
-using SafePlc.ConnectionClassLibrary;
 using SafePLC.Core;
-using SafePLC.Core.LORRITOR;
-using SafePLC.Core.Scheme;
 using SafePLC.Core.Utilities;
 using SafePLC.Core.Utilities.TreeViewHelpers;
-using SafePLC.Core.XmlProjectIO;
-using SafePLC.Localization;
 using SafePLC.MVVM.Messages;
 using SafePLC.MVVM.Model;
-using SafePLC.MVVM.Model.Logic_Tree.Lorritor;
 using SafePLC.MVVM.Model.TreeViewScheme;
 using SafePLC.MVVM.View;
-using SafePLC.MVVM.View.Scheme;
 using SafePLC.MVVM.ViewModel.Browser;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.Logical_Tree;
-using SafePLC.MVVM.ViewModel.PrismCommands;
-using SafePLC.MVVM.ViewModel.Scheme;
-using SafePLC.MVVM.ViewModel.UndoRedoSystem;
-using SafePlcApi = SafePLC.Core.SafePlcApi;
+using SafePlcApi = SafePLC.SafePlcApi;
 
 namespace SafePLC.MVVM.ViewModel.TreeViewScheme
 {
@@ -562,7 +551,7 @@ namespace SafePLC.MVVM.ViewModel.TreeViewScheme
             return sheetVM.GetPropertyHolders(TreeViewBrowserSelectionStrategy).Any();
         }
 
-        protected override void RaisePropertyChanged(string propertyName)
+        public override void RaisePropertyChanged(string propertyName)
         {
             // These three names are raised on this class's own PropertyChanged event as well as
             // through the base notification, since this class declares a separate event.

@@ -1,5 +1,5 @@
 using SafePLC.Core.Utilities.UserRights;
-using SafePLC.Resources;
+using GalaSoft.MvvmLight;
 
 namespace SafePLC.MVVM.ViewModel.UserRights
 {

@@ -1,4 +1,4 @@
-using DranoVex.LORRITOR.Import;
+using SafePLC.LORRITOR.Import;
 
 namespace PrilaVo.View.Services.Collector;
 

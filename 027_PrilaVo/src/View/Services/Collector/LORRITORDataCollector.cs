@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DranoVex.LORRITOR.Import;
-using DranoVex.LORRITOR.Import.Model;
-using DranoVex.LORRITOR.Import.Result;
-using DranoVex.LORRITOR.Import.Settings;
+using SafePLC.LORRITOR.Import;
+using SafePLC.LORRITOR.Import.Model;
+using SafePLC.LORRITOR.Import.Result;
+using SafePLC.LORRITOR.Import.Settings;
 using PrilaVo.View.Services.Collector.Interfaces;
 
 namespace PrilaVo.View.Services.Collector;
@@ -80,8 +80,8 @@ internal class LORRITORDataCollector : IESIDataCollector
     {
         // Any status other than device-complete, including not-complete, selects module mode.
         var importMode = ImportingDataStatus == ImportingDataStatuses.DeviceImportingDataComplete
-            ? PrilaVoMode.Device
-            : PrilaVoMode.Module;
+            ? PrilaVoMode.SLAVE_DEVICE
+            : PrilaVoMode.PROFILE;
         return _dataCollector.GetImportingData(importMode, _slaveDeviceInfo);
     }
 
@@ -105,7 +105,7 @@ internal class LORRITORDataCollector : IESIDataCollector
         // modules are selected as well. Module mode needs both modules and a library slave device.
         ImportingDataStatus =
             hasDevices ? ImportingDataStatuses.DeviceImportingDataComplete :
-            (hasSlaveDeviceInfo && hasModules )? ImportingDataStatuses.ModuleImportingDataComplete :
-            ImportingDataStatuses.ImportingDataNotComplete;
+            (hasSlaveDeviceInfo && hasModules )? ImportingDataStatuses.ProfileImportingDataComplete :
+            ImportingDataStatuses.Incomplete;
     }
 }

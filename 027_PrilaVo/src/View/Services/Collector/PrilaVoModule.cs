@@ -1,6 +1,6 @@
-using DranoVex.LORRITOR.Import.Model;
-using DranoVex.LORRITOR.Import.Result;
-using DranoVex.LORRITOR.Model;
+using SafePLC.LORRITOR.Import.Model;
+using SafePLC.LORRITOR.Import.Result;
+using SafePLC.LORRITOR.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -201,8 +201,8 @@ namespace PrilaVo.View.Services.Collector
                                 var dataTypeSource = profile?.DataTypes?.FirstOrDefault(d => d.Name == entryObject.Type);
                                 if (dataTypeSource?.Items != null)
                                 {
-                                    // The cast throws if any item in Items is not a SubItemType.
-                                    var subEntry = dataTypeSource.Items.FirstOrDefault(sub => ((SubItemType)sub).SubIdx == subIndex);
+                                    // Only sub-items are matched; the items of an enumeration type are not.
+                                    var subEntry = dataTypeSource.Items.OfType<SubItemType>().FirstOrDefault(sub => sub.SubIdx == subIndex);
                                     if (subEntry is SubItemType item)
                                     {
                                         size = item.BitSize;

@@ -1,9 +1,9 @@
-using DranoVex.LORRITOR.Import;
-using DranoVex.LORRITOR.Import.Model;
-using DranoVex.LORRITOR.Import.Result;
-using DranoVex.LORRITOR.Import.Settings;
-using DranoVex.LORRITOR.Model;
-using DranoVex.LORRITOR.Model.Model.Extensions;
+using SafePLC.LORRITOR.Import;
+using SafePLC.LORRITOR.Import.Model;
+using SafePLC.LORRITOR.Import.Result;
+using SafePLC.LORRITOR.Import.Settings;
+using SafePLC.LORRITOR.Model;
+using SafePLC.LORRITOR.Model.Model.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -135,7 +135,7 @@ namespace PrilaVo.View.Services.Collector
         private static IPrilaVoModule GetModule(IDataCollectorEntry<IESIModule, IESIModuleImportSettings> moduleEntry)
         {
             IESIModule module = moduleEntry.Model;
-            var speedChannelOutputGroup = GetChannelGroup(moduleEntry, AnalogOutputGroupType.SpeedChannel);
+            var speedChannelOutputGroup = GetChannelGroup(moduleEntry, AnalogOutputGroupType.Speed);
             var speedChannelOutput = speedChannelOutputGroup?.Settings.SelectedAnalogOutput;
             // Comparing with == true turns a missing group, which gives null, into false.
             var positionBasedOnSpeedChannel = speedChannelOutputGroup?.Settings.CalculateSpeedByPosition == true;
@@ -151,7 +151,7 @@ namespace PrilaVo.View.Services.Collector
 
         private static string GetSelectedPositionChannel(IDataCollectorEntry<IESIModule, IESIModuleImportSettings> moduleEntry)
         {
-            var positionChannelGroup = GetChannelGroup(moduleEntry, AnalogOutputGroupType.PositionChannel);
+            var positionChannelGroup = GetChannelGroup(moduleEntry, AnalogOutputGroupType.Position);
             var positionChannel = positionChannelGroup?.Settings.SelectedAnalogOutput;
 
             return positionChannel?.Name;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using PrilaVo.View.Services.Collector.Interfaces;
-using DranoVex.LORRITOR.Import.Model;
+using SafePLC.LORRITOR.Import.Model;
 
 namespace PrilaVo.View.ViewModels.LORRITORStructureViewModels
 {

@@ -1,4 +1,4 @@
-using DranoVex.Common.Localization.Extensions;
+using SafePlc.Common.Localization.Extensions;
 
 namespace PrilaVo.View.ViewModels.LORRITORStructureViewModels
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PrilaVo.View.Services.Collector.Interfaces;
-using DranoVex.LORRITOR.Import.Model;
+using SafePLC.LORRITOR.Import.Model;
 
 namespace PrilaVo.View.ViewModels.LORRITORStructureViewModels
 {

@@ -7,9 +7,9 @@ using PrilaVo.View.Helpers;
 using PrilaVo.View.Services;
 using PrilaVo.View.Services.Collector.Interfaces;
 using Prism.Commands;
-using DranoVex.LORRITOR.Import;
-using DranoVex.LORRITOR.Import.Model;
-using DranoVex.LORRITOR.Import.Settings;
+using SafePLC.LORRITOR.Import;
+using SafePLC.LORRITOR.Import.Model;
+using SafePLC.LORRITOR.Import.Settings;
 
 namespace PrilaVo.View.ViewModels.LORRITORStructureViewModels
 {

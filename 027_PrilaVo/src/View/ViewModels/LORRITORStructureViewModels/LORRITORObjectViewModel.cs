@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using PrilaVo.View.Services.Collector;
 using PrilaVo.View.Services.Collector.Interfaces;
 using Prism.Mvvm;
-using DranoVex.LORRITOR.Import;
+using SafePLC.LORRITOR.Import;
 
 namespace PrilaVo.View.ViewModels.LORRITORStructureViewModels
 {

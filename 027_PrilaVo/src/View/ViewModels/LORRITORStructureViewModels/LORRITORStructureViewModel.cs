@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PrilaVo.View.Services.Collector.Interfaces;
-using DranoVex.Common.Gui.Interactions;
-using DranoVex.LORRITOR.Import.Model;
+using SafePLC.Common.Gui.Interactions;
+using SafePLC.LORRITOR.Import.Model;
 
 namespace PrilaVo.View.ViewModels.LORRITORStructureViewModels
 {

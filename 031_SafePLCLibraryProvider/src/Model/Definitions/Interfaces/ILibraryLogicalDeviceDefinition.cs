@@ -33,6 +33,7 @@ namespace SafePLC.LibraryProvider.Model.Definitions.Interfaces
         EncoderPeripheral = 0x8,
         EncoderCombination = 0x10,
         SDBusGroupPeripheral = 0x20,
-        ProfileBlock = 0x40
+        ProfileBlock = 0x40,
+        LogicalResource = 0x80
     }
 }

@@ -7,7 +7,6 @@ using SafePLC.Core;
 using SafePLC.Core.Configuration;
 using SafePLC.Core.Interfaces;
 using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Model.Library.Configuration;
 using SafePLC.MVVM.Model.Library.LibraryObjects;
 using SafePLC.MVVM.Model.Library.Categories;
 using SafePLC.MVVM.ViewModel.DeviceInterface.Diagnosis;

@@ -1,7 +1,6 @@
 using System.Runtime.Serialization;
 
 using SafePLC.Core.UndoFw;
-using SafePLC.Core.Logger;
 
 namespace SafePLC.MVVM.Model.Document.Export
 {

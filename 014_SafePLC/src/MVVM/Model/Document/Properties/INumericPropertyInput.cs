@@ -14,5 +14,9 @@ namespace SafePLC.MVVM.Model.Document.Properties
         /// Flags whether the default maximum value is used.
         /// </summary>
         bool IsDefaultMaxValue { get; }
+
+        string MinInput { get; set; }
+
+        string MaxInput { get; set; }
     }
 }

@@ -13,7 +13,6 @@ using SafePLC.Core.Utilities;
 using SafePLC.MVVM.Messages;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.View.Canvas.Thumbs;
-using SafePLC.MVVM.View.Core;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using SafePLC.Core;
 using SafePLC.Core.Commands;
-using SafePLC.Core.Exceptions;
 using SafePLC.Core.Utilities;
 using SafePLC.MVVM.Messages;
 using SafePLC.MVVM.Model;

@@ -1,6 +1,5 @@
 using DevExpress.Xpf.Grid;
 using SafePLC.Core;
-using SafePLC.Executions;
 using SafePLC.MVVM.Model.TreeViewScheme;
 using SafePLC.MVVM.ViewModel.Document;
 using System;

@@ -8,8 +8,6 @@ using System.Windows.Input;
 using SafePLC.Core;
 using SafePLC.MVVM.Model;
 using SafePLC.Core.Utilities;
-using SafePLC.MVVM.ViewModel.Document.LibraryObj.Properties;
-using SafePLC.MVVM.Model.LibraryObj.Properties;
 using SafePLC.MVVM.Model.Document.Properties;
 using System.ComponentModel;
 using System.Dynamic;
@@ -2025,5 +2023,57 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
             }
         }
       
+
+        /// <summary>
+        /// Without a comma, index 1 is used; a missing or non-positive index is raised to 1, so
+        /// "X[K,0].P" gives index 1.
+        /// </summary>
+        public static string ExtractKeyAndIndexFromPropertyPath(string path, bool showAssert, out string restTempPath, out int index)
+        {
+            int brackSOpen0Index = path.IndexOf("[");
+            int commaIndex = path.IndexOf(",");
+            int brackEOpen0Index = path.IndexOf("]");
+            int dotIndex = path.IndexOf(".");
+
+            if (commaIndex == -1)
+            {
+                index = 1;
+                return ExtractKeyFromPropertyPath(path, showAssert, out restTempPath);
+            }
+
+            if (brackSOpen0Index == -1)
+            {
+                restTempPath = null;
+                index = 1;
+                return null;
+            }
+
+            if (brackEOpen0Index == -1)
+            {
+                restTempPath = null;
+                index = 1;
+                return null;
+            }
+
+            if (commaIndex - brackSOpen0Index - 1 <= 0)
+            {
+                restTempPath = null;
+                index = 1;
+                return null;
+            }
+
+            if (dotIndex == -1 || dotIndex + 1 >= path.Length)
+            {
+                restTempPath = null;
+                index = 1;
+                return null;
+            }
+
+            restTempPath = path.Substring(dotIndex + 1);
+            int.TryParse(path.Substring(commaIndex + 1, brackEOpen0Index - commaIndex - 1), out index);
+            if (index < 1)
+                index = 1;
+            return path.Substring(brackSOpen0Index + 1, commaIndex - brackSOpen0Index - 1);
+        }
     }
 }

@@ -26,6 +26,8 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         /// otherwise (password is not correct) returns false
         /// </summary>
         bool UnLock(string password);
+
+        void setHide(bool val);
         Dictionary<string, List<IBaseProperty>> GetDictionaryOfProperties();
         List<string> AddProperties(Dictionary<string, List<IBaseProperty>> props);
         void ResetProperties();

@@ -6,30 +6,18 @@ using System.Windows;
 using GalaSoft.MvvmLight.Command;
 
 using SafePLC.Core;
-using SafePLC.Core.LORRITORLib;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;
 
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.Model.ResourceChecker;
 
-using SafePLC.MVVM.View.UserControl;
-using SafePLC.MVVM.View.UserControl.Base;
-using SafePLC.MVVM.View.UserControl.Resource;
-using SafePLC.MVVM.View.UserControl.Resource.Peripheral;
-using SafePLC.MVVM.View.UserControl.Resource.Peripheral.Master;
 
 using SafePLC.Core.Compiler;
-using SafePLC.MVVM.View.UserControl.MB;
 
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.Document.PD;
-using SafePLC.MVVM.ViewModel.Document.PD.Resource;
-using SafePLC.MVVM.ViewModel.Common;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using ProfileManagement;
-using PopulationManager;
-using SafePLC.Core.DataGenerator;
 
 namespace SafePLC.MVVM.ViewModel.Document.Base
 {

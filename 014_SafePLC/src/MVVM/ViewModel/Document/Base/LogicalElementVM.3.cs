@@ -6,18 +6,12 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using SafePLC.Core;
-using SafePLC.Core.BugReporter;
 using SafePLC.Core.Configuration;
-using SafePLC.Core.Extensibility.AgFrameworks.Command;
-using SafePLC.Core.FileManagement;
 using SafePLC.Core.Observers;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;
-using SafePLC.Core.WPF.Controls.ExtendedTextBox;
 using SafePLC.MVVM.Model;
-using SafePLC.MVVM.Model.Properties;
 using SafePLC.MVVM.Model.ResourceChecker;
-using SafePLC.MVVM.ViewModel.Properties;
 
 namespace SafePLC.MVVM.ViewModel.Document.Base
 {
@@ -371,30 +365,6 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 		}
 
 		/// <summary>
-		/// Gets all requirements from me and all my (logical) children.
-		/// </summary>
-		/// <returns>List of found requirements.</returns>
-		public IEnumerable<LibraryRequirement> GetAllMyAndChildrenRequirements()
-		{
-			// Add my requirements
-			if (ModelAsLogicalElementM.Requirements != null)
-			{
-				foreach (LibraryRequirement requirement in ModelAsLogicalElementM.Requirements)
-					yield return requirement;
-			}
-
-			// Add children requirements
-			foreach (ObjectVM childObjVM in this.ChildrenVMReadOnly)
-			{
-				if (childObjVM is LogicalElementVM childLogEl)
-				{
-					foreach (LibraryRequirement childReq in childLogEl.GetAllMyAndChildrenRequirements())
-						yield return childReq;
-				}
-			}
-		}
-
-		/// <summary>
 		/// Gets resources of this (logical element). Can be returned also from logical children.
 		/// </summary>
 		/// <param name="masterOrComplexDev">Master to be looked in.</param>
@@ -417,21 +387,6 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 							yield return childRes;
 					}
 				}
-			}
-		}
-		/// <summary>
-		/// Gets resources of this (logical element) which have attached preset position for connector. 
-		/// Can be returned also from logical children.
-		/// </summary>
-		/// <param name="masterOrComplexDev">Master to be looked in.</param>
-		/// <param name="includeChildrenResources">True when any logical children resources should be returned too.</param>
-		/// <returns>Enumerator of found resources.</returns>
-		public IEnumerable<LibraryResource> GetMyResourcesWithConnectors(LogicalDeviceM masterOrComplexDev, bool includeChildrenResources = false)
-		{
-			foreach (Tuple<LibraryResource, ObjectM> res in this.GetMyResources(masterOrComplexDev, includeChildrenResources))
-			{
-				if (res.Item1.ConnectorPresetPositions != null && res.Item1.ConnectorPresetPositions.Any())
-					yield return res.Item1;
 			}
 		}
 		public object GetLogicalChildAccordingInstanceId(string childInstanceId)
@@ -708,7 +663,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 		/// Happens when property has changed.
 		/// </summary>
 		/// <param name="propertyName">Name of the property changed.</param>
-		protected override void RaisePropertyChanged(string propertyName)
+		public override void RaisePropertyChanged(string propertyName)
 		{
 			base.RaisePropertyChanged(propertyName);
 

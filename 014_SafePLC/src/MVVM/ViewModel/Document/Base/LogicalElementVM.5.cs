@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.Model.ResourceChecker;
-using SafePLC.Core.Shortcuts;
 using GalaSoft.MvvmLight;
 using SafePLC.Core;
 using SafePLC.Core.Observers;

@@ -2,31 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using SafePLC.Collections;
 using SafePLC.Core;
-using SafePLC.MVVM.Commands;
-using SafePLC.MVVM.Commands.Utils;
 using SafePLC.MVVM.Model;
-using PrilaVo.Data;
-using DeviceInterface.Data;
-using SafePLC.MVVM.Model.Compiler;
-using SafePLC.MVVM.ViewModel.Child;
-using SafePLC.MVVM.ViewModel.Utils;
-using SafePLC.Core.Commands.Commands;
-using SafePLC.MVVM.ViewModel.Document.Base_LibraryParameters;
+using static SafePLC.Core.Commands.Commands;
 using System.Collections;
 using SafePLC.Core.Compiler;
 using System.Text.RegularExpressions;
-using DeviceInterface.Enums;
-using SafePLC.MVVM.Commands.AssignAddressTools;
-using SafePLC.MVVM.Commands.Utils.CollisionRemover;
-using SafePLC.MVVM.ViewModel.Compiler;
-using SafePLC.MVVM.AddressManager;
-using SafePLC.MVVM.AddressManager.SymbolicAddressesManager;
 using SafePLC.MVVM.Model.ResourceChecker;
-using SafePLC.MVVM.Commands.Utils.ResourceChecker;
-using SafePLC.MVVM.ViewModel.DownloadAndUpload;
-using SafePLC.MVVM.Integration;
 
 namespace SafePLC.MVVM.ViewModel.Document.Base
 {

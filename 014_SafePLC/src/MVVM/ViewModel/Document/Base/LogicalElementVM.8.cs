@@ -1,4 +1,3 @@
-using SafePLC.Src.Basic.LibraryElements.Base;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,10 +7,8 @@ using System.Windows.Input;
 using UserManagementAPI;
 using Xceed.Wpf.Toolkit.PropertyGrid;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
-using SafePLC.App;
 using SafePLC.MVVM.Model.ResourceChecker;
-using SafePLC.MVVM.View.Documents.DocumentObject.LogicalElements;
-using SafePLC.MVVM.Model.ResourceChecker.ResourceCheckerM;
+using static SafePLC.MVVM.Model.ResourceChecker.ResourceCheckerM;
 
 namespace SafePLC.MVVM.ViewModel.Document.Base
 {

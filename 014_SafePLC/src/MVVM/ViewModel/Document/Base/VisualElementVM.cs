@@ -22,8 +22,6 @@ using DescriptionAttribute = SafePLC.Core.LocalizedDescriptionAttribute;
 using DisplayNameAttribute = SafePLC.Core.LocalizedDisplayNameAttribute;
 using SafePLC.MVVM.Model;
 using IConItem = SafePLC.MVVM.Model.IConItem;
-using SafePLC.MVVM.ViewModel.Document.Canvas.Scheme;
-using SafePLC.MVVM.ViewModel.Document.PropertGrid;
 
 namespace SafePLC.MVVM.ViewModel.Document.Base
 {

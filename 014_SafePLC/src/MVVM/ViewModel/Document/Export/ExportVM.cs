@@ -3,13 +3,11 @@ using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;
 using SafePLC.MVVM.Model.Document;
 using SafePLC.MVVM.Model.Library.Export;
-using SafePLC.MVVM.ViewModel.Document.LogicalDevice;
 using System.Linq;
-using SafePLC.MVVM.ViewModel.Document.Physical;
-using SafePLC.MVVM.Model.Library.Export.Interface;
 using SafePLC.Core.Interfaces;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel;
+using GalaSoft.MvvmLight;
 
 namespace SafePLC.MVVM.ViewModel.Document.Export
 {

@@ -1,7 +1,7 @@
 using PrilaVo.View.Services.Collector.Interfaces;
-using DranoVex.LORRITOR.Import;
-using DranoVex.LORRITOR.Import.Model;
-using DranoVex.LORRITOR.Import.Settings;
+using SafePLC.LORRITOR.Import;
+using SafePLC.LORRITOR.Import.Model;
+using SafePLC.LORRITOR.Import.Settings;
 using System.Collections.Generic;
 
 namespace PrilaVo.View.Services.Collector.Builders

@@ -1,6 +1,6 @@
-using DranoVex.LORRITOR.Import;
-using DranoVex.LORRITOR.Import.Model;
-using DranoVex.LORRITOR.Import.Settings;
+using SafePLC.LORRITOR.Import;
+using SafePLC.LORRITOR.Import.Model;
+using SafePLC.LORRITOR.Import.Settings;
 using System.Collections.Generic;
 
 namespace PrilaVo.View.Services.Collector.Builders

@@ -1,15 +1,14 @@
-using DranoVex.LORRITOR.Import.Model;
-using DranoVex.LORRITOR.Import.Helpers;
-using DranoVex.LORRITOR.Import.Result;
-using DranoVex.LORRITOR.Model.Model.Extensions;
+using SafePLC.LORRITOR.Import.Model;
+using SafePLC.LORRITOR.Import.Helpers;
+using SafePLC.LORRITOR.Import.Result;
+using SafePLC.LORRITOR.Model.Model.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using static DranoVex.LORRITOR.Import.Model.EtherCATInfoDescriptionsDevice;
 
-namespace DranoVex.LORRITOR.Model.Extensions
+namespace SafePLC.LORRITOR.Model.Extensions
 {
     public static class EtherCATInfoModelLegacyExtensions
     {
@@ -320,9 +319,9 @@ namespace DranoVex.LORRITOR.Model.Extensions
         /// </summary>
         public static void getDefPropertyForChildren(this IPrilaVoModule module, XElement element) 
         {
-            var dSSIItem = element.Elements().First(e => e.Attribute("Id").Value == "IDCH_SSIAbsolut");
+            var dSSIItem = element.Elements().FirstOrDefault(e => e.Attribute("Id").Value == "IDCH_SSIAbsolut");
             if (dSSIItem != null) dSSIItem.Element("OverrideProperties").Add(getProperyforChildSSI(module));
-            var dAxisItem = element.Elements().First(e => e.Attribute("Id").Value == "IDCH_Axis1");
+            var dAxisItem = element.Elements().FirstOrDefault(e => e.Attribute("Id").Value == "IDCH_Axis1");
             if (dAxisItem != null)
             {
                 dAxisItem.Element("OverrideProperties").Add(getProperyforChildAxis(module));
@@ -676,7 +675,7 @@ namespace DranoVex.LORRITOR.Model.Extensions
             XElement listedValues = new XElement("ListedValues");
             propertyElement.Add(listedValues);
 
-            foreach (var item in DataType.Items)
+            foreach (var item in DataType.Items.OfType<EnumInfoType>())
             {
                 XElement value = new XElement("Value");
                 value.SetAttributeValue("DisplayName", item.Text.First().Value);

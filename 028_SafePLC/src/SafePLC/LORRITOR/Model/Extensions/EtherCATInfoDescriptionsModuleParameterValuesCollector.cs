@@ -68,11 +68,10 @@ namespace SafePLC.LORRITOR.Model.Extensions
                 var profileObject = profileObjects.First();
                 var dataType = module.Profile.DataTypes.FirstOrDefault(dt => dt.Name == profileObject.SourceObject.Type);
 
-                if (dataType.Items != null)
+                if (dataType?.Items != null)
                 {
-                    // Every item is cast to SubItemType, so a data type item of any other type
-                    // throws InvalidCastException here.
-                    var profileDataType = dataType.Items.Where(sub => ((SubItemType)sub).SubIdx == subIndex).FirstOrDefault() as SubItemType;
+                    // Only sub-items are matched; the items of an enumeration type are not.
+                    var profileDataType = dataType.Items.OfType<SubItemType>().Where(sub => sub.SubIdx == subIndex).FirstOrDefault();
                     if (profileDataType == null)
                     {
                         return null;

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Windows;
+
+namespace SafePLC.Core.Utilities
+{
+    /// <summary>
+    /// Small extension methods of the core: culture-independent text of values, filtering of
+    /// sequences and comparison of points and vectors within a tolerance.
+    /// </summary>
+    internal static class EnumerableExtensions
+    {
+        /// <summary>
+        /// The value as text in the invariant culture (decimal point, no group separators).
+        /// </summary>
+        public static string ToStringInvariant(this object value)
+        {
+            return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The items that are not null.
+        /// </summary>
+        public static IEnumerable<T> NotNull<T>(this IEnumerable<T> items) where T : class
+        {
+            return items.Where(item => item != null);
+        }
+
+        /// <summary>
+        /// The items that are not null, each once.
+        /// </summary>
+        public static List<T> NotNullAndDistinct<T>(this IEnumerable<T> items) where T : class
+        {
+            return items.NotNull().Distinct().ToList();
+        }
+
+        /// <summary>
+        /// Whether both coordinates differ by no more than the tolerance.
+        /// </summary>
+        public static bool IsEqualTo(this Point point, Point other, double tolerance)
+        {
+            return System.Math.Abs(point.X - other.X) <= tolerance && System.Math.Abs(point.Y - other.Y) <= tolerance;
+        }
+
+        /// <summary>
+        /// Whether both components differ by no more than the tolerance.
+        /// </summary>
+        public static bool IsEqualTo(this Vector vector, Vector other, double tolerance)
+        {
+            return System.Math.Abs(vector.X - other.X) <= tolerance && System.Math.Abs(vector.Y - other.Y) <= tolerance;
+        }
+    }
+}

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using System.Xml.Linq;
+using SafePLC.Core.Utilities;
+using SafePLC.MVVM.Model;
+
+namespace SafePLC.Core
+{
+    /// <summary>
+    /// Loading of the library's and the tool's XML files and reporting of their errors. A loaded
+    /// root carries its file path in the attribute FilePathForXmlLine and line information, so
+    /// errors found later (XElementExtension.GetLocationInfo) name file and line. The version check
+    /// refuses files whose root Version attribute is newer than the running program.
+    /// </summary>
+    internal static class XmlExtension
+    {
+        private const string FilePathAttribute = "FilePathForXmlLine";
+        private const string VersionAttribute = "Version";
+
+        /// <summary>
+        /// Root element of the file relPath: read from the loaded library when rootPath is null,
+        /// else from rootPath combined with relPath (an absolute relPath stands alone). When
+        /// rootName is given, the root must have that name. Null, with the reason added to error,
+        /// when the file is missing, not XML, has another root or a newer version.
+        /// </summary>
+        public static XElement LoadXmlWithVersionCheck(string rootPath, string relPath, ref string error, string rootName = null)
+        {
+            Stream stream = OpenStream(rootPath, relPath, ref error);
+            if (stream == null)
+                return null;
+
+            XDocument document;
+            try
+            {
+                using (stream)
+                {
+                    document = XDocument.Load(stream, LoadOptions.SetLineInfo);
+                }
+            }
+            catch (XmlException ex)
+            {
+                AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Parsing_XML_File_Failed", relPath) + ex.Message, relPath);
+                return null;
+            }
+
+            XElement root = document.Root;
+            if (!CheckRoot(root.Name.LocalName, (string)root.Attribute(VersionAttribute), rootName, relPath, ref error))
+                return null;
+
+            root.SetAttributeValue(FilePathAttribute, relPath);
+            return root;
+        }
+
+        /// <summary>
+        /// The same file and checks as LoadXmlWithVersionCheck, as an XmlDocument for callers that
+        /// edit and save the file (so no path attribute is added).
+        /// </summary>
+        public static XmlDocument LoadXmlDocumentWithVersionCheck(string rootPath, string relPath, ref string error, string rootName = null)
+        {
+            Stream stream = OpenStream(rootPath, relPath, ref error);
+            if (stream == null)
+                return null;
+
+            XmlDocument document = new XmlDocument();
+            try
+            {
+                using (stream)
+                {
+                    document.Load(stream);
+                }
+            }
+            catch (XmlException ex)
+            {
+                AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Parsing_XML_File_Failed", relPath) + ex.Message, relPath);
+                return null;
+            }
+
+            XmlElement root = document.DocumentElement;
+            string version = root.HasAttribute(VersionAttribute) ? root.GetAttribute(VersionAttribute) : null;
+            return CheckRoot(root.LocalName, version, rootName, relPath, ref error) ? document : null;
+        }
+
+        /// <summary>
+        /// Appends a message to error, prefixed with "file(line): " when a file is known (given or
+        /// from the node's document) and a line (given or the node's). Nothing is collected when
+        /// error is null.
+        /// </summary>
+        public static void AddError(ref string error, string message, string fileName = null, bool newLine = true, XElement node = null, int lineNumber = -1)
+        {
+            if (error == null)
+                return;
+
+            if (node != null)
+            {
+                if (fileName == null && node.Document != null && node.Document.Root != null)
+                    fileName = (string)node.Document.Root.Attribute(FilePathAttribute);
+                if (((IXmlLineInfo)node).HasLineInfo())
+                    lineNumber = ((IXmlLineInfo)node).LineNumber;
+            }
+
+            string location = string.IsNullOrEmpty(fileName) ? string.Empty
+                : lineNumber > 0 ? string.Format("{0}({1}): ", fileName, lineNumber) : fileName + ": ";
+            error += location + message + (newLine ? Environment.NewLine : string.Empty);
+        }
+
+        /// <summary>
+        /// The device groups of the library structure: each DeviceGroup element with its Id,
+        /// DisplayName (the Id when missing) and DongleNotRequired flag (false when missing). A
+        /// group without Id is reported and left out.
+        /// </summary>
+        public static List<DeviceGroup> ParseDeviceGroupDefinitons(XElement definitions, ref string error, string relPath)
+        {
+            List<DeviceGroup> groups = new List<DeviceGroup>();
+            foreach (XElement groupNode in definitions.Elements("DeviceGroup"))
+            {
+                string id = (string)groupNode.Attribute("Id");
+                if (string.IsNullOrEmpty(id))
+                {
+                    AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", "Id", groupNode.Name.LocalName), relPath, true, groupNode);
+                    continue;
+                }
+
+                XAttribute dongleNotRequired = groupNode.Attribute("DongleNotRequired");
+                groups.Add(new DeviceGroup
+                {
+                    Id = id,
+                    DisplayName = (string)groupNode.Attribute("DisplayName") ?? id,
+                    DongleNotRequired = dongleNotRequired != null && Utils.StringToBool(dongleNotRequired.Value) == true
+                });
+            }
+            return groups;
+        }
+
+        private static Stream OpenStream(string rootPath, string relPath, ref string error)
+        {
+            if (rootPath != null)
+                return LibraryFileSystem.GetStream(rootPath, relPath, ref error);
+
+            var libraryProvider = SafePlcApi.Current.LibraryProvider;
+            if (libraryProvider == null || libraryProvider.LibrarySystem == null)
+            {
+                AddError(ref error, LocalizationMgr.GetString("IDS_File_System_Library_Not_Found", false) + " " + relPath);
+                return null;
+            }
+            return libraryProvider.LibrarySystem.GetStream(relPath, ref error);
+        }
+
+        private static bool CheckRoot(string actualRootName, string version, string rootName, string relPath, ref string error)
+        {
+            if (rootName != null && actualRootName != rootName)
+            {
+                AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Element", rootName, actualRootName), relPath);
+                return false;
+            }
+
+            Version fileVersion;
+            if (version != null && Version.TryParse(version, out fileVersion) && fileVersion > AppInfo.AppVersion)
+            {
+                AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Newer_Version", version, AppInfo.AppVersion), relPath);
+                return false;
+            }
+            return true;
+        }
+    }
+}

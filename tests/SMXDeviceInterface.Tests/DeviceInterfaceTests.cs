@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Reflection;
+using System.Windows.Forms;
+using AlneZo;
+using ConnectionClassLibrary;
+using SEW_emulator_project;
+using SMXDeviceInterface;
+using Xunit;
+
+namespace SMXDeviceInterface.Tests
+{
+    /// <summary>
+    /// The parameter editor (PMT mode) on a compact project: a configuration (.CFD with its original
+    /// .CFD_ORI and CRC table), the exported parameters (.peXML), and the device description beside
+    /// the program.
+    /// </summary>
+    public class DeviceInterfaceTests : IDisposable
+    {
+        // Payload offsets of the description: ZSC 1 speed limit, timer 1
+        const int Limit = 500 + 314, Timer1 = 500 + 968;
+        readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        readonly List<string> copied = new List<string>();
+        readonly List<string> messages = new List<string>();
+        readonly EventHandler<DiMessageHelper.MessageData> onMessage;
+        DialogForm form;
+
+        public DeviceInterfaceTests()
+        {
+            Assert.Equal("", ConnectClass.LoadDynDefinitions());
+            // The program reads its device descriptions beside its executable, which is the runner here.
+            string exeDir = Path.GetDirectoryName(Application.ExecutablePath);
+            foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.xml"))
+            {
+                string target = Path.Combine(exeDir, Path.GetFileName(f));
+                if (Path.GetFileName(f).StartsWith("PMT_") || Path.GetFileName(f) == "ReportDef.xml")
+                {
+                    if (!File.Exists(target)) copied.Add(target);
+                    File.Copy(f, target, true);
+                }
+            }
+            DiMessageHelper.Initialize(true);
+            onMessage = (s, m) => messages.Add(m.Text);
+            DiMessageHelper.ShowMessageRequest += onMessage;
+            Directory.CreateDirectory(dir);
+            byte[] cfg = new byte[5964];
+            BitConverter.GetBytes((ushort)1).CopyTo(cfg, 500 + 308);
+            BitConverter.GetBytes(1000).CopyTo(cfg, Limit);
+            BitConverter.GetBytes(100).CopyTo(cfg, Timer1);
+            cfg[500 + 1088] = 1;
+            File.WriteAllBytes(Path.Combine(dir, "demo.CFD"), cfg);
+            File.WriteAllBytes(Path.Combine(dir, "demo.CFD_ORI"), cfg);
+            File.WriteAllBytes(Path.Combine(dir, "demo.CRC"), new byte[40]);
+            File.WriteAllText(Path.Combine(dir, "demo.peXML"), "<PEX>"
+                + "<Parameter><PMT_ID>&lt;PMT/Supervision/ZSC(Id=\"0\")/Limit&gt;</PMT_ID><Min>10</Min><Max>5000</Max></Parameter>"
+                + "<Parameter><PMT_ID>&lt;PMT/Timer(Axis=\"0\")/Timer1&gt;</PMT_ID><Min>8</Min><Max>10000</Max></Parameter></PEX>");
+        }
+
+        public void Dispose()
+        {
+            if (form != null) form.Dispose();
+            DiMessageHelper.ShowMessageRequest -= onMessage;
+            foreach (string f in copied) File.Delete(f);
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>Starts the editor as Device.Main does in PMT mode, with the project file.</summary>
+        DialogForm Open()
+        {
+            Config.FormCase = Config.ShowingCase.PMT;
+            Device device = new Device(null);
+            device.Device_Type = DynEnums.ValueOf("Connected_Device_Type.Unknown", null);
+            device.inputFilename = device.outputFilename = Path.Combine(dir, "demo.peXML");
+            return device.ShowDialog(true);
+        }
+
+        static T Get<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
+        }
+
+        static void Call(object owner, string name, params object[] args)
+        {
+            owner.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(owner, args);
+        }
+
+        static TreeNode Find(TreeNodeCollection nodes, string text)
+        {
+            foreach (TreeNode n in nodes)
+            {
+                if (n.Text == text) return n;
+                TreeNode f = Find(n.Nodes, text);
+                if (f != null) return f;
+            }
+            return null;
+        }
+
+        /// <summary>Selects a tree element and returns the grid row of a parameter.</summary>
+        DataGridViewRow Select(string element, string parameter)
+        {
+            TreeView tree = Get<TreeView>(form, "ElementstreeView");
+            tree.SelectedNode = Find(tree.Nodes, element);
+            Call(form, "ElementstreeView_AfterSelect", tree, new TreeViewEventArgs(tree.SelectedNode));
+            foreach (DataGridViewRow row in Get<DataGridView>(form, "ParametersdataGridView").Rows)
+                if ((string)row.Cells["NameColumn"].Value == parameter) return row;
+            return null;
+        }
+
+        void Edit(DataGridViewRow row, string value)
+        {
+            row.Cells["ValColumn"].Value = value;
+            Call(form, "ParametersdataGridView_CellEndEdit", form, new DataGridViewCellEventArgs(row.Cells["ValColumn"].ColumnIndex, row.Index));
+        }
+
+        [Fact]
+        public void OpeningAProjectShowsItsExportedParametersInTheTree()
+        {
+            form = Open();
+            Assert.True(form.MyParentClass.IsConfigLoaded);
+            TreeView tree = Get<TreeView>(form, "ElementstreeView");
+            Assert.NotNull(Find(tree.Nodes, "ZSC-1"));
+            Assert.NotNull(Find(tree.Nodes, "Timer"));
+            // ZSC 2 is not switched on in the configuration
+            Assert.Null(Find(tree.Nodes, "ZSC-2"));
+            DataGridViewRow limit = Select("ZSC-1", "Speed limit");
+            Assert.Equal(1000.0, Convert.ToDouble(limit.Cells["ValColumn"].Value));
+            Assert.Equal(5000.0, Convert.ToDouble(limit.Cells["MaxColumn"].Value));
+        }
+
+        [Fact]
+        public void AnEditedValueIsUndoneThenSavedAndReopened()
+        {
+            form = Open();
+            DataGridViewRow limit = Select("ZSC-1", "Speed limit");
+            Edit(limit, "2000");
+            Assert.Equal(2000, BitConverter.ToInt32(Device.Cfg, Limit));
+            Assert.True(form.MyParentClass.DataIsDirty);
+
+            // Undo goes back to the original configuration
+            limit.Cells["ValColumn"].Selected = true;
+            Call(form, "undoSelectedToolStripMenuItem_Click", form, EventArgs.Empty);
+            Assert.Equal(1000, BitConverter.ToInt32(Device.Cfg, Limit));
+
+            limit = Select("ZSC-1", "Speed limit");
+            Edit(limit, "3000");
+            string error;
+            Assert.True(form.DataDoc.SaveProject(out error, false), error);
+            form.Dispose();
+
+            form = Open();
+            Assert.Equal(3000, BitConverter.ToInt32(Device.Cfg, Limit));
+            Assert.Equal(3000.0, Convert.ToDouble(Select("ZSC-1", "Speed limit").Cells["ValColumn"].Value));
+        }
+
+        [Fact]
+        public void AValueOutsideItsRangeOrNoNumberIsRefused()
+        {
+            form = Open();
+            DataGridViewRow limit = Select("ZSC-1", "Speed limit");
+            Edit(limit, "6000");
+            Assert.Equal(1000, BitConverter.ToInt32(Device.Cfg, Limit));
+            DataGridViewRow timer = Select("Timer", "Timer 1");
+            Edit(timer, "20000");
+            Assert.Equal(100, BitConverter.ToInt32(Device.Cfg, Timer1));
+            Assert.Equal(100.0, Convert.ToDouble(timer.Cells["ValColumn"].Value));
+            Assert.Equal(2, messages.Count);
+            Edit(timer, "abc");
+            Assert.Equal(100, BitConverter.ToInt32(Device.Cfg, Timer1));
+            Edit(timer, "9000");
+            Assert.Equal(9000, BitConverter.ToInt32(Device.Cfg, Timer1));
+        }
+    
+        static void WaitFor(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                ConnectClass.Wait(20);
+            }
+        }
+
+        /// <summary>Starts Emulator.exe on the test port with a compact configuration.</summary>
+        static Process StartEmulator()
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
+            File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
+                + ConfigurationManager.AppSettings["EmulatorPort"] + "\" /></appSettings></configuration>");
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            Process process = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
+                { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(exe), RedirectStandardOutput = true });
+            process.BeginOutputReadLine();
+            EmulatorClient client = new EmulatorClient();
+            WaitFor(() => client._CheckConnection());
+            byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
+            Array.Resize(ref cfg, cfg.Length + 5464);
+            Assert.Equal(1, client._ReadData(1, cfg)[0]);
+            typeof(EmulatorClient).GetMethod("Close", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);
+            return process;
+        }
+
+        [Fact]
+        public void ConnectedToTheEmulatorTheDeviceRunsAndShowsInDiagnosis()
+        {
+            Process emulator = StartEmulator();
+            try
+            {
+                form = Open();
+                form.ConnectClass.Connection_Media = DynEnums.ValueOf("Connect_Media.EmulatorDLL");
+                form.ConnectClass.IsEmulatorChecked = true;
+                form.Exe_Connect();
+                Assert.True(form.IsConnected);
+                Assert.Equal(DialogForm.Authenticate_States.Allow, form.Authenticate_state);
+                form.Exe_Run();
+                WaitFor(() => form.IsRunning);
+                Assert.True(form.IsRunning);
+
+                form.Exe_Diagnosis();
+                Assert.True(form.IsInDiag);
+                Assert.Contains(Get<TabPage>(form, "DiagtabPage").Controls.Cast<Control>(), c => c is Diagnosis.DiagnosisControl);
+
+                // The emulator reports no verified configuration
+                form.GetSyncState();
+                Assert.Equal(Config.SyncState.NoConfig, form.CurrentSyncState);
+            }
+            finally
+            {
+                emulator.Kill();
+                emulator.WaitForExit();
+            }
+        }
+    }
+}

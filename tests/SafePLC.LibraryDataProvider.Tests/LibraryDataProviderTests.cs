@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Linq;
+using SafePLC.Common.Logger;
+using SafePLC.Common.Logger.LoggerTransports;
+using SafePLC.Common.Settings;
+using ZipLib;
+using Xunit;
+
+namespace SafePLC.LibraryDataProvider.Tests
+{
+    public class LibraryDataProviderTests
+    {
+        private static LibraryDataProvider CreateProvider() =>
+            new LibraryDataProvider(new LibraryDataProviderCache(), new LoggerFactory(new SettingsService(), new DummyLoggerTransport()));
+
+        [Fact]
+        public void Folder_library_is_listed_read_changed_saved_and_its_revision_updated()
+        {
+            string folder = TestLibrary.Create();
+            var provider = CreateProvider();
+
+            Assert.True(provider.Register("client", folder));
+            Assert.Equal(new[] { "Main/", "Main/Combinations/", "Main/Combinations/EC1/", "Main/Combinations/EC1/def_ec1.xml",
+                    "Main/Devices/", "Main/Devices/DEV1/", "Main/Devices/DEV1/def_dev1.xml", "Main/library_structure.xml" },
+                provider.GetLibraryStructure());
+            Assert.StartsWith("<Root>", provider.GetStringData("library_structure.xml"));
+
+            provider.CreateFile("Main/Devices/DEV1/note.txt", "new");
+            // The new content is served from the cache; anything else waits for the save.
+            Assert.Equal("new", provider.GetStringData("Main/Devices/DEV1/note.txt"));
+            Assert.Contains("1 pending changes", Assert.Throws<ApplicationException>(() => provider.GetLibraryStructure()).Message);
+
+            Assert.True(provider.SaveLibrary());
+            Assert.Equal("new", File.ReadAllText(Path.Combine(folder, "Devices", "DEV1", "note.txt")));
+            Assert.Contains("Main/Devices/DEV1/note.txt", provider.GetLibraryStructure());
+
+            provider.UpdateLibraryRevision();
+            provider.UpdateLibraryRevision();
+            Assert.Equal(2, File.ReadAllLines(Path.Combine(folder, "library.splib.rev")).Length);
+            Assert.DoesNotContain(provider.GetLibraryStructure(), x => x.EndsWith(".rev"));
+        }
+
+        [Fact]
+        public void Splib_library_is_read_changed_saved_and_read_back()
+        {
+            string splib = Path.Combine(Path.GetDirectoryName(TestLibrary.Create()), "library.splib");
+            Assert.True(ZipMgr.LibraryToZip(Path.Combine(Path.GetDirectoryName(splib), "Main"), splib, out _));
+            var provider = CreateProvider();
+
+            Assert.True(provider.Register("", splib));
+            Assert.Contains("Library/Combinations/EC1/def_ec1.xml", provider.GetLibraryStructure());
+            Assert.Contains("Encoder pair 1", provider.GetStringData("Combinations/EC1/def_ec1.xml"));
+
+            provider.CreateFile("Library/added.xml", new byte[] { 60, 97, 47, 62 });
+            provider.SaveLibrary();
+            provider.UpdateLibraryRevision();
+
+            var reopened = CreateProvider();
+            reopened.Register("", splib);
+            Assert.Equal("<a/>", reopened.GetStringData("added.xml"));
+            Assert.Single(File.ReadAllLines(splib + ".rev"));
+        }
+
+        [Fact]
+        public void Missing_library_or_file_gives_the_provider_errors()
+        {
+            var provider = CreateProvider();
+            Assert.False(provider.Register("", ""));
+            Assert.Throws<DirectoryNotFoundException>(() => provider.Register("", "/no/such/library"));
+
+            provider.Register("", TestLibrary.Create());
+            var error = Assert.Throws<ApplicationException>(() => provider.GetBinaryData("Devices/missing.xml"));
+            Assert.StartsWith("Failed to get binary data for 'Devices/missing.xml'", error.Message);
+            Assert.Throws<ApplicationException>(() => provider.GetStringData("../outside.xml"));
+        }
+    }
+}
