@@ -148,6 +148,13 @@ namespace LibSMXReport
             lines.Add("");
             foreach (byte[] b in _binaries.Count > 0 ? _binaries : (_binary != null ? new List<byte[]> { _binary } : new List<byte[]>()))
                 lines.Add(string.Format("Data block: {0} bytes, CRC32 0x{1:X8}", b.Length, Crc32(b)));
+            byte[] configuration = _binaries.Count > 0 ? _binaries[0] : _binary;
+            if (configuration != null && _paramDesc != null && _paramDesc.DocumentElement != null)
+            {
+                lines.Add("");
+                lines.Add("Parameters:");
+                lines.AddRange(ParameterLines(_paramDesc.DocumentElement, configuration));
+            }
             if (_paramExport != null && _paramExport.DocumentElement != null)
             {
                 lines.Add("");
@@ -165,6 +172,56 @@ namespace LibSMXReport
                     lines.Add(string.Format("  offset {0}, bits 0x{1:X2}", e & 0xFFFF, e >> 16));
             }
             return lines;
+        }
+
+        /// <summary>
+        /// The values of the configuration as the device description places them: each category
+        /// with an Axis attribute lists functions (or, for the timers, parameters) with their
+        /// ByteOffs, BitOffs and BitLength in the configuration payload (the binary handed to the
+        /// report, without its 500-byte header); the category of the same name without Axis gives
+        /// each parameter's Typ, text and unit.
+        /// </summary>
+        private static List<string> ParameterLines(XmlElement root, byte[] configuration)
+        {
+            List<string> lines = new List<string>();
+            foreach (XmlNode fields in root.ChildNodes)
+            {
+                if (fields.Attributes == null || fields.Attributes["Axis"] == null) continue;
+                XmlNode category = null;
+                foreach (XmlNode c in root.ChildNodes)
+                    if (c.Name == fields.Name && c.Attributes != null && c.Attributes["Axis"] == null) category = c;
+                if (category == null) continue;
+                foreach (XmlNode item in fields.ChildNodes)
+                {
+                    XmlNode def = category[item.Name];
+                    if (def == null) continue;
+                    if (def["Typ"] != null)
+                        AddValue(lines, fields.Name + "/" + item.Name, def, item, configuration);
+                    else
+                        foreach (XmlNode p in item.ChildNodes)
+                            if (def[p.Name] != null && def[p.Name]["Typ"] != null)
+                            {
+                                string id = item.Attributes != null && item.Attributes["Id"] != null ? "(Id=" + item.Attributes["Id"].Value + ")" : "";
+                                AddValue(lines, item.Name + id + "/" + p.Name, def[p.Name], p, configuration);
+                            }
+                }
+            }
+            return lines;
+        }
+
+        private static void AddValue(List<string> lines, string path, XmlNode def, XmlNode field, byte[] configuration)
+        {
+            int offs, bitOffs = 0, bitLength = 0, typ;
+            if (field["ByteOffs"] == null || !int.TryParse(field["ByteOffs"].InnerText, out offs) || !int.TryParse(def["Typ"].InnerText, out typ)) return;
+            if (field["BitOffs"] != null) int.TryParse(field["BitOffs"].InnerText, out bitOffs);
+            if (field["BitLength"] != null) int.TryParse(field["BitLength"].InnerText, out bitLength);
+            int at = offs;
+            int size = typ == 4 ? 4 : (typ == 1 || typ == 7) ? 2 : 1;
+            if (at + size > configuration.Length) return;
+            long raw = size == 4 ? BitConverter.ToInt32(configuration, at) : size == 2 ? (typ == 1 ? BitConverter.ToInt16(configuration, at) : BitConverter.ToUInt16(configuration, at)) : configuration[at];
+            if (bitLength > 0) raw = (raw >> bitOffs) & ((1L << bitLength) - 1);
+            string unit = def["Unit"] != null ? " " + def["Unit"].InnerText : "";
+            lines.Add("  " + path + " = " + raw.ToString(CultureInfo.InvariantCulture) + unit);
         }
 
         internal static uint Crc32(byte[] data)

@@ -175,6 +175,19 @@ namespace SMXDeviceInterface.Tests
             Assert.Equal(9000, BitConverter.ToInt32(Device.Cfg, Timer1));
         }
     
+        [Fact]
+        public void TheValidationReportOfTheProjectIsAPdfWithItsValues()
+        {
+            form = Open();
+            string error;
+            Assert.True(form.DataDoc.Validation(LibSMXReport.ReportGenerator.ReportType.Signed, out error, false, true), error);
+            string pdf = Encoding.ASCII.GetString(form.MyParentClass.ValidationReport);
+            Assert.StartsWith("%PDF-", pdf);
+            Assert.Contains("(FIRMWARE_SERIAL: 999) Tj", pdf);
+            Assert.Contains(@"(  ZSC\(Id=0\)/Limit = 1000 mm/s) Tj", pdf);
+            Assert.EndsWith("_ValidationReport.pdf", form.MyParentClass.ValidationReportFileName);
+        }
+
         static void WaitFor(Func<bool> done)
         {
             DateTime end = DateTime.Now.AddSeconds(30);

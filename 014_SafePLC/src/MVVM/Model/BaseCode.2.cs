@@ -13,6 +13,7 @@ using System.Xml;
 using SafePLC.Core.Utilities;
 using System.Text.RegularExpressions;
 using System.Windows;
+using IxbeNor.SafePmt.Compiler.Parser;
 
 namespace SafePLC.MVVM.Model
 {
