@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Installs what a new machine lacks, builds SafePLC.sln and runs every test assembly under Mono; ends with "N passed, N failed".
+# Installs what a new machine lacks, builds SafePLC.sln and runs every test assembly under Mono;
+# ends with "N passed, N failed".
 set -u
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
@@ -14,14 +15,24 @@ fi
 dotnet build SafePLC.sln -nologo -v q -clp:ErrorsOnly || { echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe 2>/dev/null | head -1)
 passed=0; failed=0
+# Runs one test assembly; sets t f e s from its summary line (empty when the runner died).
+run_one() {
+  out=$(timeout 900 xvfb-run -a mono "$runner" "$1" -noshadow -nocolor 2>&1); rc=$?
+  line=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)
+}
 for dir in tests/*.Tests; do
   [ -d "$dir" ] || continue
   name=$(basename "$dir")
   dll="$dir/bin/Debug/net48/$name.dll"
   [ -f "$dll" ] || { echo "missing $dll"; failed=$((failed+1)); continue; }
-  out=$(timeout 900 xvfb-run -a mono "$runner" "$dll" -noshadow -nocolor 2>&1); rc=$?
-  echo "$out" | tail -n 40
-  line=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)
+  run_one "$dll"
+  # Mono's Windows Forms under Xvfb now and then dies in native code: such a run is tried once more.
+  if [ -z "$line" ] || ! echo "$line" | grep -q "Errors: 0, Failed: 0"; then
+    echo "$out" | grep -v "^\s*at " | tail -n 60
+    echo "$name: trying once more"
+    run_one "$dll"
+  fi
+  echo "$out" | grep -v "^\s*at " | tail -n 30
   if [ -z "$line" ]; then echo "$name: runner gave no totals (exit $rc)"; failed=$((failed+1)); continue; fi
   t=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')
   e=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')

@@ -1,5 +1,10 @@
 using DevExpress.Xpf.Core;
+using Prism.Events;
 using SafePLC;
+using SafePLC.ApplicationServices;
+using SafePLC.Common.Gui.Interactions.Ribbon;
+using SafePLC.Common.Modularity;
+using SafePLC.Common.ServiceFactory;
 using SafePLC.Core;
 using SafePLC.Core.Interfaces;
 using SafePLC.Core.Logging.Model;
@@ -48,6 +53,10 @@ namespace SafePLCApp
             // visible while they run.
             DXSplashScreen.Show<MVVM.View.SplashScreen>(WindowStartupLocation.CenterScreen);
 
+            // The core and the plug-ins resolve their services (library provider, ribbon manager) through
+            // this factory, so it is set before the API initializes.
+            SafePlcApi.Current.ServiceFactory = CreateServiceFactory();
+
             // initialize Api
             SafePlcApi.Current.Initialize(this, new SimpleDXDialog(), new DXWindowProvider());
 
@@ -75,14 +84,36 @@ namespace SafePLCApp
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            // The command-line arguments (a project file, /opentest, recording) are handled by the
+            // core's ApplicationLoadedCommand once the window has been rendered.
             MainWindow mainWind = new MainWindow();
-            // Only exactly one argument is treated as a file; any other count opens the window
-            // without a message.
-            if (e.Args.Length == 1)
-            {
-                MessageBox.Show("Now opening file: \n\n" + e.Args[0]);
-            }
             mainWind.Show();
+        }
+
+        /// Plug-ins loaded by assembly name, in this order: a module may resolve what an earlier one
+        /// registered (the slave device editor dialog needs the ribbon manager, the interaction
+        /// handler and the library provider).
+        private static readonly string[] ModuleNames =
+        {
+            "SafePLC.Common", "SafePlc.Common.Localization", "SafePLC.Common.Gui",
+            "SafePLC.LibraryDataProvider", "SafePLC.LibraryProvider", "SafePLC.LORRITOR.Import",
+            "SafePLC.LibrarySlaveDeviceEditor", "SafePLC.LibrarySlaveDeviceEditor.Dialog"
+        };
+
+        /// Builds the program's service factory: the services the modules expect from their host,
+        /// then the modules.
+        internal static ServiceFactory CreateServiceFactory()
+        {
+            var serviceFactory = new ServiceFactory();
+            serviceFactory.RegisterSingletonService<IEventAggregator, EventAggregator>();
+            serviceFactory.RegisterSingletonService<IRibbonManager, RibbonManager>();
+
+            var moduleHandler = new ModuleHandler();
+            foreach (string moduleName in ModuleNames)
+            {
+                moduleHandler.RegisterModule(serviceFactory, moduleName);
+            }
+            return serviceFactory;
         }
 
         void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)

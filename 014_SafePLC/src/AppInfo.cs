@@ -38,6 +38,11 @@ namespace SafePLC
 
         public static string AppVersionAsString => AppVersion.ToString();
 
+        /// <summary>
+        /// Revision suffix of the release (e.g. "_rev81"), set at start-up and shown after the version.
+        /// </summary>
+        public static string AppRevision { get; set; } = string.Empty;
+
         public static string BrandingName
         {
             get

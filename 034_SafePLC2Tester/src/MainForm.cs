@@ -17,11 +17,18 @@ namespace SafePLC2_Tester
         {
         public class App : System.Windows.Application
         {
+            private bool initialized;
+
             public void Init()
                 {
-                // Starts the vendor library with this WPF Application as host, then waits for it
+                // Starts the vendor library with this WPF Application as host on the first batch
+                // only (a second Initialize would merge its dictionaries again), then waits for it
                 // to finish rendering. Commands sent before that may not be handled.
-                SafePLC.SafePlcApi.Current.Initialize(this, null, null);
+                if (!initialized)
+                    {
+                    SafePLC.SafePlcApi.Current.Initialize(this, null, null);
+                    initialized = true;
+                    }
                 SafePLC.SafePlcApi.Current.WaitForRender();
                 System.Windows.Forms.Application.DoEvents();
                 }
@@ -46,8 +53,8 @@ namespace SafePLC2_Tester
             }
 
         /// <summary>
-        /// One static App instance serves every run. Init is called again at the start of each
-        /// batch.
+        /// One static App instance serves every run. Init is called at the start of each batch and
+        /// starts the library on the first.
         /// </summary>
         private static App app = new App();
         public XmlDocument Project = new XmlDocument();
@@ -158,20 +165,20 @@ namespace SafePLC2_Tester
                 {
                 item.Selected = true;
                 Application.DoEvents();
-                string DocName = Path.GetDirectoryName(SampletextBox.Text) + "\\" + item.Cells[0].Value;
+                string DocName = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), (string)item.Cells[0].Value);
                 string filename = Path.GetFileNameWithoutExtension(DocName);
-                string path = Path.GetDirectoryName(SampletextBox.Text) + "\\" + Datestr + "\\" + filename + "\\" + Path.GetFileName(DocName);
+                string path = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), Datestr, filename, Path.GetFileName(DocName));
                 if (!File.Exists(DocName))
                     {
                     MessageBox.Show("Invalid SafePLC layout file!");
                     continue;
                     }
-                Directory.CreateDirectory(Path.GetDirectoryName(SampletextBox.Text) + "\\" + Datestr + "\\" + filename);
+                Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(SampletextBox.Text), Datestr, filename));
                 File.Copy(DocName, path, true);
 
                 string info = "docLibVersion:" + SafePLC.SafePlcApi.Current.docLibVersion + Environment.NewLine +
                               "LibraryVersion:" + SafePLC.SafePlcApi.Current.LibraryVersion + Environment.NewLine;
-                File.WriteAllText(Path.GetDirectoryName(SampletextBox.Text) + "\\" + Datestr + "\\" + filename + "\\info.txt", info);
+                File.WriteAllText(Path.Combine(Path.GetDirectoryName(SampletextBox.Text), Datestr, filename, "info.txt"), info);
 
                 // The compile runs on the copied file in the run folder, so its outputs land next
                 // to that copy, where Compare looks for them.
@@ -302,10 +309,10 @@ namespace SafePLC2_Tester
             string Result = "";
             bool pass = true;
             string filename = Path.GetFileNameWithoutExtension(file);
-            string Docname = Path.GetDirectoryName(SampletextBox.Text) + "\\" + Datestr + "\\" + filename + "\\" + Path.GetFileName(file);
-            string DocPath = Path.GetDirectoryName(SampletextBox.Text) + "\\" + Datestr + "\\" + filename + "\\";
-            string SrcDocname = Path.GetDirectoryName(SampletextBox.Text) + "\\" + filename + "\\" + Path.GetFileName(file);
-            string SrcDocPath = Path.GetDirectoryName(SampletextBox.Text) + "\\" + filename + "\\";
+            string Docname = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), Datestr, filename, Path.GetFileName(file));
+            string DocPath = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), Datestr, filename) + Path.DirectorySeparatorChar;
+            string SrcDocname = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), filename, Path.GetFileName(file));
+            string SrcDocPath = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), filename) + Path.DirectorySeparatorChar;
             // Clears any earlier result for this row, so messages from a previous run are not
             // appended to.
             if(TestResults.ContainsKey(index))
@@ -324,7 +331,7 @@ namespace SafePLC2_Tester
                 {
                 Result = "Compile result is not created to compare!";
                 TestResults[index] = Result;
-                File.AppendAllText(Path.GetDirectoryName(SampletextBox.Text) + "\\" + Datestr + "\\" + filename + "\\Result.txt", Result);
+                File.AppendAllText(Path.Combine(Path.GetDirectoryName(SampletextBox.Text), Datestr, filename, "Result.txt"), Result);
                 return false;
                 }
 
@@ -332,7 +339,7 @@ namespace SafePLC2_Tester
                 {
                 Result = "Source Template is not created to compare!";
                 TestResults[index] = Result;
-                File.AppendAllText(Path.GetDirectoryName(SampletextBox.Text) + "\\" + Datestr + "\\" + filename + "\\Result.txt", Result);
+                File.AppendAllText(Path.Combine(Path.GetDirectoryName(SampletextBox.Text), Datestr, filename, "Result.txt"), Result);
                 return false;
                 }
 
@@ -342,7 +349,7 @@ namespace SafePLC2_Tester
                 {
                 if (item["File"] == null)
                     continue;
-                if (item["File"].InnerText.ToUpper() != Path.GetFileName(file).ToUpper())
+                if (Path.GetFileName(item["File"].InnerText).ToUpper() != Path.GetFileName(file).ToUpper())
                     continue;
                 if(item["Binary"] != null)
                     {
@@ -458,20 +465,20 @@ namespace SafePLC2_Tester
                 {
                 item.Selected = true;
                 Application.DoEvents();
-                string DocName = Path.GetDirectoryName(SampletextBox.Text) + "\\" + item.Cells[0].Value;
+                string DocName = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), (string)item.Cells[0].Value);
                 string filename = Path.GetFileNameWithoutExtension(DocName);
-                string path = Path.GetDirectoryName(SampletextBox.Text) + "\\" + filename + "\\" + Path.GetFileName(DocName);
+                string path = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), filename, Path.GetFileName(DocName));
                 if (!File.Exists(DocName))
                     {
                     MessageBox.Show("Invalid SafePLC layout file!");
                     continue;
                     }
-                Directory.CreateDirectory(Path.GetDirectoryName(SampletextBox.Text) + "\\" + filename);
+                Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(SampletextBox.Text), filename));
                 File.Copy(DocName, path, true);
 
                 string info = "docLibVersion:" + SafePLC.SafePlcApi.Current.docLibVersion + Environment.NewLine +
                               "LibraryVersion:" + SafePLC.SafePlcApi.Current.LibraryVersion + Environment.NewLine;
-                File.WriteAllText(Path.GetDirectoryName(SampletextBox.Text) + "\\" + filename + "\\info.txt", info);
+                File.WriteAllText(Path.Combine(Path.GetDirectoryName(SampletextBox.Text), filename, "info.txt"), info);
 
                 app.Open(path);
                 app.Compile();
@@ -502,20 +509,20 @@ namespace SafePLC2_Tester
             foreach (DataGridViewRow item in FilesdataGridView.SelectedRows)
                 {
                 Application.DoEvents();
-                string DocName = Path.GetDirectoryName(SampletextBox.Text) + "\\" + item.Cells[0].Value;
+                string DocName = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), (string)item.Cells[0].Value);
                 string filename = Path.GetFileNameWithoutExtension(DocName);
-                string path = Path.GetDirectoryName(SampletextBox.Text) + "\\" + filename + "\\" + Path.GetFileName(DocName);
+                string path = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), filename, Path.GetFileName(DocName));
                 if (!File.Exists(DocName))
                     {
                     MessageBox.Show("Invalid SafePLC layout file!");
                     continue;
                     }
-                Directory.CreateDirectory(Path.GetDirectoryName(SampletextBox.Text) + "\\" + filename);
+                Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(SampletextBox.Text), filename));
                 File.Copy(DocName, path, true);
 
                 string info = "docLibVersion:" + SafePLC.SafePlcApi.Current.docLibVersion + Environment.NewLine +
                               "LibraryVersion:" + SafePLC.SafePlcApi.Current.LibraryVersion + Environment.NewLine;
-                File.WriteAllText(Path.GetDirectoryName(SampletextBox.Text) + "\\" + filename + "\\info.txt", info);
+                File.WriteAllText(Path.Combine(Path.GetDirectoryName(SampletextBox.Text), filename, "info.txt"), info);
 
                 app.Open(path);
                 app.Compile();
@@ -536,20 +543,20 @@ namespace SafePLC2_Tester
             // run, so it does not clear the selection first.
             foreach (DataGridViewRow item in FilesdataGridView.SelectedRows)
                 {
-                string DocName = Path.GetDirectoryName(SampletextBox.Text) + "\\" + item.Cells[0].Value;
+                string DocName = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), (string)item.Cells[0].Value);
                 string filename = Path.GetFileNameWithoutExtension(DocName);
-                string path = Path.GetDirectoryName(SampletextBox.Text) + "\\" + Datestr + "\\" + filename + "\\" + Path.GetFileName(DocName);
+                string path = Path.Combine(Path.GetDirectoryName(SampletextBox.Text), Datestr, filename, Path.GetFileName(DocName));
                 if (!File.Exists(DocName))
                     {
                     MessageBox.Show("Invalid SafePLC layout file!");
                     continue;
                     }
-                Directory.CreateDirectory(Path.GetDirectoryName(SampletextBox.Text) + "\\" + Datestr + "\\" + filename);
+                Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(SampletextBox.Text), Datestr, filename));
                 File.Copy(DocName, path, true);
 
                 string info = "docLibVersion:" + SafePLC.SafePlcApi.Current.docLibVersion + Environment.NewLine +
                               "LibraryVersion:" + SafePLC.SafePlcApi.Current.LibraryVersion + Environment.NewLine;
-                File.WriteAllText(Path.GetDirectoryName(SampletextBox.Text) + "\\" + Datestr + "\\" + filename + "\\info.txt", info);
+                File.WriteAllText(Path.Combine(Path.GetDirectoryName(SampletextBox.Text), Datestr, filename, "info.txt"), info);
 
                 app.Open(path);
                 app.Compile();

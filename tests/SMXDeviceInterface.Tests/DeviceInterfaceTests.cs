@@ -44,6 +44,8 @@ namespace SMXDeviceInterface.Tests
                     File.Copy(f, target, true);
                 }
             }
+            // One project per process in the program: the save options window is shared (static)
+            Device.Exp.PCradioButton.Checked = false;
             DiMessageHelper.Initialize(true);
             onMessage = (s, m) => messages.Add(m.Text);
             DiMessageHelper.ShowMessageRequest += onMessage;
@@ -158,6 +160,27 @@ namespace SMXDeviceInterface.Tests
         }
 
         [Fact]
+        public void AProjectSavedAsPackageOpensAgainFromThePackage()
+        {
+            form = Open();
+            Edit(Select("ZSC-1", "Speed limit"), "4000");
+            Device.Exp.PCradioButton.Checked = true;
+            string error;
+            Assert.True(form.DataDoc.SaveProject(out error, false), error);
+            form.Dispose();
+            foreach (string loose in new[] { "demo.CFD", "demo.CFD_ORI", "demo.CRC", "demo.peXML" })
+                File.Delete(Path.Combine(dir, loose));
+
+            Config.FormCase = Config.ShowingCase.PMT;
+            Device device = new Device(null);
+            device.inputFilename = device.outputFilename = Path.Combine(dir, "demo.pmt");
+            form = device.ShowDialog(true);
+            Assert.True(device.IsConfigLoaded);
+            Assert.Equal(4000, BitConverter.ToInt32(Device.Cfg, Limit));
+            Assert.Equal(5000.0, Convert.ToDouble(Select("ZSC-1", "Speed limit").Cells["MaxColumn"].Value));
+        }
+
+        [Fact]
         public void AValueOutsideItsRangeOrNoNumberIsRefused()
         {
             form = Open();
@@ -173,6 +196,11 @@ namespace SMXDeviceInterface.Tests
             Assert.Equal(100, BitConverter.ToInt32(Device.Cfg, Timer1));
             Edit(timer, "9000");
             Assert.Equal(9000, BitConverter.ToInt32(Device.Cfg, Timer1));
+            // The acceleration is not released by the export
+            DataGridViewRow acc = Select("ZSC-1", "Acceleration");
+            Assert.True(acc.Cells["ValColumn"].ReadOnly);
+            Edit(acc, "700");
+            Assert.Equal(0, BitConverter.ToInt32(Device.Cfg, Limit + 4));
         }
     
         [Fact]
@@ -218,7 +246,7 @@ namespace SMXDeviceInterface.Tests
         }
 
         [Fact]
-        public void ConnectedToTheEmulatorTheDeviceRunsAndShowsInDiagnosis()
+        public void ConnectedToTheEmulatorTheDeviceRunsAndShowsInDiagnosisAndScope()
         {
             Process emulator = StartEmulator();
             try
@@ -236,6 +264,9 @@ namespace SMXDeviceInterface.Tests
                 form.Exe_Diagnosis();
                 Assert.True(form.IsInDiag);
                 Assert.Contains(Get<TabPage>(form, "DiagtabPage").Controls.Cast<Control>(), c => c is Diagnosis.DiagnosisControl);
+                form.Exe_Scope();
+                Assert.True(form.IsInScope);
+                Assert.Contains(Get<TabPage>(form, "ScopetabPage").Controls.Cast<Control>(), c => c is Scope.ScopeControl);
 
                 // The emulator reports no verified configuration
                 form.GetSyncState();

@@ -13,6 +13,8 @@ using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel;
 using SafePLCBase.Core.RelayCommands;
 using SafePLCBase.Interfaces;
+using System.Security;
+using System.Xml;
 
 namespace SafePLC.Core
 {
@@ -166,7 +168,7 @@ namespace SafePLC.Core
             // dialog with a result other than true.
             okButton = new Button { Content = LocalizationMgr.GetString("IDS_OK", true), IsDefault = true, MinWidth = 65d };
             Button cancelButton = new Button { Content = LocalizationMgr.GetString("IDS_Cancel", true), IsCancel = true, MinWidth = 65d, Margin = new Thickness(5d, 0d, 0d, 0d) };
-            okCancelStackPanel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(10d, 10d, 10d, 10d), HorizontalAlignment = HorizontalAlignment.Right };
+            okCancelStackPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 10d, 10d, 10d), HorizontalAlignment = HorizontalAlignment.Right };
             okCancelStackPanel.Children.Add(okButton);
             okCancelStackPanel.Children.Add(cancelButton);
             return window;
@@ -342,7 +344,7 @@ namespace SafePLC.Core
             CheckBox showPasswordCheckBox = null;
             if (checkboxShowPassword)
             {
-                StackPanel showPasswordPanel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
+                StackPanel showPasswordPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
                 showPasswordCheckBox = new CheckBox { IsChecked = false };
                 TextBlock showPasswordText = new TextBlock { Text = LocalizationMgr.GetString("IDS_Show_Password", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
                 showPasswordPanel.Children.Add(showPasswordCheckBox);
@@ -365,7 +367,7 @@ namespace SafePLC.Core
             // supplied.
             if (dict != null && ((LibraryBaseSystem)SafePlcApi.Current.LibraryProvider.LibrarySystem).ExtendedGroup)
             {
-                StackPanel extendedPanel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
+                StackPanel extendedPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
                 extendedCheckBox = new CheckBox { IsChecked = false };
                 TextBlock extendedText = new TextBlock { Text = LocalizationMgr.GetString("IDS_Extended_Property_Management", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
                 extendedPanel.Children.Add(extendedCheckBox);
@@ -375,11 +377,11 @@ namespace SafePLC.Core
                 ScrollViewer propertiesScrollViewer = new ScrollViewer { Visibility = Visibility.Collapsed };
                 propertiesScrollViewer.MaxHeight = 200d;
                 propertiesScrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
-                StackPanel propertiesPanel = new StackPanel { Orientation = Orientation.Vertical, Margin = new Thickness(10d, 5d, 40d, 5d) };
+                StackPanel propertiesPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Vertical, Margin = new Thickness(10d, 5d, 40d, 5d) };
 
                 foreach (string groupName in dict.Keys)
                 {
-                    StackPanel headerPanel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
+                    StackPanel headerPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
                     TextBlock groupText = new TextBlock { Width = 150d, Text = groupName, Margin = new Thickness(3d, 0d, 0d, 0d) };
                     TextBlock nameText = new TextBlock { Width = 140d, Text = LocalizationMgr.GetString("IDS_Name", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
                     TextBlock minimumText = new TextBlock { Width = 70d, Text = LocalizationMgr.GetString("IDS_Minimum", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
@@ -402,7 +404,7 @@ namespace SafePLC.Core
                             IBaseProperty cachedProperty = property.GetClone();
                             cachedProperties.Add(cachedProperty, property);
 
-                            StackPanel propertyPanel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
+                            StackPanel propertyPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
                             CheckBox activeCheckBox = new CheckBox { IsChecked = cachedProperty.IsActive() };
                             propertyPanel.Children.Add(activeCheckBox);
                             activeCheckBox.Checked += (sender, args) => cachedProperty.SetIsActive(true);
@@ -518,7 +520,7 @@ namespace SafePLC.Core
             LockForUser = false;
             if (checkboxLockForUser)
             {
-                StackPanel lockPanel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
+                StackPanel lockPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
                 lockCheckBox = new CheckBox { IsChecked = false };
                 TextBlock lockText = new TextBlock { Text = LocalizationMgr.GetString("IDS_Lock_For_Custom", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
                 lockPanel.Children.Add(lockCheckBox);
@@ -700,7 +702,7 @@ namespace SafePLC.Core
             string label = LocalizationMgr.GetString(idsLabel, true);
             TextBlock labelBlock = new TextBlock { Text = label, Margin = new Thickness(10d, 10d, 10d, 10d) };
             ListBox listBox = VisualUtils.CreateListBox(nameIconList, preselectedIndex, itemTemplateName);
-            StackPanel panel = new StackPanel { Orientation = Orientation.Vertical };
+            StackPanel panel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Vertical };
             panel.Children.Add(labelBlock);
             panel.Children.Add(listBox);
 
@@ -708,7 +710,7 @@ namespace SafePLC.Core
             if (checkboxValue.HasValue)
             {
                 string checkboxText = LocalizationMgr.GetString(checkboxLabel, true);
-                StackPanel checkBoxPanel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(10d, 10d, 10d, 5d) };
+                StackPanel checkBoxPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 10d, 10d, 5d) };
                 checkBox = new CheckBox { IsChecked = checkboxValue };
                 TextBlock checkBoxText = new TextBlock { Text = checkboxText, Margin = new Thickness(3d, 0d, 0d, 0d) };
                 checkBoxPanel.Children.Add(checkBox);
@@ -908,7 +910,7 @@ namespace SafePLC.Core
             CancelButton = new Button { Content = LocalizationMgr.GetString("IDS_Cancel"), IsDefault = true, MinWidth = 65 };
             okCancelStackPanel = new StackPanel
             {
-                Orientation = Orientation.Horizontal,
+                Orientation = System.Windows.Controls.Orientation.Horizontal,
                 Margin = new Thickness(10, 10, 10, 10),
                 HorizontalAlignment = HorizontalAlignment.Left,
             };
@@ -942,7 +944,7 @@ namespace SafePLC.Core
             ignoreButton = new Button { Content = LocalizationMgr.GetString("IDS_Timer_Ignore"), IsDefault = true, MinWidth = 65, Margin = new Thickness(10, 0, 0, 0) };
             okCancelStackPanel = new StackPanel
             {
-                Orientation = Orientation.Horizontal,
+                Orientation = System.Windows.Controls.Orientation.Horizontal,
                 Margin = new Thickness(10, 10, 10, 10),
                 HorizontalAlignment = HorizontalAlignment.Left,
             };
@@ -1349,7 +1351,7 @@ namespace SafePLC.Core
 
             var subPanel = new StackPanel
             {
-                Orientation = Orientation.Horizontal,
+                Orientation = System.Windows.Controls.Orientation.Horizontal,
                 Margin = new Thickness(10, 5, 10, 5)
             };
             selectAllcheckbox = new CheckBox { IsChecked = false };

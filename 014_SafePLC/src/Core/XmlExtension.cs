@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
+using SafePLC.Common.Logger.Interfaces;
 using SafePLC.Core.Utilities;
 using SafePLC.MVVM.Model;
 
@@ -50,6 +51,26 @@ namespace SafePLC.Core
                 return null;
 
             root.SetAttributeValue(FilePathAttribute, relPath);
+            return root;
+        }
+
+        /// <summary>
+        /// The same load for a file given by a path inside the library or an absolute path, with
+        /// the expected root name in readAttribute; what goes wrong is also written to the logger
+        /// when there is one. (Its callers name every argument; error comes first so that calls of the
+        /// other form with a null first argument stay unambiguous.)
+        /// </summary>
+        public static XElement LoadXmlWithVersionCheck(ref string error, ILogger logger, string filePathR, string readAttribute = null)
+        {
+            string loadError = string.Empty;
+            XElement root = LoadXmlWithVersionCheck(Path.IsPathRooted(filePathR) ? string.Empty : null, filePathR, ref loadError, readAttribute);
+            if (loadError.Length > 0)
+            {
+                if (logger != null)
+                    logger.LogError(loadError);
+                if (error != null)
+                    error += loadError;
+            }
             return root;
         }
 

@@ -3,8 +3,6 @@ using System.Windows;
 using AlneZo;
 using ZipLib;
 using Microsoft.Win32.SafeHandles;
-using PdfSharp.Xps;
-using PdfSharp.Xps.Rendering;
 using System.Printing;
 using GalaSoft.MvvmLight.Messaging;
 

@@ -143,14 +143,16 @@ namespace SMXDeviceInterface
             ElementSymbolpictureBox.Image = BigIconsimageList.Images[ElementstreeView.SelectedNode.ImageKey];
             CycleTimelabel.Text = FastTranslate.Translate("Cycle Time: ", MyParentClass.languageID) + (element.Cycletime * 1000).ToString(CultureInfo.CurrentCulture) + " ms";
             ActiveParams = element.ActiveParameters;
-            bool valueLocked = Locked || DeviceLocked || Config.FormCase == Config.ShowingCase.Export;
+            // As in the export window: no values are changed in the export, nor in the PMT while
+            // the values are locked.
+            bool valueLocked = Config.FormCase == Config.ShowingCase.Export || (Config.FormCase == Config.ShowingCase.PMT && Locked);
             foreach (DataClass.Parameter p in ActiveParams)
             {
                 int row = ParametersdataGridView.Rows.Add(
                     p.Active,
                     p.GetParamName(MyParentClass.languageID),
                     p.RangeFlag,
-                    p.DataList != null && p.Val >= 0 && p.Val < p.DataList.Length ? p.DataList[(int)p.Val] : (object)p.Val,
+                    ValueText(p),
                     HasRange(p) ? (object)p.MinVal : null,
                     HasRange(p) ? (object)p.MaxVal : null,
                     FastTranslate.Translate(p.Unit, MyParentClass.languageID),
@@ -158,7 +160,8 @@ namespace SMXDeviceInterface
                 p.RowID = row;
                 DataGridViewRow r = ParametersdataGridView.Rows[row];
                 r.ReadOnly = !p.Editable;
-                r.Cells["ValColumn"].ReadOnly = !p.Editable || valueLocked;
+                // In the PMT only the values its export released (active) can be changed.
+                r.Cells["ValColumn"].ReadOnly = !p.Editable || valueLocked || (Config.FormCase == Config.ShowingCase.PMT && !p.Active);
                 r.Cells["NameColumn"].ReadOnly = r.Cells["MinColumn"].ReadOnly = r.Cells["MaxColumn"].ReadOnly = r.Cells["UnitColumn"].ReadOnly = true;
                 if (r.Cells["ValColumn"].ReadOnly)
                     r.DefaultCellStyle.BackColor = Color.FromArgb(224, 224, 224);
@@ -174,7 +177,7 @@ namespace SMXDeviceInterface
             if (ActiveParams == null || e.RowIndex < 0 || e.RowIndex >= ParametersdataGridView.Rows.Count)
                 return;
             DataClass.Parameter p = ActiveParams.Find(item => item.RowID == e.RowIndex);
-            if (p == null || !p.Editable)
+            if (p == null || !p.Editable || ParametersdataGridView.Rows[e.RowIndex].Cells["ValColumn"].ReadOnly)
                 return;
             DataGridViewRow row = ParametersdataGridView.Rows[e.RowIndex];
             object cell = row.Cells["ValColumn"].Value;
@@ -185,7 +188,8 @@ namespace SMXDeviceInterface
 
             double value;
             string text = cell == null ? "" : cell.ToString();
-            int listIndex = p.DataList == null ? -1 : Array.IndexOf(p.DataList, text);
+            string[] list = ValueList(p);
+            int listIndex = list == null ? -1 : Array.IndexOf(list, text);
             if (listIndex >= 0)
                 value = listIndex;
             else if (!double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value))
@@ -207,9 +211,22 @@ namespace SMXDeviceInterface
             p.Save();
             // The value read back from the configuration is what the device gets.
             p.LoadValue(Device.Cfg);
-            row.Cells["ValColumn"].Value = p.DataList != null && p.Val >= 0 && p.Val < p.DataList.Length ? p.DataList[(int)p.Val] : (object)p.Val;
+            row.Cells["ValColumn"].Value = ValueText(p);
             if (p.Val != old)
                 MyParentClass.DataIsDirty = true;
+        }
+
+        /// <summary>The texts of a listed value in the current language (German for 1), or null.</summary>
+        private string[] ValueList(DataClass.Parameter p)
+        {
+            return MyParentClass.languageID == 1 && p.DataList_DE != null ? p.DataList_DE : p.DataList;
+        }
+
+        /// <summary>What the grid shows for a value: its text when the parameter lists texts.</summary>
+        private object ValueText(DataClass.Parameter p)
+        {
+            string[] list = ValueList(p);
+            return list != null && p.Val >= 0 && p.Val < list.Length ? list[(int)p.Val] : (object)p.Val;
         }
 
         /// <summary>
@@ -249,8 +266,12 @@ namespace SMXDeviceInterface
             lockValuesToolStripMenuItem.Text = FastTranslate.Translate("Lock Values", lang);
             unlockValuesToolStripMenuItem.Text = FastTranslate.Translate("Unlock Values", lang);
             ParameterstabPage.Text = FastTranslate.Translate("Parameters", lang);
+            // The designer's (English) header is the key, kept in Tag for the next change of language.
             foreach (DataGridViewColumn column in ParametersdataGridView.Columns)
-                column.HeaderText = FastTranslate.Translate(column.HeaderText, lang);
+            {
+                if (column.Tag == null) column.Tag = column.HeaderText;
+                column.HeaderText = FastTranslate.Translate((string)column.Tag, lang);
+            }
             if (DiagnosisControl != null)
                 DiagnosisControl.LanguageID = lang;
             if (ScopeControl != null)

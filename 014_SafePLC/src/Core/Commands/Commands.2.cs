@@ -343,7 +343,7 @@ namespace SafePLC.Core.Commands
 
         public static readonly IBaseCommand CopyToSDCardCommand = new CopyToSDCardCommand();
 
-        public static readonly IBaseCommand DeviceInterfaceShowIPAdministratorCommand = new DeviceInterfaceShowIPAdministratorCommand();
+        public static readonly IBaseCommand DeviceInterfaceShowIPAdministratorCommand = new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceShowIPAdministratorCommand();
 
         public static readonly IBaseCommand DonglelessCommand = new DonglelessCommand();
 

@@ -18,6 +18,7 @@ using SafePLC.MVVM.Model;
 using System.Linq;
 using DevExpress.Mvvm.UI.Interactivity;
 using SafePLC.Core.Observers;
+using MufVM = SafePLC.MVVM.ViewModel.MufViewModel;
 
 namespace SafePLC.Core.Commands
 {

@@ -12,6 +12,8 @@ namespace SafePLC.Core.Commands
 
         public bool IsExecuting { get; private set; }
 
+        public KeyGesture Gesture { get; set; }
+
         public MufCommand(Action<IDocumentVM> action, Func<IDocumentVM, bool> canExecute)
         {
             if (action == null)

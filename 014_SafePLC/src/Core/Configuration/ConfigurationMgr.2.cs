@@ -172,6 +172,20 @@ namespace SafePLC.Core.Configuration
             }
         }
 
+        /// <summary>
+        /// The mappings read from the configuration definition file, by name.
+        /// </summary>
+        public Dictionary<string, ConfigurationMapping> MapConfigurations
+        {
+            get { return _mapConfigurations; }
+        }
+
+        /// <summary>
+        /// Type name of a structure definition where it differs from the definition's name; a
+        /// definition not listed here is its own type.
+        /// </summary>
+        public Dictionary<string, string> StructureTypes { get; } = new Dictionary<string, string>();
+
         #endregion Indexer 
 
         /// <summary>

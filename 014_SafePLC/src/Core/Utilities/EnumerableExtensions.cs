@@ -36,6 +36,33 @@ namespace SafePLC.Core.Utilities
         }
 
         /// <summary>
+        /// All items but the last one.
+        /// </summary>
+        public static IEnumerable<T> TakeAllButLast<T>(this IEnumerable<T> items)
+        {
+            List<T> list = items.ToList();
+            return list.Take(list.Count - 1);
+        }
+
+        /// <summary>
+        /// The value rounded down to a multiple of the canvas grid square size (unchanged without a
+        /// grid).
+        /// </summary>
+        public static double FloorToSquareSize(this double value)
+        {
+            double squareSize = PropertiesProvider.CanvasCurrentSquareSize;
+            return squareSize > 0d ? System.Math.Floor(value / squareSize) * squareSize : value;
+        }
+
+        /// <summary>
+        /// Whether the type can be used as the given (generic) interface.
+        /// </summary>
+        public static bool IsClassDerivedFromGenericInterface<TInterface>(this System.Type type)
+        {
+            return typeof(TInterface).IsAssignableFrom(type);
+        }
+
+        /// <summary>
         /// Whether both coordinates differ by no more than the tolerance.
         /// </summary>
         public static bool IsEqualTo(this Point point, Point other, double tolerance)

@@ -944,7 +944,7 @@ namespace SafePLC.Core.Utilities
         /// Decimal text is tried first, then text starting with "0x" or "0X" as hex; "0x1F" gives
         /// 31, and "0x" alone fails.
         /// </summary>
-        public static bool TryParseIntegerOrHexNumber(string s, out int result)
+        public static bool TryParseIntegerOrHexNumber(this string s, out int result)
         {
             // Parsing uses the invariant culture, so the user's locale does not change the result;
             // a null string returns false on the first try and then throws on IndexOf.

@@ -41,7 +41,7 @@ namespace SafePLC.Core.Utilities
             return BaseUtils.GetAssemblyName();
         }
 
-        public static void CopyStreamToFile(Stream sourceStream, string targetPath)
+        public static void CopyStreamToFile(this Stream sourceStream, string targetPath)
         {
             BaseUtils.CopyStreamToFile(sourceStream, targetPath);
         }

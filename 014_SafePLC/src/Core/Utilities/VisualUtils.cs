@@ -162,7 +162,7 @@ namespace SafePLC.Core.Utilities
         private static DataTemplate CreateNameIconTemplate(DataTemplate template, string iconPath, string namePath)
         {
             FrameworkElementFactory panel = new FrameworkElementFactory(typeof(StackPanel));
-            panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            panel.SetValue(StackPanel.OrientationProperty, System.Windows.Controls.Orientation.Horizontal);
 
             FrameworkElementFactory icon = new FrameworkElementFactory(typeof(Image));
             icon.SetBinding(Image.SourceProperty, new Binding(iconPath));

@@ -413,6 +413,11 @@ namespace SafePLC.MVVM.Model
             }
             _packedDocuments.Add(path, content);
         }
+        public IEnumerable<string> PackedFileNames
+        {
+            get { return _packedDocuments != null ? _packedDocuments.Keys.ToList() : new List<string>(); }
+        }
+
         public bool ContainsFile (string path)
         {
             return (_packedDocuments != null && _packedDocuments.ContainsKey(path));

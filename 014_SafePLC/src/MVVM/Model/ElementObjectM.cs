@@ -175,13 +175,14 @@ namespace SafePLC.MVVM.Model
             return (ElementObjectM)child;
         }
 
-        public override void SetReferencesToLibraryObjects()
+        public override bool SetReferencesToLibraryObjects()
         {
-            base.SetReferencesToLibraryObjects();
-            if (ElementData == null) return;
+            if (!base.SetReferencesToLibraryObjects()) return false;
+            if (ElementData == null) return true;
             LibraryElement libElement = GetDefinition() as LibraryElement;
-            if (libElement == null) return;
+            if (libElement == null) return true;
             ElementData.SetReferencesToLibraryObjects(libElement);
+            return true;
         }
 
 

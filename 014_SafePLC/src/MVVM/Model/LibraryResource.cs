@@ -46,6 +46,12 @@ namespace SafePLC.MVVM.Model
 
         public bool InformUnpromptedRearrangement { get; private set; }
 
+        /// <summary>
+        /// Operand code of the blocks whose compilation order orders this resource's slots; null
+        /// when the slots keep their order.
+        /// </summary>
+        public int? TiedToCompilationOrder { get; private set; }
+
 		#endregion
 
         #region Public methods
@@ -53,7 +59,7 @@ namespace SafePLC.MVVM.Model
         public LibraryResource(string name, string type, int number, string numberPropertyId, string conditionPropertyId,
             IEnumerable<string> availableForLogicalTypes, bool checkAvailabilityOnMaster, bool onlyForRootLogicalTree,
 			bool isMultiUser, bool slotCanHaveOneUserPerDevice, bool updateLocalPropertiesOnChange, IEnumerable<string> customSlotNames, bool defragmentingAllowed,
-            bool defragSlot, bool tiedToLogDevAddr, bool informUnpromptedRearrangement = false, bool ownerDefrag = false)
+            bool defragSlot, bool tiedToLogDevAddr, bool informUnpromptedRearrangement = false, bool ownerDefrag = false, int? tiedToCompilationOrder = null)
         {
             Name = name;
             Type = type;
@@ -74,6 +80,7 @@ namespace SafePLC.MVVM.Model
             OwnerDefrag = ownerDefrag;
             TiedToLogDevAddr = tiedToLogDevAddr;
             InformUnpromptedRearrangement = informUnpromptedRearrangement;
+            TiedToCompilationOrder = tiedToCompilationOrder;
         }
 
         public void AddSlots(int number, IEnumerable<string> customSlotNames)

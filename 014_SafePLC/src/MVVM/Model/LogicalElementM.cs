@@ -106,10 +106,12 @@ namespace SafePLC.MVVM.Model
             child.LogicalElementM = null;
         }
 
-        public override void SetReferencesToLibraryObjects()
+        public override bool SetReferencesToLibraryObjects()
         {
-            base.SetReferencesToLibraryObjects();
-            foreach (VisualElementM ml in VisualElementsM) ml.SetReferencesToLibraryObjects();
+            if (!base.SetReferencesToLibraryObjects()) return false;
+            foreach (VisualElementM ml in VisualElementsM)
+                if (!ml.SetReferencesToLibraryObjects()) return false;
+            return true;
         }
     }
 }

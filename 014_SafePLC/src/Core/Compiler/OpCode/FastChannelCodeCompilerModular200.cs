@@ -20,6 +20,12 @@ namespace SafePLC.Core.Compiler.OpCode {
 		StringFunction _funcOperandCodeMappingTable;
 
 		ConfigurationFunction _funcConfiguration;
+
+		/// <summary>Root element of the definition file.</summary>
+		protected virtual string RootName => "OpCodeFC";
+
+		/// <summary>Text id of the line that reports the number of generated commands.</summary>
+		protected virtual string GeneratedCommandsTextId => "IDS_Generated_FC_Code_commands";
 		
 		public bool Parse(string fileName, ref string error) {
 			if (string.IsNullOrEmpty(fileName)) {
@@ -35,7 +41,7 @@ namespace SafePLC.Core.Compiler.OpCode {
 				return false;
 			}
 
-			var element = XmlExtension.LoadXmlWithVersionCheck(null, fileName, ref error, "OpCodeFC");
+			var element = XmlExtension.LoadXmlWithVersionCheck(null, fileName, ref error, RootName);
 			if (element == null) {
 				return false;
 			}
@@ -277,7 +283,7 @@ namespace SafePLC.Core.Compiler.OpCode {
 			// This divides by the device's instruction capacity. A capacity of 0 gives infinity or
 			// NaN in the text rather than an exception.
 			string percentage = ((double)setInstructionsCount / masterDevice.OpCodeInstructionCount * 100.0).ToString("F1", CultureInfo.InvariantCulture);
-			ConfigurationMgr.Status += "\r\n// " + LocalizationMgr.GetStringFormat("IDS_Generated_FC_Code_commands", setInstructionsCount.ToString(), percentage) + "\r\n";
+			ConfigurationMgr.Status += "\r\n// " + LocalizationMgr.GetStringFormat(GeneratedCommandsTextId, setInstructionsCount.ToString(), percentage) + "\r\n";
 
 			return true;
 		}

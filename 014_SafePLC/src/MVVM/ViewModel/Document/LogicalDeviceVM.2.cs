@@ -3735,5 +3735,28 @@ namespace SafePLC.MVVM.ViewModel.Document
 				}
 			}
 		}
+
+		private void UpdateLogDevAdressesOfSlavesDet(bool comment)
+		{
+			var test = SlaveChildren.Where(o => o.HasDynamicProperty("IDP_LogDevAddr")).OrderBy(o => (int)o["IDP_LogDevAddr"]);
+			int staticHackAddress = 1;
+			bool hackWasPerformed = false;
+			foreach (var slave in test.ToArray())
+			{
+				if (slave.HasDynamicProperty("IDP_LogDevAddr"))
+				{
+					if (slave["IDP_LogDevAddr"] is int && (int)slave["IDP_LogDevAddr"] != staticHackAddress)
+					{
+						slave["IDP_LogDevAddr"] = staticHackAddress;
+						hackWasPerformed = true;
+					}
+					staticHackAddress++;
+				}
+			}
+			if (comment && hackWasPerformed)
+			{
+				SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetStringFormat("IDS_Warning_Moduladdress_Changing"), "IDS_Moduladdress_Changing", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+			}
+		}
     }
 }

@@ -81,6 +81,9 @@ namespace SafePLC.MVVM.ViewModel.DeviceInterface.Diagnosis
             }
         }
 
+        /// <summary>The tables by name, for a view that shows all of them.</summary>
+        public IEnumerable<KeyValuePair<string, ObservableCollection<TableViewRowCategoryVM>>> Tables => _tables;
+
         public new DiagnosisTabM Model => (DiagnosisTabM)base.Model;
 
         public override VisualCanvasItemVM MyCanvasItemVM => null;

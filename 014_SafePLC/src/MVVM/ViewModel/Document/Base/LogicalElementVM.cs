@@ -103,6 +103,14 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
             }
         }
 
+        /// <summary>
+        /// The resources whose slots follow the compilation order of the blocks.
+        /// </summary>
+        public List<LibraryResource> GetResourcesTiedToCompilationOrder()
+        {
+            return ModelAsLogicalElementM.Resources.Where(reso => reso.TiedToCompilationOrder.HasValue).ToList();
+        }
+
         public List<string> GetResourcesTiedToLogDevAddr()
         {
             List<string> resources = new List<string>();
