@@ -7,7 +7,6 @@ using SafePLC.Common.Modularity;
 using SafePLC.Common.ServiceFactory;
 using SafePLC.Core;
 using SafePLC.Core.Interfaces;
-using SafePLC.Core.Logging.Model;
 using SafePLC.Core.Settings;
 using SafePLCApp.Core;
 using SafePLCApp.Core.Settings;
@@ -102,7 +101,7 @@ namespace SafePLCApp
 
         /// Builds the program's service factory: the services the modules expect from their host,
         /// then the modules.
-        internal static ServiceFactory CreateServiceFactory()
+        private static ServiceFactory CreateServiceFactory()
         {
             var serviceFactory = new ServiceFactory();
             serviceFactory.RegisterSingletonService<IEventAggregator, EventAggregator>();

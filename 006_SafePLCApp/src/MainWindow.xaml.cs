@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Printing;
@@ -15,10 +17,17 @@ using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Ribbon;
 using GalaSoft.MvvmLight.Messaging;
 using SafePLC;
+using SafePLC.Common.Gui.Interactions.Ribbon;
+using SafePLC.Common.Gui.Interactions.WaitIndicator;
 using SafePLC.Core;
+using SafePLC.Core.Commands;
 using SafePLC.Core.Interfaces;
 using SafePLC.MVVM.Converters;
 using SafePLCApp.Core.Settings;
+using SafePLCApp.MVVM.Converters;
+using SafePLCApp.MVVM.View;
+using System.Windows.Interactivity;
+using InvertedBooleanConverter = SafePLCApp.MVVM.Converters.InvertedBooleanConverter;
 
 namespace SafePLCApp
 {
@@ -28,11 +37,23 @@ namespace SafePLCApp
         /// List with all diagnosis panels.
         private readonly List<LayoutPanel> _diagnosisPanels = new List<LayoutPanel>();
 
+        /// The document whose schemes are shown in the document group, and its scheme list.
+        private IDocumentVM _schemesDocument;
+        private IEnumerable<object> _schemes;
+
         /// Initializes a new instance of the  class.
         public MainWindow()
         {
             InitializeComponent();
             SafePLCApp.Core.LayoutHandler.Init(this._dockLayoutManager);
+
+            // Position, size and state of the last session (saved on close with the settings file).
+            MainWindowStateSettings windowState = AppSettingFile.Current.MainWindowStateSettings;
+            this.Left = windowState.Left;
+            this.Top = windowState.Top;
+            this.Width = windowState.Width;
+            this.Height = windowState.Height;
+            this.WindowState = windowState.WindowState == WindowState.Minimized ? WindowState.Normal : windowState.WindowState;
 
             // register for notification messages
             Messenger.Default.Register<NotificationMessage>(this, this.NotificationMessageReceived);
@@ -46,6 +67,22 @@ namespace SafePLCApp
             {
                 this.ShowMessageWindow(MessageWindowOutputType.Application);
             }
+
+            // The core's main view model is the window's data context; the scheme tabs follow
+            // its document, the restore items of the Window page follow their panes.
+            this.DataContext = SafePlcApi.Current.Main;
+            ((INotifyPropertyChanged)SafePlcApi.Current.Main).PropertyChanged += this.MainVMPropertyChanged;
+            this.JoinSchemes();
+            this.JoinPaneItems();
+            ((ComboBoxEditSettings)this.bPrintPrinter.EditSettings).ItemsSource = new SafePLCApp.Core.Print.LocalPrintServer().GetPrintQueues(
+                new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections });
+
+            // The wait indicator of the core and the plug-ins (library reload) covers this window.
+            Interaction.GetBehaviors(this).Add(new WaitWindowBehavior
+            {
+                WaitIndicatorService = SafePlcApi.Current.ServiceFactory.GetService<IWaitIndicatorService>(),
+                WaitIndicatorWindowType = typeof(MVVM.View.SplashScreen)
+            });
         }
 
         /// Handles the OnLoaded event of the mainWindow control.
@@ -53,6 +90,9 @@ namespace SafePLCApp
         /// The  instance containing the event data.
         private void EventMainWindowLoaded(object sender, EventArgs e)
         {
+            // Menu commands of the plug-ins (slave device editor) registered while the modules were loaded.
+            SafePlcApi.Current.ServiceFactory.GetService<IRibbonManager>().CreateRegisteredCommands(this);
+
             SafePLCApp.Core.LayoutHandler.LoadUserNormalLayout(this._dockLayoutManager, this._ribbonControl, false);
             // The splash screen closes only after the user layout has been applied, so the window
             // never shows the default arrangement first.
@@ -81,6 +121,172 @@ namespace SafePLCApp
             // Raised after the first render, later than Loaded, for listeners that need the
             // visible window.
             Messenger.Default.Send(new NotificationMessage("WindowContentRendered"));
+
+            // Command line: a project file, /opentest, recording arguments, else the auto-recovery offer.
+            Commands.ApplicationLoadedCommand.TryExecute(null);
+        }
+
+        /// Handles the notifications the core sends to the main window.
+        private void NotificationMessageReceived(NotificationMessage msg)
+        {
+            switch (msg.Notification)
+            {
+                case "EnablingDeviceInterfaceMode":
+                    // The mode is already on: the normal layout is saved under its own name.
+                    SafePLCApp.Core.LayoutHandler.SaveUserNormalLayoutToFile(this._dockLayoutManager);
+                    this.AddDiagnosisPanels();
+                    SafePLCApp.Core.LayoutHandler.LoadUserDevIntLayout(this._dockLayoutManager, this._ribbonControl, false);
+                    this._ribbonControl.SelectedPage = this.rDeviceInterface;
+                    break;
+                case "DisablingDeviceInterfaceMode":
+                    // Sent while the mode is still on.
+                    SafePLCApp.Core.LayoutHandler.SaveUserDevIntLayoutToFile(this._dockLayoutManager);
+                    this.RemoveDiagnosisPanels();
+                    SafePLCApp.Core.LayoutHandler.LoadUserNormalLayout(this._dockLayoutManager, this._ribbonControl, false);
+                    this._ribbonControl.SelectedPage = this.Home;
+                    break;
+                case "ShowCompilationOutput":
+                    this.ShowMessageWindow(MessageWindowOutputType.Compilation);
+                    break;
+                case "ShowGlobalSearch":
+                    this._dockLayoutManager.DockController.Restore(this.paneGlobalSearch);
+                    this._dockLayoutManager.DockController.Activate(this.paneGlobalSearch);
+                    break;
+                case "SaveUserLayout":
+                    SafePLCApp.Core.LayoutHandler.SaveUserNormalLayoutToFile(this._dockLayoutManager);
+                    break;
+                case "SaveUserLayoutDevInt":
+                    SafePLCApp.Core.LayoutHandler.SaveUserDevIntLayoutToFile(this._dockLayoutManager);
+                    break;
+                case "ShowReleaseDialog":
+                    Commands.ReleaseNotesCommand.TryExecute(null);
+                    break;
+                case "ShowAutoRecoveryLabel":
+                    this.eAutoRecoveryItem.IsVisible = true;
+                    break;
+                case "HideAutoRecoveryLabel":
+                    this.eAutoRecoveryItem.IsVisible = false;
+                    break;
+            }
+        }
+
+        /// A new document replaces the scheme tabs.
+        private void MainVMPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "DocVM")
+            {
+                this.JoinSchemes();
+            }
+        }
+
+        /// Shows each scheme of the current document as a tab of the document group, and follows
+        /// the document's scheme list.
+        private void JoinSchemes()
+        {
+            IDocumentVM document = SafePlcApi.Current.Main.Document;
+            if (ReferenceEquals(this._schemesDocument, document))
+            {
+                return;
+            }
+
+            if (this._schemes != null)
+            {
+                ((INotifyCollectionChanged)this._schemes).CollectionChanged -= this.SchemesChanged;
+            }
+
+            // Read like a binding path (DocVM.Schemes): the document view model is the core's own.
+            this._schemesDocument = document;
+            this._schemes = (IEnumerable<object>)TypeDescriptor.GetProperties(document)["Schemes"].GetValue(document);
+            ((INotifyCollectionChanged)this._schemes).CollectionChanged += this.SchemesChanged;
+            this.SchemesChanged(null, null);
+        }
+
+        private void SchemesChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            foreach (DocumentPanel panel in this.schemesGroup.Items.OfType<DocumentPanel>().ToList())
+            {
+                panel.Content = null;
+                this.schemesGroup.Remove(panel);
+            }
+
+            foreach (object scheme in this._schemes)
+            {
+                DocumentPanel panel = new DocumentPanel
+                {
+                    AllowClose = false,
+                    DataContext = scheme,
+                    Content = new SchemeVDX { DataContext = scheme }
+                };
+                panel.SetBinding(BaseLayoutItem.CaptionProperty, new Binding("Name"));
+                panel.SetBinding(UIElement.VisibilityProperty, new Binding("IsVisible") { Converter = new BooleanToVisibilityConverter() });
+                this.schemesGroup.Add(panel);
+            }
+        }
+
+        /// The check items of the Window and Debug pages show and close their panes.
+        private void JoinPaneItems()
+        {
+            var items = new Dictionary<BarCheckItem, BaseLayoutItem>
+            {
+                { this.bBrowserRestore, this.paneBrowser }, { this.bLibraryRestore, this.paneLibrary },
+                { this.bPropertiesRestore, this.paneProperties }, { this.bMessageWindowRestore, this.paneMessageWindow },
+                { this.bGlobalSearchRestore, this.paneGlobalSearch }, { this.bFunctionalOutputTableRestore, this.paneFunctionalOutputTable },
+                { this.bDocPropertiesRestore, this.paneDocumentProperties }, { this.bSignalTable, this.paneSignalTable },
+                { this.bResourceChecker, this.paneResourceChecker }, { this.bMUF, this.paneMufWindow }, { this.bLog, this.paneLog }
+            };
+            foreach (KeyValuePair<BarCheckItem, BaseLayoutItem> item in items)
+            {
+                item.Key.SetBinding(BarCheckItem.IsCheckedProperty,
+                    new Binding("Closed") { Source = item.Value, Mode = BindingMode.TwoWay, Converter = new InvertedBooleanConverter() });
+            }
+        }
+
+        /// The settings window of the program.
+        private void EventSettingsClick(object sender, ItemClickEventArgs e)
+        {
+            new SettingsView { Owner = this }.ShowDialog();
+        }
+
+        /// The about window of the program.
+        private void EventAboutClick(object sender, ItemClickEventArgs e)
+        {
+            new AboutWindow { Owner = this }.ShowDialog();
+        }
+
+        /// Pan mode on the canvas, or back to the normal mode.
+        private void EventPanModeClick(object sender, ItemClickEventArgs e)
+        {
+            IMainVM main = SafePlcApi.Current.Main;
+            main.ActionMode = main.ActionMode == ActionModes.PanMode ? ActionModes.None : ActionModes.PanMode;
+        }
+
+        /// The orientation items of the print preview set the page orientation.
+        private void EventPrintOrientationClick(object sender, ItemClickEventArgs e)
+        {
+            object main = SafePlcApi.Current.Main;
+            TypeDescriptor.GetProperties(main)["PrintPreviewPageOrientation"].SetValue(main,
+                e.Item == this.bPrintLandscape ? PageOrientation.Landscape : PageOrientation.Portrait);
+        }
+
+        /// The view items of the print preview act on its document viewer.
+        private void EventPrintViewClick(object sender, ItemClickEventArgs e)
+        {
+            if (e.Item == this.bPrintZoomIn) this.PrintDocumentViewer.IncreaseZoom();
+            else if (e.Item == this.bPrintZoomOut) this.PrintDocumentViewer.DecreaseZoom();
+            else if (e.Item == this.bPrintActualSize) this.PrintDocumentViewer.Zoom = 100;
+            else if (e.Item == this.bPrintPageWidth) this.PrintDocumentViewer.FitToWidth();
+            else if (e.Item == this.bPrintWholePage) this.PrintDocumentViewer.FitToMaxPagesAcross(1);
+            else if (e.Item == this.bPrintTwoPages) this.PrintDocumentViewer.FitToMaxPagesAcross(2);
+        }
+
+        /// Opens a file of the recent list.
+        private void EventRecentFileDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (this.listBoxRecentFiles.SelectedItem is string path
+                && Commands.OpenDocumentCommand.CanExecute(path))
+            {
+                Commands.OpenDocumentCommand.Execute(path);
+            }
         }
 
         /// Reets the current layout to default.
@@ -114,6 +320,12 @@ namespace SafePLCApp
         {
             // Settings are saved before Shutdown is requested, so the saved file reflects the
             // state at close.
+            MainWindowStateSettings windowState = AppSettingFile.Current.MainWindowStateSettings;
+            windowState.Left = this.Left;
+            windowState.Top = this.Top;
+            windowState.Width = this.Width;
+            windowState.Height = this.Height;
+            windowState.WindowState = this.WindowState;
             AppSettingFile.Current.Save();
             Application.Current.Shutdown();
 

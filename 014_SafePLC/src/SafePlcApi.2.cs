@@ -32,6 +32,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
+using SafePLCBase;
 
 
 namespace SafePLC
@@ -85,7 +86,34 @@ namespace SafePLC
         /// <summary>
         /// Returns the library provider for controlling the library
         /// </summary>
-        internal LibraryProvider LibraryProvider { get; private set; }
+        internal MVVM.Model.LibraryProvider LibraryProvider { get; private set; }
+
+        private Core.Library.LibraryHandler _libraryHandler;
+
+        /// <summary>
+        /// Services of the host (set by a host that has them, e.g. the SafePMT adapter); the library
+        /// handler and the import take their services from it.
+        /// </summary>
+        public SafePLC.Common.ServiceFactory.IServiceFactory ServiceFactory { get; set; }
+
+        /// <summary>
+        /// The library system over the host's services; made on first use, with the library the
+        /// library provider loaded. Null while no service factory is set.
+        /// </summary>
+        internal Core.Library.LibraryHandler LibraryHandler
+        {
+            get
+            {
+                if (_libraryHandler == null && ServiceFactory != null)
+                {
+                    var handler = new Core.Library.LibraryHandler(ServiceFactory);
+                    string error = string.Empty;
+                    handler.LoadLibrary(ref error, LibraryProvider?.LibrarySystem?.RootPath);
+                    _libraryHandler = handler;
+                }
+                return _libraryHandler;
+            }
+        }
 
         public Dictionary<String, String> DeviceGroupDefinitions
         {
@@ -313,7 +341,7 @@ namespace SafePLC
 
             // Load the Library
             string errorOutput = "";
-            LibraryProvider = new LibraryProvider();
+            LibraryProvider = new MVVM.Model.LibraryProvider();
             // Either way startup continues. A failed load only shows a message, and later steps
             // run with whatever the provider holds.
             if (!LibraryProvider.LoadLibrary(ref errorOutput, null))

@@ -63,43 +63,10 @@ namespace Diagnosis.Tests
             return (T)typeof(DiagnosisControl).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
         }
 
-        /// <summary>Lets the control's own status timer run until the condition holds.</summary>
-        void WaitFor(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(30);
-            while (!done() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-        }
-
-        /// <summary>
-        /// Starts Emulator.exe on the test port and hands it a compact configuration, as a user would.
-        /// </summary>
-        Process StartEmulator()
-        {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
-            File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
-                + ConfigurationManager.AppSettings["EmulatorPort"] + "\" /></appSettings></configuration>");
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            Process process = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
-                { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(exe), RedirectStandardOutput = true });
-            process.BeginOutputReadLine();
-            EmulatorClient client = new EmulatorClient();
-            WaitFor(() => client._CheckConnection());
-            byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
-            Array.Resize(ref cfg, cfg.Length + 5464);
-            Assert.Equal(1, client._ReadData(1, cfg)[0]);
-            WaitFor(() => client._ReadData(32, Encoding.ASCII.GetBytes("info"))[0] == 0xC3);
-            typeof(EmulatorClient).GetMethod("Close", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);
-            return process;
-        }
-
         [Fact]
         public void ShowsTheProcessImageTheEmulatorSends()
         {
-            Process emulator = StartEmulator();
+            Process emulator = EmulatorProcess.Start();
             try
             {
                 ConnectClass link = new ConnectClass(null, false);
@@ -109,7 +76,7 @@ namespace Diagnosis.Tests
                 control.SetConnection = link;
                 control.Hold = false;
                 Label ticker = Get<Label>("PITickerlabel");
-                WaitFor(() => ticker.Text != "Ticker: " && ticker.Text != "Ticker: 0");
+                EmulatorProcess.WaitFor(() => ticker.Text != "Ticker: " && ticker.Text != "Ticker: 0");
                 control.CloseConnection();
                 link.Dispose();
                 Assert.Matches("^Ticker: [1-9][0-9]*$", ticker.Text);
@@ -133,24 +100,15 @@ namespace Diagnosis.Tests
         }
 
         [Fact]
-        public void TimerShowsTheProcessImageOfTheConnectedDevice()
-        {
-            Set("PI_Compact", CompactImage());
-            DataGridView inputs = Get<DataGridView>("PAEdataGridView");
-            WaitFor(() => "1B".Equals(inputs.Rows[0].Cells[2].Value));
-            Assert.Equal("1B", inputs.Rows[0].Cells[2].Value);
-            Assert.EndsWith("2A", Get<Label>("PIIDlabel").Text);
-            Assert.Equal("02", inputs.Rows[4].Cells[2].Value);
-        }
-
-        [Fact]
         public void ViewFollowsTheTabAndShowsDashesWithoutConnectionOrData()
         {
             Set("PI_Compact", CompactImage());
             DataGridView inputs = Get<DataGridView>("PAEdataGridView");
-            WaitFor(() => "1B".Equals(inputs.Rows[0].Cells[2].Value));
+            EmulatorProcess.WaitFor(() => "1B".Equals(inputs.Rows[0].Cells[2].Value));
+            Assert.EndsWith("2A", Get<Label>("PIIDlabel").Text);
+            Assert.Equal("02", inputs.Rows[4].Cells[2].Value);
             connection.Connection_State = DynEnums.ValueOf("Connect_State.Disconnected");
-            WaitFor(() => "-".Equals(inputs.Rows[0].Cells[2].Value));
+            EmulatorProcess.WaitFor(() => "-".Equals(inputs.Rows[0].Cells[2].Value));
             Assert.Equal("-", inputs.Rows[0].Cells[2].Value);
 
             connection.Connection_State = DynEnums.ValueOf("Connect_State.Connected");
@@ -162,7 +120,7 @@ namespace Diagnosis.Tests
             Assert.Equal("SystemInfo", Get<object>("DisplayMode").ToString());
             DataGridView info = Get<DataGridView>("SystemInfodataGridView");
             info.Rows[0].Cells[1].Value = "old";
-            WaitFor(() => "-".Equals(info.Rows[0].Cells[1].Value));
+            EmulatorProcess.WaitFor(() => "-".Equals(info.Rows[0].Cells[1].Value));
             Assert.Equal("-", info.Rows[0].Cells[1].Value);
         }
 
@@ -172,7 +130,7 @@ namespace Diagnosis.Tests
             DataGridView inputs = Get<DataGridView>("PAEdataGridView");
             int compactRows = inputs.Rows.Count;
             connection.ConnectedDeviceType = DynEnums.ValueOf("Connected_Device_Type.Modular");
-            WaitFor(() => control.InitCase == connection.ConnectedDeviceType);
+            EmulatorProcess.WaitFor(() => control.InitCase == connection.ConnectedDeviceType);
             Assert.Equal(connection.ConnectedDeviceType, control.InitCase);
             Assert.NotEqual(compactRows, inputs.Rows.Count);
             Assert.Equal(1, inputs.Rows[0].Cells[0].Value);
@@ -197,7 +155,7 @@ namespace Diagnosis.Tests
             Set("PI_Compact", CompactImage());
             Get<TabControl>("DiagtabControl").Focus();
             Get<TabControl>("DiagtabControl").SelectedTab = Get<TabPage>("FunctionBlocktabPage");
-            WaitFor(() => listener.Values.Count == 3);
+            EmulatorProcess.WaitFor(() => listener.Values.Count == 3);
             Assert.Equal(1, listener.Values["EMU.2"]);
             Assert.Equal(0, listener.Values["EMU.1"]);
             Assert.Equal(-1, listener.Values["SMMC0.1"]);

@@ -59,13 +59,4 @@ public class TocReaderTests
         image[1] = 0x20;
         Assert.Throws<ParseException>(() => Read(image));
     }
-
-    [Fact]
-    public void DeviceAndFieldIdsStayTheSame()
-    {
-        ITocEntry master = Read(TocImage.Sample()).Entries.Single().Children[0];
-        ITocEntry field = master.Children[0].Children[0];
-        Assert.Equal(master.Id, master.Id);
-        Assert.Equal(field.Id, field.Id);
-    }
 }

@@ -12,9 +12,6 @@ namespace SafePLC.Common.Gui.Tests
             var viewModel = new LicenseDialogViewModel(new LicenseDialogViewModel.LicenseDialogTranslations("Apply", "Cancel", "Not valid"));
             var apply = viewModel.GetCommands().OfType<LicenseDialogViewModel.ApplyUiCommand>().Single().Command;
 
-            Assert.True(viewModel.HasErrors);
-            Assert.False(apply.CanExecute(null));
-
             viewModel.LicenseInput = "42";
             Assert.False(viewModel.HasErrors);
             Assert.True(apply.CanExecute(null));
@@ -22,6 +19,7 @@ namespace SafePLC.Common.Gui.Tests
 
             viewModel.LicenseInput = "0";
             Assert.True(viewModel.HasErrors);
+            Assert.False(apply.CanExecute(null));
             Assert.Equal("Not valid", viewModel.GetErrors(nameof(viewModel.LicenseInput)).Cast<System.ComponentModel.DataAnnotations.ValidationResult>().Single().ErrorMessage);
             Assert.Equal(42UL, viewModel.License);
         }

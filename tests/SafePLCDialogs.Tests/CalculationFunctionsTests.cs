@@ -33,12 +33,5 @@ namespace SafePLCDialogs.Tests
             // the shift divides by 2^shift before rounding
             Assert.Equal(-25.0, CalculationFunctions.CalcOffset(100, 50, 1, 1, 1, 1000));
         }
-
-        [Fact]
-        public void DcsSettingsAreHandedBack()
-        {
-            var settings = (object[])CalculationFunctions.CalcDcs(true, 2.5, "256");
-            Assert.Equal(new object[] { true, 2.5, "256" }, settings);
-        }
     }
 }

@@ -39,38 +39,6 @@ namespace Scope.Tests
             return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        static void WaitFor(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(30);
-            while (!done() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                ConnectClass.Wait(20);
-            }
-        }
-
-        /// <summary>
-        /// Starts Emulator.exe on the test port and hands it a compact configuration, as a user would.
-        /// </summary>
-        static Process StartEmulator()
-        {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
-            File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
-                + ConfigurationManager.AppSettings["EmulatorPort"] + "\" /></appSettings></configuration>");
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            Process process = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
-                { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(exe), RedirectStandardOutput = true });
-            process.BeginOutputReadLine();
-            EmulatorClient client = new EmulatorClient();
-            WaitFor(() => client._CheckConnection());
-            byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
-            Array.Resize(ref cfg, cfg.Length + 5464);
-            Assert.Equal(1, client._ReadData(1, cfg)[0]);
-            WaitFor(() => client._ReadData(32, Encoding.ASCII.GetBytes("info"))[0] == 0xC3);
-            typeof(EmulatorClient).GetMethod("Close", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);
-            return process;
-        }
-
         [Fact]
         public void StandAloneFormOpensReadyToCapture()
         {
@@ -83,18 +51,18 @@ namespace Scope.Tests
         [Fact]
         public void CaptureFromTheEmulatorIsKeptAndSavedWhereAsked()
         {
-            Process emulator = StartEmulator();
+            Process emulator = EmulatorProcess.Start();
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sxml");
             try
             {
                 connection.Connection_Media = DynEnums.ValueOf("Connect_Media.EmulatorDLL");
                 connection.IsEmulatorChecked = true;
                 Assert.True(connection.Connect());
-                WaitFor(() => connection.Device_State == DynEnums.ValueOf("Device_State.Run"));
+                EmulatorProcess.WaitFor(() => connection.Device_State == DynEnums.ValueOf("Device_State.Run"));
 
                 Mitov.PlotLab.Scope scope = Get<Mitov.PlotLab.Scope>(control, "MitovScope");
                 control.StartCapturing(path);
-                WaitFor(() => scope.Channels[0].Data.GetXData().Length >= 10);
+                EmulatorProcess.WaitFor(() => scope.Channels[0].Data.GetXData().Length >= 10);
                 Get<Button>(control, "SSbutton").PerformClick();
                 Assert.False(control.IsCapturing);
 

@@ -166,7 +166,7 @@ namespace SafePLCApp.Core
                         parent2.Insert(pos2, schemesGroup);
                 }
 
-                dockMgr.Update();
+                DockLayoutManagerExtension.Update(dockMgr);
             }
         }
 

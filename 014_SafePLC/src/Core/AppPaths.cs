@@ -198,7 +198,7 @@ namespace SafePLC.Core
             {
                 // Example: short guid "ab12" gives "backup_b_ab12.pdf" in AutoRecoveryTempDir.
                 return Path.Combine(AutoRecoveryTempDir, "backup_b_" + AppInfo.InstanceGuidShort + "." + 
-                    Utilities.DocumentFileExtension.pdf);
+                    SafePLCBase.Core.Utilities.DocumentFileExtension.pdf);
             }
         }
 
@@ -254,7 +254,7 @@ namespace SafePLC.Core
                 shortGuid = "";
             // Example: "Plant" with short guid "ab12" gives "Plant_r_ab12.pdf"; a null name gives
             // "_r_ab12.pdf".
-            return string.Format("{0}{1}.{2}", baseName, shortGuid, Utilities.DocumentFileExtension.pdf);
+            return string.Format("{0}{1}.{2}", baseName, shortGuid, SafePLCBase.Core.Utilities.DocumentFileExtension.pdf);
         }
 
         /// <summary>

@@ -370,7 +370,7 @@ namespace SafePLC.Core
 		public bool loadStructure()
 		{
 			var error = "";
-			SafePLC.Core.SafePlcApi.Current.LibraryProvider.ImportedItemList = new List<String>();
+			SafePLC.SafePlcApi.Current.LibraryProvider.ImportedItemList = new List<String>();
 			// Load LibraryStructures itself
 			LibraryStructures = MVVM.Model.LibraryStructures.ParseLibraryStructureXml("library_structure.xml",
 				ref error);
@@ -678,7 +678,7 @@ namespace SafePLC.Core
 
 			// Picks a description file whose name contains the current culture, then one
 			// containing en-US, then any file; null when the Desc folder is missing or empty.
-			var file = files.FirstOrDefault(f => f.ToLowerInvariant().Contains(SafePLC.Core.SafePlcApi.Current.LocalizationMgr.CurrentCultureName.ToLowerInvariant()));
+			var file = files.FirstOrDefault(f => f.ToLowerInvariant().Contains(SafePLC.SafePlcApi.Current.LocalizationMgr.CurrentCultureName.ToLowerInvariant()));
 			if (file == null)
 			{
 				file = files.FirstOrDefault(f => f.ToLowerInvariant().Contains("en-US".ToLowerInvariant()));

@@ -9,7 +9,6 @@ using System.Windows.Documents;
 using DevExpress.Xpf.Core;
 using SafePLC;
 using SafePLC.Core;
-using SafePLCApp.Globals;
 
 using SafePLCApp.MVVM.ViewModel;
 using SafePLCBase.Interfaces;

@@ -9,7 +9,6 @@ using DevExpress.Xpf.Core;
 
 using SafePLC;
 using SafePLC.Core;
-using SafePLCApp.Globals;
 using SafePLCApp.MVVM.ViewModel;
 
 using GalaSoft.MvvmLight.Messaging;

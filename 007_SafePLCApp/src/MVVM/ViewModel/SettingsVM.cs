@@ -13,8 +13,9 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
 using SafePLC;
-using SafePLC.AppInfo;
+using static SafePLC.AppInfo;
 using SafePLC.Core;
+using Commands = SafePLC.Core.Commands;
 using SafePLC.Core.Utilities;
 using SafePLC.MVVM.ViewModel;
 using SafePLCBase.Core.Utilities;
@@ -585,9 +586,9 @@ namespace SafePLCApp.MVVM.ViewModel
             bool libExported;
 
             PublicUtils.ParseLibraryInfo(newValue, PropertiesProvider.LibraryInfoPath,
-                out libName, out libVer, out libCreationDate, out libExported, out ids);
+                out libName, out libVer, out libCreationDate, out libExported, out _, out _, out _, out _, out _, out _, out _, out _, out _, ref ids);
 
-            bool valid = PublicUtils.ValidateLibraryBranding(newValue, out ids);
+            bool valid = PublicUtils.ValidateLibraryBranding(newValue, ref ids);
 
             if (!string.IsNullOrEmpty(ids))
                 SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(ids, "IDS_Library_Ids_Error_Title", MessageBoxButton.OK, MessageBoxImage.Error);

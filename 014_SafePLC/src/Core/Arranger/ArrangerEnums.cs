@@ -4,7 +4,5 @@ namespace SafePLC.Core.Arranger
 
     enum BoxVAlignment { eUndefined, eTop, eCenter, eBottom }
 
-    enum MarginPos { eLeft, eTop, eRight, eBottom }
-
     enum OffsetPos { eX, eY }
 }

@@ -11,6 +11,8 @@ namespace SafePLC.Core.Arranger
 	/// </summary>
 	class BoxElement
 	{
+		public enum MarginPos { eLeft, eTop, eRight, eBottom }
+
 		ComplexBoxElement _parent;
 		bool _isDirty;
 

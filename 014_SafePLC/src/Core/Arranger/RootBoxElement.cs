@@ -38,7 +38,7 @@ namespace SafePLC.Core.Arranger {
         Size boxElemSize = boxElement.Size;
         Point boxElemPos = boxElement.Pos;
 
-        if (boxElement.SheetAlignH != BoxHAlignment.eNotSet) {
+        if (boxElement.SheetAlignH != BoxHAlignment.eUndefined) {
           posHorz = true;
 
           if (boxElement.SheetAlignH == BoxHAlignment.eLeft) {
@@ -62,7 +62,7 @@ namespace SafePLC.Core.Arranger {
           offset.X -= boxElemPos.X;
         }
 
-        if (boxElement.SheetAlignV != BoxVAlignment.eNotSet) {
+        if (boxElement.SheetAlignV != BoxVAlignment.eUndefined) {
           posVert = true;
 
           if (boxElement.SheetAlignV == BoxVAlignment.eTop) {
@@ -144,10 +144,10 @@ namespace SafePLC.Core.Arranger {
       while (stack.Count != 0) {
         BoxElement current = stack.Pop();
 
-        if (current.SheetAlignH != BoxHAlignment.eNotSet) {
+        if (current.SheetAlignH != BoxHAlignment.eUndefined) {
           return current;
         }
-        if (current.SheetAlignV != BoxVAlignment.eNotSet) {
+        if (current.SheetAlignV != BoxVAlignment.eUndefined) {
           return current;
         }
 

@@ -956,7 +956,7 @@ namespace SafePLC.Core.Arranger
         }
         
         // создание соединителя для терминального элемента
-        protected VisualConnectorVM BuildEndConnector(string type, string label, Point pos, Orientation orient, bool isInput, bool isCircleVisible, bool isLabelHidden = false, Predicate<VisualItemVM> accepter = null)
+        protected VisualConnectorVM BuildEndConnector(string type, string label, Point pos, Orientation orient, bool isInput = false, bool isCircleVisible = false, bool isLabelHidden = false, Predicate<VisualItemVM> accepter = null)
         {
             // Any other orientation leaves an empty value, which matches only connection ends
             // stored with an empty orientation.

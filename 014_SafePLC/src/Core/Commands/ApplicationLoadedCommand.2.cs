@@ -26,7 +26,7 @@ namespace SafePLC.Core.Commands
                 // takes precedence over treating the first argument as a file.
                 if (args.Any(arg => arg.ToLowerInvariant() == "/opentest"))
                 {
-                    OpenTestCommand.TryExecute(args);
+                    Commands.OpenTestCommand.TryExecute(args);
                     argsLoaded = true;
                 }
                 else
@@ -34,9 +34,9 @@ namespace SafePLC.Core.Commands
                     // args[0] is the executable path, so args[1] is the first user argument, tried
                     // as a document path.
                     var filePath = args[1];
-                    if (File.Exists(filePath) && OpenDocumentCommand.CanExecute(filePath))
+                    if (File.Exists(filePath) && Commands.OpenDocumentCommand.CanExecute(filePath))
                     {
-                        OpenDocumentCommand.TryExecute(filePath);
+                        Commands.OpenDocumentCommand.TryExecute(filePath);
                         argsLoaded = true;
                     }
                 }
@@ -85,9 +85,9 @@ namespace SafePLC.Core.Commands
                     loadTopology = true;
                     SafePlcApi.isLayoutLoaded = true;
 
-                    if (File.Exists(layoutFile) && OpenDocumentCommand.CanExecute(layoutFile))
+                    if (File.Exists(layoutFile) && Commands.OpenDocumentCommand.CanExecute(layoutFile))
                     {
-                        OpenDocumentCommand.TryExecute(layoutFile);
+                        Commands.OpenDocumentCommand.TryExecute(layoutFile);
                         argsLoaded = true;
 
                         SafePlcApi.isJALSANORTopologyLoaded = true;
@@ -109,9 +109,9 @@ namespace SafePLC.Core.Commands
             }
             // In recording mode the device interface of the active master device is opened
             // automatically once loading is done.
-            if (SafePlcApi.Recording && DeviceInterfaceOpenForDeviceCommand.CanExecute(SafePlcApi.Current.MainVM.DocVM.ActiveMasterDevice))
+            if (SafePlcApi.Recording && Commands.DeviceInterfaceOpenForDeviceCommand.CanExecute(SafePlcApi.Current.MainVM.DocVM.ActiveMasterDevice))
             {
-                DeviceInterfaceOpenForDeviceCommand.Execute(SafePlcApi.Current.MainVM.DocVM.ActiveMasterDevice);
+                Commands.DeviceInterfaceOpenForDeviceCommand.Execute(SafePlcApi.Current.MainVM.DocVM.ActiveMasterDevice);
             }
 
             return true;

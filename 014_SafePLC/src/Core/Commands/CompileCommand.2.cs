@@ -9,6 +9,7 @@ using static AlneZo.SharedEnums;
 using SafePLC.Core.Compiler;
 using SafePLC.Core.Compiler.LORRITOR;
 using SafePLC.Core.Configuration;
+using SafePLC.Core.Utilities;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.Model.ResourceChecker;
 using SafePLC.MVVM.ViewModel.Document;
@@ -117,6 +118,7 @@ namespace SafePLC.Core.Commands
                 // Starts at -1 so the first increment makes the index 0; it numbers the output
                 // files of multiple masters.
                 int i = -1;
+                var writtenConfigurations = new List<ConfigurationMgr>();
 
                 foreach (LogicalDeviceVM master in ActiveDocument.LogicalTreeVM.RealMasterDevicesVM)
                 {
@@ -344,6 +346,7 @@ namespace SafePLC.Core.Commands
                             // configuration write.
                             if (success)
                             {
+                                writtenConfigurations.Add(configurationMgr);
                                 // Save assembly and xml file as...                        
                                 if (!string.IsNullOrEmpty(MainVM.CurrentFilePath))
                                 {
@@ -368,6 +371,10 @@ namespace SafePLC.Core.Commands
                         }
                     }
                 }
+
+                // The structure definitions of the written TOCs go into the document (the PMT2
+                // export packs them) and beside the project file.
+                writtenConfigurations.CreateTocStructureFile(MainVM.CurrentFilePath);
             }
 
             timer.Stop();

@@ -57,15 +57,15 @@ namespace SafePLC.Core.Commands
 
                 // Only an existing picture is replaced. With none, the chosen file is not copied,
                 // but the command returns true.
-                if (File.Exists(MVVM.Model.AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"))
+                if (File.Exists(AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"))
                 {
 
                     try
                     {
                         // Deleted first, because File.Copy without overwrite throws when the
                         // target exists.
-                        File.Delete(MVVM.Model.AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"); // delete old images
-                        File.Copy(myOpenFileDlg.FileName, MVVM.Model.AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"); // create new image
+                        File.Delete(AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"); // delete old images
+                        File.Copy(myOpenFileDlg.FileName, AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"); // create new image
                         // Runs only after a successful copy. Any exception skips the reload and
                         // refresh, and the command still returns true.
                         var aNewSource = MainVM.LibraryVM.ReloadUserStoredObjects(typeof(LibraryStoredGroup)); // then reload them

@@ -40,15 +40,15 @@ namespace SafePLC.Core.Commands
 
                 // The picture lives at <DefaultUserGroupsDir>\<name>\<name>.png. When none exists,
                 // nothing is replaced, yet the command still returns true.
-                if (File.Exists(MVVM.Model.AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"))
+                if (File.Exists(AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"))
                 {
 
                     try
                     {
                         // Deleted first, because File.Copy without overwrite throws when the
                         // target exists.
-                        File.Delete(MVVM.Model.AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"); // delete old images
-                        File.Copy(MVVM.Model.AppInfo.Paths.ExecutingDir + @"\Resources\Branding\Default\Icons\ImportGroup-32x32.png", MVVM.Model.AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"); // create new image
+                        File.Delete(AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"); // delete old images
+                        File.Copy(AppInfo.Paths.ExecutingDir + @"\Resources\Branding\Default\Icons\ImportGroup-32x32.png", AppInfo.Paths.DefaultUserGroupsDir + @"\" + aObj.DisplayName + @"\" + aObj.DisplayName + ".png"); // create new image
 
                         // If the delete or copy throws, the reload and view refresh are skipped
                         // and the command still returns true.

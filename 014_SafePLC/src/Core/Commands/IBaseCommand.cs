@@ -4,7 +4,7 @@ namespace SafePLC.Core.Commands
 {
     public interface IBaseCommand : ICommand
     {
-        bool TryExecute(object parameter);
+        bool TryExecute(object parameter = null);
         bool IsExecuting { get; }
         void RaiseCanExecuteChanged();
         KeyGesture Gesture { get; }

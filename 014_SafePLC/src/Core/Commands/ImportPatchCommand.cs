@@ -141,7 +141,7 @@ namespace SafePLC.Core.Commands
 
                 // The mapping file lists library devices by element name, with their Id, VendorId
                 // and ProductCode. ModuleIdent elements are skipped.
-                System.Xml.Linq.XElement doc = Core.Utilities.XmlExtension.LoadXmlWithVersionCheck(null, Path.Combine("Devices", "Configurations", "Lorritor_import.xml"), out xmlpath, "Root");
+                System.Xml.Linq.XElement doc = Core.Utilities.XmlExtension.LoadXmlWithVersionCheck(null, Path.Combine("Devices", "Configurations", "Lorritor_import.xml"), ref xmlpath, "Root");
 
                 //save each child name and its attribute values into LORRITOR_import struct
                 try

@@ -7,6 +7,7 @@ using SafePLC.Core.Arranger;
 using SafePLC.Core.Utilities;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.MVVM.Model;
 
 namespace SafePLC.Core.Commands
 {

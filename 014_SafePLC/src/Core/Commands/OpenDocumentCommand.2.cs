@@ -30,11 +30,20 @@ namespace SafePLC.Core.Commands
             Gesture = new KeyGesture(Key.O, ModifierKeys.Control, LocalizationMgr.GetString("IDS_Key_Ctrl", true) + "+O");
         }
 
+        /// <summary>
+        /// A command for callers without a window (the TOC compiler provider): useWaitCursor false
+        /// shows no wait cursor.
+        /// </summary>
+        public OpenDocumentCommand(bool useWaitCursor) : this()
+        {
+            UseWaitCursor = useWaitCursor;
+        }
+
         protected override bool OnPreExecute(object parameter)
         {
             // The current document must close first; if the user cancels that, the stored file
             // name is cleared so no later step reuses it.
-            if (!CloseDocumentCommand.TryExecute(null))
+            if (!Commands.CloseDocumentCommand.TryExecute(null))
             {
                 FileName = null;
                 return false;
@@ -194,7 +203,7 @@ namespace SafePLC.Core.Commands
         /// <summary>
         /// The version argument is accepted but never read inside this method.
         /// </summary>
-        private DocumentM DeserializeDocument(Stream input, ref string error, Version docVersion)
+        internal DocumentM DeserializeDocument(Stream input, ref string error, Version docVersion)
         {
             DocumentM result = null;
             var ser = new System.Runtime.Serialization.DataContractSerializer(typeof(DocumentM), null, int.MaxValue, false, true, null);

@@ -48,6 +48,16 @@ namespace SafePLC.Core.Compiler
 			_inlines.Add(hyperLinkFor);
 		}
 
+		/// <summary>
+		/// Adds text shown as an error and marks the result as failed.
+		/// </summary>
+		public void AddError(string text)
+		{
+			base.Add(text);
+			_inlines.Add(new ErrorRun(text));
+			SetErrorFlag();
+		}
+
 		public override void JoinCompilerResult(ICompilerResult result)
 		{
 			base.JoinCompilerResult(result);

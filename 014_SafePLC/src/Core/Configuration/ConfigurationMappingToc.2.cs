@@ -53,6 +53,8 @@ namespace SafePLC.Core.Configuration
         
 		public TocHead GetTocHead => _tocHead;
 
+        public List<TocElementItem> TocElementItems => _tocElementItems;
+
         /// <summary>
         /// Structures used in mapping xml file. Has to be read separately after processing data definitions of device
         /// </summary>

@@ -65,7 +65,7 @@ namespace SafePLC.Core.Configuration
                 return false;
             }
 
-            ILibrarySystem fileSystem = SafePlcApi.Current.LibraryProvider.LibrarySystem;
+            var fileSystem = SafePlcApi.Current.LibraryProvider.LibrarySystem;
             if (fileSystem == null || !fileSystem.FileExists(fileName))
             {
                 error += "File not found. Path: " + fileName + ".\r\n";

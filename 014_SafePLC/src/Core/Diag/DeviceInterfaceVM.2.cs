@@ -31,7 +31,7 @@ using AlneZo;
 
 namespace SafePLC.Core.Diag
 {
-    internal class DeviceInterfaceVM : ViewModelBase, Interfaces.IDeviceInterfaceVM
+    internal class DeviceInterfaceVM : GalaSoft.MvvmLight.ViewModelBase, Interfaces.IDeviceInterfaceVM
     {
         #region Private Members
 

@@ -20,6 +20,32 @@ namespace SafePLC.Core.Utilities
         }
 
         /// <summary>
+        /// The text of the enum value's Description attribute; the value's name when it has none.
+        /// </summary>
+        public static string GetDescription(this System.Enum value)
+        {
+            System.Reflection.FieldInfo field = value.GetType().GetField(value.ToString());
+            System.ComponentModel.DescriptionAttribute description = field == null ? null
+                : (System.ComponentModel.DescriptionAttribute)System.Attribute.GetCustomAttribute(field, typeof(System.ComponentModel.DescriptionAttribute));
+            return description != null ? description.Description : value.ToString();
+        }
+
+        /// <summary>
+        /// Orders the collection in place by the key (stable: items with equal keys keep their
+        /// order), moving items so that observers see moves, not a reset.
+        /// </summary>
+        public static void Sort<T, TKey>(this System.Collections.ObjectModel.ObservableCollection<T> collection, System.Func<T, TKey> keySelector)
+        {
+            List<T> sorted = collection.OrderBy(keySelector).ToList();
+            for (int i = 0; i < sorted.Count; i++)
+            {
+                int oldIndex = collection.IndexOf(sorted[i]);
+                if (oldIndex != i)
+                    collection.Move(oldIndex, i);
+            }
+        }
+
+        /// <summary>
         /// The items that are not null.
         /// </summary>
         public static IEnumerable<T> NotNull<T>(this IEnumerable<T> items) where T : class

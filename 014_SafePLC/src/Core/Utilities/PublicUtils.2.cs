@@ -488,6 +488,22 @@ namespace SafePLC.Core.Utilities
         /// retrieves collection of all rows that differs from default values, if this table is the main table (the one that is bind to Table - view).
         /// Currently this method cannot be used because of other underlying structure.
         /// </summary>
+        /// <summary>
+        /// The rows with each cell as invariant text.
+        /// </summary>
+        public IEnumerable<IList<string>> RowsString
+        {
+            get { return Rows.Select(row => (IList<string>)row.Select(cell => System.Convert.ToString(cell, System.Globalization.CultureInfo.InvariantCulture)).ToList()); }
+        }
+
+        /// <summary>
+        /// The dirty rows (see GetDirtyRows) with each cell as invariant text.
+        /// </summary>
+        public IEnumerable<IEnumerable<string>> GetDirtyRowsString()
+        {
+            return GetDirtyRows().Select(row => row.Select(cell => System.Convert.ToString(cell, System.Globalization.CultureInfo.InvariantCulture)));
+        }
+
         public IEnumerable<IEnumerable<object>> GetDirtyRows()
         {
             var columnsCount = RowTemplate.Count();

@@ -93,6 +93,78 @@ namespace SafePLC.Core.Utilities
         }
 
         /// <summary>
+        /// The enum value of that name in any case; the type's default for an empty or unknown
+        /// name.
+        /// </summary>
+        public static TEnum StringToEnum<TEnum>(string text) where TEnum : struct
+        {
+            TEnum value;
+            return !string.IsNullOrEmpty(text) && Enum.TryParse(text.Trim(), true, out value) ? value : default(TEnum);
+        }
+
+        /// <summary>
+        /// The file name's extension without the dot ("spl2" for "a.spl2"); empty when there is
+        /// none.
+        /// </summary>
+        public static string GetFileNameExtension(string fileName)
+        {
+            return string.IsNullOrEmpty(fileName) ? string.Empty : Path.GetExtension(fileName).TrimStart('.');
+        }
+
+        /// <summary>
+        /// The file name without folder and extension.
+        /// </summary>
+        public static string GetFileNameWithoutExtension(string fileName)
+        {
+            return string.IsNullOrEmpty(fileName) ? string.Empty : Path.GetFileNameWithoutExtension(fileName);
+        }
+
+        /// <summary>
+        /// A table column's default value as a value of the column's type, named as in C# ("int",
+        /// "uint", "ushort", "byte", "float", "double", "bool", "string" ...) or by its .NET name;
+        /// integers may be written in hex ("0x10", "#x10"). An empty text gives the type's default;
+        /// an unknown type keeps the text.
+        /// </summary>
+        public static object GetDefaultValue(string type, string defaultValue)
+        {
+            Type valueType = GetPrimitiveType(type);
+            if (valueType == null)
+                return defaultValue;
+            if (valueType == typeof(string))
+                return defaultValue ?? string.Empty;
+            if (string.IsNullOrWhiteSpace(defaultValue))
+                return Activator.CreateInstance(valueType);
+
+            string text = defaultValue.Trim();
+            if (valueType == typeof(bool))
+                return StringToBool(text) ?? false;
+            if (text.StartsWith("#x", StringComparison.OrdinalIgnoreCase) || text.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
+                return Convert.ChangeType(ulong.Parse(text.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture), valueType, CultureInfo.InvariantCulture);
+            return Convert.ChangeType(text, valueType, CultureInfo.InvariantCulture);
+        }
+
+        private static Type GetPrimitiveType(string type)
+        {
+            switch ((type ?? string.Empty).Trim().ToLowerInvariant())
+            {
+                case "bool": case "boolean": return typeof(bool);
+                case "byte": return typeof(byte);
+                case "sbyte": return typeof(sbyte);
+                case "short": case "int16": return typeof(short);
+                case "ushort": case "uint16": return typeof(ushort);
+                case "int": case "int32": return typeof(int);
+                case "uint": case "uint32": return typeof(uint);
+                case "long": case "int64": return typeof(long);
+                case "ulong": case "uint64": return typeof(ulong);
+                case "char": return typeof(char);
+                case "float": case "single": return typeof(float);
+                case "double": return typeof(double);
+                case "string": return typeof(string);
+                default: return null;
+            }
+        }
+
+        /// <summary>
         /// A decimal number, or a hexadecimal one written "#x1F" (as device description files do)
         /// or "0x1F"; 0 when the text is neither.
         /// </summary>

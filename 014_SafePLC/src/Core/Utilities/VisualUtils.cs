@@ -29,6 +29,15 @@ namespace SafePLC.Core.Utilities
         }
 
         /// <summary>
+        /// The nearest element up the visual tree that is a T or derives from it; the element
+        /// itself counts when includeSelf is set.
+        /// </summary>
+        public static T FindParentKindOfType<T>(this DependencyObject element, bool includeSelf = false) where T : DependencyObject
+        {
+            return element.FindParentByType<T>(includeSelf);
+        }
+
+        /// <summary>
         /// The nearest element up the visual tree whose Name is the given one; the element itself
         /// counts when includeSelf is set. Null when there is none.
         /// </summary>

@@ -8,7 +8,6 @@ using SafePLC.Core.Utilities;
 using SafePLC.Core.Xml;
 using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.Core;
 
 namespace SafePLC.MVVM.Model
 {
@@ -149,7 +148,7 @@ namespace SafePLC.MVVM.Model
             }
             // Plug-in files are looked up only next to the executing program, never by an absolute
             // path from XML.
-            string fullPath = Path.Combine(Paths.ExecutingDir, dllName);
+            string fullPath = Path.Combine(AppInfo.Paths.ExecutingDir, dllName);
             Assembly functionAssembly = null;
             try
             {

@@ -361,10 +361,19 @@ namespace SafePLC.MVVM.Model
         {
             // create a shallow copy of this element, and add to the clone manager (to fix all the deep copy references)
             BaseProperty copy = (BaseProperty)MemberwiseClone();
+            copy.AfterMemberwiseClone();
             // The shared reference fields are fixed up later by the clone manager, so the copy
             // must be registered here.
             mgr.AddMap(this, copy);
             return copy;
+        }
+
+        /// <summary>
+        /// Called on a fresh memberwise copy, so that a subclass can give it its own instances of
+        /// what must not be shared with the original.
+        /// </summary>
+        protected virtual void AfterMemberwiseClone()
+        {
         }
 
         public virtual IBaseProperty GetClone()

@@ -273,11 +273,11 @@ namespace SafePLC.MVVM.Model
             string defId,
             Point mousePoint,
             SchemeTypeM requestTo,
-            bool preview,
-            ObjectM logicalParent,
-            ObjectM visualParent,
-            ChildCategory childCat,
-            LogicalDeviceVM activeMaster)
+            bool preview = false,
+            ObjectM logicalParent = null,
+            ObjectM visualParent = null,
+            ChildCategory childCat = null,
+            LogicalDeviceVM activeMaster = null)
         {
             LibraryObject libraryObject = SafePlcApi.Current.LibraryProvider.GetLibraryObject(defId);
             if (libraryObject == null) return null;

@@ -222,7 +222,7 @@ namespace SafePLC.MVVM.Model
                 else
                 {
                     retValue._propertyReference = text;
-                    FillInputs(text, retValue.Inputs, ref error, retValue);
+                    BaseCode.FillInputs(text, retValue.Inputs, ref error, retValue);
                 }
             }
 

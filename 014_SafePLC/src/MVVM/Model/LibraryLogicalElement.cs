@@ -13,7 +13,6 @@ using System.Windows.Documents;
 using SafePLC.MVVM.ViewModel.Document;
 using Diagnosis;
 using System.Windows.Input;
-using DeviceInterface;
 using ProfileManagement;
 using System.Printing.Interop;
 

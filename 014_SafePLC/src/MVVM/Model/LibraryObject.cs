@@ -302,6 +302,42 @@ namespace SafePLC.MVVM.Model
 		/// </summary>
 		public abstract FrameworkElement GetDescriptionContent();
 
+        /// <summary>
+        /// Creates the model of one instance of this library object from the given data; null when
+        /// the object cannot be placed by itself.
+        /// </summary>
+        protected virtual ObjectM CreateInstance(VisualData visualData, ElementData elementData, ObjectM logicalParent, LogicalDeviceVM activeMaster)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Creates the models to insert when this object is dropped into a scheme; none for objects
+        /// that cannot be placed.
+        /// </summary>
+        public virtual IEnumerable<ObjectM> CreateInstances(LibraryProvider library, Point insertPoint, SchemeTypeM requestTo, bool preview,
+            ObjectM logicalParent, ObjectM visualParent, ChildCategory childCat, LogicalDeviceVM activeMaster)
+        {
+            return Enumerable.Empty<ObjectM>();
+        }
+
+        /// <summary>
+        /// Returns a new copy of the property definition with the given id; the definitions of a
+        /// node hold for every node below it, so the base looks it up in the parent.
+        /// </summary>
+        public virtual BaseProperty GetPropertyDefinition(LibraryBaseProperty libProp, string id)
+        {
+            return Parent?.GetPropertyDefinition(libProp, id);
+        }
+
+        /// <summary>
+        /// Returns the library property definition with the given id, looked up towards the root.
+        /// </summary>
+        public virtual LibraryBaseProperty GetLibraryPropertyDefinition(string id)
+        {
+            return Parent?.GetLibraryPropertyDefinition(id);
+        }
+
         #region Logical
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace SafePLC.MVVM.Model
                     return null;
                 }
                 IEnumerable <ObjectM> instances = ElementObjectM.CreateInstances(_libraryObjectId, new Point(), SchemeTypeM.Functional);
-                instances.Append<ObjectM>(ElementObjectM.CreateInstances(_libraryObjectId, new Point(), SchemeTypeM.FastChannel));
+                instances.Concat(ElementObjectM.CreateInstances(_libraryObjectId, new Point(), SchemeTypeM.FastChannel));
 
                 // Exactly one instance must come from the library object. Zero or more than one is
                 // an error.

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
+using SafePLC.Core.UndoFw;
 
 namespace SafePLC.MVVM.Model
 {

@@ -88,12 +88,12 @@ namespace SafePLC.MVVM.Model
 
 		public static ObjectM CreateInstance(bool isInput, string type, Orientation orientation, double offset)
 		{
-			var id = SafePLC.Core.SafePlcApi.Current.LibraryProvider.GetLibraryObject("ID_Base_Connector");
+			var id = SafePLC.SafePlcApi.Current.LibraryProvider.GetLibraryObject("ID_Base_Connector");
 			if (id == null)
 				return null;
 
 			string error = null;
-			if (!SafePLC.Core.SafePlcApi.Current.LibraryProvider.IsFullyParsed(id, ref error, true))
+			if (!SafePLC.SafePlcApi.Current.LibraryProvider.IsFullyParsed(id, ref error, true))
 				return null;
 
             if (id is LibraryVisualConnector)

@@ -65,6 +65,21 @@ namespace SafePLC.MVVM.ViewModel
 
         public ICollectionView DeviceGroupSettings { get; private set; }
 
+        /// <summary>
+        /// The pages of the dialog: the general page (this) at index 0, then one page per master
+        /// device, in the order ActivateDeviceTab counts them.
+        /// </summary>
+        public IEnumerable<object> Tabs
+        {
+            get
+            {
+                var devices = MainVM.Singleton.DocVM != null
+                    ? MainVM.Singleton.DocVM.LogicalTreeVM.DummyXorMasterDevicesVM.Cast<object>()
+                    : Enumerable.Empty<object>();
+                return new object[] { this }.Concat(devices).ToList();
+            }
+        }
+
         public bool ShowConnectionSettings(Document.LogicalDeviceVM deviceVM)
         {
             if (deviceVM == null)

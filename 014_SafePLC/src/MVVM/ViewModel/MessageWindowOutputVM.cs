@@ -119,7 +119,7 @@ namespace SafePLC.MVVM.ViewModel
                 VerticalScrollBarVisibility = ScrollBarVisibility.Disabled,
             };
 
-            FdScrollViewer.ContextMenu = new ContextMenu()
+            FdScrollViewer.ContextMenu = new System.Windows.Controls.ContextMenu()
             {
                 ItemsSource = contextMenuItems,
                 ItemContainerStyle = Application.Current.TryFindResource("ContextMenuItemStyle") as Style,

@@ -43,35 +43,28 @@ namespace SafePLCBase.Core.RelayCommands
     }
 
     /// <summary>
-    /// Command whose delegates take the command parameter, cast to T.
+    /// Always enabled command whose delegate takes the command parameter, cast to T.
     /// </summary>
     public class SafePlcRelayCommand<T> : ICommand
     {
         private readonly Action<T> _execute;
-        private readonly Func<T, bool> _canExecute;
 
         public SafePlcRelayCommand(Action<T> execute)
-            : this(execute, null)
-        {
-        }
-
-        public SafePlcRelayCommand(Action<T> execute, Func<T, bool> canExecute)
         {
             if (execute == null)
                 throw new ArgumentNullException(nameof(execute));
             _execute = execute;
-            _canExecute = canExecute;
         }
 
         public event EventHandler CanExecuteChanged
         {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
+            add { }
+            remove { }
         }
 
         public bool CanExecute(object parameter)
         {
-            return _canExecute == null || _canExecute((T)parameter);
+            return true;
         }
 
         public void Execute(object parameter)

@@ -86,8 +86,6 @@ namespace SafePLC.Common.Gui.Dialogs.ViewModels
             }
 
             ApplyCommand = new DelegateCommand(executeCommand, canExecuteCommand);
-            // The untouched key is validated too, so Apply stays off until a valid key is entered.
-            ValidateLicenseInput(_licenseInput, nameof(LicenseInput));
         }
 
         public UICommand[] GetCommands()

@@ -13,6 +13,7 @@ namespace SafePLCApp.Core.Print
         public PrintQueue(PrintServer printServer, string printQueueName)
             : base(printServer, printQueueName)
         {
+            printQueue = this;
         }
 
         public string Name

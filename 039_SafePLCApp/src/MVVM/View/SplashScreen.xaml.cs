@@ -6,7 +6,6 @@ using System.Windows.Media.Imaging;
 using System.IO;
 using SafePLC.Core;
 using System.Reflection;
-using SafePLC.Core.Logging;
 
 namespace SafePLCApp.MVVM.View
 {
@@ -15,6 +14,11 @@ namespace SafePLCApp.MVVM.View
     /// </summary>
     public partial class SplashScreen : ISplashScreen
     {
+        /// <summary>
+        /// The fade-out storyboard of the window's resources (key "board"); a resource gets no field.
+        /// </summary>
+        private System.Windows.Media.Animation.Storyboard board => (System.Windows.Media.Animation.Storyboard)Resources["board"];
+
         /// <summary>
         /// Constructor
         /// </summary>

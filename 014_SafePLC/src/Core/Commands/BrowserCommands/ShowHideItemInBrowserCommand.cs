@@ -1,6 +1,7 @@
 using System.Linq;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Browser;
+using SafePLC.MVVM.ViewModel.Document;
 
 namespace SafePLC.Core.Commands.BrowserCommands
 {

@@ -45,7 +45,7 @@ namespace SafePLC.Core.Compiler.LORRITOR
                 // The parsed template is cached on the library element, so the definition file is
                 // read only once and later devices reuse it.
                 if (device.ModelAsLogicalDeviceM.LibraryLogElement.LORRITORTemplate == null)
-                    device.ModelAsLogicalDeviceM.LibraryLogElement.LORRITORTemplate = XmlExtension.LoadXmlWithVersionCheck(false, null, defFileName, ref error, rootNodeName, false);
+                    device.ModelAsLogicalDeviceM.LibraryLogElement.LORRITORTemplate = XmlExtension.LoadXmlWithVersionCheck(null, defFileName, ref error, rootNodeName);
                 if (device.ModelAsLogicalDeviceM.LibraryLogElement.LORRITORTemplate == null)
                     return;
                 // The root name is taken from the loaded template rather than the default, because

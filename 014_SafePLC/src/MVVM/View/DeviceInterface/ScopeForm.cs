@@ -8,7 +8,7 @@ using Scope;
 using SMXDeviceInterface;
 using static SMXDeviceInterface.DataClass;
 using AlneZo;
-using AppInfo = SMXDeviceInterface.AppInfo;
+using AppInfo = SafePLC.AppInfo;
 
 // ReSharper disable once CheckNamespace
 namespace SafePLC.MVVM.View.DeviceInterface

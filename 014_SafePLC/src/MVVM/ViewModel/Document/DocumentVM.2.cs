@@ -1136,7 +1136,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                                instanceType, supportedChildren);
         }
 
-        public void NavigateToLogElement(LogicalElementVM logElementVM, bool scrollToCenter, SchemeTypeM? preferedSchemeType = null)
+        public void NavigateToLogElement(LogicalElementVM logElementVM, bool scrollToCenter = false, SchemeTypeM? preferedSchemeType = null)
         {
             if (logElementVM == null)
                 return;

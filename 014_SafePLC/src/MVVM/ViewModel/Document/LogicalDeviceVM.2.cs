@@ -3387,7 +3387,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 
                     foreach (var validEncoderComb in validEncoderCombinationsWithFreeConnectors)
                     {
-                        LibraryProvider libProvider = SafePlcApi.Current.LibraryProvider;
+                        MVVM.Model.LibraryProvider libProvider = SafePlcApi.Current.LibraryProvider;
                         if (libProvider.ContainsLibraryObjectId(validEncoderComb.Id))
                         {
                             LibraryObject validEncoderCombLibObj = libProvider.GetLibraryObject(validEncoderComb.Id);

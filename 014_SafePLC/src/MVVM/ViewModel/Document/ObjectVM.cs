@@ -17,6 +17,7 @@ using SafePLC.MVVM.ViewModel.Document.Base;
 using System.Windows.Data;
 using System.Windows.Media;
 using SafePLC.Core.Utilities.UserRights;
+using RelayCommand = GalaSoft.MvvmLight.Command.RelayCommand;
 
 
 namespace SafePLC.MVVM.ViewModel.Document
@@ -39,7 +40,7 @@ namespace SafePLC.MVVM.ViewModel.Document
             _model = model;
             _isPreview = isPreview;
 
-            CloseCommand = new RelayCommand(OnRequestClose);
+            CloseCommand = new RelayCommand(OnCloseCommand);
 
             BrowserItemToViewCommand = new RelayCommand(BringToView);
             // This toggles edit mode, and it can run only while renaming is allowed.
@@ -2159,7 +2160,7 @@ namespace SafePLC.MVVM.ViewModel.Document
         /// <summary>
         /// The parent decides what closing a child means, and the base implementation does nothing.
         /// </summary>
-        private void OnRequestClose()
+        protected virtual void OnCloseCommand()
         {
             if (ParentVM != null)
                 ParentVM.OnChildRequestClose(this);
@@ -2284,9 +2285,9 @@ namespace SafePLC.MVVM.ViewModel.Document
         /// be done in the constructors) - in the process reseting the proper parent
         /// </summary>
         public static ObjectVM CreateInstance(ObjectM model,
-                                                ObjectVM parentVM,
-                                                Dictionary<ICloneableObj, IObjectVM> modelToViewModelMap,
-                                                bool isPreview)
+                                                ObjectVM parentVM = null,
+                                                Dictionary<ICloneableObj, IObjectVM> modelToViewModelMap = null,
+                                                bool isPreview = false)
         {
             Type modelType = model.GetType();
 

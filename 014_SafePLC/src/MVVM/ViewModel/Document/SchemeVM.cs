@@ -66,15 +66,15 @@ namespace SafePLC.MVVM.ViewModel.Document
 				DocumentVM parentDocument = RootDocument;
 
 				// The global network scheme depends only on the mode, not on the master device.
-				if (SchemeType == Model.SchemeTypeM.GlobalNetwork)
+				if (SchemeType == MVVM.Model.SchemeTypeM.GlobalNetwork)
 					return parentDocument.IsGlobalNetworkMode;
 
 				if (parentDocument.ActiveMasterDevice == null) return false;
 
-				if (SchemeType == Model.SchemeTypeM.Network)
+				if (SchemeType == MVVM.Model.SchemeTypeM.Network)
 					return parentDocument.ActiveMasterDevice.IsLocalNetworkSchemeEnabled();
 
-				if (SchemeType == Model.SchemeTypeM.FastChannel)
+				if (SchemeType == MVVM.Model.SchemeTypeM.FastChannel)
 					return parentDocument.ActiveMasterDevice.IsFastChannelSchemeEnabled();
 
 				// Other schemes are shown only while at least one of their sheets is visible.
@@ -85,7 +85,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 			}
 		}
 
-		public void OnActiveSheetChanged(SheetVM changedSheet)
+		public virtual void OnActiveSheetChanged(SheetVM changedSheet)
 		{
 			// Keeps at most one active sheet per scheme.
 			if (changedSheet.IsActive)
@@ -124,6 +124,19 @@ namespace SafePLC.MVVM.ViewModel.Document
 		public ISheetVM ActiveSheet
 		{
 			get { return ActiveSheetVM; }
+		}
+
+		/// <summary>
+		/// The sheet selected in the scheme: the active one; setting a sheet activates it.
+		/// </summary>
+		public virtual SheetVM SelectedItem
+		{
+			get { return ActiveSheetVM; }
+			set
+			{
+				if (value != null)
+					value.IsActive = true;
+			}
 		}
 
 		public override Type[] SupportedChildTypes	{ get { return new[] { typeof(SheetVM) }; } }
@@ -207,12 +220,12 @@ namespace SafePLC.MVVM.ViewModel.Document
 			var sheetsToBeActivated = new List<SheetVM>();
 
 			// Global network sheets are always visible.
-			if (SchemeType == Model.SchemeTypeM.GlobalNetwork)
+			if (SchemeType == MVVM.Model.SchemeTypeM.GlobalNetwork)
 			{
 				foreach (var sheet in SheetsVM)
 					sheetsToBeActivated.Add(sheet);
 			}
-			else if (SchemeType == Model.SchemeTypeM.Network)
+			else if (SchemeType == MVVM.Model.SchemeTypeM.Network)
 			{
 				if (activeMasterDev != null)
 				{
@@ -225,7 +238,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 					}
 				}
 			}
-			else if (SchemeType == Model.SchemeTypeM.FastChannel)
+			else if (SchemeType == MVVM.Model.SchemeTypeM.FastChannel)
 			{
 				foreach (var sheet in SheetsVM) 
 				{
@@ -347,21 +360,21 @@ namespace SafePLC.MVVM.ViewModel.Document
 		{
 			switch (type)
 			{
-				case Model.SchemeTypeM.GlobalNetwork:
+				case MVVM.Model.SchemeTypeM.GlobalNetwork:
 					return "IDS_Global_Network_Scheme";
-				case Model.SchemeTypeM.Functional:
+				case MVVM.Model.SchemeTypeM.Functional:
 					return "IDS_Functional_Scheme";
-				case Model.SchemeTypeM.Terminal:
+				case MVVM.Model.SchemeTypeM.Terminal:
 					return "IDS_Terminal_Scheme";
-				case Model.SchemeTypeM.Network:
+				case MVVM.Model.SchemeTypeM.Network:
 					return "IDS_Network_Scheme";
-				case Model.SchemeTypeM.FastChannel:
+				case MVVM.Model.SchemeTypeM.FastChannel:
 					return "IDS_FastChannel_Scheme";
-				case Model.SchemeTypeM.Wiring:
+				case MVVM.Model.SchemeTypeM.Wiring:
 					return "IDS_Wiring_Scheme";
-				case Model.SchemeTypeM.Groups:
+				case MVVM.Model.SchemeTypeM.Groups:
 					return "IDS_Groups";
-				case Model.SchemeTypeM.SDBusGroups:
+				case MVVM.Model.SchemeTypeM.SDBusGroups:
 					return "IDS_SD_Bus_Groups_Scheme";
 				// An unknown type gets a literal text, not a resource key.
 				default:

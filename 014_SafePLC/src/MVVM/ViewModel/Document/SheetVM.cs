@@ -18,6 +18,7 @@ using SafePLC.MVVM.View;
 using SafePLC.MVVM.View.Canvas;
 using SafePLC.MVVM.ViewModel.ContextMenu;
 using SafePLC.MVVM.ViewModel.Document.Base;
+using RelayCommand = GalaSoft.MvvmLight.Command.RelayCommand;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {
@@ -475,7 +476,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 		/// <value>
 		/// <c>true</c> if can this group be closed; otherwise, <c>false</c>.
 		/// </value>
-		public bool CanClose
+		public virtual bool CanClose
 		{
 			get
 			{

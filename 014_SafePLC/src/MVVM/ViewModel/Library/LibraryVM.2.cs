@@ -103,7 +103,7 @@ namespace SafePLC.MVVM.ViewModel.Library
 
         #region Public readonly properties
 
-        public LibraryProvider LibraryProvider
+        public MVVM.Model.LibraryProvider LibraryProvider
         {
             get { return SafePlcApi.Current.LibraryProvider; }
         }

@@ -66,6 +66,11 @@ namespace SafePLC.MVVM.ViewModel.TreeViewScheme
             }
         }
 
+        /// <summary>
+        /// Library XAML file that lays out the sheet's properties; empty for the default layout.
+        /// </summary>
+        public string XamlFilePath { get; set; }
+
         public bool IsSelectedByFilter
         {
             get { return _isSelected; }

@@ -448,7 +448,7 @@ namespace SafePLC.MVVM.View.Canvas.Thumbs
             // below.
             _contextMenuOrigin = Mouse.GetPosition(adorner);
             // Clears selection
-            SegmentVM.Parent.ConnectionManagerVM.RootDocument.ClearSelSet(null);
+            SegmentVM.Parent.ConnectionManagerVM.RootDocument.ClearSelSet();
             // but ensures this one is selected
             SegmentVM.IsSelected = true;
 

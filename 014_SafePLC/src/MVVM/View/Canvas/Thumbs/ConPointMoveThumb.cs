@@ -203,7 +203,7 @@ namespace SafePLC.MVVM.View.Canvas.Thumbs
                 }
             };
             yield return new ContextMenuItemVM();
-            yield return new ContextMenuItemVM(LocalizationMgr.GetString("IDS_Delete"), Commands.Commands.DeleteSelectedObjectsCommand, Branding.Icon_Delete_16, null);
+            yield return new ContextMenuItemVM(LocalizationMgr.GetString("IDS_Delete"), SafePLC.Core.Commands.Commands.DeleteSelectedObjectsCommand, Branding.Icon_Delete_16, null);
         }
         #endregion Protected Methods
     }

@@ -1185,7 +1185,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         /// Any other path resolves to this element with the whole path as remainder. Example:
         /// "Parent.Children[Out1].IDP_Width" gives the parent's child Out1 with rest "IDP_Width".
         /// </summary>
-        public virtual ElementObjectVM GetElementObjectFromPropertyPath(string path, out string restPath, bool showAssert)
+        public virtual ElementObjectVM GetElementObjectFromPropertyPath(string path, out string restPath, bool showAssert = true)
         {
             if (path.IndexOf("Parent.") == 0)
             {

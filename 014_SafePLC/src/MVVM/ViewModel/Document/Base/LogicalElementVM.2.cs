@@ -23,7 +23,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 {
     internal abstract partial class LogicalElementVM : ElementObjectVM, IPastableVM
     {
-        public override ElementObjectVM GetElementObjectFromPropertyPath(string path, out string restPath, bool showAssert)
+        public override ElementObjectVM GetElementObjectFromPropertyPath(string path, out string restPath, bool showAssert = true)
         {
             if (PropertyPathReplacements != null)
             {

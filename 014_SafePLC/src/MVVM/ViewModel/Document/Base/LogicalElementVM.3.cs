@@ -259,7 +259,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 
 			if (IsLogTypeOf("FunctionalOutput"))
 			{
-				SafePLC.MVVM.Controls.Tables.FunctionalOutput.FunctionalOutputTableVM funcOutTable = MainVM.Singleton.FunctionalOutputTableVM;
+				SafePLC.MVVM.ViewModel.FunctionalOutputTableVM funcOutTable = MainVM.Singleton.FunctionalOutputTableVM;
 
 				funcOutTable.Refresh();
 			}

@@ -493,12 +493,12 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                 {
                     if (resourceChecker != null)
                     {
-                        resourceChecker.OnChanged(new ResourceCheckerChangeType[] { ResourceCheckerChangeType.ConnectedUser }, connectedSlotsForPlc);
+                        resourceChecker.OnChanged(new ResourceCheckerM.ResourceCheckerChangeType[] { ResourceCheckerM.ResourceCheckerChangeType.ConnectedUser }, connectedSlotsForPlc);
                     }
                 }
                 else if (isAnyRootLogTreeSlotConnected && resourceCheckerOnRoot != null)
                 {
-                    resourceCheckerOnRoot.OnChanged(new ResourceCheckerChangeType[] { ResourceCheckerChangeType.ConnectedUser }, connectedSlotsForLogTree);
+                    resourceCheckerOnRoot.OnChanged(new ResourceCheckerM.ResourceCheckerChangeType[] { ResourceCheckerM.ResourceCheckerChangeType.ConnectedUser }, connectedSlotsForLogTree);
                 }
 
                 if (refreshState)

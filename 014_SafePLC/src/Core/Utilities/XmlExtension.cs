@@ -4,10 +4,9 @@ using System.IO;
 using System.Xml;
 using System.Xml.Linq;
 using SafePLC.Common.Logger.Interfaces;
-using SafePLC.Core.Utilities;
 using SafePLC.MVVM.Model;
 
-namespace SafePLC.Core
+namespace SafePLC.Core.Utilities
 {
     /// <summary>
     /// Loading of the library's and the tool's XML files and reporting of their errors. A loaded

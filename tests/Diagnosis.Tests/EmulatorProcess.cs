@@ -1,0 +1,48 @@
+using System;
+using System.Configuration;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using SEW_emulator_project;
+using Xunit;
+
+/// <summary>
+/// The emulator program the device-layer tests read from (also compiled into Scope.Tests).
+/// </summary>
+static class EmulatorProcess
+{
+    /// <summary>Lets the controls' own timers run until the condition holds (30 s at most).</summary>
+    public static void WaitFor(Func<bool> done)
+    {
+        DateTime end = DateTime.Now.AddSeconds(30);
+        while (!done() && DateTime.Now < end)
+        {
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(20);
+        }
+    }
+
+    /// <summary>
+    /// Starts Emulator.exe on the test port and hands it a compact configuration, as a user would.
+    /// </summary>
+    public static Process Start()
+    {
+        string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
+        File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
+            + ConfigurationManager.AppSettings["EmulatorPort"] + "\" /></appSettings></configuration>");
+        bool mono = Type.GetType("Mono.Runtime") != null;
+        Process process = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
+            { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(exe), RedirectStandardOutput = true });
+        process.BeginOutputReadLine();
+        EmulatorClient client = new EmulatorClient();
+        WaitFor(() => client._CheckConnection());
+        byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
+        Array.Resize(ref cfg, cfg.Length + 5464);
+        Assert.Equal(1, client._ReadData(1, cfg)[0]);
+        WaitFor(() => client._ReadData(32, Encoding.ASCII.GetBytes("info"))[0] == 0xC3);
+        typeof(EmulatorClient).GetMethod("Close", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);
+        return process;
+    }
+}
