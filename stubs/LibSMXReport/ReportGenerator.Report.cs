@@ -103,7 +103,8 @@ namespace LibSMXReport
                 ProgressPercentage = 0;
                 if (fileType == SharedEnums.ReportFileType.Excel || _reportType == ReportType.Excel || _reportType == ReportType.excel || _reportType == ReportType.XLSX)
                 {
-                    if (_reportType != ReportType.XLSX) _reportType = ReportType.Excel;
+                    // The workbook is XLSX, as the save dialog knows it; a request spelled "excel" keeps its spelling.
+                    if (_reportType != ReportType.excel) _reportType = ReportType.XLSX;
                     OutStream = ReportWriter.Xlsx(ReportLines());
                 }
                 else

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using System.Configuration;
 using System.Diagnostics;
 using System.IO;
-using System.Text;
 using AlneZo;
 using ConnectionClassLibrary;
 using Diagnosis;
-using SEW_emulator_project;
 using Xunit;
 using static ConnectionClassLibrary.ConnectionConfig;
 

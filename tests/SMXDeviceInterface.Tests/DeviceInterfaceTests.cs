@@ -25,7 +25,6 @@ namespace SMXDeviceInterface.Tests
         // Payload offsets of the description: ZSC 1 speed limit, timer 1
         const int Limit = 500 + 314, Timer1 = 500 + 968;
         readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        readonly List<string> copied = new List<string>();
         readonly List<string> messages = new List<string>();
         readonly EventHandler<DiMessageHelper.MessageData> onMessage;
         DialogForm form;
@@ -33,16 +32,14 @@ namespace SMXDeviceInterface.Tests
         public DeviceInterfaceTests()
         {
             Assert.Equal("", ConnectClass.LoadDynDefinitions());
-            // The program reads its device descriptions beside its executable, which is the runner here.
+            // The program reads its device descriptions beside its executable, which is the runner
+            // here; they stay there, so that runs side by side do not take them from each other.
             string exeDir = Path.GetDirectoryName(Application.ExecutablePath);
             foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.xml"))
             {
-                string target = Path.Combine(exeDir, Path.GetFileName(f));
-                if (Path.GetFileName(f).StartsWith("PMT_") || Path.GetFileName(f) == "ReportDef.xml")
-                {
-                    if (!File.Exists(target)) copied.Add(target);
+                string name = Path.GetFileName(f), target = Path.Combine(exeDir, name);
+                if ((name.StartsWith("PMT_") || name == "ReportDef.xml") && (!File.Exists(target) || File.ReadAllText(target) != File.ReadAllText(f)))
                     File.Copy(f, target, true);
-                }
             }
             // One project per process in the program: the save options window is shared (static)
             Device.Exp.PCradioButton.Checked = false;
@@ -65,10 +62,18 @@ namespace SMXDeviceInterface.Tests
 
         public void Dispose()
         {
-            if (form != null) form.Dispose();
+            Close();
             DiMessageHelper.ShowMessageRequest -= onMessage;
-            foreach (string f in copied) File.Delete(f);
             Directory.Delete(dir, true);
+        }
+
+        /// <summary>Closes the window and its connection (with its threads), as Exit does.</summary>
+        void Close()
+        {
+            if (form == null) return;
+            form.ConnectClass.Dispose();
+            form.Dispose();
+            form = null;
         }
 
         /// <summary>Starts the editor as Device.Main does in PMT mode, with the project file.</summary>
@@ -152,7 +157,7 @@ namespace SMXDeviceInterface.Tests
             Edit(limit, "3000");
             string error;
             Assert.True(form.DataDoc.SaveProject(out error, false), error);
-            form.Dispose();
+            Close();
 
             form = Open();
             Assert.Equal(3000, BitConverter.ToInt32(Device.Cfg, Limit));
@@ -167,7 +172,7 @@ namespace SMXDeviceInterface.Tests
             Device.Exp.PCradioButton.Checked = true;
             string error;
             Assert.True(form.DataDoc.SaveProject(out error, false), error);
-            form.Dispose();
+            Close();
             foreach (string loose in new[] { "demo.CFD", "demo.CFD_ORI", "demo.CRC", "demo.peXML" })
                 File.Delete(Path.Combine(dir, loose));
 
@@ -178,6 +183,54 @@ namespace SMXDeviceInterface.Tests
             Assert.True(device.IsConfigLoaded);
             Assert.Equal(4000, BitConverter.ToInt32(Device.Cfg, Limit));
             Assert.Equal(5000.0, Convert.ToDouble(Select("ZSC-1", "Speed limit").Cells["MaxColumn"].Value));
+        }
+
+        /// <summary>Clicks a menu handler whose password prompt is answered with the text given.</summary>
+        void WithPassword(string password, string handler)
+        {
+            Timer answer = new Timer { Interval = 50 };
+            answer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f is PasswordForm)
+                    {
+                        answer.Stop();
+                        ((PasswordForm)f).PasstextBox.Text = password;
+                        f.DialogResult = DialogResult.OK;
+                        return;
+                    }
+            };
+            answer.Start();
+            Call(form, handler, form, EventArgs.Empty);
+            answer.Dispose();
+        }
+
+        [Fact]
+        public void LockedValuesOfAPackageAreReadOnlyUntilUnlockedWithThePassword()
+        {
+            form = Open();
+            WithPassword("secret", "lockValuesToolStripMenuItem_Click");
+            Device.Exp.PCradioButton.Checked = true;
+            string error;
+            Assert.True(form.DataDoc.SaveProject(out error, false), error);
+            Close();
+
+            Config.FormCase = Config.ShowingCase.PMT;
+            Device device = new Device(null);
+            device.inputFilename = device.outputFilename = Path.Combine(dir, "demo.pmt");
+            form = device.ShowDialog(true);
+            DataGridViewRow limit = Select("ZSC-1", "Speed limit");
+            Assert.True(limit.Cells["ValColumn"].ReadOnly);
+            Edit(limit, "2000");
+            Assert.Equal(1000, BitConverter.ToInt32(Device.Cfg, Limit));
+
+            WithPassword("wrong", "unlockValuesToolStripMenuItem_Click");
+            Assert.True(Select("ZSC-1", "Speed limit").Cells["ValColumn"].ReadOnly);
+            WithPassword("secret", "unlockValuesToolStripMenuItem_Click");
+            limit = Select("ZSC-1", "Speed limit");
+            Assert.False(limit.Cells["ValColumn"].ReadOnly);
+            Edit(limit, "2000");
+            Assert.Equal(2000, BitConverter.ToInt32(Device.Cfg, Limit));
         }
 
         [Fact]
@@ -254,6 +307,9 @@ namespace SMXDeviceInterface.Tests
                 form = Open();
                 form.ConnectClass.Connection_Media = DynEnums.ValueOf("Connect_Media.EmulatorDLL");
                 form.ConnectClass.IsEmulatorChecked = true;
+                // The emulator sends no system information (serial, firmware); a short command
+                // timeout (the connection's setting) keeps the wait for it short.
+                form.ConnectClass.Timeout_Interval = 500;
                 form.Exe_Connect();
                 Assert.True(form.IsConnected);
                 Assert.Equal(DialogForm.Authenticate_States.Allow, form.Authenticate_state);
@@ -274,6 +330,8 @@ namespace SMXDeviceInterface.Tests
             }
             finally
             {
+                ConnectionConfig.Command_Timeout_Interval = 10000;
+                ConnectionConfig.CalcTimeouts();
                 emulator.Kill();
                 emulator.WaitForExit();
             }

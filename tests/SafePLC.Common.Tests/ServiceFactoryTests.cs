@@ -94,12 +94,7 @@ namespace SafePLC.Common.Tests
             Assert.True(ServiceLocator.IsRegistered<ISettingsService>());
 
             factory.RegisterSingletonService<IEventAggregator, EventAggregator>();
-            string received = null;
-            factory.GetService<IEventAggregator>().GetEvent<TextEvent>().Subscribe(text => received = text, true);
-            ServiceLocator.GetService<IEventAggregator>().GetEvent<TextEvent>().Publish("sent");
-            Assert.Equal("sent", received);
+            Assert.Same(factory.GetService<IEventAggregator>(), ServiceLocator.GetService<IEventAggregator>());
         }
-
-        public class TextEvent : PubSubEvent<string> { }
     }
 }

@@ -1,14 +1,11 @@
 using System;
-using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using AlneZo;
 using ConnectionClassLibrary;
-using SEW_emulator_project;
 using Xunit;
 
 namespace Scope.Tests

@@ -27,6 +27,8 @@ namespace SafePLC.Core
         private string _rangeCheckerTempDir;
         private string _defaultUserGroupsDir;
         private string _defaultUserComplexProfilesDir;
+        private string _defaultExampleGroupsDir;
+        private string _groupImportTempDir;
         private string _defaultLibraryFullPathDir;
         private string _autoRecoveryFileName;
         private string _autoRecoveryTempDir;
@@ -207,6 +209,28 @@ namespace SafePLC.Core
             get
             {
                 return _defaultUserGroupsDir ?? (_defaultUserGroupsDir = CreateDirIfNotExist(Path.Combine(ApplicationDataDir, "UserGroups")));
+            }
+        }
+
+        /// <summary>
+        /// Folder of the example groups copied from the program folder on first start.
+        /// </summary>
+        public string DefaultExampleGroupsDir
+        {
+            get
+            {
+                return _defaultExampleGroupsDir ?? (_defaultExampleGroupsDir = CreateDirIfNotExist(Path.Combine(ApplicationDataDir, "ExampleGroups")));
+            }
+        }
+
+        /// <summary>
+        /// Temporary folder where an imported group archive is unpacked and checked.
+        /// </summary>
+        public string GroupImportTempDir
+        {
+            get
+            {
+                return _groupImportTempDir ?? (_groupImportTempDir = CreateDirIfNotExist(Path.Combine(ApplicationDataTempDir, "GroupImport")));
             }
         }
 

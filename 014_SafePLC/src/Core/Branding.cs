@@ -122,7 +122,7 @@ namespace SafePLC.Core
         /// into the type initializer and makes every later use of Branding throw. Returns null when
         /// neither file loads, so any Icon_ field may be null.
         /// </summary>
-        private static BitmapImage GetIcon(string iconName)
+        public static BitmapImage GetIcon(string iconName)
         {
             Uri uri = GetIconUri(iconName, false);
             Uri uriDefault = GetIconUri(iconName, true);

@@ -378,7 +378,7 @@ namespace SafePLC.Core
             // #############################################
             // Insert and unsuspend all elements to the new sheet
             // #############################################
-            toMove.ForEach(obj => _trgSheet.AttachChild(obj, doChangeNotification: false));
+            toMove.ForEach(obj => _trgSheet.AttachChild(obj, false));
 
             // Items are enabled again on the target sheet.
             toMove.ForEach(obj => obj.IsEnabled = true);
@@ -404,9 +404,9 @@ namespace SafePLC.Core
                 Vector delta = final - leftTopMost;
 
                 {
-                    // With moveAlone, the mover shifts only these items' connection geometry,
-                    // together with their new positions, by the same delta.
-                    ConnectionItemMover.Singleton.Start(toMove.Select(obj => obj.ModelAsElementObjectM).ToList(), moveAlone: true);
+                    // The mover shifts only these items' connection geometry, together with their
+                    // new positions, by the same delta (its item handler takes the visual models).
+                    ConnectionItemMover.Singleton.Start(toMove.Select(obj => obj.ModelAsVisualElementM).ToList(), primaryCall: true);
                     toMove.ForEach(obj => obj.SetFinalPosition(obj.AbsPos + delta));
                     ConnectionItemMover.Singleton.Move(delta);
                     ConnectionItemMover.Singleton.Finish();

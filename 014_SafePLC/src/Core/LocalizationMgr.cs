@@ -93,10 +93,24 @@ namespace SafePLC.Core
         /// <summary>
         /// Returns null without an Application, "NULL_IDS" for a null or empty key, and any key not
         /// starting with "IDS_" (ordinal, case-sensitive) unchanged. A missing resource yields
-        /// "&lt;key&gt; not found!".
+        /// "&lt;key&gt; not found!". With isFormat the text is read as a format text without
+        /// arguments, so doubled braces come back single; a text that is no valid format stays as it is.
         /// </summary>
-        public static string GetString(string IDS_string, bool showDialogOnError = true)
+        public static string GetString(string IDS_string, bool showDialogOnError = true, bool isFormat = false)
         {
+            if (isFormat)
+            {
+                string formatText = GetString(IDS_string, showDialogOnError);
+                try
+                {
+                    return formatText == null ? null : string.Format(formatText);
+                }
+                catch (FormatException)
+                {
+                    return formatText;
+                }
+            }
+
             if ( Application.Current == null)
             {
                 return null;
@@ -214,7 +228,7 @@ namespace SafePLC.Core
         /// Only the branding file path is compared. If the new device group resolves to the same
         /// branding file, nothing is reloaded and no event is raised.
         /// </summary>
-        public void ReloadLanguage(string newDeviceGroup)
+        public void ReloadLanguage(string newDeviceGroup = null)
         {
             string wanted = GetPathToLocFile(_currentCultureName, true, newDeviceGroup);
 

@@ -169,7 +169,7 @@ namespace SafePLC.Core
         /// <summary>
         /// Move Box with adding deltas to Rect
         /// </summary>
-        public bool MoveBox(double deltaX, double deltaY, out bool isRectOutOfCanvas, bool isDragComplete)
+        public bool MoveBox(double deltaX, double deltaY, out bool isRectOutOfCanvas, bool isDragComplete = false)
         {
             isRectOutOfCanvas = false;
             // These sheet limits must match the 1980/1440 seeds in RefreshBox.

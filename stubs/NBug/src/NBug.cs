@@ -1,6 +1,6 @@
 // Stand-in for the NBug crash reporter: the settings the application sets and the two handlers it
 // calls. A crash is written as a text report into the storage folder (at most MaxQueuedReports kept)
-// and shown as the UI settings say; nothing is ever sent anywhere, whatever Destination1 holds.
+// and shown in full in a WPF message box; nothing is ever sent anywhere, whatever Destination1 holds.
 using System;
 using System.IO;
 using System.Linq;
@@ -8,11 +8,11 @@ using System.Windows.Threading;
 
 namespace NBug.Enums
 {
-    public enum UIMode { None, Minimal, Normal, Full }
+    public enum UIMode { Full }
 
-    public enum UIProvider { Auto, Console, WinForms, WPF }
+    public enum UIProvider { WPF }
 
-    public enum MiniDumpType { None, Tiny, Normal, Full }
+    public enum MiniDumpType { Tiny }
 
     public enum StoragePath { WindowsTemp, CurrentDirectory, IsolatedStorage, Custom }
 }
@@ -23,9 +23,9 @@ namespace NBug
 
     public static class Settings
     {
-        public static UIMode UIMode { get; set; } = UIMode.Normal;
+        public static UIMode UIMode { get; set; } = UIMode.Full;
 
-        public static UIProvider UIProvider { get; set; } = UIProvider.Auto;
+        public static UIProvider UIProvider { get; set; } = UIProvider.WPF;
 
         public static MiniDumpType MiniDumpType { get; set; } = MiniDumpType.Tiny;
 
@@ -78,16 +78,7 @@ namespace NBug
             {
             }
 
-            if (Settings.UIMode != UIMode.None)
-            {
-                var text = Settings.UIMode == UIMode.Minimal ? exception.Message : exception.ToString();
-                switch (Settings.UIProvider)
-                {
-                    case UIProvider.Console: Console.Error.WriteLine(text); break;
-                    case UIProvider.WinForms: System.Windows.Forms.MessageBox.Show(text, "Error"); break;
-                    default: System.Windows.MessageBox.Show(text, "Error"); break;
-                }
-            }
+            System.Windows.MessageBox.Show(exception.ToString(), "Error");
 
             if (Settings.ExitApplicationImmediately)
                 Environment.Exit(1);

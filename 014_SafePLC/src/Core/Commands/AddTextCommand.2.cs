@@ -21,7 +21,7 @@ namespace SafePLC.Core.Commands
         {
             // Text is only added in selection mode on a writable sheet; other action modes leave
             // the command disabled.
-            return MainVM != null && ActiveSheet != null && MainVM.ActionMode == ActionModeVM.Selection && ActiveSheet.CanWrite;
+            return MainVM != null && ActiveSheet != null && MainVM.ActionMode == ActionModes.None && ActiveSheet.CanWrite;
         }
 
         protected override bool OnExecute(object parameter)

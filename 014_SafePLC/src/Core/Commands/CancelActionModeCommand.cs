@@ -12,7 +12,7 @@ namespace SafePLC.Core.Commands
         /// </summary>
         protected override bool OnExecute(object parameter)
         {
-            if (MainVM.ActionMode == ActionModes.Paste && MainVM.IsAnyActiveSheet())
+            if (MainVM.ActionMode == ActionModes.PastingMode && MainVM.IsAnyActiveSheet())
             {
                 ActiveDocument.ClearSelSet();
                 ActiveDocument.ActiveSchemeVM.ActiveSheetVM.IsSelected = true;

@@ -26,7 +26,7 @@ namespace SafePLC.Core.Commands
             string paramString = (string)parameter;
             
 
-            string zipFileName = string.Format("{0}.{1}", Constants.LibraryDefaultFileName, SafePLCBase.Core.Utilities.LibraryFileExtension.Zip);
+            string zipFileName = string.Format("{0}.{1}", Constants.LibraryDefaultFileName, SafePLCBase.Core.Utilities.LibraryFileExtension.zip);
             if (!string.IsNullOrEmpty(MainVM.LastExportedLibraryPath))
             {
                 zipFileName = Path.GetFileName(MainVM.LastExportedLibraryPath);

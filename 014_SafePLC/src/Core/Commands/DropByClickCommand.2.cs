@@ -13,7 +13,7 @@ namespace SafePLC.Core.Commands
 			// here instead of returning false.
 			var args = (DropByClickEventArgs)parameter;
 
-			bool retVal = new ViewModelLocator().MainVM.ActionMode == ActionType.DropByClick && args.DraggableObj is ObjectVM;
+			bool retVal = new ViewModelLocator().MainVM.ActionMode == ActionModes.None && args.DraggableObj is ObjectVM;
 
 			return retVal;
 		}

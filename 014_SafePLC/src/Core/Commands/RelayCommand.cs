@@ -66,8 +66,7 @@ namespace SafePLC.Core.Commands
             }
             catch (Exception ex)
             {
-                ex.LogCrashAutomatically();
-                prj.Messages.Error("RelayCommand.Execute(" + ex.ToString() + ")");
+                SafePlcApi.Current.Log.AddError("RelayCommand.Execute(" + ex.ToString() + ")", true, true, false);
             }
             finally
             {
@@ -86,7 +85,6 @@ namespace SafePLC.Core.Commands
         public void AddGesture(Key key, ModifierKeys modifiers)
         {
             this.Gesture = new KeyGesture(key, modifiers);
-            prj.cmds.AddBinding(this);
         }
     }
 }

@@ -76,7 +76,7 @@ namespace SafePLC.Core.Diag
         private string _reportTempDir;
         private string _dispatchTempDir;
 
-        private DialogForm _safePMTForm;
+        private System.Windows.Forms.Form _safePMTForm;
 
         #endregion
 
@@ -2163,6 +2163,80 @@ namespace SafePLC.Core.Diag
                 DiagnosisVM.FunctionBlockVM.AddFunctionBlock(block);
         }
 
+        #region Device functions without a device-layer call
+
+        private bool _lastCanSendConfig;
+
+        /// <summary>
+        /// Raised when CanSendConfig changes (checked on every status tick).
+        /// </summary>
+        public event Action CanSendConfigConditionChanged;
+
+        /// <summary>
+        /// The dispatch file of the device group, copied from the library for the device layer.
+        /// </summary>
+        public string CurrentDispatchFile
+        {
+            get { return Config.DispachXml; }
+        }
+
+        /// <summary>
+        /// The folder of the report definition of the device group, copied from the library.
+        /// </summary>
+        public string CurrentReportDir
+        {
+            get { return Config.ReportDir; }
+        }
+
+        /// <summary>
+        /// Selects the flash sector the device runs its configuration from (1 or 2).
+        /// </summary>
+        public void FlashSector()
+        {
+            int? selected = SafePlcApi.Current.SimpleDialogProvider.ShowSingleSelectionListBox("IDS_Flash_Sector", "IDS_Select_Flash_Sector",
+                new[] { "1", "2" }, 0);
+            if (!selected.HasValue || ConnectClassInstance == null)
+                return;
+            if (ConnectClassInstance.SetFlashSector(selected.Value + 1))
+                MainVM.Singleton.MessageWindowVM.AddDiLine(LocalizationMgr.GetStringFormat("IDS_Flash_Sector_Set", selected.Value + 1), SharedEnums.MessageKind.Information);
+            else
+                MainVM.Singleton.MessageWindowVM.AddDiLine(ConnectClassInstance.ErrorMessage ?? LocalizationMgr.GetString("IDS_Flash_Sector_Not_Set"), SharedEnums.MessageKind.Error);
+        }
+
+        public void ChangeSecurityPassword() { ReportNotAvailable("IDS_DI_Change_Security_Password"); }
+
+        public void ResetPassword() { ReportNotAvailable("IDS_DI_Reset_Password"); }
+
+        public void ConfigToSD() { ReportNotAvailable("IDS_DI_Config_To_SD"); }
+
+        public void SCXSafeMode() { ReportNotAvailable("IDS_DI_SCX_Safe_Mode"); }
+
+        public void SafePMTHelper() { ReportNotAvailable("IDS_DI_SafePMT_Helper"); }
+
+        public void SARCLicense(ushort licenseType, string licenseKey) { ReportNotAvailable("IDS_DI_SARC_License"); }
+
+        public void GeneratePMT2Report() { ReportNotAvailable("IDS_DI_Generate_PMT2_Report"); }
+
+        /// <summary>
+        /// The PMT2 validation report of several devices; the message tells why none was made.
+        /// </summary>
+        public (string, Stream) GeneratePMT2ReportMultiple(PmtValidationParameters parameters)
+        {
+            string message = LocalizationMgr.GetString("IDS_DI_Function_Not_Available") + ": " + LocalizationMgr.GetString("IDS_DI_Generate_PMT2_Report");
+            return (message, null);
+        }
+
+        /// <summary>
+        /// These functions need a device-layer call (DialogForm/ConnectClass) that the device
+        /// layer does not offer; the user is told instead of nothing happening.
+        /// </summary>
+        private void ReportNotAvailable(string functionIds)
+        {
+            MainVM.Singleton.MessageWindowVM.AddDiLine(LocalizationMgr.GetString("IDS_DI_Function_Not_Available") + ": " + LocalizationMgr.GetString(functionIds), SharedEnums.MessageKind.Warning);
+        }
+
+        #endregion
+
         #region Connector Labeling
 
         /// <summary>
@@ -2509,6 +2583,14 @@ namespace SafePLC.Core.Diag
 
         private void StatusTimerOnTick(object sender, EventArgs eventArgs)
         {
+            // Commands that depend on CanSendConfig are told when it changes.
+            bool canSendConfig = CanSendConfig();
+            if (canSendConfig != _lastCanSendConfig)
+            {
+                _lastCanSendConfig = canSendConfig;
+                CanSendConfigConditionChanged?.Invoke();
+            }
+
             // Connector labels are shown only while connected, stoppable, diagnosis visible with
             // an active function block view, and the scope hidden.
             if (IsConnected && CanStopDevice() && IsDiagnosisVisible && DiagnosisVM != null && DiagnosisVM.FunctionBlockVM != null && DiagnosisVM.FunctionBlockVM.IsActive && !IsScopeVisible)

@@ -1,6 +1,6 @@
 namespace SafePLC.Core.Interfaces
 {
-    public interface IBaseProperty
+    public interface IBaseProperty : SafePLC.Common.Model.IProperty
     {
         string GetDisplayName();
 
@@ -20,5 +20,8 @@ namespace SafePLC.Core.Interfaces
         IBaseProperty GetPropertyForGroup(string propertyName);
 
         void SetGroupID(string key);
+
+        /// <summary>Whether the property is chosen for the PMT export.</summary>
+        bool IsSelectedForExport { get; set; }
     }
 }

@@ -5,6 +5,9 @@ namespace SafePLC.Core.Interfaces
     public interface IDocumentVM
     {
         ISchemeVM ActiveScheme { get; }
+
+        /// <summary>The document's schemes, as they are added and removed (the property tree scheme among them).</summary>
+        System.Collections.Specialized.INotifyCollectionChanged ChangeableSchemes { get; }
         bool IsDocumentDirty { get; set; }
         bool IsCompilationDirty { get; set; }
         string Title { get; }

@@ -8,7 +8,7 @@ namespace SafePLC.Core.Interfaces
     {
         void AddApplicationLine(string text, MessageKind kind);
         void SetCompilationContent(List<Inline> inlines);
-        void AddDiLine(string text, MessageKind kind);
+        void AddDiLine(string text, MessageKind kind = MessageKind.None);
         void SetActiveOutputType(MessageWindowOutputType type);
     }
 }

@@ -21,7 +21,7 @@ namespace SafePLC.Core.Interfaces
         int? ShowSingleSelectionListBox(string idsTitle, string idsLabel, IEnumerable<string> stringItems, int? preselectedIndex);
         int? ShowSingleSelectionListBox(string idsTitle, string idsLabel, IEnumerable<Tuple<string, ImageSource>> nameIconList, int? preselectedIndex, [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")] string itemTemplateName);
         int? ShowSingleSelectionListBoxWithCheckbox(string idsTitle, string idsLabel, IEnumerable<Tuple<string, ImageSource>> nameIconList, int? preselectedIndex, [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")] string itemTemplateName, string checkboxLabel, ref bool? checkboxValue);
-        ISimpleDialogTreeItem ShowTreeView(string idsTitle, string idsLabel, IEnumerable<ISimpleDialogTreeItem> rootItems, ISimpleDialogTreeItem preselectedItem, string itemTemplateName, bool expandAll);
+        ISimpleDialogTreeItem ShowTreeView(string idsTitle, string idsLabel, IEnumerable<ISimpleDialogTreeItem> rootItems, ISimpleDialogTreeItem preselectedItem, string itemTemplateName, bool expandAll = false);
         void ShowAutoRecoveryListBox(IEnumerable<Tuple<string, DateTime>> items);
         int ShowGroupOptionsMessageBox(string idsTitle, string name, string descPath, string groupname, string picpath);
         int ShowSetTimerBox(string idsTitle, string name, string val1, string val2, string val3, string unit, ref bool selectAll, int cnt, int toevcnt);

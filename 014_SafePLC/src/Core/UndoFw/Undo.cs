@@ -59,12 +59,26 @@ namespace SafePLC.Core.UndoFw
         /// <param name="newValue">New field value.</param>
         /// <param name="makeDocumentDirty">When set to true - mark document is dirty after changes</param>
         /// <param name="makeCompilationDirty">When set to true - mark document for recompilation after changes</param>
-        public static void OnChangingField(object instance, string fieldName, object oldValue, object newValue, bool makeDocumentDirty = true, bool makeCompilationDirty = true)
+        /// <param name="undoAndSave">When set to true - the change is an undo step and always marks the document dirty, so it is saved.</param>
+        /// <param name="forBackupOnly">When set to true - no undo step is recorded; only the document is marked dirty (when makeDocumentDirty), so the value is kept by the next save.</param>
+        /// <param name="discardCommand">When set to true - the change joins an open undo command only; with none open it is not recorded, instead of opening a "Selection" command of its own.</param>
+        public static void OnChangingField(object instance, string fieldName, object oldValue, object newValue, bool makeDocumentDirty = true, bool makeCompilationDirty = true,
+            bool undoAndSave = false, bool forBackupOnly = false, bool discardCommand = false)
         {
             if (UndoRoot.Current.IsUndoingOrRedoing || !UndoRoot.Current.IsUndoEnabled)
                 return;
 
-            UndoRoot.Current.AddChange(instance, fieldName, new UndoFieldChange(oldValue, newValue), makeDocumentDirty, makeCompilationDirty);
+            if (forBackupOnly)
+            {
+                if (makeDocumentDirty && SafePlcApi.Current?.Main?.Document != null)
+                    SafePlcApi.Current.Main.Document.IsDocumentDirty = true;
+                return;
+            }
+
+            if (discardCommand && UndoRoot.Current.UndoStackTop == null)
+                return;
+
+            UndoRoot.Current.AddChange(instance, fieldName, new UndoFieldChange(oldValue, newValue), makeDocumentDirty || undoAndSave, makeCompilationDirty);
         }
 
         #endregion

@@ -31,7 +31,7 @@ namespace SafePLC.MVVM.Model
     [KnownType(typeof(PropertyTable))]
     [KnownType(typeof(PropertyTableString))]
     [KnownType(typeof(ElementData))]
-    abstract class BaseProperty : ICloneableObj, IBaseProperty
+    abstract partial class BaseProperty : ICloneableObj, IBaseProperty
     {
         #region Fields
         // Caches Visible property result.  This is done for speed not because it guarantees correct values.

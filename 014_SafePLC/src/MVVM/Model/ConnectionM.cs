@@ -49,7 +49,7 @@ namespace SafePLC.MVVM.Model
         #endregion
 
         #region constructors
-        public ConnectionM(ConnectionManagerM owner)
+        public ConnectionM(ConnectionManagerM owner = null)
         {
             _owner = owner;
             _style = ConnectionStyle.eDefault;

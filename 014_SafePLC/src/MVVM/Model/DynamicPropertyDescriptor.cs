@@ -30,6 +30,18 @@ namespace SafePLC.MVVM.Model
     private List<EventHandler> _listEventHandlers = new List<EventHandler>();
     #endregion fields
 
+    /// <summary>The category of the property grid the property stands in (null for other categories).</summary>
+    public PropertyGridCategory PropertyGridCategory
+    {
+      get { return _category as PropertyGridCategory; }
+    }
+
+    /// <summary>The described property as a line of the property tree sheets.</summary>
+    public TreeViewScheme.ITreeViewBaseProperty TreeViewBaseProperty
+    {
+      get { return _baseProperty; }
+    }
+
     #region constructors/destructor
 
     public DynamicPropertyDescriptor(ElementObjectVM owner, string propertyName, BaseProperty baseProperty, BaseCategory category, bool readOnly, object defaultValue, PropertyInputValidationRule inputValidationRule, bool showAtTheEnd, bool isExported, ElementObjectVM ownerOfExportedProp) 

@@ -106,6 +106,14 @@ namespace SafePLC.MVVM.Model
             return GetIntValue(ref error);
         }
 
+        /// <summary>
+        /// An inline expression given as text (an attribute value), parsed like the text of a Func element.
+        /// </summary>
+        public static IntFunction Parse(string code, ref string error)
+        {
+            return Parse(new XElement("Func", code), ref error);
+        }
+
         public static IntFunction Parse(XElement parentNode, ref string error)
         {
             IntFunction newInstance = new IntFunction();

@@ -147,6 +147,12 @@ namespace SafePLC.MVVM.Model
             set { _useDefaultValueFunction = value; }
         }
 
+        /// <summary>
+        /// Where the property stands in the PMT export (its offset table); null for properties
+        /// that are not exported.
+        /// </summary>
+        public PMTExportParameter PMTExportParameter { get; set; }
+
         public BoolFunction VisibleFunction
         {
             get { return _visibleFunction != null ? _visibleFunction : _definition._visibleFunction; }

@@ -123,7 +123,7 @@ namespace SafePLC.MVVM.Model
             string fullParsingErrors = null;
             // Elements that are not fully parsed produce null instead of an empty list, so callers
             // must check for null as well as for an empty result.
-            if (!SafePlcApi.Current.LibraryProvider.IsFullyParsed(this, out fullParsingErrors, quiet: true))
+            if (!SafePlcApi.Current.LibraryProvider.IsFullyParsed(this, ref fullParsingErrors, parse: true))
             {
                 return null;
             }
@@ -443,7 +443,7 @@ namespace SafePLC.MVVM.Model
             string xamlError = "";
             // Parse errors are not reported; a failed parse shows up only through the returned
             // element.
-            FrameworkElement fe = libSystem.ParseXaml<FrameworkElement>(xamlContent, out xamlError);
+            FrameworkElement fe = libSystem.ParseXaml<FrameworkElement>(xamlContent, ref xamlError);
 
             return fe;
         }

@@ -23,6 +23,12 @@ namespace SafePLC.MVVM.Model
         public string HardwareAndFirmware { get; set; }
 
         /// <summary>
+        /// How the device's properties are grouped in the PMT export (its PmtExport definition);
+        /// null for devices that are not exported.
+        /// </summary>
+        public SafePLC.LibraryProvider.Model.Descriptors.PmtExport.PmtExportDescriptor PmtExportDescriptor { get; set; }
+
+        /// <summary>
         /// Gets or sets encoder combinations
         /// </summary>
         public List<LibraryEncoderCombination> EncoderCombinations { get; private set; }

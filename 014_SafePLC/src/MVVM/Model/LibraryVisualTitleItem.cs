@@ -21,7 +21,7 @@ namespace SafePLC.MVVM.Model
         public override IEnumerable<ObjectM> CreateInstances(LibraryProvider library, Point insertPoint, SchemeTypeM requestTo, bool preview, ObjectM logicalParent, ObjectM visualParent, ChildCategory childCat, LogicalDeviceVM activeMaster)
         {
 			// Check drop position (may be unused - needs to have DropSchemes set)
-            if (requestTo != SchemeTypeM.InteractiveScheme &&
+            if (requestTo != SchemeTypeM.NotDefined &&
                 !IsDropSchemesNullOrEmpty() && !IsInDropSchemes(requestTo))
                 return null;
             Point pos = insertPoint;

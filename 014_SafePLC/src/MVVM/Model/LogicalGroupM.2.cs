@@ -611,8 +611,8 @@ namespace SafePLC.MVVM.Model
             // references are set up.
             if (CreatedFromLibStoredObjectId != null)
             {
-                string typeInUserLib;
-                var objDef = SafePlcApi.Current.LibraryProvider.GetParsedLibraryObject(CreatedFromLibStoredObjectId, out typeInUserLib);
+                string typeInUserLib = null;
+                var objDef = SafePlcApi.Current.LibraryProvider.GetParsedLibraryObject(CreatedFromLibStoredObjectId, ref typeInUserLib);
                 var groupDef = objDef as LibraryStoredObject;
                 if (groupDef != null)
                 {

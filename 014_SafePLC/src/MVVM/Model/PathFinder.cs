@@ -727,7 +727,7 @@ namespace SafePLC.MVVM.Model
 		bool                                        _redundant;
 		[System.Runtime.Serialization.DataMember]
 		SafePLC.Core.UndoFw.UndoObservableCollection<ConSegmentM>
-													_segments = new SafePLC.Core.UndoFw.UndoObservableCollection<ConSegmentM>(true);
+													_segments = new SafePLC.Core.UndoFw.UndoObservableCollection<ConSegmentM>(true, false);
 
 		// ======================================================================
 		// Конструктор

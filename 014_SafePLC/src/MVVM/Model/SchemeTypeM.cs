@@ -12,6 +12,8 @@ namespace SafePLC.MVVM.Model
         /// <summary>Group uses the same structure as functional scheme structure</summary>
         Groups,
         /// <summary>SDBusGroups uses the same structure as functional scheme structure</summary>
-        SDBusGroups
+        SDBusGroups,
+        /// <summary>TreeViewScheme shows properties of the document's elements as trees (PMT export)</summary>
+        TreeViewScheme
     }
 }

@@ -100,6 +100,14 @@ namespace SafePLC.MVVM.Model
             return GetStringValue(ref error);
         }
 
+        /// <summary>
+        /// An inline expression given as text (an attribute value), parsed like the text of a Func element.
+        /// </summary>
+        public static StringFunction Parse(string code, ref string error)
+        {
+            return Parse(new XElement("Func", code), ref error);
+        }
+
         public static StringFunction Parse(XElement parentNode, ref string error)
         {
             StringFunction newInstance = new StringFunction();

@@ -22,7 +22,7 @@ namespace SafePLC.MVVM.Model {
         [DataMember]
         private bool _hidden = false;
         
-        public VisualData(ICloneableObj owner) {
+        public VisualData(ICloneableObj owner = null) {
             this._owner = owner;
             _hidden = false;
         }

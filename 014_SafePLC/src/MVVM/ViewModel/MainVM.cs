@@ -384,7 +384,7 @@ namespace SafePLC.MVVM.ViewModel
                 {
                     IsAutoRecoveryBlocked = true;
                 }
-                else if (_actionMode == ActionModes.NormalMode)
+                else if (_actionMode == ActionModes.None)
                 {
                     IsAutoRecoveryBlocked = false;
                 }
@@ -749,6 +749,11 @@ namespace SafePLC.MVVM.ViewModel
                 objectVms.ForEach(child => child.RefreshState(raisePropertyChanged: true));
             }
         }
+
+        /// <summary>
+        /// Dialog service of the host window (set by the host), for dialogs shown from view models.
+        /// </summary>
+        public DevExpress.Mvvm.IDialogService DialogService { get; set; }
 
         public LogVM LogVM
         {

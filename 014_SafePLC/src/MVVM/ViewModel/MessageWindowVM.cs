@@ -378,7 +378,7 @@ namespace SafePLC.MVVM.ViewModel
         /// <summary>
         /// Adds a text line in the device interface output.
         /// </summary>
-        public void AddDiLine(string text, MessageKind kind)
+        public void AddDiLine(string text, MessageKind kind = MessageKind.None)
         {
             var vm = OutputsVM.FirstOrDefault(o => o.Type == MessageWindowOutputType.DeviceInterface);
             if (vm != null)

@@ -32,27 +32,20 @@ namespace SafePLC.Core.Utilities.Printing
         }
 
         /// <summary>
-        /// Writes the pages of the sheets, in the format of the print preview settings.
+        /// Writes the pages of the sheets: in the format of the print preview settings when format
+        /// is set, else in the default format (A4 landscape, no margins).
         /// </summary>
-        public static void PrintDocumentWithFormat(XpsDocumentWriter writer, DocumentVM document, IEnumerable<ObjectVM> sheets, bool asynchronous)
+        public static void PrintDocumentWithFormat(XpsDocumentWriter writer, DocumentVM document, IEnumerable<ObjectVM> sheets, bool format)
         {
-            Write(writer, CreateFixedDocument(sheets, AppInfo.SettingFile.PrintingSettings), asynchronous);
+            writer.Write(CreateFixedDocument(sheets, format ? AppInfo.SettingFile.PrintingSettings : new PrintingSettings()));
         }
 
         /// <summary>
-        /// Writes the pages of the sheets in the default format (A4 landscape, no margins).
+        /// Writes the pages of the sheets, as PrintDocumentWithFormat does.
         /// </summary>
-        public static void PrintDocument(XpsDocumentWriter writer, DocumentVM document, IEnumerable<ObjectVM> sheets, bool asynchronous)
+        public static void PrintDocument(XpsDocumentWriter writer, DocumentVM document, IEnumerable<ObjectVM> sheets, bool format)
         {
-            Write(writer, CreateFixedDocument(sheets, new PrintingSettings()), asynchronous);
-        }
-
-        private static void Write(XpsDocumentWriter writer, FixedDocument fixedDocument, bool asynchronous)
-        {
-            if (asynchronous)
-                writer.WriteAsync(fixedDocument);
-            else
-                writer.Write(fixedDocument);
+            PrintDocumentWithFormat(writer, document, sheets, format);
         }
 
         private static FixedDocument CreateFixedDocument(IEnumerable<ObjectVM> sheets, PrintingSettings format)

@@ -35,9 +35,8 @@ namespace SafePLC.Core.Utilities.ScriptCompiler
         }
 
         /// <summary>
-        /// Compiles the library file filePath and returns its type typeName. Returns the compiler
-        /// errors, or null on success; type is null when the errors are returned or the type is
-        /// not in the script.
+        /// Compiles the library file filePath and returns its type typeName (full or simple name).
+        /// Returns the compiler errors, or null on success; type is null when errors are returned.
         /// </summary>
         public static CompilerErrorCollection CompileFileAndGetTypeFromCompiledAssembly(string filePath, string typeName, out Type type)
         {
@@ -72,6 +71,10 @@ namespace SafePLC.Core.Utilities.ScriptCompiler
             }
 
             type = assembly.GetType(typeName) ?? assembly.GetTypes().FirstOrDefault(t => t.Name == typeName);
+            if (type == null)
+            {
+                return new CompilerErrorCollection { new CompilerError(filePath, 0, 0, "", "Type " + typeName + " was not found in the script.") };
+            }
             return null;
         }
 

@@ -17,7 +17,7 @@ namespace SafePLC.Core.Utilities.TreeViewHelpers
 		{
 			var grouping = propOwners.GroupBy(d => d.LogicalType);
 			foreach(var grp in grouping)
-				yield return new TreeViewPropertyFilter(grp.Key, isFilterd: true);
+				yield return new TreeViewPropertyFilter(grp.Key, isSelected: true);
 
 		}
 
@@ -27,7 +27,7 @@ namespace SafePLC.Core.Utilities.TreeViewHelpers
 			// Name yield a single filter.
 			var grouping = categories.Where(p => p.Properties.Any()).GroupBy(d => d.Name);
 			foreach(var grp in grouping)
-				yield return new TreeViewPropertyFilter(grp.Key, isFilterd: true);
+				yield return new TreeViewPropertyFilter(grp.Key, isSelected: true);
 
 		}
 

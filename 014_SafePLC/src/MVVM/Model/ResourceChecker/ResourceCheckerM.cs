@@ -88,8 +88,8 @@ namespace SafePLC.MVVM.Model.ResourceChecker
         /// is limited by logical device address.</param>
         /// <returns>True if succesfully added free slot/s for the resource.</returns>
         public bool AddNewResource(ObjectM owner, string name, string type, int numberOfFreeSlots,
-            string conditionPropertyId, bool isMultiUser, bool canHaveOneUserPerDevice,
-            bool defragmentingAllowed, bool defragSlot, IEnumerable<string> customSlotNames, bool tiedToLogDevAddr,
+            string conditionPropertyId = null, bool isMultiUser = false, bool canHaveOneUserPerDevice = false,
+            bool defragmentingAllowed = false, bool defragSlot = false, IEnumerable<string> customSlotNames = null, bool tiedToLogDevAddr = false,
             bool callChangedNotification = true, bool informUnpromptedRearrangement = false, bool ownerDefrag = false)
         {
             // A resource is identified by name and type together. An owner that already has slots
@@ -1317,7 +1317,7 @@ namespace SafePLC.MVVM.Model.ResourceChecker
                 return slotPosition >= 0 && slotPosition < OwnerUserSlots.Count ?
                     OwnerUserSlots[slotPosition].Owner : null;
             }
-            public bool ConnectUser(ObjectM user, int slotPosition, int slotCount, bool disconnectBefore,
+            public bool ConnectUser(ObjectM user, int slotPosition, int slotCount = 1, bool disconnectBefore = false,
                 bool callChangedNotification = true)
             {
                 // Only the start position is range-checked. Later positions are handled by

@@ -45,6 +45,7 @@ namespace SafePLC.MVVM.View.Canvas
         private Point? _rubberbandStart;
         private RubberbandAdorner _rubberband;
         private bool _isKeyHandlerRegistered;
+        private ScrollViewer _scrollViewer;
 
         #endregion
 
@@ -110,8 +111,37 @@ namespace SafePLC.MVVM.View.Canvas
 
         /// <summary>
         /// The scroll viewer around the canvas; set by the sheet view when the canvas is loaded.
+        /// The sheet keeps its scroll position (SheetVM.ScrollX/ScrollY, saved with the document),
+        /// and a newly set scroll viewer goes back to it (unless the sheet view centres an item).
         /// </summary>
-        public ScrollViewer ScrollViewer { get; set; }
+        public ScrollViewer ScrollViewer
+        {
+            get { return _scrollViewer; }
+            set
+            {
+                if (_scrollViewer != null)
+                {
+                    _scrollViewer.ScrollChanged -= OnScrollChanged;
+                }
+                _scrollViewer = value;
+                if (_scrollViewer == null)
+                {
+                    return;
+                }
+                _scrollViewer.ScrollChanged += OnScrollChanged;
+
+                SheetVM sheet = GetParentSheetVM();
+                if (sheet != null && sheet.InitialScrollCenter == null && (sheet.ScrollX != 0 || sheet.ScrollY != 0))
+                {
+                    double scrollX = sheet.ScrollX, scrollY = sheet.ScrollY;
+                    Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() =>
+                    {
+                        _scrollViewer.ScrollToHorizontalOffset(scrollX);
+                        _scrollViewer.ScrollToVerticalOffset(scrollY);
+                    }));
+                }
+            }
+        }
 
         /// <summary>
         /// The action mode of the program (the canvas has none of its own).
@@ -558,6 +588,16 @@ namespace SafePLC.MVVM.View.Canvas
                 return TranslatePoint(canvasPoint, content);
             }
             return new Point(canvasPoint.X * Zoom, canvasPoint.Y * Zoom);
+        }
+
+        private void OnScrollChanged(object sender, ScrollChangedEventArgs e)
+        {
+            SheetVM sheet = GetParentSheetVM();
+            if (sheet != null && (e.HorizontalChange != 0 || e.VerticalChange != 0))
+            {
+                sheet.ScrollX = _scrollViewer.HorizontalOffset;
+                sheet.ScrollY = _scrollViewer.VerticalOffset;
+            }
         }
 
         private void UpdateMousePos(Point pos)

@@ -48,7 +48,7 @@ namespace SafePLC.MVVM.View.DeviceInterface
             {
                 CurrentAccessID = AppInfo.SettingFile.DeviceInterfaceSettings.bScopeAccessID,
                 CurrentAxis = AppInfo.SettingFile.DeviceInterfaceSettings.bScopeAxis,
-                CurrentSchema = ScopeControl.ScopeType.Oscilliscope,
+                CurrentSchema = ScopeControl.ScopeType.eEncoder,
                 Dock = DockStyle.Fill,
                 LanguageID = (SafePlcApi.Current.LocalizationMgr.CurrentCultureName.Equals("en-US")) ? 0 : 1,
                 Location = new Point(0, 0),
@@ -126,7 +126,7 @@ namespace SafePLC.MVVM.View.DeviceInterface
                     {
                         // Modular200 and SCP controllers are both presented to the scope as SCP.
                         _scopeControl.Device_Type = DynEnums.ValueOf("Connected_Device_Type.SCP", _connectClass.DeviceId);
-                        _scopeControl.InitSchemaComboBox();
+                        _scopeControl.InitSchemaComboBox(false);
                         _scopeControl.MaxDevice = 9;
                         _scopeControl.MaxAccessID = 64;
                         _scopeControl.MaxAxis = 6;
@@ -152,7 +152,7 @@ namespace SafePLC.MVVM.View.DeviceInterface
                     }
                     // Runs after every limit and Device_Type assignment above, including the
                     // device-ID override.
-                    _scopeControl.InitSchemaComboBox();
+                    _scopeControl.InitSchemaComboBox(false);
                 }
                 StartUpdating();
             }
@@ -193,8 +193,8 @@ namespace SafePLC.MVVM.View.DeviceInterface
             if (_dialogForm.DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == deviceNo * 2 + _scopeControl.CurrentActuallAxis) != null)
             {
                 var element = _dialogForm.DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == deviceNo * 2 + _scopeControl.CurrentActuallAxis);
-                _scopeControl.PFactor = element.FaktorPos;
-                _scopeControl.VFactor = element.FaktorSpeed;
+                _scopeControl.PFactor = (long)element.FaktorPos;
+                _scopeControl.VFactor = (long)element.FaktorSpeed;
                 _scopeControl.Einheit = element.Einheit;
             }
         }
@@ -218,8 +218,8 @@ namespace SafePLC.MVVM.View.DeviceInterface
             if (_dialogForm.DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == deviceNo * 2 + axisNo) != null)
             {
                 var element = _dialogForm.DataDoc.AchsBG.TotalAxis.Find(item => item.GetAxisID == deviceNo * 2 + axisNo);
-                _scopeControl.PFactor = element.FaktorPos;
-                _scopeControl.VFactor = element.FaktorSpeed;
+                _scopeControl.PFactor = (long)element.FaktorPos;
+                _scopeControl.VFactor = (long)element.FaktorSpeed;
                 _scopeControl.Einheit = element.Einheit;
             }
         }
@@ -233,14 +233,14 @@ namespace SafePLC.MVVM.View.DeviceInterface
 
             switch (function)
             {
-                case ScopeControl.ScopeType.SLS:
+                case ScopeControl.ScopeType.eSLS_SCP:
                     db = _dialogForm.DataDoc.Supervision.Elements.FindAll(item => item.Name == "SLS");
                     break;
-                case ScopeControl.ScopeType.SCA:
+                case ScopeControl.ScopeType.eSCA_SCP:
                     db = _dialogForm.DataDoc.Supervision.Elements.FindAll(item => item.Name == "SCA");
                     break;
                 // The Modular200 scope type looks up SLS supervision elements.
-                case ScopeControl.ScopeType.Modular200:
+                case ScopeControl.ScopeType.eSLSc:
                     db = _dialogForm.DataDoc.Supervision.Elements.FindAll(item => item.Name == "SLS");
                     break;
             }

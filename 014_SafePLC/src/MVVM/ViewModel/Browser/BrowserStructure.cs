@@ -180,15 +180,15 @@ namespace SafePLC.MVVM.ViewModel.Browser
                 : null;
             
             return new SimpleBrowserFolderVM(
-                parentDeviceModel: deviceViewModel,
-                displayName: displayName,
-                pmtPath: default,
-                icon: icon,
-                iconSize: 32,
-                folders: foldersCollection,
-                items: itemsCollection,
-                displayNames: default,
-                supportedSchemeTypes: _allowedSchemes)
+                deviceViewModel,
+                displayName,
+                null,
+                icon,
+                32,
+                foldersCollection,
+                itemsCollection,
+                null,
+                _allowedSchemes)
             {
                 IsVisibleInBrowser = true,
                 IsMaster = isMasterFolder

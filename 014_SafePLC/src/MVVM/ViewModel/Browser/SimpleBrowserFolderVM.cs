@@ -21,7 +21,7 @@ namespace SafePLC.MVVM.ViewModel.Browser
     /// Browser folder that groups sub-folders and filtered logical children. Selection, expansion,
     /// visibility and name changes are recorded in the undo system.
     /// </summary>
-    internal class SimpleBrowserFolderVM : ViewModelUndo, IBrowserItemVM, IHasHelp, ISelectionObj
+    internal class SimpleBrowserFolderVM : ViewModelUndo, IBrowserItemVM, IHasHelp, ISelectionObj, Model.TreeViewScheme.ITreeViewPropertyHolder
     {
         #region fields
         private bool _isSelected;
@@ -251,6 +251,79 @@ namespace SafePLC.MVVM.ViewModel.Browser
         public LogicalDeviceVM ParentDeviceVM
         {
             get { return _parentDeviceVM; }
+        }
+
+        /// <summary>
+        /// The folder stands for a master device in the PMT export structure.
+        /// </summary>
+        public bool IsMaster { get; set; }
+
+        /// <summary>
+        /// The property holders of a master folder: the elements of its device.
+        /// </summary>
+        public IEnumerable<ElementObjectVM> GetAllPropertyHoldersForMaster()
+        {
+            return ParentDeviceVM == null
+                ? Enumerable.Empty<ElementObjectVM>()
+                : ParentDeviceVM.GetAllDescendantsAs<LogicalElementVM>().Cast<ElementObjectVM>();
+        }
+
+        /// <summary>
+        /// The property holders under this folder and its sub-folders (PMT export structure).
+        /// </summary>
+        public IEnumerable<ElementObjectVM> GetAllPropertyHoldersForPmt()
+        {
+            return LogicalChildren.OfType<ElementObjectVM>()
+                .Concat(FoldersChildren.SelectMany(folder => folder.GetAllPropertyHoldersForPmt()));
+        }
+
+        public List<TreeViewScheme.ITreeViewSheet> LinkedTreeViewSheets { get; } = new List<TreeViewScheme.ITreeViewSheet>();
+
+        /// <summary>
+        /// A folder's property holders: its own elements, everything under it, or (for a master
+        /// folder) everything of its device.
+        /// </summary>
+        public IEnumerable<ElementObjectVM> GetPropertyHolders(TreeViewBrowserSelectionStrategy strategy)
+        {
+            switch (strategy)
+            {
+                case TreeViewBrowserSelectionStrategy.ThisObjects:
+                    return LogicalChildren.OfType<ElementObjectVM>().ToList();
+                case TreeViewBrowserSelectionStrategy.ThisObjectsChildren:
+                    return GetAllPropertyHoldersForPmt().ToList();
+                default:
+                    return GetAllPropertyHoldersForMaster().ToList();
+            }
+        }
+
+        public void OnPropertyOwnerChildAttached(ObjectVM attachedChild)
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyOwnerChildAttached(this, attachedChild);
+        }
+
+        public void OnPropertyOwnerChildDetached(ObjectVM detachedChild)
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyOwnerChildDetached(this, detachedChild);
+        }
+
+        public void OnPropertyOwnerDetached(ObjectVM oldParent)
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyOwnerDetached(this, oldParent);
+        }
+
+        public void OnPropertyOwnerAttachedToParent()
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyOwnerAttachedToParent(this);
+        }
+
+        public void OnPropertyOwnerDeleted()
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyOwnerDeleted(this);
+        }
+
+        public void OnPropertyParametersUpdated()
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyParametersUpdated(this);
         }
 
         public UndoObservableCollection<ObjectVM> LogicalChildren

@@ -456,6 +456,19 @@ namespace SafePLC.MVVM.ViewModel.Document
             get { return ChildrenVM.ElementAt(0) as VisualTreeVM; }
         }
 
+        /// <summary>
+        /// Whether the browser shows the PMT export structure (see LogicalTreeVM).
+        /// </summary>
+        public System.Collections.Specialized.INotifyCollectionChanged ChangeableSchemes
+        {
+            get { return Schemes; }
+        }
+
+        public bool IsInPmtStructureMode
+        {
+            get { return LogicalTreeVM != null && LogicalTreeVM.IsInPmtStructureMode; }
+        }
+
         public LogicalTreeVM LogicalTreeVM
         {
             get { return ChildrenVM.ElementAt(1) as LogicalTreeVM; }

@@ -130,7 +130,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 
                     // While a document is opening, device parents skip UpdateLocalProperties here;
                     // for them it runs after the project is loaded.
-                    if (!this.DocumentVM.IsOpening || !(this.ParentLogicalElementVM is LogicalDeviceVM))     //UpdateLocalProperties call if not loading project file, exclude devices (called after project is loaded)
+                    if (!DocumentVM.IsOpening || !(this.ParentLogicalElementVM is LogicalDeviceVM))     //UpdateLocalProperties call if not loading project file, exclude devices (called after project is loaded)
                     {
                         this.ParentLogicalElementVM.UpdateLocalProperties();
                     }
@@ -986,7 +986,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 
                 // While a document is opening, the name is not assigned unless
                 // ignoreIfOpeningDocument is false, because loading restores the stored name.
-                if (!ignoreIfOpeningDocument || !this.DocumentVM.IsOpening)
+                if (!ignoreIfOpeningDocument || !DocumentVM.IsOpening)
                 {
                     this.Name = nameFormat;
 

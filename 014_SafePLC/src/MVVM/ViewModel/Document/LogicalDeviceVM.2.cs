@@ -116,7 +116,7 @@ namespace SafePLC.MVVM.ViewModel.Document
         /// <param name="modelToViewModelMap">The map of models to view models.</param>
         /// <param name="addNewSheets">Whether new sheets should be added for this device.</param>
         /// <param name="isPreview">Whether this is a preview item.</param>
-        public LogicalDeviceVM(DocumentVM parentDocVM, LogicalDeviceM model, Dictionary<ICloneableObj, IObjectVM> modelToViewModelMap, bool addNewSheets, bool isPreview)
+        public LogicalDeviceVM(DocumentVM parentDocVM, LogicalDeviceM model, Dictionary<ICloneableObj, IObjectVM> modelToViewModelMap, bool addNewSheets, bool isPreview = false)
             : base(model, modelToViewModelMap, isPreview)
         {
             IsRenamingAllowed = true;
@@ -337,6 +337,76 @@ namespace SafePLC.MVVM.ViewModel.Document
         /// <summary>
         /// Gets the <see cref="DeviceInterfaceVM"/> object connected to this <see cref="LogicalDeviceVM"/>.
         /// </summary>
+        private readonly List<SheetVM> _treeViewSheets = new List<SheetVM>();
+        private SafePmt.Model.Interfaces.IPmtData _pmtData;
+
+        /// <summary>
+        /// The elements of this device (itself included) with their properties that can be
+        /// exported to the PMT.
+        /// </summary>
+        public IDictionary<ElementObjectVM, IEnumerable<BaseProperty>> GetExportablePmtProperties()
+        {
+            var result = new Dictionary<ElementObjectVM, IEnumerable<BaseProperty>>();
+            foreach (ElementObjectVM element in new ElementObjectVM[] { this }.Concat(GetAllDescendantsAs<ElementObjectVM>()))
+            {
+                var elementData = element.ModelAsElementObjectM.ElementData;
+                if (elementData == null || result.ContainsKey(element))
+                    continue;
+                var exportable = elementData.Properties.Values.Where(p => p.IsExportable).ToList();
+                if (exportable.Any())
+                    result.Add(element, exportable);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Keeps the PMT data of this device (as read from a PMT file); GetPmtDataString returns it.
+        /// </summary>
+        public void SetPmtData(SafePmt.Model.Interfaces.IPmtData pmtData)
+        {
+            _pmtData = pmtData;
+        }
+
+        /// <summary>
+        /// The PMT data of the device as XML: the data set with SetPmtData, else the exportable
+        /// properties chosen on the device's property tree sheets. Null when there is none.
+        /// </summary>
+        public string GetPmtDataString()
+        {
+            if (_pmtData != null)
+                return SafePmt.Model.Helpers.PmtExportExtensions.PmtToString(_pmtData);
+            var sheets = _treeViewSheets.OfType<SafePLC.MVVM.ViewModel.TreeViewScheme.TreeViewPropertiesSheetVM>().Select(s => s.GetPmtData()).ToList();
+            return sheets.Any() ? SafePmt.Model.Helpers.PmtExportExtensions.PmtToString(new SafePmt.Model.PmtData(sheets)) : null;
+        }
+
+        /// <summary>
+        /// The PMT export definition (tree view) of the device's library definition; null without one.
+        /// </summary>
+        public string GetExportTreeView()
+        {
+            var definition = ModelAsLogicalDeviceM.GetDefinition() as LibraryLogicalDevice;
+            return definition?.PmtExportDescriptor?.GetPmtExportDescriptor();
+        }
+
+        /// <summary>
+        /// The property tree sheets opened for this device (or its elements).
+        /// </summary>
+        public IEnumerable<SheetVM> TreeViewSheets
+        {
+            get { return _treeViewSheets; }
+        }
+
+        public void AddTreeViewSheet(SheetVM sheet)
+        {
+            if (sheet != null && !_treeViewSheets.Contains(sheet))
+                _treeViewSheets.Add(sheet);
+        }
+
+        public void RemoveTreeViewSheet(SheetVM sheet)
+        {
+            _treeViewSheets.Remove(sheet);
+        }
+
         public DeviceInterfaceVM DeviceInterfaceVM
         {
             get

@@ -283,7 +283,7 @@ namespace SafePLC.MVVM.ViewModel.Document {
             return inter != null ? inter.GetVisualConnector() : null;
         }
 
-        public override void UpdateProperties(bool withChildrenArrayChildNumberFix)
+        public override void UpdateProperties(bool withChildrenArrayChildNumberFix = false)
         {
             base.UpdateProperties(withChildrenArrayChildNumberFix);
 

@@ -363,7 +363,7 @@ namespace SafePLC.MVVM.ViewModel.Document
             base.OnLogicalLinkedConnectorChanged(changedConnector, oldLinkedConnector);
 
             // Links restored while a document opens are not passed on to the encoder combination.
-            if (this.DocumentVM.IsOpening)
+            if (DocumentVM.IsOpening)
                 return;
 
             if (this.IsLogTypeOf("EncoderPeripheral"))
@@ -820,7 +820,7 @@ namespace SafePLC.MVVM.ViewModel.Document
             // the functional block flag can still reach the later branches.
             if (propertyName == "IDP_Is_Drop_To_FastChannel_Scheme_Blocked")
                 this.RaisePropertyChanged("HasAddToFastChannelIcon");
-            else if (propertyName == "IDP_AXIS_AND_DEVICE_FOR_ENCODER_COMB" && !this.DocumentVM.IsOpening)
+            else if (propertyName == "IDP_AXIS_AND_DEVICE_FOR_ENCODER_COMB" && !DocumentVM.IsOpening)
             {
                 if (this.IsLogTypeOf("EncoderPeripheral"))
                 {

@@ -118,7 +118,7 @@ namespace SafePLC.MVVM.ViewModel.Document
         /// Typically used to update values of dynamic properties, for example: height, width, locations etc. of logical items based on input and output logic elements.  
         /// </summary>
         /// <param name="withChildrenArrayChildNumberFix">If true, update 'ArrayChildNumber' property of item children based on their Y position. Set this to false if UpdateProperties method is currently being processed for array child item, in other cases set this to true.</param>
-        public override void UpdateProperties(bool withChildrenArrayChildNumberFix)
+        public override void UpdateProperties(bool withChildrenArrayChildNumberFix = false)
         {
             base.UpdateProperties(withChildrenArrayChildNumberFix);
             if (Sheet == null)

@@ -35,6 +35,44 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         public LogicalTreeM ModelAsLogicalTreeM { get { return (LogicalTreeM) Model; } }
 
+        private bool _isInPmtStructureMode;
+        private Browser.BrowserStructureProvider _pmtStructureProvider;
+
+        /// <summary>
+        /// In PMT structure mode the browser shows the tree as the PMT export groups it (device
+        /// folders with their exportable elements) instead of the logical tree.
+        /// </summary>
+        public bool IsInPmtStructureMode
+        {
+            get { return _isInPmtStructureMode; }
+            set
+            {
+                if (_isInPmtStructureMode == value)
+                    return;
+                _isInPmtStructureMode = value;
+                _pmtStructureProvider = null;
+                RaisePropertyChanged("IsInPmtStructureMode");
+                RaisePropertyChanged("ChildrenForBrowser");
+            }
+        }
+
+        /// <summary>
+        /// The PMT export structure in PMT structure mode (when the library system is at hand),
+        /// else the logical tree's children.
+        /// </summary>
+        public override System.ComponentModel.ICollectionView ChildrenForBrowser
+        {
+            get
+            {
+                var libraryHandler = SafePlcApi.Current.LibraryHandler;
+                if (!IsInPmtStructureMode || libraryHandler == null)
+                    return base.ChildrenForBrowser;
+                if (_pmtStructureProvider == null)
+                    _pmtStructureProvider = new Browser.BrowserStructureProvider(this, libraryHandler.LibrarySystem);
+                return _pmtStructureProvider.GetBrowserStructure(Browser.BrowserStructureTypes.PmtExport);
+            }
+        }
+
         public ResourceCheckerM ResourceChecker { get { return ModelAsLogicalTreeM.ResourceChecker; } }
 
         public override ImageSource Icon { get { return Branding.Icon_Network_32; } }

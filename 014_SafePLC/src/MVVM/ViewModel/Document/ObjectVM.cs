@@ -26,7 +26,8 @@ namespace SafePLC.MVVM.ViewModel.Document
     /// Base view-model for every document tree object. ChildrenVM mirrors Model.ChildrenM in the
     /// same order, and field changes are recorded in undo by field name.
     /// </summary>
-    internal abstract class ObjectVM : ViewModelUndo, IBrowserItemVM, IHasHelp, IDraggable, Base.IObjectVM, Base.ISelectionObj, Base.IDeletableObj
+    internal abstract class ObjectVM : ViewModelUndo, IBrowserItemVM, IHasHelp, IDraggable, Base.IObjectVM, Base.ISelectionObj, Base.IDeletableObj, IIdentifiable,
+        Model.TreeViewScheme.ITreeViewPropertyHolder
     {
         #region Constructors and initialization
 
@@ -498,9 +499,27 @@ namespace SafePLC.MVVM.ViewModel.Document
                     // The filter compares exact runtime types, so subclasses of the listed types
                     // stay visible. The view is built lazily once and follows ChildrenVM through
                     // the binding.
-                    _childrenForBrowser.View.Filter = o => !Constants.BrowserIgnoredVMTypes.Contains(o.GetType());
+                    _childrenForBrowser.View.Filter = o => !Constants.BrowserIgnoredVMTypes.Contains(o.GetType())
+                        && (_childrenForBrowserFilter == null || _childrenForBrowserFilter(o));
                 }
                 return _childrenForBrowser.View;
+            }
+        }
+
+        private Func<object, bool> _childrenForBrowserFilter;
+
+        /// <summary>
+        /// An extra filter of the children shown in the browser (the PMT structure hides the
+        /// children of the objects it places in its folders); null shows them all.
+        /// </summary>
+        public Func<object, bool> ChildrenForBrowserFilter
+        {
+            get { return _childrenForBrowserFilter; }
+            set
+            {
+                _childrenForBrowserFilter = value;
+                if (_childrenForBrowser != null && _childrenForBrowser.View != null)
+                    _childrenForBrowser.View.Refresh();
             }
         }
 
@@ -533,6 +552,63 @@ namespace SafePLC.MVVM.ViewModel.Document
             get { return null; }
         }
         #endregion
+
+        /// <summary>
+        /// The property tree sheets that show properties of this object; they are told when the
+        /// object's children or parent change.
+        /// </summary>
+        public List<SafePLC.MVVM.ViewModel.TreeViewScheme.ITreeViewSheet> LinkedTreeViewSheets { get; } = new List<SafePLC.MVVM.ViewModel.TreeViewScheme.ITreeViewSheet>();
+
+        /// <summary>
+        /// The elements whose properties a property tree sheet shows for this object: the object
+        /// itself, its children, or everything under its master device.
+        /// </summary>
+        public virtual IEnumerable<ElementObjectVM> GetPropertyHolders(TreeViewBrowserSelectionStrategy strategy)
+        {
+            switch (strategy)
+            {
+                case TreeViewBrowserSelectionStrategy.ThisObjects:
+                    return this is ElementObjectVM ? new[] { (ElementObjectVM)this } : Enumerable.Empty<ElementObjectVM>();
+                case TreeViewBrowserSelectionStrategy.ThisObjectsChildren:
+                    return ChildrenVMReadOnly.OfType<ElementObjectVM>().ToList();
+                default:
+                    var device = Core.Utilities.TreeViewHelpers.TreeViewExtensions.GetParentLogicalDevice(this);
+                    var master = device != null ? (device.RootAsMasterDevice as Document.LogicalDeviceVM ?? device) : null;
+                    return master == null
+                        ? Enumerable.Empty<ElementObjectVM>()
+                        : new ElementObjectVM[] { master }.Concat(master.GetAllDescendantsAs<ElementObjectVM>()).ToList();
+            }
+        }
+
+        public void OnPropertyOwnerChildAttached(ObjectVM attachedChild)
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyOwnerChildAttached(this, attachedChild);
+        }
+
+        public void OnPropertyOwnerChildDetached(ObjectVM detachedChild)
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyOwnerChildDetached(this, detachedChild);
+        }
+
+        public void OnPropertyOwnerDetached(ObjectVM oldParent)
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyOwnerDetached(this, oldParent);
+        }
+
+        public void OnPropertyOwnerAttachedToParent()
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyOwnerAttachedToParent(this);
+        }
+
+        public void OnPropertyOwnerDeleted()
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyOwnerDeleted(this);
+        }
+
+        public void OnPropertyParametersUpdated()
+        {
+            Core.Utilities.TreeViewHelpers.TreeViewExtensions.NotifyTreeViewSheetsPropertyParametersUpdated(this);
+        }
 
         #region ContextMenu
 
@@ -1773,12 +1849,16 @@ namespace SafePLC.MVVM.ViewModel.Document
         #region OnChildAttached
         protected virtual void OnChildAttached(ObjectVM attachedChild)
         {
+            if (LinkedTreeViewSheets.Count > 0)
+                OnPropertyOwnerChildAttached(attachedChild);
         }
         #endregion
 
         #region OnChildDetached
         protected virtual void OnChildDetached(ObjectVM detachedChild)
         {
+            if (LinkedTreeViewSheets.Count > 0)
+                OnPropertyOwnerChildDetached(detachedChild);
         }
         #endregion
 
@@ -1791,6 +1871,8 @@ namespace SafePLC.MVVM.ViewModel.Document
         #region OnDetached
         protected virtual void OnDetached(ObjectVM oldParent)
         {
+            if (LinkedTreeViewSheets.Count > 0)
+                OnPropertyOwnerDetached(oldParent);
         }
         #endregion
 

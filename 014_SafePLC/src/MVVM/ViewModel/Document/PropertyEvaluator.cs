@@ -1120,6 +1120,14 @@ namespace SafePLC.MVVM.ViewModel.Document
         /// when an input must be evaluated first; inputs filled before that point stay filled but
         /// are filled again on retry.
         /// </summary>
+        /// <summary>
+        /// The same for a function of no library property (the PMT export parameters).
+        /// </summary>
+        public bool FillInputsOfPropertyFunction(PropertyToEvaluate pto, BaseFunction function)
+        {
+            return FillInputsOfPropertyFunction(pto, null, function);
+        }
+
         private bool FillInputsOfPropertyFunction(PropertyToEvaluate pto, LibraryBaseProperty libraryProperty,
             BaseFunction function)
         {

@@ -949,7 +949,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 			}
 
 			cc.EndPoint(secondConnectorVM.ModelAsConnector, new Point());
-			secondConnectorVM.ModelAsConnector.ConnectionM.Style = IsDashedStyle ? ConnectionStyle.Dashed : ConnectionStyle.Bezier;
+			secondConnectorVM.ModelAsConnector.ConnectionM.Style = IsDashedStyle ? ConnectionStyle.eDashed : ConnectionStyle.eDefault;
 		}
 
 		/// <summary>
@@ -1265,7 +1265,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 			// #4160,#4292: Before setting the TargetScheme for new visual items we should make sure that ParentScheme/RootDocumet/Scheme etc... have been initialized properly
 			//              However, the SheetVM is often created BEFORE it the document is initialized, so the Sheets-Scheme have not been initalized at this time. For this
 			//              reason we use a ImportOpenPostProcessor which will refresh the sheets after init.
-			if (this.DocumentVM.IsOpening)
+			if (DocumentVM.IsOpening)
 			{
 				return;
 			}

@@ -379,7 +379,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         #region ISelection
         /// <summary>设置最终位置</summary>
-        public override void SetFinalPosition(Point? pos)
+        public override void SetFinalPosition(Point? pos = null)
         {
             //进行移动
             bool hasMoved = false;

@@ -310,7 +310,7 @@ namespace SafePLC.MVVM.ViewModel.Library
             get
             {
                 string libId = null;
-                LibraryObject o = SafePlcApi.Current.LibraryProvider.GetParsedLibraryObject(Id, out libId);
+                LibraryObject o = SafePlcApi.Current.LibraryProvider.GetParsedLibraryObject(Id, ref libId);
 
                 LibraryElement libEle = o as LibraryElement;
 

@@ -489,7 +489,7 @@ namespace SafePLC.MVVM.ViewModel.Library
             return null;
         }
 
-        public void SetDescriptionContent(FrameworkElement content, bool clearSelSet)
+        public void SetDescriptionContent(FrameworkElement content, bool clearSelSet = false)
         {
             if (clearSelSet)
                 SafePlcApi.Current.MainVM.DocVM.ClearSelSet();

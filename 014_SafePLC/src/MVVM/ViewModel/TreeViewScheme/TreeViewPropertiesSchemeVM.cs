@@ -117,6 +117,17 @@ namespace SafePLC.MVVM.ViewModel.TreeViewScheme
             return newSheet;
         }
 
+        /// <summary>
+        /// Adds a property tree sheet for the given holders to this scheme.
+        /// </summary>
+        private SheetVM AddSheet(ISheetOwnerVM owner, TreeViewBrowserSelectionStrategy treeViewBrowserSelectionStrategy,
+            IEnumerable<ElementObjectVM> propertiesHolders, ITreeViewPropertyHolder parentPropertyHolder)
+        {
+            var sheet = new TreeViewPropertiesSheetVM(this, propertiesHolders, treeViewBrowserSelectionStrategy, parentPropertyHolder) { Owner = owner };
+            AttachChild(sheet, false);
+            return sheet;
+        }
+
         private void AddSheetForDevice(SheetVM sheet, ITreeViewPropertyHolder parentPropertyHolder, IEnumerable<ElementObjectVM> propertiesHolders)
         {           
             // Grouping by the device itself removes duplicates, so a device shared by several
@@ -244,7 +255,7 @@ namespace SafePLC.MVVM.ViewModel.TreeViewScheme
             var properties = folderVm.IsMaster
                 ? folderVm.GetAllPropertyHoldersForMaster()
                 : folderVm.ChildrenForBrowser.Cast<ITreeViewPropertyHolder>().OfType<ElementObjectVM>();
-            var holder = folderVm.IsMaster ? folderVm.ParentDeviceVM : folderVm;
+            ITreeViewPropertyHolder holder = folderVm.IsMaster ? folderVm.ParentDeviceVM : folderVm;
             var treeViewBrowserSelectionStrategy = folderVm.IsMaster
                 ? TreeViewBrowserSelectionStrategy.ThisObjectsChildren
                 : TreeViewBrowserSelectionStrategy.ThisObjects;

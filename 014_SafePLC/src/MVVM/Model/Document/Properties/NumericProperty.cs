@@ -20,40 +20,6 @@ namespace SafePLC.MVVM.Model.Document.Properties
     internal abstract class NumericProperty<T> : BaseProperty, INumericPropertyValidatable, INumericPropertyInput,
         INotifyDataErrorInfo, INumericPropertyResettable, IExportablePropertyNumeric<T>, IPmtExportableProperty
     {
-        [DataMember]
-        private string _userName;
-
-        [DataMember]
-        private string _exportDescription;
-
-        [DataMember]
-        private string _exportableName;
-
-        /// <summary>
-        /// Name the user gave this property for the PMT export.
-        /// </summary>
-        public string UserName { get { return _userName; } set { _userName = value; } }
-
-        /// <summary>
-        /// Description the user gave this property for the PMT export.
-        /// </summary>
-        public string ExportDescription { get { return _exportDescription; } set { _exportDescription = value; } }
-
-        /// <summary>
-        /// Group of the property, empty when it belongs to none.
-        /// </summary>
-        public string CategoryName => GroupName ?? string.Empty;
-
-        /// <summary>
-        /// Name under which the property is exported; its display name until one is set.
-        /// </summary>
-        public string ExportableName { get { return _exportableName ?? DisplayName; } set { _exportableName = value; } }
-
-        /// <summary>
-        /// Offsets of the property in the PMT export (set by the export compiler).
-        /// </summary>
-        public SafePmt.Model.PmtOffsetTable PMTOffsetTable { get; set; }
-
         // Holder for `MinInput` and `MaxInput`.
         private string _minInput;
 

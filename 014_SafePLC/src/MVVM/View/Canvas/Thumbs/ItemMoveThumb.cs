@@ -110,7 +110,7 @@ namespace SafePLC.MVVM.View.Canvas.Thumbs
             // Autoscroll is flagged before the mode checks, so it is set even when the drag is not
             // processed further; OnDragCompleted always clears it.
             GetCanvasV().DoMoveThumbDuringAutoscroll = true;
-            if (GetCanvasV().ActionMode != ActionModes.EditMode)
+            if (GetCanvasV().ActionMode != ActionModes.None)
                 return;
             if (!(GetBaseItem().DataContext is VisualElementVM))
                 return;

@@ -26,7 +26,7 @@ namespace SafePLC.MVVM.View.Canvas.Thumbs
         protected override void OnDragDelta(object sender, DragDeltaEventArgs e)
         {
             // Only resizes in edit mode and without the middle button, which pans the view.
-            if (GetBaseItem() != null && GetCanvasV().ActionMode == Core.ActionModes.EditMode && Mouse.MiddleButton != MouseButtonState.Pressed)  
+            if (GetBaseItem() != null && GetCanvasV().ActionMode == Core.ActionModes.None && Mouse.MiddleButton != MouseButtonState.Pressed)  
                 base.OnDragDelta(sender, e);
 
             // Left unhandled on purpose, so the delta can still reach other handlers such as the

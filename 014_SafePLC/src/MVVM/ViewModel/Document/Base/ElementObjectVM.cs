@@ -625,7 +625,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         /// destinationObjectVM. Returns null during undo/redo, since the undo stack restores the
         /// collections itself, and null for a deleted destination.
         /// </summary>
-        public PropertyNotificationVM AddPropertyNotification(string sourceProperty, ElementObjectVM destinationObjectVM, string destinationProperty, bool overrideProperty)
+        public PropertyNotificationVM AddPropertyNotification(string sourceProperty, ElementObjectVM destinationObjectVM, string destinationProperty, bool overrideProperty = false)
         {
             if (UndoRoot.Current.IsUndoingOrRedoing) return null;
 
@@ -874,7 +874,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         /// overrides that depend on evaluated values see them. The ForVis and ForLog variants keep
         /// the same order.
         /// </summary>
-        public virtual void UpdateProperties(bool withChildrenArrayChildNumberFix)
+        public virtual void UpdateProperties(bool withChildrenArrayChildNumberFix = false)
         {
             UpdatePropertyDependencesInObjectTree();
             UpdatePropertiesInObjectTree();
@@ -1329,7 +1329,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         /// <param name="dynamicPropertyName"></param>
         /// <param name="showAssert"></param>
         /// <returns></returns>
-        public virtual object GetValueFromPropertyPath(string path, out ElementObjectVM owner, out string dynamicPropertyName, bool showAssert)
+        public virtual object GetValueFromPropertyPath(string path, out ElementObjectVM owner, out string dynamicPropertyName, bool showAssert = true)
         {
             string restTempPath;
             owner = GetElementObjectFromPropertyPath(path, out restTempPath, false);

@@ -672,7 +672,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
             return new Vector(visualItemVM.AbsLeft, visualItemVM.AbsTop);
         }
 
-        public virtual bool OnDropped(IDictionary<string, object> customParams, bool autoConnectLogConnectors)
+        public virtual bool OnDropped(IDictionary<string, object> customParams = null, bool autoConnectLogConnectors = true)
         { 
             var masterOrComplexDevice = GetParentMasterOrComplexDevice();
 

@@ -33,7 +33,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 			{
 				// Only the nearest ancestor with a real target scheme counts. Connectors that are
 				// not on a wiring-scheme element are ignored.
-				VisualElementVM parentVisElement = visConnectorVM.GetFirstAncestorAs<VisualElementVM>(false, (visE) => visE.TargetScheme != SchemeTypeM.NoneScheme);
+				VisualElementVM parentVisElement = visConnectorVM.GetFirstAncestorAs<VisualElementVM>(false, (visE) => visE.TargetScheme != SchemeTypeM.NotDefined);
 				if (parentVisElement == null)
 					return null;
 

@@ -431,13 +431,13 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 
                 // Users are disconnected before resources are deleted, for this element and then
                 // for each descendant, in both checkers.
-                resChecker.DisconnectUser(this.Model, resChangedNames: resChangedNames);
-                resChecker.DeleteResourcesFor(this.Model, resChangedNames: resChangedNames);
+                resChecker.DisconnectUser(this.Model, callChangedNotification: false, outTouchedResNames: resChangedNames);
+                resChecker.DeleteResourcesFor(this.Model, callChangedNotification: false, outTouchedResNames: resChangedNames);
 
                 foreach (var desc in decesndents)
                 {
-                    resChecker.DisconnectUser(desc.Model, resChangedNames: resChangedNames);
-                    resChecker.DeleteResourcesFor(desc.Model, resChangedNames: resChangedNames);
+                    resChecker.DisconnectUser(desc.Model, callChangedNotification: false, outTouchedResNames: resChangedNames);
+                    resChecker.DeleteResourcesFor(desc.Model, callChangedNotification: false, outTouchedResNames: resChangedNames);
                 }
 
                 // Terminals of a controlling device also release the dependent items' connections,
@@ -449,7 +449,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                     {
                         if (child is LogicalItemVM)
                         {
-                            resChecker.DisconnectUserByName(((LogicalItemVM)child).ModelAsElementObjectM, notDeleteResourcesNames(resChecker, (LogicalItemM)((LogicalItemVM)child).ModelAsElementObjectM), resChangedNames: resChangedNames);
+                            resChecker.DisconnectUserByName(((LogicalItemVM)child).ModelAsElementObjectM, notDeleteResourcesNames(resChecker, (LogicalItemM)((LogicalItemVM)child).ModelAsElementObjectM), callChangedNotification: false, outTouchedResNames: resChangedNames);
                         }
                     }
                 }
@@ -464,13 +464,13 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                 var resChecker = logTree.ResourceChecker;
                 var resChangedNames = new List<string>();
 
-                resChecker.DisconnectUser(this.Model, resChangedNames: resChangedNames);
-                resChecker.DeleteResourcesFor(this.Model, resChangedNames: resChangedNames);
+                resChecker.DisconnectUser(this.Model, callChangedNotification: false, outTouchedResNames: resChangedNames);
+                resChecker.DeleteResourcesFor(this.Model, callChangedNotification: false, outTouchedResNames: resChangedNames);
 
                 foreach (var desc in decesndents)
                 {
-                    resChecker.DisconnectUser(desc.Model, resChangedNames: resChangedNames);
-                    resChecker.DeleteResourcesFor(desc.Model, resChangedNames: resChangedNames);
+                    resChecker.DisconnectUser(desc.Model, callChangedNotification: false, outTouchedResNames: resChangedNames);
+                    resChecker.DeleteResourcesFor(desc.Model, callChangedNotification: false, outTouchedResNames: resChangedNames);
                 }
 
                 if (resChangedNames.Any())

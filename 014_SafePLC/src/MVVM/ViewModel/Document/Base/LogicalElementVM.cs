@@ -723,7 +723,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         {
         }
 
-        public override void UpdateProperties(bool withChildrenArrayChildNumberFix)
+        public override void UpdateProperties(bool withChildrenArrayChildNumberFix = false)
         {
             base.UpdateProperties(withChildrenArrayChildNumberFix);
 

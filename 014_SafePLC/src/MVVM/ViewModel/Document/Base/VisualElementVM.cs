@@ -884,7 +884,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 
         #region Public Methods
 
-        public virtual void SetFinalPosition(Point? pos)
+        public virtual void SetFinalPosition(Point? pos = null)
         {
             // A null position keeps the current coordinate, which is then snapped to the grid if
             // the element rounds to the grid.
@@ -1807,7 +1807,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                     int currentChildNumber = 0;
                     bool varyingChildCount = false;
                     BaseProperty childrenNumberProperty = null;
-                    if (childrenArray.GetChildNumber(this.Model, out currentChildNumber, out varyingChildCount, out childrenNumberProperty))
+                    if (childrenArray.GetChildNumber(this.Model, ref currentChildNumber, ref varyingChildCount, ref childrenNumberProperty))
                     {
                         // Only arrays with a varying child count are fixed; the number property is
                         // set to the real count of children.
@@ -1877,7 +1877,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                 int childN = 0;
                 bool varying = false;
                 BaseProperty numberProperty = null;
-                if (arrayCat.GetChildNumber(Model, out childN, out varying, out numberProperty))
+                if (arrayCat.GetChildNumber(Model, ref childN, ref varying, ref numberProperty))
                 {
                     //case: not enough children, create (doesn't matter if varying)
                     if (arrItems.Count != childN && !varying && childN != 0)

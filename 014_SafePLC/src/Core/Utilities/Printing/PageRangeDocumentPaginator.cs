@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Documents;
 
-namespace SafePLC.Core.Controls.Document
+namespace SafePLC.Core.Utilities.Printing
 {
     /// <summary>
     /// Hands on only the pages of a range such as "1-3,5" (page numbers from 1, in page order,
