@@ -13,7 +13,7 @@ using AlneZo;
 
 namespace SafePLC.Core
 {
-	internal abstract class LibraryBaseSystem : ILibrarySystem
+	internal abstract partial class LibraryBaseSystem : ILibrarySystem
 	{
 		private readonly Dictionary<String, LibraryObject> _libDictionary = new Dictionary<String, LibraryObject>();
 		

@@ -19,12 +19,12 @@ namespace DiagnosisScripts
         {
             // Shown only for a compact or modular device, and only when IsSupportVersion returns 1
             // for that device type's minimum PMT info version. Any other device type gives false.
-            if (connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Compact", (DeviceId)connectClass.DeviceId)
+            if (connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Compact", connectClass.DeviceId)
             && dataDoc.IsSupportVersion(Config.MinPMTInfoVersion_Compact) == 1)
             {
                 return true;
             }
-            else if (connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular", (DeviceId)connectClass.DeviceId)
+            else if (connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular", connectClass.DeviceId)
             && dataDoc.IsSupportVersion(Config.MinPMTInfoVersion_Modular) == 1)
             {
                 return true;

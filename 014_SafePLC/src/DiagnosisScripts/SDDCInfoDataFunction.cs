@@ -18,9 +18,8 @@ namespace DiagnosisScripts
         {
             // The command code is looked up for the connected device's id rather than being a
             // fixed value.
-            DeviceId deviceType = (DeviceId)connectClass.DeviceId;
             // get the diaginfo object and the byte array
-            return connectClass.GetDiagData(Command_Code.FL_DIAG_SDDC.ValueOf(deviceType), 60);
+            return connectClass.GetDiagData(DynEnums.ValueOf("Command_Code.FL_DIAG_SDDC", connectClass.DeviceId), 60);
 
         }
 

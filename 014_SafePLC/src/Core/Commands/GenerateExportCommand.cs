@@ -82,7 +82,7 @@ namespace SafePLC.Core.Commands
                         return false;
 
                     var newObjM = libEx.CreateInstances(SafePlcApi.Current.LibraryProvider, new Point(),
-                        SchemeTypeM.NotDefined, false);
+                        SchemeTypeM.NotDefined, false, null, null, null, null);
                     // The library timer must yield exactly one model instance.
                     if (newObjM.Count() != 1)
                         return false;

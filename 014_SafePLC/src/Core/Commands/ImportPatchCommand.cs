@@ -215,7 +215,7 @@ namespace SafePLC.Core.Commands
                 DiMessageHelper.ShowMessage("No file detected !");
                 return false;
             }
-            int result = package.LoadPackage(filename);
+            int result = package.LoadPackage(filename, null);
 
             // A result of 1 from LoadPackage marks a successful load. Any other value returns
             // false with no message.

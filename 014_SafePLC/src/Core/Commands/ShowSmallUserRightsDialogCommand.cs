@@ -38,7 +38,7 @@ namespace SafePLC.Core.Commands
             window.ShowInTaskbar = false;
             window.Title = "User Rights Dialog";
             window.Icon = Branding.Icon_User_Lock_16;
-            window.Owner = App.Current.MainWindow;
+            window.Owner = System.Windows.Application.Current.MainWindow;
             window.Content = view;
 
 

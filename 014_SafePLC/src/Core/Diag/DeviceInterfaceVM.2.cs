@@ -1962,13 +1962,17 @@ namespace SafePLC.Core.Diag
         {
         }
 
-        public void TriggerSafeMode()
+        /// <summary>
+        /// Triggers the safe mode of the device; the patch it produces is imported, except for the
+        /// PMT export, which only needs the checksum data the device delivers.
+        /// </summary>
+        public void TriggerSafeMode(bool forPmtExport = false)
         {
             var patchFile = "";
             if (DialogFormInst != null)
                 patchFile = DialogFormInst.Exe_TriggerSafeMode();
             // An empty patch file name means safe mode produced nothing to import.
-            if (patchFile != "")
+            if (patchFile != "" && !forPmtExport)
                 Commands.Commands.ImportPatchCommand.Execute(patchFile);
         }
 
@@ -2213,7 +2217,7 @@ namespace SafePLC.Core.Diag
 
         public void SafePMTHelper() { ReportNotAvailable("IDS_DI_SafePMT_Helper"); }
 
-        public void SARCLicense(ushort licenseType, string licenseKey) { ReportNotAvailable("IDS_DI_SARC_License"); }
+        public void SARCLicense(ushort licenseType, ulong licenseKey) { ReportNotAvailable("IDS_DI_SARC_License"); }
 
         public void GeneratePMT2Report() { ReportNotAvailable("IDS_DI_Generate_PMT2_Report"); }
 

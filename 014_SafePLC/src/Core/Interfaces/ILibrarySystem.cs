@@ -85,6 +85,9 @@ namespace SafePLC.Core.Interfaces
         List<string> getExistingProfiles(string profilesLibraryPath);
         List<string> getExistingProfilesIDs(string profilesLibraryPath);
 
+        /// <summary>Reads library_structure.xml (and what hangs on it) again, e.g. after a device was added.</summary>
+        bool loadStructure();
+
         /// <summary>
         /// Removes directory and all files (no matter how many files are in the folder)
         /// </summary>

@@ -422,14 +422,24 @@ namespace SafePLC.Core.Library
 			if (handled && needsUpdateInSCL)
 				MainVM.Singleton.LibraryVM.OnLibrarySystemChanged();
 
+			// The library provider of the slave device editors serves the same library.
+			if (handled)
+				_serviceFactory.GetService<SafePLC.LibraryProvider.ILibraryProvider>()?.LoadLibrary(newSystem.RootPath);
+
 			return handled;
 		}
 
-		private static LibraryBaseSystem GetLibrarySystemFromPath(IServiceFactory serviceFactory, string rootPath)
+		/// <summary>
+		/// The library system of a library folder, or of a library archive (any existing file).
+		/// </summary>
+		private static ILibrarySystem GetLibrarySystemFromPath(IServiceFactory serviceFactory, string rootPath)
 		{
-			if (!string.IsNullOrEmpty(rootPath))
-				return new LibraryBaseSystem(serviceFactory, rootPath);
-
+			if (string.IsNullOrEmpty(rootPath))
+				return null;
+			if (Directory.Exists(rootPath))
+				return new LibraryFileSystem(rootPath);
+			if (File.Exists(rootPath))
+				return new LibraryZipSystem(rootPath);
 			return null;
 		}
 

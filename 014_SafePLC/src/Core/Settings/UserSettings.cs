@@ -29,6 +29,9 @@ namespace SafePLC.Core.Settings
         private bool _saveConfigurationToBinaryFiles;
 
         [DataMember]
+        private bool _isGenerateTocStructureFile;
+
+        [DataMember]
         private string _reportFileType;
 
         [DataMember]
@@ -194,6 +197,12 @@ namespace SafePLC.Core.Settings
         {
             get { return _saveCompilationOutputToLogFile;  }
             set { _saveCompilationOutputToLogFile = value; }
+        }
+
+        public bool IsGenerateTocStructureFile
+        {
+            get { return _isGenerateTocStructureFile; }
+            set { _isGenerateTocStructureFile = value; }
         }
 
         public bool CheckForUpdates

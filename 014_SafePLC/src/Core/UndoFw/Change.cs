@@ -172,19 +172,35 @@ namespace SafePLC.Core.UndoFw
                 _changeCount += undoChange.GetChangeCount();
             }
 
+			// The flags are stored in this set as well, so Undo and Redo can repeat them.
 			if (makeDocumentDirty)
-			{
-				// The chained assignment stores true both in the document and in this set, so Undo
-				// and Redo can repeat it.
-				_makeDocumentDirty = SafePlcApi.Current.Main.Document.IsDocumentDirty = true;
-			}
+				_makeDocumentDirty = true;
 			if (makeCompilationDirty)
-			{
-				_makeCompilationDirty = SafePlcApi.Current.Main.Document.IsCompilationDirty = true;
-			}
+				_makeCompilationDirty = true;
+			MarkDocument(makeDocumentDirty, makeCompilationDirty);
 
             return true;
         }
+
+		/// <summary>
+		/// Marks the open document dirty and/or for recompilation. Kept apart so that changes which
+		/// mark nothing (collections made with both flags off) never reach the document, and
+		/// the undo framework also works where no document is open.
+		/// </summary>
+		private static void MarkDocument(bool documentDirty, bool compilationDirty)
+		{
+			if (!documentDirty && !compilationDirty)
+				return;
+			MarkOpenDocument(documentDirty, compilationDirty);
+		}
+
+		private static void MarkOpenDocument(bool documentDirty, bool compilationDirty)
+		{
+			if (documentDirty)
+				SafePlcApi.Current.Main.Document.IsDocumentDirty = true;
+			if (compilationDirty)
+				SafePlcApi.Current.Main.Document.IsCompilationDirty = true;
+		}
 
 		/// <summary>
 		/// Undo of the change.
@@ -214,15 +230,7 @@ namespace SafePLC.Core.UndoFw
 
             // Undo marks the document dirty, never clean, because the restored state still differs
             // from the saved one.
-            if (_makeDocumentDirty)
-            {
-                SafePlcApi.Current.Main.Document.IsDocumentDirty = true;
-            }
-
-            if (_makeCompilationDirty)
-            {
-                SafePlcApi.Current.Main.Document.IsCompilationDirty = true;
-            }
+            MarkDocument(_makeDocumentDirty, _makeCompilationDirty);
 		}
 
 		internal void Redo()
@@ -238,15 +246,7 @@ namespace SafePLC.Core.UndoFw
 			CallRaisePropertyChanged();
 			CallRaiseObservableCollectionChanged();
 
-            if (_makeDocumentDirty)
-            {
-                SafePlcApi.Current.Main.Document.IsDocumentDirty = true;
-            }
-
-            if (_makeCompilationDirty)
-            {
-                SafePlcApi.Current.Main.Document.IsCompilationDirty = true;
-            }
+            MarkDocument(_makeDocumentDirty, _makeCompilationDirty);
 		}
 
 		/// <summary>

@@ -1,3 +1,6 @@
+using System;
+using System.Linq.Expressions;
+
 namespace SafePLC.Core.UndoFw
 {
     /// <summary>
@@ -70,8 +73,8 @@ namespace SafePLC.Core.UndoFw
 
             if (forBackupOnly)
             {
-                if (makeDocumentDirty && SafePlcApi.Current?.Main?.Document != null)
-                    SafePlcApi.Current.Main.Document.IsDocumentDirty = true;
+                if (makeDocumentDirty)
+                    MarkDocumentDirty();
                 return;
             }
 
@@ -79,6 +82,33 @@ namespace SafePLC.Core.UndoFw
                 return;
 
             UndoRoot.Current.AddChange(instance, fieldName, new UndoFieldChange(oldValue, newValue), makeDocumentDirty || undoAndSave, makeCompilationDirty);
+        }
+
+        /// <summary>
+        /// As OnChangingField, with the field named by an expression such as () => _name, so a
+        /// renamed field cannot leave a stale name behind.
+        /// </summary>
+        public static void OnChangingField<T>(object instance, Expression<Func<T>> field, object oldValue, object newValue, bool makeDocumentDirty = true, bool makeCompilationDirty = true)
+        {
+            OnChangingField(instance, GetMemberName(field), oldValue, newValue, makeDocumentDirty, makeCompilationDirty);
+        }
+
+        private static void MarkDocumentDirty()
+        {
+            if (SafePlcApi.Current?.Main?.Document != null)
+                SafePlcApi.Current.Main.Document.IsDocumentDirty = true;
+        }
+
+        private static string GetMemberName<T>(Expression<Func<T>> member)
+        {
+            Expression body = member.Body;
+            // A value-type field boxed to object arrives wrapped in a conversion.
+            if (body is UnaryExpression unary && unary.NodeType == ExpressionType.Convert)
+                body = unary.Operand;
+            MemberExpression memberExpression = body as MemberExpression;
+            if (memberExpression == null)
+                throw new ArgumentException("The expression must name a field or property, as in () => _field.", nameof(member));
+            return memberExpression.Member.Name;
         }
 
         #endregion

@@ -31,6 +31,18 @@ namespace SafePLC.Core.Utilities
         }
 
         /// <summary>
+        /// Removes every item that matches, one Remove call each (an observable collection reports
+        /// each removal); returns how many were removed.
+        /// </summary>
+        public static int Remove<T>(this ICollection<T> collection, System.Func<T, bool> match)
+        {
+            List<T> toRemove = collection.Where(match).ToList();
+            foreach (T item in toRemove)
+                collection.Remove(item);
+            return toRemove.Count;
+        }
+
+        /// <summary>
         /// Orders the collection in place by the key (stable: items with equal keys keep their
         /// order), moving items so that observers see moves, not a reset.
         /// </summary>

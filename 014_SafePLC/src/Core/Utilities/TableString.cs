@@ -146,7 +146,7 @@ namespace SafePLC.Core.Utilities
             // The header is numbered by the current column count, e.g. with 3 columns it becomes
             // "ID-X 3". Every row gets "0" so rows stay as wide as the template.
             string id = "ID-X "+this.RowTemplate.Count();
-            this.RowTemplate = this.RowTemplate.Append(new[] { new ColumnDefinition { DefaultValue = "0", Header = id } });
+            this.RowTemplate = this.RowTemplate.Concat(new[] { new ColumnDefinition { DefaultValue = "0", Header = id } });
             foreach (IList<string> rowString in this.RowsString)
             {
                 rowString.Add("0");
@@ -546,7 +546,7 @@ namespace SafePLC.Core.Utilities
             while (this.RowTemplate.Count() < this.RowsString.ElementAt(0).Count)
             {
                 string id = "ID-X " + this.RowTemplate.Count().ToString();
-                this.RowTemplate = this.RowTemplate.Append(new[] { new ColumnDefinition { DefaultValue = "0", Header = id } });
+                this.RowTemplate = this.RowTemplate.Concat(new[] { new ColumnDefinition { DefaultValue = "0", Header = id } });
             }
         }
 

@@ -38,6 +38,40 @@ namespace SafePLC.Core.Utilities
         }
 
         /// <summary>
+        /// The nearest element up the visual tree whose type is T or derives from T (BaseItemV
+        /// finds any item view); the element itself is not looked at.
+        /// </summary>
+        public static T FindParentByBaseType<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return element.FindParentByType<T>(false);
+        }
+
+        /// <summary>
+        /// The first element of type T below the element, breadth first, so the nearest one wins
+        /// (the ContentPresenter of a control's template); null when there is none.
+        /// </summary>
+        public static T GetFirstVisualChild<T>(this DependencyObject element) where T : DependencyObject
+        {
+            if (element == null)
+                return null;
+
+            Queue<DependencyObject> pending = new Queue<DependencyObject>();
+            pending.Enqueue(element);
+            while (pending.Count > 0)
+            {
+                DependencyObject current = pending.Dequeue();
+                for (int i = 0; i < VisualTreeHelper.GetChildrenCount(current); i++)
+                {
+                    DependencyObject child = VisualTreeHelper.GetChild(current, i);
+                    if (child is T)
+                        return (T)child;
+                    pending.Enqueue(child);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The nearest element up the visual tree whose Name is the given one; the element itself
         /// counts when includeSelf is set. Null when there is none.
         /// </summary>

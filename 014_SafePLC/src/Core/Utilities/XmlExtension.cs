@@ -14,7 +14,7 @@ namespace SafePLC.Core.Utilities
     /// errors found later (XElementExtension.GetLocationInfo) name file and line. The version check
     /// refuses files whose root Version attribute is newer than the running program.
     /// </summary>
-    internal static class XmlExtension
+    internal static partial class XmlExtension
     {
         private const string FilePathAttribute = "FilePathForXmlLine";
         private const string VersionAttribute = "Version";
@@ -151,6 +151,124 @@ namespace SafePLC.Core.Utilities
                 });
             }
             return groups;
+        }
+
+        /// <summary>
+        /// Adds the encoder combinations of one EncoderCombinations element to the device:
+        /// Axis (1 when missing) and the PropertyValueIsTrue_Id / PropertyValueIsFalse_Id
+        /// conditions of the element apply to each Combination (Id, moduleIdent, revision), whose
+        /// Connection children give (Encoder, EncoderConnector, DeviceConnector) and Property
+        /// children (Id, Value). A combination whose Id the device already has is kept as it is,
+        /// so parsing a device file again only adds the new ones; one without Id or a connection
+        /// missing an attribute is reported and left out. False when anything was reported.
+        /// </summary>
+        public static bool ParseEncoderCombinations(this XElement encoderCombinations, LibraryLogicalDevice device, ILogger logger, string relPath, ref string error)
+        {
+            bool ok = true;
+            if (device == null)
+            {
+                Report(ref error, logger, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Element", "LogicalDevice", encoderCombinations.Name.LocalName), relPath, encoderCombinations);
+                return false;
+            }
+
+            int axisNumber;
+            string axisText = (string)encoderCombinations.Attribute("Axis");
+            if (string.IsNullOrEmpty(axisText))
+                axisNumber = 1;
+            else if (!int.TryParse(axisText, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out axisNumber))
+            {
+                Report(ref error, logger, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Cannot_Parse_Value", axisText, "Axis"), relPath, encoderCombinations);
+                return false;
+            }
+
+            string valueIsTrueId = NullIfEmpty((string)encoderCombinations.Attribute("PropertyValueIsTrue_Id"));
+            string valueIsFalseId = NullIfEmpty((string)encoderCombinations.Attribute("PropertyValueIsFalse_Id"));
+
+            foreach (XElement combination in encoderCombinations.Elements("Combination"))
+            {
+                string id = (string)combination.Attribute("Id");
+                if (string.IsNullOrEmpty(id))
+                {
+                    Report(ref error, logger, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", "Id", combination.Name.LocalName), relPath, combination);
+                    ok = false;
+                    continue;
+                }
+                if (device.EncoderCombinations.Exists(existing => existing.Id == id))
+                    continue;
+
+                List<Tuple<string, string, string>> connections = new List<Tuple<string, string, string>>();
+                bool connectionsOk = true;
+                foreach (XElement connection in combination.Elements("Connection"))
+                {
+                    string encoder = (string)connection.Attribute("Encoder");
+                    string encoderConnector = (string)connection.Attribute("EncoderConnector");
+                    string deviceConnector = (string)connection.Attribute("DeviceConnector");
+                    string missing = string.IsNullOrEmpty(encoder) ? "Encoder"
+                        : string.IsNullOrEmpty(encoderConnector) ? "EncoderConnector"
+                        : string.IsNullOrEmpty(deviceConnector) ? "DeviceConnector" : null;
+                    if (missing != null)
+                    {
+                        Report(ref error, logger, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", missing, connection.Name.LocalName), relPath, connection);
+                        connectionsOk = false;
+                        continue;
+                    }
+                    connections.Add(Tuple.Create(encoder, encoderConnector, deviceConnector));
+                }
+                if (!connectionsOk)
+                {
+                    ok = false;
+                    continue;
+                }
+
+                List<Tuple<string, string>> properties = new List<Tuple<string, string>>();
+                foreach (XElement property in combination.Elements("Property"))
+                {
+                    string propertyId = (string)property.Attribute("Id");
+                    if (string.IsNullOrEmpty(propertyId))
+                    {
+                        Report(ref error, logger, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", "Id", property.Name.LocalName), relPath, property);
+                        ok = false;
+                        continue;
+                    }
+                    properties.Add(Tuple.Create(propertyId, (string)property.Attribute("Value") ?? string.Empty));
+                }
+
+                device.AddEncoderCombination(new LibraryEncoderCombination(axisNumber, id, connections, properties,
+                    valueIsTrueId, valueIsFalseId, (string)combination.Attribute("moduleIdent"), (string)combination.Attribute("revision")));
+            }
+            return ok;
+        }
+
+        /// <summary>
+        /// Loads the file an Include node names in its File attribute (a path in the library, or
+        /// under rootPath when one is given) and returns the root element of that file; null, with
+        /// the reason added to error, when the attribute is missing or the file cannot be loaded.
+        /// relPath is the file holding the Include node, named in the message.
+        /// </summary>
+        public static XElement TryParseIncludeNode(XElement includeNode, string rootPath, string relPath, ref string error)
+        {
+            string file = (string)includeNode.Attribute("File");
+            if (string.IsNullOrEmpty(file))
+            {
+                AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", "File", includeNode.Name.LocalName), string.IsNullOrEmpty(relPath) ? null : relPath, true, includeNode);
+                return null;
+            }
+            return LoadXmlWithVersionCheck(string.IsNullOrEmpty(rootPath) ? null : rootPath, file, ref error);
+        }
+
+        private static string NullIfEmpty(string text)
+        {
+            return string.IsNullOrEmpty(text) ? null : text;
+        }
+
+        /// <summary>
+        /// Collects the message in error (as AddError) and hands it to the logger when there is one.
+        /// </summary>
+        private static void Report(ref string error, ILogger logger, string message, string relPath, XElement node)
+        {
+            AddError(ref error, message, relPath, true, node);
+            if (logger != null)
+                logger.LogError(message);
         }
 
         private static Stream OpenStream(string rootPath, string relPath, ref string error)

@@ -291,6 +291,11 @@ namespace SafePLC.MVVM.Model
             {
                 return Value;
             }
+            // Text entered for a plain property (such as the IDP_Comment text) is its value.
+            set
+            {
+                Value = value;
+            }
         }
 
         public virtual bool HasUnit

@@ -243,7 +243,7 @@ namespace SafePLC.MVVM.Model
                 if (childInstanceId == child.InstanceId)
                 {
                     PropertyInt prop = child.Property("IDP_ChildrenArrayProp_OrderNumber") as PropertyInt;
-                    if (prop != null) childrenIndexes.Add(prop.Value);
+                    if (prop != null) childrenIndexes.Add(prop.ValueInt);
                 }
             }
             childrenIndexes.Sort();

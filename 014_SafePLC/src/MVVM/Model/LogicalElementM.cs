@@ -57,6 +57,18 @@ namespace SafePLC.MVVM.Model
             }
         }
 
+        /// <summary>
+        /// Names of the resources whose requirement is defined by a connection (a non-empty
+        /// DefinedByConnectionId), each name once; an empty list when there is none.
+        /// </summary>
+        public List<string> getResourceNamesWithDefinedByConnectionIdFromRequirements()
+        {
+            return Requirements.Where(req => !string.IsNullOrEmpty(req.DefinedByConnectionId))
+                               .Select(req => req.ResourceName)
+                               .Distinct()
+                               .ToList();
+        }
+
         public override ICloneableObj Clone(CloneMgr mgr)
         {
             LogicalElementM clone = (LogicalElementM)base.Clone(mgr);

@@ -27,7 +27,7 @@ namespace SafePLC.MVVM.Model
     /// The base name is taken from ToString, so a null object throws here; the read-only flag is
     /// stored but the default value is not used.
     /// </summary>
-    public ObjectPropertyDescriptor(object objectReference, BaseCategory baseCategory, bool readOnly, object defaultValue)
+    public ObjectPropertyDescriptor(object objectReference, BaseCategory baseCategory, bool readOnly, object defaultValue = null)
       : base(objectReference.ToString(), new Attribute[] { })
     {
       _object = objectReference;

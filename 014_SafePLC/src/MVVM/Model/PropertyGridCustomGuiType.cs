@@ -180,10 +180,10 @@ namespace SafePLC.MVVM.Model
         {
             string errorMsg = null;
             var st = _baseProperty.InputValidation(value, out errorMsg, _pto);
-            if (st != BaseProperty.PropState.None && !string.IsNullOrEmpty(errorMsg))
+            if (st != BaseProperty.PropState.EValid && !string.IsNullOrEmpty(errorMsg))
                 return new ValidationResult(false, errorMsg);
 
-            if (st == BaseProperty.PropState.None)
+            if (st == BaseProperty.PropState.EValid)
                 return ValidationResult.ValidResult;
 
             if (!string.IsNullOrEmpty(errorMsg))

@@ -366,6 +366,17 @@ namespace SafePLC.MVVM.ViewModel
             }
         }
 
+        /// <summary>
+        /// Searches for the given text (as if typed into the search box and Find pressed).
+        /// </summary>
+        public void findSearchedText(string text)
+        {
+            SearchedText = text;
+            RaisePropertyChanged("SearchedText");
+            if (CanFindExecute())
+                FindExecute();
+        }
+
         private bool CanFindExecute()
         {
             // Whitespace counts as text, so a search for spaces is allowed.
@@ -528,7 +539,7 @@ namespace SafePLC.MVVM.ViewModel
                 // is then replaced by the element alone.
                 doc.NavigateToLogElement(visItem.LogicalElementVM, false, visItem.ParentSheetVM.SchemeType);
 
-                doc.ClearSelSet(null);
+                doc.ClearSelSet();
                 visItem.LogicalElementVM.IsSelected = true;
             }
             else

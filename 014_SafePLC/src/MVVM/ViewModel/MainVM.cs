@@ -203,7 +203,7 @@ namespace SafePLC.MVVM.ViewModel
                     // With no manual switching and no user in the database, an anonymous user with
                     // empty name and group is set. CurrentUser is then never null after start-up,
                     // and UserChanged still fires.
-                    CurrentUser = new User(string.Empty, new UserGroup(string.Empty));
+                    CurrentUser = new User(string.Empty, new UserGroup(string.Empty, false, false, false));
                 }
             }
 
@@ -432,6 +432,16 @@ namespace SafePLC.MVVM.ViewModel
                 AppInfo.SettingFile.UserSettings.IsAutoArrange = _isAutoArrange;
 
                 RaisePropertyChanged("IsAutoArrange");
+            }
+        }
+
+        public bool IsGenerateTocStructureFile
+        {
+            get { return AppInfo.SettingFile.UserSettings.IsGenerateTocStructureFile; }
+            set
+            {
+                AppInfo.SettingFile.UserSettings.IsGenerateTocStructureFile = value;
+                RaisePropertyChanged("IsGenerateTocStructureFile");
             }
         }
 
@@ -746,7 +756,7 @@ namespace SafePLC.MVVM.ViewModel
                 // Need to invalidate error images on all displayed LogicalElements
                 var objectVms = new List<ObjectVM>();
                 DocVM.GetAllDescendants(objectVms, child => child is LogicalElementVM);
-                objectVms.ForEach(child => child.RefreshState(raisePropertyChanged: true));
+                objectVms.ForEach(child => child.RefreshState());
             }
         }
 

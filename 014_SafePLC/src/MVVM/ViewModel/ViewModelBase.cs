@@ -23,6 +23,12 @@ namespace SafePLC.MVVM.ViewModel
 
         public event PropertyChangingEventHandler PropertyChanging;
 
+        /// <summary>The handlers of PropertyChanged, for raising it without the RaisePropertyChanged overrides.</summary>
+        protected PropertyChangedEventHandler PropertyChangedHandler
+        {
+            get { return PropertyChanged; }
+        }
+
         public static bool IsInDesignModeStatic
         {
             get { return ViewModelBaseDesignMode.IsInDesignMode; }

@@ -8,8 +8,20 @@ namespace SafePLC.Core.Commands.DeviceInterfaceCommands
         /// <returns>Can execute the command</returns>
         public override bool CanExecute(object parameter)
         {
-            // Works with any active interface that reports locking is allowed.
-            return IsAnyActiveDiVM && ActiveDiVM.CanLockConfig();
+            // Works with any active interface that reports locking is allowed, and, where a host
+            // signs the report (SafePMT), only once the report is signed.
+            return IsAnyActiveDiVM && ActiveDiVM.CanLockConfig() && _isReportSigned != false;
+        }
+
+        private bool? _isReportSigned;
+
+        /// <summary>
+        /// Tells whether the report of the configuration is signed; locking waits for it.
+        /// </summary>
+        public void SetReportSigned(bool isReportSigned)
+        {
+            _isReportSigned = isReportSigned;
+            RaiseCanExecuteChanged();
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace SafePLC.Core.Commands.DeviceInterfaceCommands
             {
                 ActiveDiVM.Device.CompilationHelper = CompilationHelper.NewInstance(null);
             }
-            ActiveDiVM.DialogFormInst.Exe_TriggerSafeMode(true);
+            ActiveDiVM.TriggerSafeMode(true);
             // Prefers the checksum data held by the connection and falls back to the device's
             // configuration buffer when that is null.
             var crc = ActiveDiVM.ConnectClassInstance.Crcdata ?? ActiveDiVM.Device.ConfigBuffer;
@@ -117,7 +117,7 @@ namespace SafePLC.Core.Commands.DeviceInterfaceCommands
             }
 
             // A null path means the dialog was cancelled, and nothing is written.
-            string path = ActiveDiVM.Device.CompilationHelper.ShowFileDialogPMT(true);
+            string path = ((CompilationHelper)ActiveDiVM.Device.CompilationHelper).ShowFileDialogPMT(true);
             if (path == null)
             {
                 return;

@@ -21,9 +21,25 @@ namespace SafePLC.Core.Commands.DeviceInterfaceCommands
                 return false;
 
             // Sends the configuration with the flag set to false.
-            ActiveDiVM.SendConfig(false);
+            // A host that compiles the PMT configuration itself (SafePMT) hands it in to be sent.
+            if (_pmtExportConfig != null)
+                ActiveDiVM.SendPMTConfig(_pmtExportConfig);
+            else
+                ActiveDiVM.SendConfig(false);
 
             return true;
+        }
+
+        private byte[] _pmtExportConfig;
+
+        /// <summary>
+        /// Sets the PMT configuration this command sends; false when there is none.
+        /// </summary>
+        public bool SetPmtExportConfig(byte[] cfg)
+        {
+            _pmtExportConfig = cfg != null && cfg.Length > 0 ? cfg : null;
+            RaiseCanExecuteChanged();
+            return _pmtExportConfig != null;
         }
 
         #endregion

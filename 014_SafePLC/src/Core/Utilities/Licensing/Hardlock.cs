@@ -8,8 +8,6 @@ namespace SafePLC.Core.Utilities.Licensing
     /// </summary>
     internal class Hardlock
     {
-        private const int UserLevel1Vendor = 1;
-
         private int _vendor;
 
         /// <summary>
@@ -30,12 +28,13 @@ namespace SafePLC.Core.Utilities.Licensing
         }
 
         /// <summary>
-        /// Returns the id (serial number) of the dongle; false when there is none.
+        /// Returns the id (serial number) of the dongle; false when there is none. The driver
+        /// reports no serial number, so no id is read.
         /// </summary>
         public bool GetLockID(out int id)
         {
-            id = CheckLock();
-            return id > 0;
+            id = 0;
+            return false;
         }
 
         /// <summary>
@@ -47,11 +46,12 @@ namespace SafePLC.Core.Utilities.Licensing
         }
 
         /// <summary>
-        /// Whether the dongle belongs to the first user level of the vendor (firmware merge).
+        /// Whether the dongle unlocks the first user level (firmware merge). The driver reports no
+        /// user levels, so only a developer key does.
         /// </summary>
         public bool IsCallalorUserLevel1()
         {
-            return CheckLock() == UserLevel1Vendor || IsDeveloper();
+            return IsDeveloper();
         }
     }
 }

@@ -15,7 +15,7 @@ namespace SafePLC.MVVM.ViewModel.Document
     class ExportTreeVM : ObjectVM, IBrowserExportItemVM
     {
         public ExportTreeVM(ExportTreeM exportTreeM, Dictionary<ICloneableObj, IObjectVM> modelToViewModelMap)
-            : base(exportTreeM, modelToViewModelMap, doNotInsertIntoModelList: false)
+            : base(exportTreeM, modelToViewModelMap)
         {
         }
 

@@ -199,7 +199,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                         // The model name is set before cloning so the drag preview shows the name
                         // the view model computes, including the default name.
                         visChild.Model.Name = visChild.Name;
-                        return ObjectVM.CreateInstance(new CloneMgr(null, true).Clone(visChild.Model), null, null, true);
+                        return ObjectVM.CreateInstance((ObjectM)new CloneMgr(null, true).Clone(visChild.Model), null, null, true);
                     }
                 }
                 return null;

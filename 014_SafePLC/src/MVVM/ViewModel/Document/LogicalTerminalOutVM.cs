@@ -255,7 +255,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 else
                 {
                     //When change the IDP this code will be executed 2 times, so I need to disconnect only from one of them
-                    bool wasRaisedByIDPChange = PropChangeCommand.IsExecuting && (PropChangeCommand.Current as BasePropertyChangeCommand).PropertyName == "IDP_Type_Of_Signal";
+                    bool wasRaisedByIDPChange = PropChangeCommand.IsExecuting && (PropChangeCommand as BasePropertyChangeCommand).PropertyName == "IDP_Type_Of_Signal";
 
                     //here proporty chagned command is executing, so I dont need to resave values
                     ChangeConnectionType(inType, wasRaisedByIDPChange/*was raised by IDP change, so I dont need to disconnect*/);

@@ -365,7 +365,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                     if (owner == null)
                         return false;
 
-                    ObjectVM itemVM = CreateInstance(childM, children: dicVisChildren);
+                    ObjectVM itemVM = CreateInstance(childM, modelToViewModelMap: dicVisChildren);
                     // Properties are updated before attaching, so the element enters the tree with
                     // its current values.
                     if (itemVM is ElementObjectVM)
@@ -405,7 +405,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                     //Logical title.
                 else if (childM is LogicalTitleM)
                 {
-                    ObjectVM titleVM = CreateInstance(childM, children: dicVisChildren);
+                    ObjectVM titleVM = CreateInstance(childM, modelToViewModelMap: dicVisChildren);
                     return RootDocument.AttachChild(titleVM, true);
                 }
             }

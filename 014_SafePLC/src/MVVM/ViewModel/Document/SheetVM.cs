@@ -1531,7 +1531,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 			// At least select them
 			if (selectAddedObjects)
 			{
-				doc.ClearSelSet(null);
+				doc.ClearSelSet();
 				foreach (ObjectVM objVM in viewModels)
 				{
 					objVM.IsSelected = true;

@@ -516,7 +516,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                     // In real mode, the call passes through virtual connectors to the real end,
                     // and skipConnectors stops it from looping through cycles. Candidates without
                     // a connection are ignored.
-                    var con = real ? ConnectionVM.GetRealOutConnector(max: true, skipConnectors: skipConnectors) : ConnectionVM.OutConnectorVM;
+                    var con = real ? ConnectionVM.GetRealOutConnector(goInAndOutOfGroups: true, skipConnectors: skipConnectors) : ConnectionVM.OutConnectorVM;
                     if (con != null && con.ConnectionVM != null)
                     {
                         var elem = con.GetFirstAncestorAs<VisualElementVM>();
@@ -527,7 +527,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 else
                 {
                     IEnumerable<VisualConnectorVM> connectors = real
-                        ? ConnectionVM.GetRealInConnectors(max: true, skipConnectors: skipConnectors)
+                        ? ConnectionVM.GetRealInConnectors(goInAndOutOfGroups: true, skipConnectors: skipConnectors)
                         : ConnectionVM.InConnectorsVM;
 
                     IEnumerable<VisualElementVM> vizEles = connectors
@@ -553,13 +553,13 @@ namespace SafePLC.MVVM.ViewModel.Document
                 if (IsInput)
                 {
                     // Inputs get at most one real opposite connector; outputs may get several.
-                    var con = ConnectionVM.GetRealOutConnector(max:true);
+                    var con = ConnectionVM.GetRealOutConnector(goInAndOutOfGroups: true);
                     if (con != null)
                         list.Add(con);
                 }
                 else
                 {
-                    var collection = ConnectionVM.GetRealInConnectors(max: true);
+                    var collection = ConnectionVM.GetRealInConnectors(goInAndOutOfGroups: true);
                     list.AddRange(collection);
                 }
             }

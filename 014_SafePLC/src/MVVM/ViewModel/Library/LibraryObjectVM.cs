@@ -42,7 +42,7 @@ namespace SafePLC.MVVM.ViewModel.Library
 
         #region C'tor/D'tors
         //------------------------------------------------------------------------------
-        public LibraryObjectVM(LibraryObject libraryObject, LibraryObjectVM parent)
+        public LibraryObjectVM(LibraryObject libraryObject, LibraryObjectVM parent = null)
         {
             _libraryObject = libraryObject;
             _parent = parent;
@@ -397,7 +397,7 @@ namespace SafePLC.MVVM.ViewModel.Library
                                 CloneMgr logicalEleDataCloner = new CloneMgr(null, true);
                                 ElementData logEleData = (ElementData)logicalEleDataCloner.Clone(libEle.ElementData);
                                 LogicalElementM logModel = GetLogicalModel(libEle, logEleData, scheme.SchemeType);
-                                logicalChild = ObjectVM.CreateInstance(logModel, parent: null);
+                                logicalChild = ObjectVM.CreateInstance(logModel, parentVM: null);
 
                                 ElementObjectVM elementObChild = logicalChild as ElementObjectVM;
                                 if (elementObChild != null)

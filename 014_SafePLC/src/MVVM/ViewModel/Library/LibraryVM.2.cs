@@ -585,7 +585,7 @@ namespace SafePLC.MVVM.ViewModel.Library
 
                 List<LibraryObjectVM> list = new List<LibraryObjectVM>();
                 LibraryObjectVM.CreateStoredObjectsVM(o.UserStoredFolderType, LibraryProvider.LibrarySystem.LibDictionary, list,
-                    parentObject: o);
+                    isUserObject: true, parent: o);
                 o.AddChildren(list.ToArray());
             }
 

@@ -438,9 +438,12 @@ namespace SafePLC.MVVM.ViewModel.TreeViewScheme
         private void ReloadDynamicProperties(IEnumerable<ElementObjectVM> filteredPropOwners)
         {
             filteredPropOwners.ForEach(o => {
-                o.ReloadSignalEnumsProperties();
-                o.ReloadEMUSignalEnumsProperties();
-                o.ReloadAxisAnsDeviceForEncoderCombProperty();
+                var item = o as LogicalItemVM;
+                if (item == null)
+                    return;
+                item.ReloadSignalEnumsProperties();
+                item.ReloadEMUSignalEnumsProperties();
+                item.ReloadAxisAnsDeviceForEncoderCombProperty();
             });
         }
 

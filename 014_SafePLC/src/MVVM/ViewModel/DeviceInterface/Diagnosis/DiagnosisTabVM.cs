@@ -28,7 +28,7 @@ namespace SafePLC.MVVM.ViewModel.DeviceInterface.Diagnosis
         bool _isActive;
 
         public DiagnosisTabVM(DiagnosisTabM model, DialogForm dialogForm, ConnectionClassLibrary.ConnectClass connectClass)
-            : base(model)
+            : base(model, new Dictionary<SafePLC.Core.ICloneableObj, IObjectVM>())
         {
             // Tables are keyed by category name; a duplicate name in the model would make Add
             // throw.

@@ -828,13 +828,22 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
             foreach (PropertyDescriptor propDesc in propertyDescriptferCollection)
             {
                 //ignore native properties of this class that shouldn't be visilble for the user
-                if (propDesc.Name == nameof(ObjectVM.LeftPropertyGrid)) continue;
-                if (propDesc.Name == nameof(ObjectVM.TopPropertyGrid)) continue;
+                if (propDesc.Name == nameof(VisualElementVM.LeftPropertyGrid)) continue;
+                if (propDesc.Name == nameof(VisualElementVM.TopPropertyGrid)) continue;
 
                 dynamicPropertyDescriptors.Add(new CustomPropertyDescriptor(propDesc, this, propDesc.Name, propDesc.Category, false, false, readOnly));
             }
 
             return new PropertyDescriptorCollection(dynamicPropertyDescriptors.ToArray());
+        }
+
+        /// <summary>
+        /// The logical type of the element (of its model's library definition); empty for
+        /// elements without one. The property tree sheets filter their owners by it.
+        /// </summary>
+        public virtual string LogicalType
+        {
+            get { return (ModelAsElementObjectM as LogicalElementM)?.InstanceLogicalType ?? string.Empty; }
         }
 
         public ICommand ExportPropertyCommand
@@ -1810,7 +1819,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         /// Subcategories are added before the category's own properties, and showAtTheEnd is passed
         /// down to them.
         /// </summary>
-        private void AddPropertyGridCategory(PropertyGridCategory category, ref List<PropertyDescriptor> propertyDescriptors, bool showAtTheEnd = false)
+        internal void AddPropertyGridCategory(PropertyGridCategory category, ref List<PropertyDescriptor> propertyDescriptors, bool showAtTheEnd = false)
         {
             foreach (var c in category.SubCategories.OfType<PropertyGridCategory>())
             {

@@ -691,7 +691,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                     //POZOR: zatim zakaz pridavat a mazat per device, prejmenovat je povoleno                    
                     if (!(this is LogicalDeviceVM && ((LogicalDeviceVM)this).DevType == LogicalDeviceTypeM.Complex))
                     {
-                        resCheckerMasterOrComplexDevice.OnChanged(ResourceCheckerM.ResourceCheckerChangeType.AddRemove, enumResLogical.Select((resPair) => resPair.Item1.Name));
+                        resCheckerMasterOrComplexDevice.OnChanged(new[] { ResourceCheckerM.ResourceCheckerChangeType.AddedResources, ResourceCheckerM.ResourceCheckerChangeType.RemovedResources }, enumResLogical.Select((resPair) => resPair.Item1.Name));
                         //zakaz pridavat a mazat per device nebude zatim platit jen pro Zone Monitoring Complex Device, protoze to je virtualni device a logical device se nepridava
                     }
                 }
@@ -699,14 +699,14 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                 IEnumerable<Tuple<LibraryResource, ObjectM>> enumResRoot = enumRes.Where(res => res.Item1.OnlyForRootLogicalTree);
                 if (enumResRoot.Any() && resCheckerRoot != null)
                 {
-                    resCheckerRoot.OnChanged(ResourceCheckerM.ResourceCheckerChangeType.AddRemove, enumResRoot.Select((resPair) => resPair.Item1.Name));
+                    resCheckerRoot.OnChanged(new[] { ResourceCheckerM.ResourceCheckerChangeType.AddedResources, ResourceCheckerM.ResourceCheckerChangeType.RemovedResources }, enumResRoot.Select((resPair) => resPair.Item1.Name));
                 }
             }
                         
 
             // If requirement connection fails, resources are already reported but properties are
             // not reloaded and children are not dropped.
-            if (!AutoConnectRequirements(autoConnectRequirement:false))
+            if (!AutoConnectRequirements(onlyReqWithAutoConnectAttribute: false, onlyRequirementsWithNames: null))
             {
                 return false;
             }

@@ -539,7 +539,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                         // Wert in der Property auf geeignete Objekte überprüfen
                         var prop = (PropertyEnumDynamic)propPair.Value;
                         bool zeroBased = prop.LibraryProperty.IsFlag(LibraryBaseProperty.PropertyFlags.ZeroBasedResourceIndexing);
-                        prop.Clear(suppressEvents: false);
+                        prop.Clear(resetValue: false);
                         string curValue = "None";
                         prop.AddEnum("None", "IDS_None");
                         int numberOfNeededSlots = GetNeededResourceSlotsCountFromRequirement(resName);// dynamische Anzahl aus Ressourcen

@@ -379,7 +379,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 
             // A null name list means every requirement. The auto-connect flag filters only when
             // onlyReqWithAutoConnectAttribute is true.
-            foreach (var requirement in ModelAsLogicalElementM.Requirements.Where(req => (onlyReqWithAutoConnectAttribute == false || req.AutoConnectAttribute) &&
+            foreach (var requirement in ModelAsLogicalElementM.Requirements.Where(req => (onlyReqWithAutoConnectAttribute == false || req.TryToAutoConnect) &&
                                                                                         (onlyRequirementsWithNames == null || onlyRequirementsWithNames.Contains(req.ResourceName))))
             {
                 // These resources are never auto-connected here.

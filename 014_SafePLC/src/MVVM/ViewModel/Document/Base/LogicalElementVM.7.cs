@@ -58,7 +58,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         /// Updates device requirements by attaching/detaching connection whose reason is visual element just (dis)appered on some specific document.
         /// </summary>
         /// <param name="secondElement">Visual element caused updating.</param>
-        void UpdateRequirementsDefinedByConnection(LogicalElementVM secondElement, SchemeTypeM schemeType, IEnumerable<VisualConnectorVM> skipConnectors)
+        void UpdateRequirementsDefinedByConnection(LogicalElementVM secondElement, SchemeTypeM schemeType, IEnumerable<VisualConnectorVM> skipConnectors = null)
         {
             // No need to handle the requirement which are defined by connection when scheme is not neither of Functional type neither Group type.
             if ((schemeType != SchemeTypeM.Functional) && (schemeType != SchemeTypeM.Groups))
@@ -479,7 +479,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         /// <param name="requirement">Requirement to check.</param>
         /// <param name="resChecker">Resource checker instance for it.</param>
         /// <param name="resCheckerChanges">Resource checker changes to add changes to.</param>
-        bool UpdateRequirementCount(LibraryRequirement requirement, ResourceCheckerM resChecker, IList<ResourceCheckerM.ResourceCheckerChangeType> resCheckerChanges)
+        bool UpdateRequirementCount(LibraryRequirement requirement, ResourceCheckerM resChecker, IList<ResourceCheckerM.ResourceCheckerChangeType> resCheckerChanges = null)
         {
             if (resChecker == null)
             {   // Nothing to do there.

@@ -651,7 +651,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                     string reqErrorDevResource;
                     if (parentDevice != null && 
                         parentDevice.ResourceChecker != null &&
-                        !this.CheckRequirements(parentDevice, le, out reqErrorDevResource, false))
+                        !CheckRequirements(parentDevice, le, out reqErrorDevResource, false))
                     {
                         return reqErrorDevResource;
                     }
@@ -669,7 +669,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                 // when a resource checker is available.
                 if (logicalTree != null && 
                     logicalTree.ResourceChecker != null &&
-                    !this.CheckRequirements(logicalTree, le, out reqErrorGlobResource, false))
+                    !CheckRequirements(logicalTree, le, out reqErrorGlobResource, false))
                 {
                     return reqErrorGlobResource;
                 }

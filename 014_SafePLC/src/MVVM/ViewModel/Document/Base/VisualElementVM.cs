@@ -1035,7 +1035,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
             return GetConnectorChildrenArrayProperties(isInput, type, location).Any();
         }
 
-        public bool AddConnectorsToChildrenArray(ref List<ObjectVM> addedConnectors, int number, bool? isInput, string type, Orientation? location = null)
+        public bool AddConnectorsToChildrenArray(ref List<ObjectVM> addedConnectors, int number, bool? isInput, string type = null, Orientation? location = null)
         {
             // Arrays are filled in the order found, this element's own before its descendants';
             // filling stops once addedConnectors holds number items. The count includes anything
@@ -1532,11 +1532,11 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
             yield return new ContextMenuItemVM(LocalizationMgr.GetString("IDS_Signal_Trace"), new[]
                 {
                     new ContextMenuItemVM(LocalizationMgr.GetString("IDS_Signal_Trace_Forward"), Commands.TraceForwardCommand,
-                                          gestureText:Commands.TraceForwardCommand.Gesture.DisplayString)
+                                          keyGestureText:Commands.TraceForwardCommand.Gesture.DisplayString)
                         {CommandParameter = this},
 
                     new ContextMenuItemVM(LocalizationMgr.GetString("IDS_Signal_Trace_Backward"), Commands.TraceBackwardCommand,
-                                          gestureText:Commands.TraceBackwardCommand.Gesture.DisplayString)
+                                          keyGestureText:Commands.TraceBackwardCommand.Gesture.DisplayString)
                         {CommandParameter = this}
                 });
 

@@ -13,7 +13,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Export
     /// renamed in place; it shows an active-users icon when any element under it grants rights to a
     /// user.
     /// </summary>
-    internal class ExportBrowserFolderVM : ViewModelUndo, IBrowserExportItemVM
+    internal class ExportBrowserFolderVM : ViewModelUndo, IBrowserExportItemVM, ISelectionObj
     {
         #region ExportFoldersEditing
 
