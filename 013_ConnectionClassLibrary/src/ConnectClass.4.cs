@@ -655,9 +655,6 @@ namespace ConnectionClassLibrary
         {
             get
             {
-                // When the emulator is connected, the property returns null and sends nothing.
-                if (isEmulatorConnected() == true) return null;
-
                 SystemInfo_Compact_Typ result = null;
 
                 // When the device is not connected, the property returns null without sending a

@@ -46,13 +46,7 @@ namespace ConnectionClassLibrary
 
             bool Erase_Flash = false;
 
-            // Any value other than None here skips the packet phase. The closing SYSTEM_IDLE and
-            // the idle transmit state are still applied.
-            if (UploadCmd == 1 && isEmulatorConnected())
-            {
-                UploadState = 100;
-            }
-            else
+            // The emulator, too, takes the erase and the packets over its link.
             {
 
                 // The first pass sends 1 to start the erase and every later pass sends 2 to poll

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using System.Windows.Forms;
@@ -514,17 +515,47 @@ namespace ConnectionClassLibrary
         {
             DateTime End_Timer = DateTime.Now;
 
-            // With the emulator connected, every command succeeds at once, and the whole queue is
-            // dropped, including other callers' commands.
+            // With the emulator connected, the whole queue is dropped, including other callers'
+            // commands, and the command goes over the emulator link at once, in the frame the
+            // device receives in stop mode ("cmd:" + frame). The emulator's reply frame is taken
+            // as the device's answer. The frame needs the device type, which the emulator's first
+            // status packet gives (right after "connect"); without it the command times out.
             if (isEmulatorConnected())
             {
-                Cmd.State = DynEnums.ValueOf("Command_State.Success", DeviceId);
+                while (ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Unknown", DeviceId) && DateTime.Now.Subtract(End_Timer).TotalMilliseconds < ConnectionConfig.Command_Timeout_Interval)
+                    Wait(20);
+                byte[] frame;
                 lock (Commands)
                 {
                     Commands.Clear();
+                    if (Cmd.Device == DynEnums.ValueOf("Connected_Device_Type.Unknown", DeviceId))
+                        Cmd.Device = ConnectedDeviceType;
+                    Cmd.Mode = RelatedStopMode;
+                    frame = Cmd.Data;
+                    if (frame != null)
+                    {
+                        Cmd.Execute();
+                        Commands.Add(Cmd);
+                    }
+                    else
+                        Cmd.State = DynEnums.ValueOf("Command_State.Timeout", DeviceId);
                 }
+                if (frame != null)
+                {
+                    byte[] request = new byte[4 + frame.Length];
+                    Encoding.ASCII.GetBytes("cmd:").CopyTo(request, 0);
+                    frame.CopyTo(request, 4);
+                    Receive_Packet(EmulatorClient._ReadData(frame.Length, request));
+                    lock (Commands)
+                    {
+                        Commands.Remove(Cmd);
+                        if (Cmd.State != DynEnums.ValueOf("Command_State.Success", DeviceId))
+                            Cmd.State = DynEnums.ValueOf("Command_State.Timeout", DeviceId);
+                    }
+                }
+                int EmulatorState = Cmd.State;
                 Cmd.Dispose();
-                return DynEnums.ValueOf("Command_State.Success", DeviceId);
+                return EmulatorState;
             }
 
 

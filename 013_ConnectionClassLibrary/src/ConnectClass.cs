@@ -780,6 +780,8 @@ namespace ConnectionClassLibrary
                 if (isEmulatorConnected())
                 {
                     StartEmulator();
+                    // The mode switch is over, as the device's SYSTEM_GOTORUN_ACK tells.
+                    this.Transmit_State = DynEnums.ValueOf("Transmit_State.Idle", DeviceId);
                     if (OnGotoRun != null)
                     {
                         OnGotoRun();

@@ -11,8 +11,8 @@ namespace SEW_emulator_project
     /// loopback address, on the port of the appSettings value "EmulatorPort" (DefaultPort without
     /// it), the same setting the server reads. A request is a 4-byte header, the reply length and
     /// the payload length (both UInt16, little endian), followed by the payload: ASCII "connect",
-    /// "start", "stop", "info" or a decimal command code. The reply is exactly the reply length
-    /// long; for "info" it is a device frame.
+    /// "start", "stop", "info", a decimal command code, or "cmd:" and a command's frame. The reply
+    /// is exactly the reply length long; for "info" and "cmd:" it is a device frame.
     /// </summary>
     public class EmulatorClient
     {

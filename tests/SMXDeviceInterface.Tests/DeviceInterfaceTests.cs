@@ -280,7 +280,7 @@ namespace SMXDeviceInterface.Tests
         }
 
         /// <summary>Starts Emulator.exe on the test port with a compact configuration.</summary>
-        static Process StartEmulator()
+        static Process StartEmulator(int limit = 0)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
             File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
@@ -293,9 +293,140 @@ namespace SMXDeviceInterface.Tests
             WaitFor(() => client._CheckConnection());
             byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
             Array.Resize(ref cfg, cfg.Length + 5464);
+            BitConverter.GetBytes(limit).CopyTo(cfg, 4 + Limit - 500);
             Assert.Equal(1, client._ReadData(1, cfg)[0]);
             typeof(EmulatorClient).GetMethod("Close", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);
             return process;
+        }
+
+        /// <summary>
+        /// Opens the project and connects it to the emulator as the connect button does; the
+        /// questions of the jobs are answered with Yes.
+        /// </summary>
+        void ConnectToEmulator()
+        {
+            DiMessageHelper.ShowMessageBoxRequest += Yes;
+            form = Open();
+            form.ConnectClass.Connection_Media = DynEnums.ValueOf("Connect_Media.EmulatorDLL");
+            form.ConnectClass.IsEmulatorChecked = true;
+            // The emulator has no serial number, after which the program gives the device the
+            // command timeout to restart; a short timeout (the connection's setting) keeps it short.
+            form.ConnectClass.Timeout_Interval = 500;
+            form.Exe_Connect();
+            Assert.True(form.IsConnected);
+        }
+
+        /// <summary>Runs a job whose save dialog is answered with the file given; returns its bytes.</summary>
+        byte[] SavedBy(Action job, string file)
+        {
+            Timer answer = new Timer { Interval = 100 };
+            answer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (f == form) continue;
+                    Control[] all = All(f).ToArray();
+                    // The file name is the box that can be typed in
+                    Control name = all.OfType<ComboBox>().FirstOrDefault(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+                    Button save = all.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Save");
+                    if (name == null || save == null) continue;
+                    answer.Stop();
+                    name.Text = file;
+                    save.PerformClick();
+                    return;
+                }
+            };
+            answer.Start();
+            job();
+            answer.Dispose();
+            return File.ReadAllBytes(file);
+        }
+
+        static IEnumerable<Control> All(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child)) yield return grandChild;
+            }
+        }
+
+        [Fact]
+        public void TheConfigurationReadFromTheEmulatorIsTheOneItRuns()
+        {
+            Process emulator = StartEmulator(1234);
+            try
+            {
+                ConnectToEmulator();
+                byte[] file = SavedBy(form.Exe_ReadConfigSubmenu, Path.Combine(dir, "read.CFG2"));
+                // The configuration behind the file's 500 byte header
+                Assert.Equal(500 + 5464, file.Length);
+                Assert.Equal(1234, BitConverter.ToInt32(file, Limit));
+            }
+            finally { Stop(emulator); }
+        }
+
+        [Fact]
+        public void TheConfigurationSentToTheEmulatorIsTheOneItThenRuns()
+        {
+            Process emulator = StartEmulator(1234);
+            try
+            {
+                ConnectToEmulator();
+                Edit(Select("ZSC-1", "Speed limit"), "2000");
+                Assert.Equal(DataClass.UploadState.Success, form.DataDoc.DeviceSendConfig(false, false));
+                byte[] running = form.ConnectClass.Download(DynEnums.ValueOf("Command_Code.DL_REQDATABLOCK_CFG"), 0);
+                Assert.Equal(2000, BitConverter.ToInt32(running, Limit - 500));
+            }
+            finally { Stop(emulator); }
+        }
+
+        [Fact]
+        public void TheLogBookOfTheEmulatorListsItsStopAndTheStartOfTheJob()
+        {
+            Process emulator = StartEmulator(1234);
+            try
+            {
+                ConnectToEmulator();
+                Assert.True(form.ConnectClass.GotoStop);
+                // The job starts the device again, then reads the nine books
+                string book = Encoding.ASCII.GetString(SavedBy(form.Exe_ReadLogBookSubmenu, Path.Combine(dir, "book.txt")));
+                // Entries: time, event 3 (state) with 5 (STOP) and 4 (RUN), severity
+                Assert.Matches(@"Device 0\r\nActual Index: \d+\r\n(.*\r\n)*\d+\. 00\.00:00:\d\d\t3\t5\tInfo\r\n\d+\. 00\.00:00:\d\d\t3\t4\tInfo\r\n", book);
+                Assert.Contains("Device 8\r\nActual Index: 0\r\n1. 00.00:00:00\t0\t0\t0\r\n", book);
+            }
+            finally { Stop(emulator); }
+        }
+
+        [Fact]
+        public void LockingTheConfigurationMakesTheEmulatorReportItVerified()
+        {
+            Process emulator = StartEmulator(1234);
+            try
+            {
+                ConnectToEmulator();
+                Assert.False(form.ConnectClass.Config_Verify);
+                Config.FormCase = Config.ShowingCase.Device;
+                form.Exe_LockConfig();
+                Assert.Contains("Device checked and locked Successfully.", messages);
+                WaitFor(() => form.ConnectClass.Config_Verify);
+                Assert.True(form.ConnectClass.Config_Verify);
+            }
+            finally { Stop(emulator); }
+        }
+
+        static void Yes(object sender, DiMessageHelper.MessageData m)
+        {
+            m.Result = DialogResult.Yes;
+        }
+
+        static void Stop(Process emulator)
+        {
+            DiMessageHelper.ShowMessageBoxRequest -= Yes;
+            ConnectionConfig.Command_Timeout_Interval = 10000;
+            ConnectionConfig.CalcTimeouts();
+            emulator.Kill();
+            emulator.WaitForExit();
         }
 
         [Fact]
@@ -304,14 +435,7 @@ namespace SMXDeviceInterface.Tests
             Process emulator = StartEmulator();
             try
             {
-                form = Open();
-                form.ConnectClass.Connection_Media = DynEnums.ValueOf("Connect_Media.EmulatorDLL");
-                form.ConnectClass.IsEmulatorChecked = true;
-                // The emulator sends no system information (serial, firmware); a short command
-                // timeout (the connection's setting) keeps the wait for it short.
-                form.ConnectClass.Timeout_Interval = 500;
-                form.Exe_Connect();
-                Assert.True(form.IsConnected);
+                ConnectToEmulator();
                 Assert.Equal(DialogForm.Authenticate_States.Allow, form.Authenticate_state);
                 form.Exe_Run();
                 WaitFor(() => form.IsRunning);
@@ -327,14 +451,13 @@ namespace SMXDeviceInterface.Tests
                 // The emulator reports no verified configuration
                 form.GetSyncState();
                 Assert.Equal(Config.SyncState.NoConfig, form.CurrentSyncState);
+
+                // The status timer releases the disconnect button of the idle device
+                Call(form, "Statustimer_Tick", form, EventArgs.Empty);
+                form.Exe_Disconnect();
+                Assert.False(form.IsConnected);
             }
-            finally
-            {
-                ConnectionConfig.Command_Timeout_Interval = 10000;
-                ConnectionConfig.CalcTimeouts();
-                emulator.Kill();
-                emulator.WaitForExit();
-            }
+            finally { Stop(emulator); }
         }
     }
 }

@@ -31,7 +31,8 @@ namespace SafePLCBase.Tests
         [Fact]
         public void EnumValuesComeInDeclarationOrder()
         {
-            Assert.Equal(new[] { LibraryFileExtension.splib, LibraryFileExtension.xml, LibraryFileExtension.zip, LibraryFileExtension.Pak },
+            Assert.Equal(new[] { LibraryFileExtension.splib, LibraryFileExtension.xml, LibraryFileExtension.zip, LibraryFileExtension.Pak,
+                    LibraryFileExtension.Cfg, LibraryFileExtension.sfl, LibraryFileExtension.slp },
                 Utils.GetValuesOfEnum<LibraryFileExtension>().ToArray());
             Assert.Throws<ArgumentException>(() => Utils.GetValuesOfEnum<int>().ToList());
         }

@@ -357,6 +357,12 @@ namespace SafePLC.Core
         public static readonly ImageSource Icon_Not_Compiled_16 = GetIcon("not_compiled-16x16.png");
         public static readonly ImageSource Icon_Not_Compiled_32 = GetIcon("not_compiled-32x32.png");
 
+        public static readonly ImageSource Icon_PMT_Export_16 = GetIcon("pmt_export-16x16.png");
+        public static readonly ImageSource Icon_PMT_Export_32 = GetIcon("pmt_export-32x32.png");
+
+        public static readonly ImageSource Icon_Activate_License_16 = GetIcon("activate_license-16x16.png");
+        public static readonly ImageSource Icon_Activate_License_32 = GetIcon("activate_license-32x32.png");
+
         public static readonly ImageSource Icon_Group_16 = GetIcon("group-16x16.png");
         public static readonly ImageSource Icon_Group_32 = GetIcon("group-32x32.png");
 

@@ -61,6 +61,9 @@ namespace SMXDeviceInterface
         public static string PMTReport = "_PMTReport";
         public static string CompleteReport = "_CompleteReport";
 
+        // Dispatch file of the device group, copied from the library by the host program
+        public static string DispachXml = null;
+
         // Lowest firmware versions that support a feature
         public static ConnectionConfig.Firmware MinPMTSupportVersion_Compact = new ConnectionConfig.Firmware(1, 3, 0, 0);
         public static ConnectionConfig.Firmware MinPMTSupportVersion_Modular = new ConnectionConfig.Firmware(1, 3, 0, 0);

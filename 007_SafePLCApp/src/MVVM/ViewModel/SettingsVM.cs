@@ -81,7 +81,7 @@ namespace SafePLCApp.MVVM.ViewModel
             _oldSaveDocumentSetting = PropertiesProvider.SaveDocumentSetting;
 
             IEnumerable<SaveDocumentSetting> settinfValues =
-                Utils.GetValuesOfEnum<SaveDocumentSetting>().
+                SafePLCBase.Core.Utilities.Utils.GetValuesOfEnum<SaveDocumentSetting>().
                     Where(e => e != SaveDocumentSetting.ByDocId);
 
             var conv = new MVVM.Converters.SaveDocumentSettingToStringConverter();
@@ -310,7 +310,7 @@ namespace SafePLCApp.MVVM.ViewModel
             var item = collection != null ? collection.FirstOrDefault(i => i.Equals(SaveDocumentSettings.CurrentItem)) : null;
 
             if (item!=null)
-                PropertiesProvider.SaveDocumentSetting = (SaveDocumentSetting)Utils.GetValueOfProperty<object>(item, "Value");
+                PropertiesProvider.SaveDocumentSetting = (SaveDocumentSetting)SafePLCBase.Core.Utilities.Utils.GetValueOfProperty<object>(item, "Value");
         }
 
         private void DeviceGroupSettingsOnCurrentChanged(object sender, EventArgs e)
@@ -527,7 +527,7 @@ namespace SafePLCApp.MVVM.ViewModel
             {
                 Title = LocalizationMgr.GetString("IDS_Select_Library", true),
                 DefaultExt = !string.IsNullOrEmpty(defFileName) ? Path.GetExtension(defFileName) : string.Format(".{0}", LibraryFileExtension.slp),
-                Filter = Utils.GetExportLibraryFilterString(true),
+                Filter = SafePLCBase.Core.Utilities.Utils.GetExportLibraryFilterString(true),
                 InitialDirectory = initDir,
                 FileName = defFileName
             };

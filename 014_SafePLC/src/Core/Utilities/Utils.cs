@@ -15,6 +15,8 @@ using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.MVVM.ViewModel.Document.Export;
 using BaseUtils = SafePLCBase.Core.Utilities.Utils;
+using DocumentFileExtension = SafePLCBase.Core.Utilities.DocumentFileExtension;
+using SaveDocumentSetting = SafePLCBase.Core.Utilities.SaveDocumentSetting;
 
 namespace SafePLC.Core.Utilities
 {
@@ -375,6 +377,95 @@ namespace SafePLC.Core.Utilities
             offset %= loop.Length;
             MovingTextOffsets[key] = offset + 1;
             return (loop.Substring(offset) + loop.Substring(0, offset)).Substring(0, MovingTextLength);
+        }
+
+        #endregion
+
+        #region Document files
+
+        // The document files of the open and save dialogs, in the order of their filters:
+        // extension, label, and whether the program reads them back (the rest is only written).
+        private static readonly Tuple<string, string, bool>[] DocumentFilters =
+        {
+            Tuple.Create(nameof(DocumentFileExtension.spl2), "SafePLC2 document", true),
+            Tuple.Create(nameof(DocumentFileExtension.spl2l), "SafePLC2 document with library", true),
+            Tuple.Create(nameof(DocumentFileExtension.pmt), "SafePMT project", true),
+            Tuple.Create(nameof(DocumentFileExtension.k2s), "K2S topology package", true),
+            Tuple.Create(nameof(DocumentFileExtension.xml), "XML document", true),
+            Tuple.Create(nameof(DocumentFileExtension.xml2), "Compact XML document", true),
+            Tuple.Create(nameof(DocumentFileExtension.gz), "Compressed XML document", true),
+            Tuple.Create(nameof(DocumentFileExtension.pdf), "PDF document", false)
+        };
+
+        private static IEnumerable<Tuple<string, string, bool>> GetDocumentFilters(bool includeDefaultExtensions)
+        {
+            return DocumentFilters.Where(filter => filter.Item3 || includeDefaultExtensions);
+        }
+
+        /// <summary>
+        /// The extension (without the dot) a document is saved with under the given setting:
+        /// "spl2l" when the library goes with it, "pmt" for a SafePMT project, else "spl2".
+        /// </summary>
+        public static string SaveDocumentSettingsToExtension(SaveDocumentSetting setting)
+        {
+            switch (setting)
+            {
+                case SaveDocumentSetting.WithLibrary:
+                case SaveDocumentSetting.EntireLibrary:
+                case SaveDocumentSetting.EmbeddedLibrary:
+                case SaveDocumentSetting.WithLibraryEvenKnownProfiles:
+                    return nameof(DocumentFileExtension.spl2l);
+                case SaveDocumentSetting.Project:
+                case SaveDocumentSetting.SafePMT:
+                    return nameof(DocumentFileExtension.pmt);
+                default:
+                    return nameof(DocumentFileExtension.spl2);
+            }
+        }
+
+        /// <summary>
+        /// The filter entry ("label|*.ext") of the extension the setting saves with.
+        /// </summary>
+        public static string GetDocumentLabelAndExtension(SaveDocumentSetting setting)
+        {
+            string extension = SaveDocumentSettingsToExtension(setting);
+            return DocumentFilters.Where(filter => filter.Item1 == extension).Select(filter => string.Format("{0}|*.{1}", filter.Item2, filter.Item1)).First();
+        }
+
+        /// <summary>
+        /// The filter of a document file dialog: the files the program reads, and with
+        /// includeDefaultExtensions also the ones it only writes (the save dialog).
+        /// </summary>
+        public static string GetDocumentFilterString(bool includeDefaultExtensions = false)
+        {
+            return string.Join("|", GetDocumentFilters(includeDefaultExtensions).Select(filter => string.Format("{0}|*.{1}", filter.Item2, filter.Item1)));
+        }
+
+        /// <summary>
+        /// The 1-based index of the filter (as GetDocumentFilterString builds it) that matches the
+        /// file name's extension, or the extension itself ("a.xml" or "xml"); 1 when none matches.
+        /// </summary>
+        public static int GetFilterIndexForFileDialog(string fileNameOrExtension, bool includeDefaultExtensions = false)
+        {
+            string extension = fileNameOrExtension ?? string.Empty;
+            if (extension.Contains("."))
+                extension = GetFileNameExtension(extension);
+            extension = extension.ToLowerInvariant();
+            int index = GetDocumentFilters(includeDefaultExtensions).Select(filter => filter.Item1).ToList().IndexOf(extension);
+            return index < 0 ? 1 : index + 1;
+        }
+
+        /// <summary>
+        /// The document type of a file by its extension in any case ("a.SPL2" gives spl2);
+        /// unknown for an extension the program does not know.
+        /// </summary>
+        public static DocumentFileExtension GetDocumentExtensionFromFileName(string fileName)
+        {
+            string extension = GetFileNameExtension(fileName).ToLowerInvariant();
+            // Only the lower-case names are extension texts (a number is no name either).
+            if (!Enum.GetNames(typeof(DocumentFileExtension)).Contains(extension))
+                return DocumentFileExtension.unknown;
+            return (DocumentFileExtension)Enum.Parse(typeof(DocumentFileExtension), extension);
         }
 
         #endregion

@@ -14,6 +14,10 @@ namespace SafePLC.MVVM.Model
         /// <summary>SDBusGroups uses the same structure as functional scheme structure</summary>
         SDBusGroups,
         /// <summary>TreeViewScheme shows properties of the document's elements as trees (PMT export)</summary>
-        TreeViewScheme
+        TreeViewScheme,
+        /// <summary>Schemes of fixed content: their tabs offer no new-tab button (the shell's tab converter)</summary>
+        DSafePlc,
+        ExpansionOnly,
+        LibraryMacro
     }
 }

@@ -22,7 +22,24 @@ namespace SafePLCBase.Core.Utilities
         xml2,  //Backend xml
         gz,
         k2s, //Export file for k2s software
-        pmt  //Project management file
+        pmt, //Project management file
+
+        // The names the document commands use. The lower-case names above are the extension
+        // texts; a name below that stands for the same file type has the same value.
+        SP2 = spl2,            //document (opened without library)
+        SafePLC2 = spl2,       //document saved with the profiles the library does not know
+        SP2_S = spl2l,         //document with its library
+        SafePLC3 = spl2l,      //document saved with every profile of the library
+        Xml = xml,             //formatted xml
+        CompactXml = xml2,     //compact xml
+        XML = xml2,
+        GzXml = gz,
+        Pdf = pdf,
+        K2S = k2s,
+        K2S4 = pmt,            //opened as the project of a SafePMT file
+        PMT = pmt,
+        Self,                  //files of the program itself, kept out of the recent files
+        LibA                   //library archive, kept out of the recent files
     }
 
     /// <summary>
@@ -33,7 +50,10 @@ namespace SafePLCBase.Core.Utilities
         splib,
         xml,
         zip,
-        Pak
+        Pak,
+        Cfg, //exported library
+        sfl, //library structure file (its folder is the library)
+        slp  //library package
     }
 
     /// <summary>
@@ -44,7 +64,15 @@ namespace SafePLCBase.Core.Utilities
         NoLibrary, //save only the document - no library
         EntireLibrary, //save the spl2 file as .spl2l
         EmbeddedLibrary, //embed the selected library into the document
-        SafePMT
+        SafePMT,
+        None, //not chosen yet: the document only
+        Default, //the document only
+        WithLibrary, //the document with its library
+        WithLibraryOnlyUnknownProfiles, //the library profiles the receiver does not know
+        WithLibraryEvenKnownProfiles, //every profile of the library
+        WithLibraryWithoutKnownProfiles, //the project document, without the known profiles
+        Project, //project of a SafePMT file
+        ByDocId //as the open document was saved
     }
 
     /// <summary>

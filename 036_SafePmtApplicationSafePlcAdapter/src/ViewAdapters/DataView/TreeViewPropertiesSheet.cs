@@ -94,7 +94,7 @@ internal class TreeViewPropertiesSheet : Prism.Mvvm.BindableBase, ITreeViewPrope
     public bool IsExportMode { get => true; set { } }
     public bool IsInPmtContext => true;
     public bool IsOnlySelectedForExport { get; set; }
-    public TreeViewDataViewPresentation Presentation { get => TreeViewDataViewPresentation.HierarchicalGrid; set { } }
+    public TreeViewDataViewPresentation Presentation { get => TreeViewDataViewPresentation.Hierarchy; set { } }
 
     public ObjectVM FocusedElement { get; set; }
 

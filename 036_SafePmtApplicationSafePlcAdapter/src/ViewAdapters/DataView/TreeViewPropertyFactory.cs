@@ -201,6 +201,11 @@ namespace SafePmt.Application.SafePlcAdapter.ViewAdapters.DataView
             /// </summary>
             public override T OriginalValue => _pmtProperty.OriginalValue.Value;
 
+            // Without a user limit the library's limit applies.
+            public bool IsDefaultMinValue => !_pmtProperty.UserMinValue.HasValue;
+
+            public bool IsDefaultMaxValue => !_pmtProperty.UserMaxValue.HasValue;
+
             public string MinInput
             {
                 get

@@ -20,6 +20,7 @@ using SafePmt.Application.SafePlcAdapter.Helpers;
 using SafePmt.Application.SafePlcAdapter.PubSubEvents;
 using static SafePLC.Core.Branding;
 using IContainerProvider = Prism.Ioc.IContainerProvider;
+using RelayCommand = SafePmt.Application.SafePlcAdapter.Helpers.RelayCommand;
 
 namespace SafePmt.Application.SafePlcAdapter.ViewAdapters.DeviceInterface
 {

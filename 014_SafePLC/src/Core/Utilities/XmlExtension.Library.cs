@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using SafePLC.MVVM.Model;
+
+namespace SafePLC.Core.Utilities
+{
+    /// <summary>
+    /// Reads the library object files (def_*.xml). A file holds a Root element (with the library
+    /// Version) and in it one library object. The element of an object is named after its class
+    /// without the "Library" prefix (Folder, LogicalDevice, LogicalElement, VisualItem ...); its
+    /// attributes set the properties of the same names (text, numbers, booleans, enumerations;
+    /// lists separated by commas). Its children are object elements, Include File="..." (the object
+    /// of another file, the path relative to this file) or Include Id="..." (an object of the
+    /// library, joined once the whole library is read). The rest of an element, its Properties
+    /// (elements named after the property classes: PropertyString, PropertyInt ...), is read on
+    /// first use (ParseElementRest).
+    /// </summary>
+    internal static partial class XmlExtension
+    {
+        private const string RootElementName = "Root";
+        private const string LibraryPrefix = "Library";
+
+        private static readonly Dictionary<string, Type> LibraryObjectTypes = GetLibraryTypes(typeof(LibraryObject));
+        private static readonly Dictionary<string, Type> LibraryPropertyTypes = GetLibraryTypes(typeof(LibraryBaseProperty));
+
+        /// <summary>
+        /// The folder that profiles without a parent of their own are put into (the library object
+        /// marked ProfilesParent="True").
+        /// </summary>
+        public static LibraryObject ProfilesParent { get; private set; }
+
+        public static LibraryObject GetLibraryObjectFromXml(string rootPath, string relPath, LibraryObject parent,
+            ref Dictionary<string, LibraryObject> dict, ref string error)
+        {
+            XElement root = LoadXmlWithVersionCheck(rootPath, relPath, ref error, RootElementName);
+            if (root == null)
+                return null;
+            return GetLibraryObjectFromRootXElement(root, rootPath, relPath, parent, false, ref dict, ref error);
+        }
+
+        public static LibraryObject GetLibraryObjectFromRootXElement(XElement root, string rootPath, string relPath, LibraryObject parent,
+            ref Dictionary<string, LibraryObject> dict, ref string error)
+        {
+            return GetLibraryObjectFromRootXElement(root, rootPath, relPath, parent, false, ref dict, ref error);
+        }
+
+        /// <summary>
+        /// Reads the object of a Root element; replace lets it take the place of a loaded object of the
+        /// same id (a profile imported again).
+        /// </summary>
+        public static LibraryObject GetLibraryObjectFromRootXElement(XElement root, string rootPath, string relPath, LibraryObject parent,
+            bool replace, ref Dictionary<string, LibraryObject> dict, ref string error)
+        {
+            XElement objectElement = root.Elements().FirstOrDefault();
+            if (objectElement == null)
+            {
+                AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Element", "Folder", root.Name.LocalName), relPath, true, root);
+                return null;
+            }
+            int version;
+            int.TryParse((string)root.Attribute(VersionAttribute), NumberStyles.Integer, CultureInfo.InvariantCulture, out version);
+            return ParseLibraryObject(objectElement, rootPath, relPath, parent, replace, version, dict, ref error);
+        }
+
+        /// <summary>
+        /// Reads the rest of a library element: its property definitions (into LibraryElementData) and
+        /// its default properties (into ElementData). Returns the element, or null when its file or
+        /// its element cannot be read. Ids of objects the rest includes are added to includeIds.
+        /// </summary>
+        public static LibraryElement ParseElementRest(string rootPath, string relPath, LibraryElement element, ref string error, List<string> includeIds)
+        {
+            XElement root = LoadXmlWithVersionCheck(rootPath, relPath, ref error, RootElementName);
+            XElement objectElement = root?.DescendantsAndSelf().FirstOrDefault(e => (string)e.Attribute("Id") == element.Id);
+            if (objectElement == null)
+            {
+                if (root != null)
+                    AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Element", element.Id, RootElementName), relPath, true, root);
+                return null;
+            }
+
+            if (element.LibraryElementData == null)
+                element.LibraryElementData = new LibraryElementData();
+            if (element.ElementData == null)
+                element.ElementData = new ElementData { LibraryObjectId = element.Id };
+
+            XElement properties = objectElement.Element("Properties");
+            if (properties != null)
+            {
+                foreach (XElement propertyElement in properties.Elements())
+                {
+                    Type libraryType;
+                    Type propertyType = typeof(BaseProperty).Assembly.GetType(typeof(BaseProperty).Namespace + "." + propertyElement.Name.LocalName);
+                    if (!LibraryPropertyTypes.TryGetValue(propertyElement.Name.LocalName, out libraryType)
+                        || propertyType == null || !typeof(BaseProperty).IsAssignableFrom(propertyType) || propertyType.IsAbstract)
+                    {
+                        AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Unknown_Element", propertyElement.Name.LocalName), relPath, true, propertyElement);
+                        continue;
+                    }
+                    var libraryProperty = (LibraryBaseProperty)Activator.CreateInstance(libraryType, true);
+                    SetMembers(libraryProperty, propertyElement, relPath, ref error);
+                    if (string.IsNullOrEmpty(libraryProperty.Id) || !element.LibraryElementData.AddProperty(libraryProperty))
+                    {
+                        AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", "Id", propertyElement.Name.LocalName), relPath, true, propertyElement);
+                        continue;
+                    }
+                    var property = (BaseProperty)Activator.CreateInstance(propertyType, true);
+                    property.LibraryProperty = libraryProperty;
+                    element.ElementData.AddProperty(property);
+                }
+            }
+
+            foreach (XElement include in objectElement.Elements("Include"))
+            {
+                string id = (string)include.Attribute("Id");
+                if (!string.IsNullOrEmpty(id) && includeIds != null)
+                    includeIds.Add(id);
+            }
+
+            element.IsParsedPartially = false;
+            return element;
+        }
+
+        private static LibraryObject ParseLibraryObject(XElement element, string rootPath, string relPath, LibraryObject parent, bool replace,
+            int version, Dictionary<string, LibraryObject> dict, ref string error)
+        {
+            Type type;
+            if (!LibraryObjectTypes.TryGetValue(element.Name.LocalName, out type))
+            {
+                AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Unknown_Element", element.Name.LocalName), relPath, true, element);
+                return null;
+            }
+
+            var libraryObject = (LibraryObject)Activator.CreateInstance(type, true);
+            SetMembers(libraryObject, element, relPath, ref error);
+            if (string.IsNullOrEmpty(libraryObject.Id))
+            {
+                AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", "Id", element.Name.LocalName), relPath, true, element);
+                return null;
+            }
+            if (dict.ContainsKey(libraryObject.Id) && !replace)
+            {
+                AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Duplicate_Library_Object_Id", libraryObject.Id), relPath, true, element);
+                return null;
+            }
+
+            libraryObject.Path = relPath;
+            libraryObject.Version = version;
+            libraryObject.Parent = parent;
+            dict[libraryObject.Id] = libraryObject;
+            if (parent != null)
+                parent.AddChild(libraryObject);
+            if (libraryObject is LibraryElement)
+                libraryObject.IsParsedPartially = true;
+            if ((bool?)element.Attribute("ProfilesParent") == true)
+                ProfilesParent = libraryObject;
+
+            foreach (XElement child in element.Elements())
+            {
+                if (child.Name.LocalName == "Include")
+                {
+                    string file = (string)child.Attribute("File");
+                    string id = (string)child.Attribute("Id");
+                    if (!string.IsNullOrEmpty(file))
+                        GetLibraryObjectFromXml(rootPath, Path.Combine(Path.GetDirectoryName(relPath) ?? string.Empty, file), libraryObject, ref dict, ref error);
+                    else if (!string.IsNullOrEmpty(id))
+                        LibraryBaseSystem.LibraryObjectIncludes.Add(new KeyValuePair<LibraryObject, string>(libraryObject, id));
+                    else
+                        AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", "File", "Include"), relPath, true, child);
+                }
+                else if (LibraryObjectTypes.ContainsKey(child.Name.LocalName))
+                {
+                    ParseLibraryObject(child, rootPath, relPath, libraryObject, replace, version, dict, ref error);
+                }
+            }
+            return libraryObject;
+        }
+
+        /// <summary>
+        /// Sets the public settable properties named by the element's attributes and by its child
+        /// elements that hold only text. Unknown attributes are reported.
+        /// </summary>
+        private static void SetMembers(object target, XElement element, string relPath, ref string error)
+        {
+            Type type = target.GetType();
+            foreach (XAttribute attribute in element.Attributes())
+            {
+                string name = attribute.Name.LocalName;
+                if (name == "ProfilesParent" || attribute.IsNamespaceDeclaration)
+                    continue;
+                if (!SetMember(target, type, name, attribute.Value))
+                    AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Unknown_Attribute", name, element.Name.LocalName), relPath, true, element);
+            }
+            foreach (XElement child in element.Elements().Where(e => !e.HasElements && !e.HasAttributes))
+                SetMember(target, type, child.Name.LocalName, child.Value);
+        }
+
+        private static bool SetMember(object target, Type type, string name, string text)
+        {
+            PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+            MethodInfo setter = property?.GetSetMethod(true);
+            if (setter == null)
+                return false;
+            object value;
+            Type propertyType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+            if (propertyType == typeof(string))
+                value = text;
+            else if (propertyType == typeof(string[]))
+                value = text.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToArray();
+            else if (propertyType.IsEnum)
+                value = Enum.Parse(propertyType, text, true);
+            else
+            {
+                TypeConverter converter = TypeDescriptor.GetConverter(propertyType);
+                if (!converter.CanConvertFrom(typeof(string)))
+                    return false;
+                value = converter.ConvertFromInvariantString(text);
+            }
+            setter.Invoke(target, new[] { value });
+            return true;
+        }
+
+        private static Dictionary<string, Type> GetLibraryTypes(Type baseType)
+        {
+            return baseType.Assembly.GetTypes()
+                .Where(t => baseType.IsAssignableFrom(t) && !t.IsAbstract && t.Name.StartsWith(LibraryPrefix)
+                    && t.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) != null)
+                .GroupBy(t => t.Name.Substring(LibraryPrefix.Length))
+                .ToDictionary(g => g.Key, g => g.First());
+        }
+    }
+}
