@@ -13,11 +13,18 @@ if [ -n "$need" ]; then
   apt-get update >/dev/null && DEBIAN_FRONTEND=noninteractive apt-get install -y $need >/dev/null || { echo "install of$need failed"; exit 1; }
 fi
 dotnet build SafePLC.sln -nologo -v q -clp:ErrorsOnly || { echo "0 passed, 1 failed"; exit 1; }
+# One X server (Xvfb) for all test assemblies that show windows.
+for n in $(seq 91 140); do [ -e /tmp/.X11-unix/X$n ] || [ -e /tmp/.X$n-lock ] || break; done
+Xvfb :$n -screen 0 1280x1024x24 -nolisten tcp >/dev/null 2>&1 &
+xvfb_pid=$!
+trap 'kill $xvfb_pid 2>/dev/null' EXIT
+for i in $(seq 1 50); do [ -e /tmp/.X11-unix/X$n ] && break; sleep 0.2; done
+export DISPLAY=:$n
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe 2>/dev/null | head -1)
 passed=0; failed=0
 # Runs one test assembly; sets t f e s from its summary line (empty when the runner died).
 run_one() {
-  out=$(timeout 900 xvfb-run -a mono "$runner" "$1" -noshadow -nocolor 2>&1); rc=$?
+  out=$(timeout 900 mono "$runner" "$1" -noshadow -nocolor 2>&1); rc=$?
   line=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)
 }
 for dir in tests/*.Tests; do

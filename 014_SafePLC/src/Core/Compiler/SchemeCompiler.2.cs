@@ -63,6 +63,9 @@ namespace SafePLC.Core.Compiler
             // Sorting removes items from allBlocks, so allBlocks must not be used after this call.
             SortBlockAccordingConnectionsAndOutputs(masterDevice, configurationMgr, allBlocks, false, out sortedBlocks);
 
+            // The slots of resources tied to the compilation order follow the order of the sorted blocks.
+            CompilationOrderRearranger.RearrangeTiedToCompilationOrderResources(masterDevice, configurationMgr, sortedBlocks);
+
             masterDevice.UpdateProperties(false);
 
             foreach (var blocks in sortedBlocks)

@@ -397,9 +397,22 @@ namespace SafePLC.Core.Utilities
             Tuple.Create(nameof(DocumentFileExtension.pdf), "PDF document", false)
         };
 
-        private static IEnumerable<Tuple<string, string, bool>> GetDocumentFilters(bool includeDefaultExtensions)
+        // Loops, not lambdas: the lambdas of this class share one generated class with
+        // WPF-typed members, which a runtime without WPF cannot load.
+        private static List<Tuple<string, string, bool>> GetDocumentFilters(bool includeDefaultExtensions)
         {
-            return DocumentFilters.Where(filter => filter.Item3 || includeDefaultExtensions);
+            var filters = new List<Tuple<string, string, bool>>();
+            foreach (var filter in DocumentFilters)
+            {
+                if (filter.Item3 || includeDefaultExtensions)
+                    filters.Add(filter);
+            }
+            return filters;
+        }
+
+        private static string GetDocumentFilter(Tuple<string, string, bool> filter)
+        {
+            return string.Format("{0}|*.{1}", filter.Item2, filter.Item1);
         }
 
         /// <summary>
@@ -429,7 +442,12 @@ namespace SafePLC.Core.Utilities
         public static string GetDocumentLabelAndExtension(SaveDocumentSetting setting)
         {
             string extension = SaveDocumentSettingsToExtension(setting);
-            return DocumentFilters.Where(filter => filter.Item1 == extension).Select(filter => string.Format("{0}|*.{1}", filter.Item2, filter.Item1)).First();
+            foreach (var filter in DocumentFilters)
+            {
+                if (filter.Item1 == extension)
+                    return GetDocumentFilter(filter);
+            }
+            return null;
         }
 
         /// <summary>
@@ -438,7 +456,10 @@ namespace SafePLC.Core.Utilities
         /// </summary>
         public static string GetDocumentFilterString(bool includeDefaultExtensions = false)
         {
-            return string.Join("|", GetDocumentFilters(includeDefaultExtensions).Select(filter => string.Format("{0}|*.{1}", filter.Item2, filter.Item1)));
+            var entries = new List<string>();
+            foreach (var filter in GetDocumentFilters(includeDefaultExtensions))
+                entries.Add(GetDocumentFilter(filter));
+            return string.Join("|", entries);
         }
 
         /// <summary>
@@ -451,8 +472,13 @@ namespace SafePLC.Core.Utilities
             if (extension.Contains("."))
                 extension = GetFileNameExtension(extension);
             extension = extension.ToLowerInvariant();
-            int index = GetDocumentFilters(includeDefaultExtensions).Select(filter => filter.Item1).ToList().IndexOf(extension);
-            return index < 0 ? 1 : index + 1;
+            var filters = GetDocumentFilters(includeDefaultExtensions);
+            for (int i = 0; i < filters.Count; i++)
+            {
+                if (filters[i].Item1 == extension)
+                    return i + 1;
+            }
+            return 1;
         }
 
         /// <summary>

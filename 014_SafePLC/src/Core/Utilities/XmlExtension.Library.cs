@@ -26,8 +26,7 @@ namespace SafePLC.Core.Utilities
         private const string RootElementName = "Root";
         private const string LibraryPrefix = "Library";
 
-        private static readonly Dictionary<string, Type> LibraryObjectTypes = GetLibraryTypes(typeof(LibraryObject));
-        private static readonly Dictionary<string, Type> LibraryPropertyTypes = GetLibraryTypes(typeof(LibraryBaseProperty));
+        private static readonly string[] LibraryNamespaces = { "SafePLC.MVVM.Model", "SafePLC.MVVM.Model.Library.LibraryObjects" };
 
         /// <summary>
         /// The folder that profiles without a parent of their own are put into (the library object
@@ -94,9 +93,9 @@ namespace SafePLC.Core.Utilities
             {
                 foreach (XElement propertyElement in properties.Elements())
                 {
-                    Type libraryType;
+                    Type libraryType = FindLibraryType(propertyElement.Name.LocalName, typeof(LibraryBaseProperty));
                     Type propertyType = typeof(BaseProperty).Assembly.GetType(typeof(BaseProperty).Namespace + "." + propertyElement.Name.LocalName);
-                    if (!LibraryPropertyTypes.TryGetValue(propertyElement.Name.LocalName, out libraryType)
+                    if (libraryType == null
                         || propertyType == null || !typeof(BaseProperty).IsAssignableFrom(propertyType) || propertyType.IsAbstract)
                     {
                         AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Unknown_Element", propertyElement.Name.LocalName), relPath, true, propertyElement);
@@ -129,8 +128,8 @@ namespace SafePLC.Core.Utilities
         private static LibraryObject ParseLibraryObject(XElement element, string rootPath, string relPath, LibraryObject parent, bool replace,
             int version, Dictionary<string, LibraryObject> dict, ref string error)
         {
-            Type type;
-            if (!LibraryObjectTypes.TryGetValue(element.Name.LocalName, out type))
+            Type type = FindLibraryType(element.Name.LocalName, typeof(LibraryObject));
+            if (type == null)
             {
                 AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Unknown_Element", element.Name.LocalName), relPath, true, element);
                 return null;
@@ -173,7 +172,7 @@ namespace SafePLC.Core.Utilities
                     else
                         AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", "File", "Include"), relPath, true, child);
                 }
-                else if (LibraryObjectTypes.ContainsKey(child.Name.LocalName))
+                else if (FindLibraryType(child.Name.LocalName, typeof(LibraryObject)) != null)
                 {
                     ParseLibraryObject(child, rootPath, relPath, libraryObject, replace, version, dict, ref error);
                 }
@@ -225,13 +224,20 @@ namespace SafePLC.Core.Utilities
             return true;
         }
 
-        private static Dictionary<string, Type> GetLibraryTypes(Type baseType)
+        /// <summary>
+        /// The library class of an element name ("Library" + name) in the namespaces of the library
+        /// classes; null when there is none.
+        /// </summary>
+        private static Type FindLibraryType(string elementName, Type baseType)
         {
-            return baseType.Assembly.GetTypes()
-                .Where(t => baseType.IsAssignableFrom(t) && !t.IsAbstract && t.Name.StartsWith(LibraryPrefix)
-                    && t.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) != null)
-                .GroupBy(t => t.Name.Substring(LibraryPrefix.Length))
-                .ToDictionary(g => g.Key, g => g.First());
+            foreach (string ns in LibraryNamespaces)
+            {
+                Type type = baseType.Assembly.GetType(ns + "." + LibraryPrefix + elementName);
+                if (type != null && !type.IsAbstract && baseType.IsAssignableFrom(type)
+                    && type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) != null)
+                    return type;
+            }
+            return null;
         }
     }
 }
