@@ -200,7 +200,7 @@ namespace SafePLC.Core
             {
                 // Example: short guid "ab12" gives "backup_b_ab12.pdf" in AutoRecoveryTempDir.
                 return Path.Combine(AutoRecoveryTempDir, "backup_b_" + AppInfo.InstanceGuidShort + "." + 
-                    SafePLCBase.Core.Utilities.DocumentFileExtension.pdf);
+                    nameof(SafePLCBase.Core.Utilities.DocumentFileExtension.pdf));
             }
         }
 
@@ -278,7 +278,7 @@ namespace SafePLC.Core
                 shortGuid = "";
             // Example: "Plant" with short guid "ab12" gives "Plant_r_ab12.pdf"; a null name gives
             // "_r_ab12.pdf".
-            return string.Format("{0}{1}.{2}", baseName, shortGuid, SafePLCBase.Core.Utilities.DocumentFileExtension.pdf);
+            return string.Format("{0}{1}.{2}", baseName, shortGuid, nameof(SafePLCBase.Core.Utilities.DocumentFileExtension.pdf));
         }
 
         /// <summary>

@@ -25,7 +25,8 @@ namespace SafePLCBase.Core.Utilities
         pmt, //Project management file
 
         // The names the document commands use. The lower-case names above are the extension
-        // texts; a name below that stands for the same file type has the same value.
+        // texts; a name below that stands for the same file type has the same value, so
+        // ToString of such a value may give either name: take an extension text by nameof.
         SP2 = spl2,            //document (opened without library)
         SafePLC2 = spl2,       //document saved with the profiles the library does not know
         SP2_S = spl2l,         //document with its library

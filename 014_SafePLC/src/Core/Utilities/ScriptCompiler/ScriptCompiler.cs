@@ -79,10 +79,23 @@ namespace SafePLC.Core.Utilities.ScriptCompiler
         }
 
         /// <summary>
-        /// The files of the assemblies loaded now, one per assembly name.
+        /// The files of the assemblies loaded now and of those the core references (a script may use
+        /// one that is not loaded yet), one per assembly name.
         /// </summary>
         private static string[] GetReferences()
         {
+            foreach (var name in typeof(ScriptCompiler).Assembly.GetReferencedAssemblies())
+            {
+                try
+                {
+                    System.Reflection.Assembly.Load(name);
+                }
+                catch (Exception)
+                {
+                    // An assembly that is not beside the program cannot be offered to the scripts.
+                }
+            }
+
             return AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => !a.IsDynamic && !string.IsNullOrEmpty(a.Location))
                 .GroupBy(a => a.GetName().Name)
