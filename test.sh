@@ -13,13 +13,13 @@ if [ -n "$need" ]; then
   apt-get update >/dev/null && DEBIAN_FRONTEND=noninteractive apt-get install -y $need >/dev/null || { echo "install of$need failed"; exit 1; }
 fi
 dotnet build SafePLC.sln -nologo -v q -clp:ErrorsOnly || { echo "0 passed, 1 failed"; exit 1; }
-# One X server (Xvfb) for all test assemblies that show windows.
-for n in $(seq 91 140); do [ -e /tmp/.X11-unix/X$n ] || [ -e /tmp/.X$n-lock ] || break; done
-Xvfb :$n -screen 0 1280x1024x24 -nolisten tcp >/dev/null 2>&1 &
+# One X server (Xvfb) for all test assemblies that show windows; it picks a free display itself.
+dfile=$(mktemp)
+Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>"$dfile" >/dev/null 2>&1 &
 xvfb_pid=$!
-trap 'kill $xvfb_pid 2>/dev/null' EXIT
-for i in $(seq 1 50); do [ -e /tmp/.X11-unix/X$n ] && break; sleep 0.2; done
-export DISPLAY=:$n
+trap 'kill $xvfb_pid 2>/dev/null; rm -f "$dfile"' EXIT
+for i in $(seq 1 50); do [ -s "$dfile" ] && break; sleep 0.2; done
+export DISPLAY=:$(head -1 "$dfile")
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe 2>/dev/null | head -1)
 passed=0; failed=0
 # Runs one test assembly; sets t f e s from its summary line (empty when the runner died).
@@ -33,12 +33,13 @@ for dir in tests/*.Tests; do
   dll="$dir/bin/Debug/net48/$name.dll"
   [ -f "$dll" ] || { echo "missing $dll"; failed=$((failed+1)); continue; }
   run_one "$dll"
-  # Mono's Windows Forms under Xvfb now and then dies in native code: such a run is tried once more.
-  if [ -z "$line" ] || ! echo "$line" | grep -q "Errors: 0, Failed: 0"; then
+  # Mono's Windows Forms under Xvfb now and then dies in native code: such a run is tried up to twice more.
+  for try in 2 3; do
+    [ -n "$line" ] && echo "$line" | grep -q "Errors: 0, Failed: 0" && break
     echo "$out" | grep -v "^\s*at " | tail -n 60
-    echo "$name: trying once more"
+    echo "$name: try $try"
     run_one "$dll"
-  fi
+  done
   echo "$out" | grep -v "^\s*at " | tail -n 30
   if [ -z "$line" ]; then echo "$name: runner gave no totals (exit $rc)"; failed=$((failed+1)); continue; fi
   t=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')

@@ -462,11 +462,16 @@ namespace SafePLC.MVVM.View.Canvas
             }
         }
 
+        /// <summary>
+        /// Leaving the canvas ends the highlight, except onto an adorner over it (the move thumbs of a
+        /// highlighted connection), which would otherwise vanish under the mouse.
+        /// </summary>
         protected override void OnMouseLeave(MouseEventArgs e)
         {
             base.OnMouseLeave(e);
             SheetVM sheet = GetParentSheetVM();
-            if (sheet != null && !IsDragging())
+            var over = Mouse.DirectlyOver as DependencyObject;
+            if (sheet != null && !IsDragging() && (over == null || over.FindParentByType<Adorner>(true) == null))
             {
                 sheet.ClearHighlightSet();
             }
