@@ -271,6 +271,10 @@ namespace SafePLC
 
             WindowProvider = windowProvider ?? new WpfWindowProvider();
 
+            // The import plug-in takes the import and the library's slave devices from the host.
+            ServiceFactory?.RegisterSingletonService<SafePLC.Common.ServiceProvider.Interfaces.ISafePlcPrilaVoService, Core.Import.PrilaVoService>();
+            ServiceFactory?.RegisterSingletonService<SafePLC.LORRITOR.Import.IESILibraryDataProvider, Core.Import.LORRITORLibraryDataProvider>();
+
             // Resources need to load first, because of dependencies to other resources
             LoadResources(app);
 

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using SafePLCBase;
 using SafePLCBase.Core.RelayCommands;
+using SafePLCBase.Interfaces;
 using static SafePLCBase.SafePlcBaseResources;
 using SafePLCDialogs.Core.Enums;
 
@@ -22,7 +23,7 @@ namespace SafePLCDialogs.Dialogs
     {
         #region Fields
 
-        private ObjectDataProvider _provider;
+        private string _fileName;
         private DialogButtons _buttonsMode = DialogButtons.Custom;
 
         #endregion
@@ -96,13 +97,15 @@ namespace SafePLCDialogs.Dialogs
         }
 
         /// <summary>
-        /// _provider is never assigned in this class, so this condition is always false and the
-        /// command never closes the window.
+        /// Hands the chosen file to the "FileName" wrapper and closes; does nothing while no file
+        /// has been chosen.
         /// </summary>
         private void StoreExecute()
         {
-            if (_provider != null && _provider.Data is double)
+            var propertyWrapper = ProvidedData["FileName"] as IPropertyWrapper;
+            if (_fileName != null && propertyWrapper != null)
             {
+                propertyWrapper.Value = _fileName;
                 CloseWindow(true);
             }
         }
@@ -121,7 +124,7 @@ namespace SafePLCDialogs.Dialogs
             bool? result = dlg.ShowDialog();
             if (result == true)
             {
-                string filename = dlg.FileName;
+                _fileName = dlg.FileName;
             }
         }
 
