@@ -15,6 +15,18 @@ namespace SafePLC.Core.Commands
             return base.CanExecute(parameter) && ActiveDocument != null;
         }
 
+        protected override bool OnPreExecute(object parameter)
+        {
+            // Writing the project to another place is a save-as, which needs the hardlock.
+            if (SafePlcApi.Current.Hardlock.CheckLock() <= 0)
+            {
+                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetString("IDS_Hardlock_Not_Found"), LocalizationMgr.GetString("IDS_Warning"));
+                return false;
+            }
+
+            return base.OnPreExecute(parameter);
+        }
+
         protected override bool OnExecute(object parameter)
         {
             string folder = parameter as string;

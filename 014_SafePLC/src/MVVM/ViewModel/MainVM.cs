@@ -377,7 +377,7 @@ namespace SafePLC.MVVM.ViewModel
                 _actionMode = value;
                 RaisePropertyChanged("ActionMode");
                 // Auto-recovery is held back while a connection is being drawn, and released only
-                // on return to NormalMode. Other modes leave the blocked state as it was.
+                // on return to the normal mode (None). Other modes leave the blocked state as it was.
                 // Releasing it may immediately write a pending recovery file; see
                 // IsAutoRecoveryBlocked.
                 if (_actionMode == ActionModes.DrawingConnectionMode)

@@ -8,8 +8,8 @@ namespace SafePLC.Core.Commands.DeviceInterfaceCommands
         /// <returns>Can execute the command</returns>
         public override bool CanExecute(object parameter)
         {
-            // Works with any active interface that reports locking is allowed, and, where a host
-            // signs the report (SafePMT), only once the report is signed.
+            // Works with any active interface that reports locking is allowed, and, once a host
+            // has told the signed state of the shown report (SafePMT), only while it is signed.
             return IsAnyActiveDiVM && ActiveDiVM.CanLockConfig() && _isReportSigned != false;
         }
 

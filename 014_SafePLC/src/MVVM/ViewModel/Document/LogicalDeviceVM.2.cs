@@ -334,9 +334,6 @@ namespace SafePLC.MVVM.ViewModel.Document
             }
         }
 
-        /// <summary>
-        /// Gets the <see cref="DeviceInterfaceVM"/> object connected to this <see cref="LogicalDeviceVM"/>.
-        /// </summary>
         private readonly List<SheetVM> _treeViewSheets = new List<SheetVM>();
         private SafePmt.Model.Interfaces.IPmtData _pmtData;
 
@@ -389,13 +386,8 @@ namespace SafePLC.MVVM.ViewModel.Document
         }
 
         /// <summary>
-        /// The property tree sheets opened for this device (or its elements).
+        /// Registers a property tree sheet opened for this device (or its elements); GetPmtDataString reads them.
         /// </summary>
-        public IEnumerable<SheetVM> TreeViewSheets
-        {
-            get { return _treeViewSheets; }
-        }
-
         public void AddTreeViewSheet(SheetVM sheet)
         {
             if (sheet != null && !_treeViewSheets.Contains(sheet))
@@ -407,6 +399,9 @@ namespace SafePLC.MVVM.ViewModel.Document
             _treeViewSheets.Remove(sheet);
         }
 
+        /// <summary>
+        /// Gets the <see cref="DeviceInterfaceVM"/> object connected to this <see cref="LogicalDeviceVM"/>.
+        /// </summary>
         public DeviceInterfaceVM DeviceInterfaceVM
         {
             get
