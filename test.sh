@@ -14,13 +14,16 @@ if [ -n "$need" ]; then
 fi
 dotnet build SafePLC.sln -nologo -v q -clp:ErrorsOnly || { echo "0 passed, 1 failed"; exit 1; }
 # One X server (Xvfb) for all test assemblies that show windows; it picks a free display itself.
-dfile=$(mktemp)
+dfile=$(mktemp); wpf=$(mktemp -d)
 Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>"$dfile" >/dev/null 2>&1 &
 xvfb_pid=$!
-trap 'kill $xvfb_pid 2>/dev/null; rm -f "$dfile"' EXIT
+trap 'kill $xvfb_pid 2>/dev/null; rm -rf "$dfile" "$wpf"' EXIT
 for i in $(seq 1 50); do [ -s "$dfile" ] && break; sleep 0.2; done
 export DISPLAY=:$(head -1 "$dfile")
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe 2>/dev/null | head -1)
+# Mono has no WPF: stubs/WpfRuntime writes loadable copies of its assemblies that do nothing (see there).
+mono stubs/WpfRuntime/bin/Debug/net48/WpfRuntime.exe ~/.nuget/packages/microsoft.netframework.referenceassemblies.net48/1.0.3/build/.NETFramework/v4.8 "$wpf" \
+  || { echo "0 passed, 1 failed"; exit 1; }
 passed=0; failed=0
 # Runs one test assembly; sets t f e s from its summary line (empty when the runner died).
 run_one() {
@@ -32,6 +35,7 @@ for dir in tests/*.Tests; do
   name=$(basename "$dir")
   dll="$dir/bin/Debug/net48/$name.dll"
   [ -f "$dll" ] || { echo "missing $dll"; failed=$((failed+1)); continue; }
+  cp "$wpf"/*.dll "$dir/bin/Debug/net48/"
   run_one "$dll"
   # Mono's Windows Forms under Xvfb now and then dies in native code: such a run is tried up to twice more.
   for try in 2 3; do
