@@ -27,7 +27,7 @@ mono stubs/WpfRuntime/bin/Debug/net48/WpfRuntime.exe ~/.nuget/packages/microsoft
 passed=0; failed=0
 # Runs one test assembly; sets t f e s from its summary line (empty when the runner died).
 run_one() {
-  out=$(timeout 900 mono "$runner" "$1" -noshadow -nocolor 2>&1); rc=$?
+  out=$(timeout 180 mono "$runner" "$1" -noshadow -nocolor 2>&1); rc=$?
   line=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)
 }
 for dir in tests/*.Tests; do
@@ -37,7 +37,8 @@ for dir in tests/*.Tests; do
   [ -f "$dll" ] || { echo "missing $dll"; failed=$((failed+1)); continue; }
   cp "$wpf"/*.dll "$dir/bin/Debug/net48/"
   run_one "$dll"
-  # Mono's Windows Forms under Xvfb now and then dies in native code: such a run is tried up to twice more.
+  # Mono's Windows Forms under Xvfb now and then dies in native code, and a runner now and then hangs on
+  # closing (every assembly runs in seconds): such a run is tried up to twice more.
   for try in 2 3; do
     [ -n "$line" ] && echo "$line" | grep -q "Errors: 0, Failed: 0" && break
     echo "$out" | grep -v "^\s*at " | tail -n 60

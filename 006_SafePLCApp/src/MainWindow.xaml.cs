@@ -77,6 +77,15 @@ namespace SafePLCApp
             ((ComboBoxEditSettings)this.bPrintPrinter.EditSettings).ItemsSource = new SafePLCApp.Core.Print.LocalPrintServer().GetPrintQueues(
                 new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections });
 
+            // The paper sizes follow the chosen printer; a new size or new margins reshape the preview.
+            DependencyPropertyDescriptor editValue = DependencyPropertyDescriptor.FromProperty(BarEditItem.EditValueProperty, typeof(BarEditItem));
+            editValue.AddValueChanged(this.bPrintPrinter, this.PrintPrinterChanged);
+            editValue.AddValueChanged(this.bPrintPrintSize, (s, e) => Commands.ResizePreviewDocumentCommand.TryExecute(null));
+            foreach (BarEditItem margin in new[] { this.bPrintMarginLeft, this.bPrintMarginRight, this.bPrintMarginTop, this.bPrintMarginBottom })
+            {
+                editValue.AddValueChanged(margin, (s, e) => Commands.ChangePreviewDocumentMargin.TryExecute(null));
+            }
+
             // The wait indicator of the core and the plug-ins (library reload) covers this window.
             Interaction.GetBehaviors(this).Add(new WaitWindowBehavior
             {
@@ -266,6 +275,7 @@ namespace SafePLCApp
             object main = SafePlcApi.Current.Main;
             TypeDescriptor.GetProperties(main)["PrintPreviewPageOrientation"].SetValue(main,
                 e.Item == this.bPrintLandscape ? PageOrientation.Landscape : PageOrientation.Portrait);
+            Commands.ResizePreviewDocumentCommand.TryExecute(null);
         }
 
         /// The view items of the print preview act on its document viewer.
@@ -374,6 +384,14 @@ namespace SafePLCApp
             {
                 this.bPrintPrinter.EditValue = null;
             }
+        }
+
+        /// The paper sizes of the chosen printer, one orientation of each, fill the size item.
+        private void PrintPrinterChanged(object sender, EventArgs e)
+        {
+            PrintQueue printer = this.bPrintPrinter.EditValue as PrintQueue;
+            ((ComboBoxEditSettings)this.bPrintPrintSize.EditSettings).ItemsSource = printer == null ? null
+                : (System.Collections.IEnumerable)new PageSizeCollectionToSortedCollectionConverter().Convert(printer.GetPrintCapabilities().PageMediaSizeCapability, null, null, null);
         }
 
         /// Add the diagnosis panels.

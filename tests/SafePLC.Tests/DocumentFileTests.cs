@@ -1,3 +1,10 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using SafePLC.Core.Commands;
+using SafePLC.MVVM.ViewModel.Document;
 using SafePLCBase.Core.Utilities;
 using Xunit;
 
@@ -32,6 +39,117 @@ namespace SafePLC.Tests
             string[] open = Utils.GetDocumentFilterString(false).Split('|');
             Assert.Equal("*.pmt", open[2 * Utils.GetFilterIndexForFileDialog(Utils.SaveDocumentSettingsToExtension(SaveDocumentSetting.Project)) - 1]);
             Assert.Equal(1, Utils.GetFilterIndexForFileDialog("Document.pdf"));
+        }
+    }
+
+    // The file jobs of the program's core on its one document: open and save go through the
+    // command registry.
+    [Collection("UndoRoot")]
+    public class ProjectFileTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(CoreSession.TempDir, Path.GetRandomFileName());
+
+        public ProjectFileTests()
+        {
+            // Started here, before a test method naming the registry is compiled.
+            CoreSession.Enter();
+            Directory.CreateDirectory(_dir);
+            CoreSession.Dialog.Messages.Clear();
+            CoreSession.Dialog.Answer = MessageBoxResult.No;
+        }
+
+        public void Dispose()
+        {
+            CoreSession.Leave();
+        }
+
+        // Saving is refused without the dongle; the test begins behind that check, with the save itself.
+        private static bool Save(string path)
+        {
+            MethodInfo onExecute = typeof(SaveDocumentAsCommand).GetMethod("OnExecute", BindingFlags.NonPublic | BindingFlags.Instance);
+            return (bool)onExecute.Invoke(Commands.SaveDocumentAsCommand, new object[] { path });
+        }
+
+        [Fact]
+        public void AProjectIsOpenedSavedAndReopenedWithItsContent()
+        {
+            string first = Path.Combine(_dir, "Plant.spl2");
+            CoreSession.Main.DocVM.DeveloperName = "Ada";
+            Assert.True(Save(first));
+
+            Assert.True(Commands.OpenDocumentCommand.TryExecute(first));
+            DocumentVM opened = CoreSession.Main.DocVM;
+            Assert.Equal("Ada", opened.DeveloperName);
+            Assert.Equal("Plant", opened.Name);
+            Assert.Equal(first, CoreSession.Main.CurrentFilePath);
+            Assert.False(opened.IsDocumentDirty);
+
+            string second = Path.Combine(_dir, "Plant 2.spl2");
+            opened.DeveloperName = "Grace";
+            Assert.True(Save(second));
+            Assert.True(Commands.OpenDocumentCommand.TryExecute(second));
+            Assert.NotSame(opened, CoreSession.Main.DocVM);
+            Assert.Equal("Grace", CoreSession.Main.DocVM.DeveloperName);
+            // The saved document was still dirty (the save ran behind the command): the user was
+            // asked whether to save it, and nothing else.
+            Assert.All(CoreSession.Dialog.Messages, m => Assert.StartsWith("IDS_Save_Changes", m));
+        }
+
+        [Fact]
+        public void TheSaveCommandRefusesWithoutTheDongle()
+        {
+            string path = Path.Combine(_dir, "Plant.spl2");
+
+            Assert.False(Commands.SaveDocumentAsCommand.TryExecute(path));
+
+            Assert.False(File.Exists(path));
+            Assert.StartsWith("IDS_Hardlock_Not_Found", CoreSession.Dialog.Messages.Single());
+        }
+
+        [Fact]
+        public void ASaveToAPlaceThatCannotBeWrittenIsReportedAndLeavesNoFile()
+        {
+            string notAFolder = Path.Combine(_dir, "file");
+            File.WriteAllText(notAFolder, "");
+            string path = Path.Combine(notAFolder, "Plant.spl2");
+
+            Assert.False(Save(path));
+
+            Assert.False(File.Exists(path));
+            Assert.Contains(notAFolder, CoreSession.Dialog.Messages.Single());
+        }
+
+        [Fact]
+        public void AFileOfUnknownFormatOrNoProjectInsideIsRefusedAndTheDocumentStays()
+        {
+            DocumentVM before = CoreSession.Main.DocVM;
+            before.IsDocumentDirty = false;
+            string text = Path.Combine(_dir, "Plant.txt");
+            string broken = Path.Combine(_dir, "Plant.spl2");
+            File.WriteAllText(text, "text");
+            File.WriteAllText(broken, "no zip");
+
+            Assert.False(Commands.OpenDocumentCommand.TryExecute(text));
+            Assert.Contains("not supported", CoreSession.Dialog.Messages.Single());
+            Assert.False(Commands.OpenDocumentCommand.TryExecute(broken));
+            Assert.Equal(2, CoreSession.Dialog.Messages.Count);
+
+            Assert.Same(before, CoreSession.Main.DocVM);
+        }
+
+        [Fact]
+        public void CancellingTheSaveQuestionKeepsTheChangedDocument()
+        {
+            string path = Path.Combine(_dir, "Plant.spl2");
+            Assert.True(Save(path));
+            DocumentVM changed = CoreSession.Main.DocVM;
+            changed.IsDocumentDirty = true;
+            CoreSession.Dialog.Answer = MessageBoxResult.Cancel;
+
+            Assert.False(Commands.OpenDocumentCommand.TryExecute(path));
+
+            Assert.Same(changed, CoreSession.Main.DocVM);
+            Assert.True(changed.IsDocumentDirty);
         }
     }
 }

@@ -157,11 +157,6 @@ namespace SafePmt.Application.Core.Pmt
 				throw new FileNotFoundException(errorMessage);
 			}
 			
-			if (Pmt is PmtModel pmtModel)
-			{
-				pmtModel.UserEditedPmtData -= PmtServiceUserEditedPmtData;
-			}
-
 			try
 			{
 				_openedPmtFile = PmtFile.Load(filePath);
@@ -169,6 +164,11 @@ namespace SafePmt.Application.Core.Pmt
 				if (_openedPmtFile == null)
 				{
 					return;
+				}
+
+				if (Pmt is PmtModel pmtModel)
+				{
+					pmtModel.UserEditedPmtData -= PmtServiceUserEditedPmtData;
 				}
 
 				Pmt = new PmtModel(_openedPmtFile);

@@ -21,7 +21,8 @@ namespace SafePLC.Core.Utilities
 
         /// <summary>
         /// Root element of the file relPath: read from the loaded library when rootPath is null,
-        /// else from rootPath combined with relPath (an absolute relPath stands alone). When
+        /// from inside the zip when rootPath is a zipped library, else from rootPath combined with
+        /// relPath (an absolute relPath stands alone). When
         /// rootName is given, the root must have that name. Null, with the reason added to error,
         /// when the file is missing, not XML, has another root or a newer version.
         /// </summary>
@@ -274,7 +275,8 @@ namespace SafePLC.Core.Utilities
         private static Stream OpenStream(string rootPath, string relPath, ref string error)
         {
             if (rootPath != null)
-                return LibraryFileSystem.GetStream(rootPath, relPath, ref error);
+                return LibraryZipSystem.IsZipFile(rootPath) ? LibraryZipSystem.GetStream(rootPath, relPath, ref error)
+                    : LibraryFileSystem.GetStream(rootPath, relPath, ref error);
 
             var libraryProvider = SafePlcApi.Current.LibraryProvider;
             if (libraryProvider == null || libraryProvider.LibrarySystem == null)

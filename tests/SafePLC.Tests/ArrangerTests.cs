@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows;
+using SafePLC.Core;
+using SafePLC.Core.Arranger;
+using SafePLC.Core.Settings;
+using SafePLC.Core.UndoFw;
+using SafePLC.Core.Utilities.UserRights;
+using SafePLC.MVVM.Model;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using UserManagementService;
+using Xunit;
+
+namespace SafePLC.Tests
+{
+    using Utils = SafePLC.Core.Utilities.Utils;
+
+    // A new document with its schemes, and devices and items put in as a loaded document holds them
+    // (undo off, DocumentVM.IsOpening while they are attached); the arrangers and sorters then run on
+    // it as the visual item updater runs them after a command.
+    [Collection("UndoRoot")]
+    public class ArrangerTests : IDisposable
+    {
+        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+        private readonly DocumentVM _doc;
+
+        public ArrangerTests()
+        {
+            UndoRoot.Current.IsUndoEnabled = false;
+            DocumentVM.IsOpening = true;
+            // Without a WPF application the settings path cannot be found: the settings of a first
+            // start. The user database plug-in is made as in XmlAndRightsTests.
+            FieldInfo settingFile = typeof(AppInfo).GetField("_settingFile", Any);
+            if (settingFile.GetValue(null) == null)
+                settingFile.SetValue(null, new SettingFile());
+            if (SafePlcApi.Current.UserRightsManager == null)
+            {
+                var rights = (UserRightsManager)FormatterServices.GetUninitializedObject(typeof(UserRightsManager));
+                typeof(UserRightsManager).GetProperty("UserDatabaseService").SetValue(rights, new SampleUserManagementService());
+                typeof(SafePlcApi).GetProperty("UserRightsManager", Any).SetValue(SafePlcApi.Current, rights);
+            }
+            _doc = new DocumentVM(null, new DocumentM("", "", null), null);
+        }
+
+        public void Dispose()
+        {
+            DocumentVM.IsOpening = false;
+            UndoRoot.Current.IsUndoEnabled = true;
+        }
+
+        // The view model the program's factory makes for the model, attached under parent.
+        private static T Logical<T>(ObjectVM parent, ObjectM model) where T : LogicalElementVM
+        {
+            var log = (T)ObjectVM.CreateInstance(model, parent);
+            parent.AttachChild(log);
+            return log;
+        }
+
+        private static LogicalDeviceVM Device(ObjectVM parent, string logType)
+        {
+            return Logical<LogicalDeviceVM>(parent, new LogicalDeviceM(1, new ElementData(), logType));
+        }
+
+        private static LogicalItemVM Element(ObjectVM parent, string logType)
+        {
+            return Logical<LogicalItemVM>(parent, new LogicalItemM(1, new ElementData(), logType));
+        }
+
+        private static BaseProperty Size(string id, double value)
+        {
+            var prop = (PropertyFloat)Utils.CreateProperty(new LibraryBaseProperty { Id = id }, PropertyType.PropertyFloat);
+            prop.ValueDouble = value;
+            return prop;
+        }
+
+        // A symbol of log on the sheet, 120 x 60 at (left, top).
+        private static VisualItemVM Item(SheetVM sheet, LogicalElementVM log, double left, double top)
+        {
+            var data = new ElementData();
+            data.AddProperty(Size("IDP_Width", 120));
+            data.AddProperty(Size("IDP_Height", 60));
+            var model = new VisualItemM(1, data, new VisualData()) { DropTarget = sheet.SchemeType };
+            model.VisualData.AbsPosField = new Vector(left, top);
+            var vis = new VisualItemVM(model, null);
+            log.AddVisualChild(vis);
+            sheet.AttachChild(vis);
+            return vis;
+        }
+
+        private SheetVM Sheet(SchemeTypeM type, ISheetOwnerVM owner)
+        {
+            var sheet = new SheetVM();
+            _doc.GetSchemeChildByType(type).AttachChild(sheet);
+            sheet.Owner = owner;
+            return sheet;
+        }
+
+        // A bus group of the master, its own sheet in the SD bus groups scheme (as dropping it does).
+        private LogicalSDBusGroupVM Group(LogicalDeviceVM master)
+        {
+            var group = Logical<LogicalSDBusGroupVM>(master, new LogicalSDBusGroupM(1, new ElementData(), "SDBusGroupPeripheral"));
+            _doc.GetSchemeChildByType(SchemeTypeM.SDBusGroups).AttachChild(group.Sheet);
+            return group;
+        }
+
+        // The arranger the program picks for the sheet, given the changed elements as the visual item
+        // updater gives them; SetupArranger computes where Arrange then moves each item (Arrange
+        // itself asks each item's library definition whether it snaps to the grid, and these items
+        // are made without a library).
+        private static SheetArranger SetUp(SheetVM sheet, out List<ItemBoxElement> kicked, params LogicalElementVM[] changed)
+        {
+            DocumentVM.IsOpening = false;
+            var arranger = SheetArranger.Create(sheet);
+            foreach (var log in changed)
+                arranger.AddElement(log, true);
+            arranger.IsAutoArrange = arranger.CanArrange(true);
+            kicked = arranger.SetupArranger(arranger.IsAutoArrange);
+            return arranger;
+        }
+
+        private static Point PlaceOf(SheetArranger arranger, VisualItemVM item)
+        {
+            return arranger.BoxElements.Single(obj => obj.Element == item).ElementPos;
+        }
+
+        [Fact]
+        public void AutoArrangeOfABusGroupSheetPutsItsElementsInOneRowInLogicalOrder()
+        {
+            var group = Group(Device(_doc.LogicalTreeVM, "MasterDevice"));
+            var a = Element(group, "SDBusElement");
+            var b = Element(group, "SDBusElement");
+            var c = Element(group, "SDBusElement");
+            var visB = Item(group.Sheet, b, 900, 600);
+            var visA = Item(group.Sheet, a, 300, 120);
+            var visC = Item(group.Sheet, c, 60, 900);
+
+            List<ItemBoxElement> kicked;
+            var arranger = SetUp(group.Sheet, out kicked, a, b, c);
+
+            Assert.IsType<SDBusGroupSheetArranger>(arranger);
+            Assert.Empty(kicked);
+            Point pa = PlaceOf(arranger, visA), pb = PlaceOf(arranger, visB), pc = PlaceOf(arranger, visC);
+            Assert.Equal(new[] { pa.Y, pa.Y }, new[] { pb.Y, pc.Y });
+            // two squares wide, one square between neighbours
+            Assert.Equal(new[] { 180.0, 180 }, new[] { pb.X - pa.X, pc.X - pb.X });
+        }
+
+        [Fact]
+        public void ARowWiderThanTheSheetGivesItsLastElementsToAnotherSheet()
+        {
+            var group = Group(Device(_doc.LogicalTreeVM, "MasterDevice"));
+            var elements = Enumerable.Range(0, 10).Select(i => Element(group, "SDBusElement")).ToArray();
+            var items = elements.Select((log, i) => Item(group.Sheet, log, 60 * i, 60)).ToArray();
+
+            List<ItemBoxElement> kicked;
+            var arranger = SetUp(group.Sheet, out kicked, elements);
+
+            // ten elements of three squares fill 1800 of the sheet's 1980, more than it keeps free
+            Assert.Equal(new[] { items[9] }, kicked.Select(obj => obj.Element));
+            Assert.Equal(9, arranger.BoxElements.Count());
+        }
+
+        [Fact]
+        public void NetworkSheetStacksBusGroupsThenMasterAndSlavesThenComplexUnits()
+        {
+            var master = Device(_doc.LogicalTreeVM, "MasterDevice");
+            var group = Group(master);
+            var s1 = Device(master, "SlaveDevice");
+            var s2 = Device(master, "SlaveDevice");
+            var unit = Device(master, "ComplexDevice");
+            var sheet = Sheet(SchemeTypeM.Network, master);
+            var visUnit = Item(sheet, unit, 60, 60);
+            var visS2 = Item(sheet, s2, 300, 600);
+            var visS1 = Item(sheet, s1, 900, 600);
+            var visMaster = Item(sheet, master, 1200, 60);
+            var visGroup = Item(sheet, group, 600, 900);
+
+            List<ItemBoxElement> kicked;
+            var arranger = SetUp(sheet, out kicked, master, group, s1, s2, unit);
+
+            Point pg = PlaceOf(arranger, visGroup), pm = PlaceOf(arranger, visMaster), pu = PlaceOf(arranger, visUnit);
+            Point p1 = PlaceOf(arranger, visS1), p2 = PlaceOf(arranger, visS2);
+            Assert.True(pg.Y < pm.Y && pm.Y < pu.Y);
+            Assert.Equal(new[] { pm.Y, pm.Y }, new[] { p1.Y, p2.Y });
+            Assert.True(pm.X < p1.X && p1.X < p2.X);
+            // the complex units start right of the master's column
+            Assert.True(pu.X > pm.X);
+        }
+
+        [Fact]
+        public void NetworkSortGivesSlavesTheOrderOfTheirPlacesUnderTheirMaster()
+        {
+            var master = Device(_doc.LogicalTreeVM, "MasterDevice");
+            var s1 = Device(master, "SlaveDevice");
+            var s2 = Device(master, "SlaveDevice");
+            var s3 = Device(master, "SlaveDevice");
+            var sheet = Sheet(SchemeTypeM.Network, master);
+            Item(sheet, master, 0, 300);
+            Item(sheet, s1, 600, 300);
+            Item(sheet, s2, 900, 300);
+            Item(sheet, s3, 300, 300);
+            DocumentVM.IsOpening = false;
+
+            Assert.True(LogChainSorter.Create(sheet).Sort());
+            Assert.Equal(new[] { s3, s1, s2 }, master.ChildrenVM);
+            // once in order, nothing changes
+            Assert.False(LogChainSorter.Create(sheet).Sort());
+        }
+
+        [Fact]
+        public void GlobalNetworkSortOrdersTheMastersTopToBottom()
+        {
+            var m1 = Device(_doc.LogicalTreeVM, "MasterDevice");
+            var m2 = Device(_doc.LogicalTreeVM, "MasterDevice");
+            var sheet = Sheet(SchemeTypeM.GlobalNetwork, null);
+            Item(sheet, m1, 0, 600);
+            Item(sheet, m2, 600, 120);
+            DocumentVM.IsOpening = false;
+
+            Assert.True(LogChainSorter.Create(sheet).Sort());
+            Assert.Equal(new[] { m2, m1 }, _doc.LogicalTreeVM.ChildrenVM.OfType<LogicalDeviceVM>());
+        }
+
+        [Fact]
+        public void FastChannelSortReadsTheSheetRowByRow()
+        {
+            var master = Device(_doc.LogicalTreeVM, "MasterDevice");
+            var a = Element(master, "EncoderPeripheral");
+            var b = Element(master, "EncoderPeripheral");
+            var c = Element(master, "EncoderPeripheral");
+            var sheet = Sheet(SchemeTypeM.FastChannel, master);
+            // b and c share the upper row (tops within one square), a is below
+            Item(sheet, a, 60, 600);
+            Item(sheet, b, 900, 130);
+            Item(sheet, c, 300, 150);
+            DocumentVM.IsOpening = false;
+
+            Assert.True(LogChainSorter.Create(sheet).Sort());
+            Assert.Equal(new LogicalElementVM[] { c, b, a }, master.ChildrenVM.OfType<LogicalElementVM>());
+        }
+
+        [Fact]
+        public void BusGroupSortOrdersTheElementsLeftToRight()
+        {
+            var group = Group(Device(_doc.LogicalTreeVM, "MasterDevice"));
+            var a = Element(group, "SDBusElement");
+            var b = Element(group, "SDBusElement");
+            Item(group.Sheet, a, 600, 60);
+            Item(group.Sheet, b, 60, 600);
+            DocumentVM.IsOpening = false;
+
+            Assert.True(LogChainSorter.Create(group.Sheet).Sort());
+            Assert.Equal(new LogicalElementVM[] { b, a }, group.ChildrenVM.OfType<LogicalElementVM>());
+        }
+    }
+}
