@@ -27,7 +27,7 @@ mono stubs/WpfRuntime/bin/Debug/net48/WpfRuntime.exe ~/.nuget/packages/microsoft
 passed=0; failed=0
 # Runs one test assembly; sets t f e s from its summary line (empty when the runner died).
 run_one() {
-  out=$(timeout 180 mono "$runner" "$1" -noshadow -nocolor 2>&1); rc=$?
+  out=$(MONO_PATH="$(dirname "$1")" timeout 180 mono "$runner" "$1" -noshadow -nocolor 2>&1); rc=$?
   line=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)
 }
 for dir in tests/*.Tests; do

@@ -3,9 +3,10 @@
 // assemblies: the ReferenceAssembly mark is dropped and every member gets the body "return the
 // default value" (null, zero, nothing), as in a process where no WPF application runs; only a
 // collection property gives a new empty collection (enumerators and views of no items), and
-// Application.Current is the application made last. Members naming types that Mono's own
-// WindowsBase and System.Xaml lack are left out. No window is ever shown; the tests reach the
-// core's own logic only.
+// Application.Current is the application made last; constructors call their base. Members naming
+// types that Mono's own WindowsBase and System.Xaml lack are left out, and a copy of Mono's
+// WindowsBase is written beside them (see WriteWindowsBase). No window is ever shown; the tests
+// reach the core's own logic only.
 // Usage: WpfRuntime.exe <reference assembly folder> <output folder>
 using System;
 using System.IO;
@@ -41,6 +42,8 @@ internal static class Program
 			{
 				foreach (MethodDefinition method in type.Methods.Where(m => m.HasBody))
 					method.Body = DefaultBody(method);
+				foreach (MethodDefinition method in type.Methods.Where(m => m.HasBody && m.IsConstructor && !m.IsStatic && !type.IsValueType))
+					ChainConstructor(method, type);
 				foreach (MethodDefinition method in type.Methods.Where(m => m.HasBody && m.Name.EndsWith("GetEnumerator")))
 					EmptyEnumerator(method);
 				foreach (MethodDefinition method in type.Methods.Where(m => m.HasBody && m.ReturnType.FullName == "System.ComponentModel.ICollectionView"))
@@ -64,6 +67,7 @@ internal static class Program
 			assembly.MainModule.Attributes &= ~ModuleAttributes.StrongNameSigned;
 			assembly.Write(Path.Combine(args[1], name + ".dll"));
 		}
+		WriteWindowsBase(args[1], monoResolver);
 		return 0;
 	}
 
@@ -194,6 +198,89 @@ internal static class Program
 		il.Emit(OpCodes.Newarr, item);
 		il.Emit(OpCodes.Callvirt, getEnumerator);
 		il.Emit(OpCodes.Ret);
+	}
+
+	// A constructor calls the base constructor that takes the most of its own arguments (in order),
+	// so that Mono's DependencyObject sets up its property store and metadata defaults hold.
+	private static void ChainConstructor(MethodDefinition constructor, TypeDefinition type)
+	{
+		TypeDefinition baseType;
+		try
+		{
+			baseType = type.BaseType == null ? null : type.BaseType.Resolve();
+		}
+		catch (AssemblyResolutionException)
+		{
+			return;
+		}
+		if (baseType == null)
+			return;
+		MethodDefinition best = null;
+		int[] bestMap = null;
+		foreach (MethodDefinition candidate in baseType.Methods.Where(m => m.IsConstructor && !m.IsStatic
+			&& m.Parameters.All(p => !p.ParameterType.ContainsGenericParameter)
+			&& (m.IsPublic || m.IsFamily || m.IsFamilyOrAssembly || m.IsAssembly && baseType.Module == type.Module)))
+		{
+			var map = new int[candidate.Parameters.Count];
+			int next = 0;
+			bool found = true;
+			for (int i = 0; i < candidate.Parameters.Count && found; i++)
+			{
+				while (next < constructor.Parameters.Count && constructor.Parameters[next].ParameterType.FullName != candidate.Parameters[i].ParameterType.FullName)
+					next++;
+				found = next < constructor.Parameters.Count;
+				if (found)
+					map[i] = next++;
+			}
+			if (found && (best == null || candidate.Parameters.Count > best.Parameters.Count))
+			{
+				best = candidate;
+				bestMap = map;
+			}
+		}
+		if (best == null)
+			return;
+		MethodReference callee = type.Module.ImportReference(best);
+		if (type.BaseType is GenericInstanceType)
+		{
+			callee = new MethodReference(".ctor", type.Module.TypeSystem.Void, type.Module.ImportReference(type.BaseType)) { HasThis = true };
+			foreach (ParameterDefinition parameter in best.Parameters)
+				callee.Parameters.Add(new ParameterDefinition(type.Module.ImportReference(parameter.ParameterType)));
+		}
+		constructor.Body = new MethodBody(constructor);
+		ILProcessor il = constructor.Body.GetILProcessor();
+		il.Emit(OpCodes.Ldarg_0);
+		foreach (int index in bestMap)
+			il.Emit(OpCodes.Ldarg, constructor.Parameters[index]);
+		il.Emit(OpCodes.Call, callee);
+		il.Emit(OpCodes.Ret);
+	}
+
+	// Mono's own WindowsBase, with DependencyObject.Equals and GetHashCode (there not implemented)
+	// comparing by reference as in WPF, so that controls can be found in lists and dictionaries.
+	// test.sh puts the test folder on MONO_PATH, so that this copy is taken before Mono's.
+	private static void WriteWindowsBase(string folder, IAssemblyResolver monoResolver)
+	{
+		var windowsBase = AssemblyDefinition.ReadAssembly(Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "WindowsBase.dll"),
+			new ReaderParameters { AssemblyResolver = monoResolver });
+		TypeDefinition dependencyObject = windowsBase.MainModule.GetType("System.Windows.DependencyObject");
+		foreach (MethodDefinition method in dependencyObject.Methods.Where(m => m.Name == "Equals" || m.Name == "GetHashCode"))
+		{
+			method.Body = new MethodBody(method);
+			ILProcessor il = method.Body.GetILProcessor();
+			il.Emit(OpCodes.Ldarg_0);
+			if (method.Name == "Equals")
+			{
+				il.Emit(OpCodes.Ldarg_1);
+				il.Emit(OpCodes.Ceq);
+			}
+			else
+				il.Emit(OpCodes.Call, windowsBase.MainModule.ImportReference(
+					typeof(System.Runtime.CompilerServices.RuntimeHelpers).GetMethod("GetHashCode", new[] { typeof(object) })));
+			il.Emit(OpCodes.Ret);
+		}
+		windowsBase.MainModule.Attributes &= ~ModuleAttributes.StrongNameSigned;
+		windowsBase.Write(Path.Combine(folder, "WindowsBase.dll"));
 	}
 
 	private static bool IsCollection(TypeDefinition type)

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using System.Windows;
 using SafePLC;
 using SafePLC.Core;
@@ -14,15 +13,10 @@ namespace SafePLCApp.Tests
     public class AppSettingFileTests
     {
         // The program's data folder comes from its entry assembly, which WPF names
-        // (Application.ResourceAssembly) and a test run has not: it is pointed at a temp folder.
-        private static readonly string SettingsPath = UseTempDataDir();
+        // (Application.ResourceAssembly) and a test run has not: it is the session's temp folder.
+        private static readonly string DataDir = AppSession.DataDir;
 
-        private static string UseTempDataDir()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "SafePLCApp.Tests");
-            typeof(AppPaths).GetField("_applicationDataDir", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AppInfo.Paths, dir);
-            return AppInfo.Paths.UserAppSettingsXmlFilePath;
-        }
+        private static string SettingsPath => AppInfo.Paths.UserAppSettingsXmlFilePath;
 
         // A start with no file: the defaults are used and written out at once.
         private static AppSettingFile FirstStart()

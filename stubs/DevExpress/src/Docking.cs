@@ -646,6 +646,8 @@ namespace DevExpress.Xpf.Docking
                     var text = value is GridLength length
                         ? new GridLengthConverter().ConvertToInvariantString(length)
                         : Convert.ToString(value, CultureInfo.InvariantCulture);
+                    if (text == null)
+                        continue;
                     element.Add(new XElement("Property", new XAttribute("Name", property.Item1.Name), new XAttribute("Value", text)));
                 }
                 if (item is LayoutGroup group)
