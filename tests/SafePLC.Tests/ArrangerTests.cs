@@ -1,22 +1,22 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Windows;
 using SafePLC.Core;
 using SafePLC.Core.Arranger;
-using SafePLC.Core.Settings;
+using SafePLC.Core.Commands;
+using SafePLC.Core.Observers;
 using SafePLC.Core.UndoFw;
-using SafePLC.Core.Utilities.UserRights;
 using SafePLC.MVVM.Model;
+using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using UserManagementService;
 using Xunit;
 
 namespace SafePLC.Tests
 {
+    using MathUtils = SafePLC.Core.Utilities.MathUtils;
     using Utils = SafePLC.Core.Utilities.Utils;
 
     // A new document with its schemes, and devices and items put in as a loaded document holds them
@@ -25,24 +25,18 @@ namespace SafePLC.Tests
     [Collection("UndoRoot")]
     public class ArrangerTests : IDisposable
     {
-        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
         private readonly DocumentVM _doc;
 
         public ArrangerTests()
         {
+            // The core started as the program starts it (settings, user rights, library); the
+            // documents here are the tests' own, made with no application, and the program's
+            // updater of the open document does not take their changes as its own.
+            CoreSession.Enter();
+            CoreSession.Leave();
+            VisualItemUpdaterObserver.IsSuspendUpdt = true;
             UndoRoot.Current.IsUndoEnabled = false;
             DocumentVM.IsOpening = true;
-            // Without a WPF application the settings path cannot be found: the settings of a first
-            // start. The user database plug-in is made as in XmlAndRightsTests.
-            FieldInfo settingFile = typeof(AppInfo).GetField("_settingFile", Any);
-            if (settingFile.GetValue(null) == null)
-                settingFile.SetValue(null, new SettingFile());
-            if (SafePlcApi.Current.UserRightsManager == null)
-            {
-                var rights = (UserRightsManager)FormatterServices.GetUninitializedObject(typeof(UserRightsManager));
-                typeof(UserRightsManager).GetProperty("UserDatabaseService").SetValue(rights, new SampleUserManagementService());
-                typeof(SafePlcApi).GetProperty("UserRightsManager", Any).SetValue(SafePlcApi.Current, rights);
-            }
             _doc = new DocumentVM(null, new DocumentM("", "", null), null);
         }
 
@@ -50,6 +44,7 @@ namespace SafePLC.Tests
         {
             DocumentVM.IsOpening = false;
             UndoRoot.Current.IsUndoEnabled = true;
+            VisualItemUpdaterObserver.IsSuspendUpdt = false;
         }
 
         // The view model the program's factory makes for the model, attached under parent.
@@ -108,9 +103,8 @@ namespace SafePLC.Tests
         }
 
         // The arranger the program picks for the sheet, given the changed elements as the visual item
-        // updater gives them; SetupArranger computes where Arrange then moves each item (Arrange
-        // itself asks each item's library definition whether it snaps to the grid, and these items
-        // are made without a library).
+        // updater gives them; SetupArranger computes where Arrange then moves each item (these items
+        // are made without a library definition, which Arrange asks whether they snap to the grid).
         private static SheetArranger SetUp(SheetVM sheet, out List<ItemBoxElement> kicked, params LogicalElementVM[] changed)
         {
             DocumentVM.IsOpening = false;
@@ -125,6 +119,48 @@ namespace SafePLC.Tests
         private static Point PlaceOf(SheetArranger arranger, VisualItemVM item)
         {
             return arranger.BoxElements.Single(obj => obj.Element == item).ElementPos;
+        }
+
+        // The job, in the program's core: a master dropped from the library onto the network sheet of
+        // a new document (the program's scripted drop) is moved, after the command, by the sheet's
+        // arranger to the place the arranger computes for it, rounded to the grid as its
+        // definition asks, not left where it was dropped.
+        [Fact]
+        public void ADroppedDeviceEndsWhereTheNetworkArrangerPlacesIt()
+        {
+            Dispose();
+            string library = PropertiesProvider.LibraryNewDocumentFullPath;
+            MainVM main = CoreSession.Enter();
+            CoreSession.Dialog.Answer = MessageBoxResult.No;
+            try
+            {
+                PropertiesProvider.LibraryNewDocumentFullPath = Path.Combine(CoreSession.TestLibraryPath, "Compile");
+                Assert.True(Commands.NewDocumentCommand.TryExecute(null));
+                DocumentVM doc = main.DocVM;
+                SchemeVM network = doc.GetSchemeChildByType(SchemeTypeM.Network);
+                doc.SelectedSchemeIndex = doc.Schemes.IndexOf(network);
+
+                Assert.True(Commands.DropCommand.TryExecute("Drop;Effects=Move;LibraryId=ID_Dev_Test;PositionX=137;PositionY=413"));
+
+                SheetVM sheet = network.ActiveSheetVM;
+                VisualItemVM master = sheet.GetAllDescendantsAs<VisualItemVM>().Single();
+                Assert.True(master.IsRoundedToGrid);
+                var arranger = SheetArranger.Create(sheet);
+                arranger.AddElement(master.LogicalElementVM, true);
+                arranger.SetupArranger(arranger.CanArrange(true));
+                Point place = PlaceOf(arranger, master);
+                Assert.Equal(new Point(MathUtils.RoundToSquareSize(place.X), MathUtils.RoundToSquareSize(place.Y)), master.AbsPos);
+                // the drop alone leaves it at the grid point nearest to where it was dropped
+                Assert.NotEqual(new Point(120, 420), master.AbsPos);
+            }
+            finally
+            {
+                // the next tests get a new document of the program's library again
+                PropertiesProvider.LibraryNewDocumentFullPath = library;
+                Commands.NewDocumentCommand.TryExecute(null);
+                CoreSession.Dialog.Answer = MessageBoxResult.OK;
+                CoreSession.Leave();
+            }
         }
 
         [Fact]

@@ -1,7 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using SafePLC.Core;
+using SafePLC.Core.Commands;
 using SafePLC.Core.Compiler;
 using SafePLC.Core.Configuration;
+using SafePLC.MVVM.Model;
+using SafePLC.MVVM.ViewModel.Document;
 using Xunit;
 using TocHead = SafePLC.Core.Configuration.Toc.TocHead;
 
@@ -54,6 +61,97 @@ namespace SafePLC.Tests
 
             helper.ClearPMT();
             Assert.Equal(12, helper.GetPMTConfig().Length);
+        }
+    }
+
+    /// <summary>
+    /// The compile command's work behind its hardlock check, on a project made with the test
+    /// library's master (configurations Toc and Plc) and blocks AND (E.1 and E.2 to Out) and OUT
+    /// (In to A.1).
+    /// </summary>
+    [Collection("UndoRoot")]
+    public class CompileCommandTests : IDisposable
+    {
+        private readonly string _libraryPath;
+
+        public CompileCommandTests()
+        {
+            CoreSession.Enter();
+            _libraryPath = AppInfo.PathSettings.LibraryNewDocumentFullPath;
+        }
+
+        public void Dispose()
+        {
+            // The other tests go on with a new document of the library they began with.
+            AppInfo.PathSettings.LibraryNewDocumentFullPath = _libraryPath;
+            Commands.NewDocumentCommand.TryExecute(null);
+            CoreSession.Leave();
+        }
+
+        [Fact]
+        public void ConnectedBlocksCompileIntoTheProgramAndTocOfTheMaster()
+        {
+            SheetVM sheet;
+            LogicalDeviceVM master = NewProject(out sheet, "ID_Block_And", "ID_Block_Out");
+            var connectors = sheet.GetAllDescendantsAs<VisualConnectorVM>().ToList();
+            Assert.NotNull(sheet.ConnectionManagerVM.CreateConnection(connectors.Single(c => !c.IsInput), connectors.Single(c => c.IsInput)));
+
+            InlineCompilerResult result;
+            string status = Compile(master, out result);
+
+            Assert.False(result.ErrorOccured, result.Text);
+            Assert.True(string.IsNullOrEmpty(status), status);
+            // Plc_len 5, then OpCode, OperandCode, BitAddress, DeviceAddress, Index of LD E.1,
+            // AND E.2, ST MX.1 (the connection), LD MX.1, ST A.1; Index counts down to 1.
+            Assert.Equal(new byte[] { 5, 0, 1, 1, 1, 0, 0, 5, 2, 1, 2, 0, 0, 4, 3, 3, 1, 0, 0, 3, 1, 3, 1, 0, 0, 2, 3, 2, 1, 0, 0, 1 },
+                master.ModelAsLogicalDeviceM.DeviceConfiguration["Plc"]);
+            byte[] toc = master.ModelAsLogicalDeviceM.DeviceConfiguration["Toc"];
+            Assert.Equal((uint)TocExtractor.TocHead.CreateCRC_TOC(toc, 32, toc.Length - 32), BitConverter.ToUInt32(toc, 12));
+            Assert.Equal(7, BitConverter.ToInt32(toc, 42)); // the master's IDP_Device_Id in its entry
+        }
+
+        [Fact]
+        public void AnUnconnectedRequiredInputFailsTheCompilation()
+        {
+            SheetVM sheet;
+            LogicalDeviceVM master = NewProject(out sheet, "ID_Block_Out");
+
+            InlineCompilerResult result;
+            Compile(master, out result);
+
+            Assert.True(result.ErrorOccured);
+            Assert.Contains("IDS_Error_Connector_Not_Connected", result.Text);
+        }
+
+        /// <summary>A new document with the test master on the network and the blocks on its functional sheet.</summary>
+        private static LogicalDeviceVM NewProject(out SheetVM sheet, params string[] blocks)
+        {
+            PropertiesProvider.LibraryNewDocumentFullPath = Path.Combine(CoreSession.TestLibraryPath, "Compile");
+            Assert.True(Commands.NewDocumentCommand.TryExecute(null));
+            DocumentVM doc = CoreSession.Main.DocVM;
+            doc.GetSchemeChildByType(SchemeTypeM.Network).ChildrenVMReadOnly.OfType<SheetVM>().First().DoLibraryDrop("ID_Dev_Test", new Point(100, 100)).ToList();
+            sheet = doc.GetSchemeChildByType(SchemeTypeM.Functional).ChildrenVMReadOnly.OfType<SheetVM>().First();
+            for (int i = 0; i < blocks.Length; i++)
+                sheet.DoLibraryDrop(blocks[i], new Point(100 + 300 * i, 100)).ToList();
+            return doc.LogicalTreeVM.RealMasterDevicesVM.Single();
+        }
+
+        /// <summary>What CompileCommand does for a master after its hardlock check (no slot defragmentation: the project has no resources).</summary>
+        private static string Compile(LogicalDeviceVM master, out InlineCompilerResult forLogic)
+        {
+            string status = null;
+            var configurationMgr = new ConfigurationMgr(master, null, ref status);
+            Assert.True(string.IsNullOrEmpty(status), status);
+            configurationMgr.ResetConfiguration(master);
+            Assert.True(configurationMgr.OpCodeCompiler.PrepareConfiguration(master, configurationMgr, ref status), status);
+            forLogic = new InlineCompilerResult();
+            forLogic.Initialize(CoreSession.Main.DocVM);
+            var assemblerResults = new InlineCompilerResult();
+            assemblerResults.Initialize(CoreSession.Main.DocVM);
+            SchemeCompiler.GetCompilerResult(configurationMgr, master, forLogic, assemblerResults);
+            if (!forLogic.ErrorOccured)
+                Assert.True(configurationMgr.Write(master, forLogic.Text, null, ref status), status);
+            return status;
         }
     }
 }

@@ -15,10 +15,11 @@ namespace SafePLC.Core.Utilities
     /// Version) and in it one library object. The element of an object is named after its class
     /// without the "Library" prefix (Folder, LogicalDevice, LogicalElement, VisualItem ...); its
     /// attributes set the properties of the same names (text, numbers, booleans, enumerations;
-    /// lists separated by commas). Its children are object elements, Include File="..." (the object
+    /// lists, of enumerations too, separated by commas). Its children are object elements, Include File="..." (the object
     /// of another file, the path relative to this file) or Include Id="..." (an object of the
     /// library, joined once the whole library is read). The rest of an element, its Properties
-    /// (elements named after the property classes: PropertyString, PropertyInt ...), is read on
+    /// (elements named after the property classes: PropertyString, PropertyInt ..., with their
+    /// functions such as DefaultValue), its canvas Children and its Configurations, is read on
     /// first use (ParseElementRest).
     /// </summary>
     internal static partial class XmlExtension
@@ -86,7 +87,9 @@ namespace SafePLC.Core.Utilities
             if (element.LibraryElementData == null)
                 element.LibraryElementData = new LibraryElementData();
             if (element.ElementData == null)
-                element.ElementData = new ElementData { LibraryObjectId = element.Id };
+                element.ElementData = new ElementData();
+            // Instances find their definition by this id.
+            element.ElementData.LibraryObjectId = element.Id;
 
             XElement properties = objectElement.Element("Properties");
             if (properties != null)
@@ -103,6 +106,7 @@ namespace SafePLC.Core.Utilities
                     }
                     var libraryProperty = (LibraryBaseProperty)Activator.CreateInstance(libraryType, true);
                     SetMembers(libraryProperty, propertyElement, relPath, ref error);
+                    SetFunctions(libraryProperty, propertyElement, ref error);
                     if (string.IsNullOrEmpty(libraryProperty.Id) || !element.LibraryElementData.AddProperty(libraryProperty))
                     {
                         AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", "Id", propertyElement.Name.LocalName), relPath, true, propertyElement);
@@ -112,6 +116,33 @@ namespace SafePLC.Core.Utilities
                     property.LibraryProperty = libraryProperty;
                     element.ElementData.AddProperty(property);
                 }
+            }
+
+            // The canvas children (Children: Child and ChildrenArray, each naming the library object it
+            // creates, with its OverrideProperties) and the configuration functions (Configurations).
+            XElement children = objectElement.Element("Children");
+            if (children != null)
+            {
+                foreach (XElement childElement in children.Elements())
+                {
+                    Type categoryType = typeof(BaseCategory).Assembly.GetType(typeof(BaseCategory).Namespace + "." + childElement.Name.LocalName + "Category");
+                    if (categoryType == null || !typeof(ChildCategory).IsAssignableFrom(categoryType))
+                    {
+                        AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Unknown_Element", childElement.Name.LocalName), relPath, true, childElement);
+                        continue;
+                    }
+                    var category = (ChildCategory)Activator.CreateInstance(categoryType, true);
+                    SetMembers(category, childElement, relPath, ref error);
+                    foreach (XElement overrideElement in childElement.Elements("OverrideProperties").Elements())
+                        category.OverrideProps.Add(new PropertyOverrideXmlData { PropertyId = (string)overrideElement.Attribute("Id"), NewValue = overrideElement.Value });
+                    element.CanvasChildren.Add(category);
+                }
+            }
+            var logicalElement = element as LibraryLogicalElement;
+            if (logicalElement != null)
+            {
+                foreach (XElement configuration in objectElement.Elements("Configurations").Elements("Configuration"))
+                    logicalElement.ConfigFunctions.Add(ConfigurationFunction.Parse(configuration, ref error));
             }
 
             foreach (XElement include in objectElement.Elements("Include"))
@@ -199,6 +230,26 @@ namespace SafePLC.Core.Utilities
                 SetMember(target, type, child.Name.LocalName, child.Value);
         }
 
+        /// <summary>
+        /// Reads the functions of a library property: a child element X sets the property XFunction
+        /// (DefaultValue: DefaultValueFunction ...), parsed by the function class from its text or code.
+        /// </summary>
+        private static void SetFunctions(object target, XElement element, ref string error)
+        {
+            foreach (XElement child in element.Elements())
+            {
+                PropertyInfo property = target.GetType().GetProperty(child.Name.LocalName + "Function", BindingFlags.Public | BindingFlags.Instance);
+                if (property == null || !typeof(BaseFunction).IsAssignableFrom(property.PropertyType) || property.GetSetMethod(true) == null)
+                    continue;
+                MethodInfo parse = property.PropertyType.GetMethod("Parse", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(XElement), typeof(string).MakeByRefType() }, null);
+                var arguments = new object[] { child, error };
+                object function = parse?.Invoke(null, arguments);
+                error = (string)arguments[1];
+                if (function != null)
+                    property.GetSetMethod(true).Invoke(target, new[] { function });
+            }
+        }
+
         private static bool SetMember(object target, Type type, string name, string text)
         {
             PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
@@ -213,6 +264,14 @@ namespace SafePLC.Core.Utilities
                 value = text.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToArray();
             else if (propertyType.IsEnum)
                 value = Enum.Parse(propertyType, text, true);
+            else if (propertyType.IsArray && propertyType.GetElementType().IsEnum)
+            {
+                string[] names = text.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToArray();
+                var array = Array.CreateInstance(propertyType.GetElementType(), names.Length);
+                for (int i = 0; i < names.Length; i++)
+                    array.SetValue(Enum.Parse(propertyType.GetElementType(), names[i], true), i);
+                value = array;
+            }
             else
             {
                 TypeConverter converter = TypeDescriptor.GetConverter(propertyType);

@@ -221,6 +221,10 @@ namespace SafePLC.Core.Compiler.OpCode {
 					mapping.SetPropertyValue(data, plcData + ".Index", (setInstructionsCount - i), ref error);
 				}
 			}
+			if (!string.IsNullOrEmpty(error)) {
+				error += "OP Code length or index writing failed.\r\n";
+				return false;
+			}
 
 			string percentage = ((double)setInstructionsCount / masterDevice.OpCodeInstructionCount * 100.0).ToString("F1", CultureInfo.InvariantCulture);
 			ConfigurationMgr.Status += "\r\n// " + LocalizationMgr.GetStringFormat("IDS_Generated_OP_Code_commands", setInstructionsCount.ToString(), percentage) + "\r\n";
