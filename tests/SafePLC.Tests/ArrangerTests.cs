@@ -163,6 +163,56 @@ namespace SafePLC.Tests
             }
         }
 
+        // The job on the functional sheet: an encoder with the axis it measures, dropped from the
+        // library under a master that takes encoders (the program's scripted drops), and put onto
+        // the functional sheet as the drop of its browser item puts it (a drag, which has no data
+        // without WPF). The sheet's arranger, run as the visual item updater runs it, connects the
+        // encoder's output to the axis' input.
+        [Fact]
+        public void ArrangingAFunctionalSheetConnectsTheEncoderToItsAxis()
+        {
+            Dispose();
+            string library = PropertiesProvider.LibraryNewDocumentFullPath;
+            MainVM main = CoreSession.Enter();
+            try
+            {
+                PropertiesProvider.LibraryNewDocumentFullPath = Path.Combine(CoreSession.TestLibraryPath, "Compile");
+                Assert.True(Commands.NewDocumentCommand.TryExecute(null));
+                DocumentVM doc = main.DocVM;
+                doc.SelectedSchemeIndex = doc.Schemes.IndexOf(doc.GetSchemeChildByType(SchemeTypeM.Network));
+                Assert.True(Commands.DropCommand.TryExecute("Drop;Effects=Move;LibraryId=ID_Dev_Encoder;PositionX=120;PositionY=120"));
+                SchemeVM functional = doc.GetSchemeChildByType(SchemeTypeM.Functional);
+                doc.SelectedSchemeIndex = doc.Schemes.IndexOf(functional);
+                Assert.True(Commands.DropCommand.TryExecute("Drop;Effects=Move;LibraryId=ID_Enc_Comb;PositionX=300;PositionY=300"));
+
+                // a peripheral's functional symbol waits for the drop of its browser item
+                SheetVM sheet = functional.ActiveSheetVM;
+                var combination = doc.LogicalTreeVM.GetAllDescendantsAs<LogicalItemVM>().Single(obj => obj.IsLogTypeOf("EncoderCombination"));
+                Assert.True(combination.CanDropToFunctionalSheet(sheet.Owner));
+                var item = (VisualItemVM)combination.GetVisualElementForSchemeType(SchemeTypeM.Functional);
+                Assert.True(sheet.AttachChild(item, true));
+                VisualConnectorVM[] cons = item.GetAllConnectors().OrderBy(obj => obj.IsInput).ToArray();
+                Assert.Null(cons[0].ConnectionVM);
+
+                var arranger = SheetArranger.Create(sheet);
+                arranger.PreInitialize();
+                arranger.AddElement(combination, true);
+                arranger.SetupArranger(arranger.CanArrange(true));
+                arranger.UpdateConnections();
+
+                Assert.True(cons[0].ParentVisualElementVMWithLogElement.LogicalElementVM.IsLogTypeOf("EncoderPeripheral"));
+                Assert.True(cons[1].ParentVisualElementVMWithLogElement.LogicalElementVM.IsLogTypeOf("Axis"));
+                Assert.NotNull(cons[0].ConnectionVM);
+                Assert.Equal(cons, cons[0].ConnectionVM.Connectors.OrderBy(obj => obj.IsInput));
+            }
+            finally
+            {
+                PropertiesProvider.LibraryNewDocumentFullPath = library;
+                Commands.NewDocumentCommand.TryExecute(null);
+                CoreSession.Leave();
+            }
+        }
+
         [Fact]
         public void AutoArrangeOfABusGroupSheetPutsItsElementsInOneRowInLogicalOrder()
         {
