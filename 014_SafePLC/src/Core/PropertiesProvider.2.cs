@@ -100,21 +100,6 @@ namespace SafePLC.Core
 			}
 		}
 
-		/// <summary>
-		/// Shows if the Delete dialog should appear at deletion action.
-		/// </summary>
-		public static bool ShowDeleteDialog
-		{
-			get
-			{
-				return AppInfo.SettingFile.UserSettings.ShowDeleteDialog;
-			}
-			set
-			{
-				AppInfo.SettingFile.UserSettings.ShowDeleteDialog = value;
-			}
-		}
-
 		#endregion // OptionsDialog
 
 		#region Paths

@@ -363,15 +363,6 @@ namespace SafePLC.MVVM.Model
             return this.HashedPassword != null;
         }
 
-        public bool IsHide()
-        {
-            return false;
-        }
-
-        public void SetHide(bool val)
-        {
-        }
-
         public void SetPassword(string newPassword, string lockedBy)
         {
             this.HashedPassword = PasswordHash.CreateHash(newPassword);

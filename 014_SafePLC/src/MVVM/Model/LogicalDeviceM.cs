@@ -286,18 +286,6 @@ namespace SafePLC.MVVM.Model
             return HashedPassword != null;
         }
 
-        public bool IsHide()
-        {
-            return false;   // устройства нельзя скрывать
-        }
-
-        /// <summary>
-        /// Nothing is stored. Devices ignore hide requests.
-        /// </summary>
-        public void SetHide(bool val)
-        {
-        }
-
         public bool IsHided()
         {
             return false;

@@ -1593,58 +1593,6 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         }
 
         /// <summary>
-        /// Without a comma, index 1 is used; a missing or non-positive index is raised to 1, so
-        /// "X[K,0].P" gives index 1.
-        /// </summary>
-        public static string ExtractKeyAndIndexFromPropertyPath(string path, bool showAssert, out string restTempPath, out int index)
-        {
-            int brackSOpen0Index = path.IndexOf("[");
-            int commaIndex = path.IndexOf(",");
-            int brackEOpen0Index = path.IndexOf("]");
-            int dotIndex = path.IndexOf(".");
-
-            if (commaIndex == -1)
-            {
-                index = 1;
-                return ExtractKeyFromPropertyPath(path, showAssert, out restTempPath);
-            }
-
-            if (brackSOpen0Index == -1)
-            {
-                restTempPath = null;
-                index = 1;
-                return null;
-            }
-
-            if (brackEOpen0Index == -1)
-            {
-                restTempPath = null;
-                index = 1;
-                return null;
-            }
-
-            if (commaIndex - brackSOpen0Index - 1 <= 0)
-            {
-                restTempPath = null;
-                index = 1;
-                return null;
-            }
-
-            if (dotIndex == -1 || dotIndex + 1 >= path.Length)
-            {
-                restTempPath = null;
-                index = 1;
-                return null;
-            }
-
-            restTempPath = path.Substring(dotIndex + 1);
-            int.TryParse(path.Substring(commaIndex + 1, brackEOpen0Index - commaIndex - 1), out index);
-            if (index < 1)
-                index = 1;
-            return path.Substring(brackSOpen0Index + 1, commaIndex - brackSOpen0Index - 1);
-        }
-
-        /// <summary>
         /// The fixed value is converted to the target type and then written through the indexer, so
         /// adaptation, evaluation and notification run; Int and UInt values that fail to parse are
         /// written as 0, and a Float value that fails to parse throws.
