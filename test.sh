@@ -25,7 +25,7 @@ runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.cons
 mono stubs/WpfRuntime/bin/Debug/net48/WpfRuntime.exe ~/.nuget/packages/microsoft.netframework.referenceassemblies.net48/1.0.3/build/.NETFramework/v4.8 "$wpf" \
   || { echo "0 passed, 1 failed"; exit 1; }
 passed=0; failed=0
-# Runs one test assembly; sets t f e s from its summary line (empty when the runner died).
+# Runs one test assembly; sets out, rc and line, its summary line (empty when the runner died).
 run_one() {
   out=$(MONO_PATH="$(dirname "$1")" timeout 180 mono "$runner" "$1" -noshadow -nocolor 2>&1); rc=$?
   line=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)

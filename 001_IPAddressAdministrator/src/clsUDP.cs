@@ -14,11 +14,9 @@ namespace IPAddressAdministrator
         public event DataRcvdEventHandler DataRcvd;
 
         private UdpClient listener;
-        private int sendPort;
 
         public clsUDP(int listenPort, int sendPort, string localIp)
         {
-            this.sendPort = sendPort;
             listener = new UdpClient();
             listener.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.EnableBroadcast = true;

@@ -27,7 +27,6 @@ using SafePLCApp.Core.Settings;
 using SafePLCApp.MVVM.Converters;
 using SafePLCApp.MVVM.View;
 using System.Windows.Interactivity;
-using InvertedBooleanConverter = SafePLCApp.MVVM.Converters.InvertedBooleanConverter;
 
 namespace SafePLCApp
 {

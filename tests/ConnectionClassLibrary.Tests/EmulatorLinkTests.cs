@@ -1,11 +1,8 @@
 using System;
-using System.Configuration;
 using System.Diagnostics;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using AlneZo;
 using ConnectionClassLibrary;
@@ -29,49 +26,13 @@ namespace ConnectionClassLibrary.Tests
             return connect;
         }
 
-        /// <summary>
-        /// Starts Emulator.exe on the test port, as a user would.
-        /// </summary>
-        private static Process StartEmulator()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            string exe = Path.Combine(dir, "Emulator.exe");
-            File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
-                + ConfigurationManager.AppSettings["EmulatorPort"] + "\" /></appSettings></configuration>");
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            var start = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "") { UseShellExecute = false, WorkingDirectory = dir, RedirectStandardOutput = true, RedirectStandardError = true };
-            Process process = Process.Start(start);
-            process.OutputDataReceived += (s, e) => { };
-            process.ErrorDataReceived += (s, e) => { };
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
-            return process;
-        }
-
-        /// <summary>
-        /// Hands the waiting emulator a compact configuration over the link, which makes it open
-        /// its window and serve the device.
-        /// </summary>
-        private static void LoadConfiguration()
-        {
-            var client = new EmulatorClient();
-            byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
-            Array.Resize(ref cfg, cfg.Length + 5464);
-            DateTime end = DateTime.Now.AddSeconds(60);
-            while (DateTime.Now < end && !client._CheckConnection()) ConnectClass.Wait(200);
-            Assert.Equal(1, client._ReadData(1, cfg)[0]);
-            // The window's own server takes over the port once the window is up.
-            while (DateTime.Now < end && client._ReadData(32, Encoding.ASCII.GetBytes("info"))[0] != 0xC3) ConnectClass.Wait(200);
-        }
-
         [Fact]
         public void ConnectReadStateRunStopDiagnosisAndDisconnectThroughTheEmulator()
         {
-            Process emulator = StartEmulator();
+            Process emulator = EmulatorProcess.Start();
             ConnectClass connect = NewEmulatorConnection();
             try
             {
-                LoadConfiguration();
                 bool disconnected = false;
                 connect.OnDisconnect += (s, e) => disconnected = true;
                 Assert.True(connect.Connect());

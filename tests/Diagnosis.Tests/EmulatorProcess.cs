@@ -9,7 +9,8 @@ using SEW_emulator_project;
 using Xunit;
 
 /// <summary>
-/// The emulator program the device-layer tests read from (also compiled into Scope.Tests).
+/// The emulator program the device-layer tests read from (also compiled into the Scope,
+/// ConnectionClassLibrary and SMXDeviceInterface tests).
 /// </summary>
 static class EmulatorProcess
 {
@@ -25,9 +26,10 @@ static class EmulatorProcess
     }
 
     /// <summary>
-    /// Starts Emulator.exe on the test port and hands it a compact configuration, as a user would.
+    /// Starts Emulator.exe on the test port and hands it a compact configuration, as a user would;
+    /// fill may set values in it (the bytes after the "cfg:" prefix).
     /// </summary>
-    public static Process Start()
+    public static Process Start(Action<byte[]> fill = null)
     {
         string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
         File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
@@ -40,6 +42,7 @@ static class EmulatorProcess
         WaitFor(() => client._CheckConnection());
         byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
         Array.Resize(ref cfg, cfg.Length + 5464);
+        fill?.Invoke(cfg);
         Assert.Equal(1, client._ReadData(1, cfg)[0]);
         WaitFor(() => client._ReadData(32, Encoding.ASCII.GetBytes("info"))[0] == 0xC3);
         typeof(EmulatorClient).GetMethod("Close", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);

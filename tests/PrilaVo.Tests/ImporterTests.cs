@@ -30,10 +30,10 @@ namespace PrilaVo.Tests
 <Module><Type ModuleIdent='#x00006202'>No crc</Type><Name>No crc</Name></Module>
 </Modules></Descriptions></EtherCATInfo>";
 
-        static LORRITORModel Load(bool newSlave)
+        static LORRITORModel Load(bool newSlave, string text = Esi)
         {
             string path = Path.Combine(Path.GetTempPath(), "importer-" + Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(path, Esi);
+            File.WriteAllText(path, text);
             return new LORRITORModel(path, "esi.xml", "EtherCATInfo", newSlave);
         }
 
@@ -80,9 +80,7 @@ namespace PrilaVo.Tests
         [Fact]
         public void FileWithAnotherRootGivesNoTemplate()
         {
-            string path = Path.Combine(Path.GetTempPath(), "importer-" + Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(path, "<Other/>");
-            LORRITORModel model = new LORRITORModel(path, "x.xml", "EtherCATInfo", true);
+            LORRITORModel model = Load(true, "<Other/>");
             Assert.Null(model.LORRITORTemplate);
             Assert.Empty(model.ModulesGroups);
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -9,7 +8,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using AlneZo;
 using ConnectionClassLibrary;
-using SEW_emulator_project;
 using SMXDeviceInterface;
 using Xunit;
 
@@ -77,12 +75,11 @@ namespace SMXDeviceInterface.Tests
         }
 
         /// <summary>Starts the editor as Device.Main does in PMT mode, with the project file.</summary>
-        DialogForm Open()
+        DialogForm Open(string file = "demo.peXML")
         {
             Config.FormCase = Config.ShowingCase.PMT;
             Device device = new Device(null);
-            device.Device_Type = DynEnums.ValueOf("Connected_Device_Type.Unknown", null);
-            device.inputFilename = device.outputFilename = Path.Combine(dir, "demo.peXML");
+            device.inputFilename = device.outputFilename = Path.Combine(dir, file);
             return device.ShowDialog(true);
         }
 
@@ -176,11 +173,8 @@ namespace SMXDeviceInterface.Tests
             foreach (string loose in new[] { "demo.CFD", "demo.CFD_ORI", "demo.CRC", "demo.peXML" })
                 File.Delete(Path.Combine(dir, loose));
 
-            Config.FormCase = Config.ShowingCase.PMT;
-            Device device = new Device(null);
-            device.inputFilename = device.outputFilename = Path.Combine(dir, "demo.pmt");
-            form = device.ShowDialog(true);
-            Assert.True(device.IsConfigLoaded);
+            form = Open("demo.pmt");
+            Assert.True(form.MyParentClass.IsConfigLoaded);
             Assert.Equal(4000, BitConverter.ToInt32(Device.Cfg, Limit));
             Assert.Equal(5000.0, Convert.ToDouble(Select("ZSC-1", "Speed limit").Cells["MaxColumn"].Value));
         }
@@ -215,10 +209,7 @@ namespace SMXDeviceInterface.Tests
             Assert.True(form.DataDoc.SaveProject(out error, false), error);
             Close();
 
-            Config.FormCase = Config.ShowingCase.PMT;
-            Device device = new Device(null);
-            device.inputFilename = device.outputFilename = Path.Combine(dir, "demo.pmt");
-            form = device.ShowDialog(true);
+            form = Open("demo.pmt");
             DataGridViewRow limit = Select("ZSC-1", "Speed limit");
             Assert.True(limit.Cells["ValColumn"].ReadOnly);
             Edit(limit, "2000");
@@ -269,34 +260,10 @@ namespace SMXDeviceInterface.Tests
             Assert.EndsWith("_ValidationReport.pdf", form.MyParentClass.ValidationReportFileName);
         }
 
-        static void WaitFor(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(30);
-            while (!done() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                ConnectClass.Wait(20);
-            }
-        }
-
         /// <summary>Starts Emulator.exe on the test port with a compact configuration.</summary>
         static Process StartEmulator(int limit = 0)
         {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
-            File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
-                + ConfigurationManager.AppSettings["EmulatorPort"] + "\" /></appSettings></configuration>");
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            Process process = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
-                { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(exe), RedirectStandardOutput = true });
-            process.BeginOutputReadLine();
-            EmulatorClient client = new EmulatorClient();
-            WaitFor(() => client._CheckConnection());
-            byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
-            Array.Resize(ref cfg, cfg.Length + 5464);
-            BitConverter.GetBytes(limit).CopyTo(cfg, 4 + Limit - 500);
-            Assert.Equal(1, client._ReadData(1, cfg)[0]);
-            typeof(EmulatorClient).GetMethod("Close", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);
-            return process;
+            return EmulatorProcess.Start(cfg => BitConverter.GetBytes(limit).CopyTo(cfg, 4 + Limit - 500));
         }
 
         /// <summary>
@@ -409,7 +376,7 @@ namespace SMXDeviceInterface.Tests
                 Config.FormCase = Config.ShowingCase.Device;
                 form.Exe_LockConfig();
                 Assert.Contains("Device checked and locked Successfully.", messages);
-                WaitFor(() => form.ConnectClass.Config_Verify);
+                EmulatorProcess.WaitFor(() => form.ConnectClass.Config_Verify);
                 Assert.True(form.ConnectClass.Config_Verify);
             }
             finally { Stop(emulator); }
@@ -438,7 +405,7 @@ namespace SMXDeviceInterface.Tests
                 ConnectToEmulator();
                 Assert.Equal(DialogForm.Authenticate_States.Allow, form.Authenticate_state);
                 form.Exe_Run();
-                WaitFor(() => form.IsRunning);
+                EmulatorProcess.WaitFor(() => form.IsRunning);
                 Assert.True(form.IsRunning);
 
                 form.Exe_Diagnosis();

@@ -208,7 +208,7 @@ namespace SMXDeviceInterface
             key.Size_F1 = merge.CPUA_buf == null ? 0 : merge.CPUA_buf.Length;
             key.Size_F2 = merge.CPUB_buf == null ? 0 : merge.CPUB_buf.Length;
             key.Size_F3 = merge.FPGA_buf == null ? 0 : merge.FPGA_buf.Length;
-            key.CRC32 = Crc32(merge.CPUA_buf, Crc32(merge.CPUB_buf, Crc32(merge.FPGA_buf, 0xFFFFFFFF))) ^ 0xFFFFFFFF;
+            key.CRC32 = MergeFileForm.CreateCRC32(merge.CPUA_buf ?? new byte[0], MergeFileForm.CreateCRC32(merge.CPUB_buf ?? new byte[0], MergeFileForm.CreateCRC32(merge.FPGA_buf ?? new byte[0], 0xFFFFFFFF))) ^ 0xFFFFFFFF;
             id.Value = key.ID;
             int y = 10;
             foreach (var pair in new[] { Tuple.Create("ID", (Control)id), Tuple.Create("Module ID", (Control)bgr), Tuple.Create("Serial number", (Control)serial), Tuple.Create("Configuration status", (Control)status) })
@@ -233,18 +233,6 @@ namespace SMXDeviceInterface
             using (SaveFileDialog dlg = new SaveFileDialog { Filter = "Key Files|*.key" })
                 if (dlg.ShowDialog() == DialogResult.OK)
                     File.WriteAllBytes(dlg.FileName, Device.StructureToByteArray(key));
-        }
-
-        private static uint Crc32(byte[] data, uint crc)
-        {
-            if (data == null) return crc;
-            foreach (byte b in data)
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++)
-                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-            }
-            return crc;
         }
     }
 }

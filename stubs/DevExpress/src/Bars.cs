@@ -64,9 +64,6 @@ namespace DevExpress.Xpf.Bars
         public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.Register(
             nameof(IsVisible), typeof(bool), typeof(BarItem), new PropertyMetadata(true));
 
-        public static readonly DependencyProperty HintProperty = DependencyProperty.Register(
-            nameof(Hint), typeof(object), typeof(BarItem), new PropertyMetadata(null));
-
         public static readonly DependencyProperty RibbonStyleProperty = DependencyProperty.Register(
             nameof(RibbonStyle), typeof(RibbonItemStyles), typeof(BarItem), new PropertyMetadata(RibbonItemStyles.Default));
 
@@ -86,7 +83,6 @@ namespace DevExpress.Xpf.Bars
 
         public bool IsVisible { get { return (bool)GetValue(IsVisibleProperty); } set { SetValue(IsVisibleProperty, value); } }
 
-        public object Hint { get { return GetValue(HintProperty); } set { SetValue(HintProperty, value); } }
 
         public RibbonItemStyles RibbonStyle { get { return (RibbonItemStyles)GetValue(RibbonStyleProperty); } set { SetValue(RibbonStyleProperty, value); } }
 
@@ -195,8 +191,7 @@ namespace DevExpress.Xpf.Bars
         Top,
         Bottom,
         Left,
-        Right,
-        Floating
+        Right
     }
 
     public class BarDockInfo : DependencyObject
@@ -437,7 +432,6 @@ namespace DevExpress.Xpf.Bars
                 default:
                 {
                     var button = new Button { Content = CreateCaption(item) };
-                    button.SetBinding(ToolTipProperty, new Binding(nameof(BarItem.Hint)) { Source = item });
                     button.Click += (s, e) => item.PerformClick(link);
                     return BindEnabled(button, item);
                 }

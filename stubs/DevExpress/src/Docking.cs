@@ -34,8 +34,7 @@ namespace DevExpress.Xpf.Docking
     public enum ClosingBehavior
     {
         Default,
-        HideToClosedPanelsCollection,
-        ImmediatelyRemove
+        HideToClosedPanelsCollection
     }
 
     /// <summary>Anything that takes part in the dock layout.</summary>
@@ -116,11 +115,7 @@ namespace DevExpress.Xpf.Docking
             var closed = (bool)e.NewValue;
             var manager = item.Manager;
             item.Visibility = closed ? Visibility.Collapsed : Visibility.Visible;
-            if (closed && item.Parent != null && item.ClosingBehavior == ClosingBehavior.ImmediatelyRemove)
-            {
-                item.Parent.Remove(item);
-            }
-            else if (closed && item.Parent != null && manager != null && item is LayoutPanel panel
+            if (closed && item.Parent != null && manager != null && item is LayoutPanel panel
                      && item.ClosingBehavior == ClosingBehavior.HideToClosedPanelsCollection)
             {
                 manager.Remember(item);
@@ -451,7 +446,6 @@ namespace DevExpress.Xpf.Docking
             if (item == null)
                 return;
             item.Parent?.Show(item);
-            _manager.ActiveLayoutItem = item;
             if (item.FocusContentOnActivating)
                 item.Focus();
         }
@@ -500,8 +494,6 @@ namespace DevExpress.Xpf.Docking
         public ObservableCollection<FloatGroup> FloatGroups { get; }
 
         public ObservableCollection<LayoutPanel> ClosedPanels { get; }
-
-        public BaseLayoutItem ActiveLayoutItem { get; internal set; }
 
         public LayoutGroup LayoutRoot
         {

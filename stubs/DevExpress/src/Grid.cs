@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.Xpf.Grid: a tree list (TreeListControl with its TreeListView) that shows the
-// nodes of ItemsSource, built from a key/parent field pair or a child selector, in rows of cells per
-// column, with cell selection, a focused row and best-fit column widths.
+// items of ItemsSource as root nodes, in rows of cells per column, with cell selection, a focused
+// row and best-fit column widths.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,9 +36,6 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty CellTemplateProperty = DependencyProperty.Register(
             nameof(CellTemplate), typeof(DataTemplate), typeof(ColumnBase), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty CellTemplateSelectorProperty = DependencyProperty.Register(
-            nameof(CellTemplateSelector), typeof(DataTemplateSelector), typeof(ColumnBase), new PropertyMetadata(null));
-
         public static readonly DependencyProperty WidthProperty = DependencyProperty.Register(
             nameof(Width), typeof(double), typeof(ColumnBase), new PropertyMetadata(100.0));
 
@@ -53,8 +50,6 @@ namespace DevExpress.Xpf.Grid
         public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
 
         public DataTemplate CellTemplate { get { return (DataTemplate)GetValue(CellTemplateProperty); } set { SetValue(CellTemplateProperty, value); } }
-
-        public DataTemplateSelector CellTemplateSelector { get { return (DataTemplateSelector)GetValue(CellTemplateSelectorProperty); } set { SetValue(CellTemplateSelectorProperty, value); } }
 
         public double Width { get { return (double)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
 
@@ -91,8 +86,6 @@ namespace DevExpress.Xpf.Grid
             set { _value = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value))); }
         }
 
-        public TreeListNode RowData { get; internal set; }
-
         public ColumnBase Column { get; internal set; }
 
         public override string ToString() => Convert.ToString(_value);
@@ -100,25 +93,15 @@ namespace DevExpress.Xpf.Grid
 
     public class TreeListNode
     {
-        internal TreeListNode(object content, TreeListNode parent)
+        internal TreeListNode(object content)
         {
             Content = content;
-            ParentNode = parent;
-            Nodes = new List<TreeListNode>();
         }
 
         public object Content { get; }
 
-        public TreeListNode ParentNode { get; }
-
-        public List<TreeListNode> Nodes { get; }
-
-        public int Level => ParentNode == null ? 0 : ParentNode.Level + 1;
-
-        public bool IsExpanded { get; set; } = true;
-
-        /// <summary>The node's index among the shown rows, -1 while it is hidden.</summary>
-        public int RowHandle { get; internal set; } = -1;
+        /// <summary>The node's index among the rows.</summary>
+        public int RowHandle { get; internal set; }
     }
 
     public class TreeListCell
@@ -143,7 +126,6 @@ namespace DevExpress.Xpf.Grid
             Column = column;
             Content = data;
             ContentTemplate = column.CellTemplate;
-            ContentTemplateSelector = column.CellTemplateSelector;
             Focusable = true;
             Padding = new Thickness(2, 1, 2, 1);
             BorderBrush = Brushes.LightGray;
@@ -170,7 +152,7 @@ namespace DevExpress.Xpf.Grid
         }
     }
 
-    /// <summary>Shows the nodes of its TreeListControl as rows, children below their expanded parent.</summary>
+    /// <summary>Shows the nodes of its TreeListControl as rows.</summary>
     public class TreeListView : DataViewBase
     {
         private readonly ScrollViewer _scroll = new ScrollViewer { CanContentScroll = true, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
@@ -178,7 +160,6 @@ namespace DevExpress.Xpf.Grid
         private readonly Grid _headerRow = new Grid();
         private readonly DockPanel _root = new DockPanel();
         private readonly List<TreeListNode> _roots = new List<TreeListNode>();
-        private readonly List<TreeListNode> _shown = new List<TreeListNode>();
         private readonly List<TreeListCell> _selected = new List<TreeListCell>();
         private readonly Dictionary<Tuple<int, ColumnBase>, LightweightCellEditor> _cells = new Dictionary<Tuple<int, ColumnBase>, LightweightCellEditor>();
 
@@ -193,12 +174,6 @@ namespace DevExpress.Xpf.Grid
         }
 
         internal TreeListControl DataControl { get; set; }
-
-        public string KeyFieldName { get; set; }
-
-        public string ParentFieldName { get; set; }
-
-        public IChildNodesSelector ChildNodesSelector { get; set; }
 
         public IList<TreeListNode> Nodes => _roots;
 
@@ -229,11 +204,11 @@ namespace DevExpress.Xpf.Grid
             return arrangeBounds;
         }
 
-        public int GetNodeVisibleIndex(TreeListNode node) => _shown.IndexOf(node);
+        public int GetNodeVisibleIndex(TreeListNode node) => _roots.IndexOf(node);
 
-        public TreeListNode GetNodeByRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < _shown.Count ? _shown[rowHandle] : null;
+        public TreeListNode GetNodeByRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < _roots.Count ? _roots[rowHandle] : null;
 
-        public TreeListNode GetNodeByContent(object content) => AllNodes(_roots).FirstOrDefault(n => Equals(n.Content, content));
+        public TreeListNode GetNodeByContent(object content) => _roots.FirstOrDefault(n => Equals(n.Content, content));
 
         /// <summary>The value of the column's field in the node's content; the content itself when the column names no field.</summary>
         public object GetNodeValue(TreeListNode node, ColumnBase column)
@@ -292,79 +267,20 @@ namespace DevExpress.Xpf.Grid
             return presenter.DesiredSize.Width;
         }
 
-        /// <summary>Builds the nodes from the items: by key and parent field, by the child selector, or flat.</summary>
+        /// <summary>Builds one root node per item.</summary>
         internal void BuildNodes(IEnumerable items)
         {
             _roots.Clear();
-            var list = items?.Cast<object>().ToList() ?? new List<object>();
-            if (!string.IsNullOrEmpty(KeyFieldName) && !string.IsNullOrEmpty(ParentFieldName))
-            {
-                var keys = list.ToDictionary(i => i, i => TypeDescriptor.GetProperties(i)[KeyFieldName]?.GetValue(i));
-                var byKey = new Dictionary<object, object>();
-                foreach (var pair in keys.Where(p => p.Value != null && !byKey.ContainsKey(p.Value)))
-                    byKey[pair.Value] = pair.Key;
-                void AddChildren(TreeListNode parent, object parentKey)
-                {
-                    foreach (var item in list.Where(i => Equals(TypeDescriptor.GetProperties(i)[ParentFieldName]?.GetValue(i), parentKey)))
-                    {
-                        var node = new TreeListNode(item, parent);
-                        parent.Nodes.Add(node);
-                        if (keys[item] != null && !Equals(keys[item], parentKey))
-                            AddChildren(node, keys[item]);
-                    }
-                }
-                foreach (var item in list)
-                {
-                    var parentKey = TypeDescriptor.GetProperties(item)[ParentFieldName]?.GetValue(item);
-                    if (parentKey != null && byKey.ContainsKey(parentKey))
-                        continue;
-                    var node = new TreeListNode(item, null);
-                    _roots.Add(node);
-                    if (keys[item] != null)
-                        AddChildren(node, keys[item]);
-                }
-            }
-            else
-            {
-                void AddSelected(TreeListNode parent)
-                {
-                    var children = ChildNodesSelector?.SelectChildren(parent.Content);
-                    if (children == null)
-                        return;
-                    foreach (var child in children)
-                    {
-                        var node = new TreeListNode(child, parent);
-                        parent.Nodes.Add(node);
-                        AddSelected(node);
-                    }
-                }
-                foreach (var item in list)
-                {
-                    var node = new TreeListNode(item, null);
-                    _roots.Add(node);
-                    AddSelected(node);
-                }
-            }
+            foreach (var item in items?.Cast<object>() ?? Enumerable.Empty<object>())
+                _roots.Add(new TreeListNode(item));
             _selected.Clear();
             BuildRows();
         }
 
         internal void BuildRows()
         {
-            _shown.Clear();
-            foreach (var node in AllNodes(_roots))
-                node.RowHandle = -1;
-            void Show(IEnumerable<TreeListNode> nodes)
-            {
-                foreach (var node in nodes)
-                {
-                    node.RowHandle = _shown.Count;
-                    _shown.Add(node);
-                    if (node.IsExpanded)
-                        Show(node.Nodes);
-                }
-            }
-            Show(_roots);
+            for (var i = 0; i < _roots.Count; i++)
+                _roots[i].RowHandle = i;
 
             var columns = VisibleColumns;
             _headerRow.Children.Clear();
@@ -379,38 +295,24 @@ namespace DevExpress.Xpf.Grid
 
             _rows.Children.Clear();
             _cells.Clear();
-            foreach (var node in _shown)
+            foreach (var node in _roots)
             {
                 var row = new Grid();
                 for (var i = 0; i < columns.Count; i++)
                 {
                     row.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(columns[i].Width) });
-                    var data = new GridCellData { Value = GetNodeValue(node, columns[i]), RowData = node, Column = columns[i] };
+                    var data = new GridCellData { Value = GetNodeValue(node, columns[i]), Column = columns[i] };
                     var cell = new LightweightCellEditor(data, columns[i]);
                     var rowHandle = node.RowHandle;
                     var column = columns[i];
                     cell.PreviewMouseLeftButtonDown += (s, e) => FocusCell(rowHandle, column);
-                    FrameworkElement element = cell;
-                    if (i == 0)
-                        element = Indent(node, cell);
-                    Grid.SetColumn(element, i);
-                    row.Children.Add(element);
+                    Grid.SetColumn(cell, i);
+                    row.Children.Add(cell);
                     _cells[Tuple.Create(rowHandle, column)] = cell;
                 }
                 _rows.Children.Add(row);
             }
             MarkSelection();
-        }
-
-        private FrameworkElement Indent(TreeListNode node, FrameworkElement cell)
-        {
-            var panel = new DockPanel { Margin = new Thickness(node.Level * 16, 0, 0, 0) };
-            var expander = new Button { Content = node.IsExpanded ? "-" : "+", Width = 16, Visibility = node.Nodes.Count > 0 ? Visibility.Visible : Visibility.Hidden };
-            expander.Click += (s, e) => { node.IsExpanded = !node.IsExpanded; BuildRows(); };
-            DockPanel.SetDock(expander, Dock.Left);
-            panel.Children.Add(expander);
-            panel.Children.Add(cell);
-            return panel;
         }
 
         private void FocusCell(int rowHandle, ColumnBase column)
@@ -449,16 +351,6 @@ namespace DevExpress.Xpf.Grid
                 pair.Value.Background = _selected.Any(c => c.RowHandle == pair.Key.Item1 && c.Column == pair.Key.Item2)
                     ? SystemColors.HighlightBrush
                     : Brushes.Transparent;
-        }
-
-        private static IEnumerable<TreeListNode> AllNodes(IEnumerable<TreeListNode> nodes)
-        {
-            foreach (var node in nodes)
-            {
-                yield return node;
-                foreach (var child in AllNodes(node.Nodes))
-                    yield return child;
-            }
         }
 
         private static ScrollContentPresenter FindPresenter(DependencyObject parent)

@@ -14,7 +14,7 @@ namespace NBug.Enums
 
     public enum MiniDumpType { Tiny }
 
-    public enum StoragePath { WindowsTemp, CurrentDirectory, IsolatedStorage, Custom }
+    public enum StoragePath { WindowsTemp, CurrentDirectory }
 }
 
 namespace NBug

@@ -7,20 +7,15 @@ using System.Reflection;
 
 namespace Prism.Events
 {
-    public class SubscriptionToken
-    {
-    }
-
     public abstract class EventBase
     {
         private readonly List<Subscription> _subscriptions = new List<Subscription>();
 
-        protected SubscriptionToken InternalSubscribe(Delegate action, bool keepSubscriberReferenceAlive)
+        protected void InternalSubscribe(Delegate action, bool keepSubscriberReferenceAlive)
         {
             var subscription = new Subscription(action, keepSubscriberReferenceAlive);
             lock (_subscriptions)
                 _subscriptions.Add(subscription);
-            return subscription.Token;
         }
 
         protected void InternalPublish(params object[] arguments)
@@ -61,8 +56,6 @@ namespace Prism.Events
                 }
             }
 
-            public SubscriptionToken Token { get; } = new SubscriptionToken();
-
             public Delegate GetAction()
             {
                 if (_strong != null)
@@ -75,11 +68,11 @@ namespace Prism.Events
 
     public class PubSubEvent : EventBase
     {
-        public SubscriptionToken Subscribe(Action action) => Subscribe(action, false);
+        public void Subscribe(Action action) => Subscribe(action, false);
 
-        public SubscriptionToken Subscribe(Action action, bool keepSubscriberReferenceAlive)
+        public void Subscribe(Action action, bool keepSubscriberReferenceAlive)
         {
-            return InternalSubscribe(action, keepSubscriberReferenceAlive);
+            InternalSubscribe(action, keepSubscriberReferenceAlive);
         }
 
         public void Publish() => InternalPublish();
@@ -87,11 +80,11 @@ namespace Prism.Events
 
     public class PubSubEvent<TPayload> : EventBase
     {
-        public SubscriptionToken Subscribe(Action<TPayload> action) => Subscribe(action, false);
+        public void Subscribe(Action<TPayload> action) => Subscribe(action, false);
 
-        public SubscriptionToken Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive)
+        public void Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive)
         {
-            return InternalSubscribe(action, keepSubscriberReferenceAlive);
+            InternalSubscribe(action, keepSubscriberReferenceAlive);
         }
 
         public void Publish(TPayload payload) => InternalPublish(payload);

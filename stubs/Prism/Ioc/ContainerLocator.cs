@@ -5,17 +5,13 @@ namespace Prism.Ioc
 {
     public static class ContainerLocator
     {
-        private static Lazy<IContainerExtension> _lazyContainer;
-        private static IContainerExtension _current;
-
-        public static IContainerExtension Current => _current ?? (_current = _lazyContainer?.Value);
+        public static IContainerExtension Current { get; private set; }
 
         public static IContainerProvider Container => Current;
 
         public static void SetContainerExtension(Func<IContainerExtension> factory)
         {
-            _current = null;
-            _lazyContainer = new Lazy<IContainerExtension>(factory);
+            Current = factory();
         }
     }
 }

@@ -7,16 +7,12 @@ namespace Prism.Modularity
 {
     public interface IModuleCatalog
     {
-        IEnumerable<Type> Modules { get; }
-
         IModuleCatalog AddModule<T>() where T : IModule;
     }
 
     public class ModuleCatalog : IModuleCatalog
     {
         private readonly List<Type> _modules = new List<Type>();
-
-        public IEnumerable<Type> Modules => _modules;
 
         public IModuleCatalog AddModule<T>() where T : IModule
         {

@@ -140,10 +140,7 @@ namespace Prism.Regions
     {
         protected RegionAdapterBase(IRegionBehaviorFactory regionBehaviorFactory)
         {
-            RegionBehaviorFactory = regionBehaviorFactory;
         }
-
-        public IRegionBehaviorFactory RegionBehaviorFactory { get; }
 
         public IRegion Initialize(T regionTarget, string regionName)
         {

@@ -13,19 +13,13 @@ namespace Prism.Unity
     {
         private readonly IUnityContainer _container;
 
-        public UnityContainerExtension() : this(new UnityContainer())
+        public UnityContainerExtension()
         {
-        }
-
-        public UnityContainerExtension(IUnityContainer container)
-        {
-            _container = container;
+            _container = new UnityContainer();
             _container.RegisterInstance(typeof(IContainerExtension), null, this, new ExternallyControlledLifetimeManager());
             _container.RegisterInstance(typeof(IContainerRegistry), null, this, new ExternallyControlledLifetimeManager());
             _container.RegisterInstance(typeof(IContainerProvider), null, this, new ExternallyControlledLifetimeManager());
         }
-
-        public IUnityContainer Instance => _container;
 
         public IScopedProvider CurrentScope { get; private set; }
 

@@ -373,7 +373,7 @@ namespace SafePLC.Core.Commands
                 }
 
                 // The structure definitions of the written TOCs go into the document (the PMT2
-                // export packs them) and beside the project file.
+                // export packs them) and, where the user setting asks for it, beside the project file.
                 writtenConfigurations.CreateTocStructureFile(MainVM.CurrentFilePath);
             }
 

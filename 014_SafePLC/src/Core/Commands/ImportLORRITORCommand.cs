@@ -11,7 +11,6 @@ namespace SafePLC.Core.Commands
     using MVVM.Model;
     using MVVM.ViewModel.Library;
     using Utilities;
-    using SafePLC.Core.Utilities;
 
     /// <summary>
     /// Implements the import LORRITOR command. This command opens the LORRITOR importer and adds

@@ -35,11 +35,6 @@ namespace SafePLC.Core.UndoFw
 
         #endregion
 
-        public bool MakeCompilationDirty
-        {
-            get { return _makeCompilationDirty; }
-        }
-
         #region methods
 
         /// <summary>

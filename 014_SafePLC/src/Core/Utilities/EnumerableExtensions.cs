@@ -83,13 +83,12 @@ namespace SafePLC.Core.Utilities
         }
 
         /// <summary>
-        /// The value rounded down to a multiple of the canvas grid square size (unchanged without a
-        /// grid).
+        /// MathUtils.FloorToSquareSize as an extension: the value rounded down to a multiple of the
+        /// grid square size.
         /// </summary>
         public static double FloorToSquareSize(this double value)
         {
-            double squareSize = PropertiesProvider.CanvasCurrentSquareSize;
-            return squareSize > 0d ? System.Math.Floor(value / squareSize) * squareSize : value;
+            return MathUtils.FloorToSquareSize(value);
         }
 
         /// <summary>

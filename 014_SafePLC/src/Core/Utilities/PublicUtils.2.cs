@@ -485,10 +485,6 @@ namespace SafePLC.Core.Utilities
         }
 
         /// <summary>
-        /// retrieves collection of all rows that differs from default values, if this table is the main table (the one that is bind to Table - view).
-        /// Currently this method cannot be used because of other underlying structure.
-        /// </summary>
-        /// <summary>
         /// The rows with each cell as invariant text.
         /// </summary>
         public IEnumerable<IList<string>> RowsString
@@ -504,6 +500,10 @@ namespace SafePLC.Core.Utilities
             return GetDirtyRows().Select(row => row.Select(cell => System.Convert.ToString(cell, System.Globalization.CultureInfo.InvariantCulture)));
         }
 
+        /// <summary>
+        /// retrieves collection of all rows that differs from default values, if this table is the main table (the one that is bind to Table - view).
+        /// Currently this method cannot be used because of other underlying structure.
+        /// </summary>
         public IEnumerable<IEnumerable<object>> GetDirtyRows()
         {
             var columnsCount = RowTemplate.Count();

@@ -78,14 +78,6 @@ namespace SafePLC.MVVM.Model
             return LoadLibrarySystem(libraryPath, ref error);
         }
 
-        /// <summary>
-        /// Loads the loaded library again from its folder (LoadLibrary skips a loaded path).
-        /// </summary>
-        public bool ReloadLibrary(ref string error)
-        {
-            return this.LibrarySystem != null && LoadLibrarySystem(this.LibrarySystem.RootPath, ref error);
-        }
-
         public bool ParseObjectRest(ref LibraryObject libO, ref string error)
         {
             return this.LibrarySystem.ParseObjectRest(ref libO, ref error);

@@ -38,14 +38,5 @@ namespace SafePLC.MVVM.ViewModel
             }
             RaisePropertyChanged("Text");
         }
-
-        public void Clear()
-        {
-            lock (_text)
-            {
-                _text.Clear();
-            }
-            RaisePropertyChanged("Text");
-        }
     }
 }

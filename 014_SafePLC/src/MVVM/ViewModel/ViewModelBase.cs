@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Dynamic;
 using System.Linq.Expressions;
@@ -29,16 +28,6 @@ namespace SafePLC.MVVM.ViewModel
             get { return PropertyChanged; }
         }
 
-        public static bool IsInDesignModeStatic
-        {
-            get { return ViewModelBaseDesignMode.IsInDesignMode; }
-        }
-
-        public bool IsInDesignMode
-        {
-            get { return IsInDesignModeStatic; }
-        }
-
         protected IMessenger MessengerInstance
         {
             get { return _messengerInstance ?? Messenger.Default; }
@@ -60,26 +49,6 @@ namespace SafePLC.MVVM.ViewModel
             PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
         }
 
-        protected bool Set<T>(ref T field, T newValue, [CallerMemberName] string propertyName = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(field, newValue))
-                return false;
-            RaisePropertyChanging(propertyName);
-            field = newValue;
-            RaisePropertyChanged(propertyName);
-            return true;
-        }
-
-        protected bool Set<T>(string propertyName, ref T field, T newValue)
-        {
-            return Set(ref field, newValue, propertyName);
-        }
-
-        protected bool Set<T>(Expression<Func<T>> propertyExpression, ref T field, T newValue)
-        {
-            return Set(ref field, newValue, GetPropertyName(propertyExpression));
-        }
-
         /// <summary>
         /// Unregisters this instance from the messenger.
         /// </summary>
@@ -94,12 +63,6 @@ namespace SafePLC.MVVM.ViewModel
             if (body == null)
                 throw new ArgumentException("Invalid argument", "propertyExpression");
             return body.Member.Name;
-        }
-
-        private static class ViewModelBaseDesignMode
-        {
-            public static readonly bool IsInDesignMode =
-                (bool)DependencyPropertyDescriptor.FromProperty(System.ComponentModel.DesignerProperties.IsInDesignModeProperty, typeof(System.Windows.FrameworkElement)).Metadata.DefaultValue;
         }
     }
 }

@@ -84,18 +84,6 @@ namespace Prism.Services.Dialogs
         void ShowDialog(string name, IDialogParameters parameters = null, Action<IDialogResult> callback = null);
     }
 
-    /// <summary>The window used when the application registers no dialog window of its own.</summary>
-    public class DefaultDialogWindow : Window, IDialogWindow
-    {
-        public DefaultDialogWindow()
-        {
-            SizeToContent = SizeToContent.WidthAndHeight;
-            WindowStartupLocation = WindowStartupLocation.CenterOwner;
-        }
-
-        public IDialogResult Result { get; set; }
-    }
-
     public class DialogService : IDialogService
     {
         private readonly IContainerProvider _container;
@@ -113,9 +101,7 @@ namespace Prism.Services.Dialogs
             var viewModel = view.DataContext as IDialogAware
                 ?? throw new InvalidOperationException("The view model of dialog " + name + " must implement IDialogAware");
 
-            var window = _container is IContainerRegistry registry && registry.IsRegistered(typeof(IDialogWindow))
-                ? (IDialogWindow)_container.Resolve(typeof(IDialogWindow))
-                : new DefaultDialogWindow();
+            var window = (IDialogWindow)_container.Resolve(typeof(IDialogWindow));
             window.Content = view;
             window.DataContext = viewModel;
             if (window is Window wpfWindow)

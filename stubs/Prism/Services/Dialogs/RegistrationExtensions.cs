@@ -13,16 +13,6 @@ namespace Prism.Ioc
             return RegisterView(registry, typeof(TView), null, name);
         }
 
-        public static IContainerRegistry RegisterForNavigation<TView, TViewModel>(this IContainerRegistry registry, string name = null)
-        {
-            return RegisterView(registry, typeof(TView), typeof(TViewModel), name);
-        }
-
-        public static IContainerRegistry RegisterDialog<TView>(this IContainerRegistry registry, string name = null)
-        {
-            return RegisterView(registry, typeof(TView), null, name);
-        }
-
         public static IContainerRegistry RegisterDialog<TView, TViewModel>(this IContainerRegistry registry, string name = null) where TViewModel : IDialogAware
         {
             return RegisterView(registry, typeof(TView), typeof(TViewModel), name);

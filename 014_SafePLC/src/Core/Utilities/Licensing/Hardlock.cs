@@ -8,14 +8,12 @@ namespace SafePLC.Core.Utilities.Licensing
     /// </summary>
     internal class Hardlock
     {
-        private int _vendor;
-
         /// <summary>
         /// Reads the dongle once at start-up.
         /// </summary>
         public void Init()
         {
-            _vendor = CHardlock.GetVendor();
+            CHardlock.GetVendor();
         }
 
         /// <summary>
@@ -23,8 +21,7 @@ namespace SafePLC.Core.Utilities.Licensing
         /// </summary>
         public int CheckLock()
         {
-            _vendor = CHardlock.GetVendor();
-            return _vendor;
+            return CHardlock.GetVendor();
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using SafePLC.MVVM.ViewModel.Document.Base;
 
 namespace SafePLC.MVVM.View.Canvas
 {
@@ -10,9 +9,5 @@ namespace SafePLC.MVVM.View.Canvas
     /// </summary>
     class BaseItemV : ContentControl
     {
-        public VisualElementVM ElementVM
-        {
-            get { return DataContext as VisualElementVM; }
-        }
     }
 }

@@ -45,11 +45,5 @@ namespace SafePLC.MVVM.ViewModel.DeviceDescription
         public bool WrapText { get; private set; }
 
         public bool AcceptsReturn { get; private set; }
-
-        /// <summary>The field is read-only while its lock property is set.</summary>
-        public bool IsLocked
-        {
-            get { return LockWrapper != null && LockWrapper.Value is bool && (bool)LockWrapper.Value; }
-        }
     }
 }

@@ -456,14 +456,14 @@ namespace SafePLC.MVVM.ViewModel.Document
             get { return ChildrenVM.ElementAt(0) as VisualTreeVM; }
         }
 
-        /// <summary>
-        /// Whether the browser shows the PMT export structure (see LogicalTreeVM).
-        /// </summary>
         public System.Collections.Specialized.INotifyCollectionChanged ChangeableSchemes
         {
             get { return Schemes; }
         }
 
+        /// <summary>
+        /// Whether the browser shows the PMT export structure (see LogicalTreeVM).
+        /// </summary>
         public bool IsInPmtStructureMode
         {
             get { return LogicalTreeVM != null && LogicalTreeVM.IsInPmtStructureMode; }
@@ -1809,11 +1809,6 @@ namespace SafePLC.MVVM.ViewModel.Document
         }
 
         #endregion Private instance methods
-
-        public bool IsHide
-        {
-            get { return false; }
-        }
 
         public void setHide(bool val)
         {

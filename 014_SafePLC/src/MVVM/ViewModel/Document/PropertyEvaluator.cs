@@ -1115,19 +1115,19 @@ namespace SafePLC.MVVM.ViewModel.Document
         }
 
         /// <summary>
-        /// Resolves every input key of the function as a property path from the owner and records
-        /// dependencies. CurrentObject and CurrentPropertyName are filled directly. Returns false
-        /// when an input must be evaluated first; inputs filled before that point stay filled but
-        /// are filled again on retry.
-        /// </summary>
-        /// <summary>
-        /// The same for a function of no library property (the PMT export parameters).
+        /// FillInputsOfPropertyFunction below, for a function of no library property (the PMT export parameters).
         /// </summary>
         public bool FillInputsOfPropertyFunction(PropertyToEvaluate pto, BaseFunction function)
         {
             return FillInputsOfPropertyFunction(pto, null, function);
         }
 
+        /// <summary>
+        /// Resolves every input key of the function as a property path from the owner and records
+        /// dependencies. CurrentObject and CurrentPropertyName are filled directly. Returns false
+        /// when an input must be evaluated first; inputs filled before that point stay filled but
+        /// are filled again on retry.
+        /// </summary>
         private bool FillInputsOfPropertyFunction(PropertyToEvaluate pto, LibraryBaseProperty libraryProperty,
             BaseFunction function)
         {

@@ -28,8 +28,6 @@ namespace SafePLC.MVVM.ViewModel.DeviceInterface.Diagnosis
         public DiagnosisVM(DiagnosisM model, Dictionary<ICloneableObj, IObjectVM> modelToViewModelMap, bool isPreview,
             DeviceInterfaceVM deviceInterfaceVM, DialogForm dialogForm, ConnectClass connectClass)
         {
-            Model = model;
-            DeviceInterfaceVM = deviceInterfaceVM;
             Tabs = new ObservableCollection<IDiagnosisTab>();
             foreach (IDiagnosisTabM tabM in model.TabModels)
             {
@@ -46,15 +44,10 @@ namespace SafePLC.MVVM.ViewModel.DeviceInterface.Diagnosis
                     Tabs.Add(FunctionBlockVM);
                 }
             }
-            SelectedTab = Tabs.FirstOrDefault();
-
             _timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(RefreshIntervalMs) };
             _timer.Tick += (s, e) => RefreshSelectedTab();
+            SelectedTab = Tabs.FirstOrDefault();
         }
-
-        public DiagnosisM Model { get; private set; }
-
-        public DeviceInterfaceVM DeviceInterfaceVM { get; private set; }
 
         public ObservableCollection<IDiagnosisTab> Tabs { get; private set; }
 

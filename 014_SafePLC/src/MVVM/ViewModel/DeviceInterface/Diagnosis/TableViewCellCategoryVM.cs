@@ -15,12 +15,9 @@ namespace SafePLC.MVVM.ViewModel.DeviceInterface.Diagnosis
 
         public TableViewCellCategoryVM(string id, string definition, DiagnosisTabVM tab)
         {
-            Id = id;
             Definition = definition;
             _tab = tab;
         }
-
-        public string Id { get; private set; }
 
         public string Definition { get; private set; }
 
