@@ -21,8 +21,6 @@ namespace AlneZo {
             Info,
             [Description("[I]")]
             Information,
-            [Description("[L]")]      // Compilation link line
-            LinkLine,
             [Description("")]
             Normal,
             [Description("[E]")]

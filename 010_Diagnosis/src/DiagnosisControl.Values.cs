@@ -21,11 +21,6 @@ namespace Diagnosis
             return (short)((value >> (bit % 16)) & 1);
         }
 
-        private short GetBitValue(uint value, int bit)
-        {
-            return (short)((value >> (bit % 32)) & 1);
-        }
-
         /// <summary>
         /// One bit of a buffer, counted from bit 0 of the first byte. Returns -1 past the end.
         /// </summary>

@@ -23,7 +23,7 @@ namespace SafePLC.Common.Tests
             var logger = new LoggerFactory(new SettingsService(), transport).Create("Comp");
 
             logger.LogDebug("debug");
-            logger.LogWarning("warn {0}", 1);
+            logger.Log(LogLevels.Warning, "warn {0}", 1);
             logger.LogError("error", new System.Exception("boom"));
             logger.Redirect("Other");
             logger.LogRaw("raw");

@@ -235,24 +235,10 @@ namespace SafePLC.Core.Commands
             new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceSendConfigPmt2Command();
         public static readonly IBaseCommand DeviceInterfaceLicenseActivationCommand =
             new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceSARCLicense();
-        public static readonly IBaseCommand DeviceInterfacePMTExportCommand =
-            new Core.Commands.DeviceInterfaceCommands.DeviceInterfacePMTExport();
-        public static readonly IBaseCommand DeviceInterfacePMT2ExportCommand =
-            new Core.Commands.DeviceInterfaceCommands.DeviceInterfacePMT2Export();
-        public static readonly IBaseCommand DeviceInterfaceGenerateReportPMT2Command =
-            new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceGenerateReportPMT2Command();
-        public static readonly IBaseCommand DeviceInterfaceChangeSecurityCommand =
-            new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceChangeSecurityCommand();
         public static readonly IBaseCommand DeviceInterfaceResetSecurityCommand =
             new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceResetSecurityCommand();
-        public static readonly IBaseCommand DeviceInterfaceConfigToSDCommand =
-            new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceConfigToSDCommand();
-        public static readonly IBaseCommand DeviceInterfaceFlashSectorCommand =
-            new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceFlashSectorCommand();
         public static readonly IBaseCommand DeviceInterfaceSCXSafeModeCommand =
             new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceSCXSafeModeCommand();
-        public static readonly IBaseCommand DeviceInterfaceSafePMTHelperCommand =
-            new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceSafePMTHelperCommand();
         public static readonly IBaseCommand DeviceInterfaceGenerateReportCommand =
             new Core.Commands.DeviceInterfaceCommands.DeviceInterfaceGenerateReportCommand();
         public static readonly IBaseCommand DeviceInterfaceSendSerialCommand =

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using SafePLC.Core;
@@ -11,7 +10,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 {
     /// <summary>
     /// The title block shown on each sheet: the project data of its logical title (name, date, file)
-    /// and the data of the sheet it stands on (name, number, count).
+    /// and the name of the sheet it stands on.
     /// </summary>
     class VisualTitleItemVM : VisualItemVM
     {
@@ -34,26 +33,6 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         public string SheetName { get { return Sheet?.Name; } }
 
-        /// <summary>1-based number of the sheet within its scheme; 0 when not on a sheet.</summary>
-        public int SheetNumber
-        {
-            get
-            {
-                SheetVM sheet = Sheet;
-                if (sheet == null || sheet.ParentVM == null) return 0;
-                return sheet.ParentVM.ChildrenVMReadOnly.OfType<SheetVM>().ToList().IndexOf(sheet) + 1;
-            }
-        }
-
-        public int SheetCount
-        {
-            get
-            {
-                SheetVM sheet = Sheet;
-                return (sheet == null || sheet.ParentVM == null) ? 0 : sheet.ParentVM.ChildrenVMReadOnly.OfType<SheetVM>().Count();
-            }
-        }
-
         public FontFamily FontFamily { get { return ModelAsVisualTitleItemM.FontFamily; } }
 
         public double FontSize { get { return ModelAsVisualTitleItemM.FontSize; } }
@@ -74,8 +53,6 @@ namespace SafePLC.MVVM.ViewModel.Document
             RaisePropertyChanged("Date");
             RaisePropertyChanged("FilePath");
             RaisePropertyChanged("SheetName");
-            RaisePropertyChanged("SheetNumber");
-            RaisePropertyChanged("SheetCount");
         }
     }
 }
