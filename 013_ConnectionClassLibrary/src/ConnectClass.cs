@@ -411,10 +411,20 @@ namespace ConnectionClassLibrary
         private void FinlizeDisconnect()
         {
             // The receive thread is aborted here only when the emulator is connected. The TCP and
-            // RPC branches below abort it again for their own media.
+            // RPC branches below abort it again for their own media. Once it has ended, the link
+            // to the emulator is closed.
             if (emulatorConnected && RecieveThread != null)
             {
                 RecieveThread.Abort();                                       
+                if (RecieveThread != Thread.CurrentThread)
+                {
+                    RecieveThread.Join();
+                }
+            }
+            if (emulatorConnected)
+            {
+                EmulatorClient.Close();
+                emulatorConnected = false;
             }
             // A Disconnected state is left as it is, so a second call does not move a finished
             // disconnect back to Disconnecting.

@@ -125,7 +125,11 @@ namespace SEW_emulator_project
             return buffer;
         }
 
-        private void Close()
+        /// <summary>
+        /// Closes the link. The emulator serves one client at a time, so another program can
+        /// connect only once it is closed.
+        /// </summary>
+        public void Close()
         {
             if (_stream != null)
             {

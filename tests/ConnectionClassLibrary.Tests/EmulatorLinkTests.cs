@@ -73,6 +73,28 @@ namespace ConnectionClassLibrary.Tests
         }
 
         [Fact]
+        public void AfterADisconnectAnotherClientConnects()
+        {
+            Process emulator = EmulatorProcess.Start();
+            ConnectClass first = NewEmulatorConnection(), second = NewEmulatorConnection();
+            try
+            {
+                Assert.True(first.Connect());
+                first.Disconnect();
+
+                Assert.True(second.Connect());
+                Assert.Equal(DynEnums.ValueOf("Connect_State.Connected"), second.Connection_State);
+            }
+            finally
+            {
+                first.Flush();
+                second.Flush();
+                emulator.Kill();
+                emulator.WaitForExit();
+            }
+        }
+
+        [Fact]
         public void ConnectWithoutARunningEmulatorFailsAndStaysDisconnected()
         {
             ConnectClass connect = NewEmulatorConnection();

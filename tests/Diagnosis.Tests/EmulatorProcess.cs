@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using SEW_emulator_project;
@@ -45,7 +44,7 @@ static class EmulatorProcess
         fill?.Invoke(cfg);
         Assert.Equal(1, client._ReadData(1, cfg)[0]);
         WaitFor(() => client._ReadData(32, Encoding.ASCII.GetBytes("info"))[0] == 0xC3);
-        typeof(EmulatorClient).GetMethod("Close", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, null);
+        client.Close();
         return process;
     }
 }
