@@ -258,7 +258,9 @@ namespace Emulator
             }
 
             // Handlers are attached first, and both flags are set before starting. ReportProgress
-            // and CancelAsync throw InvalidOperationException when their flag is off.
+            // and CancelAsync throw InvalidOperationException when their flag is off. The
+            // animation worker starts once the window is shown (EmulatorForm_Shown), as it sizes
+            // the window's controls through Invoke.
             InitializeBackgroundWorker();
             serverWorker.WorkerReportsProgress = true;
             serverWorker.WorkerSupportsCancellation = true;
@@ -266,8 +268,6 @@ namespace Emulator
                 serverWorker.RunWorkerAsync();
             animationWorker.WorkerReportsProgress = true;
             animationWorker.WorkerSupportsCancellation = true;
-            if (!animationWorker.IsBusy)
-                animationWorker.RunWorkerAsync();
 
             // DataSource is assigned before changeDevice is subscribed, so filling the combo does
             // not itself reset the device.
@@ -290,7 +290,8 @@ namespace Emulator
 
         private void EmulatorForm_Shown(object sender, EventArgs e)
         {
-
+            if (!animationWorker.IsBusy)
+                animationWorker.RunWorkerAsync();
         }
 
 
@@ -675,13 +676,21 @@ namespace Emulator
             }
         }
         /// <summary>
-        /// A null array only clears CFGcompact and returns, which also switches setInputsValue to
-        /// the modular layout. A non-null array is placed behind 500 zero bytes before being read
-        /// as SMXTransfer_TYP. For example, file byte 0 sits at struct offset 500, and a 2000-byte
-        /// file gives a 2500-byte buffer.
+        /// A null array only clears CFGcompact and the safe and non-safe inputs and returns, which
+        /// also switches setInputsValue to the modular layout. A non-null array is placed behind
+        /// 500 zero bytes before being read as SMXTransfer_TYP. For example, file byte 0 sits at
+        /// struct offset 500, and a 2000-byte file gives a 2500-byte buffer.
         /// </summary>
         public void loadCfg(byte[] cfg)
         {
+            // The safe and non-safe inputs of a configuration loaded before give way.
+            foreach (var loaded in new[] { safeInputs, nonSafeInputs })
+                if (loaded != null && loaded.Count > 0)
+                    loaded.Values.First().Parent.Dispose();
+            safeInputs = nonSafeInputs = null;
+            safeInputs_tree = nonSafeInputs_tree = null;
+            treeView_SafeInputs.Nodes.Clear();
+            treeView_NonSafeInputs.Nodes.Clear();
             CoreCycle.CFGcompact = cfg;
             if (CoreCycle.CFGcompact != null)
             {
@@ -697,9 +706,6 @@ namespace Emulator
 
                 if (SMX.Config.sb.General_flags == 1)
                 {
-                    // Each call adds a new panel to the page and new nodes to the tree. Loading
-                    // twice with these flags set leaves both sets visible, while the fields keep
-                    // only the latest ones.
                     safeInputs = initializeSafeInputs(SMX.Config.sb.anzahl_input_bit, "FBusIn", tabSafeInputs);
                     safeInputs_tree = initializeSafeInputs_tree(SMX.Config.sb.anzahl_input_bit, "FBusIn", treeView_SafeInputs);
                 }

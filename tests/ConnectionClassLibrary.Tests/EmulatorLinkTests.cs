@@ -73,6 +73,30 @@ namespace ConnectionClassLibrary.Tests
         }
 
         [Fact]
+        public void FirstStartTakesTheConfigurationTheLinkUploadsAndRuns()
+        {
+            Process emulator = EmulatorProcess.Launch();
+            ConnectClass connect = NewEmulatorConnection();
+            try
+            {
+                Assert.True(connect.Connect());
+                EmulatorProcess.WaitFor(() => connect.Device_State != DynEnums.ValueOf("Device_State.None"));
+                Assert.Equal(DynEnums.ValueOf("Device_State.Stop"), connect.Device_State);
+
+                byte[] cfg = new byte[connect.Device_ConfigLen];
+                Assert.Equal(DynEnums.ValueOf("Upload_State.Success"), connect.Upload(cfg, DynEnums.ValueOf("UploadCommand.Config")));
+                EmulatorProcess.WaitFor(() => connect.Device_State == DynEnums.ValueOf("Device_State.Run"));
+                Assert.Equal(DynEnums.ValueOf("Device_State.Run"), connect.Device_State);
+            }
+            finally
+            {
+                connect.Flush();
+                emulator.Kill();
+                emulator.WaitForExit();
+            }
+        }
+
+        [Fact]
         public void AfterADisconnectAnotherClientConnects()
         {
             Process emulator = EmulatorProcess.Start();

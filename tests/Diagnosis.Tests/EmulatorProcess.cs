@@ -25,20 +25,37 @@ static class EmulatorProcess
     }
 
     /// <summary>
-    /// Starts Emulator.exe on the test port and hands it a compact configuration, as a user would;
-    /// fill may set values in it (the bytes after the "cfg:" prefix).
+    /// Starts Emulator.exe on the test port from an empty working folder, as a user would, and
+    /// waits until its link answers; it then waits for its configuration.
     /// </summary>
-    public static Process Start(Action<byte[]> fill = null)
+    public static Process Launch()
     {
         string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
+        string port = ConfigurationManager.AppSettings["EmulatorPort"];
         File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
-            + ConfigurationManager.AppSettings["EmulatorPort"] + "\" /></appSettings></configuration>");
+            + port + "\" /></appSettings></configuration>");
+        string folder = Path.Combine(Path.GetTempPath(), "emulator-" + port);
+        if (Directory.Exists(folder))
+            Directory.Delete(folder, true);
+        Directory.CreateDirectory(folder);
         bool mono = Type.GetType("Mono.Runtime") != null;
         Process process = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "")
-            { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(exe), RedirectStandardOutput = true });
+            { UseShellExecute = false, WorkingDirectory = folder, RedirectStandardOutput = true });
         process.BeginOutputReadLine();
         EmulatorClient client = new EmulatorClient();
         WaitFor(() => client._CheckConnection());
+        client.Close();
+        return process;
+    }
+
+    /// <summary>
+    /// Launches the emulator and hands it a compact configuration; fill may set values in it (the
+    /// bytes after the "cfg:" prefix).
+    /// </summary>
+    public static Process Start(Action<byte[]> fill = null)
+    {
+        Process process = Launch();
+        EmulatorClient client = new EmulatorClient();
         byte[] cfg = Encoding.ASCII.GetBytes("cfg:");
         Array.Resize(ref cfg, cfg.Length + 5464);
         fill?.Invoke(cfg);

@@ -23,12 +23,14 @@ namespace Emulator.Components
         private const int CompactImageSize = 256;
         private const int ModularImageSize = 512;
 
-        // Plain inputs and outputs of the two layouts (see EmulatorForm.setInputsValue).
+        // Plain inputs (see EmulatorForm.setInputsValue) and the digital outputs of the output
+        // part of the image, which follows the input part: compact DO8 and HW_Output (the output
+        // part starts at 96), modular DO (it starts at 184), as the functions read them.
         private const int CompactInputByte = 16;
-        private const int CompactOutputByte = 0;
-        private const int CompactIoBytes = 3;
+        private const int CompactOutputByte = 112;
+        private const int CompactIoBytes = 2;
         private const int ModularInputByte = 80;
-        private const int ModularOutputByte = 0;
+        private const int ModularOutputByte = 282;
         private const int ModularIoBytes = 6;
 
         // Axis ids as the functions pass them: the compact device counts from 1, the modular from 3.
@@ -239,6 +241,15 @@ namespace Emulator.Components
         }
 
         /// <summary>
+        /// The first 16 digital outputs as one word, output n in bit n.
+        /// </summary>
+        internal int getOutputs()
+        {
+            int output = Modular ? ModularOutputByte : CompactOutputByte;
+            return getSignalValue(output, true) | getSignalValue(output + 1, true) << 8;
+        }
+
+        /// <summary>
         /// The modular configuration's cycle time in ms, else the one this core was made with.
         /// </summary>
         internal uint getCfgCycleTime()
@@ -329,12 +340,20 @@ namespace Emulator.Components
         #region axes
 
         /// <summary>
+        /// The id of the first axis as the functions count it.
+        /// </summary>
+        internal int FirstAxisId
+        {
+            get { return Modular ? ModularFirstAxisId : CompactFirstAxisId; }
+        }
+
+        /// <summary>
         /// Axis id as the functions count it; returns the form's device and encoder key, or -1
         /// for an axis that does not exist.
         /// </summary>
         private int axisKey(int axisId)
         {
-            int n = axisId - (Modular ? ModularFirstAxisId : CompactFirstAxisId);
+            int n = axisId - FirstAxisId;
             return n >= 0 && n < axisKeys.Count ? axisKeys[n] : -1;
         }
 

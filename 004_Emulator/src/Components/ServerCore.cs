@@ -24,7 +24,8 @@ namespace Emulator.Components
     /// little endian), followed by the payload. The reply is exactly the reply length long,
     /// padded with zeros. Payloads are ASCII commands:
     /// "connect", "start", "stop" (state RUN / STOP), "info" (status packet), "54" (diagnosis:
-    /// the process image), "74", "76", "96" (scope: speed and position of each axis);
+    /// the process image behind its header), "74", "76", "96" (scope: the first axis and the
+    /// outputs);
     /// "cfg:" followed by a compact configuration, "cfgm1:" / "cfgm2:" followed by the two parts
     /// of a modular one, which are loaded as the device interface would load them;
     /// "cmd:" followed by a device command as the device receives it in stop mode (see
@@ -39,6 +40,8 @@ namespace Emulator.Components
         private volatile bool stopped;
         private ushort packetCounter;
         private bool connectPending;
+        // Standalone: a configuration has been taken; the emulator starts once it is answered.
+        private bool configured;
 
         // Acknowledge codes of the status packet (the device's SYSTEM_CONNECT_ACK, SYSTEM_IDLE_ACK).
         private const byte ConnectAck = 71;
@@ -52,8 +55,11 @@ namespace Emulator.Components
         private int selectedLogBook;
         private readonly DateTime started = DateTime.Now;
         private ushort lastAlarm;
-        private int uploadInit = -1, uploadCount;
+        private int uploadInit = -1;
         private byte[] upload = new byte[0];
+        // Configurations sent to the device since the program started; the window's server
+        // counts on from the one a first start was given.
+        private static int uploadCount;
 
         // Log book entries: event code, with the severities the device interface names.
         private const ushort LogConfiguration = 1, LogLocked = 2, LogState = 3, LogAlarm = 4;
@@ -84,8 +90,9 @@ namespace Emulator.Components
 
         /// <summary>
         /// Serves clients one after another until StopServer. Standalone, a stored test
-        /// definition starts the emulator at once; without one the emulator waits for a
-        /// configuration sent over the link.
+        /// definition starts the emulator at once; without one the emulator waits, as a device
+        /// in STOP without a configuration, for one sent over the link ("cfg:" or the device
+        /// interface's configuration upload), and returns once its reply has been sent.
         /// </summary>
         internal void StartServer()
         {
@@ -104,7 +111,7 @@ namespace Emulator.Components
                 Logger.Error("ServerCore.StartServer: " + e.Message);
                 return;
             }
-            while (!stopped)
+            while (!stopped && !configured)
             {
                 TcpClient client;
                 try
@@ -144,6 +151,11 @@ namespace Emulator.Components
                     byte[] answer = Handle(payload);
                     Array.Copy(answer, reply, Math.Min(answer.Length, reply.Length));
                     stream.Write(reply, 0, reply.Length);
+                    if (form == null && configured)
+                    {
+                        Program.initialize = true;
+                        break;
+                    }
                 }
             }
             catch (IOException)
@@ -177,17 +189,21 @@ namespace Emulator.Components
                 return loadConfiguration(data, 2);
             if (startsWith(payload, "cfg:", out data))
                 return loadConfiguration(data, 0);
-            if (startsWith(payload, "cmd:", out data) && form != null && form.CoreCycle != null)
+            // A form made without images has no core to answer from.
+            if (form != null && form.CoreCycle == null)
+                return new byte[0];
+            if (startsWith(payload, "cmd:", out data))
                 return deviceCommand(data);
 
             string command = Encoding.ASCII.GetString(payload);
-            if (form == null || form.CoreCycle == null)
+            if (command == "connect")
+                connectPending = true;
+            if (command == "info")
+                return statusPacket();
+            if (form == null)
                 return new byte[0];
             switch (command)
             {
-                case "connect":
-                    connectPending = true;
-                    return new byte[0];
                 case "start":
                     changeState(OperatingState.RUN);
                     log(LogState, (ushort)OperatingState.RUN, Info);
@@ -196,14 +212,13 @@ namespace Emulator.Components
                     changeState(OperatingState.STOP);
                     log(LogState, (ushort)OperatingState.STOP, Info);
                     return new byte[0];
-                case "info":
-                    return statusPacket();
                 case "54":
-                    return form.CoreCycle.GetProcessImage();
+                    return processImage();
                 case "74":
+                    return speedEncoderScope();
                 case "76":
                 case "96":
-                    return scopeData();
+                    return filterScope();
                 default:
                     return new byte[0];
             }
@@ -243,7 +258,7 @@ namespace Emulator.Components
                     Program.inputs["0"] = standaloneInputs();
                     Program.relays["0"] = standaloneOutputs();
                     TestHelper.storeForTest(Program.names, new Dictionary<string, Bitmap>(), Program.inputs, Program.relays, Program.shift, Program.devicesIds);
-                    Program.initialize = true;
+                    configured = true;
                 }
                 return new byte[] { 1 };
             }
@@ -291,7 +306,8 @@ namespace Emulator.Components
         /// The 32-byte status packet of a compact device: start sign, packet counter, command
         /// acknowledge (connect once after "connect", else idle), operating state, alarm, error
         /// and ticker words (high byte first), one reserved byte and the first 20 bytes of the
-        /// process image.
+        /// process image; the connect acknowledge carries the device's subtype instead, which
+        /// the device interface reads from its first data byte (0: a compact device).
         /// </summary>
         private byte[] statusPacket()
         {
@@ -299,8 +315,9 @@ namespace Emulator.Components
             // The first packet after "connect" acknowledges the connection, every other one is an
             // idle acknowledge.
             byte[] packet = replyFrame(32, connectPending ? ConnectAck : IdleAck, packetCounter);
+            if (!connectPending && form != null)
+                Array.Copy(form.CoreCycle.GetProcessImage(), 0, packet, 12, 20);
             connectPending = false;
-            Array.Copy(form.CoreCycle.GetProcessImage(), 0, packet, 12, 20);
             return packet;
         }
 
@@ -308,7 +325,7 @@ namespace Emulator.Components
         /// A reply frame of the device: start sign, packet counter, acknowledge, operating state
         /// (bit 0x80: the configuration is verified, i.e. locked), alarm, error and ticker words
         /// (high byte first), one reserved byte; the data follow from byte 12. A new alarm is
-        /// written to the log book.
+        /// written to the log book. Standalone, before its window opens, the device is in STOP.
         /// </summary>
         private byte[] replyFrame(int length, byte ack, ushort counter)
         {
@@ -317,17 +334,18 @@ namespace Emulator.Components
             packet[1] = (byte)counter;
             packet[2] = (byte)(counter >> 8);
             packet[3] = ack;
-            OperatingState state = form.StatusAnimation == null ? OperatingState.STOP : form.StatusAnimation.getState();
+            var status = form == null ? null : form.StatusAnimation;
+            OperatingState state = status == null ? OperatingState.STOP : status.getState();
             packet[4] = (byte)((byte)state | (locked ? 0x80 : 0));
             ushort alarm = 0;
-            if (form.StatusAnimation != null && form.StatusAnimation.getAlarm() != null)
-                ushort.TryParse(form.StatusAnimation.getAlarm().ToString(), out alarm);
+            if (status != null && status.getAlarm() != null)
+                ushort.TryParse(status.getAlarm().ToString(), out alarm);
             if (alarm != 0 && alarm != lastAlarm)
                 log(LogAlarm, alarm, Alarm);
             lastAlarm = alarm;
             packet[5] = (byte)(alarm >> 8);
             packet[6] = (byte)alarm;
-            ushort ticker = (ushort)form.CoreCycle.getTickerInt();
+            ushort ticker = (ushort)(form == null ? 0 : form.CoreCycle.getTickerInt());
             packet[9] = (byte)(ticker >> 8);
             packet[10] = (byte)ticker;
             return packet;
@@ -370,7 +388,7 @@ namespace Emulator.Components
             if (code == DynEnums.ValueOf("Command_Code.DL_REQDATABLOCK_CFG") || code == DynEnums.ValueOf("Command_Code.FL_PASS1_PT"))
             {
                 // The block asked for (Datenblock_Typ: frame length, block offset, block length).
-                byte[] source = code == DynEnums.ValueOf("Command_Code.FL_PASS1_PT") ? logBookImage() : (form.CoreCycle.CFGcompact ?? form.CoreCycle.CFGmodular1 ?? new byte[0]);
+                byte[] source = code == DynEnums.ValueOf("Command_Code.FL_PASS1_PT") ? logBookImage() : (runningConfiguration ?? new byte[0]);
                 int offset = BitConverter.ToUInt16(payload, 4), length = Math.Min(BitConverter.ToUInt16(payload, 6), reply.Length - 12);
                 if (offset < source.Length)
                     Array.Copy(source, offset, reply, 12, Math.Min(length, source.Length - offset));
@@ -380,7 +398,7 @@ namespace Emulator.Components
             else if (code == DynEnums.ValueOf("Command_Code.SYSTEM_VERIFY"))
             {
                 // Only a loaded configuration can be verified; byte 0 is 0 when it is.
-                bool loaded = form.CoreCycle.CFGcompact != null || form.CoreCycle.CFGmodular1 != null;
+                bool loaded = runningConfiguration != null;
                 if (loaded && !locked)
                     log(LogLocked, 0, Info);
                 locked |= loaded;
@@ -423,6 +441,15 @@ namespace Emulator.Components
         }
 
         /// <summary>
+        /// The loaded configuration, compact or the first part of a modular one; none before the
+        /// window opens.
+        /// </summary>
+        private byte[] runningConfiguration
+        {
+            get { return form == null ? null : form.CoreCycle.CFGcompact ?? form.CoreCycle.CFGmodular1; }
+        }
+
+        /// <summary>
         /// The system information of a compact device: the CRCs of the running configuration
         /// (total, configuration, PLC program: the three words at its end), the number of
         /// configurations sent to it, serial number (none) and firmware version (the emulator's).
@@ -430,7 +457,7 @@ namespace Emulator.Components
         private byte[] systemInformation()
         {
             byte[] info = new byte[18];
-            byte[] cfg = form.CoreCycle.CFGcompact;
+            byte[] cfg = form == null ? null : form.CoreCycle.CFGcompact;
             if (cfg != null && cfg.Length >= 6)
             {
                 Array.Copy(cfg, cfg.Length - 2, info, 0, 2);
@@ -507,17 +534,46 @@ namespace Emulator.Components
         }
 
         /// <summary>
-        /// Per axis: speed and position as Int32, little endian, for up to 27 axes.
+        /// The process image as the diagnosis reads it (code 54): a 16-byte header of a compact
+        /// device (the ticker, a UInt16, at byte 10) and the image behind it.
         /// </summary>
-        private byte[] scopeData()
+        private byte[] processImage()
         {
-            byte[] data = new byte[220];
-            for (int axis = 0; axis < 27; axis++)
-            {
-                int id = axis + (form.CoreCycle.CFGcompact != null ? 1 : 3);
-                BitConverter.GetBytes((int)form.CoreCycle.getAxisSpeed(id)).CopyTo(data, axis * 8);
-                BitConverter.GetBytes((int)form.CoreCycle.getAxisPos(id)).CopyTo(data, axis * 8 + 4);
-            }
+            byte[] image = form.CoreCycle.GetProcessImage();
+            byte[] data = new byte[16 + image.Length];
+            BitConverter.GetBytes((ushort)form.CoreCycle.getTickerInt()).CopyTo(data, 10);
+            image.CopyTo(data, 16);
+            return data;
+        }
+
+        /// <summary>
+        /// The speed encoder scope of the first axis (code 74), as the device interface reads it:
+        /// speed of channel A and B, their difference and the outputs (Int16 each), then the
+        /// positions of channel A and B (Int32). The emulated axis has one encoder, which both
+        /// channels read.
+        /// </summary>
+        private byte[] speedEncoderScope()
+        {
+            short speed = (short)form.CoreCycle.getAxisSpeed(form.CoreCycle.FirstAxisId);
+            int position = (int)form.CoreCycle.getAxisPos(form.CoreCycle.FirstAxisId);
+            byte[] data = new byte[16];
+            BitConverter.GetBytes(speed).CopyTo(data, 0);
+            BitConverter.GetBytes(speed).CopyTo(data, 2);
+            BitConverter.GetBytes((short)form.CoreCycle.getOutputs()).CopyTo(data, 6);
+            BitConverter.GetBytes(position).CopyTo(data, 8);
+            BitConverter.GetBytes(position).CopyTo(data, 12);
+            return data;
+        }
+
+        /// <summary>
+        /// The MSC and PSC filter scopes of the first axis (codes 76, 96): its speed (UInt16) and
+        /// the outputs (Int16, at byte 10); limit, integral and status are not emulated.
+        /// </summary>
+        private byte[] filterScope()
+        {
+            byte[] data = new byte[12];
+            BitConverter.GetBytes((ushort)Math.Abs(form.CoreCycle.getAxisSpeed(form.CoreCycle.FirstAxisId))).CopyTo(data, 0);
+            BitConverter.GetBytes((short)form.CoreCycle.getOutputs()).CopyTo(data, 10);
             return data;
         }
     }
