@@ -40,11 +40,12 @@ namespace LORRITORMergeTool
 
         public void loadLORRITORTemplate(string fullPath, string fileName, string rootElement, bool useAsTemplate = false)
         {
-            // This is reassigned on every load, so after extra files it holds the last one loaded.
-            // Devices and the text parts are only set for the template.
-            LORRITORTemplate = XMLExtension.LoadXml(fullPath, rootElement);
-            if (useAsTemplate)
+            // Only a template that loads is kept, with Devices and the text parts. An extra file
+            // only adds its tree group; a file that does not load only shows a message.
+            XElement loaded = XMLExtension.LoadXml(fullPath, rootElement);
+            if (useAsTemplate && loaded != null)
             {
+                LORRITORTemplate = loaded;
                 //loading the data from start to modules to keep description, Info, and others
                 BeforeDevices = XMLExtension.LoadXMLPartFromTo(null, "<Devices>", fullPath).Replace("\n\t\t<Devices>", "");
                 // This is the live element of the template tree. Slots added on save change it in
@@ -58,7 +59,7 @@ namespace LORRITORMergeTool
             }
             else
             {
-                addModules(fileName, LORRITORTemplate);
+                addModules(fileName, loaded);
             }
         }
 

@@ -44,6 +44,66 @@ namespace LORRITORMergeTool.Tests
             return model;
         }
 
+        static System.Collections.Generic.IEnumerable<Control> All(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child)) yield return grandChild;
+            }
+        }
+
+        /// <summary>Clicks a button handler of the form, answers its file dialog with the file given and
+        /// each message with OK; returns the number of messages shown.</summary>
+        static int Click(LORRITORForm form, string handler, string file)
+        {
+            int messages = 0;
+            Timer answer = new Timer { Interval = 100 };
+            answer.Tick += (s, e) =>
+            {
+                Form open = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != form);
+                if (open == null) return;
+                // A file dialog has a box to type the name in; a message has none
+                ComboBox name = All(open).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name == null)
+                {
+                    messages++;
+                    open.DialogResult = DialogResult.OK;
+                    return;
+                }
+                name.Text = file;
+                ((Button)open.AcceptButton).PerformClick();
+            };
+            answer.Start();
+            try { Call(form, handler, form, EventArgs.Empty); }
+            finally { answer.Dispose(); }
+            return messages;
+        }
+
+        [Fact]
+        public void BrokenTemplateIsRefusedWithAMessage()
+        {
+            using (LORRITORForm form = new LORRITORForm(null))
+            {
+                Assert.Equal(1, Click(form, "loadLORRITORButton_Click", Write("a.xml", Esi("Drive A", "A", "#x11111111").Substring(0, 200))));
+                Assert.False(((Button)typeof(LORRITORForm).GetField("loadLORRITORModules", Any).GetValue(form)).Enabled);
+            }
+        }
+
+        [Fact]
+        public void ModulesFileAfterABrokenOneIsStillLoaded()
+        {
+            string template = Write("a.xml", Esi("Drive A", "A", "#x11111111")), good = Write("c.xml", Esi("Drive C", "C", "#x33333333"));
+            using (LORRITORForm form = new LORRITORForm(null))
+            {
+                Click(form, "loadLORRITORButton_Click", template);
+                Assert.Equal(1, Click(form, "loadLORRITORModules_Click", Write("b.xml", Esi("Drive B", "B", "#x22222222").Substring(0, 300))));
+                Assert.Equal(0, Click(form, "loadLORRITORModules_Click", good));
+                TreeView loaded = (TreeView)typeof(LORRITORForm).GetField("allModulesTreeView", Any).GetValue(form);
+                Assert.Equal(new[] { Path.GetFileName(template), Path.GetFileName(good) }, loaded.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+            }
+        }
+
         [Fact]
         public void MergeRenumbersDuplicateIdentAndKeepsXmlWellFormed()
         {
