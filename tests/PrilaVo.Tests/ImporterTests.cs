@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using PrilaVo.Core;
 using Xunit;
 
@@ -66,6 +67,24 @@ namespace PrilaVo.Tests
             Assert.Null(other.ProductCode);
             Assert.Equal(new[] { "None", "Position", "Speed" }, other.SpeedOrPositionArray);
             Assert.Equal(1, Load(true).AllModules.Count());
+        }
+
+        [Fact]
+        public void ParameterTypeAndDefaultComeFromTheModulesOwnDictionary()
+        {
+            // Object 8000:01 is typed through DT8000 as the enumeration DT_Mode; its default is stored little-endian.
+            string esi = Esi.Replace("<SafetyParaMapping>", @"<Profile><Dictionary><DataTypes>
+<DataType><Name>DT8000</Name><SubItem><SubIdx>1</SubIdx><Name>Mode</Name><Type>DT_Mode</Type></SubItem></DataType>
+<DataType><Name>DT_Mode</Name><BaseType>USINT</BaseType><EnumInfo><Text>Off</Text><Enum>0</Enum></EnumInfo><EnumInfo><Text>On</Text><Enum>1</Enum></EnumInfo></DataType>
+</DataTypes><Objects><Object><Index>#x8000</Index><Name>Parameters</Name><Info>
+<SubItem><Name>SubIndex 000</Name><Info><DefaultData>01</DefaultData></Info></SubItem>
+<SubItem><Name>Mode</Name><Info><DefaultData>0100</DefaultData></Info></SubItem></Info></Object></Objects></Dictionary></Profile>
+<SafetyParaMapping SRA_Parameter='1'><Entry><Index>#x8000</Index><SubIndex>1</SubIndex><BitLen>16</BitLen><Name>Mode</Name><DataType>UINT</DataType></Entry>");
+            Module module = Load(true, esi).AllModules.Single();
+            XElement mode = module.getDefProperties().Single();
+            Assert.Equal("PropertyEnum", mode.Name.LocalName);
+            Assert.Equal(new[] { "Off", "On" }, mode.Descendants("Value").Select(v => v.Attribute("DisplayName").Value).ToArray());
+            Assert.Equal("1", mode.Element("DefaultValue").Value);
         }
 
         [Fact]

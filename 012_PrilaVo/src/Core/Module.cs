@@ -771,7 +771,7 @@ namespace PrilaVo.Core
         {
             int wantedSubIndex = int.Parse(subIndex);
             int subIndexCounter = 0;
-            foreach (XElement dtdObject in XmlModule.Element("Profile").Elements("Dictionary").Elements("Objects"))
+            foreach (XElement dtdObject in XmlModule.Element("Profile").Elements("Dictionary").Elements("Objects").Elements("Object"))
             {//Check in the dictionary if we have already an subItem declared                                        
                 if (dtdObject.Element("Index").Value.Equals(index))
                 {
@@ -809,7 +809,7 @@ namespace PrilaVo.Core
 
         XElement parseDataType(String dataTypeName, String subIndex)
         {
-            foreach (XElement dtd in XmlModule.Element("Profile").Elements("Dictionary").Elements("DataTypes"))
+            foreach (XElement dtd in XmlModule.Element("Profile").Elements("Dictionary").Elements("DataTypes").Elements("DataType"))
             {//Check in the dictionary if we have already an subItem declared
                 if (dtd.Element("Name").Value.Equals(dataTypeName))
                 {
@@ -818,7 +818,7 @@ namespace PrilaVo.Core
                         if (subItem.Element("SubIdx") != null && subItem.Element("SubIdx").Value.Equals(subIndex))
                         {//Find correct defininition
                             String dataTypeName2 = subItem.Element("Type").Value;
-                            foreach (XElement dtd2 in XmlModule.Element("Profile").Elements("Dictionary").Elements("DataTypes"))
+                            foreach (XElement dtd2 in XmlModule.Element("Profile").Elements("Dictionary").Elements("DataTypes").Elements("DataType"))
                             {
                                 if (dataTypeName2.Equals(dtd2.Element("Name").Value))
                                 {
