@@ -329,11 +329,13 @@ namespace LORRITORMergeTool
                     fileStream.Close();
                     string rootElement = "EtherCATInfo";
 
-                    // Builds a new model, discarding all earlier groups and the chosen list.
-                    this.LORRITORModel = new LORRITORModel(openFileDialog.FileName, openFileDialog.SafeFileName, rootElement);
+                    // Builds a new model, discarding all earlier groups and the chosen list. A file
+                    // that does not load leaves the model shown before.
+                    LORRITORModel model = new LORRITORModel(openFileDialog.FileName, openFileDialog.SafeFileName, rootElement);
 
-                    if (this.LORRITORModel.LORRITORTemplate != null)
+                    if (model.LORRITORTemplate != null)
                     {
+                        this.LORRITORModel = model;
                         this.loadLORRITORModules.Enabled = true;
                         this.saveESIbutton.Enabled = true;
                         this.addButton.Enabled = true;

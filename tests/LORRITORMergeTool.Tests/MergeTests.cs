@@ -22,9 +22,12 @@ namespace LORRITORMergeTool.Tests
                 + "\t\t</Modules>\n\t</Descriptions>\n</EtherCATInfo>\n";
         }
 
+        // A folder of its own keeps the file dialogs quick to list
+        static readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "merge-" + Guid.NewGuid().ToString("N"))).FullName;
+
         static string Write(string name, string text)
         {
-            string path = Path.Combine(Path.GetTempPath(), "merge-" + Guid.NewGuid().ToString("N") + "-" + name);
+            string path = Path.Combine(Dir, Guid.NewGuid().ToString("N") + "-" + name);
             File.WriteAllText(path, text);
             return path;
         }
@@ -58,6 +61,7 @@ namespace LORRITORMergeTool.Tests
         static int Click(LORRITORForm form, string handler, string file)
         {
             int messages = 0;
+            bool inFolder = false;
             Timer answer = new Timer { Interval = 100 };
             answer.Tick += (s, e) =>
             {
@@ -71,7 +75,9 @@ namespace LORRITORMergeTool.Tests
                     open.DialogResult = DialogResult.OK;
                     return;
                 }
-                name.Text = file;
+                // The dialog may start in a folder that is gone: the file's folder is opened first
+                name.Text = inFolder ? file : Path.GetDirectoryName(file);
+                inFolder = true;
                 ((Button)open.AcceptButton).PerformClick();
             };
             answer.Start();
@@ -81,23 +87,14 @@ namespace LORRITORMergeTool.Tests
         }
 
         [Fact]
-        public void BrokenTemplateIsRefusedWithAMessage()
+        public void BrokenFilesAreRefusedWithAMessageAndTheLoadedTemplateStaysInUse()
         {
+            string template = Write("a.xml", Esi("Drive A", "A", "#x11111111")), good = Write("d.xml", Esi("Drive D", "D", "#x44444444"));
             using (LORRITORForm form = new LORRITORForm(null))
             {
-                Assert.Equal(1, Click(form, "loadLORRITORButton_Click", Write("a.xml", Esi("Drive A", "A", "#x11111111").Substring(0, 200))));
-                Assert.False(((Button)typeof(LORRITORForm).GetField("loadLORRITORModules", Any).GetValue(form)).Enabled);
-            }
-        }
-
-        [Fact]
-        public void ModulesFileAfterABrokenOneIsStillLoaded()
-        {
-            string template = Write("a.xml", Esi("Drive A", "A", "#x11111111")), good = Write("c.xml", Esi("Drive C", "C", "#x33333333"));
-            using (LORRITORForm form = new LORRITORForm(null))
-            {
-                Click(form, "loadLORRITORButton_Click", template);
-                Assert.Equal(1, Click(form, "loadLORRITORModules_Click", Write("b.xml", Esi("Drive B", "B", "#x22222222").Substring(0, 300))));
+                Assert.Equal(0, Click(form, "loadLORRITORButton_Click", template));
+                Assert.Equal(1, Click(form, "loadLORRITORButton_Click", Write("b.xml", Esi("Drive B", "B", "#x22222222").Substring(0, 200))));
+                Assert.Equal(1, Click(form, "loadLORRITORModules_Click", Write("c.xml", Esi("Drive C", "C", "#x33333333").Substring(0, 300))));
                 Assert.Equal(0, Click(form, "loadLORRITORModules_Click", good));
                 TreeView loaded = (TreeView)typeof(LORRITORForm).GetField("allModulesTreeView", Any).GetValue(form);
                 Assert.Equal(new[] { Path.GetFileName(template), Path.GetFileName(good) }, loaded.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
