@@ -22,9 +22,12 @@ namespace LORRITORMergeTool.Tests
                 + "\t\t</Modules>\n\t</Descriptions>\n</EtherCATInfo>\n";
         }
 
+        // A folder of its own keeps the file dialogs quick to list
+        static readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "merge-" + Guid.NewGuid().ToString("N"))).FullName;
+
         static string Write(string name, string text)
         {
-            string path = Path.Combine(Path.GetTempPath(), "merge-" + Guid.NewGuid().ToString("N") + "-" + name);
+            string path = Path.Combine(Dir, Guid.NewGuid().ToString("N") + "-" + name);
             File.WriteAllText(path, text);
             return path;
         }
@@ -42,6 +45,60 @@ namespace LORRITORMergeTool.Tests
                 Call(model, "loadLORRITORTemplate", file, Path.GetFileName(file), "EtherCATInfo", false);
             }
             return model;
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> All(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child)) yield return grandChild;
+            }
+        }
+
+        /// <summary>Clicks a button handler of the form, answers its file dialog with the file given and
+        /// each message with OK; returns the number of messages shown.</summary>
+        static int Click(LORRITORForm form, string handler, string file)
+        {
+            int messages = 0;
+            bool inFolder = false;
+            Timer answer = new Timer { Interval = 100 };
+            answer.Tick += (s, e) =>
+            {
+                Form open = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != form);
+                if (open == null) return;
+                // A file dialog has a box to type the name in; a message has none
+                ComboBox name = All(open).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name == null)
+                {
+                    messages++;
+                    open.DialogResult = DialogResult.OK;
+                    return;
+                }
+                // The dialog may start in a folder that is gone: the file's folder is opened first
+                name.Text = inFolder ? file : Path.GetDirectoryName(file);
+                inFolder = true;
+                ((Button)open.AcceptButton).PerformClick();
+            };
+            answer.Start();
+            try { Call(form, handler, form, EventArgs.Empty); }
+            finally { answer.Dispose(); }
+            return messages;
+        }
+
+        [Fact]
+        public void BrokenFilesAreRefusedWithAMessageAndTheLoadedTemplateStaysInUse()
+        {
+            string template = Write("a.xml", Esi("Drive A", "A", "#x11111111")), good = Write("d.xml", Esi("Drive D", "D", "#x44444444"));
+            using (LORRITORForm form = new LORRITORForm(null))
+            {
+                Assert.Equal(0, Click(form, "loadLORRITORButton_Click", template));
+                Assert.Equal(1, Click(form, "loadLORRITORButton_Click", Write("b.xml", Esi("Drive B", "B", "#x22222222").Substring(0, 200))));
+                Assert.Equal(1, Click(form, "loadLORRITORModules_Click", Write("c.xml", Esi("Drive C", "C", "#x33333333").Substring(0, 300))));
+                Assert.Equal(0, Click(form, "loadLORRITORModules_Click", good));
+                TreeView loaded = (TreeView)typeof(LORRITORForm).GetField("allModulesTreeView", Any).GetValue(form);
+                Assert.Equal(new[] { Path.GetFileName(template), Path.GetFileName(good) }, loaded.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+            }
         }
 
         [Fact]
