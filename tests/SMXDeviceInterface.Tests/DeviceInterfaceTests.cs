@@ -115,10 +115,20 @@ namespace SMXDeviceInterface.Tests
             return null;
         }
 
+        /// <summary>
+        /// Types a value as a user does: the grid's edit of the value cell (F2), the text, Enter.
+        /// A locked value opens no editor.
+        /// </summary>
         void Edit(DataGridViewRow row, string value)
         {
-            row.Cells["ValColumn"].Value = value;
-            Call(form, "ParametersdataGridView_CellEndEdit", form, new DataGridViewCellEventArgs(row.Cells["ValColumn"].ColumnIndex, row.Index));
+            DataGridView grid = row.DataGridView;
+            grid.CurrentCell = row.Cells["ValColumn"];
+            if (!grid.BeginEdit(true)) return;
+            grid.EditingControl.Text = value;
+            grid.EndEdit();
+            // Text that is no number can stay in the editor (Mono's grid keeps it open); the user
+            // leaves it with Escape.
+            if (grid.IsCurrentCellInEditMode) grid.CancelEdit();
         }
 
         [Fact]

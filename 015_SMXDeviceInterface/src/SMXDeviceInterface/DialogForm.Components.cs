@@ -1477,12 +1477,10 @@ namespace SMXDeviceInterface
             // ValColumn
             // 
             this.ValColumn.DataPropertyName = "Value";
-            dataGridViewCellStyle2.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
             this.ValColumn.DefaultCellStyle = dataGridViewCellStyle2;
             this.ValColumn.HeaderText = "Value";
             this.ValColumn.MinimumWidth = 6;
             this.ValColumn.Name = "Value";
-            this.ValColumn.ReadOnly = true;
             this.ValColumn.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             this.ValColumn.Width = 125;
             // 
