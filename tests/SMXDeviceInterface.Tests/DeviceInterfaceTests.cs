@@ -280,10 +280,10 @@ namespace SMXDeviceInterface.Tests
         /// Opens the project and connects it to the emulator as the connect button does; the
         /// questions of the jobs are answered with Yes.
         /// </summary>
-        void ConnectToEmulator()
+        void ConnectToEmulator(Func<DialogForm> open = null)
         {
             DiMessageHelper.ShowMessageBoxRequest += Yes;
-            form = Open();
+            form = open == null ? Open() : open();
             form.ConnectClass.Connection_Media = DynEnums.ValueOf("Connect_Media.EmulatorDLL");
             form.ConnectClass.IsEmulatorChecked = true;
             // The emulator has no serial number, after which the program gives the device the
@@ -388,6 +388,32 @@ namespace SMXDeviceInterface.Tests
                 Assert.Contains("Device checked and locked Successfully.", messages);
                 EmulatorProcess.WaitFor(() => form.ConnectClass.Config_Verify);
                 Assert.True(form.ConnectClass.Config_Verify);
+            }
+            finally { Stop(emulator); }
+        }
+
+        [Fact]
+        public void GenerateExportPassesTheFirmwareCheckOfTheEmulatorAndSendsItTheConfiguration()
+        {
+            Process emulator = StartEmulator();
+            try
+            {
+                // The export window (start mode E), opened on the configuration
+                ConnectToEmulator(() =>
+                {
+                    Config.FormCase = Config.ShowingCase.Export;
+                    Device device = new Device(null) { Device_Type = DynEnums.ValueOf("Connected_Device_Type.Compact") };
+                    device.inputFilename = device.outputFilename = Path.Combine(dir, "demo.CFD");
+                    Assert.True(device.Init());
+                    return device.ShowDialog(true);
+                });
+                // Validation / Generate Export, released by the status timer once connected
+                ToolStripMenuItem generate = Get<ToolStripMenuItem>(form, "generateExportToolStripMenuItem");
+                EmulatorProcess.WaitFor(() => generate.Enabled);
+                generate.PerformClick();
+                Assert.DoesNotContain("This firmware version does not support PMT functions!", messages);
+                byte[] running = form.ConnectClass.Download(DynEnums.ValueOf("Command_Code.DL_REQDATABLOCK_CFG"), 0);
+                Assert.Equal(1000, BitConverter.ToInt32(running, Limit - 500));
             }
             finally { Stop(emulator); }
         }

@@ -64,12 +64,13 @@ namespace SMXDeviceInterface
         // Dispatch file of the device group, copied from the library by the host program
         public static string DispachXml = null;
 
-        // Lowest firmware versions that support a feature
-        public static ConnectionConfig.Firmware MinPMTSupportVersion_Compact = new ConnectionConfig.Firmware(1, 3, 0, 0);
-        public static ConnectionConfig.Firmware MinPMTSupportVersion_Modular = new ConnectionConfig.Firmware(1, 3, 0, 0);
-        public static ConnectionConfig.Firmware MinPMTInfoVersion_Compact = new ConnectionConfig.Firmware(1, 4, 0, 0);
-        public static ConnectionConfig.Firmware MinPMTInfoVersion_Modular = new ConnectionConfig.Firmware(1, 4, 0, 0);
-        public static ConnectionConfig.Firmware MinPRFSMFVersion = new ConnectionConfig.Firmware(1, 2, 0, 0);
+        // Lowest firmware versions that support a feature: the firmware of the emulator (1.0.0.0)
+        // has them all
+        public static ConnectionConfig.Firmware MinPMTSupportVersion_Compact = new ConnectionConfig.Firmware(1, 0, 0, 0);
+        public static ConnectionConfig.Firmware MinPMTSupportVersion_Modular = new ConnectionConfig.Firmware(1, 0, 0, 0);
+        public static ConnectionConfig.Firmware MinPMTInfoVersion_Compact = new ConnectionConfig.Firmware(1, 0, 0, 0);
+        public static ConnectionConfig.Firmware MinPMTInfoVersion_Modular = new ConnectionConfig.Firmware(1, 0, 0, 0);
+        public static ConnectionConfig.Firmware MinPRFSMFVersion = new ConnectionConfig.Firmware(1, 0, 0, 0);
 
         /// <summary>Valid range and default of a parameter, as the range check returns it.</summary>
         [StructLayout(LayoutKind.Sequential)]
