@@ -20,8 +20,9 @@ namespace SMXDeviceInterface.Tests
     /// </summary>
     public class DeviceInterfaceTests : IDisposable
     {
-        // Payload offsets of the description: ZSC 1 speed limit, timer 1
-        const int Limit = 500 + 314, Timer1 = 500 + 968;
+        // Payload offsets of the description: ZSC 1 speed limit, timer 1, resolution and position
+        // normalisation of the encoder of axis 1
+        const int Limit = 500 + 314, Timer1 = 500 + 968, Resolution = 500 + 144, NormPos = 500 + 124;
         readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         readonly List<string> messages = new List<string>();
         readonly EventHandler<DiMessageHelper.MessageData> onMessage;
@@ -50,12 +51,18 @@ namespace SMXDeviceInterface.Tests
             BitConverter.GetBytes(1000).CopyTo(cfg, Limit);
             BitConverter.GetBytes(100).CopyTo(cfg, Timer1);
             cfg[500 + 1088] = 1;
+            // Axis 1 (configuration 1: one incremental encoder, unit 1, 500 long) and its encoder
+            cfg[500 + 86] = cfg[500 + 90] = cfg[500 + 98] = cfg[500 + 118] = 1;
+            BitConverter.GetBytes(500).CopyTo(cfg, 500 + 100);
+            BitConverter.GetBytes(1024).CopyTo(cfg, Resolution);
             File.WriteAllBytes(Path.Combine(dir, "demo.CFD"), cfg);
             File.WriteAllBytes(Path.Combine(dir, "demo.CFD_ORI"), cfg);
             File.WriteAllBytes(Path.Combine(dir, "demo.CRC"), new byte[40]);
             File.WriteAllText(Path.Combine(dir, "demo.peXML"), "<PEX>"
                 + "<Parameter><PMT_ID>&lt;PMT/Supervision/ZSC(Id=\"0\")/Limit&gt;</PMT_ID><Min>10</Min><Max>5000</Max></Parameter>"
-                + "<Parameter><PMT_ID>&lt;PMT/Timer(Axis=\"0\")/Timer1&gt;</PMT_ID><Min>8</Min><Max>10000</Max></Parameter></PEX>");
+                + "<Parameter><PMT_ID>&lt;PMT/Timer(Axis=\"0\")/Timer1&gt;</PMT_ID><Min>8</Min><Max>10000</Max></Parameter>"
+                + "<Parameter><PMT_ID>&lt;PMT/AchsBG(Id=\"0\")/Axis(Id=\"0\")/AxisCfgId&gt;</PMT_ID></Parameter>"
+                + "<Parameter><PMT_ID>&lt;PMT/AchsBG(Id=\"0\")/Axis(Id=\"0\")/Sensor(Id=\"0\")/Resolution&gt;</PMT_ID></Parameter></PEX>");
         }
 
         public void Dispose()
@@ -257,6 +264,27 @@ namespace SMXDeviceInterface.Tests
             Assert.Equal(0, BitConverter.ToInt32(Device.Cfg, Limit + 4));
         }
     
+        [Fact]
+        public void TheEncoderOfAnAxisTakesOnlyAResolutionThatTheRangeCheckAllows()
+        {
+            form = Open();
+            DataGridViewRow axisCfg = Select("Axis-1", "Axis configuration");
+            Assert.Equal(1.0, Convert.ToDouble(axisCfg.Cells["ValColumn"].Value));
+            Assert.True(axisCfg.Cells["ValColumn"].ReadOnly);
+            // The encoder of configuration 1 and the limits of the range check for its resolution
+            DataGridViewRow resolution = Select("Sensor-1", "Resolution");
+            Assert.Equal(1.0, Convert.ToDouble(resolution.Cells["MinColumn"].Value));
+            Assert.Equal(2000000.0, Convert.ToDouble(resolution.Cells["MaxColumn"].Value));
+            Edit(resolution, "0");
+            Edit(resolution, "3000000");
+            Assert.Equal(1024, BitConverter.ToInt32(Device.Cfg, Resolution));
+            Assert.Equal(2, messages.Count);
+            Edit(resolution, "2048");
+            Assert.Equal(2048, BitConverter.ToInt32(Device.Cfg, Resolution));
+            // The range check normalised the axis for the new resolution
+            Assert.NotEqual(0, BitConverter.ToInt32(Device.Cfg, NormPos));
+        }
+
         [Fact]
         public void TheValidationReportOfTheProjectIsAPdfWithItsValues()
         {
