@@ -3124,7 +3124,7 @@ namespace SMXDeviceInterface
             this.scopeToolStripMenuItem.Text = "Scope";
             this.scopeToolStripMenuItem.Click += new System.EventHandler(this.scopeToolStripMenuItem_Click);
             this.exportToolStripMenuItem.Click -= new System.EventHandler(this.exportToolStripMenuItemOld_Click);
-            this.exportToolStripMenuItem.Click += new System.EventHandler(this.exportToolStripMenuItem_Click_1);
+            this.exportToolStripMenuItem.Click += new System.EventHandler(this.exportToolStripMenuItem_Click);
             this.pMTToolStripMenuItem.Click -= new System.EventHandler(this.pMTToolStripMenuItemOld_Click);
             this.pMTToolStripMenuItem.Click += new System.EventHandler(this.pMTToolStripMenuItem_Click);
             // 
