@@ -1477,12 +1477,10 @@ namespace SMXDeviceInterface
             // ValColumn
             // 
             this.ValColumn.DataPropertyName = "Value";
-            dataGridViewCellStyle2.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
             this.ValColumn.DefaultCellStyle = dataGridViewCellStyle2;
             this.ValColumn.HeaderText = "Value";
             this.ValColumn.MinimumWidth = 6;
             this.ValColumn.Name = "Value";
-            this.ValColumn.ReadOnly = true;
             this.ValColumn.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             this.ValColumn.Width = 125;
             // 
@@ -3126,7 +3124,7 @@ namespace SMXDeviceInterface
             this.scopeToolStripMenuItem.Text = "Scope";
             this.scopeToolStripMenuItem.Click += new System.EventHandler(this.scopeToolStripMenuItem_Click);
             this.exportToolStripMenuItem.Click -= new System.EventHandler(this.exportToolStripMenuItemOld_Click);
-            this.exportToolStripMenuItem.Click += new System.EventHandler(this.exportToolStripMenuItem_Click_1);
+            this.exportToolStripMenuItem.Click += new System.EventHandler(this.exportToolStripMenuItem_Click);
             this.pMTToolStripMenuItem.Click -= new System.EventHandler(this.pMTToolStripMenuItemOld_Click);
             this.pMTToolStripMenuItem.Click += new System.EventHandler(this.pMTToolStripMenuItem_Click);
             // 
