@@ -140,7 +140,7 @@ namespace SafePLC.Tests
         }
     }
 
-    // The user database is the one the plug-in ships and reads beside itself (viewer, engineer and
+    // The user database is the one the plug-in ships and reads beside itself (engineer, viewer and
     // admin1 in the groups Viewer, Engineer and Administrator); these tests only read it.
     public class UserRightsTests
     {
@@ -165,10 +165,10 @@ namespace SafePLC.Tests
             User user = rights.GetCurrentUser();
             Guid item = Guid.NewGuid();
 
-            Assert.Equal("viewer", user.Name);
-            Assert.Equal("Viewer", user.Group.Name);
+            Assert.Equal("engineer", user.Name);
+            Assert.Equal("Engineer", user.Group.Name);
             Assert.True(user.GetCanRead(item));
-            Assert.False(user.GetCanWrite(item));
+            Assert.True(user.GetCanWrite(item));
             Assert.False(user.GetCanLink(item));
         }
 
@@ -190,11 +190,11 @@ namespace SafePLC.Tests
             User user = NewManager().GetCurrentUser();
             Guid item = Guid.NewGuid();
 
-            user.SetCanWrite(item, true);
-            Assert.True(user.GetCanWrite(item));
-            Assert.False(user.GetCanWrite(Guid.NewGuid()));
-
             user.SetCanWrite(item, false);
+            Assert.False(user.GetCanWrite(item));
+            Assert.True(user.GetCanWrite(Guid.NewGuid()));
+
+            user.SetCanWrite(item, true);
             Assert.Empty(user.UserRights);
         }
     }

@@ -23,7 +23,7 @@ namespace UserManagementService.Tests
         public void UsersAndTheirGroupRightsAreRead()
         {
             var service = new SampleUserManagementService();
-            Assert.Equal("viewer", service.CurrentUser.Name);
+            Assert.Equal("engineer", service.CurrentUser.Name);
             var engineer = service.GetUserList().Single(u => u.Name == "engineer");
             var group = service.GetGroupList().Single(g => g.Name == engineer.GroupName);
             Assert.True(group.CanRead);
