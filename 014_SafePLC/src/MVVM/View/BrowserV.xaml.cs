@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using SafePLC.Core.Utilities.DragAndDrop;
 using SafePLC.MVVM.ViewModel.Browser;
 using SafePLC.MVVM.ViewModel.Document;
 
@@ -56,6 +58,16 @@ namespace SafePLC.MVVM.View
                     e.Handled = true;
                 }
             }
+        }
+
+        /// <summary>
+        /// Dragging a project item (not while its name is edited) puts it onto the sheet it is
+        /// let go on.
+        /// </summary>
+        private void TreeViewItem_MouseMove(object sender, MouseEventArgs e)
+        {
+            ObjectVM objVm = ((TreeViewItem)sender).DataContext as ObjectVM;
+            TreeDragDropHelper.DragOnMouseMove(sender, e, objVm != null && !objVm.IsEditingName ? objVm : null);
         }
     }
 }

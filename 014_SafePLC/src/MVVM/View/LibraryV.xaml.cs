@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
+using SafePLC.Core.Utilities.DragAndDrop;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Library;
@@ -74,6 +75,28 @@ namespace SafePLC.MVVM.View
             if (objVm != null && objVm.IsSelected)
             {
                 MainVM.Singleton.DocVM.Library.OnLibraryObjectSelectionChanged(objVm);
+            }
+        }
+
+        /// <summary>
+        /// Dragging a library object (not a folder) drops it where it is let go on a sheet.
+        /// </summary>
+        private void TreeViewItem_MouseMove(object sender, MouseEventArgs e)
+        {
+            LibraryObjectVM objVm = ((TreeViewItem)sender).DataContext as LibraryObjectVM;
+            TreeDragDropHelper.DragOnMouseMove(sender, e, objVm != null && !objVm.IsFolder ? objVm : null);
+        }
+
+        /// <summary>
+        /// A double click chooses the library object for drop by click on a sheet.
+        /// </summary>
+        private void TreeViewItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            LibraryObjectVM objVm = ((TreeViewItem)sender).DataContext as LibraryObjectVM;
+            if (objVm != null)
+            {
+                MainVM.Singleton.DocVM.Library.OnLibraryObjectDoubleClick(objVm);
+                e.Handled = true;
             }
         }
     }

@@ -514,6 +514,17 @@ namespace SafePLC.MVVM.ViewModel.Library
                 SetDescriptionContent(null, false);
         }
 
+        /// <summary>
+        /// Chooses the library object for drop by click: the object its drag preview stands for
+        /// (the logical element behind a preview symbol, else the preview), whose definition the
+        /// next click on a sheet drops; a folder has none.
+        /// </summary>
+        public void OnLibraryObjectDoubleClick(LibraryObjectVM o)
+        {
+            ObjectVM preview = o.PreviewObjectForDragTemplate as ObjectVM;
+            MainVM.Singleton.ObjectToDropByClick = (ObjectVM)(preview as VisualItemVM)?.LogicalElementVM ?? preview;
+        }
+
         public LibraryObjectVM GetLibraryObject(string id)
         {
             LibraryObject libObj = LibraryProvider.GetLibraryObject(id);

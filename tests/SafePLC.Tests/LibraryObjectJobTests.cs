@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using SafePLC.Core;
+using SafePLC.Core.Commands;
+using SafePLC.Core.Utilities.DragAndDrop;
+using SafePLC.MVVM.Model;
+using SafePLC.MVVM.ViewModel;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel.Library;
+using Xunit;
+
+namespace SafePLC.Tests
+{
+    // Library objects on a new document of the test library (Compile), with its functional scheme
+    // active, as the main window's library pane and property grid reach them.
+    [Collection("UndoRoot")]
+    public class LibraryObjectJobTests : IDisposable
+    {
+        private readonly string _library;
+        private readonly MainVM _main;
+
+        public LibraryObjectJobTests()
+        {
+            // The core is started before a method naming the command registry is compiled.
+            _main = CoreSession.Enter();
+            _library = PropertiesProvider.LibraryNewDocumentFullPath;
+            NewDocument(Path.Combine(CoreSession.TestLibraryPath, "Compile"));
+            DocumentVM doc = _main.DocVM;
+            doc.SelectedSchemeIndex = doc.Schemes.IndexOf(doc.GetSchemeChildByType(SchemeTypeM.Functional));
+        }
+
+        private static void NewDocument(string library)
+        {
+            PropertiesProvider.LibraryNewDocumentFullPath = library;
+            Commands.NewDocumentCommand.TryExecute(null);
+        }
+
+        public void Dispose()
+        {
+            // the next tests get a new document of the program's library again
+            NewDocument(_library);
+            CoreSession.Leave();
+        }
+
+        // Drop by click: a double click on the AND block in the library tree of the functional
+        // scheme chooses it (LibraryV hands its tree item to the library view model), and the next
+        // click on the sheet places it there (the canvas runs DropByClickCommand with the chosen
+        // object and the point clicked): the block itself, as dragging it there places it.
+        [Fact]
+        public void ABlockDoubleClickedInTheLibraryIsPlacedWhereTheSheetIsClicked()
+        {
+            LibraryObjectVM and = _main.DocVM.Library.SchemesRootLibObjects[SchemeTypeM.Functional]
+                .SelectMany(folder => folder.Children).Single(obj => obj.Id == "ID_Block_And");
+            _main.DocVM.Library.OnLibraryObjectDoubleClick(and);
+
+            Assert.True(Commands.DropByClickCommand.TryExecute(new DropByClickEventArgs(_main.ObjectToDropByClick, new Point(200, 200))));
+
+            VisualItemVM block = _main.DocVM.ActiveSheetVM.GetAllDescendantsAs<VisualItemVM>().Single();
+            Assert.Equal("ID_Block_And", block.LogicalElementVM.ModelAsElementObjectM.GetDefinition().Id);
+            Assert.Null(_main.ObjectToDropByClick);
+        }
+    }
+}
