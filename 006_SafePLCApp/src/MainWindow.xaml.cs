@@ -385,10 +385,12 @@ namespace SafePLCApp
             }
         }
 
-        /// The paper sizes of the chosen printer, one orientation of each, fill the size item.
+        /// The paper sizes of the chosen printer, one orientation of each, fill the size item; the
+        /// preview prints on it.
         private void PrintPrinterChanged(object sender, EventArgs e)
         {
             PrintQueue printer = this.bPrintPrinter.EditValue as PrintQueue;
+            ((PrintDialog)this.Resources["PrintDialog"]).PrintQueue = printer;
             ((ComboBoxEditSettings)this.bPrintPrintSize.EditSettings).ItemsSource = printer == null ? null
                 : (System.Collections.IEnumerable)new PageSizeCollectionToSortedCollectionConverter().Convert(printer.GetPrintCapabilities().PageMediaSizeCapability, null, null, null);
         }

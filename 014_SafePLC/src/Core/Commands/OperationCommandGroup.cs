@@ -45,6 +45,7 @@ namespace SafePLC.Core.Commands
                 items.ForEach(t => ((SheetVM)t).Zoom = 0.75d);
 
                 MainVM.IsPrintPreviewVisible = true;
+                Commands.CreatePreviewDocumentCommand.TryExecute(null);
             }
             else
             {
