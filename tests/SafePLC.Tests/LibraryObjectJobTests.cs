@@ -1,13 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using SafePLC.Core;
 using SafePLC.Core.Commands;
+using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities.DragAndDrop;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.MVVM.ViewModel.Library;
 using Xunit;
 
@@ -60,6 +63,28 @@ namespace SafePLC.Tests
             VisualItemVM block = _main.DocVM.ActiveSheetVM.GetAllDescendantsAs<VisualItemVM>().Single();
             Assert.Equal("ID_Block_And", block.LogicalElementVM.ModelAsElementObjectM.GetDefinition().Id);
             Assert.Null(_main.ObjectToDropByClick);
+        }
+
+        // The AND block's dialog property names a dialog of SafePLCDialogs.dll, which the program
+        // ships beside itself: the property of a placed block carries it from the library, and
+        // opening it (the property grid writes "OpenDialog") calls that dialog with the block's
+        // data, its linear axis type choosing the linear content. Under the WPF stand-in that XAML
+        // content reads as nothing, so the dialog stops there, naming the content it asked for.
+        [Fact]
+        public void ADialogPropertyOpensTheDialogItsLibraryDefinitionNames()
+        {
+            Assert.True(Commands.DropCommand.TryExecute("Drop;Effects=Move;LibraryId=ID_Block_And;PositionX=200;PositionY=200"));
+            LogicalElementVM and = _main.DocVM.ActiveSheetVM.GetAllDescendantsAs<VisualItemVM>().Single().LogicalElementVM;
+
+            try
+            {
+                var opened = Assert.Throws<TargetInvocationException>(() => and["IDP_Resolution"] = Constants.OpenDialogString);
+                Assert.Contains("selection_of_calculation_linear_dialog", opened.InnerException.Message);
+            }
+            finally
+            {
+                Undo.EndCommandBatch();
+            }
         }
     }
 }

@@ -280,7 +280,7 @@ namespace SafePLC.Core.Utilities
 
         /// <summary>
         /// A new property of the given type for the library property; null for a type that has no
-        /// property class.
+        /// property class. A dialog property gets the dialog its library definition names.
         /// </summary>
         public static BaseProperty CreateProperty(LibraryBaseProperty libraryProperty, PropertyType propertyType)
         {
@@ -297,7 +297,19 @@ namespace SafePLC.Core.Utilities
                 case PropertyType.PropertyString: property = new PropertyString(); break;
                 case PropertyType.PropertyIcon: property = new PropertyIcon(); break;
                 case PropertyType.PropertyContent: property = new PropertyContent(); break;
-                case PropertyType.PropertyDialog: property = new PropertyDialog(); break;
+                case PropertyType.PropertyDialog:
+                    // The dialog's DLL, function and data come with the library definition.
+                    var dialog = new PropertyDialog();
+                    var libraryDialog = libraryProperty as LibraryPropertyDialog;
+                    if (libraryDialog != null)
+                    {
+                        dialog.DllPath = libraryDialog.DllPath;
+                        dialog.DllFunction = libraryDialog.DllFunction;
+                        foreach (KeyValuePair<string, string> data in libraryDialog.ProvidedDataDef)
+                            dialog.AddProvidedDataDef(data.Key, data.Value);
+                    }
+                    property = dialog;
+                    break;
                 case PropertyType.PropertyTable: property = new PropertyTable(); break;
                 case PropertyType.PropertyTableString: property = new PropertyTableString(); break;
                 default: return null;

@@ -112,9 +112,10 @@ namespace SafePLC.Core.Utilities
                         AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Xml_Missing_Attribute", "Id", propertyElement.Name.LocalName), relPath, true, propertyElement);
                         continue;
                     }
-                    var property = (BaseProperty)Activator.CreateInstance(propertyType, true);
-                    property.LibraryProperty = libraryProperty;
-                    element.ElementData.AddProperty(property);
+                    // A dialog property's data: ProvidedData Key="..." Value="..." (a property path in braces or text).
+                    foreach (XElement data in propertyElement.Elements("ProvidedData"))
+                        (libraryProperty as LibraryPropertyDialog)?.ProvidedDataDef.Add((string)data.Attribute("Key"), (string)data.Attribute("Value"));
+                    element.ElementData.AddProperty(Utils.CreateProperty(libraryProperty, (PropertyType)Enum.Parse(typeof(PropertyType), propertyElement.Name.LocalName)));
                 }
             }
 
