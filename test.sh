@@ -14,10 +14,10 @@ if [ -n "$need" ]; then
 fi
 dotnet build SafePLC.sln -nologo -v q -clp:ErrorsOnly || { echo "0 passed, 1 failed"; exit 1; }
 # One X server (Xvfb) for all test assemblies that show windows; it picks a free display itself.
-dfile=$(mktemp); wpf=$(mktemp -d)
+dfile=$(mktemp); log=$(mktemp); wpf=$(mktemp -d)
 Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>"$dfile" >/dev/null 2>&1 &
 xvfb_pid=$!
-trap 'kill $xvfb_pid 2>/dev/null; rm -rf "$dfile" "$wpf"' EXIT
+trap 'kill $xvfb_pid 2>/dev/null; rm -rf "$dfile" "$log" "$wpf"' EXIT
 for i in $(seq 1 50); do [ -s "$dfile" ] && break; sleep 0.2; done
 export DISPLAY=:$(head -1 "$dfile")
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe 2>/dev/null | head -1)
@@ -26,8 +26,12 @@ mono stubs/WpfRuntime/bin/Debug/net48/WpfRuntime.exe ~/.nuget/packages/microsoft
   || { echo "0 passed, 1 failed"; exit 1; }
 passed=0; failed=0
 # Runs one test assembly; sets out, rc and line, its summary line (empty when the runner died).
+# The output goes through a file and what the assembly started (an emulator) is ended after it: a
+# program left running by a runner that died would otherwise hold the output open.
 run_one() {
-  out=$(MONO_PATH="$(dirname "$1")" timeout 180 mono "$runner" "$1" -noshadow -nocolor 2>&1); rc=$?
+  MONO_PATH="$(dirname "$1")" timeout 180 mono "$runner" "$1" -noshadow -nocolor >"$log" 2>&1; rc=$?
+  pkill -f "$PWD/$(dirname "$1")/[^ ]*\.exe" 2>/dev/null && sleep 1
+  out=$(cat "$log")
   line=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" | tail -1)
 }
 for dir in tests/*.Tests; do

@@ -421,7 +421,7 @@ namespace SMXDeviceInterface.Tests
         }
 
         [Fact]
-        public void GenerateExportPassesTheFirmwareCheckOfTheEmulatorAndSendsItTheConfiguration()
+        public void GenerateExportSendsTheEmulatorTheConfigurationAndWritesTheReport()
         {
             Process emulator = StartEmulator();
             try
@@ -438,8 +438,11 @@ namespace SMXDeviceInterface.Tests
                 // Validation / Generate Export, released by the status timer once connected
                 ToolStripMenuItem generate = Get<ToolStripMenuItem>(form, "generateExportToolStripMenuItem");
                 EmulatorProcess.WaitFor(() => generate.Enabled);
-                generate.PerformClick();
-                Assert.DoesNotContain("This firmware version does not support PMT functions!", messages);
+                // The saved report is then opened with the desktop's viewer, which Mono cannot start here
+                byte[] report = SavedBy(() => Assert.Throws<System.ComponentModel.Win32Exception>(() => generate.PerformClick()),
+                    Path.Combine(dir, "export.pdf"));
+                Assert.Equal("%PDF", Encoding.ASCII.GetString(report, 0, 4));
+                Assert.Equal(new string[0], messages.ToArray());
                 byte[] running = form.ConnectClass.Download(DynEnums.ValueOf("Command_Code.DL_REQDATABLOCK_CFG"), 0);
                 Assert.Equal(1000, BitConverter.ToInt32(running, Limit - 500));
             }

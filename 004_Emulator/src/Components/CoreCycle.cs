@@ -126,7 +126,9 @@ namespace Emulator.Components
 
         /// <summary>
         /// Runs when a new configuration has been loaded: starts the functions from their initial
-        /// state and, the first time, creates one axis panel per configured axis.
+        /// state and, the first time, creates one axis panel per configured axis and goes to RUN. A
+        /// later configuration keeps the state: the device layer sends it, its offset and CRC tables
+        /// in STOP.
         /// </summary>
         private void initialize()
         {
@@ -141,7 +143,8 @@ namespace Emulator.Components
                 form.Functions.Init();
             if (axisKeys.Count == 0)
                 createAxes();
-            form.StatusAnimation.changeState(OperatingState.RUN, null);
+            if (initializedFor == null)
+                form.StatusAnimation.changeState(OperatingState.RUN, null);
             form.refreshInputs();
         }
 
