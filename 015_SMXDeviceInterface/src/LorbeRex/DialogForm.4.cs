@@ -266,6 +266,11 @@ namespace SMXDeviceInterface
             DataDoc.DeviceSerialNumber = 0;
         }
 
+        public void Exe_ResetPassword()
+        {
+            oKToolStripMenuItem_Click(this, EventArgs.Empty);
+        }
+
         private void denyToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Authenticate_state = Authenticate_States.Deny;

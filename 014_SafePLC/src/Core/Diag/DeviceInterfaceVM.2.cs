@@ -2209,11 +2209,11 @@ namespace SafePLC.Core.Diag
 
         public void ChangeSecurityPassword() { ReportNotAvailable("IDS_DI_Change_Security_Password"); }
 
-        public void ResetPassword() { ReportNotAvailable("IDS_DI_Reset_Password"); }
+        public void ResetPassword() { if (DialogFormInst != null) DialogFormInst.Exe_ResetPassword(); }
 
         public void ConfigToSD() { ReportNotAvailable("IDS_DI_Config_To_SD"); }
 
-        public void SCXSafeMode() { ReportNotAvailable("IDS_DI_SCX_Safe_Mode"); }
+        public void SCXSafeMode() { if (DialogFormInst != null) DialogFormInst.DataDoc.TriggerSafeMode(); }
 
         public void SafePMTHelper() { ReportNotAvailable("IDS_DI_SafePMT_Helper"); }
 
