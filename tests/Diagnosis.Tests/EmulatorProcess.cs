@@ -31,7 +31,7 @@ static class EmulatorProcess
     /// </summary>
     public static Process Start(Action<byte[]> fill = null)
     {
-        string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
+        string exe = Path.Combine(Path.GetDirectoryName(typeof(EmulatorProcess).Assembly.Location), "Emulator.exe");
         File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
             + ConfigurationManager.AppSettings["EmulatorPort"] + "\" /></appSettings></configuration>");
         bool mono = Type.GetType("Mono.Runtime") != null;
