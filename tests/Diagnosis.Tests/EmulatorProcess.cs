@@ -30,7 +30,7 @@ static class EmulatorProcess
     /// </summary>
     public static Process Launch()
     {
-        string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Emulator.exe");
+        string exe = Path.Combine(Path.GetDirectoryName(typeof(EmulatorProcess).Assembly.Location), "Emulator.exe");
         string port = ConfigurationManager.AppSettings["EmulatorPort"];
         File.WriteAllText(exe + ".config", "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"EmulatorPort\" value=\""
             + port + "\" /></appSettings></configuration>");
