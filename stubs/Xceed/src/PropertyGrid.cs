@@ -293,7 +293,13 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
             box.SetBinding(TextBox.TextProperty, EditorBinding.For(propertyItem));
             if (propertyItem.Has<PropertyNeverLoseFocusAttribute>())
                 box.PreviewLostKeyboardFocus += (s, e) => { if (Validation.GetHasError(box)) e.Handled = true; };
-            return box;
+            if (!propertyItem.Has<PropertyDialogAttribute>())
+                return box;
+            // A dialog property opens its dialog when the word "OpenDialog" is written to it
+            var open = new Button { Content = "..." };
+            open.Click += (s, e) => propertyItem.Value = "OpenDialog";
+            DockPanel.SetDock(open, Dock.Right);
+            return new DockPanel { Children = { open, box } };
         }
     }
 
