@@ -11,6 +11,7 @@ using SafePlc.Common.Localization;
 using SafePlc.Common.Localization.Manager;
 using SafePLC.Common;
 using SafePLC.Common.Gui;
+using SafePLC.LibraryProvider;
 using SafePmt.Application.Application;
 using SafePmt.Application.Core;
 using SafePmt.Application.Core.Plugins;
@@ -58,6 +59,7 @@ namespace SafePmt.Application
             moduleCatalog.AddModule<CommonModule>()
                 .AddModule<CommonGuiModule>()
                 .AddModule<CommonLocalizationModule>()
+                .AddModule<LibraryProviderModule>()
                 .AddModule<ApplicationCoreModule>()
                 .AddModule<ApplicationSafePlcAdapterModule>();
         }

@@ -6,11 +6,13 @@ using static SafePmt.Application.Core.ApplicationCoreModuleEvents;
 using SafePmt.Application.Core.Plugins;
 using SafePmt.Application.Core.ShellInterfaces;
 using SafePmt.Application.SafePlcAdapter.Log;
+using SafePmt.Application.SafePlcAdapter.ServiceMocks;
 using SafePmt.Application.SafePlcAdapter.ViewAdapters.DeviceInterface;
 using SafePmt.Application.SafePlcAdapter.ViewAdapters.Services;
 using SafePLC.Common.Gui.Dialogs.Views;
 using SafePLC.Common.Logger.Interfaces;
 using SafePLC.Common.ServiceFactory;
+using SafePLC.LibraryDataProvider.Shared;
 
 namespace SafePmt.Application.SafePlcAdapter.ViewAdapters
 {
@@ -38,6 +40,9 @@ namespace SafePmt.Application.SafePlcAdapter.ViewAdapters
                 .RegisterSingleton<DeviceInterfaceCommandsProvider>()
                 .RegisterSingleton<IIconProvider, IconProvider>()
                 .RegisterSingleton<ILoggerTransport, LoggerPubSubTransport>()
+                // The library data the core's library provider reads: the archive built into this part.
+                .RegisterSingleton<ILibraryDataProvider, DummyLibraryDataProvider>()
+                .RegisterSingleton<ILibraryDataProviderCache, DummyLibraryDataProviderCache>()
                 // The licence activation shows its dialog through this service.
                 .RegisterSingleton(typeof(DevExpress.Mvvm.IDialogService), () => new DevExpress.Xpf.Core.DialogService
                 {
