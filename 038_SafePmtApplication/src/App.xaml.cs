@@ -44,6 +44,7 @@ namespace SafePmt.Application
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
             containerRegistry.RegisterSingleton<RibbonView>()
+                .RegisterSingleton<ApplicationInfoViewModel>()
                 .RegisterSingleton<IRibbonService, RibbonService>()
                 .RegisterSingleton<IBrowserService, BrowserService>()
                 .RegisterSingleton<ICustomPresentationService, CustomPresentationService>()
@@ -70,15 +71,19 @@ namespace SafePmt.Application
             regionAdapterMappings.RegisterMapping(typeof(DocumentGroup), Container.Resolve<DocumentGroupAdapter>());
         }
 
+        /// <summary>
+        /// The file named on the command line opens when the file service is first built, by the
+        /// plugins: the shell's view model and the texts of an opened file are subscribed before.
+        /// </summary>
         protected override void OnInitialized()
         {
-            // The shell's view model uses the modules' services, which exist only now.
-            _shell.DataContext = Container.Resolve<ApplicationInfoViewModel>();
-
             // The texts of an opened file join the program's own before its views are built.
             var localizationManager = Container.Resolve<ILocalizationManager>();
             Container.Resolve<IEventAggregator>().GetEvent<ApplicationCoreModuleEvents.PmtModelChanged>()
                 .Subscribe(pmt => localizationManager.RegisterLocalizationGroup("Pmt", pmt.GetLocalizationResources()), true);
+
+            // The shell's view model uses the modules' services, which exist only now.
+            _shell.DataContext = Container.Resolve<ApplicationInfoViewModel>();
 
             Container.Resolve<IPluginsService>().InitializePlugins();
             Container.Resolve<ApplicationCommandsService>().Initialize();

@@ -14,14 +14,18 @@ namespace SafePmt.Application.Application
     /// </summary>
     public class ApplicationInfoViewModel : BindableBase
     {
-        public ApplicationInfoViewModel(IEventAggregator eventAggregator, IPmtService pmtService)
+        /// <summary>
+        /// The file service is taken only when the callback runs: building it opens the file named on
+        /// the command line, whose path this view model must already be subscribed to hear.
+        /// </summary>
+        public ApplicationInfoViewModel(IEventAggregator eventAggregator, Lazy<IPmtService> pmtService)
         {
             // A Yes to the question on closing with unsaved edits saves the open file.
             SaveProjectCallback = isSave =>
             {
-                if (isSave && pmtService.SavePmtCommand.CanExecute(null))
+                if (isSave && pmtService.Value.SavePmtCommand.CanExecute(null))
                 {
-                    pmtService.SavePmtCommand.Execute(null);
+                    pmtService.Value.SavePmtCommand.Execute(null);
                 }
             };
             eventAggregator.GetEvent<ApplicationCoreModuleEvents.PmtFilePathChanged>()
