@@ -279,6 +279,41 @@ internal static class Program
 					typeof(System.Runtime.CompilerServices.RuntimeHelpers).GetMethod("GetHashCode", new[] { typeof(object) })));
 			il.Emit(OpCodes.Ret);
 		}
+		// As in WPF, a property of a reference (or nullable) type takes null; Mono's copy refuses it.
+		MethodDefinition isValidType = windowsBase.MainModule.GetType("System.Windows.DependencyProperty").Methods.First(m => m.Name == "IsValidType");
+		MethodReference propertyType = windowsBase.MainModule.ImportReference(isValidType.DeclaringType.Properties.First(p => p.Name == "PropertyType").GetMethod);
+		isValidType.Body = new MethodBody(isValidType);
+		ILProcessor check = isValidType.Body.GetILProcessor();
+		Instruction notNull = check.Create(OpCodes.Ldarg_0);
+		check.Emit(OpCodes.Ldarg_1);
+		check.Emit(OpCodes.Brtrue, notNull);
+		check.Emit(OpCodes.Ldarg_0);
+		check.Emit(OpCodes.Call, propertyType);
+		check.Emit(OpCodes.Call, windowsBase.MainModule.ImportReference(typeof(Nullable).GetMethod("GetUnderlyingType")));
+		check.Emit(OpCodes.Ldnull);
+		check.Emit(OpCodes.Cgt_Un);
+		check.Emit(OpCodes.Ldarg_0);
+		check.Emit(OpCodes.Call, propertyType);
+		check.Emit(OpCodes.Callvirt, windowsBase.MainModule.ImportReference(typeof(Type).GetProperty("IsValueType").GetMethod));
+		check.Emit(OpCodes.Ldc_I4_0);
+		check.Emit(OpCodes.Ceq);
+		check.Emit(OpCodes.Or);
+		check.Emit(OpCodes.Ret);
+		check.Append(notNull);
+		check.Emit(OpCodes.Call, propertyType);
+		check.Emit(OpCodes.Ldarg_1);
+		check.Emit(OpCodes.Callvirt, windowsBase.MainModule.ImportReference(typeof(Type).GetMethod("IsInstanceOfType")));
+		check.Emit(OpCodes.Ret);
+		// WPF's Dispatcher.Invoke(Action), which Mono's copy lacks: no dispatcher loop runs in a test, so
+		// the action runs at once on the calling thread.
+		TypeDefinition dispatcher = windowsBase.MainModule.GetType("System.Windows.Threading.Dispatcher");
+		var invokeAction = new MethodDefinition("Invoke", MethodAttributes.Public | MethodAttributes.HideBySig, windowsBase.MainModule.TypeSystem.Void);
+		invokeAction.Parameters.Add(new ParameterDefinition("callback", ParameterAttributes.None, windowsBase.MainModule.ImportReference(typeof(Action))));
+		ILProcessor invoke = invokeAction.Body.GetILProcessor();
+		invoke.Emit(OpCodes.Ldarg_1);
+		invoke.Emit(OpCodes.Callvirt, windowsBase.MainModule.ImportReference(typeof(Action).GetMethod("Invoke")));
+		invoke.Emit(OpCodes.Ret);
+		dispatcher.Methods.Add(invokeAction);
 		windowsBase.MainModule.Attributes &= ~ModuleAttributes.StrongNameSigned;
 		windowsBase.Write(Path.Combine(folder, "WindowsBase.dll"));
 	}
