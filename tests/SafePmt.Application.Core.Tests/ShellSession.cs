@@ -40,8 +40,11 @@ internal class ShellSession : App
     [DllImport("__Internal")]
     private static extern int mono_runtime_set_main_args(int argc, string[] argv);
 
-    /// <summary>The folder of the test's projects, named relative to the working folder as a user types it.</summary>
-    public static readonly string Dir = "shell-" + Guid.NewGuid().ToString("N");
+    /// <summary>
+    /// The folder of the test's projects, named relative to the working folder (the test's output folder) as a
+    /// user types it; emptied when the program starts.
+    /// </summary>
+    public static readonly string Dir = "shell-projects";
 
     public static readonly User User = new User();
 
@@ -56,7 +59,6 @@ internal class ShellSession : App
         new Thread(() => { foreach (var work in UiWork.GetConsumingEnumerable()) work(); }) { IsBackground = true }.Start();
     }
 
-    /// <summary>The program, started on the first call (on its UI thread, see Run).</summary>
     public static ShellSession Current => Session.Value;
 
     public IContainerProvider Services => Container;
@@ -88,7 +90,7 @@ internal class ShellSession : App
         return path;
     }
 
-    /// <summary>Runs on the program's UI thread; an exception there is thrown here.</summary>
+    /// <summary>Runs on the program's UI thread, once the program has started; an exception there is thrown here.</summary>
     public static void Run(Action action)
     {
         ExceptionDispatchInfo error = null;
@@ -96,7 +98,11 @@ internal class ShellSession : App
         {
             UiWork.Add(() =>
             {
-                try { action(); }
+                try
+                {
+                    Session.Value.ToString();
+                    action();
+                }
                 catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
                 finally { done.Set(); }
             });
@@ -107,9 +113,10 @@ internal class ShellSession : App
 
     private static ShellSession Start()
     {
-        // The core's user data folder is a temporary one (AppSession); the test's projects go at the end.
+        // The core's user data folder is a temporary one (AppSession).
         AppSession.DataDir.ToString();
-        AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Dir, true);
+        if (Directory.Exists(Dir))
+            Directory.Delete(Dir, true);
         var closeSetup = new System.Windows.Forms.Timer { Interval = 200 };
         closeSetup.Tick += (s, e) =>
         {
