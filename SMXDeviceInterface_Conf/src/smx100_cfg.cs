@@ -93,7 +93,8 @@ namespace smx100_cfg
     }
 
     /// <summary>
-    /// Device record; Cycle_Time is the cycle in milliseconds.
+    /// Device record; Cycle_Time is the cycle in milliseconds. The parameter block holds one for
+    /// the base device and one per axis group (AchsBG n uses device n + 1).
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct DEVICE_TYP
@@ -159,7 +160,7 @@ namespace smx100_cfg
     public struct SMX_PARAM1_TYPNoHeader
     {
         public SMX100PARAM1_HEADER_TYP smx100_param1_Header;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 7)]
         public DEVICE_TYP[] device;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
         public SMXAchsbaugruppe_TYP[] AchsBG;
@@ -179,7 +180,7 @@ namespace smx100_cfg
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = R3)]
         public byte[] reserve3;
 
-        internal const int R1 = 8246, R2 = 376, R3 = 650;
+        internal const int R1 = 8198, R2 = 376, R3 = 650;
     }
 
     /// <summary>
@@ -191,7 +192,7 @@ namespace smx100_cfg
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 500)]
         public byte[] Header;
         public SMX100PARAM1_HEADER_TYP smx100_param1_Header;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 7)]
         public DEVICE_TYP[] device;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
         public SMXAchsbaugruppe_TYP[] AchsBG;
