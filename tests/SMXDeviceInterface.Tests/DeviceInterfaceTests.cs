@@ -51,10 +51,7 @@ namespace SMXDeviceInterface.Tests
             BitConverter.GetBytes(1000).CopyTo(cfg, Limit);
             BitConverter.GetBytes(100).CopyTo(cfg, Timer1);
             cfg[500 + 1088] = 1;
-            // Axis 1 (configuration 1: one incremental encoder, unit 1, 500 long) and its encoder
-            cfg[500 + 86] = cfg[500 + 90] = cfg[500 + 98] = cfg[500 + 118] = 1;
-            BitConverter.GetBytes(500).CopyTo(cfg, 500 + 100);
-            BitConverter.GetBytes(1024).CopyTo(cfg, Resolution);
+            WriteAxis(cfg, 500 + 84);
             File.WriteAllBytes(Path.Combine(dir, "demo.CFD"), cfg);
             File.WriteAllBytes(Path.Combine(dir, "demo.CFD_ORI"), cfg);
             File.WriteAllBytes(Path.Combine(dir, "demo.CRC"), new byte[40]);
@@ -63,6 +60,17 @@ namespace SMXDeviceInterface.Tests
                 + "<Parameter><PMT_ID>&lt;PMT/Timer(Axis=\"0\")/Timer1&gt;</PMT_ID><Min>8</Min><Max>10000</Max></Parameter>"
                 + "<Parameter><PMT_ID>&lt;PMT/AchsBG(Id=\"0\")/Axis(Id=\"0\")/AxisCfgId&gt;</PMT_ID></Parameter>"
                 + "<Parameter><PMT_ID>&lt;PMT/AchsBG(Id=\"0\")/Axis(Id=\"0\")/Sensor(Id=\"0\")/Resolution&gt;</PMT_ID></Parameter></PEX>");
+        }
+
+        /// <summary>
+        /// Axis 1 from the offset given (configuration 1: one incremental encoder, unit 1, 500
+        /// long) and its encoder, with a resolution of 1024.
+        /// </summary>
+        static void WriteAxis(byte[] cfg, int axis)
+        {
+            cfg[axis + 2] = cfg[axis + 6] = cfg[axis + 14] = cfg[axis + 34] = 1;
+            BitConverter.GetBytes(500).CopyTo(cfg, axis + 16);
+            BitConverter.GetBytes(1024).CopyTo(cfg, axis + 60);
         }
 
         public void Dispose()
@@ -283,6 +291,36 @@ namespace SMXDeviceInterface.Tests
             Assert.Equal(2048, BitConverter.ToInt32(Device.Cfg, Resolution));
             // The range check normalised the axis for the new resolution
             Assert.NotEqual(0, BitConverter.ToInt32(Device.Cfg, NormPos));
+        }
+
+        [Fact]
+        public void TheEncoderOfAModularAxisGroupTakesOnlyAResolutionThatTheRangeCheckAllows()
+        {
+            // A modular project: the base and axis group 1 with an 8 ms cycle (device records 0
+            // and 1), its axis 1 as in the compact project, its PLC program, CRC table and export
+            const int ModResolution = 500 + 220, ModNormPos = 500 + 200;
+            byte[] cfg = new byte[15348];
+            BitConverter.GetBytes(8).CopyTo(cfg, 500 + 16);
+            BitConverter.GetBytes(8).CopyTo(cfg, 500 + 24);
+            WriteAxis(cfg, 500 + 160);
+            File.WriteAllBytes(Path.Combine(dir, "mod.CFD100CONF1"), cfg);
+            File.WriteAllBytes(Path.Combine(dir, "mod.CFD100CONF1_ORI"), cfg);
+            File.WriteAllBytes(Path.Combine(dir, "mod.CFD100PROG1"), new byte[8192]);
+            File.WriteAllBytes(Path.Combine(dir, "mod.CRCM"), new byte[32]);
+            File.WriteAllText(Path.Combine(dir, "mod.peXML"), "<PEX>"
+                + "<Parameter><PMT_ID>&lt;PMT/AchsBG(Id=\"0\")/Axis(Id=\"0\")/AxisCfgId&gt;</PMT_ID></Parameter>"
+                + "<Parameter><PMT_ID>&lt;PMT/AchsBG(Id=\"0\")/Axis(Id=\"0\")/Sensor(Id=\"0\")/Resolution&gt;</PMT_ID></Parameter></PEX>");
+
+            form = Open("mod.peXML");
+            DataGridViewRow resolution = Select("Sensor-1", "Resolution");
+            Assert.Equal(2000000.0, Convert.ToDouble(resolution.Cells["MaxColumn"].Value));
+            Edit(resolution, "3000000");
+            Assert.Equal(1024, BitConverter.ToInt32(Device.Cfg, ModResolution));
+            Edit(resolution, "2048");
+            Assert.Equal(2048, BitConverter.ToInt32(Device.Cfg, ModResolution));
+            // The range check normalised the encoder for the cycle of its axis group
+            Assert.NotEqual(0, BitConverter.ToInt32(Device.Cfg, ModNormPos));
+            Assert.Equal(1, messages.Count);
         }
 
         [Fact]
