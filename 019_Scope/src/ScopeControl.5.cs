@@ -261,11 +261,14 @@ namespace Scope
 
         /// <summary>
         /// Every item must be a SchemaComboboxItem, which holds for the items added by
-        /// InitSchemaComboBox. Any other item type would make this cast throw.
+        /// InitSchemaComboBox. Any other item type would make this cast throw. The CurrentSchema
+        /// setter selects the item of the schema it applies itself, before it has built that
+        /// schema's channels; that selection is no new choice.
         /// </summary>
         private void SchemacomboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            CurrentSchema = ((SchemaComboboxItem)SchemacomboBox.SelectedItem).Schema;
+            if (((SchemaComboboxItem)SchemacomboBox.SelectedItem).Schema != CurrentSchema)
+                CurrentSchema = ((SchemaComboboxItem)SchemacomboBox.SelectedItem).Schema;
         }
 
         /// <summary>

@@ -501,33 +501,80 @@ namespace SMXDeviceInterface.Tests
             emulator.WaitForExit();
         }
 
+        /// <summary>
+        /// Starts the program from its Main, on a thread of its own, with the arguments given and the
+        /// settings file beside it (the runner here) holding the settings given; job runs on the
+        /// program's thread once its window shows, then the window is closed and the program ends.
+        /// </summary>
+        void RunProgram(string settings, Action job, params string[] args)
+        {
+            string settingsFile = Path.ChangeExtension(Application.ExecutablePath, ".xml");
+            File.WriteAllText(settingsFile, settings);
+            System.Threading.Thread program = new System.Threading.Thread(() =>
+                AppDomain.CurrentDomain.ExecuteAssembly(typeof(Device).Assembly.Location, args)) { IsBackground = true };
+            program.SetApartmentState(System.Threading.ApartmentState.STA);
+            Exception error = null;
+            try
+            {
+                program.Start();
+                DateTime end = DateTime.Now.AddSeconds(30);
+                while ((form = Application.OpenForms.OfType<DialogForm>().FirstOrDefault(f => f.Visible)) == null && DateTime.Now < end)
+                    System.Threading.Thread.Sleep(100);
+                Assert.NotNull(form);
+                form.Invoke((Action)(() =>
+                {
+                    try { job(); }
+                    catch (Exception x) { error = x; }
+                    form.Close();
+                }));
+            }
+            finally
+            {
+                program.Join(30000);
+                File.Delete(settingsFile);
+            }
+            if (error != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
         [Fact]
         public void ConnectedToTheEmulatorTheDeviceRunsAndShowsInDiagnosisAndScope()
         {
             Process emulator = StartEmulator();
             try
             {
-                ConnectToEmulator();
-                Assert.Equal(DialogForm.Authenticate_States.Allow, form.Authenticate_state);
-                form.Exe_Run();
-                EmulatorProcess.WaitFor(() => form.IsRunning);
-                Assert.True(form.IsRunning);
+                // Device mode for a compact device, chosen by the settings file, on the configuration
+                RunProgram("<Config ShowCase=\"D\"><Device>C</Device></Config>", () =>
+                {
+                    ConnectToEmulator(() => form);
+                    Assert.Equal(DialogForm.Authenticate_States.Allow, form.Authenticate_state);
+                    form.Exe_Run();
+                    EmulatorProcess.WaitFor(() => form.IsRunning);
+                    Assert.True(form.IsRunning);
 
-                form.Exe_Diagnosis();
-                Assert.True(form.IsInDiag);
-                Assert.Contains(Get<TabPage>(form, "DiagtabPage").Controls.Cast<Control>(), c => c is Diagnosis.DiagnosisControl);
-                form.Exe_Scope();
-                Assert.True(form.IsInScope);
-                Assert.Contains(Get<TabPage>(form, "ScopetabPage").Controls.Cast<Control>(), c => c is Scope.ScopeControl);
+                    form.Exe_Diagnosis();
+                    Assert.True(form.IsInDiag);
+                    Diagnosis.DiagnosisControl diagnosis = Get<TabPage>(form, "DiagtabPage").Controls.OfType<Diagnosis.DiagnosisControl>().Single();
+                    // The diagnosis reads the process image of the running device: its ticker moves
+                    Label ticker = Get<Label>(diagnosis, "PITickerlabel");
+                    EmulatorProcess.WaitFor(() => ticker.Text != "Ticker: " && ticker.Text != "Ticker: 0");
+                    string first = ticker.Text;
+                    EmulatorProcess.WaitFor(() => ticker.Text != first);
+                    Assert.NotEqual(first, ticker.Text);
+                    Assert.Matches(@"^Ticker: [1-9]\d*$", ticker.Text);
+                    form.Exe_Scope();
+                    Assert.True(form.IsInScope);
+                    Assert.Contains(Get<TabPage>(form, "ScopetabPage").Controls.Cast<Control>(), c => c is Scope.ScopeControl);
 
-                // The emulator reports no verified configuration
-                form.GetSyncState();
-                Assert.Equal(Config.SyncState.NoConfig, form.CurrentSyncState);
+                    // The emulator reports no verified configuration
+                    form.GetSyncState();
+                    Assert.Equal(Config.SyncState.NoConfig, form.CurrentSyncState);
 
-                // The status timer releases the disconnect button of the idle device
-                Call(form, "Statustimer_Tick", form, EventArgs.Empty);
-                form.Exe_Disconnect();
-                Assert.False(form.IsConnected);
+                    // The status timer releases the disconnect button of the idle device
+                    Call(form, "Statustimer_Tick", form, EventArgs.Empty);
+                    form.Exe_Disconnect();
+                    Assert.False(form.IsConnected);
+                }, Path.Combine(dir, "demo.CFD"));
             }
             finally { Stop(emulator); }
         }

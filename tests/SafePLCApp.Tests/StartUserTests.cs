@@ -15,7 +15,8 @@ namespace SafePLCApp.Tests
             AppSession.Main.ToString();
         }
 
-        // New right after the start: the start user may write the new document's trees.
+        // New right after the start: the start user may write the new document's trees, which hold
+        // the shipped library's placeholder master with its sheets.
         [Fact]
         public void NewDocumentRightAfterTheStartIsMadeForTheStartUser()
         {
@@ -24,7 +25,8 @@ namespace SafePLCApp.Tests
 
             Assert.True(Commands.NewDocumentCommand.TryExecute(null));
             Assert.NotSame(before, AppSession.Main.Document);
-            Assert.NotNull(AppSession.Main.Document.LogicalTree);
+            Assert.Single(AppSession.Main.Document.LogicalTree.LogicalDevices);
+            Assert.NotNull(AppSession.Main.Document.ActiveScheme.ActiveSheet);
         }
     }
 }
