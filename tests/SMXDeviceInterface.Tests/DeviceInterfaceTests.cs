@@ -64,12 +64,14 @@ namespace SMXDeviceInterface.Tests
 
         /// <summary>
         /// Axis 1 from the offset given (configuration 1: one incremental encoder, unit 1, 500
-        /// long) and its encoder, with a resolution of 1024.
+        /// long, position factor 10, speed factor 2) and its encoder, with a resolution of 1024.
         /// </summary>
         static void WriteAxis(byte[] cfg, int axis)
         {
             cfg[axis + 2] = cfg[axis + 6] = cfg[axis + 14] = cfg[axis + 34] = 1;
             BitConverter.GetBytes(500).CopyTo(cfg, axis + 16);
+            BitConverter.GetBytes(10).CopyTo(cfg, axis + 20);
+            BitConverter.GetBytes(2).CopyTo(cfg, axis + 24);
             BitConverter.GetBytes(1024).CopyTo(cfg, axis + 60);
         }
 
@@ -564,7 +566,11 @@ namespace SMXDeviceInterface.Tests
                     Assert.Matches(@"^Ticker: [1-9]\d*$", ticker.Text);
                     form.Exe_Scope();
                     Assert.True(form.IsInScope);
-                    Assert.Contains(Get<TabPage>(form, "ScopetabPage").Controls.Cast<Control>(), c => c is Scope.ScopeControl);
+                    // The scope scales its samples by the axis' factors of the configuration
+                    Scope.ScopeControl scope = Get<TabPage>(form, "ScopetabPage").Controls.OfType<Scope.ScopeControl>().Single();
+                    EmulatorProcess.WaitFor(() => scope.PFactor == 10);
+                    Assert.Equal(10, scope.PFactor);
+                    Assert.Equal(2, scope.VFactor);
 
                     // The emulator reports no verified configuration
                     form.GetSyncState();
