@@ -532,7 +532,8 @@ namespace IPAddressAdministrator
                 SessionH = BitConverter.ToUInt32(rxCIP2Buf, 4);
                 Status = BitConverter.ToUInt32(rxCIP2Buf, 8);
                 // txCIP1_Packet and txCIP2_Packet hold the same handle, both set in ReadENIP.
-                if ((response > 0) && (SessionH == txCIP1_Packet.SessionHandle) && (Status == 0x00000000)) //Nur wenn das 1. Array-Element =/= 0 und Statusbyte == 0
+                // The CIP general status follows the reply service byte and a reserved byte, at offset 42.
+                if ((response > 42) && (SessionH == txCIP1_Packet.SessionHandle) && (Status == 0x00000000) && (rxCIP2Buf[42] == 0x00)) //Nur wenn das 1. Array-Element =/= 0 und Statusbyte == 0
                 {
 
                     txCmd = true; //ready to send
