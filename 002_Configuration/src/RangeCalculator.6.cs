@@ -844,10 +844,9 @@ namespace Configuration
 
             #endregion
 
-            // This DCS variant divides by 28, but the adaptation functions and
-            // DenormalizeESSAccDiffMaxValue multiply by 8, so a value normalized here does not
-            // read back to the same number through them.
-            return (int)(denormValue / 28);
+            // This DCS variant uses the same 8 ms steps as the adaptation functions and
+            // DenormalizeESSAccDiffMaxValue, so a value normalized here reads back through them.
+            return (int)(denormValue / 8);
         }
         #endregion
 
