@@ -268,7 +268,7 @@ namespace Configuration
             if (normSpeed == null || !(normSpeed is int))
                 return null;
             // The normalized maximum is narrowed to 16 bits for the DLL call.
-            short maxNormSpeed = (short)(int)normSpeed;
+            short maxNormSpeed = IntToShort((int)normSpeed, variables);
 
             SMXDeviceInterface_Conf.Config.Range_typ range = new SMXDeviceInterface_Conf.Config.Range_typ();
             int normalValue = 0;
@@ -330,7 +330,7 @@ namespace Configuration
             object normSpeed = NormalizeSpeedValueDCS(variables);
             if (normSpeed == null || !(normSpeed is int))
                 return null;
-            short maxNormSpeed = (short)(int)normSpeed;
+            short maxNormSpeed = IntToShort((int)normSpeed, variables);
 
             SMXDeviceInterface_Conf.Config.Range_typ range = new SMXDeviceInterface_Conf.Config.Range_typ();
             int normalValue = 0;
@@ -387,7 +387,7 @@ namespace Configuration
             object normSpeed = NormalizeSpeedValue(variables);
             if (normSpeed == null || !(normSpeed is int))
                 return null;
-            short maxNormSpeed = (short)(int)normSpeed;
+            short maxNormSpeed = IntToShort((int)normSpeed, variables);
 
             SMXDeviceInterface_Conf.Config.Range_typ range = new SMXDeviceInterface_Conf.Config.Range_typ();
             int normalValue = 0;
@@ -445,7 +445,7 @@ namespace Configuration
             object normSpeed = NormalizeSpeedValueDCS(variables);
             if (normSpeed == null || !(normSpeed is int))
                 return null;
-            short maxNormSpeed = (short)(int)normSpeed;
+            short maxNormSpeed = IntToShort((int)normSpeed, variables);
 
             SMXDeviceInterface_Conf.Config.Range_typ range = new SMXDeviceInterface_Conf.Config.Range_typ();
             int normalValue = 0;
@@ -632,6 +632,8 @@ namespace Configuration
                 return null;
 
             // compute the value
+            if (input == 0.0)
+                return null;
             double result = (int)Math.Ceiling(normalizedMaxAcceleration / input * 1000.0);
 
             return result;
