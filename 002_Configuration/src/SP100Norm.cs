@@ -410,6 +410,7 @@ namespace Configuration
             if (!_axisCfg.IsPosProcessingEnabled())
             {
                 getMeasureDistance(ref io_pTyp);
+                ePeriphery.Set(ref io_pTyp.Axis[ActAxis]);
             }
 
             // 2^20 counts by default, or 2^24 with the extended measuring length. l_max is the
@@ -1409,7 +1410,10 @@ namespace Configuration
 
             /* Aufloesung (>=1) der jeweiligen Geber überpruefen */
             _axisCfg.SetConfiguration(io_pTyp.Axis[ActAxis].AxisCfgId);
-            encTypA = _axisCfg.GetEncoderTypA();
+            if (ActAcc == 1)
+                encTypA = _axisCfg.GetEncoderTypB();
+            else
+                encTypA = _axisCfg.GetEncoderTypA();
             _encCfg.SetEncoder(encTypA);
             if (encTypA == EncCfg.ENCTYP.eResolver)
             {
@@ -2265,12 +2269,12 @@ namespace Configuration
             double x_10 = 0, X1_PVMin = 0, V_Min = 0;
             SMXDeviceInterface_Conf.SmxDefines.SMXNormInfo_typ[] msc = getNewSMXNormInfo();
 
-            // The speed check runs NormPos, not NormSpeed. The speed factor is read after that
-            // call.
+            // The speed check runs NormPos, not NormSpeed, so the speed factor is read after the
+            // speed norm data is made.
             NormPos(i_val, ref io_pTyp, ref x_10, ref X1_PVMin, ExtendedMesslaenge);
-            V_factor = io_pTyp.Axis[ActAxis].FaktorSpeed;
 
             MakeSpeedNormData(ref io_pTyp, ref msc, ref V_Min);
+            V_factor = io_pTyp.Axis[ActAxis].FaktorSpeed;
             o_rangeTyp.min = getPVMinVal(ref msc, ref io_pTyp, 0);
             o_rangeTyp.def = o_rangeTyp.min * V_factor;
             o_rangeTyp.max = vmax_ueberwachung[ActAxis] / V_factor;
@@ -2439,7 +2443,7 @@ namespace Configuration
             MakeSpeedNormData(ref io_pTyp, ref prf, ref V_Min);
             o_rangeTyp.min = 0;
             o_rangeTyp.def = o_rangeTyp.min * V_factor;
-            o_rangeTyp.max = io_pTyp.Axis[ActAxis].MaxSpeed / V_factor;
+            o_rangeTyp.max = io_pTyp.Axis[ActAxis].MaxSpeed;
 
             // Abfrage des Ueberwachungsbereichs     
             if ((i_val >= o_rangeTyp.min) && (i_val <= o_rangeTyp.max))
@@ -2522,8 +2526,8 @@ namespace Configuration
             NormPos(i_val, ref io_pTyp, ref x_10, ref X1_PVMin, ExtendedMesslaenge);
             Pos_Fakt = io_pTyp.Axis[ActAxis].FaktorPos;
 
-            // ActAxis indexes the encoder slots here, so axis 1 takes encoder B's minimum.
-            o_rangeTyp.min = jmp[ActAxis].P_min;
+            // The stricter minimum of the encoders in use is taken, as in the other position checks.
+            o_rangeTyp.min = getPVMinVal(ref jmp, ref io_pTyp, 1);
             o_rangeTyp.def = o_rangeTyp.min * Pos_Fakt;
 
             o_rangeTyp.max = (pos_ueberwachung[ActAxis] / 2) / Pos_Fakt;
@@ -2555,7 +2559,7 @@ namespace Configuration
             NormPos(i_val, ref io_pTyp, ref x_10, ref X1_PVMin, ExtendedMesslaenge);
             Pos_Fakt = io_pTyp.Axis[ActAxis].FaktorPos;
 
-            o_rangeTyp.min = jmp[ActAxis].P_min;
+            o_rangeTyp.min = getPVMinVal(ref jmp, ref io_pTyp, 1);
             o_rangeTyp.def = o_rangeTyp.min * Pos_Fakt;
 
             o_rangeTyp.max = (pos_ueberwachung[ActAxis] / 5) / Pos_Fakt;
