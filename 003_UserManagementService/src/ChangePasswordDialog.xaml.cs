@@ -62,7 +62,8 @@ namespace UserManagementService
                 return;
             }
 
-            UserList = UserList.Where(user => user != CurrentUser);
+            var previousUser = CurrentUser;
+            UserList = UserList.Where(user => user != previousUser);
             CurrentUser = new UserDefinition(username, CurrentUser.GroupName, password);
 
             if (CurrentUser != null)
