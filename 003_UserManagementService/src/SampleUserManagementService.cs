@@ -19,7 +19,7 @@ namespace UserManagementService
         {
             CanChangeUserManually = false;
             CanChangeSettings = true;
-            CurrentUser = GetUserList().First();
+            CurrentUser = GetUserList().FirstOrDefault();
         }
 
         public event EventHandler<UserChangedEventArgs> UserChanged;
