@@ -238,8 +238,8 @@ namespace Emulator
                         new Bitmap(images[i.ToString()]));
             }
             outputImageList.Images.Add("input", emptyImage);
-            inputsPanels = initializeInputs(inputs);
             relaysPanels = initializeOutputs(relays);
+            inputsPanels = initializeInputs(inputs);
             if (Program.initialize)
             {
                 loadCfg();
@@ -1815,6 +1815,11 @@ namespace Emulator
                 CheckBox currentOut = safeInputs[name];
                 checkInput(currentOut, current);
             }
+            if (safeInputs_tree.ContainsKey(name))
+            {
+                checkInput_tree(safeInputs_tree[name], current);
+                Invoke(new Action(() => { activateSafeInputs_tree(null, null); }));
+            }
         }
 
         internal void SetNonSafeInputValue(bool current, string name)
@@ -1823,6 +1828,11 @@ namespace Emulator
             {
                 CheckBox currentOut = nonSafeInputs[name];
                 checkInput(currentOut, current);
+            }
+            if (nonSafeInputs_tree.ContainsKey(name))
+            {
+                checkInput_tree(nonSafeInputs_tree[name], current);
+                Invoke(new Action(() => { activateSafeInputs_tree(null, null); }));
             }
         }
 
@@ -1894,8 +1904,6 @@ namespace Emulator
             // make those Adds throw.
             lookBackRelayInput.Clear();
             lookBackRelayInput_tree.Clear();
-            inputsPanels = initializeInputs(inputs_bckp);
-
             // Each handler rebuilds both views, keeping the other view's current sort state. A
             // state of 0 means nodes grouped under device nodes, and 1 means a flat list sorted
             // with TreeView.Sort.
@@ -1907,6 +1915,7 @@ namespace Emulator
             {
                 relaysPanels = initializeOutputs_alphabeticalSort(relays_bckp);
             }
+            inputsPanels = initializeInputs(inputs_bckp);
 
             splitContainer3.Panel2.Controls.Add(treeView_Inputs);
             treeView_Inputs.BackColor = System.Drawing.SystemColors.Window;
@@ -1992,8 +2001,6 @@ namespace Emulator
             treeView_Outputs = new TreeView();
             lookBackRelayInput.Clear();
             lookBackRelayInput_tree.Clear();
-            inputsPanels = initializeInputs_alphabeticalSort(inputs_bckp);
-
             if (sortStateOutputs == 0)
             {
                 relaysPanels = initializeOutputs(relays_bckp);
@@ -2002,6 +2009,7 @@ namespace Emulator
             {
                 relaysPanels = initializeOutputs_alphabeticalSort(relays_bckp);
             }
+            inputsPanels = initializeInputs_alphabeticalSort(inputs_bckp);
 
             splitContainer3.Panel2.Controls.Add(treeView_Inputs);
             treeView_Inputs.BackColor = System.Drawing.SystemColors.Window;
@@ -2077,6 +2085,7 @@ namespace Emulator
             treeView_Outputs = new TreeView();
             lookBackRelayInput.Clear();
             lookBackRelayInput_tree.Clear();
+            relaysPanels = initializeOutputs(relays_bckp);
             if (sortStateInputs == 0)
             {
                 inputsPanels = initializeInputs(inputs_bckp);
@@ -2086,7 +2095,6 @@ namespace Emulator
                 inputsPanels = initializeInputs_alphabeticalSort(inputs_bckp);
 
             }
-            relaysPanels = initializeOutputs(relays_bckp);
 
             splitContainer4.Panel2.Controls.Add(treeView_Outputs);
             treeView_Outputs.BackColor = System.Drawing.SystemColors.Window;
@@ -2160,6 +2168,7 @@ namespace Emulator
             treeView_Outputs = new TreeView();
             lookBackRelayInput.Clear();
             lookBackRelayInput_tree.Clear();
+            relaysPanels = initializeOutputs_alphabeticalSort(relays_bckp);
             if (sortStateInputs == 0)
             {
                 inputsPanels = initializeInputs(inputs_bckp);
@@ -2169,7 +2178,6 @@ namespace Emulator
                 inputsPanels = initializeInputs_alphabeticalSort(inputs_bckp);
 
             }
-            relaysPanels = initializeOutputs_alphabeticalSort(relays_bckp);
 
             splitContainer4.Panel2.Controls.Add(treeView_Outputs);
             treeView_Outputs.BackColor = System.Drawing.SystemColors.Window;
@@ -2270,6 +2278,8 @@ namespace Emulator
             foreach (string key in inputs.Keys)
             {
                 int currentInputsCount = 1;
+                duplicateList.Clear();
+                dublikati.Clear();
                 int inputsInRow = Device.Instance.InputButtonsInRow;
                 FlowLayoutPanel panel = new FlowLayoutPanel();
                 panel.AutoSize = true;
@@ -2395,7 +2405,7 @@ namespace Emulator
                                     // appears anywhere in a relay's text. This is a substring
                                     // match, so "K1" also matches "K10". It only finds relays
                                     // built by an earlier initializeOutputs call. A looped input
-                                    // is disabled, keyed by its label, and paired with that relay
+                                    // is disabled, keyed by its input name, and paired with that relay
                                     // so SetRelayValue can drive it.
                                     if (relayIsLoopBack(lookBackName))
                                     {
@@ -2407,8 +2417,8 @@ namespace Emulator
                                         // both maps before rebuilding for the same reason.
                                         lookBackRelayInput.Add(relayBox, checkBox);
                                         lookBackRelayInput_tree.Add(relayBox2, thisNode2);
-                                        this.inputs.Add(lookBackName, checkBox);
-                                        inputs_tree.Add(lookBackName, thisNode2);
+                                        this.inputs.Add(temp, checkBox);
+                                        inputs_tree.Add(temp, thisNode2);
                                         if (!treeView_Inputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Contains(thisNode2))
                                         {
                                             treeView_Inputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Add(thisNode2);
@@ -2455,6 +2465,8 @@ namespace Emulator
             foreach (string key in inputs.Keys)
             {
                 int currentInputsCount = 1;
+                duplicateList.Clear();
+                dublikati.Clear();
                 int inputsInRow = Device.Instance.InputButtonsInRow;
                 FlowLayoutPanel panel = new FlowLayoutPanel();
                 panel.AutoSize = true;
@@ -2558,8 +2570,8 @@ namespace Emulator
                                         checkBox.Enabled = false;
                                         lookBackRelayInput.Add(relayBox, checkBox);
                                         lookBackRelayInput_tree.Add(relayBox2, thisNode2);
-                                        this.inputs.Add(lookBackName, checkBox);
-                                        inputs_tree.Add(lookBackName, thisNode2);
+                                        this.inputs.Add(temp, checkBox);
+                                        inputs_tree.Add(temp, thisNode2);
                                         if (!treeView_Inputs.Nodes.Contains(thisNode2))
                                         {
                                             treeView_Inputs.Nodes.Add(thisNode2);
