@@ -421,7 +421,7 @@ namespace Emulator {
             // rps" reads back as 12.5. The initial text "0" has no unit and reads as 0. Both the
             // number's formatting and the parse use the current culture, so the decimal separator
             // matches.
-            return Convert.ToDecimal(encoderCurSpeed.Text.Split(' ')[0]);
+            return decimal.Parse(encoderCurSpeed.Text.Split(' ')[0], System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent);
         }
 
         //*************************************************
