@@ -584,8 +584,7 @@ namespace Emulator
         uint bitmask = (uint)Math.Pow(2, i);
         if (this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.ESS[i].Axis == axis_no)
         {
-          SF_status &= bitmask;
-          if (SF_status != 0)
+          if ((SF_status & bitmask) != 0)
           { /* Statusbit gesetzt, somit SF-Status aktiv ist gegeben */
             SF_SDI_Status = 1;
           }
@@ -1728,7 +1727,7 @@ namespace Emulator
 
       // The speed excess over the limit is added each call and may be negative. Running below the
       // limit therefore drains the accumulator.
-      resolution_factor = (int)Math.Abs(this.EmulatorForm.CoreCycle.getAxisSpeed((byte)axis_no)) - vlimit;
+      resolution_factor = (int)Math.Abs(this.EmulatorForm.CoreCycle.getAxisSpeed((byte)(axis_no + 1))) - vlimit;
 
       /* Aufsummieren des überschleiften Weges -> Überschleifweg(overspeed_distance_akku) */
       dist_temp = resolution_factor;
