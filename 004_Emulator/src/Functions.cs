@@ -478,7 +478,7 @@ namespace Emulator
 							Functions.emu[(int)channel].output = 0U;
 							status = 8U;
 						}
-						else if (this.A_TesteRueckmeldung(channel, 0U) == 0U)
+						else if (this.A_TesteRueckmeldung(channel, 1U) == 0U)
 						{
 							status = 9U;
 						}
@@ -578,6 +578,14 @@ namespace Emulator
 				index += 1U;
 			}
 			Functions.MEA_result_reg = 0;
+			index = 0U;
+			while (index < 4U)
+			{
+				Functions.MET_F[(int)index].state = 1;
+				Functions.MET_F[(int)index].timer = (int)((uint)this.EmulatorForm.SMX.Config.free[(int)index + 1] & 8191U) / 8;
+				Functions.MET_F[(int)index].result = 0;
+				index += 1U;
+			}
 			index = 0U;
 			while (index < 2U)
 			{
@@ -1151,7 +1159,7 @@ namespace Emulator
 		public int A_Overspeed_Limit_Processing(char axis_no, short vlimit, short overspeed_distance, uint Instanz)
 		{
 			int result;
-			int excessSpeed = (int)Math.Abs(this.EmulatorForm.CoreCycle.getAxisSpeed(axis_no)) - vlimit;
+			int excessSpeed = (int)Math.Abs(this.EmulatorForm.CoreCycle.getAxisSpeed((byte)axis_no + 1)) - vlimit;
 			Functions.overspeed_distance_akku[(int)Instanz] += excessSpeed;
 			// Held at zero so that time spent below vlimit drains the sum but never stores a
 			// margin for later. Only A_Clear_FilterBuffer empties the slot.
@@ -1546,7 +1554,7 @@ namespace Emulator
 				{
 					axisNumber = 1;
 					position = (int)this.EmulatorForm.CoreCycle.getAxisPos(axisNumber);
-					speed = (int)Math.Abs(this.EmulatorForm.CoreCycle.getAxisSpeed(axisNumber));
+					speed = (int)this.EmulatorForm.CoreCycle.getAxisSpeed(axisNumber);
 					acceleration = (int)this.EmulatorForm.CoreCycle.getAxisAcc(axisNumber);
 					accMax = this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.ELC[0].AccMax;
 					accDiffMax = this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.ELC[0].AccDiffMax;
@@ -1566,7 +1574,7 @@ namespace Emulator
 				{
 					axisNumber = 2;
 					position = (int)this.EmulatorForm.CoreCycle.getAxisPos(axisNumber);
-					speed = (int)Math.Abs(this.EmulatorForm.CoreCycle.getAxisSpeed(axisNumber));
+					speed = (int)this.EmulatorForm.CoreCycle.getAxisSpeed(axisNumber);
 					acceleration = (int)this.EmulatorForm.CoreCycle.getAxisAcc(axisNumber);
 					accMax = this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.ELC[1].AccMax;
 					accDiffMax = this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.ELC[1].AccDiffMax;
@@ -1975,9 +1983,9 @@ namespace Emulator
 				byte axisNumber;
 				if (this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.OLC[index].Axis == 0)
 				{
-					axisNumber = (byte)(this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.PSC[index].Axis + 1);
+					axisNumber = (byte)(this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.OLC[index].Axis + 1);
 					position = (int)this.EmulatorForm.CoreCycle.getAxisPos(axisNumber);
-					speed = (int)Math.Abs(this.EmulatorForm.CoreCycle.getAxisSpeed(axisNumber));
+					speed = (int)this.EmulatorForm.CoreCycle.getAxisSpeed(axisNumber);
 					acceleration = (int)this.EmulatorForm.CoreCycle.getAxisAcc(axisNumber);
 					accMax = this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.OLC[index].AccMax;
 					accDiffMax = this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.OLC[index].AccDiffMax;
@@ -1994,9 +2002,9 @@ namespace Emulator
 				}
 				else
 				{
-					axisNumber = (byte)(this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.PSC[index].Axis + 1);
+					axisNumber = (byte)(this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.OLC[index].Axis + 1);
 					position = (int)this.EmulatorForm.CoreCycle.getAxisPos(axisNumber);
-					speed = (int)Math.Abs(this.EmulatorForm.CoreCycle.getAxisSpeed(axisNumber));
+					speed = (int)this.EmulatorForm.CoreCycle.getAxisSpeed(axisNumber);
 					acceleration = (int)this.EmulatorForm.CoreCycle.getAxisAcc(axisNumber);
 					accMax = this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.OLC[index].AccMax;
 					accDiffMax = this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.OLC[index].AccDiffMax;
@@ -2903,6 +2911,7 @@ namespace Emulator
 					Functions.ess[(int)index, (int)mode].TM_ESSStatus = (byte)state;
 				}
 			}
+			Functions.ESSOutRegister_PA &= Functions.ESSOutRegister;
 			return Functions.ESSOutRegister;
 		}
 
