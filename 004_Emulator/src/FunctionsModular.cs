@@ -308,11 +308,11 @@ namespace Emulator
             for (ii = 0; ii < 64; ii++)
             {
 
-                // Results are packed 16 per group; testbyte is 0..3 for elements 0..63.
-                testbyte = ii >> 4;
+                // Results are packed 8 per byte; testbyte is 0..7 for elements 0..63.
+                testbyte = ii >> 3;
                 eingang = GetPAA_METEnable(ii);
 
-                testbit = (int)Math.Pow(2, ii);
+                testbit = 1 << (ii & 7);
                 switch (MET[ii].state)
                 {
                     case 1:
@@ -478,10 +478,10 @@ namespace Emulator
             for (ii = 0; ii < 64; ii++)
             {
 
-                testbyte = ii >> 4;
+                testbyte = ii >> 3;
 
                 eingang = GetPAA_MEAEnable(ii);
-                testbit = (int)Math.Pow(2, ii);
+                testbit = 1 << (ii & 7);
                 switch (MEA[ii].state)
                 {
                     case 1:
@@ -1161,7 +1161,7 @@ namespace Emulator
                 {
                     freigabe_stoerung = 0;
                 }
-                if (freigabe_stoerung != 0)
+                if (freigabe_stoerung == 0)
                 {
                     DMCOutRegister &= (ushort)(tempvar1 ^ 0xFFF);
                 }
@@ -1313,8 +1313,8 @@ namespace Emulator
                 Position = (int)this.EmulatorForm.CoreCycle.getAxisPos(Achnummer + 3);
                 Drehzahl = (int)this.EmulatorForm.CoreCycle.getAxisSpeed(Achnummer + 3);
                 Beschleunigung = (int)this.EmulatorForm.CoreCycle.getAxisAcc(Achnummer + 3);
-                BeschleunigungMax = this.EmulatorForm.SMXmodular1.Supervision.ELC[Achnummer].AccMax;
-                Ruckbegrenzung = this.EmulatorForm.SMXmodular1.Supervision.ELC[Achnummer].AccDiffMax;
+                BeschleunigungMax = this.EmulatorForm.SMXmodular1.Supervision.ELC[ii].AccMax;
+                Ruckbegrenzung = this.EmulatorForm.SMXmodular1.Supervision.ELC[ii].AccDiffMax;
 
                 if ((Achnummer & 1) != 0)
                 {
@@ -1570,7 +1570,7 @@ namespace Emulator
                         }
                     }
 
-                    if ((this.EmulatorForm.SMXmodular1.Supervision.JSS[Freigabe].ActivationSource & JSS_PP_CHECK) != 0)
+                    if ((this.EmulatorForm.SMXmodular1.Supervision.JSS[JSS_Nummer].ActivationSource & JSS_PP_CHECK) != 0)
                     {
                         if ((this.EmulatorForm.SMXmodular1.AchsBG[0].Axis[Achsnummer].Modes & FRAM_ROTATION) != 0)
                         {
@@ -2709,7 +2709,7 @@ namespace Emulator
                 int loopindex_max;
                 int loopindex;
                 byte esstest = (byte)(EmulatorForm.SMXmodular1.Supervision.ESS[ii].General_flags & 0x10);
-                esstest >>= 6;
+                esstest >>= 4;
 
                 for (loopindex = 0; loopindex <= esstest; loopindex++)
                 {
@@ -3789,29 +3789,29 @@ namespace Emulator
             EmulatorForm.CoreCycle.setInternalBuferValueModular(56, this.ITimer(48));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(57, this.ITimer(56));
             // update MET'S
-            tempret = this.Get_MET_Ergebnis(0);
+            tempret = (ushort)(this.Get_MET_Ergebnis(0) | (this.Get_MET_Ergebnis(1) << 8));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(58, (byte)(tempret & 0xFF));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(59, (byte)(tempret >> 8));
-            tempret = this.Get_MET_Ergebnis(1);
+            tempret = (ushort)(this.Get_MET_Ergebnis(2) | (this.Get_MET_Ergebnis(3) << 8));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(60, (byte)(tempret & 0xFF));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(61, (byte)(tempret >> 8));
-            tempret = this.Get_MET_Ergebnis(2);
+            tempret = (ushort)(this.Get_MET_Ergebnis(4) | (this.Get_MET_Ergebnis(5) << 8));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(62, (byte)(tempret & 0xFF));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(63, (byte)(tempret >> 8));
-            tempret = this.Get_MET_Ergebnis(3);
+            tempret = (ushort)(this.Get_MET_Ergebnis(6) | (this.Get_MET_Ergebnis(7) << 8));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(64, (byte)(tempret & 0xFF));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(65, (byte)(tempret >> 8));
             //update MEA's
-            tempret = this.Get_MEA_Ergebnis(0);
+            tempret = (ushort)(this.Get_MEA_Ergebnis(0) | (this.Get_MEA_Ergebnis(1) << 8));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(70, (byte)(tempret & 0xFF));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(71, (byte)(tempret >> 8));
-            tempret = this.Get_MEA_Ergebnis(1);
+            tempret = (ushort)(this.Get_MEA_Ergebnis(2) | (this.Get_MEA_Ergebnis(3) << 8));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(72, (byte)(tempret & 0xFF));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(73, (byte)(tempret >> 8));
-            tempret = this.Get_MEA_Ergebnis(2);
+            tempret = (ushort)(this.Get_MEA_Ergebnis(4) | (this.Get_MEA_Ergebnis(5) << 8));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(74, (byte)(tempret & 0xFF));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(75, (byte)(tempret >> 8));
-            tempret = this.Get_MEA_Ergebnis(3);
+            tempret = (ushort)(this.Get_MEA_Ergebnis(6) | (this.Get_MEA_Ergebnis(7) << 8));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(76, (byte)(tempret & 0xFF));
             EmulatorForm.CoreCycle.setInternalBuferValueModular(77, (byte)(tempret >> 8));
             // update MEZ
