@@ -86,8 +86,12 @@ namespace TocExtractor {
                 rootStruct = _structs["SMF_Transfer"];
             }
 
-            // If none of the known root names was parsed, rootStruct is still null here and this
-            // call throws.
+            // If none of the known root names was parsed, rootStruct is still null here and
+            // parsing stops after reporting it.
+            if (rootStruct == null) {
+                Console.WriteLine("No known root struct was parsed.");
+                return;
+            }
             rootStruct.ComputeOffsets(ref startOffset);
 
             if (!string.IsNullOrEmpty(outputName)) {
@@ -297,7 +301,7 @@ namespace TocExtractor {
             int structStartLine = -1;
             int structStartPos = -1;
             // Find first '{'
-            if (!FindString(lines, @"{", startLine, startPos, out structStartLine, out structStartPos)) {
+            if (!FindString(lines, @"{", typedefStruct_Line, typedefStruct_Pos, out structStartLine, out structStartPos)) {
                 outLine = -1;
                 outPos = -1;
                 return null;
@@ -305,7 +309,7 @@ namespace TocExtractor {
             int structEndLine = -1;
             int structEndPos = -1;
             // Find first '}'
-            if (!FindString(lines, @"}", startLine, startPos, out structEndLine, out structEndPos)) {
+            if (!FindString(lines, @"}", structStartLine, structStartPos, out structEndLine, out structEndPos)) {
                 outLine = -1;
                 outPos = -1;
                 return null;
@@ -511,10 +515,30 @@ namespace TocExtractor {
 
         private void RemoveComments(List<string> lines) {
             // Remove comments '//'
+            bool inBlockComment = false;
             for (int i = 0; i < lines.Count; i++) {
-                int findPos = lines[i].IndexOf(@"//");
-                if (findPos != -1) {
-                    lines[i] = lines[i].Substring(0, findPos);
+                int scanPos = 0;
+                while (scanPos < lines[i].Length) {
+                    if (inBlockComment) {
+                        int closePos = lines[i].IndexOf(@"*/", scanPos);
+                        if (closePos == -1) {
+                            break;
+                        }
+                        inBlockComment = false;
+                        scanPos = closePos + 2;
+                        continue;
+                    }
+                    int findPos = lines[i].IndexOf(@"//", scanPos);
+                    int openPos = lines[i].IndexOf(@"/*", scanPos);
+                    if (findPos != -1 && (openPos == -1 || findPos < openPos)) {
+                        lines[i] = lines[i].Substring(0, findPos);
+                        break;
+                    }
+                    if (openPos == -1) {
+                        break;
+                    }
+                    inBlockComment = true;
+                    scanPos = openPos + 2;
                 }
             }
 
@@ -673,14 +697,17 @@ namespace TocExtractor {
 
         /// <summary>
         /// Blanks text from posBegin on the first line up to posEnd on the last line. For a
-        /// single-line block, only the first branch runs and everything after posBegin is dropped.
+        /// single-line block, text before posBegin and from posEnd on is kept.
         /// </summary>
         private void ClearTextBlock(List<string> lines, int lineBegin, int posBegin, int lineEnd, int posEnd) {
             for (int i = lineBegin; i <= lineEnd; i++) {
                 if (i >= lines.Count) {
                     break;
                 }
-                if (i == lineBegin) {
+                if (i == lineBegin && i == lineEnd) {
+                    lines[i] = lines[i].Substring(0, posBegin) + lines[i].Substring(posEnd);
+                }
+                else if (i == lineBegin) {
                     lines[i] = lines[i].Substring(0, posBegin);
                 }
                 else if (i == lineEnd) {
