@@ -6,7 +6,7 @@ namespace SafePLCApp.Core
 {
     class KeyBindingEx : KeyBinding
     {
-        public static readonly DependencyProperty CommandReferenceProperty = DependencyProperty.Register("VmCommand", typeof(IBaseCommand), typeof(KeyBindingEx), new PropertyMetadata(OnCommandReferenceChanged));
+        public static readonly DependencyProperty CommandReferenceProperty = DependencyProperty.Register("CommandReference", typeof(IBaseCommand), typeof(KeyBindingEx), new PropertyMetadata(OnCommandReferenceChanged));
 
         public IBaseCommand CommandReference
         {
@@ -24,7 +24,7 @@ namespace SafePLCApp.Core
             var command = (IBaseCommand)e.NewValue;
 
             keyBinding.Command = command;
-            if (command.Gesture != null)
+            if (command != null && command.Gesture != null)
                 keyBinding.Gesture = command.Gesture;
         }
     }

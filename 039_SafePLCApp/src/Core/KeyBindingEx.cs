@@ -7,7 +7,7 @@ namespace SafePLCApp.Core
     internal class KeyBindingEx : KeyBinding
     {
         public static readonly DependencyProperty CommandReferenceProperty =
-                   DependencyProperty.Register("VmCommand", typeof(IBaseCommand), typeof(KeyBindingEx),
+                   DependencyProperty.Register("CommandReference", typeof(IBaseCommand), typeof(KeyBindingEx),
                    new PropertyMetadata(new PropertyChangedCallback(OnCommandReferenceChanged)));
 
         /// <summary>
@@ -19,7 +19,7 @@ namespace SafePLCApp.Core
             var keyBinding = (KeyBinding)d;
             var command = (IBaseCommand)e.NewValue;
             keyBinding.Command = command;
-            if (command.Gesture != null)
+            if (command != null && command.Gesture != null)
             {
                 keyBinding.Gesture = command.Gesture;
             }
