@@ -149,7 +149,8 @@ namespace SafePLCApp.Core
                 if (schemesGroup != null && parent != null)
                     parent.Insert(posInParent, schemesGroup);
 
-                ResetLayout(dockMgr, rc);
+                if (!defaultLayout)
+                    ResetLayout(dockMgr, rc);
                 if (!string.IsNullOrEmpty(error))
                     SafePlcApi.Current.SimpleDialogProvider.ShowWarning("IDS_Layout_Corrupted_Reset", true);
             }
@@ -164,6 +165,10 @@ namespace SafePLCApp.Core
 
                     if (schemesGroup != null)
                         parent2.Insert(pos2, schemesGroup);
+                }
+                else if (schemesGroup != null && dockMgr.LayoutRoot != null)
+                {
+                    dockMgr.LayoutRoot.Add(schemesGroup);
                 }
 
                 DockLayoutManagerExtension.Update(dockMgr);
