@@ -49,7 +49,9 @@ namespace SafePLCApp.Core
 
             foreach (var c in text)
             {
-                var glyphIndex = glyphTypeface.CharacterToGlyphMap[c];
+                ushort glyphIndex;
+                if (!glyphTypeface.CharacterToGlyphMap.TryGetValue(c, out glyphIndex))
+                    return GetFormattedTextWidth(text, fontFamily, fontStyle, fontWeight, fontStretch, fontSize);
                 // Advance widths are in em units, so 0.55 em at FontSize 12 gives 6.6
                 // device-independent pixels.
                 var width = glyphTypeface.AdvanceWidths[glyphIndex] * fontSize;
@@ -144,10 +146,10 @@ namespace SafePLCApp.Core
                 if (testWidth > width)
                 {
                     trimming = true;
-                    directory = directory.Substring(0, directory.Length - 1);
-
-                    if (directory.Length == 0)
+                    if (directory.Length <= 1)
                         return @"...\" + filename;
+
+                    directory = directory.Substring(0, directory.Length - 1);
                 }
                 else
                 {
