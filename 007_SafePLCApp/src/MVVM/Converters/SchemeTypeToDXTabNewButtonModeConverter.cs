@@ -12,7 +12,7 @@ namespace SafePLCApp.MVVM.Converters
         {
             var type = (SchemeTypeM)value;
 
-            return type == SchemeTypeM.DSafePlc || type == SchemeTypeM.ExpansionOnly || type == SchemeTypeM.LibraryMacro ? (object)(TabControlDragDropMode)3 : NewButtonShowMode.InTabPanel;
+            return type == SchemeTypeM.DSafePlc || type == SchemeTypeM.ExpansionOnly || type == SchemeTypeM.LibraryMacro ? (object)NewButtonShowMode.NoWhere : NewButtonShowMode.InTabPanel;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
