@@ -332,19 +332,19 @@ namespace Diagnosis
                     // Each SMMC group owns two consecutive bytes of EAE_SMMC, starting at group
                     // number × 2. idx selects the first or second byte of that pair.
                     idx = (VarValue - 1) / 8;
-                    bit = GetBitValue(PI.PAE.EAE_SMMC[idx], VarValue - 1);
+                    bit = GetBitValue(PI.PAE.EAE_SMMC[idx], VarValue - (idx * 8) - 1);
                     break;
                 case "SMMC1":
                     idx = (VarValue - 1) / 8;
-                    bit = GetBitValue(PI.PAE.EAE_SMMC[idx + 2], VarValue - 1);
+                    bit = GetBitValue(PI.PAE.EAE_SMMC[idx + 2], VarValue - (idx * 8) - 1);
                     break;
                 case "SMMC2":
                     idx = (VarValue - 1) / 8;
-                    bit = GetBitValue(PI.PAE.EAE_SMMC[idx + 4], VarValue - 1);
+                    bit = GetBitValue(PI.PAE.EAE_SMMC[idx + 4], VarValue - (idx * 8) - 1);
                     break;
                 case "SMMC3":
                     idx = (VarValue - 1) / 8;
-                    bit = GetBitValue(PI.PAE.EAE_SMMC[idx + 6], VarValue - 1);
+                    bit = GetBitValue(PI.PAE.EAE_SMMC[idx + 6], VarValue - (idx * 8) - 1);
                     break;
                 case "SMMC_EN":
                     bit = GetBitValue(PI.PAA.EAA_SMMC, VarValue - 1);
@@ -884,7 +884,7 @@ namespace Diagnosis
             short pValue = -1;
             // Entries are first filtered by kind code. A name unknown to GetOperandCode yields 0
             // and matches only entries whose BitAdr is 0.
-            byte kindSym = GetOperandCode(VarName);
+            byte kindSym = GetOperandCode(VarName == "PLCT" ? "PLCTimer" : (VarName == "PLCT_EN" ? "PLCTimer_EN" : VarName));
 
             for (int i = 0; i < ConnectClass.AWL_SCP.Plc_len; i++)
             {
