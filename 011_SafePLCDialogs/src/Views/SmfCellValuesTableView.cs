@@ -82,8 +82,13 @@ namespace SafePLCDialogs.Views
         private static void OnPosXChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var view = (SmfCellValuesTableView) d;
-            // A null new value throws here, since the enumeration is not guarded.
+            // A null new value clears the positions.
             var table = (IEnumerable<IEnumerable<object>>) e.NewValue;
+            if (table == null)
+            {
+                view._posX = null;
+                return;
+            }
             var tableRegular = new List<object>();
 
             foreach (var item in table)
@@ -99,6 +104,11 @@ namespace SafePLCDialogs.Views
         {
             var view = (SmfCellValuesTableView) d;
             var table = (IEnumerable<IEnumerable<object>>) e.NewValue;
+            if (table == null)
+            {
+                view._posY = null;
+                return;
+            }
             var tableRegular = new List<object>();
 
             foreach (var item in table)
