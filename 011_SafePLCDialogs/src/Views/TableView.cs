@@ -33,13 +33,14 @@ namespace SafePLCDialogs.Views
             var table = (ITable)e.NewValue;
             // SARC views are registered on the table before UpdateTable so the table can refer
             // back to its view.
-            if (d is SarcCellValuesTableView)
+            if (d is SarcCellValuesTableView && table != null)
             {
                 table.TableView = d as SarcCellValuesTableView;
             }
             // The table returned by UpdateTable, not the bound one, becomes the grid source.
-            table = table.UpdateTable(); 
-            view.ChangeTableSource(table);
+            table = table?.UpdateTable(); 
+            if (table != null)
+                view.ChangeTableSource(table);
         }
 
         public bool ShowRowHeaders { get; private set; }
