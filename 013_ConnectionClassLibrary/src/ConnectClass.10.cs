@@ -274,8 +274,9 @@ namespace ConnectionClassLibrary
 				else if (Response.CommandAck == DynEnums.ValueOf("Command_Code.SYSTEM_DISCONECT_ACK", DeviceId))
 				{
 
-					// Assumes a command is queued. On an empty queue Commands[0] throws.
-					Commands[0].State = DynEnums.ValueOf("Command_State.Success", DeviceId);
+					// The head command, if one is queued, is marked as done.
+					if (Commands.Count != 0)
+						Commands[0].State = DynEnums.ValueOf("Command_State.Success", DeviceId);
 
 					FinlizeDisconnect();
 				}
