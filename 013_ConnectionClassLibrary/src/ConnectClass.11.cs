@@ -451,14 +451,14 @@ namespace ConnectionClassLibrary
                 }
                 catch (Exception Ex)
                 {
-                    // Only these two exception types reset the flag. Any other failure leaves
-                    // Is_CSharp_RPC true, so the method returns true without a native fallback.
+                    // Only these two exception types are shown in debug mode. Any failure resets
+                    // Is_CSharp_RPC, so the native loader is tried next.
                     if (Ex is TargetInvocationException || Ex is BadImageFormatException)
                     {
                         if (DebugMode)
                             DiMessageHelper.ShowMessage((Ex.InnerException ?? Ex).Message);
-                        Is_CSharp_RPC = false;
                     }
+                    Is_CSharp_RPC = false;
                 }
             }
 
@@ -472,6 +472,7 @@ namespace ConnectionClassLibrary
             ret = true;
 
             //Init_OpenConnection
+            SEW_RPC = false;
             IntPtr proc = GetProcAddress(hModule, "_OpenConnection");
             if (proc == IntPtr.Zero)
             {
