@@ -441,8 +441,8 @@ namespace ConnectionClassLibrary
             // Only SCP and Modular200 devices carry the FC tables.
             if (System == DynEnums.ValueOf("Connected_Device_Type.SCP", DeviceId) || System == DynEnums.ValueOf("Connected_Device_Type.Modular200", DeviceId))
             {
-                // The early return here looks only at AWL_SCP_FC.
-                if (AWL_SCP_FC != null) return;
+                // The early return here applies only when both FC tables are already cached.
+                if (AWL_SCP_FC != null && AWL_Trans_SCP_FC != null) return;
 
                 _waitForm.Show();
                 // Each FC table is fetched only while it is null, and it stays null after a failed
