@@ -288,9 +288,9 @@ namespace ConnectionClassLibrary
 
                 if (DynEnums.ValueOf("Connect_State.Connected", DeviceId) == Connection_State)   
                 {
-                    // The gate and the command are the same as in Diag_HiddenFirmwareParam_SCP,
-                    // and the reply is read as FirmwareInfo_SCP_Typ.
-                    if (ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.SCP", DeviceId))
+                    // The command is the same as in Diag_HiddenFirmwareParam_SCP, but it is sent
+                    // only when a DCS device is connected, and the reply is read as FirmwareInfo_SCP_Typ.
+                    if (ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.DCS", DeviceId))
                     {
                         if (!IsCommandQeued(DynEnums.ValueOf("Command_Code.FL_HIDDEN_FIRMWARE_PARAMS", DeviceId)))
                         {
