@@ -682,7 +682,7 @@ namespace ConnectionClassLibrary
                 {
                     while (offset < DataLength && Transmit_State != DynEnums.ValueOf("Transmit_State.Abort", DeviceId))
                     {
-                        if (!LastPacket)
+                        if (!LastPacket || retry <= 10)
                         {
                             Command = new ConnectionConfig.Command(this.ConnectedDeviceType, UploadCmd, 0x00, CurrentSendMode, this.DeviceId);
                             // Uploads go out in fixed 26-byte chunks. For example, 60 bytes are
@@ -708,10 +708,10 @@ namespace ConnectionClassLibrary
                                 counter++;
                                 offset += length2;
                                 ComStateResult = DynEnums.ValueOf("Upload_State.Success", DeviceId);
-                                // A reply counter that does not run ahead of the local counter, or
+                                // A reply counter that runs ahead of the counter just sent, or
                                 // three failures, leads straight to the resend path with retry set
                                 // to 10.
-                                if (Command.RecievePacket.Packet_Counter <= counter || Failed >= 3)
+                                if (Command.RecievePacket.Packet_Counter >= counter || Failed >= 3)
                                 {
                                     retry = 10;
                                     LastPacket = true;
