@@ -309,8 +309,8 @@ namespace ConnectionClassLibrary
                     {
                         // Modular, Modular200 and SCP devices send no finalize command. Success
                         // means every byte was confirmed; otherwise the state stays None. This
-                        // compares against buffer.Length, not the SMF-derived BufferLength.
-                        if (CurrentBytesIndex == buffer.Length)
+                        // compares against BufferLength, which is SMF-derived for SMF uploads.
+                        if (CurrentBytesIndex == BufferLength)
                         {
                             UploadState = DynEnums.ValueOf($"Upload_State.Success", DeviceId);
                         }
