@@ -72,9 +72,10 @@ namespace ConnectionClassLibrary
                     }
 
                     // A zero upload length would make the block arithmetic divide by zero. Here
-                    // the loop ends without setting _state, so the method still reports Success.
+                    // the loop ends with _state set to PacketSendError.
                     if(Cmd.UploadDataBufferLength == 0)
                     {
+                        _state = DynEnums.ValueOf("Upload_State.PacketSendError", DeviceId);
                         IsErrorHappened = true;
                         break;
                     }
@@ -268,9 +269,9 @@ namespace ConnectionClassLibrary
                 {
                     ConnectionConfig.Command Cmd = new ConnectionConfig.Command(ConnectedDeviceType, UploadCmd, 0, CurrentSendMode, DeviceId, false);
 
-                    // Unlike the FRAM handler, UploadDataBufferLength is not checked for zero
+                    // As in the FRAM handler, UploadDataBufferLength is checked for zero
                     // before the divisions below.
-                    if (Cmd.DataBufferLength == 0)
+                    if (Cmd.DataBufferLength == 0 || Cmd.UploadDataBufferLength == 0)
                     {
                         _state = DynEnums.ValueOf("Upload_State.PacketSendError", DeviceId);
                         break;
