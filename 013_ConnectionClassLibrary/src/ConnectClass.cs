@@ -575,6 +575,8 @@ namespace ConnectionClassLibrary
 							Wait(100);
 						}
 					}
+					SP.DataReceived -= new SerialDataReceivedEventHandler(this.SP_DataReceived);
+					SP.ErrorReceived -= new SerialErrorReceivedEventHandler(SP_ErrorReceived);
 					SP.DataReceived += new SerialDataReceivedEventHandler(this.SP_DataReceived);
 					SP.ErrorReceived += new SerialErrorReceivedEventHandler(SP_ErrorReceived);
 					SP.BaudRate = 38400;
