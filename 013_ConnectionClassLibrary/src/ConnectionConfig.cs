@@ -3177,8 +3177,8 @@ namespace ConnectionClassLibrary
 
             }
             /// <summary>
-            /// Only DeviceId and Device are set here. Mode and Cmd keep their field initializers,
-            /// and the packet is sized by DataBufferLength for that initial mode.
+            /// Only DeviceId, Device and Cmd are set here. Mode keeps its field initializer, and
+            /// the packet is sized by DataBufferLength for that initial mode.
             /// </summary>
             public Command(int InDev, byte Incmd, byte Subcommand, string deviceId)
             {
@@ -3187,8 +3187,9 @@ namespace ConnectionClassLibrary
 
                 DeviceId = deviceId;
                 Device = InDev;
+                Cmd = Incmd;
 
-                StopModeSendPacket = new ConnectionConfig.StopModeSendPacket(DataBufferLength);
+                StopModeSendPacket = new ConnectionConfig.StopModeSendPacket(DataBufferLength) { RahmenID = SMSP.RahmenID, Command = SMSP.Command, SubCommand = SMSP.SubCommand, crc = SMSP.crc };
 
 
             }
