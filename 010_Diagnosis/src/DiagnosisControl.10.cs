@@ -864,7 +864,7 @@ namespace Diagnosis
                 IntPtr source = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
                 // The unmanaged block goes through Marshal.StructureToPtr so that the marshalling
                 // layout is used rather than the managed one.
-                System.Runtime.InteropServices.Marshal.StructureToPtr(obj, source, true);
+                System.Runtime.InteropServices.Marshal.StructureToPtr(obj, source, false);
                 System.Runtime.InteropServices.Marshal.Copy(source, buffer, 0, size);
                 Buffer.BlockCopy(buffer, index, o, 0, size - index);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(source);

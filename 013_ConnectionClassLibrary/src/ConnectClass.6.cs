@@ -234,7 +234,7 @@ namespace ConnectionClassLibrary
                     // overwritten afterwards with the step number, so the step code always takes
                     // the first byte.
                     IntPtr buff = Marshal.AllocHGlobal(Marshal.SizeOf(Datenblock_Parameter));
-                    Marshal.StructureToPtr(Datenblock_Parameter, buff, true);
+                    Marshal.StructureToPtr(Datenblock_Parameter, buff, false);
                     Marshal.Copy(buff, Command.StopModeSendPacket.Data, 0, Marshal.SizeOf(Datenblock_Parameter));
                     Marshal.FreeHGlobal(buff);
 
@@ -428,7 +428,7 @@ namespace ConnectionClassLibrary
                 if (Datenblock_Parameter.blocklen > MAX_DOWNLOADDATA) Datenblock_Parameter.blocklen = MAX_DOWNLOADDATA;
 
                 IntPtr buff = Marshal.AllocHGlobal(Marshal.SizeOf(Datenblock_Parameter));
-                Marshal.StructureToPtr(Datenblock_Parameter, buff, true);
+                Marshal.StructureToPtr(Datenblock_Parameter, buff, false);
                 Marshal.Copy(buff, Command.StopModeSendPacket.Data, 0, Marshal.SizeOf(Datenblock_Parameter));
                 Marshal.FreeHGlobal(buff);
 

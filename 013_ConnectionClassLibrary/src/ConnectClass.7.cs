@@ -122,7 +122,7 @@ namespace ConnectionClassLibrary
                 // The block descriptor is copied into the packet payload through unmanaged memory,
                 // using its marshalled layout.
                 IntPtr pI = Marshal.AllocHGlobal(Marshal.SizeOf(DataBlock));
-                Marshal.StructureToPtr(DataBlock, pI, true);
+                Marshal.StructureToPtr(DataBlock, pI, false);
                 Marshal.Copy(pI, Command.StopModeSendPacket.Data, 0, Marshal.SizeOf(DataBlock));
                 Marshal.FreeHGlobal(pI);
                 // Round-up division. For example, 1000 bytes in blocks of 256 gives 3 full blocks
@@ -273,7 +273,7 @@ namespace ConnectionClassLibrary
                 if (DataBlock.blocklen > MAX_DOWNLOADDATA)
                     DataBlock.blocklen = (ushort)MAX_DOWNLOADDATA;
                 IntPtr pI = Marshal.AllocHGlobal(Marshal.SizeOf(DataBlock));
-                Marshal.StructureToPtr(DataBlock, pI, true);
+                Marshal.StructureToPtr(DataBlock, pI, false);
                 Marshal.Copy(pI, Command.StopModeSendPacket.Data, 0, Marshal.SizeOf(DataBlock));
                 Marshal.FreeHGlobal(pI);
                 Command.TotalBlocks = (ushort)(DataBlock.Framelen / MAX_DOWNLOADDATA);
@@ -371,7 +371,7 @@ namespace ConnectionClassLibrary
                 if (DataBlock.blocklen > MAX_DOWNLOADDATA)
                     DataBlock.blocklen = (ushort)MAX_DOWNLOADDATA;
                 IntPtr pI = Marshal.AllocHGlobal(Marshal.SizeOf(DataBlock));
-                Marshal.StructureToPtr(DataBlock, pI, true);
+                Marshal.StructureToPtr(DataBlock, pI, false);
                 Marshal.Copy(pI, Command.StopModeSendPacket.Data, 0, Marshal.SizeOf(DataBlock));
                 Marshal.FreeHGlobal(pI);
                 Command.TotalBlocks = (ushort)(DataBlock.Framelen / MAX_DOWNLOADDATA);

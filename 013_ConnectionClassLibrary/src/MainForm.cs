@@ -894,7 +894,7 @@ namespace ConnectionClassLibrary
 
             IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(len);
 
-            System.Runtime.InteropServices.Marshal.StructureToPtr(obj, ptr, true);
+            System.Runtime.InteropServices.Marshal.StructureToPtr(obj, ptr, false);
 
             System.Runtime.InteropServices.Marshal.Copy(ptr, arr, 0, len);
 
