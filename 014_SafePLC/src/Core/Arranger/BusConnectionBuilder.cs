@@ -79,7 +79,7 @@ namespace SafePLC.Core.Arranger
             if (LockBusSegments && connection != null) 
             {
                 foreach (var iterSegs in connection.Segments.Where(obj => 
-                    (obj.IsHorizontal == isHorizontal && isHorizontal) ? obj.StartPnt.Pos.Y == segPos : obj.StartPnt.Pos.X == segPos))
+                    obj.IsHorizontal == isHorizontal && (isHorizontal ? obj.StartPnt.Pos.Y == segPos : obj.StartPnt.Pos.X == segPos)))
                 {
                     // Checks first so repeated builds never stack a second lock attribute.
                     if (!iterSegs.Attribs.Any(obj => obj is LockedObjAttribute)) iterSegs.AddAttrib(new LockedObjAttribute());
