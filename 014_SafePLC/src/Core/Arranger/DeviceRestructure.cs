@@ -158,12 +158,16 @@ namespace SafePLC.Core.Arranger
                                }
 
                                // Expects a two-ended connection to the device; an item without one
-                               // throws on the next line.
+                               // is placed after the items that have one.
                                var con = item1.ConnectionsVM.FirstOrDefault(obj => obj.Connectors.Count() == 2 && obj.ConnectedRealItems.Contains(device));
+                               if (con == null)
+                                   return item2.ConnectionsVM.Any(obj => obj.Connectors.Count() == 2 && obj.ConnectedRealItems.Contains(device)) ? 1 : 0;
                                var obj1 = con.Connectors.First(obj => obj.ParentVisualItemVM == item1);
                                obj1 = con.GetOtherSideOf(obj1, true).FirstOrDefault();
 
                                con = item2.ConnectionsVM.FirstOrDefault(obj => obj.Connectors.Count() == 2 && obj.ConnectedRealItems.Contains(device));
+                               if (con == null)
+                                   return -1;
                                var obj2 = con.Connectors.First(obj => obj.ParentVisualItemVM == item2);
                                obj2 = con.GetOtherSideOf(obj2, true).FirstOrDefault();
 
