@@ -111,11 +111,11 @@ namespace SafePLC.Core.Arranger
                       obj.Element.LogicalElementVM.ParentDeviceVM == masterBox.Element.LogicalElementVM)).ToList();
                 if (complexes.Count != 0)
                 {
-                    hStackForHelpers.AddChild(new EmptyBoxElement(new Size(masterBox.Size.Width + Square, Square)));
+                    hStackForComplex.AddChild(new EmptyBoxElement(new Size(masterBox.Size.Width + Square, Square)));
                     foreach (var cex in complexes)
                     {
                         cex.SetMargin(0, 0, 0, 1);
-                        hStackForMaster.AddChild(cex);
+                        hStackForComplex.AddChild(cex);
                         mainStackBox.AddKickable(cex);
                     }
                 }
