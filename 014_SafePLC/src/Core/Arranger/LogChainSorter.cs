@@ -151,7 +151,7 @@ namespace SafePLC.Core.Arranger
                             // A new element overlapping its device is placed ahead of every other
                             // peripheral of that device.
                             if (devItem != null && newElement.IsOverlappingWith(devItem))
-                                return newElement != item1 ? -1 : 1;
+                                return newElement == item1 ? -1 : 1;
 
                             if (otherElement != null)
                             {
@@ -162,7 +162,7 @@ namespace SafePLC.Core.Arranger
                                 if (newElement.BoundingBox.Bottom < otherElement.BoundingBox.Top - maxDist ||
                                     newElement.BoundingBox.Top > otherElement.BoundingBox.Bottom + maxDist)
                                 {
-                                    return newElement != item1 ? -1 : 1;
+                                    return newElement == item1 ? -1 : 1;
                                 }
                             }
                         }
