@@ -356,12 +356,14 @@ namespace SafePLC.Core.Arranger
             {
                 List<VisualItemVM> complexBoxes = _boxElements.Where(obj => obj.Element.IsComplex).Select(obj => (VisualItemVM)obj.Element).ToList();
                 ConnectorSet conSetRingFinal = conSets.FirstOrDefault(obj => obj.Name == networkRingTypeFinal);
-                if (conSetRingFinal != null)
+                VisualItemVM ringEnd = conSetRingFinal == null ? null : complexBoxes.LastOrDefault(obj => obj.GetAllConnectors().Any(iterCon => conSetRingFinal.ConnectorsVM.Contains(iterCon)));
+                if (ringEnd == null && conSetRingFinal != null)
+                { complexBoxes.ForEach(obj => SortItemConnectors(obj, conSets)); }
+                else if (ringEnd != null)
                 {
-                    // With a closing ring segment present, the last ring member on this sheet
-                    // holds the connector back to the master, so its other connector is put first
+                    // With a closing ring segment present, the ring member on this sheet that
+                    // holds the connector back to the master has its other connector put first
                     // and the closing one second.
-                    VisualItemVM ringEnd = complexBoxes.Last();
                     complexBoxes.Remove(ringEnd);
                     complexBoxes.ForEach(obj => SortItemConnectors(obj, conSets));
 
