@@ -304,6 +304,7 @@ namespace SafePLC.Core.Arranger
 
                     _rootBoxElement = new RootBoxElement();
                     OnBuildArranger(_rootBoxElement, isAutoArrange);
+                    _rootBoxElement.CalculatePosition();
 
                     kickedElem = OnGetKickedElement();
                 }
@@ -1127,6 +1128,7 @@ namespace SafePLC.Core.Arranger
                         pos.X -= Square;
                         pos.Y = busPos;
                         termItem = restructure.InsertTerminal(itemCon, Orientation.Left, pos, true);
+                        if (termItem == null) continue;
                         logTermOuts.Add(termItem.LogicalElementVM as LogicalTerminalOutVM);
 
                         itemCon = termItem.GetAllConnectors().FirstOrDefault();
