@@ -67,7 +67,7 @@ namespace SafePLC.Core.Arranger
                         // Simple straight line or Bend. -OR- terminal direct connection.
                         if (UseLinear)
                         {
-                            con = conMgr.CreateLineConnection(finals[0], finals[1], ClearExisting, null);
+                            con = finalMgr.CreateLineConnection(finals[0], finals[1], ClearExisting, null);
                         }
                         else
                         {
