@@ -866,10 +866,14 @@ namespace SafePLC.Core.Arranger
                         sdBuilder.AddSet(busDevSet, busDevSet.ConnectorsVM.ElementAt(1).ModelAsConnector);
                         var devItem = busDevSet.Devices.First();
 
-                        // This requires that the TopPeripheral builder already exists, which is
-                        // only the case when a device was dirty in auto arrange or a bus step
+                        // The set joins the TopPeripheral builder only if it already exists, which
+                        // is only the case when a device was dirty in auto arrange or a bus step
                         // created it.
-                        builders.OfType<MassConnectionBuilder>().First(obj => obj.Name == builderTopPeripheral).AddSet(busDevSet);
+                        var topPeripheralBuilder = builders.OfType<MassConnectionBuilder>().FirstOrDefault(obj => obj.Name == builderTopPeripheral);
+                        if (topPeripheralBuilder != null)
+                        {
+                            topPeripheralBuilder.AddSet(busDevSet);
+                        }
 
                         // add side connection to below SD bus pipe bendding point
                         var bboxTop = peripherals.First(obj => !obj.IsOutputPeripheral).BoundingBoxExpanded;
