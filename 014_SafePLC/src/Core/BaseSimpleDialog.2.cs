@@ -553,7 +553,7 @@ namespace SafePLC.Core
             {
                 // A password shorter than Constants.MinimumLengthOfPassword silently discards all
                 // property edits, even when OK was pressed.
-                if (extendedCheckBox.IsChecked.GetValueOrDefault() && passwordBox.Password.Length >= Constants.MinimumLengthOfPassword)
+                if (extendedCheckBox.IsChecked.GetValueOrDefault() && (showPasswordCheckBox != null && showPasswordCheckBox.IsChecked.GetValueOrDefault() ? editbox.Text : passwordBox.Password).Length >= Constants.MinimumLengthOfPassword)
                 {
                     foreach (IBaseProperty cached in cachedProperties.Keys)
                     {
@@ -726,10 +726,11 @@ namespace SafePLC.Core
             okButton.IsEnabled = preselectedIndex.HasValue;
             panel.Children.Add(okCancelPanel);
 
-            // Double-click accepts at once, even on empty space. In that case the result can be
-            // -1.
+            // Double-click accepts at once, even on empty space, as long as an item is selected.
             listBox.MouseDoubleClick += (s, e) =>
             {
+                if (listBox.SelectedItem == null)
+                    return;
                 dialog.DialogResult = true;
                 dialog.Close();
             };
