@@ -73,6 +73,7 @@ namespace SafePLC.Core
             {
                 connectors.AddRange(visI.GetAllConnectors().Where(obj => obj.ConnectionVM != null));
             }
+            this._fullConnections = new List<ConSegmentM>();
             // Only connections whose output connector is selected are walked. Each selected input
             // gives one branch, and Union drops segments shared by several branches of the same
             // connection.
@@ -226,7 +227,7 @@ namespace SafePLC.Core
             {
                 if (dataLW.SchemeType != sheet.SchemeType)
                     return false;
-                if (dataLW.SheetOwner != ((ObjectVM)sheet.Owner).Id)
+                if (dataLW.SheetOwner != (sheet.Owner == null ? Guid.Empty : ((ObjectVM)sheet.Owner).Id))
                     return false;
             }
 
