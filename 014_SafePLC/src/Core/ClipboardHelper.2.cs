@@ -178,7 +178,7 @@ namespace SafePLC.Core
             else
                 res = this.PasteFull(dataLW, dataFull, pos);
 
-            if (dataLW.IsCutMode)
+            if (dataLW.IsCutMode && res)
             {
                 // Serialized before the marker is written, because the marker wipes the clipboard
                 // and dataFull is needed to rebuild it. dataLW keeps IsCutMode, so the next paste

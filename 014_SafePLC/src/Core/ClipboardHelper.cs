@@ -241,7 +241,7 @@ namespace SafePLC.Core
 
 
             // уничтожаем исходные объекты
-            if (dataLW.IsCutMode)
+            if (dataLW.IsCutMode && bResult)
             {
                 // Serialized before the clipboard is overwritten, from the data that was loaded,
                 // not from the pasted objects.
