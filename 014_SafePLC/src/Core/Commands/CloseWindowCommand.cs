@@ -7,11 +7,13 @@ namespace SafePLC.Core.Commands
             // The layout is saved before the device interface is closed, so it reflects the mode
             // that is still active.
             Commands.SendNotificationCommand.Execute(MainVM.IsDeviceInterfaceMode ? "SaveUserLayoutDevInt" : "SaveUserLayout");
-            Commands.DeviceInterfaceCloseCommand.Execute(true);
-            Commands.DeleteAutoRecoveryCommand.TryExecute();
             // The result depends only on whether the document closed, so a Cancel at the save
             // prompt keeps the window open.
-            return Commands.CloseDocumentCommand.TryExecute();
+            if (!Commands.CloseDocumentCommand.TryExecute())
+                return false;
+            Commands.DeviceInterfaceCloseCommand.Execute(true);
+            Commands.DeleteAutoRecoveryCommand.TryExecute();
+            return true;
         }
     }
 }
