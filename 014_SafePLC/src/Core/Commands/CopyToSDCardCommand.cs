@@ -267,7 +267,10 @@ namespace SafePLC.Core.Commands
                         foreach (DirectoryInfo subdir in dirs)
                         {
                             string temppath = Path.Combine(destDirName, subdir.Name);
-                            DirectoryCopy(subdir.FullName, temppath, copySubDirs);
+                            if (DirectoryCopy(subdir.FullName, temppath, copySubDirs))
+                            {
+                                return true;
+                            }
                         }
                     }
                 }
