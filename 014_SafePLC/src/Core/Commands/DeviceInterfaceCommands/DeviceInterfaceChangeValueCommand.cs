@@ -15,6 +15,10 @@ namespace SafePLC.Core.Commands.DeviceInterfaceCommands
         /// <returns>Return value</returns>
         protected override bool OnExecute(object parameter)
         {
+            if (ActiveDiVM == null)
+            {
+                return false;
+            }
             ActiveDiVM.ChangeValue();
             return true;
         }
