@@ -15,8 +15,9 @@ namespace SafePLC.Core.Commands.DeviceInterfaceCommands
         /// <param name="parameter">Parameter</param>
         protected override bool OnExecute(object parameter)
         {
-            // The mode flag is cleared first, so the message condition below can only pass when
-            // the parameter is not a bool.
+            // The mode flag is recorded before it is cleared, so the message condition below can
+            // still check whether the mode was active.
+            var wasDeviceInterfaceMode = MainVM.IsDeviceInterfaceMode;
             MainVM.IsDeviceInterfaceMode = false;
             
             if (MainVM.DummyDeviceInterfaceVM != null)
@@ -31,7 +32,7 @@ namespace SafePLC.Core.Commands.DeviceInterfaceCommands
             {
                 // Any exception raised while sending the message is swallowed, so closing always
                 // completes.
-                if (!(parameter is bool) || (bool)parameter && MainVM.IsDeviceInterfaceMode)
+                if (!(parameter is bool) || (bool)parameter && wasDeviceInterfaceMode)
                     Messenger.Default.Send(new NotificationMessage("DisablingDeviceInterfaceMode"));
             }
             catch (Exception)
