@@ -53,8 +53,8 @@ namespace SafePLC.Core.Commands
                 return false;
             }
 
-            // The report directory must exist even when the save dialog is not suppressed.
-            if (this.ActiveDiVM?.ConnectClassInstance == null || !Directory.Exists(this.ReportDirectoryPath))
+            // The report directory must exist when the save dialog is suppressed.
+            if (this.ActiveDiVM?.ConnectClassInstance == null || (this.SuppressOutputFileSaveDialog && !Directory.Exists(this.ReportDirectoryPath)))
             {
                 return false;
             }
