@@ -15,7 +15,7 @@ namespace SafePLC.Core.Commands
     {
         #region Overrides
         /// <summary>
-        /// Always enabled; the parameter is not checked here, so OnExecute relies on receiving a
+        /// Always enabled; the parameter is not checked here, so OnExecute refuses anything but a
         /// LibraryStoredGroup.
         /// </summary>
         public override bool CanExecute(object parameter)
@@ -29,6 +29,10 @@ namespace SafePLC.Core.Commands
         protected override bool OnExecute(object parameter)
         {
             LibraryStoredGroup libStoredGroup = parameter as LibraryStoredGroup;
+            if (libStoredGroup == null)
+            {
+                return false;
+            }
             string path = libStoredGroup.PathToFolder;
             // A group whose folder is missing is refused without any message.
             if (!Directory.Exists(path))
