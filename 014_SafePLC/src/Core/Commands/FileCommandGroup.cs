@@ -78,11 +78,11 @@ namespace SafePLC.Core.Commands
         protected override string ShowFileDialog()
         {
             // The suggestion defaults to the document default name with the script extension. When
-            // a document path is known, that file's name is used instead, extension and all.
+            // a document path is known, that file's name is used instead, with the script extension.
             string defaultFileName = Constants.DocumentDefaultFileName + ".splcs";
             if (!string.IsNullOrEmpty(MainVM.CurrentFilePath))
             {
-                defaultFileName = System.IO.Path.GetFileName(MainVM.CurrentFilePath);
+                defaultFileName = System.IO.Path.GetFileNameWithoutExtension(MainVM.CurrentFilePath) + ".splcs";
             }
             
             string initialDirectory = AppInfo.SettingFile.RecentFilesSettings.DefaultDocumentPath;
