@@ -61,7 +61,13 @@ namespace SafePLC.Core.Commands
                 }
                 catch (Exception)
                 {
-                    return false;
+                    if (Directory.Exists(AppInfo.Paths.DefaultUserGroupsDir + "\\temp"))
+                    {
+                        Directory.Delete(AppInfo.Paths.DefaultUserGroupsDir + "\\temp", true);
+                    }
+
+                    notfiles = true;
+                    continue;
                 }
 
                 DirectoryInfo dir = new DirectoryInfo(AppInfo.Paths.DefaultUserGroupsDir + "\\temp\\");
@@ -77,7 +83,7 @@ namespace SafePLC.Core.Commands
                         Directory.Delete(AppInfo.Paths.DefaultUserGroupsDir + "\\temp", true);
                     }
 
-                    return false;
+                    continue;
                 }
 
                 string fileName = string.Empty;

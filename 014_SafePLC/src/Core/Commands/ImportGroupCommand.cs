@@ -79,8 +79,14 @@ namespace SafePLC.Core.Commands
                 }
                 catch(Exception e)
                 {
-                    // Any archive read or extract error also ends the import with no message.
-                    return false;
+                    // An archive that cannot be read or extracted counts as a wrong group: its
+                    // files are removed and the next archive is imported.
+                    if (Directory.Exists(AppInfo.Paths.GroupImportTempDir + "\\temp"))
+                    {
+                        Directory.Delete(AppInfo.Paths.GroupImportTempDir + "\\temp", true);
+                    }
+                    errorFilename = true;
+                    continue;
                 }
 
                 FileInfo[] files = new DirectoryInfo(AppInfo.Paths.GroupImportTempDir + "\\temp\\").GetFiles();
