@@ -107,7 +107,7 @@ namespace SafePLC.Core.Commands
                     && File.Exists(AppInfo.Paths.GroupImportTempDir + "\\temp\\" + groupname + ".png")
                     && File.Exists(AppInfo.Paths.GroupImportTempDir + "\\temp\\" + groupname + ".zip"))
                 {
-                    if(!Directory.Exists(AppInfo.Paths.GroupImportTempDir + "\\" + groupname))
+                    if(!Directory.Exists(AppInfo.Paths.DefaultUserGroupsDir + "\\" + groupname))
                     {
                         // The move renames the temp folder to the group name, so it is gone for
                         // the cleanup below; the library views are reloaded to show the new group.
