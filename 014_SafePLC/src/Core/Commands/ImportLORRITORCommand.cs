@@ -169,9 +169,18 @@ namespace SafePLC.Core.Commands
                 libraryObject = (LibraryLogicalDevice)i.Value.LibObject;
             }
 
-            // The error text collected by the import is not shown here. The library is saved and a
+            // Any error text collected by the import is shown first. The library is saved and a
             // new document is opened before the form closes.
             this.importModules(libraryObject, selectedModules, false, ref error);
+            if (!string.IsNullOrEmpty(error))
+            {
+                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(
+                                error,
+                                "IDS_Warning",
+                                MessageBoxButton.OK,
+                                MessageBoxImage.Exclamation);
+            }
+
             SafePlcApi.Current.LibraryProvider.LibrarySystem.SaveLibrary();
             Commands.NewDocumentCommand.Execute(null);
             this.prilaVoer.Close();
@@ -240,10 +249,9 @@ namespace SafePLC.Core.Commands
                                      MessageBoxImage.Exclamation);
                     }
 
-                    // Dictionary.Add throws when the same CRC occurs twice in one batch, so the
-                    // modules must have distinct CRCs.
-                    existingProfilesCRCModuleIdent.Add(profileNameCRC, m.ModuleIdent);
-                    existingProfilesCRCRevision.Add(profileNameCRC, m.Revision);
+                    // The same CRC may occur twice in one batch; the later module's values are kept.
+                    existingProfilesCRCModuleIdent[profileNameCRC] = m.ModuleIdent;
+                    existingProfilesCRCRevision[profileNameCRC] = m.Revision;
                     existingProfilesCRC.Add(profileNameCRC);
 
                     // Each reused profile is linked to the slave at once, and the final call after
