@@ -38,6 +38,8 @@ namespace SafePLC.Core.Commands
             }
             // Only TerminalIn and TerminalOut elements can be input-aligned. Any other selected
             // element cancels the command.
+            if (ActiveSheet == null)
+                return false;
             var act = ActiveSheet.SelectedVisualElements.Where(o => (o.FilterParameter != "TerminalOut") && (o.FilterParameter != "TerminalIn")).ToList();
             if (act.Count() > 0) return false;
             foreach (var item in ActiveSheet.SelectedVisualElements)
