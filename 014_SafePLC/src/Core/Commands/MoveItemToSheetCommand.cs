@@ -80,6 +80,7 @@ namespace SafePLC.Core.Commands
                 return false;
             }
             TrgSheet = parameter as SheetVM;
+            MovePeripherals = false;
             if (TrgSheet == null)
             {
                 // Called from a MenuButton
