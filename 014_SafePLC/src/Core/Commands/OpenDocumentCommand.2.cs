@@ -230,9 +230,9 @@ namespace SafePLC.Core.Commands
                         // Every bare anyType element gets an explicit unsignedByte type, so the
                         // serializer reads those values as bytes and not as untyped objects.
                         newXmlStr = newXmlStr.Replace("<d12p1:anyType>", "<d12p1:anyType xmlns:d17p1=\"http://www.w3.org/2001/XMLSchema\" i:type=\"d17p1:unsignedByte\">");
-                        // The text is encoded back as ASCII, so any non-ASCII character turns into
-                        // '?' before it is parsed.
-                        using (var succ = System.Xml.XmlReader.Create(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(newXmlStr))))
+                        // The text is encoded back as UTF-8, so every character is kept before it
+                        // is parsed.
+                        using (var succ = System.Xml.XmlReader.Create(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(newXmlStr))))
                         {
                             // The serializer was built with preserveObjectReferences true, so z:Id
                             // and z:Ref links in the XML are resolved.
@@ -684,6 +684,7 @@ namespace SafePLC.Core.Commands
             {
                 ActiveDocument.IsDocumentDirty = false;
                 Commands.NewDocumentCommand.TryExecute(null);
+                SafePLC.Core.UndoFw.UndoRoot.Current.IsUndoEnabled = isUndoEnabled;
                 return;
             }
 
