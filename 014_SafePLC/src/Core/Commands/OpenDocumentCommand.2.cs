@@ -287,7 +287,7 @@ namespace SafePLC.Core.Commands
                 return false;
             }
             if (deserializedDocument == null) return false;
-            OpenDocumentFinish(deserializedDocument, Path.GetFileName(filename));
+            OpenDocumentFinish(deserializedDocument, filename);
             return true;
   
         }
@@ -311,7 +311,7 @@ namespace SafePLC.Core.Commands
                 return false;
             }
             if (deserializedDocument == null) return false;
-            OpenDocumentFinish(deserializedDocument, Path.GetFileName(filename));
+            OpenDocumentFinish(deserializedDocument, filename);
             return true;
         }
 
@@ -337,7 +337,7 @@ namespace SafePLC.Core.Commands
                 return false;
             }
             if (deserializedDocument == null) return false;
-            OpenDocumentFinish(deserializedDocument, Path.GetFileName(filename));
+            OpenDocumentFinish(deserializedDocument, filename);
             return true;
         }
 

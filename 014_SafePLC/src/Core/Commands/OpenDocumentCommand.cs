@@ -233,7 +233,7 @@ namespace SafePLC.Core.Commands
             }
             if (openedDocument == null)
                 return false;
-            OpenDocumentFinish(openedDocument, Path.GetFileName(filename));
+            OpenDocumentFinish(openedDocument, filename);
             return true;
         }
 
@@ -260,7 +260,7 @@ namespace SafePLC.Core.Commands
 
             if (openedDocument == null )
                 return false;
-            OpenDocumentFinish(openedDocument, Path.GetFileName(filename));
+            OpenDocumentFinish(openedDocument, filename);
             return true;
         }
 
