@@ -27,10 +27,12 @@ namespace SafePLC.Core.Commands
         }
 
         /// <summary>
-        /// Sheet zooms saved while the preview is open. Restoring them by index assumes the same
-        /// sheets, in the same order, when the preview closes.
+        /// Sheet zooms saved while the preview is open. They are restored by index onto the
+        /// sheets saved with them when the preview closes.
         /// </summary>
         private double[] _zooms;
+
+        private List<ObjectVM> _zoomedItems;
 
         protected override bool OnExecute(object parameter)
         {
@@ -41,6 +43,7 @@ namespace SafePLC.Core.Commands
             if (show)
             {
                 _zooms = items.Select(t => ((SheetVM)t).Zoom).ToArray();
+                _zoomedItems = items;
                 // Every included sheet is set to 0.75 zoom for the preview.
                 items.ForEach(t => ((SheetVM)t).Zoom = 0.75d);
 
@@ -56,9 +59,9 @@ namespace SafePLC.Core.Commands
                 // Null when the preview was never shown, so no zoom is restored.
                 if (_zooms != null)
                 {
-                    for (int i = 0; i < items.Count; i++)
+                    for (int i = 0; i < _zoomedItems.Count; i++)
                     {
-                        ((SheetVM)items[i]).Zoom = _zooms[i];
+                        ((SheetVM)_zoomedItems[i]).Zoom = _zooms[i];
                     }
 
                     _zooms = null;
