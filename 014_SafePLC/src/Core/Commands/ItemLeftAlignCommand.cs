@@ -29,7 +29,7 @@ namespace SafePLC.Core.Commands
                 return false;
 
             // In case of sheets with another scheme type as functional or group no align commands must be executed
-            if (ActiveSheet != null && ActiveSheet.SchemeType != SchemeTypeM.Functional && ActiveSheet.SchemeType != SchemeTypeM.Groups)
+            if (ActiveSheet == null || ActiveSheet.SchemeType != SchemeTypeM.Functional && ActiveSheet.SchemeType != SchemeTypeM.Groups)
                 return false;
 
             if (ActiveSheet != null)

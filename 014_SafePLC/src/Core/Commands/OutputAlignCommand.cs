@@ -39,7 +39,7 @@ namespace SafePLC.Core.Commands
 
             // Output alignment applies only to Functional and Groups sheets; any other scheme type
             // cancels the command.
-            if (ActiveSheet != null &&
+            if (ActiveSheet == null ||
                 (ActiveSheet.SchemeType != SchemeTypeM.Functional && ActiveSheet.SchemeType != SchemeTypeM.Groups))
                 return false;
 
