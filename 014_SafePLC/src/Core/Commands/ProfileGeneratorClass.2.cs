@@ -292,12 +292,15 @@ namespace SafePLC.Core.Commands
                             int.TryParse(strs[5], out OutputLen2);
                             int.TryParse(strs[6], out OutputLen3);
                             int.TryParse(strs[7], out DeviceID);
-                            int.TryParse(strs[8], out InputLogicLen1);
-                            int.TryParse(strs[9], out InputLogicLen2);
-                            int.TryParse(strs[10], out InputLogicLen3);
-                            int.TryParse(strs[11], out OutputLogicLen1);
-                            int.TryParse(strs[12], out OutputLogicLen2);
-                            int.TryParse(strs[13], out OutputLogicLen3);
+                            if (strs.Count() > 13)
+                            {
+                                int.TryParse(strs[8], out InputLogicLen1);
+                                int.TryParse(strs[9], out InputLogicLen2);
+                                int.TryParse(strs[10], out InputLogicLen3);
+                                int.TryParse(strs[11], out OutputLogicLen1);
+                                int.TryParse(strs[12], out OutputLogicLen2);
+                                int.TryParse(strs[13], out OutputLogicLen3);
+                            }
                             // Starts at three instances and drops one for each empty second or
                             // third input. For example, lengths 128, 0, 0 give 1.
                             InstanceCount = 3;
@@ -322,7 +325,10 @@ namespace SafePLC.Core.Commands
                             item.Label = strs[1];
                             item.SubIndex = strs[2];
                             item.value = strs[3];
-                            item.ExParam = strs[4];
+                            if (strs.Count() > 4)
+                            {
+                                item.ExParam = strs[4];
+                            }
                             if (strs.Count() > 5)
                             {
                                 item.Minimum = strs[5];
@@ -409,7 +415,7 @@ namespace SafePLC.Core.Commands
                             item.Axis = strs[2];
                             item.SubIndex = strs[3];
                             item.value = strs[4].Replace(',', '.');
-                            if (strs.Count() > 5)
+                            if (strs.Count() > 7)
                             {
                                 item.Unit = strs[5];
                                 item.Minimum = strs[6];
@@ -437,7 +443,7 @@ namespace SafePLC.Core.Commands
                                 item.HasRampTime = true;
                             }
                             item.SRampLabel = strs[8];
-                            if (strs.Count() > 9)
+                            if (strs.Count() > 11)
                             {
                                 item.Unit = strs[9];
                                 item.Minimum = strs[10];
@@ -550,10 +556,13 @@ namespace SafePLC.Core.Commands
                             int.TryParse(strs[9], out item.MessHi);
                             int.TryParse(strs[10], out item.FactorPos);
                             int.TryParse(strs[11], out item.FactorSpeed);
-                            int.TryParse(strs[12], out item.Offset1);
-                            int.TryParse(strs[13], out item.Length1);
-                            int.TryParse(strs[14], out item.Offset2);
-                            int.TryParse(strs[15], out item.Length2);
+                            if (strs.Count() > 15)
+                            {
+                                int.TryParse(strs[12], out item.Offset1);
+                                int.TryParse(strs[13], out item.Length1);
+                                int.TryParse(strs[14], out item.Offset2);
+                                int.TryParse(strs[15], out item.Length2);
+                            }
                             item.Type1 = Type1;
                             item.Type2 = Type2;
                             // Type1 1 marks a position first and 2 a speed first. Any non-zero
@@ -2912,30 +2921,31 @@ namespace SafePLC.Core.Commands
                 filename = "def_SCU_" + ProfileName + ".xml";
                 // Insert the functional into SafePlc+ xaf and device file and reload the library objects
 
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.CreateDirectory("Networks\\SCU Profiles\\" + ProfileName + "\\");
-                XElement x1 = XmlExtension.LoadXmlWithVersionCheck(null, "Networks\\SCU Profiles\\" + ProfileName + "\\" + filename, ref Erromsg, "Root");
+                string NetProfilesFolder = "Networks\\" + ProfilesFolderSetting + "\\";
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.CreateDirectory(NetProfilesFolder + ProfileName + "\\");
+                XElement x1 = XmlExtension.LoadXmlWithVersionCheck(null, NetProfilesFolder + ProfileName + "\\" + filename, ref Erromsg, "Root");
                 x1.Attribute(XName.Get("FilePathForXmlLine")).Remove();
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile("Networks\\SCU Profiles\\" + ProfileName + "\\" + filename, x1.ToString(), ref Erromsg);
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile(NetProfilesFolder + ProfileName + "\\" + filename, x1.ToString(), ref Erromsg);
 
                 filename = "code.xml";
-                x1 = XmlExtension.LoadXmlWithVersionCheck(null, "Networks\\SCU Profiles\\" + ProfileName + "\\" + filename, ref Erromsg, "Root");
+                x1 = XmlExtension.LoadXmlWithVersionCheck(null, NetProfilesFolder + ProfileName + "\\" + filename, ref Erromsg, "Root");
                 x1.Attribute(XName.Get("FilePathForXmlLine")).Remove();
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile("Networks\\SCU Profiles\\" + ProfileName + "\\" + filename, x1.ToString(), ref Erromsg);
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile(NetProfilesFolder + ProfileName + "\\" + filename, x1.ToString(), ref Erromsg);
 
                 filename = "def_SCU_" + ProfileName + " - Functional.xml";
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.CreateDirectory("Networks\\SCU Profiles\\" + ProfileName + "\\Functional\\");
-                x1 = XmlExtension.LoadXmlWithVersionCheck(null, "Networks\\SCU Profiles\\" + ProfileName + "\\Functional\\" + filename, ref Erromsg, "Root");
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.CreateDirectory(NetProfilesFolder + ProfileName + "\\Functional\\");
+                x1 = XmlExtension.LoadXmlWithVersionCheck(null, NetProfilesFolder + ProfileName + "\\Functional\\" + filename, ref Erromsg, "Root");
                 x1.Attribute(XName.Get("FilePathForXmlLine")).Remove();
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile("Networks\\SCU Profiles\\" + ProfileName + "\\Functional\\" + filename, x1.ToString(), ref Erromsg);
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile(NetProfilesFolder + ProfileName + "\\Functional\\" + filename, x1.ToString(), ref Erromsg);
 
                 // The definition loads first. Its returned object is passed as the owner of the
                 // functional profile loaded next.
-                XElement documentDef = XmlExtension.LoadXmlWithVersionCheck(null, "Networks\\SCU Profiles\\" + ProfileName + "\\def_SCU_" + ProfileName + ".xml", ref Erromsg, "Root");
+                XElement documentDef = XmlExtension.LoadXmlWithVersionCheck(null, NetProfilesFolder + ProfileName + "\\def_SCU_" + ProfileName + ".xml", ref Erromsg, "Root");
                 documentDef.Attribute(XName.Get("FilePathForXmlLine")).Remove();
-                LibraryObject actLib = SafePlcApi.Current.LibraryProvider.LibrarySystem.LoadProfile(documentDef, "Networks\\SCU Profiles\\" + ProfileName + "\\def_SCU_" + ProfileName + ".xml", null, true, ref Erromsg);
-                XElement documentFunct = XmlExtension.LoadXmlWithVersionCheck(null, "Networks\\SCU Profiles\\" + ProfileName + "\\Functional\\def_SCU_" + ProfileName + " - Functional.xml", ref Erromsg, "Root");
+                LibraryObject actLib = SafePlcApi.Current.LibraryProvider.LibrarySystem.LoadProfile(documentDef, NetProfilesFolder + ProfileName + "\\def_SCU_" + ProfileName + ".xml", null, true, ref Erromsg);
+                XElement documentFunct = XmlExtension.LoadXmlWithVersionCheck(null, NetProfilesFolder + ProfileName + "\\Functional\\def_SCU_" + ProfileName + " - Functional.xml", ref Erromsg, "Root");
                 documentFunct.Attribute(XName.Get("FilePathForXmlLine")).Remove();
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.LoadProfile(documentFunct, "Networks\\SCU Profiles\\" + ProfileName + "\\Functional\\def_SCU_" + ProfileName + " - Functional.xml", actLib, true, ref Erromsg);
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.LoadProfile(documentFunct, NetProfilesFolder + ProfileName + "\\Functional\\def_SCU_" + ProfileName + " - Functional.xml", actLib, true, ref Erromsg);
 
                 if(!hasencoderCombination)
                 {
@@ -4316,26 +4326,27 @@ namespace SafePLC.Core.Commands
                 SafePlcApi.Current.LibraryProvider.LibrarySystem.SaveLibrary();
                 filename = "def_SCU_" + ProfileName + ".xml";
                 // Insert the functional into SafePlc+ xaf and device file and reload the library objects
-                XElement x1 = XmlExtension.LoadXmlWithVersionCheck(null, "Networks\\SCU Profiles\\" + ProfileName + "\\" + filename, ref Erromsg, "Root");
+                string NetProfilesFolder = "Networks\\" + ProfilesFolderSetting + "\\";
+                XElement x1 = XmlExtension.LoadXmlWithVersionCheck(null, NetProfilesFolder + ProfileName + "\\" + filename, ref Erromsg, "Root");
                 x1.Attribute(XName.Get("FilePathForXmlLine")).Remove();
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile("Networks\\SCU Profiles\\" + ProfileName + "\\" + filename, x1.ToString(), ref Erromsg);
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile(NetProfilesFolder + ProfileName + "\\" + filename, x1.ToString(), ref Erromsg);
 
                 filename = "code.xml";
-                x1 = XmlExtension.LoadXmlWithVersionCheck(null, "Networks\\SCU Profiles\\" + ProfileName + "\\" + filename, ref Erromsg, "Root");
+                x1 = XmlExtension.LoadXmlWithVersionCheck(null, NetProfilesFolder + ProfileName + "\\" + filename, ref Erromsg, "Root");
                 x1.Attribute(XName.Get("FilePathForXmlLine")).Remove();
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile("Networks\\SCU Profiles\\" + ProfileName + "\\" + filename, x1.ToString(), ref Erromsg);
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile(NetProfilesFolder + ProfileName + "\\" + filename, x1.ToString(), ref Erromsg);
 
                 filename = "def_SCU_" + ProfileName + " - Functional.xml";
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.CreateDirectory("Networks\\SCU Profiles\\" + ProfileName + "\\Functional\\");
-                x1 = XmlExtension.LoadXmlWithVersionCheck(null, "Networks\\SCU Profiles\\" + ProfileName + "\\Functional\\" + filename, ref Erromsg, "Root");
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.CreateDirectory(NetProfilesFolder + ProfileName + "\\Functional\\");
+                x1 = XmlExtension.LoadXmlWithVersionCheck(null, NetProfilesFolder + ProfileName + "\\Functional\\" + filename, ref Erromsg, "Root");
                 x1.Attribute(XName.Get("FilePathForXmlLine")).Remove();
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile("Networks\\SCU Profiles\\" + ProfileName + "\\Functional\\" + filename, x1.ToString(), ref Erromsg);
-                XElement documentDef = XmlExtension.LoadXmlWithVersionCheck(null, "Networks\\SCU Profiles\\" + ProfileName + "\\def_SCU_" + ProfileName + ".xml", ref Erromsg, "Root");
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile(NetProfilesFolder + ProfileName + "\\Functional\\" + filename, x1.ToString(), ref Erromsg);
+                XElement documentDef = XmlExtension.LoadXmlWithVersionCheck(null, NetProfilesFolder + ProfileName + "\\def_SCU_" + ProfileName + ".xml", ref Erromsg, "Root");
                 documentDef.Attribute(XName.Get("FilePathForXmlLine")).Remove();
-                LibraryObject actLib = SafePlcApi.Current.LibraryProvider.LibrarySystem.LoadProfile(documentDef, "Networks\\SCU Profiles\\" + ProfileName + "\\def_SCU_" + ProfileName + ".xml", null, true, ref Erromsg);
-                XElement documentFunct = XmlExtension.LoadXmlWithVersionCheck(null, "Networks\\SCU Profiles\\" + ProfileName + "\\Functional\\def_SCU_" + ProfileName + " - Functional.xml", ref Erromsg, "Root");
+                LibraryObject actLib = SafePlcApi.Current.LibraryProvider.LibrarySystem.LoadProfile(documentDef, NetProfilesFolder + ProfileName + "\\def_SCU_" + ProfileName + ".xml", null, true, ref Erromsg);
+                XElement documentFunct = XmlExtension.LoadXmlWithVersionCheck(null, NetProfilesFolder + ProfileName + "\\Functional\\def_SCU_" + ProfileName + " - Functional.xml", ref Erromsg, "Root");
                 documentFunct.Attribute(XName.Get("FilePathForXmlLine")).Remove();
-                SafePlcApi.Current.LibraryProvider.LibrarySystem.LoadProfile(documentFunct, "Networks\\SCU Profiles\\" + ProfileName + "\\Functional\\def_SCU_" + ProfileName + " - Functional.xml", actLib, true, ref Erromsg);
+                SafePlcApi.Current.LibraryProvider.LibrarySystem.LoadProfile(documentFunct, NetProfilesFolder + ProfileName + "\\Functional\\def_SCU_" + ProfileName + " - Functional.xml", actLib, true, ref Erromsg);
 
                 if (!hasencoderCombination)
                 {
