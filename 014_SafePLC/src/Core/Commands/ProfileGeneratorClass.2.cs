@@ -535,7 +535,7 @@ namespace SafePLC.Core.Commands
                             }
                         }
 
-                        if (str.Contains("Axis"))
+                        if (str.StartsWith("Axis"))
                         {
                             string[] strs = str.Split('|');
                             if (strs.Count() < 12)

@@ -365,7 +365,7 @@ namespace SafePLC.Core.Commands
 
                     // Layout: Axis|Instance|TypeIndex|InterfaceIndex. Fields that fail to parse
                     // become 0.
-                    if (line.Contains("Axis"))
+                    if (line.StartsWith("Axis"))
                     {
                         string[] splstring = line.Split('|');
                         if (splstring.Count() < 4)
@@ -861,7 +861,7 @@ namespace SafePLC.Core.Commands
                             prop_p.AppendChild(prop_v);
                         }
 
-                        if (param_it.Type == "SCA Speed" || param_it.Type == "SCA MinPos" || param_it.Type == "SCA MaxPos" || param_it.Type == "SCA MaxAcc" || param_it.Type == "SDI Limit" || param_it.Type == "SLI Limit" || param_it.Type == "SLI Step" || param_it.Type == "SOS Limit" || param_it.Type == "ESM TimeLimit" || param_it.Type == "DEM Speed" || param_it.Type == "DEM Hysteresis" || param_it.Type == "SCA Direction" || param_it.Type == "SSX SpeedTol" || param_it.Type == "SSX MaxAcc" || param_it.Type == "SLS Speed" || param_it.Type == "SLS MaxAcc" || param_it.Type == "SLA Speed" || param_it.Type == "SLA MaxAcc" || param_it.Type == "SLP MaxAcc" || param_it.Type == "SLP Position" || param_it.Type == "SLP Typ" || param_it.Type == "SLP DiffMaxAcc")
+                        if (param_it.Type == "SCA Speed" || param_it.Type == "SCA MinPos" || param_it.Type == "SCA MaxPos" || param_it.Type == "SCA MaxAcc" || param_it.Type == "SDI Limit" || param_it.Type == "SLI Limit" || param_it.Type == "SLI Step" || param_it.Type == "SOS Limit" || param_it.Type == "ESM TimeLimit" || param_it.Type == "DEM Speed" || param_it.Type == "DEM Hysteresis" || param_it.Type == "SCA Direction" || param_it.Type == "SSX SpeedTol" || param_it.Type == "SSX MaxAcc" || param_it.Type == "SSX DiffMaxAcc" || param_it.Type == "SLS Speed" || param_it.Type == "SLS MaxAcc" || param_it.Type == "SLA Speed" || param_it.Type == "SLA MaxAcc" || param_it.Type == "SLP MaxAcc" || param_it.Type == "SLP Position" || param_it.Type == "SLP Typ" || param_it.Type == "SLP DiffMaxAcc")
                         {
                             prop_v = doc.CreateNode(XmlNodeType.Element, "Property", "");
                             prop_idv = doc.CreateAttribute("Id");
