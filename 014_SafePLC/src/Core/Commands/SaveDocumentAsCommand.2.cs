@@ -315,9 +315,9 @@ namespace SafePLC.Core.Commands
                     var ns = new XmlSerializerNamespaces();
                     ns.Add("", "");//because JALSANOR has no namespaces in xml
                     var serializer = new System.Xml.Serialization.XmlSerializer(typeof(JalsanorTopologyM));
-                    // OpenOrCreate does not truncate the file, so a shorter topology than the one
-                    // already there leaves old bytes at the end.
-                    var filestream = new FileStream(path + "\\ECATSafeTopology_from_SafePLC2.xml", FileMode.OpenOrCreate);
+                    // Create truncates an existing file, so no old bytes from a longer topology
+                    // already there remain at the end.
+                    var filestream = new FileStream(path + "\\ECATSafeTopology_from_SafePLC2.xml", FileMode.Create);
                     serializer.Serialize(filestream, MainVM.JalsanorTopologyM, ns);
                     filestream.Close();
                 }
@@ -403,6 +403,8 @@ namespace SafePLC.Core.Commands
         }
         bool SaveDocumentPdf(string filename, ref string error)
         {
+            try
+            {
             List<ObjectVM> results = new List<ObjectVM>();
             // Only the sheets are collected; they are the pages printed into the PDF.
             MainVM.DocVM.GetAllDescendants(results, child => child is SheetVM);
@@ -421,6 +423,14 @@ namespace SafePLC.Core.Commands
                 {
                     PdfSharp.Xps.XpsConverter.Convert(xpsModel, filename, 0);
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                error += "Saving failed with following exception: \r\n";
+                error += ex.ToString() + "\r\n";
+                error += ex.StackTrace;
+                return false;
             }
             return true;
         }
