@@ -22,14 +22,11 @@ namespace SafePLC.Core.Commands
                                                      MainVM.PrintPreviewPageMediaSizeHeight);
 
             var printDialog = (PrintDialog)parameter;
-            // The ticket is replaced as a whole, so only copy count, page size and orientation
-            // from the preview settings are set on it.
-            printDialog.PrintTicket = new System.Printing.PrintTicket()
-            {
-                CopyCount = MainVM.PrintPreviewCopyCount,
-                PageMediaSize = selectedPageSize,
-                PageOrientation = MainVM.PrintPreviewPageOrientation
-            };
+            // Copy count, page size and orientation of the preview are set on the dialog's ticket,
+            // which keeps the printer properties chosen before.
+            printDialog.PrintTicket.CopyCount = MainVM.PrintPreviewCopyCount;
+            printDialog.PrintTicket.PageMediaSize = selectedPageSize;
+            printDialog.PrintTicket.PageOrientation = MainVM.PrintPreviewPageOrientation;
 
             string pageRange = MainVM.PrintPreviewPageRange;
             // Only the pages in the preview's page range reach the printer.

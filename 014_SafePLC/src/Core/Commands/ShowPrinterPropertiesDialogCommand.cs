@@ -1,5 +1,6 @@
 using System;
 using System.Printing;
+using System.Printing.Interop;
 using System.Runtime.InteropServices;
 using System.Windows.Interop;
 
@@ -15,8 +16,17 @@ namespace SafePLC.Core.Commands
         {            
             try
             {            
-                PrintQueue pq = ((System.Windows.Controls.PrintDialog)parameter).PrintQueue;
+                System.Windows.Controls.PrintDialog dialog = (System.Windows.Controls.PrintDialog)parameter;
+                PrintQueue pq = dialog.PrintQueue;
+                _devModeOut = null;
                 OpenPrinterPropertiesDialog(pq.FullName, new WindowInteropHelper(System.Windows.Application.Current.MainWindow).Handle);
+                if (_devModeOut != null)
+                {
+                    using (PrintTicketConverter converter = new PrintTicketConverter(pq.FullName, PrintTicketConverter.MaxPrintSchemaVersion))
+                    {
+                        dialog.PrintTicket = converter.ConvertDevModeToPrintTicket(_devModeOut);
+                    }
+                }
             
             }
             catch (Exception)
@@ -28,6 +38,8 @@ namespace SafePLC.Core.Commands
         }
 
         private const int DM_OUT_BUFFER = 14;
+
+        private byte[] _devModeOut;
 
         private void OpenPrinterPropertiesDialog(string printerName, IntPtr pHandle)
         {
@@ -43,8 +55,14 @@ namespace SafePLC.Core.Commands
 
             // The chosen settings are written into mem_devout and then applied to the settings and
             // their default page settings.
-            DocumentProperties(pHandle, IntPtr.Zero, settings.PrinterName, mem_devout, p, DM_OUT_BUFFER);
+            int result = DocumentProperties(pHandle, IntPtr.Zero, settings.PrinterName, mem_devout, p, DM_OUT_BUFFER);
             GlobalUnlock(mem_devin);
+
+            if (result == 1)
+            {
+                _devModeOut = new byte[size];
+                Marshal.Copy(mem_devout, _devModeOut, 0, size);
+            }
 
             settings.SetHdevmode(mem_devout);
             settings.DefaultPageSettings.SetHdevmode(mem_devout);
