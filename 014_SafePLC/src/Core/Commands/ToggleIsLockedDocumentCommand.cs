@@ -21,7 +21,7 @@ namespace SafePLC.Core.Commands
             }
 
             // Locking is blocked while any real master device is connected.
-            return MainVM.Singleton.DocVM.LogicalTreeVM.RealMasterDevicesVM.All(
+            return MainVM.Singleton.DocVM != null && MainVM.Singleton.DocVM.LogicalTreeVM.RealMasterDevicesVM.All(
                 m => !m.DeviceInterfaceVM.IsConnected);
         }
 
