@@ -13,6 +13,7 @@ using Microsoft.Win32;
 using SafePLC.MVVM.ViewModel.Library;
 using System;
 using System.Printing;
+using System.Printing.Interop;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Xps.Packaging;
@@ -29,7 +30,11 @@ namespace SafePLC.Core.Commands
             PageMediaSize pageMediaSize = new PageMediaSize(MainVM.PrintPreviewPageMediaSizeName, MainVM.PrintPreviewPageMediaSizeWidth, MainVM.PrintPreviewPageMediaSizeHeight);
 
             PrintDialog printDialog = (PrintDialog)parameter;
-            printDialog.PrintTicket = new PrintTicket {CopyCount = MainVM.PrintPreviewCopyCount, PageMediaSize = pageMediaSize, PageOrientation = MainVM.PrintPreviewPageOrientation};
+            // The preview's settings go onto the dialog's ticket, which keeps the printer
+            // properties chosen before.
+            printDialog.PrintTicket.CopyCount = MainVM.PrintPreviewCopyCount;
+            printDialog.PrintTicket.PageMediaSize = pageMediaSize;
+            printDialog.PrintTicket.PageOrientation = MainVM.PrintPreviewPageOrientation;
             
             string sPageRange = MainVM.PrintPreviewPageRange;
             var pageRangePaginator = new PageRangeDocumentPaginator(MainVM.PrintPreviewDocument.DocumentPaginator, sPageRange);
@@ -152,6 +157,9 @@ namespace SafePLC.Core.Commands
         private static extern int DocumentProperties(IntPtr hwnd, IntPtr hPrinter, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)] string pDeviceName, IntPtr pDevModeOutput, IntPtr pDevModeInput, int fMode);
 
         private const int DM_OUT_BUFFER = 14;
+        private const int IDOK = 1;
+
+        private PrintTicket _printTicket;
 
         /// <summary>
         /// Any failure while opening the dialog is reported as false instead of being thrown.
@@ -164,7 +172,12 @@ namespace SafePLC.Core.Commands
                 var printQueue = ((PrintDialog) parameter).PrintQueue;
 
                 // Open printer properties dialog
+                _printTicket = null;
                 OpenPrinterPropertiesDialog(printQueue.FullName, new WindowInteropHelper(System.Windows.Application.Current.MainWindow).Handle);
+                if (_printTicket != null)
+                {
+                    ((PrintDialog) parameter).PrintTicket = _printTicket;
+                }
             }
             catch (Exception)
             {
@@ -181,11 +194,12 @@ namespace SafePLC.Core.Commands
             IntPtr pDevMode = GlobalLock(hDevMode);
             // Passing a null output buffer with mode 0 makes DocumentProperties return the DEVMODE
             // size in bytes, which sizes the unmanaged buffer allocated here.
-            IntPtr ptrDevModeOutput = System.Runtime.InteropServices.Marshal.AllocHGlobal(DocumentProperties(pHandle, IntPtr.Zero, printerSetting.PrinterName, IntPtr.Zero, pDevMode, 0));
+            int devModeSize = DocumentProperties(pHandle, IntPtr.Zero, printerSetting.PrinterName, IntPtr.Zero, pDevMode, 0);
+            IntPtr ptrDevModeOutput = System.Runtime.InteropServices.Marshal.AllocHGlobal(devModeSize);
             // DM_OUT_BUFFER asks for the result to be written into the output buffer; the dialog
             // itself is shown only if the mode includes the prompt flag, so this mode value
             // decides whether the user sees it.
-            DocumentProperties(pHandle, IntPtr.Zero, printerSetting.PrinterName, ptrDevModeOutput, pDevMode, DM_OUT_BUFFER);
+            int dialogResult = DocumentProperties(pHandle, IntPtr.Zero, printerSetting.PrinterName, ptrDevModeOutput, pDevMode, DM_OUT_BUFFER);
             // The input DEVMODE must stay locked until both DocumentProperties calls have read
             // from it.
             GlobalUnlock(hDevMode);
@@ -196,6 +210,15 @@ namespace SafePLC.Core.Commands
             // The handle from GetHdevmode belongs to the caller and is released here, after it is
             // unlocked.
             GlobalFree(hDevMode);
+            if (dialogResult == IDOK)
+            {
+                var devMode = new byte[devModeSize];
+                System.Runtime.InteropServices.Marshal.Copy(ptrDevModeOutput, devMode, 0, devModeSize);
+                using (var converter = new PrintTicketConverter(printerName, PrintTicketConverter.MaxPrintSchemaVersion))
+                {
+                    _printTicket = converter.ConvertDevModeToPrintTicket(devMode);
+                }
+            }
             System.Runtime.InteropServices.Marshal.FreeHGlobal(ptrDevModeOutput);
         }
     }
