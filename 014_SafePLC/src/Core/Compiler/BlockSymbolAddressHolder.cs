@@ -66,6 +66,7 @@ namespace SafePLC.Core.Compiler
                     Outputs[iOutputConnector.Key] = symbolAddress;
                     if (iOutputConnector.Key.ConnectionVM != null)
                     {
+                        bool startBlockReached = false;
                         foreach (VisualConnectorVM iDownstreamInputConnector in iOutputConnector.Key.ConnectionVM.GetRealInConnectors(true))
                         {
                             LogicalElementVM downstreamBlock = iDownstreamInputConnector.ParentVisualElementVMWithLogElement.LogicalElementVM;
@@ -84,12 +85,14 @@ namespace SafePLC.Core.Compiler
                                 if (checkForAllInputConnectors)
                                 {
                                     if (mapBlockToBlockSymbolAddressHolder[startBlock].AllInputsHaveSymbolAddressAssigned())
-                                        return true;  // We should have an information about all input connectors
+                                        startBlockReached = true;  // We should have an information about all input connectors
                                 }
                                 else
-                                    return true; // We have at least one input connector so we can process next.
+                                    startBlockReached = true; // We have at least one input connector so we can process next.
                             }
                         }
+                        if (startBlockReached)
+                            return true;
                     }
                 }
             }
