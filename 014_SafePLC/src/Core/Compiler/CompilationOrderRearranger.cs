@@ -54,11 +54,12 @@ namespace SafePLC.Core.Compiler
                         }
                     }
 
-                    // Only the first slots.Count positions are overwritten, and later entries are
-                    // left as they were. If a slot was collected twice, it occupies two positions
-                    // and displaces another slot.
+                    // The collected slots take the first positions once each, and the remaining
+                    // slots follow in their existing relative order.
+                    var orderedSlots = slots.Distinct().ToList();
+                    orderedSlots.AddRange(checkerResource.OwnerUserSlots.Where(slot => !orderedSlots.Contains(slot)).ToList());
                     int i = 0;
-                    foreach (var slot in slots)
+                    foreach (var slot in orderedSlots)
                     {
                         checkerResource.OwnerUserSlots[i] = slot;
                         i++;
