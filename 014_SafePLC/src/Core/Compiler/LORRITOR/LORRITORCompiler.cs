@@ -223,7 +223,7 @@ namespace SafePLC.Core.Compiler.LORRITOR
                 else
                 {
                     //Probably nested list index, we analyze this later
-                    result.Add(rKey, inputs[path]);
+                    result.Add(rKey, inputs[rKey]);
                 }
             }
 
