@@ -280,6 +280,11 @@ namespace SafePLC.Core.Compiler.OpCode {
 				}
 			}
 
+			if (!string.IsNullOrEmpty(error)) {
+				error += "OP Code length or index writing failed.\r\n";
+				return false;
+			}
+
 			// This divides by the device's instruction capacity. A capacity of 0 gives infinity or
 			// NaN in the text rather than an exception.
 			string percentage = ((double)setInstructionsCount / masterDevice.OpCodeInstructionCount * 100.0).ToString("F1", CultureInfo.InvariantCulture);
