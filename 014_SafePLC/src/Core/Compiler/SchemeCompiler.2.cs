@@ -619,6 +619,13 @@ namespace SafePLC.Core.Compiler
                 if (symbol == null)
                     break;
 
+                // FC_MX_ placeholders are left for the fast channel pass below.
+                if (beginPos >= 3 && String.CompareOrdinal(code, beginPos - 3, "FC_", 0, 3) == 0)
+                {
+                    startPos = beginPos + 3;
+                    continue;
+                }
+
                 string newSymbol = null;
 
                 if (symbolMappings.ContainsKey(symbol))
