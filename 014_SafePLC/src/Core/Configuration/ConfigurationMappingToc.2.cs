@@ -101,6 +101,7 @@ namespace SafePLC.Core.Configuration
             if (_writeItemsDict.ContainsKey(configurationPath))
             {
                 _writeItems.Remove(_writeItemsDict[configurationPath]);
+                _writeItemsDict[configurationPath] = item;
             }
             else
             {
@@ -378,7 +379,7 @@ namespace SafePLC.Core.Configuration
                 return false;
             }
 
-            if (parameter is string && parameter.Equals("PMT"))
+            if (parameter is string && parameter.Equals("PMT") && SafePlcApi.Current.MainVM.DocVM.ModelAsDocumentM != null)
             {
                 SafePlcApi.Current.MainVM.DocVM.ModelAsDocumentM.AddDocument("CRC toc", BitConverter.GetBytes((long)_tocHead.Crc));
 
@@ -408,6 +409,7 @@ namespace SafePLC.Core.Configuration
             if (_writeItemsPmtDict.ContainsKey(configurationPath))
             {
                 _pmtWriteItems.Remove(_writeItemsPmtDict[configurationPath]);
+                _writeItemsPmtDict[configurationPath] = item;
             }
             else
             {
