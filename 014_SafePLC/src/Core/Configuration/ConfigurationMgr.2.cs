@@ -39,8 +39,8 @@ namespace SafePLC.Core.Configuration
 
         #region Fast channel
         /// <summary>
-        /// Always set once the op-code definition file name is found; Write calls it without a null
-        /// check.
+        /// Always set once the op-code definition file name is found; Write fails when it is still
+        /// null.
         /// </summary>
         IOpCodeCompiler _opCode;
         /// <summary>
@@ -241,7 +241,7 @@ namespace SafePLC.Core.Configuration
             //Evaluer les op code
             string errorOpCode = null;
             // Op codes are written after all element values and before the TOC blocks are built.
-            if (_opCode.WriteToConfiguration(masterDevice, this,assemblyCode, ref errorOpCode) == false)
+            if (_opCode == null || _opCode.WriteToConfiguration(masterDevice, this,assemblyCode, ref errorOpCode) == false)
             {
                 error += errorOpCode;
                 PropertyEvaluator.Current.CallRaisePropertyChanged = true;
