@@ -72,13 +72,14 @@ namespace SafePLC.Core.Configuration
                 return false;
             }
 
+            String previousError = error;
             root = XmlExtension.LoadXmlWithVersionCheck((String)null, fileName, ref error, "File"); //load XML
             if (root == null)
             {
                 // The error from the "File" attempt is discarded before retrying with "Root", so a
                 // success on the retry leaves no stale message behind. If both fail, only the
                 // second error remains.
-                error = "";
+                error = previousError;
                 root = XmlExtension.LoadXmlWithVersionCheck((String)null, fileName, ref error, "Root");
                 if (root == null)
                 {
@@ -248,8 +249,8 @@ namespace SafePLC.Core.Configuration
             CompilationHelper compilationHelper
         )
         {
-            // Nothing is added when the export holds at most one struct, so a single exported
-            // struct is ignored entirely.
+            // Nothing is added when the export holds at most one struct: an export without active
+            // items holds only its closing entry.
             if(compilationHelper.PMT_ExportStructs.Count <= 1)
             {
                 return;
