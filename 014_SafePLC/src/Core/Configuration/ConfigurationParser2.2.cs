@@ -438,11 +438,11 @@ namespace SafePLC.Core.Configuration
             if (offsetAttribute != null)
             {
                 String tempString = offsetAttribute.Value;
-                // A trailing 'h' or 'H' is stripped so that assembler-style hex such as "1Ah"
-                // reaches the parser as "1A".
+                // A trailing 'h' or 'H' marks assembler-style hex, so "1Ah" reaches the parser as
+                // "0x1A".
                 if (tempString.Length > 0 && (tempString[tempString.Length - 1] == 'h' || tempString[tempString.Length - 1] == 'H'))
                 {
-                    tempString = tempString.Substring(0, tempString.Length - 1);
+                    tempString = "0x" + tempString.Substring(0, tempString.Length - 1);
                 }
                 Int32 offset = 0;
                 if (MathUtils.TryParseIntegerOrHexNumber(tempString, out offset))

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using SafePLC.Core.Configuration.Toc;
@@ -312,8 +313,14 @@ namespace SafePLC.Core.Configuration
                 return false;
             }
 
-            // Dictionary.Add throws ArgumentException on a repeated name rather than reporting it
-            // through error; names share one dictionary across all includes.
+            // A repeated name is reported through error; names share one dictionary across all
+            // includes.
+            if (structureDefinitions.ContainsKey(node.Name))
+            {
+                error += "Structure definition: " + node.Name + " already defined.\r\n";
+                return false;
+            }
+
             structureDefinitions.Add(node.Name, structure);
 
             return true;
@@ -373,6 +380,7 @@ namespace SafePLC.Core.Configuration
                 if (offsetAttribute != null)
                 {
                     var val = offsetAttribute.InnerText;
+                    var isHex = false;
 
                     if (val.Length > 0)
                     {
@@ -381,12 +389,15 @@ namespace SafePLC.Core.Configuration
                         if ((val[val.Length - 1] == 'h' || val[val.Length - 1] == 'H'))
                         {
                             val = val.Substring(0, val.Length - 1);
+                            isHex = true;
                         }
                     }
 
                     var parse = 0;
 
-                    if (MathUtils.TryParseIntegerOrHexNumber(val, out parse))
+                    if (isHex
+                        ? (int.TryParse(val, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out parse) || MathUtils.TryParseIntegerOrHexNumber(val, out parse))
+                        : MathUtils.TryParseIntegerOrHexNumber(val, out parse))
                     {
                         cfg.Offset = parse;
                     }
