@@ -334,12 +334,19 @@ namespace SafePLC.Core.Configuration.Toc
                     else if (data.GetType() == typeof(int) || data.GetType() == typeof(uint))
                     {
                         int intData = 0;
-                        // A uint input leaves intData at 0, so the signed and 16/8-bit branches
-                        // write 0 for it; only the unsigned 32-bit branch converts the uint
+                        // A uint input is taken into intData, capped at int.MaxValue so the range
+                        // checks below reject it; the unsigned 32-bit branch converts the uint
                         // itself.
                         if (data.GetType() == typeof(int)) { intData = (int)data; }
+                        else { uint uintValue = (uint)data; intData = uintValue > int.MaxValue ? int.MaxValue : (int)uintValue; }
                         if ((configParam.TypeString == "long" || configParam.TypeString == "int") && configParam.Size == 4)
                         {
+                            if (data.GetType() == typeof(uint) && (uint)data > int.MaxValue)
+                            {
+                                error = error + "Error on writing to " + path + "." +
+                                    "Cannot set property value due value is out of int range. Value: " + data.ToString() + " range: " + Int32.MinValue + ", " + Int32.MaxValue;
+                                return false;
+                            }
                             Buffer.BlockCopy(BitConverter.GetBytes(intData), 0, this._data, offset, configParam.Size);
                             return true;
                         } 
@@ -360,9 +367,7 @@ namespace SafePLC.Core.Configuration.Toc
                         {
                             int min = Int16.MinValue;
                             int max = Int16.MaxValue;
-                            // Values are clamped to the short range before the check, so for short
-                            // targets the range error below is never reached.
-                            if (intData < min) { intData = min; } if (intData > max) { intData = max; }
+                            // Values outside the short range are rejected below.
                             if (intData < min || intData > max) 
                             {
                                 error = error + "Error on writing to " + path + "." +
