@@ -85,6 +85,8 @@ namespace SafePLC.Core
 		private static void ApplyContentAdorner(FrameworkElement target)
 		{
 			var adornerLayer = AdornerLayer.GetAdornerLayer(target);
+			if (adornerLayer == null)
+				return;
 			var wvkAdorner = new ContentAdorner(target);
 			adornerLayer.Add(wvkAdorner);
 		}
