@@ -73,6 +73,7 @@ namespace SafePLC.Core.DebugUtils
                 if (!ReviewForMissingParents((ObjectM)obj.ChildrenM[i]))
                 {
                     obj.RemoveChild(obj.ChildrenM[i]);
+                    i--;
                 }
             }
 
