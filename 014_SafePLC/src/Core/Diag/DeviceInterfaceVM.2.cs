@@ -1358,8 +1358,9 @@ namespace SafePLC.Core.Diag
                     DialogFormInst = Device.StartDeviceInterfaceExFromSafePlc2(par, connectClass, showingCase == Config.ShowingCase.Diag);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                SafePlcApi.Current.SimpleDialogProvider.ShowError("Cannot start device interface." + Environment.NewLine + Environment.NewLine + "Message:" + Environment.NewLine + e.Message, true);
             }
 
             SwitchLanguageId();
@@ -1788,12 +1789,12 @@ namespace SafePLC.Core.Diag
                     };
 
                     // Show save file dialog box
-                    dlg.ShowDialog();
+                    if (dlg.ShowDialog() != true)
+                        return;
 
                     // The CRC file comes from the compilation helper's layout, so it requires a
                     // prior PMT export setup. Any failure shows a generic message.
                     var dataFile = Device.CompilationHelper.GetFileFromLayout("PMT CRCs");
-                    // An empty file name means the dialog was cancelled, and nothing is written.
                     if (dlg.FileName != "") // Yes, save
                     {
                         File.WriteAllBytes(dlg.FileName, dataFile);
@@ -2552,7 +2553,7 @@ namespace SafePLC.Core.Diag
                 // The modular code buffer has a 500-byte prefix that is dropped when longer. For
                 // example, 1200 bytes leave 700. A buffer of 500 bytes or fewer is passed
                 // unchanged.
-                if (progBuffer.Length > 500)
+                if (progBuffer != null && progBuffer.Length > 500)
                 {
                     progCfg = new byte[progBuffer.Length - 500];
                     int t = 0;
