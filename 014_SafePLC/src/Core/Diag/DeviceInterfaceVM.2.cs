@@ -2420,7 +2420,8 @@ namespace SafePLC.Core.Diag
             IsInitialized = false;
             Commands.Commands.DeviceInterfaceOpenCommand.RaiseCanExecuteChanged();
             Commands.Commands.DeviceInterfaceShowExportDialogCommand.RaiseCanExecuteChanged();
-            MainVM.Singleton.DocVM.IsLocked = false;
+            if (MainVM.Singleton.DocVM != null)
+                MainVM.Singleton.DocVM.IsLocked = false;
             // Temporary files are deleted here only for the export dialog. Diagnosis files are
             // removed on deactivation.
             if (IsShowingExportDialog)

@@ -1225,7 +1225,7 @@ namespace SafePLC.Core.Diag
             {
                 ScopeForm.StartUpdating();
             }
-            else if (IsDiagnosisVisible)
+            else if (IsDiagnosisVisible && DiagnosisVM != null)
             {
                 DiagnosisVM.StartUpdating();
             }
@@ -1555,10 +1555,10 @@ namespace SafePLC.Core.Diag
                 {
                     for(int i = 0;i< 4; i++)
                     {
-                        if(int.TryParse(buffer[i], out buff) && buff > FW[i])
+                        if(int.TryParse(buffer[i], out buff) && buff != FW[i])
                         {
-                            ret = false;
-                            // Setting i to 4 ends the loop at the first failing part.
+                            ret = buff < FW[i];
+                            // Setting i to 4 ends the loop at the first differing part.
                             i = 4;
                         }
                     }
@@ -2193,7 +2193,10 @@ namespace SafePLC.Core.Diag
             Commands.Commands.DeviceInterfaceOpenCommand.RaiseCanExecuteChanged();
             Commands.Commands.DeviceInterfaceShowExportDialogCommand.RaiseCanExecuteChanged();
             //we can edit the document right now
-            MVVM.ViewModel.MainVM.Singleton.DocVM.IsLocked = false;
+            if (MVVM.ViewModel.MainVM.Singleton.DocVM != null)
+            {
+                MVVM.ViewModel.MainVM.Singleton.DocVM.IsLocked = false;
+            }
             if (IsShowingExportDialog)
             {
                 IsShowingExportDialog = false;
@@ -2379,34 +2382,35 @@ namespace SafePLC.Core.Diag
         #endregion
 
         /// <summary>
-        /// Maps the thread culture name to a language id and pushes it to the running interface.
-        /// Only exact names match: "de-DE" gives 1 but "de-AT" falls back to 2. Called after
-        /// start-up and on every language change.
+        /// Maps the project language to a language id, as Initialize does, and pushes it to the
+        /// running interface. Any other language falls back to 2. Called after start-up and on
+        /// every language change.
         /// </summary>
         private void SwitchLanguageId()
         {
             int LanguageId;
-            if (System.Threading.Thread.CurrentThread.CurrentCulture.Name.Equals("de-DE"))
+            string lang = CultureInfo.GetCultureInfo(SafePlcApi.Current.LocalizationMgr.CurrentCultureName).TwoLetterISOLanguageName;
+            if (lang.Equals("de"))
             {
                 LanguageId = 1;
             }
-            else if (System.Threading.Thread.CurrentThread.CurrentCulture.Name.Equals("en-US"))
+            else if (lang.Equals("en"))
             {
                 LanguageId = 2;
             }
-            else if (System.Threading.Thread.CurrentThread.CurrentCulture.Name.Equals("es-ES"))
+            else if (lang.Equals("es"))
             {
                 LanguageId = 3;
             }
-            else if (System.Threading.Thread.CurrentThread.CurrentCulture.Name.Equals("pt-BR"))
+            else if (lang.Equals("fr"))
             {
                 LanguageId = 4;
             }
-            else if (System.Threading.Thread.CurrentThread.CurrentCulture.Name.Equals("zh-CN"))
+            else if (lang.Equals("it"))
             {
                 LanguageId = 5;
             }
-            else if (System.Threading.Thread.CurrentThread.CurrentCulture.Name.Equals("ja-JP"))
+            else if (lang.Equals("nl"))
             {
                 LanguageId = 6;
             }
