@@ -36,7 +36,7 @@ namespace SafePLC.Core
             if (_stream != null)
                 _stream.Dispose();
             if (_browser != null)
-                _browser.Dispose();
+                _browser.Dispatcher.BeginInvoke(new Action(_browser.Dispose));
         }
 
         void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
@@ -73,12 +73,16 @@ namespace SafePLC.Core
                 return;
 
             // A new browser is created on every successful load and replaces the current Content.
+            if (_browser != null)
+                _browser.Dispose();
+            if (_stream != null)
+                _stream.Dispose();
             _browser = new System.Windows.Controls.WebBrowser();
 
 
             string mime = null;
             // The stream stays referenced by the field because NavigateToStream reads it after
-            // this call returns; it is only disposed in the finalizer.
+            // this call returns; it is disposed on the next load or in the finalizer.
             _stream = repository.GetStream(htmlPath, ref mime);
 
             // Navigation errors are ignored, leaving an empty browser shown.
