@@ -36,6 +36,8 @@ namespace SafePLC.Core.Import
             string fileVersion = string.Empty;
             // The device file is read again from disk on each call. A device whose LibObject is
             // not a LibraryLogicalDevice reaches here as null.
+            if (device == null)
+                return Enumerable.Empty<ILibrarySlaveDeviceProfileInfo>();
             var doc = XmlExtension.LoadXmlWithVersionCheck(null, device.Path, ref fileVersion, "Root");
             // A device file without a LogicalDevice element gives an empty profile list rather
             // than an error.
