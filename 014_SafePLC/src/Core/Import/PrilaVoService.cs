@@ -108,12 +108,14 @@ namespace SafePLC.Core.Import
             var error = "";
             var newData = AddEncoderCombinations(deviceModelText, "</EncoderCombinations>", encoderCombinations);
 
-            // The cache is keyed by path and only the first text stored for a path is kept. A
-            // later call on the same slave still writes newer text to the library, but the cache
-            // does not change.
+            // The cache is keyed by path and holds the latest text written for a path.
             if (!_filesText.ContainsKey(deviceModelPath))
             {
                 _filesText.Add(deviceModelPath, newData);
+            }
+            else
+            {
+                _filesText[deviceModelPath] = newData;
             }
 
             SafePlcApi.Current.LibraryHandler.LibrarySystem.AddFile(deviceModelPath, newData, ref error);
@@ -176,7 +178,7 @@ namespace SafePLC.Core.Import
                 if (!freeProfilesNamesCRC.Contains(freeProfileNameCrc))
                 {
                     //check if profile already exists (same crc32)
-                    if (existingProfilesIDs.Contains("IDE_" + module.Crc32))
+                    if (existingProfilesIDs.Contains("IDE_" + freeProfileNameCrc))
                     {
                         profileNameIdentMap.Add(freeProfileNameCrc, module.ModuleIdent);
                         profileNameRevisionMap.Add(freeProfileNameCrc, module.Revision);
