@@ -86,12 +86,16 @@ namespace SafePLC.Core.Library
 			if (LibrarySystem != null && LibrarySystem.RootPath == libraryPath)
 				return true;
 
-			// Rewatches the new path before the old system is disposed, so the change events
-			// follow the library being loaded.
-			InitializeChangesHandler(libraryPath);
-
-			LibrarySystem?.Dispose();
+			// Rewatches the new path and disposes the old system once the new one has replaced it,
+			// so the change events follow the library being loaded.
+			var oldSystem = LibrarySystem;
 			bool result = LoadLibrarySystem(libraryPath, ref error);
+
+			if (LibrarySystem != oldSystem)
+			{
+				InitializeChangesHandler(libraryPath);
+				oldSystem?.Dispose();
+			}
 
 			return result;
 		}
@@ -117,7 +121,7 @@ namespace SafePLC.Core.Library
 			{
 				// The old system is disposed before the new one loads; if loading fails,
 				// LibrarySystem may still refer to the disposed instance.
-				LibrarySystem.Dispose();
+				LibrarySystem?.Dispose();
 				var error = string.Empty;
 				bool result = LoadLibrarySystem(path, ref error);
 
