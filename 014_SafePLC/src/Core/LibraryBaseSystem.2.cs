@@ -291,8 +291,8 @@ namespace SafePLC.Core
 				return false;
 			}
 
-			// Loading must not record undo steps; the previous undo state is restored only on the
-			// success path, so an early return leaves undo disabled.
+			// Loading must not record undo steps; the previous undo state is restored before
+			// every return that follows.
 			var oldUndo = UndoRoot.Current.IsUndoEnabled;
 			UndoRoot.Current.IsUndoEnabled = false;
 			var _dict = LibDictionary;
@@ -301,12 +301,14 @@ namespace SafePLC.Core
 			//there was an error
 			if (RootObject == null)
 			{
+				UndoRoot.Current.IsUndoEnabled = oldUndo;
 				return false;
 			}
 			//a LibraryFolder obj has been correctly created but it's the wrong one, an error occurred
 			if (!(RootObject is LibraryFolder))
 			{
 				error += LocalizationMgr.GetString("IDS_File_System_Library_Not_Found");
+				UndoRoot.Current.IsUndoEnabled = oldUndo;
 				return false;
 			}
 			
