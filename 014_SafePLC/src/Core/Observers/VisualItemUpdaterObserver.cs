@@ -457,7 +457,7 @@ namespace SafePLC.Core.Observers
                         // 2.
                         var nonKickedItems = sheetArranger.AcceptKickedElements(kickedItems);
 
-                        if (nonKickedItems.Count != kickedItems.Count)
+                        if (nonKickedItems.Count != kickedItems.Count && !arrangers.Contains(sheetArranger))
                         {
                             // The accepting arranger is placed next to the current one, before it
                             // when its sheet lies earlier in the scheme and after it when later,
@@ -885,13 +885,18 @@ namespace SafePLC.Core.Observers
                 {
                     // Update only runs when something was collected; Clear runs in every case so
                     // flags set for this command do not carry to the next.
-                    if (_dirtyElements.Count != 0 || _manualSheetsVM.Any() || _delOnSheetsVM.Any())
+                    try
                     {
-                        _isExecuting = true;
-                        Update();
+                        if (_dirtyElements.Count != 0 || _manualSheetsVM.Any() || _delOnSheetsVM.Any())
+                        {
+                            _isExecuting = true;
+                            Update();
+                        }
                     }
-
-                    Clear();
+                    finally
+                    {
+                        Clear();
+                    }
                 }
                 else if (propertyName == VisualUpdateDispatcher.EventForceArrange)
                 {
