@@ -8,7 +8,7 @@ namespace SafePLC.Core
         // These constants can be changed without breaking existing hashes.
         private const int SALT_BYTE_SIZE = 24;
         private const int HASH_BYTE_SIZE = 24;
-        private const int PBKDF2_ITERATIONS = 1000;
+        private const int PBKDF2_ITERATIONS = 1300000;
         //Indexes in the hash string.
         private const int ITERATION_INDEX = 0;
         private const int SALT_INDEX = 1;
