@@ -79,13 +79,22 @@ namespace SafePLC.Core
         {
             // The undo batch opens before the plug-in runs, so every edit it makes through the
             // property wrappers lands in that one batch.
-            DialogOnOpened();
             if (MethodInfo == null) return;
-            object result = MethodInfo.Invoke(null, new object[] { ProvidedData });
-            // The plug-in method must be static, take the data dictionary as its only argument,
-            // and return Nullable<bool>.
-            if (!(result is bool?))
-                throw new NotSupportedException("Method from dll must return Nullable<bool> type!");
+            DialogOnOpened();
+            object result;
+            try
+            {
+                result = MethodInfo.Invoke(null, new object[] { ProvidedData });
+                // The plug-in method must be static, take the data dictionary as its only argument,
+                // and return Nullable<bool>.
+                if (result != null && !(result is bool?))
+                    throw new NotSupportedException("Method from dll must return Nullable<bool> type!");
+            }
+            catch
+            {
+                DialogOnClosed(false);
+                throw;
+            }
             DialogOnClosed((bool?)result);
 
 

@@ -62,17 +62,26 @@ namespace SafePLC.Core
     {
       // The batch is opened before the call so every change made inside the dialog lands in the
       // same undo step.
-      DialogOnOpened();
       if (MethodInfo == null)
       {
         return;
       }
+      DialogOnOpened();
       // The function receives the ProvidedData dictionary as its only argument and must return a
       // boxed bool.
-      object result = MethodInfo.Invoke(null, new object[] { ProvidedData });
-      if (!(result is bool?))
+      object result;
+      try
       {
-        throw new NotSupportedException("Method from dll must return Nullable<bool> type!");
+        result = MethodInfo.Invoke(null, new object[] { ProvidedData });
+        if (result != null && !(result is bool?))
+        {
+          throw new NotSupportedException("Method from dll must return Nullable<bool> type!");
+        }
+      }
+      catch
+      {
+        DialogOnClosed(false);
+        throw;
       }
       DialogOnClosed((bool?)result);
     }
