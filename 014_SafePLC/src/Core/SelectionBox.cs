@@ -342,7 +342,7 @@ namespace SafePLC.Core
 
             if (items.Count == 1)
             {
-                items[0].AbsLeft = 1980;
+                items[0].AbsLeft = 1980 - items[0].BoundingBox.Width;
                 return;
             }
 
