@@ -150,7 +150,8 @@ namespace SafePLC.Core.UndoFw
             if (_makeCompilationDirty)
             {
                 SafePlcApi.Current.Main.Document.IsCompilationDirty = true;
-                if (SafePlcApi.Current.Main.Document is SafePLC.MVVM.ViewModel.Document.DocumentVM)
+                if (SafePlcApi.Current.Main.Document is SafePLC.MVVM.ViewModel.Document.DocumentVM &&
+                    ((SafePLC.MVVM.ViewModel.Document.DocumentVM)SafePlcApi.Current.Main.Document).ActiveMasterDevice != null)
                     ((SafePLC.MVVM.ViewModel.Document.DocumentVM)SafePlcApi.Current.Main.Document).ActiveMasterDevice.IsCompilationDirty = true;
             }
         }
@@ -172,7 +173,8 @@ namespace SafePLC.Core.UndoFw
             if (_makeCompilationDirty)
             {
                 SafePlcApi.Current.Main.Document.IsCompilationDirty = true;
-                if (SafePlcApi.Current.Main.Document is SafePLC.MVVM.ViewModel.Document.DocumentVM)
+                if (SafePlcApi.Current.Main.Document is SafePLC.MVVM.ViewModel.Document.DocumentVM &&
+                    ((SafePLC.MVVM.ViewModel.Document.DocumentVM)SafePlcApi.Current.Main.Document).ActiveMasterDevice != null)
                     ((SafePLC.MVVM.ViewModel.Document.DocumentVM)SafePlcApi.Current.Main.Document).ActiveMasterDevice.IsCompilationDirty = true;
             }
         }
