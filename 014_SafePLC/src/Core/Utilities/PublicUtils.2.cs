@@ -550,7 +550,7 @@ namespace SafePLC.Core.Utilities
                     // Values are written back to back in row order, with no padding, using the
                     // byte order that BitConverter gives on this machine.
                     var data = GetDataOfPrimitiveType(colValue);
-                    if (data != null && data.Length + cnt < tableSize)
+                    if (data != null && data.Length + cnt <= tableSize)
                     {
                         Buffer.BlockCopy(data, 0, resultData, cnt, data.Length);
                         cnt += data.Length;
@@ -589,7 +589,7 @@ namespace SafePLC.Core.Utilities
                 foreach (var colValue in rw)
                 {
                     var data = GetDataOfPrimitiveType(colValue);
-                    if (data != null && data.Length + cnt < tableSize)
+                    if (data != null && data.Length + cnt <= tableSize)
                     {
                         System.Buffer.BlockCopy(data, 0, resultData, cnt, data.Length);
                         cnt += data.Length;
