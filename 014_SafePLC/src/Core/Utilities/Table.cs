@@ -130,7 +130,7 @@ namespace SafePLC.Core.Utilities
                 for (int i = 0; i < columnCount; i++)
                 {
                     var value = collectionRow[i];
-                    if (value.Equals(RowTemplate.ElementAt(i)))
+                    if (!value.Equals(RowTemplate.ElementAt(i).DefaultValue))
                     {
                         dirtyRows.Add(collectionRow);
                         break;
@@ -177,7 +177,7 @@ namespace SafePLC.Core.Utilities
                     {
                         // Cells that would overrun the buffer are skipped, so rows beyond the
                         // requested count are dropped instead of growing the array.
-                        if (data.Length + currentSize < totalSize)
+                        if (data.Length + currentSize <= totalSize)
                         {
                             Buffer.BlockCopy(data, 0, result, currentSize, data.Length);
                             currentSize += data.Length;
@@ -235,7 +235,7 @@ namespace SafePLC.Core.Utilities
                     var data = GetDataOfPrimitiveType(cellEntry);
                     if (data != null)
                     {
-                        if (data.Length + currentSize < totalSize)
+                        if (data.Length + currentSize <= totalSize)
                         {
                             Buffer.BlockCopy(data, 0, result, currentSize, data.Length);
                             currentSize += data.Length;
