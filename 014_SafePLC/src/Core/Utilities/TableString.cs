@@ -131,7 +131,7 @@ namespace SafePLC.Core.Utilities
         {
             get
             {
-                return (IEnumerable<IList<object>>)this.RowsString;
+                return this.RowsString.Select(r => (IList<object>)r.Cast<object>().ToList());
             }
         }
         // ------------ Methods ---------------
@@ -210,7 +210,7 @@ namespace SafePLC.Core.Utilities
             {
                 for (int j = 0; j < templateColumnCount; j++)
                 {
-                    if (row[j].Equals(this.RowTemplate.ElementAt(j)))
+                    if (!row[j].Equals(this.RowTemplate.ElementAt(j).DefaultValue.ToString()))
                     {
                         list.Add(row);
                         break;
@@ -251,13 +251,15 @@ namespace SafePLC.Core.Utilities
 
             foreach (IList<string> row in this.RowsString)
             {
+                int column = 0;
                 foreach (string value in row)
                 {
-                    byte[] cellData = GetDataOfPrimitiveType(value);
+                    byte[] cellData = GetDataOfPrimitiveType(this.GetTypedCell(value, column++));
 
-                    if (cellData != null && cellData.Length + buffOffset < totalSize)
+                    if (cellData != null && cellData.Length + buffOffset <= totalSize)
                     {
                         Buffer.BlockCopy(cellData, 0, buff, buffOffset, cellData.Length);
+                        buffOffset += cellData.Length;
                     }
                 }
             }
@@ -305,11 +307,12 @@ namespace SafePLC.Core.Utilities
 
             foreach (IList<string> row in this.RowsString)
             {
+                int column = 0;
                 foreach (string value in row)
                 {
-                    byte[] cellData = GetDataOfPrimitiveType(value);
+                    byte[] cellData = GetDataOfPrimitiveType(this.GetTypedCell(value, column++));
 
-                    if (cellData != null && cellData.Length + buffOffset < totalSize)
+                    if (cellData != null && cellData.Length + buffOffset <= totalSize)
                     {
                         Buffer.BlockCopy(cellData, 0, buff, buffOffset, cellData.Length);
                         // The offset advances only for written cells, so skipped cells leave no
@@ -398,6 +401,27 @@ namespace SafePLC.Core.Utilities
             }
 
             return row;
+        }
+
+        /// <summary>
+        /// The cell's text as a value of its template column's type. Text that does not convert,
+        /// or a cell beyond the template, stays text and so is skipped.
+        /// </summary>
+        private object GetTypedCell(string value, int column)
+        {
+            IColumnDefinition def = this.RowTemplate.ElementAtOrDefault(column);
+            try
+            {
+                return def == null ? value : Convert.ChangeType(value, def.DefaultValue.GetType());
+            }
+            catch (FormatException)
+            {
+                return value;
+            }
+            catch (OverflowException)
+            {
+                return value;
+            }
         }
 
         /// <summary>
