@@ -25,9 +25,9 @@ namespace SafePLC.MVVM.Converters
         {
             // Names with "Rotated" are dropped, so only one orientation of each size is listed.
             // Sorting is by the enum's numeric order, not alphabetical. A size with a null name
-            // throws through .Value.
+            // is kept and sorted first.
             return new ReadOnlyCollection<PageMediaSize>((((ReadOnlyCollection<PageMediaSize>)value).Where(
-                 t => !t.PageMediaSizeName.Value.ToString().Contains("Rotated")).OrderBy(x => x.PageMediaSizeName)).ToList());
+                 t => !t.PageMediaSizeName.ToString().Contains("Rotated")).OrderBy(x => x.PageMediaSizeName)).ToList());
         }
         /// <summary>
         /// Not implemented
