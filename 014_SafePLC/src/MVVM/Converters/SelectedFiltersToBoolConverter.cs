@@ -73,9 +73,11 @@ namespace SafePLC.MVVM.Converters
             // duplicate entries.
             if (status && selectedFilters.All(v => v.Id != _filterId))
             {
-                // First throws if the id is not among the group filters, e.g. a group id whose box
-                // is toggled.
-                selectedFilters.Add(allFilters.First(v => v.Id == _filterId));
+                // Nothing is added if the id is not among the group filters, e.g. a group id whose
+                // box is toggled.
+                var filter = allFilters.FirstOrDefault(v => v.Id == _filterId);
+                if (filter != null)
+                    selectedFilters.Add(filter);
             }
             else if (!status && selectedFilters.Any(v => v.Id == _filterId))
                 selectedFilters.Remove(allFilters.First(v => v.Id == _filterId));
