@@ -148,7 +148,13 @@ namespace SafePLC.MVVM.Model
             }
             // Plug-in files are looked up only next to the executing program, never by an absolute
             // path from XML.
-            string fullPath = Path.Combine(AppInfo.Paths.ExecutingDir, dllName);
+            string baseDir = Path.GetFullPath(AppInfo.Paths.ExecutingDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string fullPath = Path.GetFullPath(Path.Combine(baseDir, dllName));
+            if (Path.IsPathRooted(dllName) || !fullPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+            {
+                error += "Dll path is outside the executable directory. Dll: " + dllName + "\r\n";
+                return null;
+            }
             Assembly functionAssembly = null;
             try
             {

@@ -159,8 +159,14 @@ namespace SafePLC.MVVM.Model
 
 
 			// Plug-ins are resolved only from the executable's directory. Assembly.LoadFile needs
-			// an absolute path, which Path.Combine gives here.
-			string dllPath = Path.Combine(AppInfo.Paths.ExecutingDir, dllName);
+			// an absolute path, which Path.GetFullPath gives here.
+			string baseDir = Path.GetFullPath(AppInfo.Paths.ExecutingDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+			string dllPath = Path.GetFullPath(Path.Combine(baseDir, dllName));
+			if (Path.IsPathRooted(dllName) || !dllPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+			{
+				error += "Dll path is outside the executable directory. Dll: " + dllName + "\r\n";
+				return null;
+			}
 			Assembly dll = null;
 			try
 			{
