@@ -74,6 +74,9 @@ namespace SafePLC.MVVM.Model {
                 case "Int":
                 case "Int32": return (Int32)0;
                 case "Int64": return (Int64)0;
+                case "UInt":
+                case "UInt32": return (UInt32)0;
+                case "UInt64": return (UInt64)0;
                 case "Float": return (double)0;
                 case "String": return "";
             }
