@@ -501,10 +501,11 @@ namespace SafePLC.MVVM.Model
 
         public virtual void SetGroupID(string key)
         {
-            // The description and id are captured before the library property is replaced, because
+            // The description, id and group name are captured before the library property is replaced, because
             // the new instance starts empty.
             string description = _libraryProperty.Description;
             string id = _libraryProperty.Id;
+            string groupName = GetPropertGroupName();
 
             // The property gets its own fresh LibraryBaseProperty, so renaming it for the group
             // does not change the shared library definition. Flags are not copied, so they take
@@ -512,9 +513,9 @@ namespace SafePLC.MVVM.Model
             _libraryProperty = new LibraryBaseProperty();
             _libraryProperty.Description = description;
             // GroupName is read before the library property changes. When GroupName is null this
-            // is the display name of the new, still unnamed library property.
-            _libraryProperty.DisplayName = GetPropertGroupName();
-            _libraryProperty.PropertyGroupName = GetPropertGroupName();
+            // is the display name of the previous library property.
+            _libraryProperty.DisplayName = groupName;
+            _libraryProperty.PropertyGroupName = groupName;
             _libraryProperty.Id = getNewGroupId(key, id);
         }
 
