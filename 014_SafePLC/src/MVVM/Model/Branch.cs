@@ -263,6 +263,12 @@ namespace SafePLC.MVVM.Model
                     break;
                 }                
             }
+            // No end was found (closed loop), so the start point of the first segment is used.
+            if (ConPoint1 == null)
+            {
+                ConPoint1 = Segments[0].StartPnt;
+                Segment1 = Segments[0];
+            }
             // Only one end was found, so the far point of the first segment is used as the second
             // end.
             if (ConPoint2 == null)
