@@ -284,7 +284,7 @@ namespace SafePLC.MVVM.Model
 			BaseProperty prop = null;
 			if(propType == PropertyType.PropertyEnum)
 				prop = new PropertyEnum(newValue);
-			else if(propType == PropertyType.PropertyEnum)
+			else if(propType == PropertyType.PropertyEnumDynamic)
 				prop = new PropertyEnumDynamic(newValue, null);
 			else if(propType == PropertyType.PropertyEnumDynamicDisplayName)
 				prop = new PropertyEnumDynamicDisplayName(newValue);
