@@ -154,10 +154,6 @@ namespace SafePLC.MVVM.Model
                 }
             }
 
-            // Any list passed in by the caller is discarded here; only the children built below
-            // are returned.
-            list = new List<ObjectM>();
-
             // instantiate the child objects
             for(int i = 0; i < childNumber; ++i)
             {
