@@ -206,7 +206,7 @@ namespace SafePLC.MVVM.Model {
 
       // Points with exactly two segments are passed straight through. The cast assumes such points
       // are ConPointM.
-      if (_lastPnt != null && _lastPnt.SegmentsCount == 2) {
+      if (_lastPnt != null && _lastSegment != null && _lastPnt.SegmentsCount == 2) {
         // go over the segment
         _lastSegment = ((ConPointM)_lastPnt).NextSegment(_lastSegment);
         _curItem = _lastSegment;
