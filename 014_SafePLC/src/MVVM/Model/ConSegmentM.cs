@@ -336,7 +336,7 @@ namespace SafePLC.MVVM.Model
 
             // The result is compared with zero within the tolerance, so the sign of either
             // direction does not matter.
-            return Math.Abs(this.Direction.X * segment.Direction.Y + this.Direction.Y * segment.Direction.X) <= tolerance;
+            return Math.Abs(this.Direction.X * segment.Direction.Y - this.Direction.Y * segment.Direction.X) <= tolerance;
         }
         #endregion
 
