@@ -234,8 +234,10 @@ namespace SafePLC.MVVM.Model {
       newCon.IsPreview = false;
       Harmonizer.Singleton.Harmonize(newCon);
 
-      if (newCon != _connection && _connection != null)
+      if (newCon != _connection && _connection != null) {
         _parent.Remove(_connection);
+        _connection = null;
+      }
       OnFinishConnection();
     }
 
