@@ -67,9 +67,7 @@ namespace SafePLC.MVVM.Model.DeviceInterface.Diagnosis
                 // Skips the prefix and one separator character: "Data.Speed" becomes "Speed".
                 string definition = new string(propertyPath.Skip(ProtocolPropertyPathPrefix.Length + 1).ToArray());
 
-                // DataDefinition stays null if the protocol file has no DataDefinition element,
-                // and then this line throws.
-                if (DataDefinition.ContainsKey(definition))
+                if (DataDefinition != null && DataDefinition.ContainsKey(definition))
                 {
                     CfgProperty2 offset = DataDefinition[definition];
                     return ConvertByteArrayToDouble(Data, offset.Offset, offset.TypeString);

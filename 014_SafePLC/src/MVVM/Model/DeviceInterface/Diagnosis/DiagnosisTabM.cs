@@ -77,7 +77,7 @@ namespace SafePLC.MVVM.Model.DeviceInterface.Diagnosis
             {
                 // Skips 4 + 1 = 5 characters, so "Data.Temp" becomes "Temp".
                 string propertyToGet = new string(propertyPath.Skip(ProtocolPropertyPathPrefix.Length + 1).ToArray());
-                if (this.DataDefinition.ContainsKey(propertyToGet))
+                if (this.DataDefinition != null && this.DataDefinition.ContainsKey(propertyToGet))
                 {
                     CfgProperty2 prop = this.DataDefinition[propertyToGet];
                     return ConvertByteArrayToDouble(Data, prop.Offset, prop.TypeString);
