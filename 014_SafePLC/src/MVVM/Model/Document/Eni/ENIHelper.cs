@@ -102,10 +102,11 @@ namespace SafePLC.MVVM.Model.Document.Eni
                             var connectedDevice = topology.Devices.FirstOrDefault(d => d.Identifier == safeModule.ConnectsTo.Identifier);
                             // Connected devices without safe modules are skipped and do not use up
                             // a slot.
-                            if (connectedDevice?.SafeModuleList != null && connectedDevice.SafeModuleList.Any())
+                            if (connectedDevice?.SafeModuleList != null && connectedDevice.SafeModuleList.Any() &&
+                                deviceMap.ContainsKey(connectedDevice))
                             {
-                                // The indexer throws KeyNotFoundException if the connected device
-                                // had no library match.
+                                // Connected devices without a library match are skipped and do not
+                                // use up a slot.
                                 var addedSlaveDevice = AddDeviceToLayout(deviceMap[connectedDevice], slot++);
                                 addedSlaveDevice["IDP_ECatAddress"] = (int)connectedDevice.Address;
                                 addedSlaveDevice["IDP_Slave_Address"] = (int)connectedDevice.SafeModuleList.First().fsoeSlaveAddress;
