@@ -74,9 +74,9 @@ namespace SafePLC.MVVM.Model.Document.Jalsanor
                     {
                         var modulString = lib.ECatVendorID + "--" + productCode;
 
-                        // Substring test, so "2--0x1" also matches "2--0x10"; an item can be added
+                        // Exact match on the whole string; an item can be added
                         // once per matching code.
-                        if (slaveString.Contains(modulString))
+                        if (slaveString == modulString)
                         {
                             slaveOrMasters.Add(lib);
                         }
