@@ -216,7 +216,7 @@ namespace SafePLC.MVVM.Model.Document.Jalsanor
 
             if ((activeMaster.GetLibraryObjectVM().LibObject.ECatProductCode + "-" +
                 activeMaster.GetLibraryObjectVM().LibObject.ECatVendorID).Equals(device.ECatProductCode + "-" + device.ECatVendorID)
-                && activeMaster.ModelAsLogicalDeviceM.JalsanorUniqueIdentifier.Equals(jalsanorUniqueIdentifier))
+                && string.Equals(activeMaster.ModelAsLogicalDeviceM.JalsanorUniqueIdentifier, jalsanorUniqueIdentifier))
             {
                 return activeMaster;
             }
@@ -291,7 +291,7 @@ namespace SafePLC.MVVM.Model.Document.Jalsanor
 
             // Add throws on a duplicate key, so two children mapping to the same key stop the
             // save.
-            deviceHash.Add(KeyMaster, masterDeviceVM.ModelAsLogicalDeviceM.JalsanorDeviceM);
+            deviceHash.Add(KeyMaster, jalsanorDevice);
 
             JalsanorDeviceM masterJalsanorDevice = jalsanorDevice;
 
@@ -367,7 +367,7 @@ namespace SafePLC.MVVM.Model.Document.Jalsanor
                             deviceVM.ModelAsLogicalDeviceM.JalsanorDeviceM = jalsanorDevice;
                         }
 
-                        deviceHash.Add(Key, deviceVM.ModelAsLogicalDeviceM.JalsanorDeviceM);
+                        deviceHash.Add(Key, jalsanorDevice);
                         jalsanorDevice._jalsanorSafeModules = new List<JalsanorSafeModuleM>();
                     }
 
