@@ -340,11 +340,10 @@ namespace SafePLC.MVVM.Model
             foreach (UserGroup group in pdmOnly)
                 pdmGroups.Remove(group);
 
-            // Users are paired by index. This assumes the document list now has the same order as
-            // the database list. If the order differs, user lists get merged into the wrong group.
-            // If the counts differ, the index goes out of range.
+            // Users are paired with the database group that is equal to each document group, so
+            // the order of the two lists does not matter.
             for (int i = 0; i < pdmGroups.Count; i++)
-                UpdateUserList(pdmGroups[i], databaseGroups[i]);
+                UpdateUserList(pdmGroups[i], databaseGroups.FirstOrDefault(g => g.Equals(pdmGroups[i])));
         }
 
         /// <summary>
@@ -495,7 +494,7 @@ namespace SafePLC.MVVM.Model
 
         void UpdateUserList(UserGroup documentGroup, UserGroup databaseGroup)
         {
-            // Nulls are skipped. This protects against a null group produced by the index pairing
+            // Nulls are skipped. This protects against a null group produced by the pairing
             // in UpdateGroupList.
             if (documentGroup == null || databaseGroup == null)
                 return;
