@@ -56,7 +56,7 @@ namespace SafePLC.MVVM.Model
             // The text starts with CRLF and ends with a closing Module tag, so the checksum covers
             // the children plus that closing tag.
             string CRCValue = "\r\n";
-            foreach (XElement node in targetElement.Nodes()) {
+            foreach (XNode node in targetElement.Nodes()) {
                 CRCValue += node.ToString() + "\r\n";
             }
             CRCValue += "</Module>";
