@@ -126,7 +126,7 @@ namespace SafePLC.MVVM.Model
                 {
                     // Calculate direction from original conPnt to associated point
                     IConPoint snapConPoint = conPoint.GetSegmentAt(i).NextPoint(conPoint);
-                    Vector otherDelta = snapConPoint.Pos - conPoint.Pos + delta;
+                    Vector otherDelta = snapConPoint.Pos - conPoint.Pos - delta;
 
                     // Apply snap delta if it's in snap area
                     if (_segment2HorizMap[i])
