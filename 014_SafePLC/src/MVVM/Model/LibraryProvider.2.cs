@@ -249,16 +249,18 @@ namespace SafePLC.MVVM.Model
 			}
 		}
 
-		/// <param name="newSystem">New LibrarySystem. Will set to Null when invalid system.</param>
-		/// <returns>True, if new LibrarySystem was loaded, otherwise False (if new LibrarySystem has been set to Null).</returns>
+		/// <param name="newSystem">New LibrarySystem, it can be null.</param>
+		/// <returns>True, if new LibrarySystem was loaded, otherwise False (the previous LibrarySystem is kept).</returns>
 		private bool OnChangingLibrarySystem(ILibrarySystem newSystem, ref string error)
 		{
 			bool isChanging = LibrarySystem != null;
+			ILibrarySystem previousSystem = _librarySystem;
 
-			// The new system is set before Load, so a failed load still replaces the previous
-			// system.
+			// The new system is set before Load, because Load reads its files through
+			// LibrarySystem; a failed load puts the previous system back.
 			_librarySystem = newSystem; // it can be null too
 			bool loaded = LibrarySystem == null ? false : LibrarySystem.Load(ref error);
+			if (!loaded) _librarySystem = previousSystem;
 
 			// Check only if there was LibrarySystem.
 			if (loaded & isChanging)
