@@ -295,11 +295,16 @@ namespace SafePLC.MVVM.Model
         private bool OnChangingLibrarySystem(ILibrarySystem newSystem, ref string error)
         {
             bool isChangingLibrarySystem = this.LibrarySystem != null;
+            ILibrarySystem previousSystem = this._librarySystem;
 
-            // The new system replaces the old one before Load runs, so after a failed load
-            // LibrarySystem holds the failed system rather than the previous one.
+            // The new system replaces the old one before Load runs, because Load reads its files
+            // through LibrarySystem; after a failed load the previous system is put back.
             this._librarySystem = newSystem;
             bool isLoaded = this.LibrarySystem != null && this.LibrarySystem.Load(ref error);
+            if (!isLoaded)
+            {
+                this._librarySystem = previousSystem;
+            }
             // Only a replacement notifies the library view; the first load does not.
             if (isLoaded && isChangingLibrarySystem)
             {
