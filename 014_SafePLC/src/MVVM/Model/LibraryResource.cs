@@ -87,7 +87,7 @@ namespace SafePLC.MVVM.Model
         {
             // Old count, used as the first index for the new names, e.g. 3 existing plus 2 added
             // puts new names at indices 3 and 4.
-            int i = number;
+            int i = Number;
             Number += number;
             if (customSlotNames != null && customSlotNames.Any())
             {
@@ -96,17 +96,19 @@ namespace SafePLC.MVVM.Model
                 if (CustomSlotNames != null && CustomSlotNames.Any())
                 {
                     int index = 0;
-                    foreach (string name in CustomSlotNames.TakeWhile(name => index + 1 < names.Length))
+                    foreach (string name in CustomSlotNames.TakeWhile(name => index < names.Length))
                     {
                         names[index++] = name;
                     }
                 }
 
                 int indexNew = i;
-                foreach (string name in customSlotNames.TakeWhile(name => indexNew + 1 < names.Length))
+                foreach (string name in customSlotNames.TakeWhile(name => indexNew < names.Length))
                 {
                     names[indexNew++] = name;
                 }
+
+                CustomSlotNames = names;
             }
         }
 
