@@ -297,6 +297,7 @@ namespace SafePLC.MVVM.Model
 				{
 					SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox("IDS_Incorrect_Name", "IDS_Warning",
 						MessageBoxButton.OK, MessageBoxImage.Warning);
+					if (overrideExisting) break;
 					continue;
 				}
 				try
@@ -314,6 +315,7 @@ namespace SafePLC.MVVM.Model
 							var msg = LocalizationMgr.GetStringFormat("IDS_Item_Exists_In", LocalizationMgr.GetString(idsStoreName));
 							SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(msg, "IDS_Warning",
 								MessageBoxButton.OK, MessageBoxImage.Warning);
+							if (overrideExisting) break;
 							continue;
 						}
 					}
@@ -344,7 +346,7 @@ namespace SafePLC.MVVM.Model
 					// On override the existing icon name is kept. Otherwise the icon is
 					// "<name>.png", for example "Pump.png".
 					if (overrideExisting)
-						iconName = model.CustomIconName;
+						iconName = model.CustomIconName ?? name + ".png";
 					else
 						iconName = name + ".png";
 
@@ -515,6 +517,7 @@ namespace SafePLC.MVVM.Model
 				{
 					SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox("IDS_Incorrect_Name", "IDS_Warning",
 						MessageBoxButton.OK, MessageBoxImage.Warning);
+					if (overrideExisting) break;
 					continue;
 				}
 				try
@@ -530,6 +533,7 @@ namespace SafePLC.MVVM.Model
 							var msg = LocalizationMgr.GetStringFormat("IDS_Item_Exists_In", LocalizationMgr.GetString(idsStoreName));
 							SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(msg, "IDS_Warning",
 								MessageBoxButton.OK, MessageBoxImage.Warning);
+							if (overrideExisting) break;
 							continue;
 						}
 					}
@@ -555,7 +559,7 @@ namespace SafePLC.MVVM.Model
 
 					string iconName;
 					if (overrideExisting)
-						iconName = model.CustomIconName;
+						iconName = model.CustomIconName ?? name + ".png";
 					else
 						iconName = name + ".png";
 
