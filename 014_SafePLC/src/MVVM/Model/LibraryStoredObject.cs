@@ -321,7 +321,8 @@ namespace SafePLC.MVVM.Model
 				{
 					SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox("IDS_Incorrect_Name", "IDS_Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
 					// While overriding, the dialog is never shown again and the name never
-					// changes, so an invalid name here keeps the loop going.
+					// changes, so an invalid name here ends the export.
+					if (overrideExisting) break;
 					continue; // Stay
 				}
 
@@ -339,6 +340,7 @@ namespace SafePLC.MVVM.Model
 					{
 						string text = LocalizationMgr.GetStringFormat("IDS_Item_Exists_In", LocalizationMgr.GetString(idsStoreName));
 						SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(text, "IDS_Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+						if (overrideExisting) break;
 						continue; // Stay
 					}
 					// Check Name
@@ -358,7 +360,7 @@ namespace SafePLC.MVVM.Model
 					string imgName = name + ".png";
                     // When overriding, the existing custom icon name is kept so the definition
                     // continues to point at the same image.
-                    if (overrideExisting)
+                    if (overrideExisting && model.CustomIconName != null)
                     {
                         imgName = model.CustomIconName;
                     }
@@ -379,9 +381,9 @@ namespace SafePLC.MVVM.Model
 					writer.Close();
 					// save in compressed form
 					byte[] b = new UTF8Encoding().GetBytes(sb.ToString());
-					// OpenWrite does not truncate the file, so a shorter new archive overwriting
-					// an older one can keep old bytes at its end.
-					using (FileStream fs = File.OpenWrite(pathToZip))
+					// Create truncates an existing file, so a shorter new archive keeps no old
+					// bytes at its end.
+					using (FileStream fs = File.Create(pathToZip))
 					using (GZipStream gZip = new GZipStream(fs, CompressionMode.Compress))
 						gZip.Write(b, 0, b.Length);
 
