@@ -334,9 +334,8 @@ namespace SafePLC.MVVM.Model
             if (IsSlave)
             {
                 MainVM.Singleton.AddToSlavesLibrary(LibraryLogElement.Id, LibraryLogElement.Path);
-                // Expects EncoderCombinations to be set on every slave; a slave whose list was
-                // never filled would throw here.
-                foreach (var encoderCombination in EncoderCombinations)
+                // A slave whose list was never filled adds no profiles.
+                foreach (var encoderCombination in EncoderCombinations ?? Enumerable.Empty<EncoderCombinationM>())
                 {
                     MainVM.Singleton.AddProfileToDictionary(LibraryLogElement.Path, encoderCombination.Id); 
                 }
