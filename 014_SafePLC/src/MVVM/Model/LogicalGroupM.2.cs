@@ -200,8 +200,8 @@ namespace SafePLC.MVVM.Model
         }
 
         /// <summary>
-        /// Every LogicalItemM child adds one entry keyed by its LibraryName. Two children with the
-        /// same LibraryName make Add throw ArgumentException.
+        /// Every LogicalItemM child adds one entry keyed by its name and number ("name number").
+        /// Two children with the same name and number make Add throw ArgumentException.
         /// </summary>
         public Dictionary<string, List<IBaseProperty>> GetDictionaryOfProperties()
         {
@@ -217,7 +217,7 @@ namespace SafePLC.MVVM.Model
                         bps.Add(((LogicalItemM)item).ElementData.Properties[key]);
                     }
 
-                    propToShowOnSettings.Add(((LogicalItemM)item).LibraryName, bps);
+                    propToShowOnSettings.Add(((LogicalItemM)item).NameOrLibraryName + " " + ((LogicalItemM)item).DefaultNameNumber.ToString(), bps);
                 }
             }
             return propToShowOnSettings;
@@ -317,8 +317,11 @@ namespace SafePLC.MVVM.Model
                 // Example: if child 0 was "AND 1" and is now named "Gate 1", oldKey is "AND 1" and
                 // key is "Gate 1". Each setting id is rebuilt from "Group_<propId>!<key>".
                 string oldKey = _groupPropertiesDict.Keys.ElementAt(i);
-                // This cast runs before the LogicalItemM check on the next lines, so a child of
-                // any other type throws InvalidCastException here.
+                // A child of any other type has no stored key and is skipped.
+                if (!(item is LogicalItemM))
+                {
+                    continue;
+                }
                 string key = ((LogicalItemM)item).NameOrLibraryName + " " + ((LogicalItemM)item).DefaultNameNumber.ToString();
                 // A key that no longer matches means at least one child was renamed. Only then are
                 // the display names replaced further down.
