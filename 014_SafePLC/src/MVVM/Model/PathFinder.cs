@@ -607,6 +607,7 @@ namespace SafePLC.MVVM.Model
 			pntIntersection = new Point();
 
 			Vector        dir = pntE - pntS;
+			double        len = dir.Length;
 			dir.Normalize();
 
 			double        a0 = _dir.X;
@@ -637,11 +638,11 @@ namespace SafePLC.MVVM.Model
 			double        c1 = pntS.Y - _pnt.Y;
 
 			double        k = (c0 * b1 - c1 * a1) / odet;   // Line
-			// l is measured in units of the normalised segment direction, so the l > 1.0 bound
-			// compares against one unit of length, not the segment's full length.
+			// l is measured in units of the normalised segment direction, so the bound
+			// compares it against the segment's full length.
 			double        l = (a0 * c1 - b0 * c0) / odet;   // Segment
 
-			if (k < 0 || l < 0 || l > 1.0) return false;
+			if (k < 0 || l < 0 || l > len) return false;
 
 			pntIntersection = _pnt + k * _dir;
 
