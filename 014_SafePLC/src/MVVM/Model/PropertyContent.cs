@@ -31,7 +31,8 @@ namespace SafePLC.MVVM.Model
                     currentFolder = Path.Combine(AppInfo.Paths.ExecutingDir, currentFolder);
                 // A folder under the library path is stored relative to it; the extra character
                 // removed is the separator, so "Lib\A" becomes "A".
-                if (value.IndexOf(currentFolder) == 0)
+                if (value.IndexOf(currentFolder) == 0 && value.Length > currentFolder.Length
+                    && (value[currentFolder.Length] == Path.DirectorySeparatorChar || value[currentFolder.Length] == Path.AltDirectorySeparatorChar))
                 {
                     value = value.Substring(currentFolder.Length + 1);
                 }
