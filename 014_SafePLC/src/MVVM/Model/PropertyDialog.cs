@@ -51,7 +51,9 @@ namespace SafePLC.MVVM.Model
           appPath = Path.Combine(AppInfo.Paths.ExecutingDir, appPath);
         }
 
-        if (value.IndexOf(appPath, StringComparison.InvariantCulture) == 0)
+        if (value.IndexOf(appPath, StringComparison.InvariantCulture) == 0
+          && value.Length > appPath.Length
+          && (value[appPath.Length] == Path.DirectorySeparatorChar || value[appPath.Length] == Path.AltDirectorySeparatorChar))
         {
           // The extra 1 drops the separator after the library path, e.g. "C:\Lib" and
           // "C:\Lib\Dev\X" store "Dev\X".
