@@ -37,7 +37,8 @@ namespace SafePLC.MVVM.Model
                     currentFolder = Path.Combine(AppInfo.Paths.ExecutingDir, currentFolder);
                 // The ordinal-culture comparison avoids the culture-sensitive matching of plain
                 // IndexOf.
-                if (value.IndexOf(currentFolder, StringComparison.InvariantCulture) == 0)
+                if (value.IndexOf(currentFolder, StringComparison.InvariantCulture) == 0 && value.Length > currentFolder.Length
+                    && (value[currentFolder.Length] == Path.DirectorySeparatorChar || value[currentFolder.Length] == Path.AltDirectorySeparatorChar))
                 {
                     value = value.Substring(currentFolder.Length + 1);
                 }
