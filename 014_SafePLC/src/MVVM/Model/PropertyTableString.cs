@@ -30,7 +30,7 @@ namespace SafePLC.MVVM.Model
     /// </summary>
     private void updateTableTo1Row()
     {
-      if (_table.RowsString.Count() > 1 && _table.RowsString.First().Count() > 1)
+      if (_table != null && _table.RowsString.Count() > 1 && _table.RowsString.First().Count() > 1)
       {
         var tb = new TableString(_table.RowTemplate.Take(1), _table.MaxRowsCount, _table.MaxColumnsCount);
         tb.ColCount = _table.RowTemplate.Count();
