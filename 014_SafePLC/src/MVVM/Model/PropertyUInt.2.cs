@@ -258,7 +258,7 @@ namespace SafePLC.MVVM.Model
         uint result = property.AdaptationFunction.GetUIntValue(ref resultErrorMsg);
         // The function signals an adaptation by returning a value other than the input; a
         // description it sets replaces the generic message.
-        if (result != (int)value)
+        if (result != (uint)value)
         {
           if (property.AdaptationFunction.Inputs["Description"] != null
             && !string.IsNullOrEmpty((string)property.AdaptationFunction.Inputs["Description"]))
