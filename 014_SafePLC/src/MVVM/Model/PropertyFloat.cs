@@ -304,6 +304,9 @@ namespace SafePLC.MVVM.Model
                 libraryPropertyFloat.AdaptationFunction.Inputs["CurrentCultureName"] = SafePlcApi.Current.LocalizationMgr.CurrentCultureName;
                 string argument = "";
                 var ret = libraryPropertyFloat.AdaptationFunction.GetDoubleValue(ref argument);
+                if (argument.Length > 0)
+                    return argument;
+
                 // Adaptation is detected by exact equality of the doubles.
                 if (ret != (double)value)
                 {

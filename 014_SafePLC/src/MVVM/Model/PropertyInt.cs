@@ -291,6 +291,9 @@ namespace SafePLC.MVVM.Model
 
 				string funcError = "";
 				int result = libraryInt.AdaptationFunction.GetIntValue(ref funcError);
+				if (funcError.Length > 0)
+					return funcError;
+
 				if (result != (int)value)
 				{
 					// The Description field of the adaptation function overrides the StringFormat from PropertyValueAdaptationFormat

@@ -256,6 +256,8 @@ namespace SafePLC.MVVM.Model
 
         string resultErrorMsg = "";
         uint result = property.AdaptationFunction.GetUIntValue(ref resultErrorMsg);
+        if (resultErrorMsg.Length > 0)
+          return resultErrorMsg;
         // The function signals an adaptation by returning a value other than the input; a
         // description it sets replaces the generic message.
         if (result != (uint)value)

@@ -315,6 +315,9 @@ namespace SafePLC.MVVM.Model
                 var newValue = libProp.AdaptationFunction.GetUIntValue(ref errMsg);
 
                 var error = errMsg.Length > 0;
+                if (error)
+                    return errMsg;
+
                 if (newValue != (uint)value)
                 {
                     // A description written by the function replaces the generic "adapted"
