@@ -58,7 +58,8 @@ namespace SafePLC.MVVM.Model
             // which must be an ExportElementVM.
             if(!String.IsNullOrEmpty(_targetConfigurationCache))
             {
-                object currentObjObj = inputs["CurrentObject"];
+                object currentObjObj;
+                inputs.TryGetValue("CurrentObject", out currentObjObj);
                 if(currentObjObj == null || !(currentObjObj is MVVM.ViewModel.Document.Export.ExportElementVM))
                 {
                     AddErrorLine(ref error, "Missing CurrentObject in inputs, or current object is not ExportElementVM.");
