@@ -38,7 +38,7 @@ namespace SafePLC.MVVM.Model
             // Try to set property values
             if (!string.IsNullOrEmpty(_targetProperty))
             {
-                var currentObject = inputs["CurrentObject"];
+                inputs.TryGetValue("CurrentObject", out object currentObject);
                 if (currentObject == null || !(currentObject is ElementObjectVM))
                 {
                     AddErrorLine(ref error, "Missing CurrentObject in inputs");
@@ -178,9 +178,9 @@ namespace SafePLC.MVVM.Model
                 }
                 // The cache receives the value just stored, and only when the set succeeded or
                 // left the previous value in place.
-                if(!string.IsNullOrEmpty(_targetConfigurationCache))
+                if(!string.IsNullOrEmpty(_targetConfigurationCache) && inputs.ContainsKey(_targetVariable))
                 {
-                    var currentObject = inputs["CurrentObject"];
+                    inputs.TryGetValue("CurrentObject", out object currentObject);
                     if (currentObject == null || !(currentObject is ExportElementVM))
                     {
                         AddErrorLine(ref error, "Missing CurrentObject in inputs, or current object is not ExportElementVM.");
