@@ -59,9 +59,9 @@ namespace SafePLC.MVVM.Model
                 }
                 Type propType = propValue.GetType();
 
-                // Right is evaluated with String as the requested type, and the result is stored
+                // Right is evaluated with the property's type as the requested type, and the result is stored
                 // according to its runtime type.
-                object right = EvaluateInputAsType(Right, inputs, typeof(String), ref error);
+                object right = EvaluateInputAsType(Right, inputs, propType, ref error);
                 if (right == null)
                     AddErrorLine(ref error, "Cannot Set null to property {" + _targetProperty + "}. Right side is: " + Right);
                 else if (right is Boolean?)
