@@ -431,7 +431,7 @@ namespace SafePLC.Core.Configuration
                 return (value as byte[]);
             }
 
-            if (targetValue == null)
+            if (targetValue == null || "".Equals(targetValue))
                 return GetBytes(value, parameter);
 
             byte[] tmpValue = GetBytes(value, parameter);

@@ -48,7 +48,7 @@ namespace SafePLC.MVVM.Model
             var newBytes = GetBytes(newValue);
             // With no current value the new bytes become the array; e.g. existing {1,2} plus "3"
             // gives {1,2,3}.
-            if (targetValue == null)
+            if (targetValue == null || "".Equals(targetValue))
                 return newBytes;
             var targetBytes = targetValue as byte[];
             var resultArray = new byte[targetBytes.Length + newBytes.Length];
