@@ -133,10 +133,11 @@ namespace SafePLC.MVVM.Model
                         return null;
                     }
 
-                    // Unused trailing slots stay null and reach ContainsKey, which throws on a
-                    // null key.
+                    // Unused trailing slots stay null and are skipped.
                     foreach (string val in values)
                     {
+                        if (val == null)
+                            continue;
                         // A value may appear in only one case; a repeat fails the whole switch.
                         if (switchCode._mapCases.ContainsKey(val))
                         {
