@@ -33,9 +33,10 @@ namespace SafePLC.MVVM.Model
                 }
                 else
                 {
-                    // If the target key is missing or null, building this message throws instead
-                    // of reporting the error.
-                    AddErrorLine(ref error, "Using Translate instruction is allowed only for string. Found: " + inputs[_targetVariable].GetType().ToString() + ".");
+                    // If the target key is missing or null, the message reports null as the found type.
+                    object found;
+                    inputs.TryGetValue(_targetVariable, out found);
+                    AddErrorLine(ref error, "Using Translate instruction is allowed only for string. Found: " + (found == null ? "null" : found.GetType().ToString()) + ".");
                 }
             }
             else
