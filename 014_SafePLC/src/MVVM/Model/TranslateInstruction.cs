@@ -31,7 +31,7 @@ namespace SafePLC.MVVM.Model
                 }
                 else
                 {
-                    AddErrorLine(ref error, "Using Translate instruction is allowed only for string. Found: " + inputs[_targetVariable].GetType().ToString() + ".");
+                    AddErrorLine(ref error, "Using Translate instruction is allowed only for string. Found: " + (inputs.ContainsKey(_targetVariable) && inputs[_targetVariable] != null ? inputs[_targetVariable].GetType().ToString() : "null") + ".");
                 }
             }
             else // There is right side in Translate instruction, which is different then null.
