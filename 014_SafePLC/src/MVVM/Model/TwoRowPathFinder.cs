@@ -80,7 +80,7 @@ namespace SafePLC.MVVM.Model {
 
           // When ClearExisting is false, an existing connection on either terminal is reused, with
           // the top terminal's connection taking precedence.
-          con1 = con1 ?? con2;
+          con1 = ClearExisting ? null : (con1 ?? con2);
 
           if (pnt2.ConnectionM != null) {
             // A bottom connection different from the reused one is always deleted; with
