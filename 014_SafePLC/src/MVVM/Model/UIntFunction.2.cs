@@ -125,11 +125,11 @@ namespace SafePLC.MVVM.Model
                     return 0;
                 }
 
-                // Only a boxed int is accepted here, and unboxing it as uint throws an
-                // InvalidCastException, because a boxed value unboxes only to its exact type.
+                // Only a boxed int is accepted here, and it is unboxed as int before conversion,
+                // because a boxed value unboxes only to its exact type.
                 if (o.GetType() == typeof(int))
                 {
-                    return (uint)o;
+                    return (uint)(int)o;
                 }
 
                 AddErrorLine(ref error, "DllFunction " + DllFunction.Name + " returned other then int type. Returned type is: " + o.GetType());
