@@ -182,11 +182,11 @@ namespace SafePLC.MVVM.Model
         }
 
 		/// <summary>
-		/// With no segment this returns a one-item array that contains null.
+		/// With no segment this returns an empty array.
 		/// </summary>
 		public IEnumerable<ConSegmentM> Segments
 		{
-			get { return new ConSegmentM[] { _segment }; }
+			get { return _segment == null ? new ConSegmentM[0] : new ConSegmentM[] { _segment }; }
 		}
 
 		public int SegmentsCount
