@@ -39,7 +39,7 @@ namespace SafePLC.MVVM.Model
             return clone;
         }
         
-        public VisualData VisualData { get { return _visualData; } set { this.Undoable_SetField(ref _visualData, value); } }
+        public VisualData VisualData { get { return _visualData; } set { this.Undoable_SetField(ref _visualData, value); if (_visualData != null) _visualData.Owner = this; } }
         
         public LogicalElementM LogicalElementM
         {
