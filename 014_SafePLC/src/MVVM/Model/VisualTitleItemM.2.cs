@@ -86,7 +86,7 @@ namespace SafePLC.MVVM.Model
             }
             set
             {
-                Undo.OnChangingProperty(this, "FontWeight", _fontWeight, value, true, true);
+                Undo.OnChangingProperty(this, "FontWeight", FontWeight, value, true, true);
                 _fontWeight = value;
                 _fontWeightAsString = value.ToString();
             }
