@@ -105,7 +105,7 @@ namespace SafePLC.MVVM.Model {
                 return _fontWeight == null ? Constants.TextItemDefaultFontWeight : _fontWeight.Value;
             }
             set {
-                Undo.OnChangingProperty(this, "FontWeight", _fontWeight, value, true, true);
+                Undo.OnChangingProperty(this, "FontWeight", FontWeight, value, true, true);
                 _fontWeight = value;
                 _fontWeightAsString = value.ToString();
             }
