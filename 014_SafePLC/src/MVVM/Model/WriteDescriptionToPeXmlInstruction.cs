@@ -50,7 +50,7 @@ namespace SafePLC.MVVM.Model
 
             // The element is appended before its text is known, so a Property variable that is
             // neither a non-empty string nor a bool still leaves an empty element in the export.
-            var descriptionXmlElement = xmlDocument.CreateElement(Right);
+            var descriptionXmlElement = xmlDocument.CreateElement(Right.Trim());
             xmlParentDescriptionElement.AppendChild(descriptionXmlElement);
 
             if (!string.IsNullOrEmpty(_property))
