@@ -89,9 +89,10 @@ namespace SafePLC.MVVM.Model
                 return false;
             }
 
-            if (number > UInt32.MaxValue)
+            if (number < 0 || number > UInt32.MaxValue)
             {
-                ((ConfigurationMapping)mappingObject).SetPropertyValue(data, path, (UInt32)number.Value, ref error);
+                AddErrorLine(ref error, "Value out of range for unsigned 32-bit configuration parameter: " + path);
+                return null;
             }
             else
             {
