@@ -82,8 +82,9 @@ namespace SafePLC.MVVM.Model
 
             // The number is cast to uint, which drops the fraction, so 5.9 is written as 5. A
             // negative or out-of-range double has no defined uint result in an unchecked cast.
-            if (dataNumber > int.MaxValue) {
-                ((ConfigurationMapping) configurationMappingObject).SetPropertyValue(configurationData, parsedPath, (uint)dataNumber.Value, ref error);
+            if (dataNumber.Value < 0 || dataNumber.Value > uint.MaxValue) {
+                AddErrorLine(ref error, "Configuration parameter value out of range for uint: " + dataNumber.Value);
+                return null;
             } else {
                 ((ConfigurationMapping) configurationMappingObject).SetPropertyValue(configurationData, parsedPath, (uint) dataNumber.Value, ref error);
             }
