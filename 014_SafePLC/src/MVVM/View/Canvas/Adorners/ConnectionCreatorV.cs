@@ -161,6 +161,8 @@ namespace SafePLC.MVVM.View.Canvas.Adorners
                 // No creator means no drawing, so the batch opened above is closed here and not
                 // left open.
                 Undo.EndCommandBatch();
+                _ctrlV = null;
+                _sheetVM = null;
                 return false;
             }
 
@@ -355,8 +357,11 @@ namespace SafePLC.MVVM.View.Canvas.Adorners
 
             output = getConnectorFromInputOutputParent(output);
 
-            // input may be null if its connector has no parent element with a logical element, in
-            // which case this call throws.
+            // input or output may be null if its connector has no parent element with a logical
+            // element, in which case no connection is possible.
+            if (input == null || output == null)
+                return false;
+
             if (!input.CanConnectWith(output, out message))
                 return false;
 
