@@ -203,9 +203,10 @@ namespace SafePLC.MVVM.View.Canvas
 
             // Find the invalid thumbs
             List<ConPointMoveThumb> threadPntThumbs = _pntMoveThumbs.Where(obj => obj.ModelConPoint == null).ToList();
-            // Point thumbs are kept only while their segment is still selected or while they are
-            // being dragged.
-            threadPntThumbs.AddRange(_pntMoveThumbs.Where(obj => !obj.GetIsDrag() && !_items.Contains(obj.SegmentVM)));
+            // Point thumbs are kept only while their segment or their junction is still selected
+            // or while they are being dragged.
+            threadPntThumbs.AddRange(_pntMoveThumbs.Where(obj => !obj.GetIsDrag() && !_items.Contains(obj.SegmentVM)
+                && !_items.OfType<ConJunctionVM>().Any(j => j.ModelAsIConPoint == obj.ModelConPoint)));
             _pntMoveThumbs = _pntMoveThumbs.Except(threadPntThumbs).ToList();
             // remove the visual child
             threadPntThumbs.ForEach(obj => _visualChildren.Remove(obj));
