@@ -184,7 +184,8 @@ namespace SafePLC.MVVM.View.DataTreeViewScheme.Behaviors
             var captionBinding = new Binding("BrowserName");
             category.SetBinding(RibbonPageCategoryBase.CaptionProperty, captionBinding);
 
-            AssociatedObject.Categories.Add(category);
+            if (!AssociatedObject.Categories.Contains(category))
+                AssociatedObject.Categories.Add(category);
         }
 
         /// <summary>
