@@ -39,9 +39,13 @@ namespace SafePLC.MVVM.View.DataTreeViewScheme.Behaviors
 
         private void AssociatedObject_KeyDown(object sender, KeyEventArgs e)
         {
-            // Clearing focus raises LostFocus, which returns the box to read-only.
+            // Return ends editing directly, since clearing keyboard focus alone does not raise LostFocus.
             if (e.Key == Key.Return)
+            {
+                AssociatedObject.IsReadOnly = true;
+                AssociatedObject.Cursor = Cursors.Arrow;
                 Keyboard.ClearFocus();
+            }
         }
 
         protected override void OnDetaching()
