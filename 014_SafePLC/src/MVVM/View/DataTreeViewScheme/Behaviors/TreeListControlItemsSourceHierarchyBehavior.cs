@@ -26,13 +26,13 @@ namespace SafePLC.MVVM.View.DataTreeViewScheme.Behaviors
             typeof(ObservableCollection<ITreeViewHierarchyPropertyGroup>), typeof(TreeListControlItemsSourceHierarchyBehavior), new PropertyMetadata(null, OnPropertyGroupsChanged));
 
         /// <summary>
-        /// These two properties are registered with PropertyGroupBindingBehavior as owner type.
+        /// These two properties are registered with TreeListControlItemsSourceHierarchyBehavior as owner type.
         /// </summary>
         public static readonly DependencyProperty ExportablePropertiesColumnsProperty = DependencyProperty.Register("ExportablePropertiesColumns",
-            typeof(TreeListColumn[]), typeof(PropertyGroupBindingBehavior));
+            typeof(TreeListColumn[]), typeof(TreeListControlItemsSourceHierarchyBehavior));
 
         public static readonly DependencyProperty PropertiesColumnsProperty = DependencyProperty.Register("PropertiesColumns",
-            typeof(TreeListColumn[]), typeof(PropertyGroupBindingBehavior));
+            typeof(TreeListColumn[]), typeof(TreeListControlItemsSourceHierarchyBehavior));
 
         public bool AddExportColumns
         {
@@ -83,9 +83,10 @@ namespace SafePLC.MVVM.View.DataTreeViewScheme.Behaviors
                 return;
             }
 
-            if (ExportablePropertiesColumns == null)
+            if (AddExportColumns && !AddPmtColumns && ExportablePropertiesColumns == null)
             {
                 AssociatedObject.ItemsSource = null;
+                return;
             }
 
             // The old source is detached before the columns are replaced, and the data is
