@@ -84,6 +84,16 @@ public class PluginTests
     }
 
     [Fact]
+    public void ProfileSpeedUpToTheAxisMaximumIsAccepted()
+    {
+        // A maximum speed of 1000 gives a speed factor of 10.
+        var result = Call("Configuration.RangeCalculator.PRF_Speed", new Dictionary<string, object> { ["Value"] = 500.0, ["MyAxis.IDP_Cfg_MaximalSpeed"] = 1000 });
+        Assert.Equal("", result["Error"]);
+        Assert.Equal(1000.0, result["Maximum"]);
+        Assert.Equal(true, result["ValueValidation"]);
+    }
+
+    [Fact]
     public void AccelerationOfTheDcsAxisTakesItsUnit()
     {
         var result = Call("Configuration.RangeCalculator.ZSC_AccDCS", new Dictionary<string, object> { ["Value"] = 1.0 });

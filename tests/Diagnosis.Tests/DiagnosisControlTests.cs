@@ -157,5 +157,27 @@ namespace Diagnosis.Tests
             Assert.Equal(0, listener.Values["EMU.1"]);
             Assert.Equal(-1, listener.Values["SMMC0.1"]);
         }
+
+        [Fact]
+        public void FunctionBlocksOfAModular200FindTheirPlcTimerInTheProgramList()
+        {
+            connection.ConnectedDeviceType = DynEnums.ValueOf("Connected_Device_Type.Modular200");
+            // The device's program list holds PLC timer 5 (kind 0x13); its translated entry points
+            // at bit 2 of the first byte after the image header.
+            connection.AWL_SCP = new SMX100_PLC_TYP { Plc_len = 1, Awl = new[] { new SMXConfigPlcAwl_TYP { BitAdr = 0x13, PseudoAdr = 5 } } };
+            connection.AWL_Trans_SCP = new SMX100_PLC_TYP { Plc_len = 1, Awl = new[] { new SMXConfigPlcAwl_TYP { BitAdr = 2, ByteAdr = 0 } } };
+            ProzessabbildA_SCP_Typ pi = Zeroed<ProzessabbildA_SCP_Typ>();
+            pi.PAE.ID = 0x04;
+            Listener listener = new Listener();
+            control.BlockValueAddListener(listener);
+            control.ActivateFunctionBlock();
+            control.AddFunctionBlock(new FunctionBlockStruct { BlockID = 1, SymbolAddress = "PLCT.5", pCnctr = 1, Value = -1 });
+            Set("PI_SCP", pi);
+            Get<TabControl>("DiagtabControl").Focus();
+            Get<TabControl>("DiagtabControl").SelectedTab = Get<TabPage>("FunctionBlocktabPage");
+            short value = 0;
+            EmulatorProcess.WaitFor(() => listener.Values.TryGetValue("PLCT.5", out value) && value == 1);
+            Assert.Equal(1, value);
+        }
     }
 }

@@ -160,6 +160,17 @@ namespace IPAddressAdministrator.Tests
             Assert.True(PeerNetwork.WaitFor(() => net.Saw("cip set ConfigurationControl 2")));
             Assert.True(PeerNetwork.WaitFor(() => Get<ToolStripStatusLabel>("statusLabel").Text == "Powercycle necessary for the selected Device"));
         }
+
+        [Fact]
+        public void ARefusedConfigurationControlWriteIsNotReportedAsDone()
+        {
+            net.Tell("refuse");
+            Get<TextBox>("eipAddressTextBox").Text = "10.251.0.2";
+            Get<Button>("dhcpOnButton").PerformClick();
+            Assert.True(PeerNetwork.WaitFor(() => net.Saw("cip set refused")));
+            Assert.True(PeerNetwork.WaitFor(() => !Get<System.Windows.Forms.Timer>("enablerTimer").Enabled));
+            Assert.NotEqual("Powercycle necessary for the selected Device", Get<ToolStripStatusLabel>("statusLabel").Text);
+        }
     }
 
     public class FrameDecodingTests

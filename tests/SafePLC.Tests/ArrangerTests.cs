@@ -278,6 +278,24 @@ namespace SafePLC.Tests
         }
 
         [Fact]
+        public void GlobalNetworkSheetPutsTheComplexUnitsInARowBelowTheirMaster()
+        {
+            var master = Device(_doc.LogicalTreeVM, "MasterDevice");
+            var unit = Device(master, "ComplexDevice");
+            var sheet = Sheet(SchemeTypeM.GlobalNetwork, null);
+            var visMaster = Item(sheet, master, 60, 60);
+            var visUnit = Item(sheet, unit, 600, 60);
+
+            List<ItemBoxElement> kicked;
+            var arranger = SetUp(sheet, out kicked, master, unit);
+
+            Point pm = PlaceOf(arranger, visMaster), pu = PlaceOf(arranger, visUnit);
+            // below the master's row, right of its column
+            Assert.True(pu.Y >= pm.Y + 60);
+            Assert.True(pu.X > pm.X + 120);
+        }
+
+        [Fact]
         public void NetworkSortGivesSlavesTheOrderOfTheirPlacesUnderTheirMaster()
         {
             var master = Device(_doc.LogicalTreeVM, "MasterDevice");

@@ -7,6 +7,7 @@ using SafePLC.Core;
 using SafePLC.Core.Commands;
 using SafePLC.Core.Compiler;
 using SafePLC.Core.Configuration;
+using SafePLC.Core.Utilities;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document;
 using Xunit;
@@ -41,6 +42,39 @@ namespace SafePLC.Tests
         }
 
         [Fact]
+        public void TocEntryWritesAUintValueAndRefusesAValueOutOfItsFieldsRange()
+        {
+            var structures = new Dictionary<string, Dictionary<string, CfgProperty2>>
+            {
+                ["S"] = new Dictionary<string, CfgProperty2>
+                {
+                    ["S.Flags"] = new CfgProperty2 { Offset = 0, Size = 2, TypeString = "USHORT" },
+                    ["S.Level"] = new CfgProperty2 { Offset = 2, Size = 2, TypeString = "short" }
+                }
+            };
+            var head = new TocHead(0x0100);
+            string error = "";
+            Assert.True(head.AddTocElement("", "S", 0x1001, 1, structures, ref error), error);
+
+            byte[] data = head.FindEntryRecursive(0x1001).GetData;
+            Assert.True(head.WriteData("ENTRY[0x1001].DATA[0].S.Flags", 500u, ref error), error);
+            Assert.Equal(500, BitConverter.ToUInt16(data, 0));
+            Assert.False(head.WriteData("ENTRY[0x1001].DATA[0].S.Level", 40000, ref error));
+            Assert.Equal(0, BitConverter.ToInt16(data, 2));
+        }
+
+        [Fact]
+        public void AnOffsetMarkedWithHIsReadAsHex()
+        {
+            var structures = new Dictionary<string, Dictionary<string, CfgProperty2>>();
+            string error = "";
+            Assert.True(ConfigurationParser2.ParseStructureDefinitions(
+                System.Xml.Linq.XElement.Parse("<Structures><S Struct=\"1\"><Value Offset=\"1Ah\" ByteSize=\"2\" Type=\"USHORT\" /></S></Structures>"), structures, ref error), error);
+
+            Assert.Equal(26, structures["S"].Values.Single().Offset);
+        }
+
+        [Fact]
         public void PmtConfigurationListsItsSlotsInIndexOrderUnderTheirChecksum()
         {
             var helper = CompilationHelper.NewInstance();
@@ -61,6 +95,23 @@ namespace SafePLC.Tests
 
             helper.ClearPMT();
             Assert.Equal(12, helper.GetPMTConfig().Length);
+        }
+
+        // A script's StoreData into a named variable, with no path, appends the bytes of its
+        // parameter to that variable; the first one finds it empty, as parsing the script left it.
+        [Fact]
+        public void StoreDataAppendsTheBytesOfEachParameterToItsVariable()
+        {
+            var inputs = new Dictionary<string, object>();
+            string error = "";
+            BaseCode code = BaseCode.Parse(System.Xml.Linq.XDocument.Parse(
+                "<Code><StoreData To=\"Data\" Path=\"\" Parameter=\"7\"/><StoreData To=\"Data\" Path=\"\" Parameter=\"200\"/></Code>").Root,
+                inputs, ref error, null);
+            inputs["ConfigurationMapping"] = new ConfigurationMapping(new Dictionary<string, CfgProperty2>(), "cfg");
+
+            code.Evaluate(inputs, null, null, ref error);
+
+            Assert.Equal(new byte[] { 7, 200 }, inputs["Data"]);
         }
     }
 
@@ -121,6 +172,70 @@ namespace SafePLC.Tests
 
             Assert.True(result.ErrorOccured);
             Assert.Contains("IDS_Error_Connector_Not_Connected", result.Text);
+        }
+
+        private static int[] Ints(byte[] data)
+        {
+            return Enumerable.Range(0, data.Length / 4).Select(i => BitConverter.ToInt32(data, i * 4)).ToArray();
+        }
+
+        // A table property is sent as its cells back to back, as many rows as asked for: the last
+        // cell is sent too, in the plain and in the PRF layout.
+        [Fact]
+        public void TableDataHoldsTheLastCellOfTheRequestedRows()
+        {
+            var table = new Table(new[] { new ColumnDefinition { DefaultValue = 5 } }, 2);
+            table.AddRow();
+            table.AddRow();
+
+            Assert.Equal(new[] { 5, 5 }, Ints(table.GetData(2)));
+            Assert.Equal(new[] { 5, 5 }, Ints(table.GetPRFTableData(2)));
+        }
+
+        // A table of text cells sends each cell as a value of its column's type.
+        [Fact]
+        public void TextTableDataHoldsTheValuesOfItsCells()
+        {
+            var table = new TableString(new[] { new ColumnDefinition { DefaultValue = 5 } }, 2);
+            table.AddRow();
+            table.AddRow();
+
+            Assert.Equal(new[] { 5, 5 }, Ints(table.GetData(2)));
+            Assert.Equal(new[] { 5, 5 }, Ints(table.GetPRFTableData(2)));
+        }
+
+        [Fact]
+        public void APmtValueIsMergedIntoTheLastValueWrittenToItsPath()
+        {
+            var mapping = new ConfigurationMappingToc(new Dictionary<string, CfgProperty2>(), "toc");
+            mapping.StructureDefinitions = new Dictionary<string, Dictionary<string, CfgProperty2>>
+            {
+                ["S"] = new Dictionary<string, CfgProperty2> { ["S.Value"] = new CfgProperty2 { Offset = 0, Size = 4, TypeString = "int" } }
+            };
+            mapping.AddTocElement("", TocHead.HeadStructureType, 0x0100, 1);
+            mapping.AddTocElement("", "S", 0x1001, 1);
+            string error = "";
+            const string path = "ENTRY[0x1001].DATA[0].S.Value";
+            foreach (int value in new[] { 0x10, 0x20, 0x30 })
+                mapping.SetPropertyValue(null, path, value, ref error);
+            // the parameter tool's value takes the lowest 4 bits
+            mapping.SetPMTPropertyValue(path, 0x5, 4);
+
+            byte[] toc;
+            Assert.True(mapping.CompileTocArray(out toc, null, ref error), error);
+            Assert.Equal(0x35, BitConverter.ToInt32(mapping.GetTocEntry("S").GetData, 0));
+        }
+
+        [Fact]
+        public void AnInputOfTheMasterWithoutSuchAPropertyKeepsItsGivenValue()
+        {
+            SheetVM sheet;
+            LogicalDeviceVM master = NewProject(out sheet);
+
+            var result = SafePLC.Core.Compiler.LORRITOR.LORRITORCompiler.evaluateInputs(
+                new Dictionary<string, object> { ["Device[0].IDP_Not_There"] = 7 }, master);
+
+            Assert.Equal(7, result["Device[0].IDP_Not_There"]);
         }
 
         /// <summary>A new document with the test master on the network and the blocks on its functional sheet.</summary>

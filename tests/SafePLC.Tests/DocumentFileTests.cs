@@ -70,6 +70,19 @@ namespace SafePLC.Tests
             return (bool)onExecute.Invoke(Commands.SaveDocumentAsCommand, new object[] { path });
         }
 
+        // Text outside ASCII is read back as it was saved.
+        [Fact]
+        public void AProjectIsReopenedWithTheLettersOfItsTexts()
+        {
+            string path = Path.Combine(_dir, "Plant.spl2");
+            CoreSession.Main.DocVM.DeveloperName = "Jürgen Groß";
+            Assert.True(Save(path));
+
+            Assert.True(Commands.OpenDocumentCommand.TryExecute(path));
+
+            Assert.Equal("Jürgen Groß", CoreSession.Main.DocVM.DeveloperName);
+        }
+
         [Fact]
         public void AProjectIsOpenedSavedAndReopenedWithItsContent()
         {
@@ -93,6 +106,34 @@ namespace SafePLC.Tests
             // The saved document was still dirty (the save ran behind the command): the user was
             // asked whether to save it, and nothing else.
             Assert.All(CoreSession.Dialog.Messages, m => Assert.StartsWith("IDS_Save_Changes", m));
+        }
+
+        // A document opened from XML keeps the folder it came from as its saved path.
+        [Fact]
+        public void AnXmlProjectIsReopenedWithItsFullPath()
+        {
+            string path = Path.Combine(_dir, "Plant.xml");
+            Assert.True(Save(path));
+
+            Assert.True(Commands.OpenDocumentCommand.TryExecute(path));
+
+            Assert.Equal(path, CoreSession.Main.DocVM.SavedToFileFullPath);
+        }
+
+        // The project keeps its own list of user groups; opened, each group takes the users of the
+        // database group of its name, whatever the order of the project's list.
+        [Fact]
+        public void AnOpenedProjectGetsTheUsersOfTheDatabaseGroupOfEachOfItsGroups()
+        {
+            string path = Path.Combine(_dir, "Plant.spl2");
+            CoreSession.Main.DocVM.ModelAsDocumentM.UserGroups.Reverse();
+            Assert.True(Save(path));
+
+            Assert.True(Commands.OpenDocumentCommand.TryExecute(path));
+
+            var groups = CoreSession.Main.DocVM.ModelAsDocumentM.UserGroups;
+            Assert.Equal(new[] { "Administrator", "Engineer", "Viewer" }, groups.Select(g => g.Name));
+            Assert.Equal(new[] { "admin1", "engineer", "viewer" }, groups.Select(g => g.UserList.Single().Name));
         }
 
         [Fact]
@@ -150,6 +191,21 @@ namespace SafePLC.Tests
 
             Assert.Same(changed, CoreSession.Main.DocVM);
             Assert.True(changed.IsDocumentDirty);
+        }
+
+        // Closing the window stops at Cancel of the save question: the auto-recovery copy stays.
+        [Fact]
+        public void CancellingTheSaveQuestionAtCloseKeepsTheRecoveryCopy()
+        {
+            string recovery = AppInfo.Paths.AutoRecoveryFilePath;
+            Directory.CreateDirectory(Path.GetDirectoryName(recovery));
+            File.WriteAllText(recovery, "");
+            CoreSession.Main.DocVM.IsDocumentDirty = true;
+            CoreSession.Dialog.Answer = MessageBoxResult.Cancel;
+
+            Assert.False(Commands.CloseWindowCommand.TryExecute(null));
+
+            Assert.True(File.Exists(recovery));
         }
     }
 }

@@ -73,6 +73,33 @@ namespace SafePLC.Tests
             Assert.Same(before, Provider.LibrarySystem);
         }
 
+        // Loading turns undo off while it reads; a library whose root file holds no folder fails
+        // to load and leaves undo on as it was.
+        [Fact]
+        public void ALibraryWithoutItsRootFolderIsNotLoadedAndUndoStaysOn()
+        {
+            string library = CopyOfTestLibrary();
+            File.WriteAllText(Path.Combine(library, "def_folder_library.xml"), "<Root Version=\"1\" />");
+            string error = "";
+
+            Assert.False(Provider.LoadLibrary(ref error, library));
+
+            Assert.True(SafePLC.Core.UndoFw.UndoRoot.Current.IsUndoEnabled);
+        }
+
+        [Fact]
+        public void ALibraryThatFailsToLoadIsReportedEachTimeAndTheLoadedOneStays()
+        {
+            object before = Provider.LibrarySystem;
+            string library = CopyOfTestLibrary();
+            File.WriteAllText(Path.Combine(library, "def_folder_library.xml"), "no xml");
+            string error = "";
+
+            Assert.False(Provider.LoadLibrary(ref error, library));
+            Assert.Same(before, Provider.LibrarySystem);
+            Assert.False(Provider.LoadLibrary(ref error, library));
+        }
+
         [Fact]
         public void AnObjectIncludingAnUnknownIdIsReportedAndLeftOut()
         {

@@ -86,5 +86,21 @@ namespace SafePLC.Tests
                 Undo.EndCommandBatch();
             }
         }
+
+        // A dialog that fails closes the undo batch it opened, so the changes that follow are not
+        // merged into it.
+        [Fact]
+        public void ADialogThatFailsLeavesNoUndoBatchOpen()
+        {
+            Assert.True(Commands.DropCommand.TryExecute("Drop;Effects=Move;LibraryId=ID_Block_And;PositionX=200;PositionY=200"));
+            LogicalElementVM and = _main.DocVM.ActiveSheetVM.GetAllDescendantsAs<VisualItemVM>().Single().LogicalElementVM;
+
+            Assert.Throws<TargetInvocationException>(() => and["IDP_Resolution"] = Constants.OpenDialogString);
+
+            bool batchOpen = UndoRoot.Current.UndoStackTop.IsCommandBatch;
+            if (batchOpen)
+                Undo.EndCommandBatch();
+            Assert.False(batchOpen);
+        }
     }
 }

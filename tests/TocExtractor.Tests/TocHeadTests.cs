@@ -117,4 +117,17 @@ public class TocHeadTests
         Assert.Equal("1.5", outer.DataList[2].Value);
         Assert.Contains("<OUTER", output);
     }
+
+    [Fact]
+    public void HeaderParserKeepsCodeAfterABlockCommentAndSkipsOtherBraces()
+    {
+        string header = "typedef enum { M0, M1 } MODE;\n" +
+            "typedef struct\n{\n    /* first */ unsigned char a;\n    unsigned short b;\n} S;\n";
+        string output = null;
+        var parser = new CHeaderParser();
+        parser.ParseFromString(header, ref output);
+
+        Assert.Equal(3, parser.Structs["S"].Size);
+        Assert.Equal(2, parser.Structs["S"].DataList.Count);
+    }
 }

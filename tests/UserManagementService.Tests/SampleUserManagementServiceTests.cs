@@ -32,6 +32,15 @@ namespace UserManagementService.Tests
         }
 
         [Fact]
+        public void AnUnreadableDatabaseLeavesTheServiceWithoutAUser()
+        {
+            File.WriteAllText(_database, "not a user database");
+            var service = new SampleUserManagementService();
+            Assert.Null(service.CurrentUser);
+            Assert.Empty(service.GetUserList());
+        }
+
+        [Fact]
         public void PasswordChangesOnlyWithTheRightOldPasswordAndTheUserIsLoggedInAgain()
         {
             var service = new SampleUserManagementService();
