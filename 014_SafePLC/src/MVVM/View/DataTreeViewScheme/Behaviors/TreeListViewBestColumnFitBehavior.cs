@@ -24,8 +24,10 @@ namespace SafePLC.MVVM.View.DataTreeViewScheme.Behaviors
 
         private void OnAssociatedObjectLoaded(object sender, RoutedEventArgs e)
         {
-            // Reads DataContext before the null check on AssociatedObject, so a null DataContext
-            // throws here.
+            // Nothing to fit until the view and its DataContext are available.
+            if (AssociatedObject == null || AssociatedObject.DataContext == null)
+                return;
+
             int dataContextHash = AssociatedObject.DataContext.GetHashCode();
 
             // Best-fitting is skipped when the view is loaded again with the same DataContext
