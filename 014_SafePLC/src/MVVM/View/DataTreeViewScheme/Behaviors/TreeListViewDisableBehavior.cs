@@ -15,10 +15,32 @@ namespace SafePLC.MVVM.View.DataTreeViewScheme.Behaviors
         {
             TreeListControl treeListView = ((TreeListViewDisableBehavior)d).AssociatedObject;
             bool isDisabled = (bool)e.NewValue;
+            if (treeListView == null)
+            {
+                return;
+            }
 
             // Only the scroll content is disabled, so the rest of the control stays usable. The
-            // change applies only when IsDisabled changes, not when the behaviour is attached.
+            // change applies when IsDisabled changes, when the behaviour is attached and on load.
             SetTreeListViewContentEnabled(treeListView, !isDisabled);
+        }
+
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+            AssociatedObject.Loaded += OnAssociatedObjectLoaded;
+            SetTreeListViewContentEnabled(AssociatedObject, !IsDisabled);
+        }
+
+        protected override void OnDetaching()
+        {
+            AssociatedObject.Loaded -= OnAssociatedObjectLoaded;
+            base.OnDetaching();
+        }
+
+        private void OnAssociatedObjectLoaded(object sender, RoutedEventArgs e)
+        {
+            SetTreeListViewContentEnabled(AssociatedObject, !IsDisabled);
         }
 
         private static void SetTreeListViewContentEnabled(TreeListControl treeListControl, bool isEnabled)
