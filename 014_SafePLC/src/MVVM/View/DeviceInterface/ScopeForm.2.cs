@@ -24,7 +24,7 @@ namespace SafePLC.MVVM.View.DeviceInterface
             InitializeComponent();
                 
             // Apply language on change
-            SafePlcApi.Current.LocalizationMgr.LanguageChangedEvent += (sender, args) => _scopeControl.LanguageID = SafePlcApi.Current.LocalizationMgr.CurrentCultureName.Equals("en-US") ? 1 : 0;
+            SafePlcApi.Current.LocalizationMgr.LanguageChangedEvent += (sender, args) => _scopeControl.LanguageID = SafePlcApi.Current.LocalizationMgr.CurrentCultureName.Equals("en-US") ? 0 : 1;
 
             // Create the controls
             _scopeControl = new ScopeControl
@@ -254,7 +254,8 @@ namespace SafePLC.MVVM.View.DeviceInterface
             // Closing is cancelled and the form only hidden, so the same instance and its settings
             // are reused on the next show. Hiding raises OnVisibleChanged, which stops the
             // updates.
-            _connectClass.Transmit_State = DynEnums.ValueOf("Transmit_State.Idle", _connectClass.DeviceId);
+            if (_connectClass != null)
+                _connectClass.Transmit_State = DynEnums.ValueOf("Transmit_State.Idle", _connectClass.DeviceId);
             e.Cancel = true;
             Hide();
         }
