@@ -330,7 +330,7 @@ namespace SafePLC.MVVM.View.DeviceInterface
                 }
             }
 
-            if (_connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular", _connectClass.DeviceId))
+            if ((_connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular", _connectClass.DeviceId)) || (_connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular200", _connectClass.DeviceId)))
             {
                 // As above, a zero deviceNo wraps to 255 before the axis lookup.
                 deviceNo -= 1; // the modular devices are starting with 1

@@ -39,8 +39,8 @@ namespace SafePLC.MVVM.View.DeviceInterface
             SafePlcApi.Current.LocalizationMgr.LanguageChangedEvent += (sender, args) =>
             {
                 _scopeControl.LanguageID = SafePlcApi.Current.LocalizationMgr.CurrentCultureName.Equals("en-US")
-                    ? 1
-                    : 0;
+                    ? 0
+                    : 1;
             };
 
             // Restores the saved access ID, axis and splitter position.
@@ -208,9 +208,10 @@ namespace SafePLC.MVVM.View.DeviceInterface
             _scopeControl.Einheit = (int)AlneZo.UnitAbbr.steps;
 
             int deviceNo = _scopeControl.CurrentDevice;
-            // Here only Modular subtracts 1 from CurrentDevice before computing deviceNo * 2 +
+            // Modular and Modular200 subtract 1 from CurrentDevice before computing deviceNo * 2 +
             // axisNo.
-            if (_connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular", _connectClass.DeviceId))
+            if (_connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular", _connectClass.DeviceId) ||
+                _connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular200", _connectClass.DeviceId))
             {
                 deviceNo -= 1;
             }
