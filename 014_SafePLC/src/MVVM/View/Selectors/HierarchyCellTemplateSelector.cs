@@ -26,8 +26,8 @@ namespace SafePLC.MVVM.View.Selectors
 
             var dataValue = gridCellData.Value;
 
-            // The item must be both GridCellData and IBaseProperty, otherwise null is returned.
-            if (!(item is IBaseProperty))
+            // The item must be GridCellData and its value IBaseProperty, otherwise null is returned.
+            if (!(dataValue is IBaseProperty))
                 return null;
 
             return CellTemplatesDictionary.Values.OfType<DataTemplate>().SingleOrDefault(r => (Type)r.DataType == dataValue.GetType())
