@@ -170,7 +170,7 @@ namespace SafePLC.MVVM.ViewModel
                     // Check ability to transfer object to target.
                     //
                     if (objVMa is VisualItemVM && 
-                        (((VisualItemVM)objVMa).TargetScheme == SchemeTypeM.Functional || (((VisualItemVM)objVMa).LogicalElementVM.RootAsMasterDevice.IsFastChannelSchemeEnabled() && ((VisualItemVM)objVMa).TargetScheme == SchemeTypeM.FastChannel)))
+                        (((VisualItemVM)objVMa).TargetScheme == SchemeTypeM.Functional || (((VisualItemVM)objVMa).LogicalElementVM != null && ((VisualItemVM)objVMa).LogicalElementVM.RootAsMasterDevice.IsFastChannelSchemeEnabled() && ((VisualItemVM)objVMa).TargetScheme == SchemeTypeM.FastChannel)))
                     {
                         // Only visual items on a functional scheme, or on a fast-channel scheme
                         // when the master device enables fast channels, may leave their sheet. All
