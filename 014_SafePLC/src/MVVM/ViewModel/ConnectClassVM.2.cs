@@ -497,7 +497,10 @@ namespace SafePLC.MVVM.ViewModel
             }
 
             // Storing always ends the Configure state, even while the dialog is still open.
-            _connect.Connection_State = DynEnums.ValueOf("Connect_State.Disconnected", _connect.DeviceId);
+            if (_connect.Connection_State == DynEnums.ValueOf("Connect_State.Configure", _connect.DeviceId))
+            {
+                _connect.Connection_State = DynEnums.ValueOf("Connect_State.Disconnected", _connect.DeviceId);
+            }
         }
 
         private void DiscardData()

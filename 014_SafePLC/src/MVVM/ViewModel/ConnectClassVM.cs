@@ -440,9 +440,8 @@ namespace SafePLC.MVVM.ViewModel
             // A non-numeric timeout leaves Timeout_Interval unchanged.
             if (Int32.TryParse(Timeout, out timeoutInterval)) { _connect.Timeout_Interval = timeoutInterval; }
 
-            // Every store ends in Disconnected, which also replaces the Configure state set by
-            // OnLoadedExecute.
-            _connect.Connection_State = DynEnums.ValueOf("Connect_State.Disconnected", _connect.DeviceId);
+            // Storing ends the Configure state set by OnLoadedExecute; a live connection keeps its state.
+            if (_connect.Connection_State == DynEnums.ValueOf("Connect_State.Configure", _connect.DeviceId)) { _connect.Connection_State = DynEnums.ValueOf("Connect_State.Disconnected", _connect.DeviceId); }
         }
 
         private void DiscardData()
