@@ -308,7 +308,7 @@ namespace SafePLC.MVVM.ViewModel
         {
             get
             {
-                return !_isSimulatorChecked;
+                return _isSimulatorChecked;
             }
             set
             {
