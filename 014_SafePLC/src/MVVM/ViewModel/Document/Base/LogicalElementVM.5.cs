@@ -524,6 +524,8 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                         // CheckOnRootLogicalTree picks the document-wide checker; otherwise the
                         // checker of the nearer scope is used.
                         var targetChecker = requirement.CheckOnRootLogicalTree ? docResources : rootResources;
+                        if (targetChecker == null)
+                            continue;
                         // The requirement names a resource that this checker does not define, so
                         // the list is reduced to "None" and the value is forced to it.
                         if (!targetChecker.ContainsResource(resName)) // Z.B. Projekt ohne 'PU'-Bits (IO-8-Lib) 
@@ -698,9 +700,9 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                             if (string.IsNullOrEmpty(resName))// Darf nie passieren, trotzdem absichern
                                 continue;
 
-                            // An empty checker in the near scope falls back to the document
+                            // An empty or missing checker in the near scope falls back to the document
                             // checker.
-                            var checker = rootResources.Resources.Count == 0 ? docResources : rootResources;
+                            var checker = rootResources == null || rootResources.Resources.Count == 0 ? docResources : rootResources;
                             if (checker != null && checker.ContainsResource(resName))
                             {
                                 var resource = checker.GetResource(resName);

@@ -61,7 +61,8 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                 }
                 // Requirements flagged CheckOnRootLogicalTree look in the root-tree checker, and
                 // all others look in the local one.
-                ResourceCheckerM.Resource resource = (requirement.CheckOnRootLogicalTree ? resourceCheckerOnRoot : resourceChecker).GetResource(requirement.ResourceName);
+                ResourceCheckerM checkerOfRequirement = requirement.CheckOnRootLogicalTree ? resourceCheckerOnRoot : resourceChecker;
+                ResourceCheckerM.Resource resource = checkerOfRequirement != null ? checkerOfRequirement.GetResource(requirement.ResourceName) : null;
                 if (resource == null || !resource.IsUserConnectedToAnySlot(Model))
                 {
                     continue;
@@ -188,7 +189,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                 ResourceCheckerM resourceCheckerOfRequirement = requirement.CheckOnRootLogicalTree ? resourceCheckerOnRoot : resourceChecker;
                 // A requirement whose resource does not exist in its checker gets no update from
                 // connected elements.
-                if (resourceCheckerOfRequirement.GetResource(requirement.ResourceName) == null)
+                if (resourceCheckerOfRequirement == null || resourceCheckerOfRequirement.GetResource(requirement.ResourceName) == null)
                 {
                     //resource must first exist in order to expect adding resource to it
                     continue;
