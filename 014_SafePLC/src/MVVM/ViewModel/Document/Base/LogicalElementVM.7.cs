@@ -19,7 +19,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
         internal void FreeRequirementsDefinedByConnection(List<VisualElementVM> allElementsToDisconnect)
         {
             ResourceCheckerM masterResChecker, logTreeResChecker;
-            if (!this.GetResourceCheckers(out masterResChecker, out logTreeResChecker))
+            if (!this.GetResourceCheckers(out masterResChecker, out logTreeResChecker) || (masterResChecker == null))
             {
                 // No available resource checkers => Don't execute further one.
                 return;
