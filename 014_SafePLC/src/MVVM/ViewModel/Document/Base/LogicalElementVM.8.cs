@@ -73,6 +73,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                     IEnumerable<LibraryRequirement> requirements = el.GetAllMyAndChildrenRequirements();
 
                     bool canBeCreated = true;
+                    Dictionary<Tuple<string, string, int>, int> requestedSlots = new Dictionary<Tuple<string, string, int>, int>();
                     // A missing resource entry or too few free slots rejects the whole element; an
                     // element with no requirements is always placed.
                     foreach (LibraryRequirement requirement in requirements)
@@ -82,9 +83,12 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                             : freeResourcesInfo.FirstOrDefault(res => res.Item1 == requirement.ResourceName && res.Item2 == requirement.Type);
                         if (freeRes != null)
                         {
-                            int numFree = freeRes.Item3;
+                            int alreadyRequested;
+                            requestedSlots.TryGetValue(freeRes, out alreadyRequested);
+                            int numFree = freeRes.Item3 - alreadyRequested;
                             if (requirement.Number <= numFree)
                             {
+                                requestedSlots[freeRes] = alreadyRequested + requirement.Number;
                                 continue;
                             }
                             else
@@ -120,8 +124,8 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 
                                 // Requirements are taken one at a time against the running count,
                                 // e.g. two requirements of 3 and 2 on a resource with 5 free slots
-                                // leave 0. The single-requirement check above does not guard the
-                                // sum, so the count can become negative.
+                                // leave 0. The check above guards the sum of requirements, so the
+                                // count does not become negative.
                                 int newAmount = freeRes.Item3 - requirement.Number;
                                 int index = freeResourcesInfo.IndexOf(freeRes);
                                 freeResourcesInfo[index] = new Tuple<string, string, int>(freeRes.Item1, freeRes.Item2, newAmount);
