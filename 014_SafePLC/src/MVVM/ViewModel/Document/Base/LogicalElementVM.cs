@@ -894,7 +894,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                                 // number. When the value has no dot, iPoint is -1 and the whole
                                 // string is parsed, but the iPoint check below stops that result
                                 // from being used.
-                                if (MathUtils.TryParseIntegerOrHexNumber(s.Substring(iPoint + 1), out number))
+                                if (MathUtils.TryParseIntegerOrHexNumber(s.Substring(iPoint + 1), out number) && number != 0)
                                 {
                                     if (bAdd_2xEN_1_PropertyOption)
                                     {
