@@ -1909,9 +1909,9 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                 // connections are re-audited only when a coordinate changed.
                 var childCat = childrenCategories.First(c => c.Id == childVM.ModelAsVisualElementM.InstanceId);
                 var hasChanged = false;
-                Vector newPos = new Vector();
-                // A coordinate that already matches stays 0 in newPos, so a child that changed in
-                // only one axis is also moved to 0 on the other.
+                Vector newPos = childVM.RelPosInParent;
+                // A coordinate that already matches keeps its current value in newPos, so only
+                // the differing axis is changed.
                 if (childVM.RelPosInParent.X != childCat.VisualData.RelPosInParent.X)
                 {
                     hasChanged = true;
