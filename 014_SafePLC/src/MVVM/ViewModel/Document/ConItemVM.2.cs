@@ -129,7 +129,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 // step with the flag.
                 if (SetField(ref _highlighted, value, nameof(IsHighlighted)))
                 {
-                    if (_parent.ConnectionManagerVM == null)
+                    if (_parent == null || _parent.ConnectionManagerVM == null)
                         return;
 
                     var rootDoc = _parent.ConnectionManagerVM.ParentVM as SheetVM;
