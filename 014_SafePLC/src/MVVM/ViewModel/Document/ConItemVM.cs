@@ -131,7 +131,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 // actually changes.
                 if (SetField(ref _highlighted, value, nameof(IsHighlighted)))
                 {
-                    if (_parent.ConnectionManagerVM == null)
+                    if (_parent == null || _parent.ConnectionManagerVM == null)
                         return;
 
                     var sheetVM = _parent.ConnectionManagerVM.ParentVM as SheetVM;
