@@ -258,6 +258,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 base.IsHighlighted = value;
 
                 RaisePropertyChanged("Stroke");
+                RaisePropertyChanged("Stroke2");
 
                 // Junction end points take their look from adjacent segments, so they are told to
                 // re-read the state. End points that are not junctions are left alone.
@@ -292,6 +293,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 base.IsSelected = value;
 
                 RaisePropertyChanged("Stroke");
+                RaisePropertyChanged("Stroke2");
 
                 if (IsValid)
                 {
@@ -331,6 +333,7 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
             RaisePropertyChanged("IsSignalOn");
             RaisePropertyChanged("Stroke");
+            RaisePropertyChanged("Stroke2");
         }
 
         #endregion
