@@ -324,10 +324,17 @@ namespace SafePLC.MVVM.ViewModel.Document {
         public IEnumerable<ITraceable> ForwardTraces { get { return InConnectorsVM.Where(c => c.ParentVM is VisualElementVM).Select(c => c.ParentVM as VisualElementVM).NotNull().Distinct(); } }
 
         /// <summary>
-        /// A connection has at most one out connector, so tracing backward yields only its parent
+        /// A connection has at most one out connector, so tracing backward yields at most its parent
         /// element.
         /// </summary>
-        public IEnumerable<ITraceable> BackwardTraces { get { yield return OutConnectorVM.ParentVM as VisualElementVM; } }
+        public IEnumerable<ITraceable> BackwardTraces {
+            get {
+                var outCon = OutConnectorVM;
+                var element = outCon != null ? outCon.ParentVM as VisualElementVM : null;
+                if (element != null)
+                    yield return element;
+            }
+        }
         
         #endregion
 
@@ -778,7 +785,7 @@ namespace SafePLC.MVVM.ViewModel.Document {
             var conList = GetOtherSideOf(refCon);
             if (conList.Contains(otherCon))
                 return otherCon;
-            foreach (var iter in conList.Where(obj => obj.ParentVisualElementVMWithLogElement.IsTerminal)) {
+            foreach (var iter in conList.Where(obj => obj != null && obj.ParentVisualElementVMWithLogElement != null && obj.ParentVisualElementVMWithLogElement.IsTerminal)) {
                 var item = iter.ParentVisualItemVM.LogicalElementVM;
                 if (iter.IsInput) {
                     foreach(var outTerminal in (item as LogicalTerminalInVM).TerminalOutChildren) {

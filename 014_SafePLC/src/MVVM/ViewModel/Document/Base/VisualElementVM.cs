@@ -776,7 +776,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                 var inConns = (from ConnectionVM c in
                                    (from VisualConnectorVM c in GetConnectors(true, false)
                                     select c.ConnectionVM).NotNullAndDistinct().ToList()
-                               select c.GetRealOutConnector(null, true, null, middleConnectors)).ToList().Except(middleConnectors).ToList();
+                               select c.GetRealOutConnector(null, true, null, middleConnectors)).NotNull().ToList().Except(middleConnectors).ToList();
 
                 var otherElems = (from c in inConns select c.ParentVM as VisualElementVM).NotNullAndDistinct().ToList();
 
