@@ -879,7 +879,7 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
             // Moves the selection to a neighbour before removing: the previous tab when closing
             // the last one, otherwise the next one. After Remove, the tabs after it move down by
-            // one, so the stored index points one past the tab that becomes active.
+            // one, so the stored index is brought back in step with the active scheme.
             if (child == _activeSchemeVM)
             {
                 if (SelectedSchemeIndex == Schemes.Count - 1)
@@ -888,6 +888,8 @@ namespace SafePLC.MVVM.ViewModel.Document
                     SelectedSchemeIndex++;
             }
             Schemes.Remove(child);
+            if (Schemes.Contains(_activeSchemeVM))
+                SelectedSchemeIndex = Schemes.IndexOf(_activeSchemeVM);
         }
 
         public void Close()
@@ -1701,6 +1703,8 @@ namespace SafePLC.MVVM.ViewModel.Document
             {
                 Schemes.Remove(detachedChild);
             }
+            if (Schemes.Contains(_activeSchemeVM))
+                SelectedSchemeIndex = Schemes.IndexOf(_activeSchemeVM);
         }
 
         protected override void OnPropertyChanged(string propertyName)
