@@ -841,6 +841,8 @@ namespace SafePLC.MVVM.ViewModel.Document
                 }
             }
             Schemes.Remove(child);
+            if (_activeSchemeVM != null && Schemes.Contains(_activeSchemeVM))
+                SelectedSchemeIndex = Schemes.IndexOf(_activeSchemeVM);
         }
 
         public void Close()
@@ -1675,6 +1677,8 @@ namespace SafePLC.MVVM.ViewModel.Document
             
             if (Schemes.Contains(detachedChild))
                 Schemes.Remove(detachedChild);
+            if (_activeSchemeVM != null && Schemes.Contains(_activeSchemeVM))
+                SelectedSchemeIndex = Schemes.IndexOf(_activeSchemeVM);
         }
 
         protected override void OnPropertyChanged(string propertyName)
