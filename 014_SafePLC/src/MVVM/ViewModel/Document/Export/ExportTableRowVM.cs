@@ -53,15 +53,19 @@ namespace SafePLC.MVVM.ViewModel.Document.Export
             get
             {
                 // ActiveUsersWrapper is null when the element lacks the active-users property, and
-                // this read then throws.
-                return (string)ActiveUsersWrapper.Value;
+                // the row then has no active users.
+                var activeUsers = ActiveUsersWrapper;
+                return activeUsers == null ? string.Empty : (string)activeUsers.Value;
             }
             set
             {
+                var activeUsers = ActiveUsersWrapper;
+                if (activeUsers == null)
+                    return;
                 // Each change is its own undo step, named for changing user rights.
                 Undo.NewUndoCommand("IDS_Undo_Change_Export_User_Rights");
-                Undo.OnChangingProperty(this, "ActiveUsersString", ActiveUsersWrapper.Value, value, true);
-                ActiveUsersWrapper.Value = value;
+                Undo.OnChangingProperty(this, "ActiveUsersString", activeUsers.Value, value, true);
+                activeUsers.Value = value;
                 RaisePropertyChanged("ActiveUsersString");
                 // IsActive depends on the string, so it is raised along with it.
                 RaisePropertyChanged("IsActive");
