@@ -87,7 +87,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                     // notifications and IO pair are updated too. The recursion stops because its
                     // setter finds this connector's field already changed and only clears its own
                     // side.
-                    if (connVM.LinkedConnectorVM != null)
+                    if (connVM.LinkedConnectorVM == this)
                     {
                         connVM.LinkedConnectorVM = null;
                     }
@@ -1294,7 +1294,8 @@ namespace SafePLC.MVVM.ViewModel.Document
                 {
                     if (fillErrorMessage)
                     {
-                        idsErrorMessage = LocalizationMgr.GetStringFormat("IDS_Connector_Can_Be_Connected_Only_To", firstC.Name, firstC.ParentLogicalElementVM.Name, secondConVM.ParentLogicalElementVM.GetParentMasterOrComplexDevice().Name);
+                        LogicalDeviceVM masterOrComplexDevVM = secondConVM.ParentLogicalElementVM.GetParentMasterOrComplexDevice();
+                        idsErrorMessage = LocalizationMgr.GetStringFormat("IDS_Connector_Can_Be_Connected_Only_To", firstC.Name, firstC.ParentLogicalElementVM.Name, masterOrComplexDevVM == null ? string.Empty : masterOrComplexDevVM.Name);
                     }
 
                     return false;
