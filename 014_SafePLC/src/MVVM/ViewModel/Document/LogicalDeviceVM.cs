@@ -957,7 +957,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 foreach (var con in comb.Connections)
                 {
                     string devConnectorId = con.Item3;
-                    LogicalConnectorVM connector = LogicalConnectorsVM.FirstOrDefault(con => con.LibraryId == devConnectorId);
+                    LogicalConnectorVM connector = LogicalConnectorsVM.FirstOrDefault(c => c.LibraryId == devConnectorId);
                     if (connector != null && connector.LinkedConnectorVM != null)
                     {
                         LogicalEncoderCombItemVM occupyingEncCombItem = connector.LinkedConnectorVM.GetFirstAncestorAs<LogicalEncoderCombItemVM>();
