@@ -198,8 +198,7 @@ namespace SafePLC.MVVM.ViewModel.Document {
         {
             get
             {
-                // Null when the group has no visual group item yet; Lock and UnLock call into it
-                // without a check.
+                // Null when the group has no visual group item yet; Lock, UnLock and setHide skip it then.
                 return VisualItemsVM.OfType<VisualGroupVM>().FirstOrDefault();
             }
         }
@@ -353,14 +352,14 @@ namespace SafePLC.MVVM.ViewModel.Document {
             RaisePropertyChanged("LockedTime");
             RaisePropertyChanged("LockedBy");
             RaisePropertyChanged("LockedForCustomUser");
-            // Throws when the group has no visual group item.
-            VisualGroupVM.OnLockedChanged();
+            // Skipped when the group has no visual group item.
+            VisualGroupVM?.OnLockedChanged();
         }
 
         public void setHide(bool val)
         {
             ModelAsLogicalGroupM.SetHide(val);
-            VisualGroupVM.OnLockedChanged();
+            VisualGroupVM?.OnLockedChanged();
         }
 
         public bool UnLock(string password)
@@ -374,7 +373,7 @@ namespace SafePLC.MVVM.ViewModel.Document {
             RaisePropertyChanged("LockedTime");
             RaisePropertyChanged("LockedBy");
             RaisePropertyChanged("LockedForCustomUser");
-            VisualGroupVM.OnLockedChanged();
+            VisualGroupVM?.OnLockedChanged();
             return true;
         }
 
@@ -669,8 +668,8 @@ namespace SafePLC.MVVM.ViewModel.Document {
 
             if (propertyName == "IsSelected")
             {
-                // Sheet is not null-checked here, which fails for a preview group.
-                if (!IsSelected)
+                // A preview group has no sheet, so there is nothing to deselect then.
+                if (!IsSelected && Sheet != null)
                     Sheet.IsSelected = false;
             }
             else if (propertyName == "IsLocked")
