@@ -629,6 +629,7 @@ namespace SafePLC.MVVM.ViewModel.Document
             // Items of this library type skip the rule on functional inputs and the base checks.
             if (this.ModelAsLogicalItemM.ElementData.LibraryObjectId == "IDE_Guards")
             {
+                this.IsInBadState = false;
                 return;
             }
             
