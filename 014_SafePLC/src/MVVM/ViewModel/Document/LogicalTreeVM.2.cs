@@ -301,6 +301,8 @@ namespace SafePLC.MVVM.ViewModel.Document
                         if (replaceDevice)
                             return ReplaceSlaveDevice(rootDev, slaveDevM, dicVisChildren, dropDevVM);
 
+                        if (rootDev == null)
+                            return false;
                         LogicalDeviceVM deviceVM = new LogicalDeviceVM(RootDocument, slaveDevM, dicVisChildren, false);
                         if (!rootDev.AttachChild(deviceVM, true))
                             return false;
