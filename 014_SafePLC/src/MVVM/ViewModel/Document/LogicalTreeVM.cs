@@ -458,6 +458,11 @@ namespace SafePLC.MVVM.ViewModel.Document
                             dropSlaveDevVM = FindDeviceOnDropPosition(visualChildrenVM, LogicalDeviceTypeM.Slave);
                         }
 
+                        if (rootMaster == null)
+                        {
+                            return false;
+                        }
+
                         bool replaceSlaveDevice = false;
 
                         // A device group change, a replace command or a library update replaces
