@@ -735,7 +735,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                     var cList = new List<VisualTerminalInVM>();
                     List<string> sortList = new List<string>();
                     //get all the terminals in scheme
-                    var scList = child.CollectAllDirectAndIndirectDescendants().OfType<VisualTerminalInVM>();
+                    var scList = child.ChildrenVM.OfType<VisualTerminalInVM>();
                     cList.AddRange(scList);
                     for (int i = 0; i < cList.Count; i++)
                     {
@@ -753,7 +753,9 @@ namespace SafePLC.MVVM.ViewModel.Document
                     }
                     for (int i = 0; i < sortList.Count; i++)
                     {
-                        child.ChildrenVM.Add(cList.Where(o => o.BrowserName == sortList.ElementAt(i)).ElementAt(0));
+                        var terminal = cList.First(o => o.LogicalTerminalInVM.BrowserName == sortList.ElementAt(i));
+                        cList.Remove(terminal);
+                        child.ChildrenVM.Add(terminal);
                     }
                 }
                 // A scheme whose browser name equals the localized groups name must exist here.
@@ -762,7 +764,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                     var cList = new List<VisualTerminalInVM>();
                     List<string> sortList = new List<string>();
                     //get all the terminals in scheme
-                    var scList = child.CollectAllDirectAndIndirectDescendants().OfType<VisualTerminalInVM>();
+                    var scList = child.ChildrenVM.OfType<VisualTerminalInVM>();
                     cList.AddRange(scList);
                     for (int i = 0; i < cList.Count; i++)
                     {
@@ -776,7 +778,9 @@ namespace SafePLC.MVVM.ViewModel.Document
                     }
                     for (int i = 0; i < sortList.Count; i++)
                     {
-                        child.ChildrenVM.Add(cList.Where(o => o.BrowserName == sortList.ElementAt(i)).ElementAt(0));
+                        var terminal = cList.First(o => o.LogicalTerminalInVM.BrowserName == sortList.ElementAt(i));
+                        cList.Remove(terminal);
+                        child.ChildrenVM.Add(terminal);
                     }
                 }
             }

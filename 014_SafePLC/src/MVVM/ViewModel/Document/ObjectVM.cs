@@ -1630,7 +1630,8 @@ namespace SafePLC.MVVM.ViewModel.Document
             #region PSC: Provera broja rezervisanih kompaktnih uredjaja
 
             // These checks run after the child is attached, so the document tree they inspect
-            // includes the new child.
+            // includes the new child. A refused child is detached again, except while a document
+            // is opened: its stored tree is kept as it is.
             if (RootDocument != null)
             {
                 // Only master devices are counted.
@@ -1663,6 +1664,8 @@ namespace SafePLC.MVVM.ViewModel.Document
                             "IDS_Error_Adding_item",
                             MessageBoxButton.OK,
                             MessageBoxImage.Warning);
+                        if (!DocumentVM.IsOpening)
+                            DetachChild(childVM);
                         return false;
                     }
                 }
@@ -1693,6 +1696,8 @@ namespace SafePLC.MVVM.ViewModel.Document
                         refDef.ElementAt(6).DefaultNameIDS == "PSCBR-E-124-SDM2-2")
                     {
                         SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetString("IDS_Warning_Axis_On_Wrong_Position"), "IDS_Moduladdress_Changing", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        if (!DocumentVM.IsOpening)
+                            DetachChild(childVM);
                         return false;
                     }
                 }
@@ -2093,7 +2098,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                             {
                                 var li2 = new List<VisualTerminalInVM>();
                                 List<string> sortList = new List<string>();
-                                var allDesc1 = child.CollectAllDirectAndIndirectDescendants().OfType<VisualTerminalInVM>();
+                                var allDesc1 = child.ChildrenVM.OfType<VisualTerminalInVM>();
                                 li2.AddRange(allDesc1);
                                 for (int i = 0; i < li2.Count; i++)
                                 {
@@ -2116,7 +2121,9 @@ namespace SafePLC.MVVM.ViewModel.Document
                                 }
                                 for (int i = 0; i < sortList.Count; i++)
                                 {
-                                    child.ChildrenVM.Add(li2.Where(o => o.BrowserName == sortList.ElementAt(i)).ElementAt(0));
+                                    var terminal = li2.First(o => o.LogicalTerminalInVM.BrowserName == sortList.ElementAt(i));
+                                    li2.Remove(terminal);
+                                    child.ChildrenVM.Add(terminal);
                                 }
                             }
 
@@ -2125,7 +2132,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                             {
                                 var li2 = new List<VisualTerminalInVM>();
                                 List<string> sortList = new List<string>();
-                                var allDesc1 = child.CollectAllDirectAndIndirectDescendants().OfType<VisualTerminalInVM>();
+                                var allDesc1 = child.ChildrenVM.OfType<VisualTerminalInVM>();
                                 li2.AddRange(allDesc1);
                                 for (int i = 0; i < li2.Count; i++)
                                 {
@@ -2146,7 +2153,9 @@ namespace SafePLC.MVVM.ViewModel.Document
                                 }
                                 for (int i = 0; i < sortList.Count; i++)
                                 {
-                                    child.ChildrenVM.Add(li2.Where(o => o.BrowserName == sortList.ElementAt(i)).ElementAt(0));
+                                    var terminal = li2.First(o => o.LogicalTerminalInVM.BrowserName == sortList.ElementAt(i));
+                                    li2.Remove(terminal);
+                                    child.ChildrenVM.Add(terminal);
                                 }
                             }
                         }
@@ -2549,7 +2558,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                     {
                         var li2 = new List<VisualTerminalInVM>();
                         List<string> sortList = new List<string>();
-                        var allDesc1 = child.CollectAllDirectAndIndirectDescendants().OfType<VisualTerminalInVM>();
+                        var allDesc1 = child.ChildrenVM.OfType<VisualTerminalInVM>();
                         li2.AddRange(allDesc1);
                         for (int i = 0; i < li2.Count; i++)
                         {
@@ -2570,7 +2579,9 @@ namespace SafePLC.MVVM.ViewModel.Document
                         }
                         for (int i = 0; i < sortList.Count; i++)
                         {
-                            child.ChildrenVM.Add(li2.Where(o => o.BrowserName == sortList.ElementAt(i)).ElementAt(0));
+                            var terminal = li2.First(o => o.LogicalTerminalInVM.BrowserName == sortList.ElementAt(i));
+                            li2.Remove(terminal);
+                            child.ChildrenVM.Add(terminal);
                         }
                     }
 
@@ -2579,7 +2590,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                     {
                         var li2 = new List<VisualTerminalInVM>();
                         List<string> sortList = new List<string>();
-                        var allDesc1 = child.CollectAllDirectAndIndirectDescendants().OfType<VisualTerminalInVM>();
+                        var allDesc1 = child.ChildrenVM.OfType<VisualTerminalInVM>();
                         li2.AddRange(allDesc1);
                         for (int i = 0; i < li2.Count; i++)
                         {
@@ -2600,7 +2611,9 @@ namespace SafePLC.MVVM.ViewModel.Document
                         }
                         for (int i = 0; i < sortList.Count; i++)
                         {
-                            child.ChildrenVM.Add(li2.Where(o => o.BrowserName == sortList.ElementAt(i)).ElementAt(0));
+                            var terminal = li2.First(o => o.LogicalTerminalInVM.BrowserName == sortList.ElementAt(i));
+                            li2.Remove(terminal);
+                            child.ChildrenVM.Add(terminal);
                         }
                     }
                 }

@@ -295,7 +295,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                             {
                                 List<VisualTerminalInVM> listVisualTerrminalIn = new List<VisualTerminalInVM>();
                                 List<string> sortList = new List<string>();
-                                IEnumerable<VisualTerminalInVM> visTerminalsIn = connectorVM.CollectAllDirectAndIndirectDescendants().OfType<VisualTerminalInVM>();
+                                IEnumerable<VisualTerminalInVM> visTerminalsIn = connectorVM.ChildrenVM.OfType<VisualTerminalInVM>();
                                 listVisualTerrminalIn.AddRange(visTerminalsIn);
                                 //do the sorting manualy, so that the localization of logic component names also works
                                 for (int i = 0; i < listVisualTerrminalIn.Count; i++)
@@ -316,9 +316,9 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                                 // then B to 1.
                                 for (int i = 0; i < sortList.Count; i++)
                                 {
-                                    connectorVM.ChildrenVM.Move(
-                                    connectorVM.ChildrenVM.IndexOf(listVisualTerrminalIn.Where(o => o.BrowserName == sortList.ElementAt(i)).ElementAt(0)),
-                                    i);
+                                    var terminal = listVisualTerrminalIn.First(o => o.LogicalTerminalInVM.BrowserName == sortList.ElementAt(i));
+                                    listVisualTerrminalIn.Remove(terminal);
+                                    connectorVM.ChildrenVM.Move(connectorVM.ChildrenVM.IndexOf(terminal), i);
                                 }
                             }
                         }
@@ -329,7 +329,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                             {
                                 List<VisualTerminalInVM> listVisualTerrminalIn = new List<VisualTerminalInVM>();
                                 List<string> sortList = new List<string>();
-                                IEnumerable<VisualTerminalInVM> visTerminalsIn = connectorVM.CollectAllDirectAndIndirectDescendants().OfType<VisualTerminalInVM>();
+                                IEnumerable<VisualTerminalInVM> visTerminalsIn = connectorVM.ChildrenVM.OfType<VisualTerminalInVM>();
                                 listVisualTerrminalIn.AddRange(visTerminalsIn);
                                 //do the sorting manualy, so that the localization of logic component names also works
                                 for (int i = 0; i < listVisualTerrminalIn.Count; i++)
@@ -345,9 +345,9 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                                 });
                                 for (int i = 0; i < sortList.Count; i++)
                                 {
-                                    connectorVM.ChildrenVM.Move(
-                                    connectorVM.ChildrenVM.IndexOf(listVisualTerrminalIn.Where(o => o.BrowserName == sortList.ElementAt(i)).ElementAt(0)),
-                                    i);
+                                    var terminal = listVisualTerrminalIn.First(o => o.LogicalTerminalInVM.BrowserName == sortList.ElementAt(i));
+                                    listVisualTerrminalIn.Remove(terminal);
+                                    connectorVM.ChildrenVM.Move(connectorVM.ChildrenVM.IndexOf(terminal), i);
                                 }
                             }
                         }
