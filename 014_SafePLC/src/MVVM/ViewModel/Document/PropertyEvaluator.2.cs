@@ -1091,7 +1091,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                         }
                     }
                     translationKeyLocalization.Add(input.Key, translationKey);
-                    break;
+                    continue;
                 }
                 // These keys bind to the property being evaluated, not to a path.
                 if (input.Key == "CurrentObject")
