@@ -129,7 +129,8 @@ namespace SafePLC.MVVM.ViewModel.Document
 
             List<PropertyToNotify> properties = new List<PropertyToNotify>();
             _evaluatingIsRunning = true;
-            
+            try
+            {
             _flagChanged = false;
 
             while (_toEvaluate.Count != 0)
@@ -202,11 +203,15 @@ namespace SafePLC.MVVM.ViewModel.Document
                 }
             }
 
+            }
+            finally
+            {
             // State is reset before notifying, so notifications can queue properties and start a
             // new run with a new initiator.
             _evaluatingIsRunning = false;
             _initiatorObject = null;
             _initiatorProperty = null;
+            }
 
             // Notifications are sent only after the whole loop, so dependents see final values.
             // They may start nested runs that reset _flagChanged to false, and restoring it keeps

@@ -89,6 +89,8 @@ namespace SafePLC.MVVM.ViewModel.Document
             // never see a half-evaluated state.
             List<PropertyToNotify> toNotifyList = new List<PropertyToNotify>();
             _evaluatingIsRunning = true;
+            try
+            {
             _flagChanged = false;
             // The dialog's "apply to all" choice and the counter shown in it are reset only when
             // the first queued entry, in set order, is IDP_Delay. Otherwise a choice made in an
@@ -148,9 +150,13 @@ namespace SafePLC.MVVM.ViewModel.Document
                     _toEvaluateAddedDuringEvaluation.Clear();
                 }
             }
+            }
+            finally
+            {
             _evaluatingIsRunning = false;
             _initiatorObject = null;
             _initiatorProperty = null;
+            }
             // Notifications are sent only after the run state is reset, so handlers can start runs
             // of their own. Those nested runs reset _flagChanged at the start, so this run's value
             // is saved and put back for callers that read FlagChanged after Evaluate returns.
@@ -765,8 +771,8 @@ namespace SafePLC.MVVM.ViewModel.Document
                                     // and 1.512 s.
                                     roundMinRec = (int)(Math.Floor((double)((PropertyFloat)property).Value * 1000 / roundVal) * roundVal);
                                     roundMaxRec = (int)(Math.Ceiling((double)((PropertyFloat)property).Value * 1000 / roundVal) * roundVal);
-                                    if (roundMinRec < roundMin / 1000) { roundMinRec = roundMin / 1000; }
-                                    if (roundMaxRec > roundMax / 1000) { roundMaxRec = roundMax / 1000; }
+                                    if (roundMinRec < roundMin) { roundMinRec = roundMin; }
+                                    if (roundMaxRec > roundMax) { roundMaxRec = roundMax; }
                                     if (startVal != roundMinRec / 1000) { roundChanged = true; }
                                 }                                               
                                 else if (((PropertyFloat)property).UnitCache == "min")
@@ -777,8 +783,8 @@ namespace SafePLC.MVVM.ViewModel.Document
                                     // to 30000 / 60000, and no dialog is shown.
                                     roundMinRec = (int)(Math.Floor((double)((PropertyFloat)property).Value * 60000 / roundVal) * roundVal);
                                     roundMaxRec = (int)(Math.Ceiling((double)((PropertyFloat)property).Value * 60000 / roundVal) * roundVal);
-                                    if (roundMinRec < roundMin / 60000) { roundMinRec = roundMin / 60000; }
-                                    if (roundMaxRec > roundMax / 60000) { roundMaxRec = roundMax / 60000; }
+                                    if (roundMinRec < roundMin) { roundMinRec = roundMin; }
+                                    if (roundMaxRec > roundMax) { roundMaxRec = roundMax; }
                                     if (startVal != roundMinRec / 60000) { roundChanged = true; }
                                 }
                                 else
