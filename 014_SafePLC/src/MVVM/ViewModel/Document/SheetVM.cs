@@ -1409,7 +1409,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 					if ((myScheme == SchemeTypeM.Functional) || (groupIf != null))
 					{
 						doc.Library.EnabledUpdating = oldLibraryUpdating;
-						return new LogicalGroupInterfaceVM[] { groupIf };
+						return groupIf != null ? new LogicalGroupInterfaceVM[] { groupIf } : Enumerable.Empty<LogicalGroupInterfaceVM>();
 					}
 				}
 			}
