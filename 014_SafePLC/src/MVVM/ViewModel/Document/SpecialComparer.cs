@@ -6,13 +6,21 @@ namespace SafePLC.MVVM.ViewModel.Document
     {
         public int Compare(string d1, string d2)
         {
-            // Only d1 is checked; d2 never affects the result.
+            // The special entry sorts after every other string.
+            if(d1 == d2)
+            {
+                return 0;
+            }
             if(d1 == "PSC1-E-37-14DI-4DO-2RO-RIO") 
             {
                 return 1;
             }
-            // Zero is never returned, even for equal strings.
-            return -1;
+            if(d2 == "PSC1-E-37-14DI-4DO-2RO-RIO")
+            {
+                return -1;
+            }
+            // All other strings compare as equal.
+            return 0;
         }
     }
 }
