@@ -211,7 +211,11 @@ namespace SafePLC.MVVM.ViewModel.Document
                     RequestTextCursor();
                 }
                 //对齐框图的宽度和高度
-                Width = Height * AspectRatio;
+                double ratio = AspectRatio;
+                if (!double.IsNaN(ratio))
+                {
+                    Width = Height * ratio;
+                }
             }
         }
         #region 覆写
@@ -504,9 +508,13 @@ namespace SafePLC.MVVM.ViewModel.Document
             else if (propertyName == "IDP_Text")
             {
                 Height = ScaledFontSize * GetLineCount() + 2 * BorderThickness;
-                // A text change refits both sides; AspectRatio is not checked here, so Width can
-                // become NaN when no TextBlock is laid out.
-                Width = Height * AspectRatio;
+                // A text change refits both sides; Width is kept as it is when no TextBlock is
+                // laid out.
+                double ratio = AspectRatio;
+                if (!double.IsNaN(ratio))
+                {
+                    Width = Height * ratio;
+                }
                 //所有一直附属文本都改变
                 this.RaiseAllNamesProperties();
             }
