@@ -225,7 +225,7 @@ namespace SafePLC.MVVM.ViewModel.Library
                 if (schemeType != SchemeTypeM.NotDefined)
                     filteredStructures.AddRange(
                         LibraryProvider.LibrarySystem.LibraryStructures.Structures.Where(
-                            s => s.CheckForFilter(schemeType, deviceGroupId)));
+                            s => s.CheckForFilter(schemeType, deviceGroupId) && !filteredStructures.Contains(s)).ToList());
             }
 
             // Clearing happens after the structures are filtered, so the tree is rebuilt from

@@ -470,7 +470,7 @@ namespace SafePLC.MVVM.ViewModel.Library
         if (schemeType == SchemeTypeM.NotDefined)
           continue;
        schemeStructures.AddRange(LibraryProvider.LibrarySystem.LibraryStructures.Structures.Where(
-         s => s.CheckForFilter(schemeType, deviceGroupId)));
+         s => s.CheckForFilter(schemeType, deviceGroupId) && !schemeStructures.Contains(s)).ToList());
       }
 
       // Cleared only after the structures are collected. If the library system is missing, the old
