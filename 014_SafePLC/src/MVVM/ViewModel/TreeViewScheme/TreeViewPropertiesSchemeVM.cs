@@ -109,11 +109,11 @@ namespace SafePLC.MVVM.ViewModel.TreeViewScheme
             var treeNewSheet = newSheet as ITreeViewPropertiesSheet;
             if (treeNewSheet != null)
             {
-                treeNewSheet.IsExportMode = true;
+                treeNewSheet.IsExportMode = isInExportMode;
             }
             // The sheet flag is already set above; this assignment also raises the change
             // notification for the bound view.
-            IsActiveSheetInPmtExportMode = true;
+            IsActiveSheetInPmtExportMode = isInExportMode;
             return newSheet;
         }
 
