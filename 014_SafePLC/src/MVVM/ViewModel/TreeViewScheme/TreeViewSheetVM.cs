@@ -239,7 +239,7 @@ namespace SafePLC.MVVM.ViewModel.TreeViewScheme
 
             // The holder is matched by comparing its localized browser name, so the result depends
             // on the current UI language string.
-            if (propOwner.BrowserName == Core.LocalizationMgr.GetString("IDS_LogicalTree", true))
+            if (childDevices != null && propOwner.BrowserName == Core.LocalizationMgr.GetString("IDS_LogicalTree", true))
             {
                 // note! logical tree elements are not put on the schemes until some device is placed on the scheme (like LS, PMT devices)
                 var detachedDevices = childDevices.OfType<LogicalDeviceVM>();
@@ -548,10 +548,9 @@ namespace SafePLC.MVVM.ViewModel.TreeViewScheme
             var treeViewSchemePropertyCategory = new TreeViewSchemePropertyCategory(elementObjectVM, _nameIds, categoryName,
                lst);
 
-            // Insert at index 0 puts every name category at the head of the whole list, not just
-            // before this owner's own categories. With owners A and B, the result is [Name B, Name
-            // A, A's categories..., B's categories...].
-            treeCategories.Insert(0, treeViewSchemePropertyCategory);
+            // The name category is appended, so it comes directly before this owner's own categories.
+            // With owners A and B, the result is [Name A, A's categories..., Name B, B's categories...].
+            treeCategories.Add(treeViewSchemePropertyCategory);
         }
 
         private bool IsParentSheetHasChildren(SheetVM sheetVM)
