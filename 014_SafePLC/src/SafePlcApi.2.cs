@@ -552,8 +552,12 @@ namespace SafePLC
 
         private void MainWindowOnClosing(object sender, System.ComponentModel.CancelEventArgs args)
         {
-            // The steps below run whether or not the close is cancelled.
+            // The steps below run only when the close goes ahead.
             args.Cancel = !Commands.CloseWindowCommand.TryExecute();
+            if (args.Cancel)
+            {
+                return;
+            }
 
             MainVM.DestroyDeviceInterfaces();
             PropertiesProvider.SaveSettings();
