@@ -502,6 +502,8 @@ namespace SafePLC
         {
             // Closing is cancelled when the close command cannot execute.
             args.Cancel = !Commands.CloseWindowCommand.TryExecute(null);
+            if (args.Cancel)
+                return;
             MainVM.DestroyDeviceInterfaces();
             PropertiesProvider.SaveSettings();
             LibraryViewSettings.Instance.SaveForApp();
