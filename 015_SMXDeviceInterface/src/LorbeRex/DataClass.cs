@@ -261,9 +261,9 @@ namespace SMXDeviceInterface
             {
                 // On a modular device, the offset table is uploaded with the Config command after
                 // the DS_PMT_OFFSETS sector is selected. If selecting the sector fails, the upload
-                // is skipped and no error is reported.
-                if(ConnectClass.SetFlashSector(DynEnums.ValueOf("Command_Code.DS_PMT_OFFSETS", DeviceId)))
-                    if (ConnectClass.Upload(sdata, DynEnums.ValueOf("UploadCommand.Config", DeviceId)) != DynEnums.ValueOf("Upload_State.Success", DeviceId))
+                // is skipped and the same error is reported.
+                if(!ConnectClass.SetFlashSector(DynEnums.ValueOf("Command_Code.DS_PMT_OFFSETS", DeviceId)) ||
+                    ConnectClass.Upload(sdata, DynEnums.ValueOf("UploadCommand.Config", DeviceId)) != DynEnums.ValueOf("Upload_State.Success", DeviceId))
                     {
                         error_message = FastTranslate.Translate("cannot Send Offset Table !", MyParentClass.languageID);
                         if (warn) DiMessageHelper.ShowMessage(error_message, "",
