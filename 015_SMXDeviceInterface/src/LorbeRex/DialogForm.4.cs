@@ -131,7 +131,7 @@ namespace SMXDeviceInterface
                     DataDoc.Boarding = FastTranslate.Translate("Sending Firmware", MyParentClass.languageID);
                     byte[] ByteBuffer = DataDoc.LoadfileRequest("Firmware Files|*.cfg");
                     // A cancelled dialog returns after stop mode has already been entered.
-                    if (ByteBuffer == null) return;
+                    if (ByteBuffer == null || ByteBuffer.Length < Marshal.SizeOf(typeof(ConnectClass.Firmware_TYP))) return;
 
                     // Create the handle.
                     GCHandle handle = GCHandle.Alloc(ByteBuffer, GCHandleType.Pinned);
@@ -480,7 +480,7 @@ namespace SMXDeviceInterface
             {
                 // This shows the CRC stored in the file as it is and does not recompute it.
                 byte[] ByteBuffer = DataDoc.LoadfileRequest("Firmware Files|*.cfg");
-                if (ByteBuffer == null) return;
+                if (ByteBuffer == null || ByteBuffer.Length < Marshal.SizeOf(typeof(ConnectClass.Firmware_TYP))) return;
 
                 // Create the handle.
                 GCHandle handle = GCHandle.Alloc(ByteBuffer, GCHandleType.Pinned);
