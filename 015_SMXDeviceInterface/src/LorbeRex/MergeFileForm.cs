@@ -702,8 +702,17 @@ namespace SMXDeviceInterface
 
                 m_Binary_file.Initialize();
                 m_Binary_file.Path = path;
-                m_Binary_file.OpenFile();
+                if (!m_Binary_file.OpenFile())
+                {
+                    MessageBox.Show("The file could not be opened.");
+                    return;
+                }
                 bool x = m_Binary_file.ConvertFile();
+                if (!x)
+                {
+                    MessageBox.Show("The file contains an invalid record.");
+                    return;
+                }
                 this.CPUA_buf = m_Binary_file.DataRaw.pData;
 
 
@@ -761,8 +770,17 @@ namespace SMXDeviceInterface
 
                 m_Binary_file.Initialize();
                 m_Binary_file.Path = path;
-                m_Binary_file.OpenFile();
+                if (!m_Binary_file.OpenFile())
+                {
+                    MessageBox.Show("The file could not be opened.");
+                    return;
+                }
                 bool x = m_Binary_file.ConvertFile();
+                if (!x)
+                {
+                    MessageBox.Show("The file contains an invalid record.");
+                    return;
+                }
                 this.CPUB_buf = m_Binary_file.DataRaw.pData;
 
 
@@ -820,8 +838,17 @@ namespace SMXDeviceInterface
 
                 m_Binary_file.Initialize();
                 m_Binary_file.Path = path;
-                m_Binary_file.OpenFile();
+                if (!m_Binary_file.OpenFile())
+                {
+                    MessageBox.Show("The file could not be opened.");
+                    return;
+                }
                 bool x = m_Binary_file.ConvertFile();
+                if (!x)
+                {
+                    MessageBox.Show("The file contains an invalid record.");
+                    return;
+                }
                 this.FPGA_buf = m_Binary_file.DataRaw.pData;
 
 
