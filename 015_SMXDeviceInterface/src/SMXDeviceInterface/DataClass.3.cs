@@ -206,6 +206,13 @@ namespace SMXDeviceInterface
 
                 // Get Offset Table Direct
                 ModTable = Get_Offset_Table(out initOffset);
+                if (ModTable == null)
+                {
+                    error_message = FastTranslate.Translate("Cannot read back device Offset Table!", MyParentClass.languageID);
+                    if (warn)
+                        DiMessageHelper.ShowMessage(error_message, "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return false;
+                }
 
                 // Write Zeros since no CRC present.
                 MyParentClass.OriCRC_Table_Compact = new ConnectionConfig.PMT_CRC_Compact();
@@ -259,7 +266,7 @@ namespace SMXDeviceInterface
             ReportGen.SetReportType(RType);
             // ReportGeneration stays true only while RunStandalone is running.
             ReportGeneration = true;
-            if (!(ReportGen.RunStandalone(fileType) == 1) && warn)
+            if (!(ReportGen.RunStandalone(fileType) == 1))
             {
                 ReportGeneration = false;
                 error_message = FastTranslate.Translate("Cannot Execute Export Report !", MyParentClass.languageID);
