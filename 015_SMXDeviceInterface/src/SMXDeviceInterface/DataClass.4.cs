@@ -239,6 +239,8 @@ namespace SMXDeviceInterface
                             }
                         }
                     }
+                    else
+                        sendState = UploadState.Error;
                 }
             }
             else if (ConnectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Compact", DeviceId))  // for compact
@@ -249,8 +251,8 @@ namespace SMXDeviceInterface
                 else
                     sendState = UploadState.Error;
             }
-            // On Modular this also catches a failed VALOT upload, where sendState is still the
-            // Success from the config step.
+            // On Modular this also catches a failed VALOT upload, where sendState is set to
+            // Error.
             if (sendState != UploadState.Success)
             {
                 error_message = FastTranslate.Translate("Cannot send Offset Table !", MyParentClass.languageID);
