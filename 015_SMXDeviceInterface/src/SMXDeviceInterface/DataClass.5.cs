@@ -376,7 +376,7 @@ namespace SMXDeviceInterface
             // ReportGeneration stays true only while the generator runs. Every exit path below
             // resets it.
             ReportGeneration = true;
-            if (!((1 == (ReportGen.RunStandalone(fileType)))) && warn)
+            if (!((1 == (ReportGen.RunStandalone(fileType)))))
             {
                 ReportGeneration = false;
                 error_message = FastTranslate.Translate("Cannot Execute Validation Report !", MyParentClass.languageID);

@@ -331,9 +331,7 @@ namespace SMXDeviceInterface {
 			ReportGen.SetReportType( RType );
 			ReportGeneration = true;
 			int result = ReportGen.RunStandalone( fileType );
-			// A result other than 1 counts as failure only when warn is set. Silent callers fall
-			// through to the OutStream check.
-			if ( ( result != 1 ) & warn ) {
+			if ( result != 1 ) {
 				ReportGeneration = false;
 				error_message = FastTranslate.Translate( "Cannot Execute Validation Report !", MyParentClass.languageID );
 				if ( warn )
