@@ -667,7 +667,7 @@ namespace SMXDeviceInterface
             }
             FileStream FileRead = null;
 
-            FileRead = new FileStream(LoadFileDialog.FileName, FileMode.Open);
+            FileRead = new FileStream(LoadFileDialog.FileName, FileMode.Open, FileAccess.Read);
             filename = LoadFileDialog.FileName;
             if (FileRead.Length <= headerlength)
             {
@@ -744,7 +744,7 @@ namespace SMXDeviceInterface
             else if (Path.GetExtension(path).ToUpper() == ".BIN")
             {
                 FileStream bin = null;
-                bin = new FileStream(path, FileMode.Open);
+                bin = new FileStream(path, FileMode.Open, FileAccess.Read);
                 CPUA_buf = new byte[bin.Length];
                 bin.Position = 0;
                 bin.Read(CPUA_buf, 0, CPUA_buf.Length);
@@ -812,7 +812,7 @@ namespace SMXDeviceInterface
             else if (Path.GetExtension(path).ToUpper() == ".BIN")
             {
                 FileStream bin = null;
-                bin = new FileStream(path, FileMode.Open);
+                bin = new FileStream(path, FileMode.Open, FileAccess.Read);
                 CPUB_buf = new byte[bin.Length];
                 bin.Position = 0;
                 bin.Read(CPUB_buf, 0, CPUB_buf.Length);
@@ -880,7 +880,7 @@ namespace SMXDeviceInterface
             else if (Path.GetExtension(path).ToUpper() == ".BIN")
             {
                 FileStream bin = null;
-                bin = new FileStream(path, FileMode.Open);
+                bin = new FileStream(path, FileMode.Open, FileAccess.Read);
                 FPGA_buf = new byte[bin.Length];
                 bin.Position = 0;
                 bin.Read(FPGA_buf, 0, FPGA_buf.Length);

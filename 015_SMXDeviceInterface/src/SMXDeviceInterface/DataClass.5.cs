@@ -592,7 +592,7 @@ namespace SMXDeviceInterface
 
             FileStream srcStream = null;
             // FileMode.Open throws if the file no longer exists after the dialog closes.
-            srcStream = new FileStream(openFileDialog1.FileName, FileMode.Open);
+            srcStream = new FileStream(openFileDialog1.FileName, FileMode.Open, FileAccess.Read);
             byte[] file = new byte[srcStream.Length];
             srcStream.Read(file, 0, file.Length);
             srcStream.Close();

@@ -423,7 +423,7 @@ namespace SMXDeviceInterface {
 		// load file to buffer
 		public static byte[] LoadFileToBuffer(string fileName, int headerlength) {
 			FileStream FS = null;
-			FS = new FileStream(fileName, FileMode.Open);
+			FS = new FileStream(fileName, FileMode.Open, FileAccess.Read);
 			if (FS.Length <= headerlength) {
 				FS.Close();
 				return null;

@@ -337,7 +337,7 @@ namespace SMXDeviceInterface
                     if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Compact", DeviceId))
                     {
                         //Opening the CFD file
-                        Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD", FileMode.OpenOrCreate));
+                        Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD", FileMode.Create));
                         //Writing the data
                         Stm.Write(Device.Cfg);
                         //Closing the file
@@ -346,7 +346,7 @@ namespace SMXDeviceInterface
                         if (Config.FormCase == Config.ShowingCase.PMT)
                         {
                             //Opening the CFD file
-                            Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD_ORI", FileMode.OpenOrCreate));
+                            Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD_ORI", FileMode.Create));
                             //Writing the data
                             Stm.Write(Device.OrgCfg);
                             //Closing the file
@@ -355,7 +355,7 @@ namespace SMXDeviceInterface
                         else
                         {
                             //Opening the CFD file
-                            Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD_ORI", FileMode.OpenOrCreate));
+                            Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD_ORI", FileMode.Create));
                             //Writing the data
                             Stm.Write(Device.Cfg);
                             //Closing the file
@@ -365,13 +365,13 @@ namespace SMXDeviceInterface
                     else if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Modular", DeviceId))
                     {
                         //Opening the CFD file
-                        Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD100CONF1", FileMode.OpenOrCreate));
+                        Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD100CONF1", FileMode.Create));
                         //Writing the data
                         Stm.Write(Device.Cfg);
                         //Closing the file
                         Stm.Close();
                         //Opening the CFD file
-                        BinaryWriter stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD100PROG1", FileMode.OpenOrCreate));
+                        BinaryWriter stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD100PROG1", FileMode.Create));
                         //Writing the data
                         stm.Write(MyParentClass.ProgBuffer);
                         //Closing the file
@@ -380,7 +380,7 @@ namespace SMXDeviceInterface
                         if (Config.FormCase == Config.ShowingCase.PMT)
                         {
                             //Opening the CFD file
-                            Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD100CONF1_ORI", FileMode.OpenOrCreate));
+                            Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD100CONF1_ORI", FileMode.Create));
                             //Writing the data
                             Stm.Write(Device.OrgCfg);
                             //Closing the file
@@ -389,7 +389,7 @@ namespace SMXDeviceInterface
                         else
                         {
                             //Opening the CFD file
-                            Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD100CONF1_ORI", FileMode.OpenOrCreate));
+                            Stm = new BinaryWriter(File.Open(MyParentClass.outputFilename + ".CFD100CONF1_ORI", FileMode.Create));
                             //Writing the data
                             Stm.Write(Device.Cfg);
                             //Closing the file
@@ -494,7 +494,7 @@ namespace SMXDeviceInterface
                 return null;
 
             FileStream filename = null;
-            filename = new FileStream(searchdialog.FileName, FileMode.Open);
+            filename = new FileStream(searchdialog.FileName, FileMode.Open, FileAccess.Read);
             // A file no longer than the header yields null rather than an empty array.
             if (filename.Length <= headerlength)
             {

@@ -2670,7 +2670,7 @@ namespace SMXDeviceInterface
                 if (intputfilelink.Length != 0)
                 {
                     FileStream flstrm = null;
-                    flstrm = new System.IO.FileStream(intputfilelink, System.IO.FileMode.Open);
+                    flstrm = new System.IO.FileStream(intputfilelink, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                     Cfg = new byte[flstrm.Length];
                     flstrm.Read(Cfg, 0, (int)flstrm.Length);
                     flstrm.Close();
@@ -2682,14 +2682,14 @@ namespace SMXDeviceInterface
                                 DiMessageHelper.ShowMessage("No Binary Original Config file detected !");
                                 return false;
                             }
-                            flstrm = new System.IO.FileStream(intputfilelink + "_ORI", System.IO.FileMode.Open);
+                            flstrm = new System.IO.FileStream(intputfilelink + "_ORI", System.IO.FileMode.Open, System.IO.FileAccess.Read);
                             OrgCfg = new byte[flstrm.Length];
                             flstrm.Read(OrgCfg, 0, (int)flstrm.Length);
                             flstrm.Close();
 
                             if (System.IO.File.Exists(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".CRC"))
                             {
-                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".CRC", System.IO.FileMode.Open);
+                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".CRC", System.IO.FileMode.Open, System.IO.FileAccess.Read);
                                 byte[] tmp = new byte[System.Runtime.InteropServices.Marshal.SizeOf(typeof(PMT_CRC_Compact))];
                                 if(tmp.Length == flstrm.Length) flstrm.Read(tmp, 0,System.Runtime.InteropServices.Marshal.SizeOf(typeof(PMT_CRC_Compact)));
                                 else
@@ -2709,7 +2709,7 @@ namespace SMXDeviceInterface
                             }
                             if (System.IO.File.Exists(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".CRCM"))
                             {
-                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".CRCM", System.IO.FileMode.Open);
+                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".CRCM", System.IO.FileMode.Open, System.IO.FileAccess.Read);
                                 byte[] tmp = new byte[System.Runtime.InteropServices.Marshal.SizeOf(typeof(PMT_CRC_Modular))];
                                 if(tmp.Length == flstrm.Length) flstrm.Read(tmp, 0,System.Runtime.InteropServices.Marshal.SizeOf(typeof(PMT_CRC_Modular)));
                                 else
@@ -2731,7 +2731,7 @@ namespace SMXDeviceInterface
                         {
                             if (System.IO.File.Exists(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".PRF"))
                             {
-                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".PRF", System.IO.FileMode.Open);
+                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".PRF", System.IO.FileMode.Open, System.IO.FileAccess.Read);
                                 byte[] tmp = new byte[flstrm.Length];
                                 flstrm.Read(tmp, 0, (int)flstrm.Length);
                                 flstrm.Close();
@@ -2739,7 +2739,7 @@ namespace SMXDeviceInterface
                             }
                             if (System.IO.File.Exists(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".SMF"))
                             {
-                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".SMF", System.IO.FileMode.Open);
+                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + System.IO.Path.GetFileNameWithoutExtension(inputFilename) + ".SMF", System.IO.FileMode.Open, System.IO.FileAccess.Read);
                                 byte[] tmp = new byte[flstrm.Length];
                                 flstrm.Read(tmp, 0, (int)flstrm.Length);
                                 flstrm.Close();
@@ -2755,7 +2755,7 @@ namespace SMXDeviceInterface
                             ValidationReportFileName = System.IO.Path.GetFileNameWithoutExtension(inputFilename) + (Config.ValidationReport) + ".XLSX";
                             if (ValidationReportFileName.Length > 0)
                             {
-                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + ValidationReportFileName, System.IO.FileMode.Open);
+                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + ValidationReportFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                                 ValidationReport = new byte[flstrm.Length];
                                 flstrm.Read(ValidationReport, 0, (int)flstrm.Length);
                                 flstrm.Close();
@@ -2768,7 +2768,7 @@ namespace SMXDeviceInterface
                                 ExportReportFileName = System.IO.Path.GetFileNameWithoutExtension(inputFilename) + (Config.ExportReport) + ".XLSX";
                             if (ExportReportFileName.Length > 0)
                             {
-                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + ExportReportFileName, System.IO.FileMode.Open);
+                                flstrm = new System.IO.FileStream(GetDirectoryNameX(inputFilename) + ExportReportFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                                 ExportReport = new byte[flstrm.Length];
                                 flstrm.Read(ExportReport, 0, (int)flstrm.Length);
                                 flstrm.Close();
@@ -2784,7 +2784,7 @@ namespace SMXDeviceInterface
                                       Device_Type =DynEnums.ValueOf("Connected_Device_Type.Modular", DeviceId);
                                   try
                                   {
-                                      flstrm = new System.IO.FileStream(GetDirectoryNameX(intputfilelink) + System.IO.Path.GetFileNameWithoutExtension(intputfilelink) + ".CFD100PROG1", System.IO.FileMode.Open);
+                                      flstrm = new System.IO.FileStream(GetDirectoryNameX(intputfilelink) + System.IO.Path.GetFileNameWithoutExtension(intputfilelink) + ".CFD100PROG1", System.IO.FileMode.Open, System.IO.FileAccess.Read);
                                       ProgBuffer = new byte[24636];
                                       // A .CFD100PROG1 file longer than 24636 bytes throws here
                                       // and returns false.

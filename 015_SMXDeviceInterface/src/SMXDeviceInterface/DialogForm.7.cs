@@ -728,7 +728,7 @@ namespace SMXDeviceInterface
                     }
                     else
                     {
-                        FileStream filestream = new FileStream(Destfilename, FileMode.Open);
+                        FileStream filestream = new FileStream(Destfilename, FileMode.Open, FileAccess.Read);
                         byte[] bb = new byte[filestream.Length];
                         filestream.Read(bb, 0, bb.Length);
                         filestream.Close();
@@ -771,7 +771,7 @@ namespace SMXDeviceInterface
                     }
                     else
                     {
-                        FileStream filestream = new FileStream(Destfilename, FileMode.Open);
+                        FileStream filestream = new FileStream(Destfilename, FileMode.Open, FileAccess.Read);
                         byte[] bb = new byte[filestream.Length];
                         filestream.Read(bb, 0, bb.Length);
                         filestream.Close();
@@ -812,7 +812,7 @@ namespace SMXDeviceInterface
                     }
                     else
                     {
-                        FileStream filestream = new FileStream(Destfilename, FileMode.Open);
+                        FileStream filestream = new FileStream(Destfilename, FileMode.Open, FileAccess.Read);
                         byte[] bb = new byte[filestream.Length];
                         filestream.Read(bb, 0, bb.Length);
                         filestream.Close();

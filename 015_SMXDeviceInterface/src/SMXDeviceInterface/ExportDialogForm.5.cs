@@ -279,7 +279,7 @@ namespace SMXDeviceInterface
                     }
                     else
                     {
-                        FileStream stream2 = new FileStream(str, FileMode.Open);
+                        FileStream stream2 = new FileStream(str, FileMode.Open, FileAccess.Read);
                         byte[] buffer = new byte[stream2.Length];
                         stream2.Read(buffer, 0, buffer.Length);
                         stream2.Close();
@@ -323,7 +323,7 @@ namespace SMXDeviceInterface
                     }
                     else
                     {
-                        FileStream stream2 = new FileStream(str, FileMode.Open);
+                        FileStream stream2 = new FileStream(str, FileMode.Open, FileAccess.Read);
                         byte[] buffer = new byte[stream2.Length];
                         stream2.Read(buffer, 0, buffer.Length);
                         stream2.Close();
@@ -363,7 +363,7 @@ namespace SMXDeviceInterface
                     }
                     else
                     {
-                        FileStream stream2 = new FileStream(str, FileMode.Open);
+                        FileStream stream2 = new FileStream(str, FileMode.Open, FileAccess.Read);
                         byte[] buffer = new byte[stream2.Length];
                         stream2.Read(buffer, 0, buffer.Length);
                         stream2.Close();
