@@ -440,9 +440,9 @@ namespace SMXDeviceInterface
                             locBitArray.CopyTo(bt, 0);
                             break;
                         case 9:
-                            // The value is widened to Int16 so two bytes are written, with the
-                            // encoded byte in the low byte and zero in the high byte.
-                            bt = BitConverter.GetBytes((Int16)Convert.ToByte(EncodedVal));
+                            // A single byte is written, holding the encoded value.
+                            bt = new byte[1];
+                            bt[0] = Convert.ToByte(EncodedVal);
                             break;
                     }
                     // bt stays null for type 3 and for unknown types, so nothing is written for
@@ -614,6 +614,9 @@ namespace SMXDeviceInterface
                             {
                                 this.XML_FieldsWithID = locXmlNode;
                                 this.XML_Category = locParentElement.XML_Category[locXmlNode.Name];
+                                int.TryParse(this.XML_FieldsWithID["ByteOffs"].InnerText, out this.ByteOffs);
+                                int.TryParse(this.XML_FieldsWithID["BitOffs"].InnerText, out this.BitOffs);
+                                int.TryParse(this.XML_FieldsWithID["BitLength"].InnerText, out this.BitLength);
                             }
                         }
                     }
