@@ -709,11 +709,11 @@ namespace SMXDeviceInterface
 
                 if (ProgBuffer != null)
                 {
-                    // The buffer is sized to SMX_PARAM2_TYP and filled from ConfigBuffer.
-                    // ConfigBuffer must be non-null and no longer than that size, or the call
+                    // The buffer is sized to SMX_PARAM2_TYP and filled from ProgBuffer.
+                    // ProgBuffer must be no longer than that size, or the call
                     // returns false.
                     byte[] Buffer = new byte[Marshal.SizeOf(typeof(SMX_PARAM2_TYP))];
-                    ConfigBuffer.CopyTo(Buffer, 0);
+                    ProgBuffer.CopyTo(Buffer, 0);
                     GCHandle h = GCHandle.Alloc(Buffer, GCHandleType.Pinned);
                     SMX100_Prog = (SMX_PARAM2_TYP)(Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(SMX_PARAM2_TYP)));
                     h.Free();
@@ -1286,7 +1286,7 @@ namespace SMXDeviceInterface
             {
                 int len = Marshal.SizeOf(obj);
                 uint[] arrByte = new uint[len - index];
-                int[] Buffer = new int[len];
+                byte[] Buffer = new byte[len];
 
                 IntPtr ptr = Marshal.AllocHGlobal(len);
                 Marshal.StructureToPtr(obj, ptr, true);
@@ -1549,9 +1549,8 @@ namespace SMXDeviceInterface
                 TOC.OffsetTable_CRCPoints(0, ref CRC_Offsets);
                 TocData = TOC.Data;
 
-                // The CRC value is taken from the static Device.TOC field, not from the local
-                // TocHead created above.
-                CRC = Device.TOC.Get_CRC();
+                // The CRC value is taken from the local TocHead created above.
+                CRC = TOC.Get_CRC();
 
             }
             return TocData;
@@ -2589,7 +2588,7 @@ namespace SMXDeviceInterface
                                     CRC_Table_Compact = (PMT_CRC_Compact)(Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(PMT_CRC_Compact)));
                                     // The structure is a copy, so the original table keeps the
                                     // values as loaded while CRC_Table_Compact may be changed.
-                                    OriCRC_Table_Compact = CRC_Table_Compact;
+                                    OriCRC_Table_Compact = (PMT_CRC_Compact)(Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(PMT_CRC_Compact)));
                                     h.Free();
                                     break;
                                 case ".CRCM":
@@ -2599,7 +2598,7 @@ namespace SMXDeviceInterface
                                     else Buffer_Manipulation.BlockCopy(ProjectPackage.GetFileContent(PkgFileName), 500, CRCBuffer, 0, CRCBuffer.Length);
                                     h = GCHandle.Alloc(CRCBuffer, GCHandleType.Pinned);
                                     CRC_Table_Modular = (PMT_CRC_Modular)(Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(PMT_CRC_Modular)));
-                                    OriCRC_Table_Modular = CRC_Table_Modular;
+                                    OriCRC_Table_Modular = (PMT_CRC_Modular)(Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(PMT_CRC_Modular)));
                                     h.Free();
                                     break;
 
@@ -2703,7 +2702,7 @@ namespace SMXDeviceInterface
 
                                 GCHandle k = GCHandle.Alloc(tmp, GCHandleType.Pinned);
                                 CRC_Table_Compact = (PMT_CRC_Compact)(Marshal.PtrToStructure(k.AddrOfPinnedObject(), typeof(PMT_CRC_Compact)));
-                                OriCRC_Table_Compact = CRC_Table_Compact;
+                                OriCRC_Table_Compact = (PMT_CRC_Compact)(Marshal.PtrToStructure(k.AddrOfPinnedObject(), typeof(PMT_CRC_Compact)));
                                 k.Free();
 
                             }
@@ -2721,7 +2720,7 @@ namespace SMXDeviceInterface
 
                                 GCHandle k = GCHandle.Alloc(tmp, GCHandleType.Pinned);
                                 CRC_Table_Modular = (PMT_CRC_Modular)(Marshal.PtrToStructure(k.AddrOfPinnedObject(), typeof(PMT_CRC_Modular)));
-                                OriCRC_Table_Modular = CRC_Table_Modular;
+                                OriCRC_Table_Modular = (PMT_CRC_Modular)(Marshal.PtrToStructure(k.AddrOfPinnedObject(), typeof(PMT_CRC_Modular)));
                                 k.Free();
 
                             }
@@ -2839,8 +2838,13 @@ namespace SMXDeviceInterface
                     SMXDeviceInterface_pmt_xml_export = new XmlDocument();
                     SMXDeviceInterface_pmt_xml_export.Load(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\PMT_Export.xml");
 
-                    // Cfg must be set by now; a package without a configuration entry throws here,
-                    // outside any catch.
+                    // Cfg must be set by now; a package without a configuration entry returns
+                    // false here.
+                    if (Cfg == null)
+                    {
+                        DiMessageHelper.ShowMessage("No Binary Config file detected !");
+                        return false;
+                    }
                     BakCfg = new byte[Cfg.Length];
                     Cfg.CopyTo(BakCfg, 0);
                     DataIsDirty = false;
