@@ -318,7 +318,7 @@ namespace SMXDeviceInterface
                 node_cat.Attributes["Axis"].InnerText = "0";
                 if (pmt_root[CID.PMT_Cat] == null)
                     pmt_root.AppendChild(node_cat);
-                if (pmt_root[CID.PMT_Cat].Attributes["Axis"] == null)
+                if (node_cat.ParentNode == null)
                     pmt_root.AppendChild(node_cat);
                 pmt_root = node_cat;
             }
@@ -418,9 +418,10 @@ namespace SMXDeviceInterface
                     pmt_root.AppendChild(node_cat);
                 pmt_root = node_cat;
             }
-            XmlNode node_ = MyParentClass.SMXDeviceInterface_pmt_xml_org.CreateNode(XmlNodeType.Element, head_def.PMT_name, "");
+            XmlNode node_ = pmt_root;
             if (head_def.PMT_name != "")
             {
+                node_ = MyParentClass.SMXDeviceInterface_pmt_xml_org.CreateNode(XmlNodeType.Element, head_def.PMT_name, "");
                 pmt_root.AppendChild(node_);
                 pmt_root = node_;
             }
