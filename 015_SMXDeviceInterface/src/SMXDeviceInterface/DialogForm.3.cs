@@ -569,7 +569,11 @@ namespace SMXDeviceInterface
             if (MyParentClass.PRF == null && MyParentClass.SMF == null)
                 MaintabControl.TabPages.Remove(this.PrfSmftabPage);
             else if (!MaintabControl.TabPages.Contains(this.PrfSmftabPage))
-                MaintabControl.TabPages.Insert(MaintabControl.TabPages.IndexOf(this.ProjecttabPage), PrfSmftabPage);
+            {
+                int ProjectIndex = MaintabControl.TabPages.IndexOf(this.ProjecttabPage);
+                if (ProjectIndex < 0) MaintabControl.TabPages.Add(PrfSmftabPage);
+                else MaintabControl.TabPages.Insert(ProjectIndex, PrfSmftabPage);
+            }
             //Diable things when locked
             DeviceLock(true);
             // The device type and, outside device mode, the input file name are added to whatever
