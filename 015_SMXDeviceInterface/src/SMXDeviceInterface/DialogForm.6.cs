@@ -481,8 +481,11 @@ namespace SMXDeviceInterface
           }
         }
       }
-      catch
+      catch (Exception ex)
       {
+        this.LogtextBox.AppendText(this.Jetz + ex.Message + Environment.NewLine);
+        this.ErrorpictureBox.Visible = true;
+        this.StatuspictureBox.Visible = false;
       }
     }
   }
