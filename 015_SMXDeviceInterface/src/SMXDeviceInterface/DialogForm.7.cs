@@ -254,9 +254,11 @@ namespace SMXDeviceInterface
                 StatuspictureBox.Visible = false;
                 LogtextBox.AppendText(Jetz + FastTranslate.Translate("Sequence ended Successfully", MyParentClass.languageID) + Environment.NewLine);
             }
-            catch
+            catch (Exception ex)
             {
-
+                LogtextBox.AppendText(Jetz + ex.Message + Environment.NewLine);
+                ErrorpictureBox.Visible = true;
+                StatuspictureBox.Visible = false;
             }
         }
         #endregion
@@ -565,9 +567,11 @@ namespace SMXDeviceInterface
                 StatuspictureBox.Visible = false;
                 LogtextBox.AppendText(Jetz + FastTranslate.Translate("Sequence ended Successfully", MyParentClass.languageID) + Environment.NewLine);
             }
-            catch
+            catch (Exception ex)
             {
-
+                LogtextBox.AppendText(Jetz + ex.Message + Environment.NewLine);
+                ErrorpictureBox.Visible = true;
+                StatuspictureBox.Visible = false;
             }
         }
         #endregion
