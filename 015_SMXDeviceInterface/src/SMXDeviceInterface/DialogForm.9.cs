@@ -71,7 +71,8 @@ namespace SMXDeviceInterface
 									}
 								}
 							}
-						} catch {
+						} catch (Exception ex) {
+							AlneZo.DiMessageHelper.ShowMessage("Profile configuration was not sent : " + ex.Message);
 						}
 					}
 				}
