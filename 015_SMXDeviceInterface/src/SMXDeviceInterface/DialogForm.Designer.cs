@@ -107,7 +107,7 @@ namespace SMXDeviceInterface
         {
             if (IsInDiag)
             {
-                if (!MaintabControl.TabPages.Contains(ControltabPage)) MaintabControl.SelectTab(ControltabPage);
+                if (MaintabControl.TabPages.Contains(ControltabPage)) MaintabControl.SelectTab(ControltabPage);
                 if (WaitAfter) ConnectClass.Wait(400);
             }
             return true;
