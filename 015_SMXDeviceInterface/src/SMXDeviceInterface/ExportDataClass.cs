@@ -443,15 +443,16 @@ namespace SMXDeviceInterface
                         {
                             parameterCount++;
                             XmlDocument parent = item.XlmNode.OwnerDocument;
+                            XmlNode parametersSection = item.XlmNode.ParentNode;
 
                             for (int i = 0; i < item.XlmNode.ChildNodes.Count; i++)
                             {
                                 if ((item.XlmNode.ChildNodes.Item(i)).Name.Equals(PMT))
                                 {
                                     // This removes the item node and its old PMT child, so that
-                                    // the rewritten node can be inserted again below. The layout
-                                    // must have the Parameters section at root child index 1.
-                                    PMTExportLayout.ChildNodes.Item(1).ChildNodes.Item(1).RemoveChild(item.XlmNode);
+                                    // the rewritten node can be inserted again below into its
+                                    // own Parameters section.
+                                    parametersSection.RemoveChild(item.XlmNode);
                                     item.XlmNode.RemoveChild(item.XlmNode.ChildNodes.Item(i));
                                 }
                             }
@@ -490,7 +491,7 @@ namespace SMXDeviceInterface
 
                             // Inserting after null places the node first in the section, so the
                             // order of the rewritten items is reversed.
-                            PMTExportLayout.ChildNodes.Item(1).ChildNodes.Item(1).InsertAfter(item.XlmNode, null);
+                            parametersSection.InsertAfter(item.XlmNode, null);
 
                             MyParentClass.CompilationHelper.AddStruct((ushort)item._TocIndex, item._EntryClassId, (ushort)item._EntryIndex, (ushort)item._Offset, (ushort)item._Encoding);
                             if (!tocIndexes.Contains((ushort)item._TocIndex))
@@ -737,14 +738,14 @@ namespace SMXDeviceInterface
                 }
                 else
                 {
-                    // This rewrites "{current}" placeholders in the shared template XML with this
-                    // entry's numbers. After the first item has used the template, later items
-                    // that share it see the values already filled in.
-                    ReplaceCurrentValues(Template.MinimumNode.ChildNodes);
+                    // This rewrites "{current}" placeholders in a copy of the template XML with
+                    // this entry's numbers, so items that share the template each use their own.
+                    XmlNode minimumNode = Template.MinimumNode.CloneNode(true);
+                    ReplaceCurrentValues(minimumNode.ChildNodes);
                     // Minimum here is the value from the template or the override, read before it
                     // is reassigned. It throws if both are null, because .Value is taken on an
                     // empty nullable.
-                    Minimum = MyParentClass.ReportGen.evaluateDoubleValueByTemplate(Minimum.Value.ToString(), Template.MinimumNode);
+                    Minimum = MyParentClass.ReportGen.evaluateDoubleValueByTemplate(Minimum.Value.ToString(), minimumNode);
 
                 }
 
@@ -806,9 +807,11 @@ namespace SMXDeviceInterface
                 }
                 else
                 {
-                    // Unlike evaluateMin, this does not replace "{current}" placeholders first.
+                    // As in evaluateMin, "{current}" placeholders are replaced in a copy first.
                     // Maximum.Value throws if neither an override nor a template Maximum is set.
-                    Maximum = MyParentClass.ReportGen.evaluateDoubleValueByTemplate(Maximum.Value.ToString(), Template.MaximumNode);
+                    XmlNode maximumNode = Template.MaximumNode.CloneNode(true);
+                    ReplaceCurrentValues(maximumNode.ChildNodes);
+                    Maximum = MyParentClass.ReportGen.evaluateDoubleValueByTemplate(Maximum.Value.ToString(), maximumNode);
 
                 }
 
@@ -851,8 +854,10 @@ namespace SMXDeviceInterface
             else
             {
                     // Value is truncated to int before the lookup. A value that has no entry in
-                    // EnumTypeValues throws KeyNotFoundException.
-                    EnumTypeValue = Template.EnumTypeValues[(int)Value];
+                    // EnumTypeValues leaves EnumTypeValue unset.
+                    String enumName;
+                    Template.EnumTypeValues.TryGetValue((int)Value, out enumName);
+                    EnumTypeValue = enumName;
             }
         }
         private String LocalizedUnit(String innerText)
