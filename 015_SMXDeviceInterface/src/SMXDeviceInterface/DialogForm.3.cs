@@ -48,7 +48,9 @@ namespace SMXDeviceInterface
                     // The raw configuration bytes are copied into unmanaged memory and read back
                     // as the typed struct. PtrToStructure fills a managed copy, so the buffer can
                     // be freed right away. If Cfg is null, Device.SMX keeps its earlier value.
-                    IntPtr StructPtr = Marshal.AllocHGlobal(Device.Cfg.Length);
+                    int size = Math.Max(Device.Cfg.Length, Marshal.SizeOf(typeof(smx_cfg.SMXTransfer_TYP)));
+                    IntPtr StructPtr = Marshal.AllocHGlobal(size);
+                    Marshal.Copy(new byte[size], 0, StructPtr, size);
                     Marshal.Copy(Device.Cfg, 0, StructPtr, Device.Cfg.Length);
                     Device.SMX = (smx_cfg.SMXTransfer_TYP)Marshal.PtrToStructure(StructPtr, typeof(smx_cfg.SMXTransfer_TYP));
                     Marshal.FreeHGlobal(StructPtr);
@@ -60,7 +62,9 @@ namespace SMXDeviceInterface
                 {
                     if (Device.Cfg != null)
                     {
-                        IntPtr StructPtr = Marshal.AllocHGlobal(Device.Cfg.Length);
+                        int size = Math.Max(Device.Cfg.Length, Marshal.SizeOf(typeof(smx_cfg.SMXTransfer_TYP)));
+                        IntPtr StructPtr = Marshal.AllocHGlobal(size);
+                        Marshal.Copy(new byte[size], 0, StructPtr, size);
                         Marshal.Copy(Device.Cfg, 0, StructPtr, Device.Cfg.Length);
                         Device.SMX = (smx_cfg.SMXTransfer_TYP)Marshal.PtrToStructure(StructPtr, typeof(smx_cfg.SMXTransfer_TYP));
                         Marshal.FreeHGlobal(StructPtr);
@@ -73,7 +77,9 @@ namespace SMXDeviceInterface
                     {
                         // This does the same unmanaged round trip as the compact case, but the
                         // bytes are read as the modular parameter struct and stored in SMX100.
-                        IntPtr StructPtr = Marshal.AllocHGlobal(Device.Cfg.Length);
+                        int size = Math.Max(Device.Cfg.Length, Marshal.SizeOf(typeof(smx100_cfg.SMX_PARAM1_TYP)));
+                        IntPtr StructPtr = Marshal.AllocHGlobal(size);
+                        Marshal.Copy(new byte[size], 0, StructPtr, size);
                         Marshal.Copy(Device.Cfg, 0, StructPtr, Device.Cfg.Length);
                         Device.SMX100 = (smx100_cfg.SMX_PARAM1_TYP)Marshal.PtrToStructure(StructPtr, typeof(smx100_cfg.SMX_PARAM1_TYP));
                         Marshal.FreeHGlobal(StructPtr);

@@ -102,10 +102,10 @@ namespace SMXDeviceInterface
                 cat.Attributes["Axis"].InnerText = "0";
 
                 // The new category is appended when no node of that name exists, or when the first
-                // one found has no Axis attribute. Each case appends the same node object.
+                // one found has no Axis attribute or carries an Id. Each case appends the same node object.
                 if (ch[type.PMT_Cat] == null)
                     ch.AppendChild(cat);
-                if (ch[type.PMT_Cat].Attributes["Axis"] == null)
+                if (ch[type.PMT_Cat].Attributes["Axis"] == null || ch[type.PMT_Cat].Attributes["Id"] != null)
                     ch.AppendChild(cat);
                 ch = cat;
             }
@@ -128,9 +128,9 @@ namespace SMXDeviceInterface
                 return;
 
 
-            // The node was just created and carries no attributes, so the Struct attribute is read
-            // from an empty collection here.
-            var Structure = par.Attributes["Struct"].Value;
+            // The node was just created and may carry no Struct attribute; the class type name is
+            // used as the structure name then.
+            var Structure = par.Attributes["Struct"] != null ? par.Attributes["Struct"].Value : type.Name;
             int Offset = 0;
 
             if (sds[Structure] == null)
@@ -189,8 +189,10 @@ namespace SMXDeviceInterface
                     // Copies the raw configuration bytes into unmanaged memory so they can be
                     // reinterpreted as the Compact transfer struct. The buffer is freed right
                     // after the copy, so nothing keeps a pointer into it. If Cfg is shorter than
-                    // the struct, the read runs past the copied bytes.
-                    IntPtr myIntPtr = Marshal.AllocHGlobal(Device.Cfg.Length);
+                    // the struct, the missing tail reads as zero.
+                    int size = Math.Max(Device.Cfg.Length, Marshal.SizeOf(typeof(SMXTransfer_TYP)));
+                    IntPtr myIntPtr = Marshal.AllocHGlobal(size);
+                    Marshal.Copy(new byte[size], 0, myIntPtr, size);
                     Marshal.Copy(Device.Cfg, 0, myIntPtr, Device.Cfg.Length);
                     Device.SMX = (SMXTransfer_TYP)Marshal.PtrToStructure(myIntPtr, typeof(SMXTransfer_TYP));
                     Marshal.FreeHGlobal(myIntPtr);
@@ -201,7 +203,9 @@ namespace SMXDeviceInterface
             {
                 if (Device.Cfg != null)
                 {
-                    IntPtr myIntPtr = Marshal.AllocHGlobal(Device.Cfg.Length);
+                    int size = Math.Max(Device.Cfg.Length, Marshal.SizeOf(typeof(SMX_PARAM1_TYP)));
+                    IntPtr myIntPtr = Marshal.AllocHGlobal(size);
+                    Marshal.Copy(new byte[size], 0, myIntPtr, size);
                     Marshal.Copy(Device.Cfg, 0, myIntPtr, Device.Cfg.Length);
                     // Same reinterpretation for the Modular family, into the Modular parameter
                     // struct instead of the Compact one.
