@@ -223,7 +223,10 @@ namespace SMXDeviceInterface
                 // Hidden parameters never get a row. In SafePMT, inactive ones are left out as
                 // well, so there row indexes count only the active visible parameters.
                 if (!ELO.Visible || (Config.FormCase == Config.ShowingCase.SafePMT && !ELO.Active))
+                {
+                    ELO.RowID = -1;
                     continue;
+                }
 
                 // You can fill tabel completely with almost one function.
                 // Here is the faster and direct fill with more suitable style setting
@@ -407,21 +410,24 @@ namespace SMXDeviceInterface
             double checkNumber = -1;
             if (maxColumn.Value != null)
             {
-                double.TryParse(maxColumn.Value.ToString(), out checkNumber);
+                if (!double.TryParse(maxColumn.Value.ToString(), out checkNumber))
+                    checkNumber = -1;
                 if (checkNumber != -1)
                     data.Maximum = checkNumber;
             }
             double minVal = -1;
             if (minColumn.Value != null)
             {
-                double.TryParse(minColumn.Value.ToString(), out minVal);
+                if (!double.TryParse(minColumn.Value.ToString(), out minVal))
+                    minVal = -1;
                 if (minVal != -1)
                     data.Minimum = minVal;
             }
             if (valColumn.Value != null)
             {
                 double valVal = -1;
-                double.TryParse(valColumn.Value.ToString(), out valVal);
+                if (!double.TryParse(valColumn.Value.ToString(), out valVal))
+                    valVal = -1;
                 // A new value is accepted only when it lies inside the limits from this same edit,
                 // or inside a side that has no limit. For example, with Min 0 and Max 10, entering
                 // 12 puts the old data.Value back into the cell. A value of -1 is always rejected.
