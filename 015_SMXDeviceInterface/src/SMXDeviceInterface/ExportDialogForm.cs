@@ -524,11 +524,11 @@ namespace SMXDeviceInterface
                 XmlNode n = this.MyParentClass.SMXDeviceInterface_pmt_xml_org.CreateNode(XmlNodeType.Element, CID.PMT_Cat, "");
                 n.Attributes.Append(this.MyParentClass.SMXDeviceInterface_pmt_xml_org.CreateAttribute("Axis"));
                 n.Attributes["Axis"].InnerText = "0";
-                // The new element is appended when the root has no element of this name yet, or
-                // when the first one lacks an Axis. From here on, item points to the new element.
+                // The new element is always appended to the root. From here on, item points to
+                // the new element.
                 if (item[CID.PMT_Cat] == null)
                     item.AppendChild(n);
-                if (item[CID.PMT_Cat].Attributes["Axis"] == null)
+                if (n.ParentNode == null)
                     item.AppendChild(n);
                 item = n;
             }
