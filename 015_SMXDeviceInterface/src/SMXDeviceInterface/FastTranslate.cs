@@ -339,15 +339,16 @@ namespace SMXDeviceInterface
                 XmlNode node_Device = xml_document.SelectSingleNode("/Translate/DeviceInterface");
 
 
-                // Every child of DeviceInterface counts as an entry, including comments and
-                // whitespace nodes if they are kept. Each entry must have at least three children
-                // or the index access throws.
+                // Every child of DeviceInterface is visited, including comments and whitespace
+                // nodes if they are kept. A child with fewer than three children is skipped.
                 foreach (XmlNode item in node_Device.ChildNodes)
                 {
                     // The expected order of an entry's children is German text, English text, then
                     // the lookup key. An optional fourth child holds the Japanese text. The key is
                     // the third child in every call below.
                     XmlNodeList children = item.ChildNodes;
+                    if (children.Count < 3)
+                        continue;
                     // The key comes from children[2], so the English child is stored under it as
                     // the value, even if the two strings differ.
                     FillDictEN(children[1].InnerText, children[2].InnerText);
