@@ -79,9 +79,9 @@ namespace SMXDeviceInterface
             {
                 Command.StopModeSendPacket.Data[i] = data[i];
             }
-            ConnectClass.SendCommand(ref Command);
-            // Returns true whatever the send result, so the caller cannot detect a failed write
-            // from this value.
+            if (ConnectClass.SendCommand(ref Command) != DynEnums.ValueOf("Command_State.Success", DeviceId))
+                return false;
+            // Reaches here only when the send reports success.
             return true;            
         }
 
