@@ -445,6 +445,13 @@ namespace SMXDeviceInterface
                         if (warn)
                             AlneZo.DiMessageHelper.ShowMessage(FastTranslate.Translate("Hardware is not compatible !", MyParentClass.languageID), "",
                             MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        if (state != DynEnums.ValueOf("Device_State.Stop", DeviceId))
+                        {
+                            if (ConnectClass.GotoRun)
+                            {
+                            }
+                        }
+                        Boarding = "";
                         return UploadState.NotCompatible;
                     }
                     if (result3 == UploadState.None)

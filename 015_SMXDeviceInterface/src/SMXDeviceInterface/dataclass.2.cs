@@ -52,6 +52,13 @@ namespace SMXDeviceInterface
                             State = UploadState.NotCompatible;
                             if (warn)
                                 DiMessageHelper.ShowMessage(FastTranslate.Translate("Hardware is not compatible !", MyParentClass.languageID), "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            if (OldDeviceState != DynEnums.ValueOf("Device_State.Stop", DeviceId))
+                            {
+                                if (ConnectClass.GotoRun)
+                                {
+                                }
+                            }
+                            Boarding = "";
                             return UploadState.NotCompatible;
                         }
                     }
