@@ -355,8 +355,8 @@ namespace Scope
 								CursordataGridView.Columns.Add("State", FastTranslate.Translate("State", CLanguageID));
 								MakeRobotList(false);
 								break;
-							// All four SLA blocks share one layout and the title "SLA 1". Channel
-							// 1 is not named here, while the cursor table gets four columns.
+							// All four SLA blocks share one layout and the title "SLA 1". Four
+							// channels are named here, and the cursor table gets four columns.
 							case ScopeControl.ScopeType.dcs_SLA1_data:
 							case ScopeControl.ScopeType.dcs_SLA2_data:
 							case ScopeControl.ScopeType.dcs_SLA3_data:
@@ -366,11 +366,11 @@ namespace Scope
 									Einheit = 1;
 								this.MitovScope.Title.Text = FastTranslate.Translate("SLA 1", CLanguageID);
 								this.MitovScope.Channels[0].Name = FastTranslate.Translate("Actual Speed", CLanguageID) + " (" + FastTranslate.Translate(ScopeClass.Einheit_V[Einheit - 1], CLanguageID) + ")";
-								// The SLA channel names use indexes 0, 2, 3 and 4, so N must be at
-								// least 5 for this view.
-								this.MitovScope.Channels[2].Name = FastTranslate.Translate("Forecast Speed", CLanguageID) + " (" + FastTranslate.Translate(ScopeClass.Einheit_V[Einheit - 1], CLanguageID) + ")";
-								this.MitovScope.Channels[3].Name = FastTranslate.Translate("Speed Difference", CLanguageID) + " (" + FastTranslate.Translate(ScopeClass.Einheit_V[Einheit - 1], CLanguageID) + ")";
-								this.MitovScope.Channels[4].Name = FastTranslate.Translate("Speed Difference Limit", CLanguageID) + " (" + FastTranslate.Translate(ScopeClass.Einheit_V[Einheit - 1], CLanguageID) + ")";
+								// The SLA channel names use indexes 0, 1, 2 and 3, so N must be at
+								// least 4 for this view.
+								this.MitovScope.Channels[1].Name = FastTranslate.Translate("Forecast Speed", CLanguageID) + " (" + FastTranslate.Translate(ScopeClass.Einheit_V[Einheit - 1], CLanguageID) + ")";
+								this.MitovScope.Channels[2].Name = FastTranslate.Translate("Speed Difference", CLanguageID) + " (" + FastTranslate.Translate(ScopeClass.Einheit_V[Einheit - 1], CLanguageID) + ")";
+								this.MitovScope.Channels[3].Name = FastTranslate.Translate("Speed Difference Limit", CLanguageID) + " (" + FastTranslate.Translate(ScopeClass.Einheit_V[Einheit - 1], CLanguageID) + ")";
 
 								CursordataGridView.Columns.Add("Actual Speed", FastTranslate.Translate("Actual Speed", CLanguageID) + "\n(" + FastTranslate.Translate(ScopeClass.Einheit_V[Einheit - 1], CLanguageID) + ")");
 								CursordataGridView.Columns.Add("Forecast Speed", FastTranslate.Translate("Forecast Speed", CLanguageID) + "\n(" + FastTranslate.Translate(ScopeClass.Einheit_V[Einheit - 1], CLanguageID) + ")");
