@@ -158,7 +158,7 @@ namespace Scope
                         SchemacomboBox.Items[12] = new SchemaComboboxItem(ScopeType.eSLA_EncoderBox, FastTranslate.Translate("SLA", CLanguageID));
                         SchemacomboBox.Items[13] = new SchemaComboboxItem(ScopeType.eSBT, FastTranslate.Translate("SBT", CLanguageID));
                     }
-                    // This block rewrites slots 0 to 17 and runs after the earlier subid checks,
+                    // This block rewrites slots 0 to 18 and runs after the earlier subid checks,
                     // so for these subids its entries take the place of the generic SCP list.
                     if ((Devicesubid == "ID_Dev_MDSMD_1Axis") || (Devicesubid == "ID_Dev_SDM") || (Devicesubid == "ID_Dev_MDSMD")
                       || (Devicesubid == "ID_Dev_SAFEX_C15") || (Devicesubid == "ID_Dev_SAFEX_C12"))
@@ -172,7 +172,7 @@ namespace Scope
                         SchemacomboBox.Items[6] = new SchemaComboboxItem(ScopeType.eSLI_DSMD, FastTranslate.Translate("SLI", CLanguageID));
                         SchemacomboBox.Items[7] = new SchemaComboboxItem(ScopeType.eSEL_DSMD, FastTranslate.Translate("SEL", CLanguageID));
                         SchemacomboBox.Items[8] = new SchemaComboboxItem(ScopeType.eSSX_DSMD, FastTranslate.Translate("SSX", CLanguageID));
-                        SchemacomboBox.Items[8] = new SchemaComboboxItem(ScopeType.eSAR_DSMD, FastTranslate.Translate("SAR", CLanguageID));
+                        SchemacomboBox.Items[18] = new SchemaComboboxItem(ScopeType.eSAR_DSMD, FastTranslate.Translate("SAR", CLanguageID));
                         SchemacomboBox.Items[9] = new SchemaComboboxItem(ScopeType.eSLP_DSMD, FastTranslate.Translate("SLP", CLanguageID));
                         SchemacomboBox.Items[10] = new SchemaComboboxItem(ScopeType.eSLS_DSMD, FastTranslate.Translate("SLS", CLanguageID));
                         SchemacomboBox.Items[11] = new SchemaComboboxItem(ScopeType.eSCA_DSMD, FastTranslate.Translate("SCA", CLanguageID));
@@ -195,7 +195,7 @@ namespace Scope
                         SchemacomboBox.Items[6] = new SchemaComboboxItem(ScopeType.eSLI_DSMD, FastTranslate.Translate("SLI", CLanguageID));
                         SchemacomboBox.Items[7] = new SchemaComboboxItem(ScopeType.eSEL_DSMD, FastTranslate.Translate("SEL", CLanguageID));
                         SchemacomboBox.Items[8] = new SchemaComboboxItem(ScopeType.eSSX_DSMD, FastTranslate.Translate("SSX", CLanguageID));
-                        SchemacomboBox.Items[8] = new SchemaComboboxItem(ScopeType.eSAR_DSMD, FastTranslate.Translate("SAR", CLanguageID));
+                        SchemacomboBox.Items[16] = new SchemaComboboxItem(ScopeType.eSAR_DSMD, FastTranslate.Translate("SAR", CLanguageID));
                         SchemacomboBox.Items[9] = new SchemaComboboxItem(ScopeType.eSLP_DSMD, FastTranslate.Translate("SLP", CLanguageID));
                         SchemacomboBox.Items[10] = new SchemaComboboxItem(ScopeType.eSLS_DSMD, FastTranslate.Translate("SLS", CLanguageID));
                         SchemacomboBox.Items[11] = new SchemaComboboxItem(ScopeType.eSCA_DSMD, FastTranslate.Translate("SCA", CLanguageID));
