@@ -48,8 +48,8 @@ namespace Scope
 				// live readout.
 				if (ConnectClass == null || Hold)
 				{
-					// The null check must come first. With ConnectClass null the || short-circuit
-					// keeps this from dereferencing it, but line 38 still calls Wait on it.
+					// The null check must come first. With ConnectClass null the short-circuit
+					// keeps this from dereferencing it.
 					if (ConnectClass != null && ConnectClass.Transmit_State == DynEnums.ValueOf("Transmit_State.Scope", DeviceId))
 					{
 						// Drop the device out of scope transmission only if this control put it
@@ -2076,10 +2076,10 @@ namespace Scope
 					Scope_RobotAxis_Typ data = null;
 					if (ConnectClass.Scope_RobotAxis_SCP(ref data))
 					{
-						// The robot axis divides by the record's own factors with no zero guard. A
-						// factor of 0 yields infinity or NaN. Values are rounded to 2 decimals.
-						double position = Math.Round((double)((float)data.pos / (float)data.FaktorPos + data.messlen_min), 2);
-						double speed = Math.Round((double)((float)data.vel / (float)data.FaktorSpeed), 2);
+						// The robot axis divides by the record's own factors, where a factor of 0
+						// is taken as 1. Values are rounded to 2 decimals.
+						double position = Math.Round((double)((float)data.pos / (float)(data.FaktorPos == 0 ? 1 : data.FaktorPos) + data.messlen_min), 2);
+						double speed = Math.Round((double)((float)data.vel / (float)(data.FaktorSpeed == 0 ? 1 : data.FaktorSpeed)), 2);
 						Einheit = 5;
 						if (data.Einheit != 0)
 						{
@@ -2954,6 +2954,14 @@ namespace Scope
 						// 1000. A negative exponent truncates to 0 in the long cast.
 						PFactor = (long)Math.Pow(10.0, data.FaktorPos);
 						VFactor = (long)Math.Pow(10.0, data.FaktorSpeed);
+						if (PFactor == 0L)
+						{
+							PFactor = 1L;
+						}
+						if (VFactor == 0L)
+						{
+							VFactor = 1L;
+						}
 						Einheit = 5;
 						if (data.Einheit != 0)
 						{
@@ -2994,6 +3002,14 @@ namespace Scope
 					{
 						PFactor = (long)Math.Pow(10.0, data.FaktorPos);
 						VFactor = (long)Math.Pow(10.0, data.FaktorSpeed);
+						if (PFactor == 0L)
+						{
+							PFactor = 1L;
+						}
+						if (VFactor == 0L)
+						{
+							VFactor = 1L;
+						}
 						Einheit = 5;
 						if (data.Einheit != 0)
 						{
@@ -3309,8 +3325,12 @@ namespace Scope
 					if (ConnectClass.Scope_SBT(ref data, CurrentAxis, ExtendedPI))
 					{
 						PFactor = data.FactorPos;
+						if (PFactor == 0L)
+						{
+							PFactor = 1L;
+						}
 						// Torque values are in tenths. For example, 123 gives 12.3. Only the
-						// position difference uses the factor, which is not guarded against 0.
+						// position difference uses the factor, which is forced to 1 when 0.
 						LiveValues[0] = data.CurrentTorque / 10.0;
 						LiveValues[1] = data.BrakeTorque / 10.0;
 						LiveValues[2] = data.TorqueLimit / 10.0;
