@@ -409,9 +409,9 @@ namespace Scope
                             catch { }
                         }
                     }
-                    // Cursor X is written to the column at index Channels.Count. With labels at 0
-                    // and channels at 1..Count, this is the same column as the last channel.
-                    try { CursordataGridView.Rows[index].Cells[MitovScope.Channels.Count].Value = string.Format("{0,0:0.00}", cursor.Position.X); }
+                    // Cursor X is written to the Time column, the last one, whatever the number of
+                    // channel columns before it.
+                    try { CursordataGridView.Rows[index].Cells["Time"].Value = string.Format("{0,0:0.00}", cursor.Position.X); }
                     catch { }
                 }
             }
