@@ -172,9 +172,10 @@ namespace Scope
 			{
 				// Centres the view on the typed value: the pan bar holds the negated centre in
 				// MaxRes steps, so the Max/Min lines below put the midpoint at
-				// -pan*(MaxYAxis/MaxRes), which equals GoToValue. Example: MaxYAxis 100, MaxRes
-				// 1000, value 20 gives pan -200 and centre 20.
-				this.YAxisPanvScrollBar.Value = (int)(-GoToValue / MaxYAxis * MaxRes);
+				// -pan*(MaxYAxis/MaxRes), which equals GoToValue while the pan stays inside the
+				// bar's range. Example: MaxYAxis 100, MaxRes 1000, value 20 gives pan -200 and
+				// centre 20.
+				this.YAxisPanvScrollBar.Value = (int)Math.Max(this.YAxisPanvScrollBar.Minimum, Math.Min(this.YAxisPanvScrollBar.Maximum, -GoToValue / MaxYAxis * MaxRes));
 				MitovScope.YAxis.Max.Value = ((this.YAxisZoomvScrollBar.Value / MaxRes) * MaxYAxis * 1.2) - (this.YAxisPanvScrollBar.Value*(MaxYAxis / MaxRes));
 				MitovScope.YAxis.Min.Value = (-((this.YAxisZoomvScrollBar.Value / MaxRes) * MaxYAxis * 1.2)) - (this.YAxisPanvScrollBar.Value*(MaxYAxis / MaxRes));
 			}
@@ -798,12 +799,12 @@ namespace Scope
 					// Element names are zero-padded to four digits: sample 7 becomes T0007, and
 					// sample 12345 becomes T12345.
 					writer.WriteStartElement("T" + i.ToString("000#"));
-					// "n2" rounds to two decimals and adds group separators under the en-US
-					// culture, so 1234.567 is written as "1,234.57". Every row ends with a
+					// "f2" rounds to two decimals without group separators under the en-US
+					// culture, so 1234.567 is written as "1234.57". Every row ends with a
 					// trailing ", ".
-					writer.WriteString(Ch1Data[i].ToString("n2") + ", " + Ch2Data[i].ToString("n2") + ", " +
-										Ch3Data[i].ToString("n2") + ", " + Ch4Data[i].ToString("n2") + ", " +
-										OutputData[i].ToString("n2") + ", ");
+					writer.WriteString(Ch1Data[i].ToString("f2") + ", " + Ch2Data[i].ToString("f2") + ", " +
+										Ch3Data[i].ToString("f2") + ", " + Ch4Data[i].ToString("f2") + ", " +
+										OutputData[i].ToString("f2") + ", ");
 					writer.WriteEndElement();
 				}
 				// </Data>
