@@ -203,11 +203,12 @@ namespace ZipLib
         {
             // The folder entry itself is removed first, then every entry whose name starts with
             // folderPath. The entries are copied to a list first because removing them changes the
-            // collection. The match is a plain prefix test, so "a/b" also matches "a/bc".
+            // collection. The match requires a "/" after folderPath, so "a/b" does not match "a/bc".
             _zip.RemoveEntry(folderPath);
+            var prefix = folderPath.EndsWith("/") ? folderPath : folderPath + "/";
             var enumerateEntries = _zip.Entries.ToList();
             foreach (var zipEntry in enumerateEntries)
-                if (zipEntry.FileName.StartsWith(folderPath))
+                if (zipEntry.FileName.StartsWith(prefix))
                     _zip.RemoveEntry(zipEntry);
         }
 
@@ -215,7 +216,12 @@ namespace ZipLib
         {
             var data = GetBinaryData(source, ref err);
             // The entries are resolved as given, not through GetZipRelPath. When the source cannot
-            // be read, data is null.
+            // be read, data is null and nothing is copied.
+            if (data == null)
+            {
+                if (string.IsNullOrEmpty(err)) err = $"Could not read file: {source}";
+                return;
+            }
             if (_zip.ContainsEntry(target))
                 _zip.UpdateEntry(target, data);
             else

@@ -308,13 +308,20 @@ namespace ZipLib
         /// </summary>
         public static void CopyFile(ZipFile zipFile, string source, string target, string rootPath, ref string err)
         {
+            // A source that cannot be read copies nothing; an entry without a stream would make
+            // every later save throw.
+            var stream = GetStreamFromZip(zipFile, source, ref err);
+            if (stream == null)
+            {
+                return;
+            }
             if (zipFile.ContainsEntry(target))
             {
-                zipFile.UpdateEntry(target, GetStreamFromZip(zipFile, source, ref err));
+                zipFile.UpdateEntry(target, stream);
             }
             else
             {
-                zipFile.AddEntry(target, GetStreamFromZip(zipFile, source, ref err));
+                zipFile.AddEntry(target, stream);
             }
         }
 
