@@ -65,8 +65,8 @@ namespace IxbeNor.SafePmt.Compiler.Parser
         private ExprToken m_result;
 
         /// <summary>
-        /// With empty marks, the split pattern matches empty strings. An empty token compares equal
-        /// to mark 0 before any other check, so no text is treated as a marked variable.
+        /// With empty marks, the expression is not split on marks, so no text is treated as a
+        /// marked variable.
         /// </summary>
         private string[] _variableMarks = new string[] { "", "" };
         /// <summary>
@@ -90,9 +90,9 @@ namespace IxbeNor.SafePmt.Compiler.Parser
             toksSplit.Add(",");
 
             // The alternation keeps delimiters, because Regex.Split with a capture group returns
-            // them as tokens. Operators are listed in insertion order, so ">" is tried before ">="
-            // and a multi-character operator can be split.
-            _tokenizerPattern = "(" + String.Join("|", toksSplit.Select(obj => Regex.Escape(obj)).ToArray()) + ")";
+            // them as tokens. Operators are listed longest first, so ">=" is tried before ">"
+            // and a multi-character operator is kept whole.
+            _tokenizerPattern = "(" + String.Join("|", toksSplit.OrderByDescending(obj => obj.Length).Select(obj => Regex.Escape(obj)).ToArray()) + ")";
         }
 
         public double Value
@@ -252,8 +252,8 @@ namespace IxbeNor.SafePmt.Compiler.Parser
             List<ExprToken> outTokens = new List<ExprToken>();
             Tokenize(expression, outTokens);
             List<string> vars = new List<string>();
-            // Every non-operator token is returned, including numbers, brackets and commas.
-            foreach (var item in outTokens.Where(t => !_mapOperators.ContainsKey(t.Token)))
+            // Operators, numbers, brackets, commas and function names are skipped.
+            foreach (var item in outTokens.Where(t => !_mapOperators.ContainsKey(t.Token) && !t.IsValue && t.Token != "(" && t.Token != ")" && t.Token != "," && !_mapFunctions.ContainsKey(t.Token)))
                 vars.Add(item.Token);
             return vars;
         }
@@ -276,7 +276,7 @@ namespace IxbeNor.SafePmt.Compiler.Parser
             bool isInVariable = false;
             // Text between the start and end marks is kept as one token even if it contains
             // operator characters.
-            foreach (string token in Regex.Split(exprStr, matchPattern))
+            foreach (string token in (string.IsNullOrEmpty(_variableMarks[0]) || string.IsNullOrEmpty(_variableMarks[1]) ? new string[] { exprStr } : Regex.Split(exprStr, matchPattern)))
             {
                 if (token == _variableMarks[0])
                     isInVariable = true;
@@ -397,15 +397,23 @@ namespace IxbeNor.SafePmt.Compiler.Parser
             bool negative = false;
             ExprOperator l_exprOper = null;
             ExprOperator r_exprOper = null;
+            ExprOperator u_exprOper = null;
+            int unaryPos = 0;
             List<ExprToken> ops = new List<ExprToken>();
 
             // Loop continues while tokens remain or an operator is still pending, so trailing
             // operations run after the token list empties.
             while ((tokens.Count != 0) || (l_exprOper != null) || (r_exprOper != null))
             {
+                if ((u_exprOper != null) && (ops.Count > unaryPos)) //Exekvera unär operand efter operator
+                {
+                    ops[unaryPos] = (retVars == null ? u_exprOper.ExecuteUnary(ops[unaryPos]) : new ExprToken(0)); //Vi vill ej substituera värden i debugläge
+                    u_exprOper = null;
+                }
+
                 // A leading operator with one operand is applied as unary, e.g. "-3" gives -3;
                 // this throws if the operator was added without a unary function.
-                if ((l_exprOper != null) && negative && (ops.Count == 1)) //Exekvera negativ operand
+                else if ((l_exprOper != null) && negative && (ops.Count == 1)) //Exekvera negativ operand
                 {
                     ops[0] = (retVars == null ? l_exprOper.ExecuteUnary(ops[0]) : new ExprToken(0)); //Vi vill ej substituera värden i debugläge
                     l_exprOper = null;
@@ -465,6 +473,14 @@ namespace IxbeNor.SafePmt.Compiler.Parser
                         ExprOperator exprOper = null;
                         if (_mapOperators.TryGetValue(tokens[0].Token, out exprOper))
                         {
+                            if ((l_exprOper != null) && (ops.Count == (r_exprOper == null ? 1 : 2)))
+                            {
+                                // An operator directly after another applies as unary to the next operand.
+                                u_exprOper = exprOper;
+                                unaryPos = ops.Count;
+                                tokens.RemoveAt(0);
+                                continue;
+                            }
                             if (l_exprOper == null)
                                 l_exprOper = exprOper;
                             else if (r_exprOper == null)
@@ -546,14 +562,14 @@ namespace IxbeNor.SafePmt.Compiler.Parser
         private void Setup()
         {
             // Registration order sets the precedence, from "%" as the tightest to "BIT_SHR" as the
-            // loosest, and all these operators also join the tokenizer pattern.
+            // loosest, with "-" sharing the level of "+"; all these operators also join the tokenizer pattern.
             AddOperator("%", (double arg1, double arg2) => arg1 % arg2, -1);
             AddOperator("^", (double arg1, double arg2) => Math.Pow(arg1, arg2), -1);
             AddOperator(":", (double arg1, double arg2) => arg1 / arg2, -1);
             AddOperator("/", (double arg1, double arg2) => (arg1 / arg2), -1);
             AddOperator("*", (double arg1, double arg2) => (arg1 * arg2), -1);
             AddOperator("+", (double arg1, double arg2) => (arg1 + arg2), (double arg1) => (arg1), -1);
-            AddOperator("-", (double arg1, double arg2) => (arg1 - arg2), (double arg1) => (-arg1), -1);
+            AddOperator("-", (double arg1, double arg2) => (arg1 - arg2), (double arg1) => (-arg1), _mapOperators["+"].Priority);
             AddOperator(">", (double arg1, double arg2) => (arg1 > arg2 ? 1 : 0), -1);
             AddOperator("<", (double arg1, double arg2) => (arg1 < arg2 ? 1 : 0), -1);
             AddOperator("=", (double arg1, double arg2) => (arg1 == arg2 ? 1 : 0), -1);
