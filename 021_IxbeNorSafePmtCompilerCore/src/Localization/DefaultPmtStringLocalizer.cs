@@ -57,9 +57,9 @@ namespace IxbeNor.SafePmt.Compiler.Core.Localization
 
             if (ci != null)
             {
-                // Matching uses Contains on the culture name, so "de-DE" selects the German file
+                // Matching uses the culture name as the file suffix, so "de-DE" selects the German file
                 // while a neutral "de" or any other culture falls back to en-US.
-                var l = allResources.SingleOrDefault(s => s.Name.ToUpper().Contains(ci.Name.ToUpper()));
+                var l = allResources.SingleOrDefault(s => s.Name.ToUpper().EndsWith("_" + ci.Name.ToUpper() + ".XAML"));
                 localizationStream = l == null ? allResources.SingleOrDefault(s => s.Name.ToUpper().Contains(defaultCultureInfo.Name.ToUpper())).Stream : l.Stream;
             }
             else
