@@ -97,7 +97,10 @@ namespace SafePLC.Common.Gui.Behaviors
             switch (e.Key)
             {
                 case Key.Return:
-                    GoToNextRow();
+                    if (!(IsMultiline && AssociatedObject != null && AssociatedObject.IsKeyboardFocusWithin))
+                    {
+                        GoToNextRow();
+                    }
                     break;
                 case Key.F2:
                     AssociatedObject?.Focus();
@@ -105,9 +108,12 @@ namespace SafePLC.Common.Gui.Behaviors
                     AssociatedObject.CaretIndex = AssociatedObject.Text.Length;
                     break;
             }
-            // Every key-up in the cell editor is marked handled, including keys other than Enter
-            // and F2.
-            e.Handled = true;
+            // Every key-up in the cell editor except Escape is marked handled, including keys other
+            // than Enter and F2.
+            if (e.Key != Key.Escape)
+            {
+                e.Handled = true;
+            }
         }
 
         protected override void OnAttached()
