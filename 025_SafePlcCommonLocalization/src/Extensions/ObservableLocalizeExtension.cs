@@ -16,7 +16,7 @@ namespace SafePlc.Common.Localization.Extensions
         protected ObservableLocalizeExtension()
         {
             // Subscribes in the constructor with strong references, so the aggregator keeps every
-            // instance alive.
+            // instance alive until its target has been collected.
             SubscribeToLocalizationEvents();
         }
 
@@ -27,7 +27,13 @@ namespace SafePlc.Common.Localization.Extensions
             return GetCurrentValue(serviceProvider);
         }
 
-        protected object TargetObject { get; private set; }
+        private WeakReference<object> targetObject;
+
+        protected object TargetObject
+        {
+            get => targetObject != null && targetObject.TryGetTarget(out var target) ? target : null;
+            private set => targetObject = value == null ? null : new WeakReference<object>(value);
+        }
         protected object TargetProperty { get; private set; }
 
         private void StoreTargetObjectInformation(IServiceProvider serviceProvider)
@@ -57,9 +63,34 @@ namespace SafePlc.Common.Localization.Extensions
             eventAggregator.GetEvent<CommonLocalizationModuleEvents.LocalizationResourcesChanged>().Subscribe(CommonLocalizationModuleEvents_LocalizationResourcesChanged, true);
         }
 
-        private void CommonModuleEvents_OnCurrentLanguageChanged(string _) => RefreshValue();
+        private void CommonModuleEvents_OnCurrentLanguageChanged(string _)
+        {
+            if (!UnsubscribeIfTargetCollected())
+            {
+                RefreshValue();
+            }
+        }
 
-        private void CommonLocalizationModuleEvents_LocalizationResourcesChanged() => RefreshValue();
+        private void CommonLocalizationModuleEvents_LocalizationResourcesChanged()
+        {
+            if (!UnsubscribeIfTargetCollected())
+            {
+                RefreshValue();
+            }
+        }
+
+        private bool UnsubscribeIfTargetCollected()
+        {
+            if (targetObject == null || TargetObject != null)
+            {
+                return false;
+            }
+
+            var eventAggregator = ServiceLocator.GetService<IEventAggregator>();
+            eventAggregator.GetEvent<CommonLocalizationModuleEvents.CurrentLanguageChanged>().Unsubscribe(CommonModuleEvents_OnCurrentLanguageChanged);
+            eventAggregator.GetEvent<CommonLocalizationModuleEvents.LocalizationResourcesChanged>().Unsubscribe(CommonLocalizationModuleEvents_LocalizationResourcesChanged);
+            return true;
+        }
 
         #endregion
     }

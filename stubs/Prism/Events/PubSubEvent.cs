@@ -18,6 +18,12 @@ namespace Prism.Events
                 _subscriptions.Add(subscription);
         }
 
+        protected void InternalUnsubscribe(Delegate action)
+        {
+            lock (_subscriptions)
+                _subscriptions.RemoveAll(s => Equals(s.GetAction(), action));
+        }
+
         protected void InternalPublish(params object[] arguments)
         {
             List<Delegate> targets;
@@ -75,6 +81,8 @@ namespace Prism.Events
             InternalSubscribe(action, keepSubscriberReferenceAlive);
         }
 
+        public void Unsubscribe(Action action) => InternalUnsubscribe(action);
+
         public void Publish() => InternalPublish();
     }
 
@@ -86,6 +94,8 @@ namespace Prism.Events
         {
             InternalSubscribe(action, keepSubscriberReferenceAlive);
         }
+
+        public void Unsubscribe(Action<TPayload> action) => InternalUnsubscribe(action);
 
         public void Publish(TPayload payload) => InternalPublish(payload);
     }
