@@ -136,6 +136,7 @@ namespace DranoVex.Common.TocParser.Model
             ClassId = classId;
             Id = Guid.NewGuid();
             AssociatedTocFile = tocFile;
+            Children = new List<ITocEntry>();
             // ClassId 1 names the master device. Values 2 to 4095 name slaves, numbered ClassId
             // minus one, so 5 gives "Slave device 4". Zero and values of 4096 or more use the
             // config name.
@@ -195,7 +196,7 @@ namespace DranoVex.Common.TocParser.Model
         /// <param name="child">Entry to add</param>
         public void AddChild(ITocEntry child)
         {
-            // The constructor never creates Children, so it stays null unless set from outside,
+            // The constructor creates Children; it is null only if set to null from outside,
             // and this call is then a no-op.
             Children?.Add(child);
         }
@@ -205,7 +206,7 @@ namespace DranoVex.Common.TocParser.Model
         /// </summary>
         public void OrderChildren()
         {
-            // Throws if Children is still null, which is its state after construction.
+            // Throws if Children has been set to null from outside.
             Children = new List<ITocEntry>(Children.OrderBy(f => f.ClassId));
         }
 
