@@ -189,7 +189,7 @@ class LORRITORService : IESIService
         {
             // The device profile is always appended after the module's own entries, so a module
             // without a profile still exposes the device's objects and data types.
-            var moduleProfile = (module.Profile is not null)
+            var moduleProfile = (module.Profile is not null && module.Profile.Item is not string)
                 ? new LORRITORModuleProfile(module.Profile)
                 : LORRITORModuleProfile.Empty;
             var deviceProfile = device.Profile;
@@ -272,7 +272,7 @@ class LORRITORService : IESIService
         private static IEnumerable<ObjectType> GetProfileObjects(ProfileType profile)
         {
             // The cast throws InvalidCastException if the item is neither null nor a
-            // DictionaryType; a string item is kept out by the device path but not by the module
+            // DictionaryType; a string item is kept out by both the device path and the module
             // path.
             var objects = ((DictionaryType)profile?.Item)?.Objects;
             return objects ?? Enumerable.Empty<ObjectType>();
