@@ -1010,7 +1010,7 @@ namespace SafePLC.LORRITOR.Model.Extensions
                     elements.Add(SetCrc);
 
                     var safe = module.SafetyParaMapping.Where(safe => safe.SRA_Parameter == false);
-                    var entry = safe.First().Entry.Where(entry => entry.Name.First().Value.Contains("CRC"));
+                    var entry = safe.FirstOrDefault()?.Entry?.Where(entry => entry.Name?.FirstOrDefault()?.Value?.Contains("CRC") == true);
                     if (entry != null && entry.Any())
                     {
                         PdoTypeEntry crcEntry = entry.First();
@@ -1199,8 +1199,8 @@ namespace SafePLC.LORRITOR.Model.Extensions
                             }
                             if (entryName != null) 
                             {
-                                elements.Add(addSet(addBrace(entryName), "_word" + countWord, " / ", Math.Pow(2, bitLenCount).ToString(), "BIT_AND ", "0xffff", type: "Int32"));
-                                calculateBitLenCount(ref countBit, ref bitCountInWord, ref countWord, bitLen - bitLenCount, 16);
+                                elements.Add(addSet(addBrace(entryName), "_word" + countWord, " / ", Math.Pow(2, bitLen - bitLenCount).ToString(), "BIT_AND ", "0xffff", type: "Int32"));
+                                calculateBitLenCount(ref countBit, ref bitCountInWord, ref countWord, bitLenCount, 16);
                             }
                         }
                     }
