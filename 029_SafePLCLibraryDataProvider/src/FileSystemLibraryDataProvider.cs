@@ -138,7 +138,7 @@ namespace SafePLC.LibraryDataProvider
 
             // Bare relative monikers get the root prefix first. The result is then checked so that
             // ".." segments cannot leave the library folder.
-            return EnsureInsideLibrary(moniker.Replace(_rootDirectoryMoniker, _uri).Replace(@"/", @"\"));
+            return EnsureInsideLibrary((_uri + moniker.Substring(_rootDirectoryMoniker.Length)).Replace(@"/", @"\"));
         }
 
         private string GetMonikerFromFilePath(string path)
@@ -150,7 +150,7 @@ namespace SafePLC.LibraryDataProvider
         {
             EnsureMoniker(ref moniker);
 
-            return EnsureInsideLibrary(moniker.Replace(_rootDirectoryMoniker, _uri).Replace(@"/", @"\"));
+            return EnsureInsideLibrary((_uri + moniker.Substring(_rootDirectoryMoniker.Length)).Replace(@"/", @"\"));
         }
 
         private string EnsureInsideLibrary(string path)
