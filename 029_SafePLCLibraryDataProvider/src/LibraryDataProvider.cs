@@ -359,11 +359,23 @@ namespace SafePLC.LibraryDataProvider
 
             byte[] cachedItem;
 
-            // Only the binary copy is carried over. A string read of the target goes to the
-            // backend, which is blocked by the pending change counted above.
+            // The cached source content is carried over in both forms. If only the target is
+            // cached, the cache is cleared so no older content of the target is returned.
+            string cachedString;
+
             if (_cache.TryGetCachedBinaryData(source, out cachedItem))
             {
                 _cache.CacheBinaryData(target, cachedItem);
+                _cache.CacheStringData(target, Encoding.UTF8.GetString(cachedItem));
+            }
+            else if (_cache.TryGetCachedStringData(source, out cachedString))
+            {
+                _cache.CacheStringData(target, cachedString);
+                _cache.CacheBinaryData(target, Encoding.UTF8.GetBytes(cachedString));
+            }
+            else if (_cache.TryGetCachedBinaryData(target, out cachedItem) || _cache.TryGetCachedStringData(target, out cachedString))
+            {
+                _cache.ClearCache();
             }
 
             return result;
