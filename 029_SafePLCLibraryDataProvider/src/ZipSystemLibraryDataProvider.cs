@@ -29,7 +29,7 @@ namespace SafePLC.LibraryDataProvider
 
         public bool Unregister(string clientId)
         {
-            _zipFile.Dispose();
+            _zipFile?.Dispose();
 
             return true;
         }
@@ -114,7 +114,7 @@ namespace SafePLC.LibraryDataProvider
 
             _zipFile.CopyFile(source, target, _uri, ref errorMessage);
 
-            return true;
+            return string.IsNullOrEmpty(errorMessage);
         }
 
         string _uri;
