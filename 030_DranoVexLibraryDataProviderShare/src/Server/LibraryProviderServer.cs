@@ -12,7 +12,7 @@ namespace SafePLC.LibraryDataProvider.Shared.Server
     public class LibraryProviderServer
     {
         private readonly LibraryProviderServiceExecutor _libraryProviderServiceFactory;
-        private bool _started;
+        private volatile bool _started;
         private long _max;
 
         public LibraryProviderServer(ILibraryDataProvider libraryProvider)
@@ -38,13 +38,17 @@ namespace SafePLC.LibraryDataProvider.Shared.Server
         public void ProcessRequests(ResponseSocket socket)
         {
             // Receive the request envelope
-            byte[] requestBytes = socket.ReceiveFrameBytes();
+            byte[] requestBytes;
+            if (!socket.TryReceiveFrameBytes(TimeSpan.FromSeconds(1), out requestBytes))
+            {
+                return;
+            }
             Envelope requestEnvelope = new Envelope();
             requestEnvelope.MergeFrom(requestBytes);
 
             // Check the contained request type and unpack it
             Request request = null;
-            if (requestEnvelope.Message != null && !requestEnvelope.Message.TryUnpack(out request))
+            if (requestEnvelope.Message == null || !requestEnvelope.Message.TryUnpack(out request))
             {
                 socket.SendFrame(new Envelope
                 {
