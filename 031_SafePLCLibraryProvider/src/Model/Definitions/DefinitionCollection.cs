@@ -49,7 +49,7 @@ namespace SafePLC.LibraryProvider.Model.Definitions
 
         public void Clear()
         {
-            foreach (var definition in GetDefinitions())
+            foreach (var definition in GetDefinitions().ToList())
             {
                 Remove(definition);
             }
@@ -80,6 +80,7 @@ namespace SafePLC.LibraryProvider.Model.Definitions
             {
                 return false;
             }
+            var removed = false;
             // Only the first element with a matching id in each section is removed.
             foreach (var section in _parentElement.Elements(_structureInfo.SectionName))
             {
@@ -88,14 +89,18 @@ namespace SafePLC.LibraryProvider.Model.Definitions
                                             var id = (string)x.Attribute(_structureInfo.IdentifierName);
                                             return id == item.Id;
                                         });
-                element?.Remove();
+                if (element != null)
+                {
+                    element.Remove();
+                    removed = true;
+                }
             }
-            // Saves the parent even if nothing matched, and always returns true unless the item is
-            // null.
+            // Saves the parent even if nothing matched, and returns whether any element was removed.
             _definitionProvider.UpdateDefinition(_structureInfo.ParentDefinitionId, _parentElement);
-            // The item is not taken out of the cached list, so enumeration keeps returning it.
+            // The item is also taken out of the cached list, so enumeration no longer returns it.
+            _definitions?.Remove(item);
             item.ParentReferences.Remove(_structureInfo.ParentDefinitionId);
-            return true;
+            return removed;
         }
 
         private IList<ILibraryLogicalElementDefinition> GetDefinitions()
