@@ -50,6 +50,7 @@ namespace SafePLC.LibraryProvider.Model.Descriptors.PmtExport
                 _parentReference = string.Empty;
                 _displayName = "Root";
                 _value = "Root";
+                _iconPath = string.Empty;
             }
         }
 
