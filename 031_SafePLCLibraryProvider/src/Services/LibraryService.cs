@@ -117,9 +117,9 @@ namespace SafePLC.LibraryProvider.Services
 
         public void CopyFile(string source, string target)
         {
-            // The source is read from the provider at copy time, so a pending edit to the source
-            // is not carried to the target.
-            _pendingData[target] = new PendingData(_libraryProvider.GetBinaryData(source));
+            // The source is read at copy time, pending content first, so a pending edit to the
+            // source is carried to the target.
+            _pendingData[target] = new PendingData(GetBinaryData(source));
             if (_pendingMonikers.All(x => x.SourceMoniker != target))
                 _pendingMonikers.Add(new PendingMoniker(target, PendingMoniker.Kinds.File, PendingMoniker.Actions.Create));
             _pendingActions.Add(new LibraryCopyFileAction(_libraryProvider, _structure, source, target));
