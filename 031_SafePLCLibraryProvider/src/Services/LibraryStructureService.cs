@@ -36,6 +36,8 @@ namespace SafePLC.LibraryProvider.Services
         {
             // Any moniker containing ".git" anywhere in its path is left out of the index.
             _monikers = new List<string>(monikers.Where(x => !x.Contains(".git")));
+            _filesCache.Clear();
+            _directoriesCache.Clear();
         }
 
         public List<string> EnumerateDirectories(string relativePath)
@@ -127,12 +129,18 @@ namespace SafePLC.LibraryProvider.Services
             if (!_monikers.Contains(path))
             {
                 _monikers.Add(path);
+                _filesCache.Clear();
+                _directoriesCache.Clear();
             }
         }
 
         public void RemoveMoniker(string path)
         {
-            _monikers.Remove(path);
+            if (_monikers.Remove(path))
+            {
+                _filesCache.Clear();
+                _directoriesCache.Clear();
+            }
         }
 
         private static string NormalizeDirectoryPath(string path)
