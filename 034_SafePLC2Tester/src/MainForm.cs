@@ -227,9 +227,11 @@ namespace SafePLC2_Tester
         private static List<string> TOCHeadCompare (TocHead TOC1, TocHead TOC2)
             {
             List<string> Result = new List<string>();
-            // Walks only the entry count of TOC1. If TOC2 has fewer entries, indexing it throws.
-            // TOCCompare reports a count mismatch but still calls this method.
-            for (int i = 0; i < TOC1.Get_entries.Count; i++)
+            // Walks only the entries present on both sides. A count mismatch is reported at
+            // every level, the root included.
+            if (TOC1.Get_entries.Count != TOC2.Get_entries.Count)
+                Result.Add("Different entry count!");
+            for (int i = 0; i < TOC1.Get_entries.Count && i < TOC2.Get_entries.Count; i++)
                 {
                 if (TOC1.Get_entries[i].Get_headers.Count != TOC2.Get_entries[i].Get_headers.Count)
                     Result.Add("Different Header count! at " + TOC1.Get_entries[i].ClassId.ToString());
@@ -253,12 +255,12 @@ namespace SafePLC2_Tester
                 bool pass = true;
                 for (int j = 0; j < TOC1.Get_entries[i].Get_cstruct.Count; j++)
                     {
-                    // A DataList length mismatch is reported, but the value loop below still runs
-                    // to TOC1's length. A shorter TOC2 list then throws.
+                    // A DataList length mismatch is reported, and the value loop below runs only
+                    // over the values present in both lists.
                     if (TOC1.Get_entries[i].Get_cstruct[j].DataList.Count != TOC2.Get_entries[i].Get_cstruct[j].DataList.Count)
                         Result.Add("Different Struct count! at " + ((CData)TOC1.Get_entries[i].Get_cstruct[j]).Name);
 
-                    for (int k = 0; k < TOC1.Get_entries[i].Get_cstruct[j].DataList.Count; k++)
+                    for (int k = 0; k < TOC1.Get_entries[i].Get_cstruct[j].DataList.Count && k < TOC2.Get_entries[i].Get_cstruct[j].DataList.Count; k++)
                         if (TOC1.Get_entries[i].Get_cstruct[j].DataList[k].Value != TOC2.Get_entries[i].Get_cstruct[j].DataList[k].Value)
                             pass = false;
                     }
@@ -288,11 +290,6 @@ namespace SafePLC2_Tester
             TOCRoot.ReadRecurently(reader1, 0L);
             TOCRoot2.ReadRecurently(reader2, 0L);
 
-            if (TOCRoot.Get_entries.Count != TOCRoot2.Get_entries.Count)
-                {
-                Result.Add("Different entry count!");
-                pass = false;
-                }
             Result.AddRange(TOCHeadCompare(TOCRoot, TOCRoot2));
 
             // Any message, including a count mismatch, fails the comparison. "TOC Identical" is
