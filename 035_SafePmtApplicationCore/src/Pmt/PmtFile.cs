@@ -233,8 +233,16 @@ namespace SafePmt.Application.Core.Pmt
 
 			Directory.CreateDirectory(savePath);
 
+			var fullSavePath = Path.GetFullPath(savePath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+
 			foreach (var entry in entries)
 			{
+				var targetPath = Path.GetFullPath(Path.Combine(fullSavePath, entry.FileName));
+				if (!targetPath.StartsWith(fullSavePath, StringComparison.OrdinalIgnoreCase))
+				{
+					continue;
+				}
+
 				entry.Extract(savePath);
 			}
 
@@ -295,7 +303,7 @@ namespace SafePmt.Application.Core.Pmt
 		{
 			var assets = new List<PmtFileAsset>();
 
-			foreach (var entry in zip.Entries.Where(x => x.FileName.StartsWith(path)))
+			foreach (var entry in zip.Entries.Where(x => x.FileName.StartsWith(path) && !x.IsDirectory))
 			{
 				using (var stream = new MemoryStream())
 				{
@@ -314,7 +322,7 @@ namespace SafePmt.Application.Core.Pmt
 		{
 			var retval = new List<PmtFileResource>();
 
-			foreach (var entry in zip.Entries.Where(x => x.FileName.StartsWith(folderPath)))
+			foreach (var entry in zip.Entries.Where(x => x.FileName.StartsWith(folderPath) && !x.IsDirectory))
 			{
 				using (var stream = new MemoryStream())
 				{
