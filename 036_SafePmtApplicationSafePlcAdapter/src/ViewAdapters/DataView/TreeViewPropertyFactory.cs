@@ -108,7 +108,7 @@ namespace SafePmt.Application.SafePlcAdapter.ViewAdapters.DataView
 
                 // Compares against the captured value, not the default, so an entry that opened
                 // with a custom value and is edited back to it counts as unedited.
-                IsUserEdited = !value.Equals(_initialPropertyValues[propertyName]);
+                IsUserEdited = !Equals(value, _initialPropertyValues[propertyName]);
                 NotifyPropertyChanged(nameof(IsUserEdited));
             }
 
@@ -197,9 +197,9 @@ namespace SafePmt.Application.SafePlcAdapter.ViewAdapters.DataView
             }
 
             /// <summary>
-            /// Unlike the Value getter, this throws when the original value is null.
+            /// Like the Value getter, a missing original value becomes default(T).
             /// </summary>
-            public override T OriginalValue => _pmtProperty.OriginalValue.Value;
+            public override T OriginalValue => _pmtProperty.OriginalValue.GetValueOrDefault();
 
             // Without a user limit the library's limit applies.
             public bool IsDefaultMinValue => !_pmtProperty.UserMinValue.HasValue;
