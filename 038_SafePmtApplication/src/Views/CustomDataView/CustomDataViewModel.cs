@@ -100,9 +100,11 @@ namespace SafePmt.Application.Views.CustomDataView
             if (pmtExportableSheet == null)
                 return;
             
-            // SingleOrDefault returns null when no element matches, and reading
-            // ExportableProperties from it then throws; duplicate ids also throw.
-            var selectedLogicalElementParams = pmtExportableSheet.LogicalElements.SingleOrDefault(le => le.Id == selectedNodeId).ExportableProperties;
+            // SingleOrDefault returns null when no element matches, and navigation then ends
+            // here; duplicate ids throw.
+            var selectedLogicalElementParams = pmtExportableSheet.LogicalElements.SingleOrDefault(le => le.Id == selectedNodeId)?.ExportableProperties;
+            if (selectedLogicalElementParams == null)
+                return;
             // Without an associated object id the previous Properties are left in place.
             if (!string.IsNullOrEmpty(_associatedObjId))
             {
