@@ -134,7 +134,7 @@ namespace SafePLCApp.Core
         private string GetTrimmedPath(double width)
         {
             string filename = System.IO.Path.GetFileName(Path);
-            string directory = System.IO.Path.GetDirectoryName(Path);
+            string directory = System.IO.Path.GetDirectoryName(Path) ?? "";
 
             var trimming = false;
 

@@ -42,7 +42,9 @@ namespace SafePLCApp.Core
             double height = 0;
             foreach (var c in text)
             {
-                ushort glyphIndex = glyphTypeface.CharacterToGlyphMap[c];
+                ushort glyphIndex;
+                if (!glyphTypeface.CharacterToGlyphMap.TryGetValue(c, out glyphIndex))
+                    return GetFormattedTextWidth(text, fontFamily, fontStyle, fontWeight, fontStretch, fontSize);
                 double width = glyphTypeface.AdvanceWidths[glyphIndex] * fontSize;
                 double glyphHeight = glyphTypeface.AdvanceHeights[glyphIndex] * fontSize;
                 if (glyphHeight > height)
@@ -105,7 +107,7 @@ namespace SafePLCApp.Core
         private string GetTrimmedPath(double width)
         {
             string filename = System.IO.Path.GetFileName(Path);
-            string dirname = System.IO.Path.GetDirectoryName(Path);
+            string dirname = System.IO.Path.GetDirectoryName(Path) ?? "";
             bool done = false;
 
             while (true)
@@ -117,9 +119,9 @@ namespace SafePLCApp.Core
 
                 done = true;
 
-                dirname = dirname.Substring(0, dirname.Length - 1);
-                if (dirname.Length == 0)
+                if (dirname.Length <= 1)
                     return "...\\" + filename;
+                dirname = dirname.Substring(0, dirname.Length - 1);
             }
 
             return done ?
