@@ -424,7 +424,7 @@ namespace SafePLCApp.MVVM.ViewModel
             string newValue = ShowOpenLibraryDialog();
             if (!string.IsNullOrEmpty(newValue))
             {
-                if (Path.GetExtension(newValue).Contains(LibraryFileExtension.slx.ToString()))
+                if (string.Equals(Path.GetExtension(newValue), "." + LibraryFileExtension.slx, StringComparison.OrdinalIgnoreCase))
                 {
                     PathLibrary = Path.GetDirectoryName(newValue);
                 }
