@@ -63,6 +63,32 @@ namespace SafePLC.LibraryDataProvider.Tests
         }
 
         [Fact]
+        public void Folder_named_like_the_library_is_created_and_written_inside_the_library()
+        {
+            string folder = TestLibrary.Create();
+            var provider = CreateProvider();
+            provider.Register("", folder);
+
+            provider.CreateDirectory("Main/Devices/Main/");
+            provider.CreateFile("Main/Devices/Main/def_main.xml", "<Root />");
+
+            Assert.Equal("<Root />", File.ReadAllText(Path.Combine(folder, "Devices", "Main", "def_main.xml")));
+        }
+
+        [Fact]
+        public void Copied_file_is_read_back_with_the_copied_content_before_the_save()
+        {
+            var provider = CreateProvider();
+            provider.Register("", TestLibrary.Create());
+            Assert.StartsWith("<Root Version", provider.GetStringData("Main/Devices/DEV1/def_dev1.xml"));
+
+            provider.CreateFile("Main/Devices/DEV1/new.xml", new byte[] { 60, 97, 47, 62 });
+            provider.CopyFile("Main/Devices/DEV1/new.xml", "Main/Devices/DEV1/def_dev1.xml");
+
+            Assert.Equal("<a/>", provider.GetStringData("Main/Devices/DEV1/def_dev1.xml"));
+        }
+
+        [Fact]
         public void Missing_library_or_file_gives_the_provider_errors()
         {
             var provider = CreateProvider();

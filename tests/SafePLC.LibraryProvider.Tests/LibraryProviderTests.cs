@@ -164,5 +164,23 @@ namespace SafePLC.LibraryProvider.Tests
             Assert.False(service.ContainsFile("Main/Devices/DEV2/def_dev2.xml"));
             Assert.False(File.Exists(Path.Combine(folder, "Devices", "DEV2", "def_dev2.xml")));
         }
+
+        [Fact]
+        public void New_file_and_its_copy_are_listed_after_the_save()
+        {
+            string folder = TestLibrary.Create();
+            var dataProvider = new LibraryDataProvider.LibraryDataProvider(new LibraryDataProvider.LibraryDataProviderCache(),
+                new SafePLC.Common.Logger.LoggerFactory(new SettingsService(), new SafePLC.Common.Logger.LoggerTransports.DummyLoggerTransport()));
+            dataProvider.Register("", folder);
+            var service = new LibraryService(folder, dataProvider);
+            Assert.Equal(new[] { "def_dev1.xml" }, service.EnumerateFiles("Main/Devices/DEV1/", "", "*.xml"));
+
+            service.CreateFile("Main/Devices/DEV1/def_new.xml", "<Root />");
+            service.CopyFile("Main/Devices/DEV1/def_new.xml", "Main/Devices/DEV1/def_copy.xml");
+            Assert.True(service.SaveLibrary());
+
+            Assert.Equal(new[] { "def_dev1.xml", "def_new.xml", "def_copy.xml" }, service.EnumerateFiles("Main/Devices/DEV1/", "", "*.xml"));
+            Assert.Equal("<Root />", File.ReadAllText(Path.Combine(folder, "Devices", "DEV1", "def_copy.xml")));
+        }
     }
 }

@@ -100,6 +100,18 @@ public class BatchTests : IDisposable
     }
 
     [Fact]
+    public void TocWithFewerEntriesFailsTheRow()
+    {
+        var head = new TocImage.Head { ClassId = 0x1000 };
+        head.Entries.Add(new TocImage.Entry { ClassId = 0x7020, ElementSize = 4, Count = 1, Data = new byte[] { 10, 0, 20, 0 } });
+        head.Entries.Add(new TocImage.Entry { ClassId = 0x7020, ElementSize = 4, Count = 1, Data = new byte[] { 30, 0, 40, 0 } });
+        Layout("F", new[] { new byte[] { 1 }, Toc(10) }, new[] { new byte[] { 1 }, new byte[500].Concat(TocImage.Build(head)).ToArray() });
+
+        Assert.Equal(new[] { "F.lay Fail" }, RunBatch("F.lay"));
+        Assert.Contains("Different entry count!", ResultTxt("F"));
+    }
+
+    [Fact]
     public void MissingTemplateOrOutputFailsTheRow()
     {
         Layout("D", null, new[] { new byte[] { 1 }, Toc(10) });
