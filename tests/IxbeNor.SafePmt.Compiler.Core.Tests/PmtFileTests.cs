@@ -86,4 +86,12 @@ public class PmtFileTests : IDisposable
         Assert.False(result.IsSuccessful);
         Assert.Contains(result.CompilationMessages, m => m.Severity == 4 && m.Message.Contains("variable k"));
     }
+
+    [Fact]
+    public void AFormulaSubtractsAndAddsFromLeftToRight()
+    {
+        CompilationResult result = Create(normalization: "Scale", variables: "<Variable Name=\"Scale\" Formula=\"{Value}-400+100\" />").Compile(_dir);
+        Assert.True(result.IsSuccessful);
+        Assert.Equal(200u, BitConverter.ToUInt32(File.ReadAllBytes(Path.Combine(_dir, "PMTValues.bin")), 12));
+    }
 }

@@ -89,6 +89,23 @@ namespace SafePLC.LibraryDataProvider.Tests
         }
 
         [Fact]
+        public void Removing_a_splib_folder_keeps_the_folders_whose_names_start_alike()
+        {
+            string splib = Path.Combine(Path.GetDirectoryName(TestLibrary.Create()), "library.splib");
+            Assert.True(ZipMgr.LibraryToZip(Path.Combine(Path.GetDirectoryName(splib), "Main"), splib, out _));
+            var provider = CreateProvider();
+            provider.Register("", splib);
+
+            provider.CreateDirectory("Library/Devices/DEV");
+            provider.CreateFile("Library/Devices/DEV/def_dev.xml", "<Device/>");
+            provider.RemoveDirectory("Library/Devices/DEV");
+            provider.SaveLibrary();
+
+            Assert.DoesNotContain("Library/Devices/DEV/def_dev.xml", provider.GetLibraryStructure());
+            Assert.Contains("Library/Devices/DEV1/def_dev1.xml", provider.GetLibraryStructure());
+        }
+
+        [Fact]
         public void Missing_library_or_file_gives_the_provider_errors()
         {
             var provider = CreateProvider();
