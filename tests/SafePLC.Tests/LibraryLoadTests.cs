@@ -61,6 +61,20 @@ namespace SafePLC.Tests
             Assert.Empty(CoreSession.Main.LibraryVM.SchemesRootLibObjects[SchemeTypeM.Functional].Single().Children);
         }
 
+        // A structure shown in two schemes is filed once, under the first of them.
+        [Fact]
+        public void AStructureOfTwoSchemesIsShownOnceInThePane()
+        {
+            string library = CopyOfTestLibrary();
+            string structure = Path.Combine(library, "library_structure.xml");
+            File.WriteAllText(structure, File.ReadAllText(structure).Replace("</SchemeFilter>", "</SchemeFilter><SchemeFilter>Groups</SchemeFilter>"));
+            string error = "";
+
+            Assert.True(Provider.LoadLibrary(ref error, library));
+
+            Assert.Single(CoreSession.Main.LibraryVM.SchemesRootLibObjects[SchemeTypeM.Functional]);
+        }
+
         [Fact]
         public void AMissingLibraryIsReportedAndTheLoadedOneStays()
         {
