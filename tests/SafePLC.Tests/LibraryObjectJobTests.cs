@@ -102,5 +102,20 @@ namespace SafePLC.Tests
                 Undo.EndCommandBatch();
             Assert.False(batchOpen);
         }
+
+        // The first tab closed by its close button shows the next one; a click on the tab after
+        // that then shows its own scheme.
+        [Fact]
+        public void AfterTheActiveTabIsClosedAClickOnAnotherTabShowsItsScheme()
+        {
+            DocumentVM doc = _main.DocVM;
+            doc.SelectedSchemeIndex = 0;
+            ObjectVM third = doc.Schemes[2];
+
+            doc.ActiveSchemeVM.CloseCommand.Execute(null);
+            doc.SelectedSchemeIndex = doc.Schemes.IndexOf(third);
+
+            Assert.Same(third, doc.ActiveSchemeVM);
+        }
     }
 }
