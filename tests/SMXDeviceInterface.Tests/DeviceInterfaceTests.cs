@@ -189,6 +189,19 @@ namespace SMXDeviceInterface.Tests
         }
 
         [Fact]
+        public void AProjectSavedOverALongerOneKeepsNoneOfItsBytes()
+        {
+            File.WriteAllBytes(Path.Combine(dir, "old.CFD"), new byte[8692]);
+            form = Open();
+            Edit(Select("ZSC-1", "Speed limit"), "2000");
+            // Saved under the name of an older, longer configuration
+            form.MyParentClass.outputFilename = Path.Combine(dir, "old.peXML");
+            string error;
+            Assert.True(form.DataDoc.SaveProject(out error, false), error);
+            Assert.Equal(Device.Cfg, File.ReadAllBytes(Path.Combine(dir, "old.CFD")));
+        }
+
+        [Fact]
         public void AProjectSavedAsPackageOpensAgainFromThePackage()
         {
             form = Open();
