@@ -87,6 +87,9 @@ namespace SafePLC.Tests
                 EmulatorProcess.WaitFor(() => Commands.DeviceInterfaceSCXSafeModeCommand.CanExecute(null));
                 Assert.True(Commands.DeviceInterfaceSCXSafeModeCommand.TryExecute(null));
                 Assert.Contains("Please press the <SCP ACK> pushbutton within 15 seconds to activate safe mode", _messages);
+                // Connection settings opened while connected are hidden, and the link stays connected
+                di.ConnectClassVM.OnLoadedCommand.Execute(null);
+                Assert.True(di.IsConnected);
             }
             finally
             {
