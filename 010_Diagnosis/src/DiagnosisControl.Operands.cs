@@ -890,7 +890,7 @@ namespace Diagnosis
             {
                 if (ConnectClass.AWL_SCP.Awl[i].BitAdr == kindSym)
                 {
-                    bool flag1 = false;
+                    bool matched = false;
                     
                     // PLCT and PLCT_EN match on the entry's PseudoAdr equalling the position
                     // itself. All other names match on PseudoAdr equalling the module number.
@@ -898,7 +898,7 @@ namespace Diagnosis
                     {
                         if (VarName == "PLCT_EN" || VarName == "PLCT")
                         {
-                            flag1 = true;
+                            matched = true;
                         }
                     }
                     if (ConnectClass.AWL_SCP.Awl[i].PseudoAdr == Component)
@@ -910,14 +910,14 @@ namespace Diagnosis
                             // VarValue unchanged.
                             if ((ConnectClass.AWL_SCP.Awl[i].ByteAdr & 0xff) == (VarValue - 1))
                             {
-                                flag1 = true;
+                                matched = true;
                             }
                         }
                         else if (VarName == "CBool")
                         {
                             if ((ConnectClass.AWL_SCP.Awl[i].ByteAdr & 0xff) == VarValue)
                             {
-                                flag1 = true;
+                                matched = true;
                             }
                         }
                         else if (VarValue2 != -1)
@@ -927,25 +927,25 @@ namespace Diagnosis
                             // 517 (0x0205). A VarValue2 of -1 means there is no second value.
                             if (ConnectClass.AWL_SCP.Awl[i].ByteAdr == ((VarValue << 8) + VarValue2))
                             {
-                                flag1 = true;
+                                matched = true;
                             }
                         }
                         else if ((ConnectClass.AWL_SCP.Awl[i].ByteAdr & 0xff) == VarValue)
                         {
-                            flag1 = true;
+                            matched = true;
                         }
                     }
-                    if (flag1)
+                    if (matched)
                     {
                         // The address is taken from AWL_Trans_SCP at the same index i, so both
                         // lists must be the same length and order. The byte sits 0x12 bytes into
                         // the marshalled image. The whole image is marshalled again for every
                         // matching entry.
-                        byte num3 =StructureToByteArray(PI,0)[ConnectClass.AWL_Trans_SCP.Awl[i].ByteAdr + 0x12];
+                        byte imageByte =StructureToByteArray(PI,0)[ConnectClass.AWL_Trans_SCP.Awl[i].ByteAdr + 0x12];
                         // Single-bit mask from the bit number: BitAdr 3 gives 2^3 = 8. The cast to
                         // byte only holds bit numbers 0..7.
-                        byte num4 = (byte)Math.Pow(2.0, (double)ConnectClass.AWL_Trans_SCP.Awl[i].BitAdr);
-                        if ((num3 & num4) == num4)
+                        byte bitMask = (byte)Math.Pow(2.0, (double)ConnectClass.AWL_Trans_SCP.Awl[i].BitAdr);
+                        if ((imageByte & bitMask) == bitMask)
                         {
                             pValue = 1;
                         }
