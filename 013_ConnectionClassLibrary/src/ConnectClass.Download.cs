@@ -690,9 +690,9 @@ namespace ConnectionClassLibrary
                             Command.TotalBlocks = (ushort)(DataLength / 26);
                             if (DataLength % 26 != 0) { Command.TotalBlocks += 1; }
                             Command.SendCounter = counter;
-                            int length2 = 26;
-                            if (DataLength < offset + length2) { length2 = DataLength - offset; }
-                            System.Buffer.BlockCopy(buffer, offset, Command.StopModeSendPacket.Data, 0, length2);
+                            int chunkLength = 26;
+                            if (DataLength < offset + chunkLength) { chunkLength = DataLength - offset; }
+                            System.Buffer.BlockCopy(buffer, offset, Command.StopModeSendPacket.Data, 0, chunkLength);
                             if (Command.TotalBlocks > Command.SendCounter)
                             {
                                 CurrentProcessPercent = Command.SendCounter * 100 / Command.TotalBlocks;
@@ -706,7 +706,7 @@ namespace ConnectionClassLibrary
                                 LastPacket = false;
                                 retry = 0;
                                 counter++;
-                                offset += length2;
+                                offset += chunkLength;
                                 ComStateResult = DynEnums.ValueOf("Upload_State.Success", DeviceId);
                                 // A reply counter that runs ahead of the counter just sent, or
                                 // three failures, leads straight to the resend path with retry set
@@ -733,7 +733,7 @@ namespace ConnectionClassLibrary
                                 Command.SendCounter = counter;
                                 Command.TotalBlocks = (ushort)(buffer.Length / Command.UploadDataBufferLength);
                                 if (DataLength % Command.UploadDataBufferLength != 0) { Command.TotalBlocks += 1; }
-                                System.Buffer.BlockCopy(buffer, offset, Command.StopModeSendPacket.Data, 0, length2);
+                                System.Buffer.BlockCopy(buffer, offset, Command.StopModeSendPacket.Data, 0, chunkLength);
                                 Command.Act = ConnectionConfig.Command_Ack(AlneZo.DynDicts.ValueOf(DeviceId, "Upload_Sequence", UploadCmd, DynEnums.ValueOf("Upload_Sequence_Definition.Upload", DeviceId)), this.ConnectedDeviceType, this.DeviceId);
                                 if (this.SendCommand(ref Command) == DynEnums.ValueOf("Command_State.Success", DeviceId))
                                 {
@@ -742,7 +742,7 @@ namespace ConnectionClassLibrary
                                         LastPacket = false;
                                         retry = 0;
                                         counter++;
-                                        offset += length2;
+                                        offset += chunkLength;
                                         ComStateResult = 100;
                                     }
                                     if (Command.RecievePacket.Packet_Counter > counter)
