@@ -113,8 +113,7 @@ namespace ConnectionClassLibrary
 
                     if (!IsErrorHappened)
                     {
-                        int st = SendCommand(ref Cmd);
-                        if (st == DynEnums.ValueOf("Command_State.Success", DeviceId))
+                        if (SendCommand(ref Cmd) == DynEnums.ValueOf("Command_State.Success", DeviceId))
                         {
                             //Device answer
                             if (Cmd.RecievePacket.Data[0] != 10 && !SCI) //data[0] = 10 for ok ans
