@@ -294,7 +294,7 @@ namespace ConnectionClassLibrary
             {
                 Transmit_State = DynEnums.ValueOf("Transmit_State.Diagnosis", DeviceId);
 
-                var ForLoopVariable = true;
+                var ReplyAccepted = true;
                 // The emulator path returns early, without the SYSTEM_IDLE that ends the device
                 // path below.
                 if (isEmulatorConnected())
@@ -332,10 +332,10 @@ namespace ConnectionClassLibrary
                         // Replies must arrive in order: the device packet counter has to match the
                         // local counter, which starts at 1. DCS replies are not checked.
                         if (dcs_Check)
-                            ForLoopVariable = true;
+                            ReplyAccepted = true;
                         else if (PacketCounter != Command.RecievePacket.Packet_Counter)
                         {
-                            ForLoopVariable = false;
+                            ReplyAccepted = false;
                         }
 
                         if (Connection_Media == DynEnums.ValueOf("Connect_Media.Serial", DeviceId))
@@ -344,11 +344,11 @@ namespace ConnectionClassLibrary
                             // request that arrives mid-transfer also aborts the read.
                             if (IdleRequestState || (PacketCounter == 1 && Command.RecievePacket.StartSign != 0xC3))
                             {
-                                ForLoopVariable = false;
+                                ReplyAccepted = false;
                             }
                         }
 
-                        if (ForLoopVariable)
+                        if (ReplyAccepted)
                         {
                             Buffer.BlockCopy(Command.RecievePacket.Data, 0, DiagData, Index, Count);
                             Index += Count;
@@ -422,15 +422,15 @@ namespace ConnectionClassLibrary
                 }
                 else if (SendCommand(ref Command) == DynEnums.ValueOf("Command_State.Success", DeviceId))
                 {
-                    var ForLoopVariable = true;
+                    var ReplyAccepted = true;
 
                     // On serial, a reply that does not start with 0xC3 is discarded.
                     if (Connection_Media == DynEnums.ValueOf("Connect_Media.Serial", DeviceId) && Command.RecievePacket.StartSign != 0xC3)
                     {
-                        ForLoopVariable = false;
+                        ReplyAccepted = false;
                     }
 
-                    if (ForLoopVariable)
+                    if (ReplyAccepted)
                     {
                         if (Command.RecievePacket != null)
                         {
@@ -471,14 +471,14 @@ namespace ConnectionClassLibrary
 
                 if (SendCommand(ref Command) == DynEnums.ValueOf("Command_State.Success", DeviceId))
                 {
-                    var ForLoopVariable = true;
+                    var ReplyAccepted = true;
 
                     if (Connection_Media == DynEnums.ValueOf("Connect_Media.Serial", DeviceId) && Command.RecievePacket.StartSign != 0xC3)
                     {
-                        ForLoopVariable = false;
+                        ReplyAccepted = false;
                     }
 
-                    if (ForLoopVariable)
+                    if (ReplyAccepted)
                     {
                         ScopeData = new byte[(int)MAX_DOWNLOADDATA];
                         Buffer.BlockCopy(Command.RecievePacket.Data, 0, ScopeData, 0, (int)MAX_DOWNLOADDATA);
