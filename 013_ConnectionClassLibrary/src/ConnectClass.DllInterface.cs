@@ -369,8 +369,8 @@ namespace ConnectionClassLibrary
         {
             if (ConnectedEmulator())
             {
-                var decrp = System.Text.Encoding.ASCII.GetBytes("connect");
-                EmulatorClient._SendRequest((UInt16)decrp.Length, decrp);
+                var packet = System.Text.Encoding.ASCII.GetBytes("connect");
+                EmulatorClient._SendRequest((UInt16)packet.Length, packet);
                 return true;
             }
             return false;
@@ -380,8 +380,8 @@ namespace ConnectionClassLibrary
         {
             if (ConnectedEmulator())
             {
-                var decrp = System.Text.Encoding.ASCII.GetBytes("start");
-                EmulatorClient._SendRequest((UInt16)decrp.Length, decrp);
+                var packet = System.Text.Encoding.ASCII.GetBytes("start");
+                EmulatorClient._SendRequest((UInt16)packet.Length, packet);
                 return true;
             }
             return false;
@@ -391,8 +391,8 @@ namespace ConnectionClassLibrary
         {
             if (ConnectedEmulator())
             {
-                var decrp = System.Text.Encoding.ASCII.GetBytes("stop");
-                EmulatorClient._SendRequest((UInt16)decrp.Length, decrp);
+                var packet = System.Text.Encoding.ASCII.GetBytes("stop");
+                EmulatorClient._SendRequest((UInt16)packet.Length, packet);
                 return true;
             }
             return false;
@@ -859,9 +859,9 @@ namespace ConnectionClassLibrary
         {
             do
             {
-                var decrp = System.Text.Encoding.ASCII.GetBytes("info");
-                decrp = EmulatorClient._ReadData(32, decrp);
-                Receive_Packet(decrp);
+                var packet = System.Text.Encoding.ASCII.GetBytes("info");
+                packet = EmulatorClient._ReadData(32, packet);
+                Receive_Packet(packet);
                 Wait(100);
             } while (RecieveThread.ThreadState != ThreadState.AbortRequested);
         }

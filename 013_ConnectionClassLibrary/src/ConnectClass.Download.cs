@@ -777,14 +777,14 @@ namespace ConnectionClassLibrary
                 Command = new ConnectionConfig.Command(this.ConnectedDeviceType, DynEnums.ValueOf("Command_Code.FL_WRITE_START_CFG", DeviceId), 0x00, CurrentSendMode, this.DeviceId);
                 this.SendCommand(ref Command);
                 Command = new ConnectionConfig.Command(this.ConnectedDeviceType, DynEnums.ValueOf("Command_Code.FL_WRITE_STATUS_CFG", DeviceId), 0x00, CurrentSendMode, this.DeviceId);
-                int counter2 = 0;
+                int statusRequests = 0;
                 do
                 {
                     Command = new ConnectionConfig.Command(this.ConnectedDeviceType, DynEnums.ValueOf("Command_Code.FL_WRITE_STATUS_CFG", DeviceId), 0x00, CurrentSendMode, this.DeviceId);
                     this.SendCommand(ref Command);
-                    counter2++;
+                    statusRequests++;
                 }
-                while (this.IsWritingNotDone || counter2 < 10); //Wait until writing is done
+                while (this.IsWritingNotDone || statusRequests < 10); //Wait until writing is done
 
                 // Returning to idle ends the upload session on the device.
                 this.SendCommand(DynEnums.ValueOf("Command_Code.SYSTEM_IDLE", DeviceId), 0x00, CurrentSendMode); //Restarts the modular
