@@ -500,7 +500,7 @@ namespace Scope
 			XmlWriter writer = XmlWriter.Create(saveFileDialog.FileName, settings);
 			try
 			{
-				int gs = 1;
+				int graphScale = 1;
 				// Output choice 0 means none. Choice n maps to bit value 2^(n-1), so 3 gives 4 and
 				// 8 gives 128.
 				switch (ch7bit)
@@ -633,17 +633,17 @@ namespace Scope
 				writer.WriteString(number.ToString());
 				writer.WriteEndElement();
 				writer.WriteStartElement("GraphScale_1");
-				// The scale is written with six decimals, so gs 1 becomes "1.000000".
-				writer.WriteString(gs.ToString() + ".000000");
+				// The scale is written with six decimals, so graphScale 1 becomes "1.000000".
+				writer.WriteString(graphScale.ToString() + ".000000");
 				writer.WriteEndElement();
 				writer.WriteStartElement("GraphScale_2");
-				writer.WriteString(gs.ToString() + ".000000");
+				writer.WriteString(graphScale.ToString() + ".000000");
 				writer.WriteEndElement();
 				writer.WriteStartElement("GraphScale_3");
-				writer.WriteString(gs.ToString() + ".000000");
+				writer.WriteString(graphScale.ToString() + ".000000");
 				writer.WriteEndElement();
 				writer.WriteStartElement("GraphScale_4");
-				writer.WriteString(gs.ToString() + ".000000");
+				writer.WriteString(graphScale.ToString() + ".000000");
 				writer.WriteEndElement();
 				writer.WriteStartElement("GraphDescr_1");
 				writer.WriteString(MitovScope.Channels[0].Name);
