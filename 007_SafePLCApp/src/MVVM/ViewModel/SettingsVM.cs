@@ -69,9 +69,7 @@ namespace SafePLCApp.MVVM.ViewModel
 
             _oldGridSize = PropertiesProvider.CanvasCurrentSquareSize;
 
-            List<double> gridSizesMultipliers = Constants.GridSizesMultipliers;
-
-            GridSizesMultipliers = CollectionViewSource.GetDefaultView(gridSizesMultipliers);
+            GridSizesMultipliers = CollectionViewSource.GetDefaultView(Constants.GridSizesMultipliers);
 
             GridSizesMultipliers.MoveCurrentTo(PropertiesProvider.CanvasCurrentGridMultiplier);
             GridSizesMultipliers.CurrentChanged += GridSizesOnCurrentChanged;
@@ -558,8 +556,7 @@ namespace SafePLCApp.MVVM.ViewModel
                 if (!IsDescriptionXamlAllowed(descriptionText))
                     return null;
 
-                object xamlObj = XamlReader.Parse(descriptionText);
-                return xamlObj as FrameworkElement;
+                return XamlReader.Parse(descriptionText) as FrameworkElement;
             }
             catch (XamlParseException ex)
             {
