@@ -200,9 +200,7 @@ namespace SafePlc.Common.Localization.Manager
                     return false;
                 }
 
-                var isUICultureDefinedBasedOnPrefix = currentCulturePrefix.ToUpper() == cultureNamePrefix.ToUpper();
-
-                return isUICultureDefinedBasedOnPrefix;
+                return currentCulturePrefix.ToUpper() == cultureNamePrefix.ToUpper();
             }
 
             /// <summary>
