@@ -27,9 +27,7 @@ namespace PrilaVo
         {
             var documentUri = new Uri(DocumentPath);
             var uri = new Uri(documentUri, lorritorFilePath);
-            var absoluteFilePath = Uri.UnescapeDataString(uri.AbsolutePath);
-
-            return absoluteFilePath;
+            return Uri.UnescapeDataString(uri.AbsolutePath);
         }
 
         private static bool TryGetInfoReferencePath(XContainer root, out string relativeReferencePath)
