@@ -152,9 +152,7 @@ namespace SafePmt.Application.Core.Pmt
 		{
 			if (!File.Exists(filePath))
 			{
-				var errorMessage = $"File '{filePath}' is not found";
-
-				throw new FileNotFoundException(errorMessage);
+				throw new FileNotFoundException($"File '{filePath}' is not found");
 			}
 			
 			try
