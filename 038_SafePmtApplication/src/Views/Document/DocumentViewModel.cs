@@ -92,8 +92,7 @@ namespace SafePmt.Application.Views.Document
             _pmtFilter = forceFilterDataUpdate ? null : _pmtFilter;
 
             // A missing key gives an empty filter, never null.
-            var data = parameters.TryGetValue("DocumentFilterData", out IEnumerable<string> data_result) ? data_result : Enumerable.Empty<string>();
-            PmtFilter = data;
+            PmtFilter = parameters.TryGetValue("DocumentFilterData", out IEnumerable<string> data_result) ? data_result : Enumerable.Empty<string>();
             // Existing reports are opened only when no PDF view is active, so repeated navigation
             // does not reopen them.
             if (!IsPdfReportsPresented())
