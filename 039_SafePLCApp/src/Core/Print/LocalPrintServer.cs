@@ -16,7 +16,6 @@ namespace SafePLCApp.Core.Print
             try
             {
                 var localPrintServer = new System.Printing.LocalPrintServer();
-                //wi-2579
                 localPrintServer.Refresh();
                 return new PrintQueueCollection(localPrintServer.GetPrintQueues(enumerationFlag));
             }

@@ -22,7 +22,6 @@ namespace SafePLCApp.Core.Print
             {
                 printQueueCollection.Add(printQueue);
 
-                //wi-2579
                 printQueue.Refresh();
 
                 Add(printQueue);
