@@ -39,7 +39,7 @@ namespace SafePLCApp.MVVM.View
         {
             if (sender is DXTabItem)
             {
-                var dataContext = ((System.Windows.FrameworkElement)(sender as DXTabItem)).DataContext;
+                var dataContext = (sender as DXTabItem).DataContext;
                 if (dataContext is ISheetVM)
                 {
                     // The timer is created once and reused. Restarting it on every enter restarts
