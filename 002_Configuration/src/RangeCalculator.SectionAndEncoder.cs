@@ -16,10 +16,10 @@ namespace Configuration
             //check the axis with the first encoder type, as if it does not exist, the error message must belong to the Encoder 1
             //Check this inside the function instead of using IDP_InvisibleUnlessEncConnected,
             //as the is_connected values of the Encoder change only when the user activates the Encoder Interface
-            int addressB = 0;
+            int classId = 0;
             // A missing Encoder 1 class id short-circuits with a fixed 0..1 range, default 1 and a
             // failed validation, so the message always names Encoder 1.
-            if (!GetValue<int>("MyAxis.MyEncoder1.IDP_Cfg_ClassID", variables, ref addressB))
+            if (!GetValue<int>("MyAxis.MyEncoder1.IDP_Cfg_ClassID", variables, ref classId))
             {
                 variables["Minimum"] = 0;
                 variables["Maximum"] = 1;
@@ -29,31 +29,31 @@ namespace Configuration
                 return "";
             }
 
-            double address;
-            address = 100.0d;
+            double cutoffSpeed;
+            cutoffSpeed = 100.0d;
             // When no "Value" is supplied, 100 is validated.
-            GetValue<double>("Value", variables, ref address);
+            GetValue<double>("Value", variables, ref cutoffSpeed);
 
             // The staged speed is capped at 32000 and truncated toward zero, so 40000 stages 32000
             // and 99.7 stages 99. The unclamped value is still passed to the range call below.
-            if (address > 32000.0d)
+            if (cutoffSpeed > 32000.0d)
             {
                 variables["MyAxis.IDP_Cfg_CutoffThresholdSpeed"] = 32000;
             }
             else
             {
-                variables["MyAxis.IDP_Cfg_CutoffThresholdSpeed"] = (int)address;
+                variables["MyAxis.IDP_Cfg_CutoffThresholdSpeed"] = (int)cutoffSpeed;
             }
             // These two axis keys are staged only for the range call below and are removed right
             // after it, so they never stay in the dictionary for the caller.
             variables["MyAxis.IDP_Cfg_CutoffThresholdPos"] = 10;
 
-            SMXDeviceInterface_Conf.Config.Range_typ rangeType3;
-            rangeType3 = new SMXDeviceInterface_Conf.Config.Range_typ();
+            SMXDeviceInterface_Conf.Config.Range_typ rangeTyp;
+            rangeTyp = new SMXDeviceInterface_Conf.Config.Range_typ();
             int value = 0;
             // A return of 0 is treated as out of range. Otherwise "value" is checked against 32000
             // as a second limit.
-            int resultOnSelectionChanged = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 8, address, ref rangeType3, ref value, 1, false);
+            int resultOnSelectionChanged = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 8, cutoffSpeed, ref rangeTyp, ref value, 1, false);
 
             // The staged keys are removed whether or not the call succeeded. This must stay after
             // the call and before the dictionary is handed back.
@@ -68,11 +68,11 @@ namespace Configuration
             }
             // The range comes from the call, but the default comes from the rotatory movement type
             // no matter what the axis mode is.
-            variables["Minimum"] = rangeType3.min;
-            variables["Maximum"] = rangeType3.max;
+            variables["Minimum"] = rangeTyp.min;
+            variables["Maximum"] = rangeTyp.max;
 
-            AxisCfg location = new AxisCfg();
-            variables["DefaultValue"] = (double)location.GetDefaultAbschaltschwelle_Speed(AxisCfg.MVMTTYP.eRotatory);
+            AxisCfg axisCfg = new AxisCfg();
+            variables["DefaultValue"] = (double)axisCfg.GetDefaultAbschaltschwelle_Speed(AxisCfg.MVMTTYP.eRotatory);
 
             bool visibility = true;
             GetValue<bool>("MyAxis.IDP_Thresholds_Visible", variables, ref visibility);
@@ -83,7 +83,7 @@ namespace Configuration
                 if (visibility == true)
                 {
                     variables["ValueValidation"] = false;
-                    variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, address.ToString(), rangeType3.min.ToString(), rangeType3.max.ToString());
+                    variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, cutoffSpeed.ToString(), rangeTyp.min.ToString(), rangeTyp.max.ToString());
                 }
                 else
                 {
@@ -100,7 +100,7 @@ namespace Configuration
                     if (visibility == true)
                     {
                         variables["ValueValidation"] = false;
-                        variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, address.ToString(), rangeType3.min.ToString(), rangeType3.max.ToString());
+                        variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, cutoffSpeed.ToString(), rangeTyp.min.ToString(), rangeTyp.max.ToString());
                     }
                     else
                     {
@@ -148,8 +148,8 @@ namespace Configuration
             //check the axis with the first encoder type, as if it does not exist, the error message must belong to the Encoder 1
             //Check this inside the function instead of using IDP_InvisibleUnlessEncConnected,
             //as the is_connected values of the Encoder change only when the user activates the Encoder Interface
-            int addressB = 0;
-            if (!GetValue<int>("LogicalParent.Children[IDCH_Encoder_1].IDP_Cfg_ClassID", variables, ref addressB))
+            int classId = 0;
+            if (!GetValue<int>("LogicalParent.Children[IDCH_Encoder_1].IDP_Cfg_ClassID", variables, ref classId))
             {
                 variables["Minimum"] = 0;
                 variables["Maximum"] = 1;
@@ -159,26 +159,26 @@ namespace Configuration
                 return "";
             }
 
-            double address;
-            address = 100.0d;
-            GetValue<double>("Value", variables, ref address);
+            double cutoffSpeed;
+            cutoffSpeed = 100.0d;
+            GetValue<double>("Value", variables, ref cutoffSpeed);
 
             // The staging and capping are the same as in the base variant: anything above 32000
             // stages 32000, otherwise the value is truncated.
-            if (address > 32000.0d)
+            if (cutoffSpeed > 32000.0d)
             {
                 variables["LogicalParent.Children[IDCH_Axis_1].IDP_Cfg_CutoffThresholdSpeed"] = 32000;
             }
             else
             {
-                variables["LogicalParent.Children[IDCH_Axis_1].IDP_Cfg_CutoffThresholdSpeed"] = (int)address;
+                variables["LogicalParent.Children[IDCH_Axis_1].IDP_Cfg_CutoffThresholdSpeed"] = (int)cutoffSpeed;
             }
             variables["LogicalParent.Children[IDCH_Axis_1].IDP_Cfg_CutoffThresholdPos"] = 10;
 
-            SMXDeviceInterface_Conf.Config.Range_typ rangeType3;
-            rangeType3 = new SMXDeviceInterface_Conf.Config.Range_typ();
+            SMXDeviceInterface_Conf.Config.Range_typ rangeTyp;
+            rangeTyp = new SMXDeviceInterface_Conf.Config.Range_typ();
             int value = 0;
-            int resultOnSelectionChanged = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 8, address, ref rangeType3, ref value, 1, true);
+            int resultOnSelectionChanged = RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 8, cutoffSpeed, ref rangeTyp, ref value, 1, true);
 
             // The staged keys must be removed after the call, as in the base variant.
             if (variables.ContainsKey("LogicalParent.Children[IDCH_Axis_1].IDP_Cfg_CutoffThresholdPos"))
@@ -190,24 +190,24 @@ namespace Configuration
             {
                 variables.Remove("LogicalParent.Children[IDCH_Axis_1].IDP_Cfg_CutoffThresholdSpeed");
             }
-            variables["Minimum"] = rangeType3.min;
-            variables["Maximum"] = rangeType3.max;
+            variables["Minimum"] = rangeTyp.min;
+            variables["Maximum"] = rangeTyp.max;
 
-            AxisCfg location = new AxisCfg();
-            variables["DefaultValue"] = (double)location.GetDefaultAbschaltschwelle_Speed(AxisCfg.MVMTTYP.eRotatory);
+            AxisCfg axisCfg = new AxisCfg();
+            variables["DefaultValue"] = (double)axisCfg.GetDefaultAbschaltschwelle_Speed(AxisCfg.MVMTTYP.eRotatory);
 
             // A result of 0, or a returned value above 32000, always fails validation here.
             if (resultOnSelectionChanged == 0)
             {
                 variables["ValueValidation"] = false;
-                variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, address.ToString(), rangeType3.min.ToString(), rangeType3.max.ToString());
+                variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, cutoffSpeed.ToString(), rangeTyp.min.ToString(), rangeTyp.max.ToString());
             }
             else
             {
                 if (value > 32000)
                 {
                     variables["ValueValidation"] = false;
-                    variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, address.ToString(), rangeType3.min.ToString(), rangeType3.max.ToString());
+                    variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, cutoffSpeed.ToString(), rangeTyp.min.ToString(), rangeTyp.max.ToString());
                 }
                 else
                 {
@@ -248,8 +248,8 @@ namespace Configuration
             //check the axis with the first encoder type, as if it does not exist, the error message must belong to the Encoder 1
             //Check this inside the function instead of using IDP_InvisibleUnlessEncConnected,
             //as the is_connected values of the Encoder change only when the user activates the Encoder Interface
-            int addressB = 0;
-            if (!GetValue<int>("MyAxis.MyEncoder1.IDP_Cfg_ClassID", variables, ref addressB))
+            int classId = 0;
+            if (!GetValue<int>("MyAxis.MyEncoder1.IDP_Cfg_ClassID", variables, ref classId))
             {
                 variables["Minimum"] = 0;
                 variables["Maximum"] = 1;
@@ -259,39 +259,39 @@ namespace Configuration
                 return "";
             }
 
-            double address;
-            address = 100.0d;
-            GetValue<double>("Value", variables, ref address);
+            double cutoffSpeed;
+            cutoffSpeed = 100.0d;
+            GetValue<double>("Value", variables, ref cutoffSpeed);
 
-            if (address > 32000.0d)
+            if (cutoffSpeed > 32000.0d)
             {
                 variables["MyAxis.IDP_Cfg_CutoffThresholdSpeed"] = 32000;
             }
             else
             {
-                variables["MyAxis.IDP_Cfg_CutoffThresholdSpeed"] = (int)address;
+                variables["MyAxis.IDP_Cfg_CutoffThresholdSpeed"] = (int)cutoffSpeed;
             }
             variables["MyAxis.IDP_Cfg_CutoffThresholdPos"] = 10;
 
-            int address2 = 0;
+            int factorSpeed = 0;
             // A missing speed factor counts as 1, so no scaling is applied.
-            if (!GetValue<int>("MyAxis.IDP_Cfg_FactorSpeed", variables, ref address2))
+            if (!GetValue<int>("MyAxis.IDP_Cfg_FactorSpeed", variables, ref factorSpeed))
             {
-                address2 = 1;
+                factorSpeed = 1;
             }
 
-            int address3 = 0;
+            int maximalSpeed = 0;
             // A missing maximal speed counts as 2000.
-            if (!GetValue<int>("MyAxis.IDP_Cfg_MaximalSpeed", variables, ref address3))
+            if (!GetValue<int>("MyAxis.IDP_Cfg_MaximalSpeed", variables, ref maximalSpeed))
             {
-                address3 = 2000;
+                maximalSpeed = 2000;
             }
 
-            SMXDeviceInterface_Conf.Config.Range_typ rangeType3;
-            rangeType3 = new SMXDeviceInterface_Conf.Config.Range_typ();
+            SMXDeviceInterface_Conf.Config.Range_typ rangeTyp;
+            rangeTyp = new SMXDeviceInterface_Conf.Config.Range_typ();
             int value = 0;
-            // The return value is ignored here. Only rangeType3.min from this call is used.
-            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 8, address, ref rangeType3, ref value, 1, false);
+            // The return value is ignored here. Only rangeTyp.min from this call is used.
+            RangeCheckerWrapper.CallDllsp100NormDllFunction(variables, 8, cutoffSpeed, ref rangeTyp, ref value, 1, false);
 
             if (variables.ContainsKey("MyAxis.IDP_Cfg_CutoffThresholdPos"))
             {
@@ -304,34 +304,34 @@ namespace Configuration
             }
 
             // The maximum from the call is always overwritten by the maximal speed.
-            rangeType3.max = address3;
-            variables["Minimum"] = rangeType3.min;
+            rangeTyp.max = maximalSpeed;
+            variables["Minimum"] = rangeTyp.min;
 
             // Integer division: with maximum 2000 and factor 20, 40000 is above 32767, so the
             // maximum becomes 32767 / 20 = 1638. A factor of 0 or 1 leaves the maximum at 2000.
-            if ((rangeType3.max * address2) > 32767)
+            if ((rangeTyp.max * factorSpeed) > 32767)
             {
-                rangeType3.max = 32767 / address2;
+                rangeTyp.max = 32767 / factorSpeed;
             }
-            variables["Maximum"] = rangeType3.max;
+            variables["Maximum"] = rangeTyp.max;
 
-            AxisCfg location = new AxisCfg();
-            variables["DefaultValue"] = (double)location.GetDefaultAbschaltschwelle_Speed(AxisCfg.MVMTTYP.eRotatory);
+            AxisCfg axisCfg = new AxisCfg();
+            variables["DefaultValue"] = (double)axisCfg.GetDefaultAbschaltschwelle_Speed(AxisCfg.MVMTTYP.eRotatory);
 
             // The value is truncated before scaling. For example, 1000.9 with factor 40 gives
             // 40000, which exceeds 32767 and is rejected even when it lies inside min..max.
-            int lResult1 = ((int)address * address2);
-            if ((address > rangeType3.max) || (address < rangeType3.min))
+            int lResult1 = ((int)cutoffSpeed * factorSpeed);
+            if ((cutoffSpeed > rangeTyp.max) || (cutoffSpeed < rangeTyp.min))
             {
                 variables["ValueValidation"] = false;
-                variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, address.ToString(), rangeType3.min.ToString(), rangeType3.max.ToString());
+                variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, cutoffSpeed.ToString(), rangeTyp.min.ToString(), rangeTyp.max.ToString());
             }
             else
             {
                 if (lResult1 > 32767)
                 {
                     variables["ValueValidation"] = false;
-                    variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, address.ToString(), rangeType3.min.ToString(), rangeType3.max.ToString());
+                    variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, cutoffSpeed.ToString(), rangeTyp.min.ToString(), rangeTyp.max.ToString());
                 }
                 else
                 {
@@ -359,14 +359,14 @@ namespace Configuration
         /// </summary>
         public static Object SARC_Multiplication(IDictionary<String, Object> variables)
         {
-            double address = 0;
-            if (!GetValue<double>("IDP_Factor1", variables, ref address))
+            double factor1 = 0;
+            if (!GetValue<double>("IDP_Factor1", variables, ref factor1))
             {
                 return null;
             }
 
-            double address2 = 0;
-            if (!GetValue<double>("IDP_Factor2", variables, ref address2))
+            double factor2 = 0;
+            if (!GetValue<double>("IDP_Factor2", variables, ref factor2))
             {
                 return null;
             }
@@ -375,7 +375,7 @@ namespace Configuration
             variables["ValidationResult"] = "";
             // Each operand is narrowed to float before the multiply, so the product carries
             // single-precision rounding.
-            variables["DefaultValue"] = FloatToBinary((float)address * (float)address2);
+            variables["DefaultValue"] = FloatToBinary((float)factor1 * (float)factor2);
 
             return "";
         }
@@ -395,21 +395,21 @@ namespace Configuration
         /// </summary>
         public static Object SARC_Addition(IDictionary<String, Object> variables)
         {
-            double address = 0;
-            if (!GetValue<double>("IDP_Factor1", variables, ref address))
+            double factor1 = 0;
+            if (!GetValue<double>("IDP_Factor1", variables, ref factor1))
             {
                 return null;
             }
 
-            double address2 = 0;
-            if (!GetValue<double>("IDP_Factor2", variables, ref address2))
+            double factor2 = 0;
+            if (!GetValue<double>("IDP_Factor2", variables, ref factor2))
             {
                 return null;
             }
 
             variables["ValueValidation"] = true;
             variables["ValidationResult"] = "";
-            variables["DefaultValue"] = FloatToBinary((float)address + (float)address2);
+            variables["DefaultValue"] = FloatToBinary((float)factor1 + (float)factor2);
 
             return "";
         }
@@ -428,8 +428,8 @@ namespace Configuration
         /// </summary>
         public static Object SARC_Sinus(IDictionary<String, Object> variables)
         {
-            double address = 0;
-            if (!GetValue<double>("IDP_Factor1", variables, ref address))
+            double factor1 = 0;
+            if (!GetValue<double>("IDP_Factor1", variables, ref factor1))
             {
                 return null;
             }
@@ -438,7 +438,7 @@ namespace Configuration
             variables["ValidationResult"] = "";
             // Degrees are converted to radians before the call, so 90 gives 1.0 and 30 gives about
             // 0.5 after the narrowing to float.
-            variables["DefaultValue"] = FloatToBinary((float)Math.Sin((Math.PI * address) / 180.0));
+            variables["DefaultValue"] = FloatToBinary((float)Math.Sin((Math.PI * factor1) / 180.0));
 
             return "";
         }
@@ -457,8 +457,8 @@ namespace Configuration
         /// </summary>
         public static Object SARC_Cosinus(IDictionary<String, Object> variables)
         {
-            double address = 0;
-            if (!GetValue<double>("IDP_Factor1", variables, ref address))
+            double factor1 = 0;
+            if (!GetValue<double>("IDP_Factor1", variables, ref factor1))
             {
                 return null;
             }
@@ -467,7 +467,7 @@ namespace Configuration
             variables["ValidationResult"] = "";
             // 0 gives 1.0 and 60 gives about 0.5. The double result is narrowed to float before
             // encoding.
-            variables["DefaultValue"] = FloatToBinary((float)Math.Cos((Math.PI*address)/180.0));
+            variables["DefaultValue"] = FloatToBinary((float)Math.Cos((Math.PI*factor1)/180.0));
 
             return "";
         }
@@ -552,9 +552,9 @@ namespace Configuration
             }
 
             //default section length
-            int address = 0;
+            int defaultSectionLength = 0;
             // Without a stored default, no DefaultValue is written at all.
-            if (!GetValue<int>("IDP_Sect_Length_Default", variables, ref address))
+            if (!GetValue<int>("IDP_Sect_Length_Default", variables, ref defaultSectionLength))
             {
                 return "";
             }
@@ -587,7 +587,7 @@ namespace Configuration
                 }
                 else
                 { 
-                    variables["DefaultValue"] = address;
+                    variables["DefaultValue"] = defaultSectionLength;
                 }
                 return "";
             }
@@ -604,7 +604,7 @@ namespace Configuration
             if (!GetValue<int>("MyEncoder1.IDP_Cfg_Resolution", variables, ref movem_e1_inkrunde))
             {
                 // Without an encoder resolution, the stored default is used unchanged.
-                variables["DefaultValue"] = address;
+                variables["DefaultValue"] = defaultSectionLength;
                 return "";
             }
 
@@ -623,7 +623,7 @@ namespace Configuration
             }
 
             //das ist der algorithmus fuer die integerberechnung der virtuellen distance
-            int MVmeasdistance = CalcMeasureDistance(address, IDP_Cfg_Unit, movem_e1_inkrunde);
+            int MVmeasdistance = CalcMeasureDistance(defaultSectionLength, IDP_Cfg_Unit, movem_e1_inkrunde);
             double MVfactorpos = CalcFactorPos(MVmeasdistance, IDP_ExtendedMesslaenge);
             int MVEncShiftPos = CalcEncoderShiftPos(IDP_Cfg_Unit, MVmeasdistance, MVfactorpos, rotatory, movem_e1_inkrunde * movem_e1_defaultimpulsmultiplier);
             int MVEncNormPos = CalcEncoderNormPos(IDP_Cfg_Unit, MVmeasdistance, MVfactorpos, rotatory, movem_e1_inkrunde * movem_e1_defaultimpulsmultiplier, MVEncShiftPos);
@@ -764,9 +764,9 @@ namespace Configuration
             }
 
             //default section length
-            int address = 0;
+            int defaultSectionLength = 0;
             // Without a stored default, no DefaultValue is written.
-            if (!GetValue<int>("IDP_Sect_Length_Default", variables, ref address))
+            if (!GetValue<int>("IDP_Sect_Length_Default", variables, ref defaultSectionLength))
             {
                 return "";
             }
@@ -799,7 +799,7 @@ namespace Configuration
                 }
                 else
                 {
-                    variables["DefaultValue"] = address;
+                    variables["DefaultValue"] = defaultSectionLength;
                 }
                 return "";
             }
@@ -816,7 +816,7 @@ namespace Configuration
             if (!GetValue<int>("LogicalParent.Children[IDCH_Encoder_1].IDP_Cfg_Resolution", variables, ref movem_e1_inkrunde))
             {
                 // Without an encoder resolution, the stored default is used unchanged.
-                variables["DefaultValue"] = address;
+                variables["DefaultValue"] = defaultSectionLength;
                 return "";
             }
 
@@ -835,7 +835,7 @@ namespace Configuration
             }
 
             //das ist der algorithmus fuer die integerberechnung der virtuellen distance
-            int MVmeasdistance = CalcMeasureDistance(address, IDP_Cfg_Unit, movem_e1_inkrunde);
+            int MVmeasdistance = CalcMeasureDistance(defaultSectionLength, IDP_Cfg_Unit, movem_e1_inkrunde);
             double MVfactorpos = CalcFactorPos(MVmeasdistance, IDP_ExtendedMesslaenge);
             int MVEncShiftPos = CalcEncoderShiftPos(IDP_Cfg_Unit, MVmeasdistance, MVfactorpos, rotatory, movem_e1_inkrunde * movem_e1_defaultimpulsmultiplier);
             int MVEncNormPos = CalcEncoderNormPos(IDP_Cfg_Unit, MVmeasdistance, MVfactorpos, rotatory, movem_e1_inkrunde * movem_e1_defaultimpulsmultiplier, MVEncShiftPos);
@@ -970,9 +970,9 @@ namespace Configuration
             }
 
             //default section length
-            int address = 0;
+            int defaultSectionLength = 0;
             // Without a stored default, no DefaultValue is written.
-            if (!GetValue<int>("IDP_Sect_Length_Default", variables, ref address))
+            if (!GetValue<int>("IDP_Sect_Length_Default", variables, ref defaultSectionLength))
             {
                 return "";
             }
@@ -1005,7 +1005,7 @@ namespace Configuration
                 }
                 else
                 {
-                    variables["DefaultValue"] = address;
+                    variables["DefaultValue"] = defaultSectionLength;
                 }
                 return "";
             }
@@ -1022,7 +1022,7 @@ namespace Configuration
             if (!GetValue<int>("MyEncoder1.IDP_Cfg_Resolution", variables, ref movem_e1_inkrunde))
             {
                 // Without an encoder resolution, the stored default is used unchanged.
-                variables["DefaultValue"] = address;
+                variables["DefaultValue"] = defaultSectionLength;
                 return "";
             }
 
@@ -1042,7 +1042,7 @@ namespace Configuration
 
             int MVmeasdistance;
             //das ist der algorithmus fuer die integerberechnung der virtuellen distance
-            MVmeasdistance = CalcMeasureDistanceMINAS(address, IDP_Cfg_Unit, movem_e1_inkrunde, movem_e1_defaultimpulsmultiplier);
+            MVmeasdistance = CalcMeasureDistanceMINAS(defaultSectionLength, IDP_Cfg_Unit, movem_e1_inkrunde, movem_e1_defaultimpulsmultiplier);
             double MVfactorpos = CalcFactorPos(MVmeasdistance, IDP_ExtendedMesslaenge);
             int MVEncShiftPos = CalcEncoderShiftPos(IDP_Cfg_Unit, MVmeasdistance, MVfactorpos, rotatory, movem_e1_inkrunde * movem_e1_defaultimpulsmultiplier);
             int MVEncNormPos = CalcEncoderNormPos(IDP_Cfg_Unit, MVmeasdistance, MVfactorpos, rotatory, movem_e1_inkrunde * movem_e1_defaultimpulsmultiplier, MVEncShiftPos);
@@ -1117,22 +1117,22 @@ namespace Configuration
         public static Object EncoderResolutionComplexFunction(IDictionary<String, Object> variables)
         {
             bool bValueCached = false;
-            int address = 1024;
+            int resolution = 1024;
             // When no "Value" is supplied, the default resolution itself is validated instead of
             // the user value.
-            if (GetValue<int>("Value", variables, ref address))
+            if (GetValue<int>("Value", variables, ref resolution))
             {
                 bValueCached = true;
             }
 
-            int address2 = 0;
-            if (!GetValue<int>("IDP_EncoderIndex", variables, ref address2))
+            int encoderIndex = 0;
+            if (!GetValue<int>("IDP_EncoderIndex", variables, ref encoderIndex))
             {
                 return "";
             }
 
-            int address3 = 0;
-            if (!GetValue<int>("MyAxis.IDP_Cfg_AxisCfgId", variables, ref address3))
+            int axisCfgId = 0;
+            if (!GetValue<int>("MyAxis.IDP_Cfg_AxisCfgId", variables, ref axisCfgId))
             {
                 return "";
             }
@@ -1145,42 +1145,42 @@ namespace Configuration
                 maximumEncoderResolution = 2000000;
             }
 
-            AxisCfg location = new AxisCfg();
+            AxisCfg axisCfg = new AxisCfg();
             // The configuration id is narrowed to short, so ids above 32767 wrap.
-            location.SetConfiguration((short)address3);
-            EncCfg.ENCTYP eNCTYP = location.GetEncoderTypA();
-            if (address2 == 1)
+            axisCfg.SetConfiguration((short)axisCfgId);
+            EncCfg.ENCTYP encoderType = axisCfg.GetEncoderTypA();
+            if (encoderIndex == 1)
             {
-                eNCTYP = location.GetEncoderTypB();
+                encoderType = axisCfg.GetEncoderTypB();
             }
-            EncCfg location2 = new EncCfg();
-            location2.SetEncoder(eNCTYP);
-            int num4;
-            int num5;
+            EncCfg encCfg = new EncCfg();
+            encCfg.SetEncoder(encoderType);
+            int minimum;
+            int maximum;
             int defaultResolution;
             // A resolver always gets a range of 1..6144 with a default of 1. Every other type gets
             // 1..IDP_AUFL_MAX with the encoder's own default.
-            if (eNCTYP == EncCfg.ENCTYP.eResolver)
+            if (encoderType == EncCfg.ENCTYP.eResolver)
             {
-                num4 = 1;
-                num5 = 6144;
+                minimum = 1;
+                maximum = 6144;
                 defaultResolution = 1;
             }
             else
             {
-                num4 = 1;
-                num5 = maximumEncoderResolution;
-                defaultResolution = location2.GetDefaultResolution();
+                minimum = 1;
+                maximum = maximumEncoderResolution;
+                defaultResolution = encCfg.GetDefaultResolution();
             }
 
             if (!bValueCached)
             {
-                address = defaultResolution;
+                resolution = defaultResolution;
             }
-            variables["Minimum"] = num4;
-            variables["Maximum"] = num5;
+            variables["Minimum"] = minimum;
+            variables["Maximum"] = maximum;
             variables["DefaultValue"] = defaultResolution;
-            if ((address >= num4) && (address <= num5))
+            if ((resolution >= minimum) && (resolution <= maximum))
             {
                 variables["ValueValidation"] = true;
                 variables["ValidationResult"] = "";
@@ -1188,7 +1188,7 @@ namespace Configuration
             else
             {
                 variables["ValueValidation"] = false;
-                variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, address.ToString(), num4.ToString(), num5.ToString());
+                variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, resolution.ToString(), minimum.ToString(), maximum.ToString());
             }
             return "";
         }
@@ -1210,20 +1210,20 @@ namespace Configuration
         public static Object EncoderResolutionComplexFunctionDCS(IDictionary<String, Object> variables)
         {
             bool bValueCached = false;
-            int address = 1024;
-            if (GetValue<int>("Value", variables, ref address))
+            int resolution = 1024;
+            if (GetValue<int>("Value", variables, ref resolution))
             {
                 bValueCached = true;
             }
 
-            int address2 = 0;
-            if (!GetValue<int>("IDP_EncoderIndex", variables, ref address2))
+            int encoderIndex = 0;
+            if (!GetValue<int>("IDP_EncoderIndex", variables, ref encoderIndex))
             {
                 return "";
             }
 
-            int address3 = 0;
-            if (!GetValue<int>("LogicalParent.Children[IDCH_Axis_1].IDP_Cfg_AxisCfgId", variables, ref address3))
+            int axisCfgId = 0;
+            if (!GetValue<int>("LogicalParent.Children[IDCH_Axis_1].IDP_Cfg_AxisCfgId", variables, ref axisCfgId))
             {
                 return "";
             }
@@ -1236,41 +1236,41 @@ namespace Configuration
                 maximumEncoderResolution = 2000000;
             }
 
-            AxisCfg location = new AxisCfg();
-            location.SetConfiguration((short)address3);
-            EncCfg.ENCTYP eNCTYP = location.GetEncoderTypA();
-            if (address2 == 1)
+            AxisCfg axisCfg = new AxisCfg();
+            axisCfg.SetConfiguration((short)axisCfgId);
+            EncCfg.ENCTYP encoderType = axisCfg.GetEncoderTypA();
+            if (encoderIndex == 1)
             {
-                eNCTYP = location.GetEncoderTypB();
+                encoderType = axisCfg.GetEncoderTypB();
             }
-            EncCfg location2 = new EncCfg();
-            location2.SetEncoder(eNCTYP);
-            int num4;
-            int num5;
+            EncCfg encCfg = new EncCfg();
+            encCfg.SetEncoder(encoderType);
+            int minimum;
+            int maximum;
             int defaultResolution;
             // A resolver gets 1..6144 with a default of 1. Every other type gets 1..IDP_AUFL_MAX
             // with the encoder's default.
-            if (eNCTYP == EncCfg.ENCTYP.eResolver)
+            if (encoderType == EncCfg.ENCTYP.eResolver)
             {
-                num4 = 1;
-                num5 = 6144;
+                minimum = 1;
+                maximum = 6144;
                 defaultResolution = 1;
             }
             else
             {
-                num4 = 1;
-                num5 = maximumEncoderResolution;
-                defaultResolution = location2.GetDefaultResolution();
+                minimum = 1;
+                maximum = maximumEncoderResolution;
+                defaultResolution = encCfg.GetDefaultResolution();
             }
 
             if (!bValueCached)
             {
-                address = defaultResolution;
+                resolution = defaultResolution;
             }
-            variables["Minimum"] = num4;
-            variables["Maximum"] = num5;
+            variables["Minimum"] = minimum;
+            variables["Maximum"] = maximum;
             variables["DefaultValue"] = defaultResolution;
-            if ((address >= num4) && (address <= num5))
+            if ((resolution >= minimum) && (resolution <= maximum))
             {
                 variables["ValueValidation"] = true;
                 variables["ValidationResult"] = "";
@@ -1278,7 +1278,7 @@ namespace Configuration
             else
             {
                 variables["ValueValidation"] = false;
-                variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, address.ToString(), num4.ToString(), num5.ToString());
+                variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, resolution.ToString(), minimum.ToString(), maximum.ToString());
             }
             return "";
         }
@@ -1298,35 +1298,35 @@ namespace Configuration
         public static Object EncoderOffsetComplexFunction(IDictionary<String, Object> variables)
         {
             bool bValueCached = false;
-            int address = 0;
+            int offset = 0;
             // When no "Value" is supplied, the default offset is validated instead.
-            if (GetValue<int>("Value", variables, ref address))
+            if (GetValue<int>("Value", variables, ref offset))
             {
                 bValueCached = true;
             }
 
-            int address2 = 0;
-            if (!GetValue<int>("MyAxis.IDP_Cfg_AxisCfgId", variables, ref address2))
+            int axisCfgId = 0;
+            if (!GetValue<int>("MyAxis.IDP_Cfg_AxisCfgId", variables, ref axisCfgId))
             {
                 return "";
             }
 
-            AxisCfg location = new AxisCfg();
-            location.SetConfiguration((short)address2);
-            EncCfg location2 = new EncCfg();
-            location2.SetEncoder(location.GetEncoderTypA());
+            AxisCfg axisCfg = new AxisCfg();
+            axisCfg.SetConfiguration((short)axisCfgId);
+            EncCfg encCfg = new EncCfg();
+            encCfg.SetEncoder(axisCfg.GetEncoderTypA());
             // The bounds are ±(2^28 − 1), which is ±268435455, for every encoder type.
             int defaultMinimum = -268435455;
             int defaultMaximum = 268435455;
-            int defaultOffset = location2.GetDefaultOffset();
+            int defaultOffset = encCfg.GetDefaultOffset();
             if (!bValueCached)
             {
-                address = defaultOffset;
+                offset = defaultOffset;
             }
             variables["Minimum"] = defaultMinimum;
             variables["Maximum"] = defaultMaximum;
             variables["DefaultValue"] = defaultOffset;
-            if ((address >= defaultMinimum) && (address <= defaultMaximum))
+            if ((offset >= defaultMinimum) && (offset <= defaultMaximum))
             {
                 variables["ValueValidation"] = true;
                 variables["ValidationResult"] = "";
@@ -1334,7 +1334,7 @@ namespace Configuration
             else
             {
                 variables["ValueValidation"] = false;
-                variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, address.ToString(), defaultMinimum.ToString(), defaultMaximum.ToString());
+                variables["ValidationResult"] = GetLocalizedValueIsOutOfRange(variables, offset.ToString(), defaultMinimum.ToString(), defaultMaximum.ToString());
             }
             return "";
         }
