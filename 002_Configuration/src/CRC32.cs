@@ -50,8 +50,8 @@ namespace Configuration
             for (int i = 0; i< buffer.Length; i++) {
                 // rem << 8 on a uint drops the top byte, which the table lookup has already
                 // consumed, so the AND with _mask on the next line does not change the value.
-                rem = (uint)(tbl [((rem >> remByte) ^ buffer [i]) & 0xff] ^ (rem << 8));
-                rem = (uint)(rem & _mask);
+                rem = tbl [((rem >> remByte) ^ buffer [i]) & 0xff] ^ (rem << 8);
+                rem = rem & _mask;
             }
             return rem;
         } // Calculate
@@ -77,12 +77,12 @@ namespace Configuration
             uint mask = 0x80000000;
             for (int i = 0; i<8; i++) {
                 if ((r & mask) != 0) {
-                    r = (uint)((r << 1) ^ poly);
+                    r = (r << 1) ^ poly;
                 } else {
                     r <<= 1;
                 }
             }
-            return (uint)(r & _mask);
+            return r & _mask;
         } // CreateTableEntry
     } //class CRC32
 } // Configuration

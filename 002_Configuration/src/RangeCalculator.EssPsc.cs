@@ -478,7 +478,7 @@ namespace Configuration
             // cycle time in seconds. Example: 400 with factor 5 and 0.008 s gives 400 / 5 / 10 /
             // 0.008 = 1000. A zero factor was already replaced by 1, so only the cycle time can
             // make this divide by zero.
-            return (double) (((normValue / factorSpeed) / 10.0) / cycleTime);
+            return ((normValue / factorSpeed) / 10.0) / cycleTime;
         }
         #endregion
 
@@ -512,7 +512,7 @@ namespace Configuration
             if (factorSpeed == 0)
                 factorSpeed = 1;
 
-            return (double)(((normValue / factorSpeed) / 10.0) / cycleTime);
+            return ((normValue / factorSpeed) / 10.0) / cycleTime;
         }
         #endregion
 
@@ -699,7 +699,7 @@ namespace Configuration
             // Minimum and Maximum are passed on without scaling, and the entered value is compared
             // against them as they are.
             double ms = range.def * 8;
-            variables["DefaultValue"] = (double)ms;
+            variables["DefaultValue"] = ms;
             variables["Unit"] = "IDS_ms";
 
             if (!isInputDouble)
@@ -778,7 +778,7 @@ namespace Configuration
             // Default converted from 8 ms steps to ms, as in the non-DCS variant. Example: a
             // default of 5 gives 40 ms.
             double ms = range.def * 8;
-            variables["DefaultValue"] = (double)ms;
+            variables["DefaultValue"] = ms;
             variables["Unit"] = "IDS_ms";
 
             if (!isInputDouble)

@@ -496,7 +496,7 @@ namespace Configuration
 
             // This is the inverse of NormalizePositionValue. For example, 12345 with factor 1000
             // gives 12.345.
-            return (double)((double)input / factorPos);
+            return (double)input / factorPos;
         }
 
         public static void DenormalizePositionValueDCSVariables(IDictionary<string, object> variables)
@@ -532,7 +532,7 @@ namespace Configuration
             if (factorPos == 0)
                 factorPos = 1;
 
-            return (double)((double)input / factorPos);
+            return (double)input / factorPos;
         }
 
         public static void DenormalizeSpeedValueVariables(IDictionary<string, object> variables)
@@ -567,7 +567,7 @@ namespace Configuration
                 factorSpeed = 1;
 
             // For example, 25050 with factor 100 gives 250.5.
-            return (double)((double)input / factorSpeed);
+            return (double)input / factorSpeed;
         }
 
         public static void DenormalizeSpeedValueDCSVariables(IDictionary<string, object> variables)
@@ -602,7 +602,7 @@ namespace Configuration
             if (factorSpeed == 0)
                 factorSpeed = 1;
 
-            return (double)((double)input / factorSpeed);
+            return (double)input / factorSpeed;
         }
 
         public static void DenormalizeAccelerationDiffValueVariables(IDictionary<string, object> variables)

@@ -39,11 +39,11 @@ namespace Configuration
             if (GetValue("Error", variables, ref errorConditionString) && !string.IsNullOrEmpty(errorConditionString))
             {
                 // Minimum und Maximum anpassen
-                variables["Minimum"] = (Double)0.0;
+                variables["Minimum"] = 0.0;
                 // These placeholder bounds of 0 to 1 with default 0 apply only while the function
                 // is disabled and the axis is reported as not connected.
-                variables["Maximum"] = (Double)1.0;
-                variables["DefaultValue"] = (Double)0.0;
+                variables["Maximum"] = 1.0;
+                variables["DefaultValue"] = 0.0;
                 variables["Unit"] = "";
                 variables["ValueValidation"] = false;
                 variables["ValidationResult"] = GetLocalizedString(variables, "Axis is not connected.");
@@ -64,7 +64,7 @@ namespace Configuration
                 // Only the default is scaled by 100; Minimum and Maximum pass through unscaled,
                 // and the scaled default is what gets range-checked when no Value was given. For
                 // example, a def of 5 gives a default of 500 ms.
-                Double defaultValue = (Double)range_Typ.def * 100.0;
+                Double defaultValue = range_Typ.def * 100.0;
                 variables["DefaultValue"] = defaultValue;
                 variables["Unit"] = "ms";
 
@@ -129,10 +129,10 @@ namespace Configuration
             if (GetValue("Error", variables, ref errorConditionString) && !string.IsNullOrEmpty(errorConditionString))
             {
                 // Minimum und Maximum anpassen
-                variables["Minimum"] = (Double)0.0;
+                variables["Minimum"] = 0.0;
                 // These placeholder bounds of 0 to 1 with default 0 apply only while disabled.
-                variables["Maximum"] = (Double)1.0;
-                variables["DefaultValue"] = (Double)0.0;
+                variables["Maximum"] = 1.0;
+                variables["DefaultValue"] = 0.0;
                 variables["Unit"] = "";
                 variables["ValueValidation"] = false;
                 variables["ValidationResult"] = GetLocalizedString(variables, "Axis is not connected.");
@@ -150,7 +150,7 @@ namespace Configuration
                 variables["Maximum"] = range_Typ.max;
                 // Only the default is scaled by 100, as in PDM_OffPeriod; a def of 5 gives a
                 // default of 500 ms, which is then checked against the unscaled min and max.
-                Double defaultValue = (Double)range_Typ.def * 100.0;
+                Double defaultValue = range_Typ.def * 100.0;
                 variables["DefaultValue"] = defaultValue;
                 variables["Unit"] = "ms";
 

@@ -578,8 +578,8 @@ namespace Configuration
             if ((rangeTyp.min) < (float)((1.0f / (factor))))
                 rangeTyp.min = Math.Round((float)((1.0f /(factor))),3);
 
-            variables["Minimum"] = (double)rangeTyp.min;
-            variables["Maximum"] = (double)rangeTyp.max;
+            variables["Minimum"] = rangeTyp.min;
+            variables["Maximum"] = rangeTyp.max;
             variables["DefaultValue"] = rangeTyp.def;
             // In MINAS the native check result is not consulted. Only the computed minimum and the
             // clamped maximum decide whether the value passes.

@@ -423,7 +423,7 @@ namespace Utils
 
 			// Only the low 16 bits take part, and their two bytes trade places, so 0x1234 becomes
 			// 0x3412. Any higher bits of val are dropped.
-			return (int)(((val & 0xFF) << 8) | ((val & 0xFF00) >> 8));
+			return ((val & 0xFF) << 8) | ((val & 0xFF00) >> 8);
 		}
 
 
