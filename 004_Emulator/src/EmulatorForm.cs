@@ -2284,8 +2284,8 @@ namespace Emulator
                 FlowLayoutPanel panel = new FlowLayoutPanel();
                 panel.AutoSize = true;
                 TreeNode thisNode = new TreeNode();
-                thisNode.Text = Device.devices[(short)Convert.ToInt16(key)];
-                thisNode.ImageKey = Device.devices[(short)Convert.ToInt16(key)];
+                thisNode.Text = Device.devices[Convert.ToInt16(key)];
+                thisNode.ImageKey = Device.devices[Convert.ToInt16(key)];
                 treeView_Inputs.Nodes.Add(thisNode);
                  
                         // First pass. An entry is "label[name]" or "label[n1,n2]". Removing "]"
@@ -2393,9 +2393,9 @@ namespace Emulator
                                         // must therefore be "0", "1", "2" and so on, in
                                         // enumeration order and without gaps, matching the nodes
                                         // added above.
-                                        if (!treeView_Inputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Contains(thisNode2))
+                                        if (!treeView_Inputs.Nodes[Convert.ToInt16(key)].Nodes.Contains(thisNode2))
                                         {
-                                            treeView_Inputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Add(thisNode2);
+                                            treeView_Inputs.Nodes[Convert.ToInt16(key)].Nodes.Add(thisNode2);
                                         }
                                     }
                                 }
@@ -2419,18 +2419,18 @@ namespace Emulator
                                         lookBackRelayInput_tree.Add(relayBox2, thisNode2);
                                         this.inputs.Add(temp, checkBox);
                                         inputs_tree.Add(temp, thisNode2);
-                                        if (!treeView_Inputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Contains(thisNode2))
+                                        if (!treeView_Inputs.Nodes[Convert.ToInt16(key)].Nodes.Contains(thisNode2))
                                         {
-                                            treeView_Inputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Add(thisNode2);
+                                            treeView_Inputs.Nodes[Convert.ToInt16(key)].Nodes.Add(thisNode2);
                                         }
                                     }
                                     else
                                     {
                                         this.inputs.Add(temp, checkBox);
                                         inputs_tree.Add(temp, thisNode2);
-                                        if (!treeView_Inputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Contains(thisNode2))
+                                        if (!treeView_Inputs.Nodes[Convert.ToInt16(key)].Nodes.Contains(thisNode2))
                                         {
-                                            treeView_Inputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Add(thisNode2);
+                                            treeView_Inputs.Nodes[Convert.ToInt16(key)].Nodes.Add(thisNode2);
                                         }
                                     }
                                 }
@@ -2844,8 +2844,8 @@ namespace Emulator
                 FlowLayoutPanel panel = new FlowLayoutPanel();
                 panel.AutoSize = true;
                 TreeNode thisNode = new TreeNode();
-                thisNode.Text = Device.devices[(short)Convert.ToInt16(key)];
-                thisNode.ImageKey = Device.devices[(short)Convert.ToInt16(key)];
+                thisNode.Text = Device.devices[Convert.ToInt16(key)];
+                thisNode.ImageKey = Device.devices[Convert.ToInt16(key)];
                 treeView_Outputs.Nodes.Add(thisNode);
                 if (!string.IsNullOrEmpty(rels[key]))
                 {
@@ -2896,9 +2896,9 @@ namespace Emulator
                                         // ArgumentException.
                                         relays.Add(ss, checkBox);
                                         relays_tree.Add(ss, thisNode2);
-                                        if (!treeView_Outputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Contains(thisNode2))
+                                        if (!treeView_Outputs.Nodes[Convert.ToInt16(key)].Nodes.Contains(thisNode2))
                                         {
-                                            treeView_Outputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Add(thisNode2);
+                                            treeView_Outputs.Nodes[Convert.ToInt16(key)].Nodes.Add(thisNode2);
                                         }
                                     }
                                 }
@@ -2906,9 +2906,9 @@ namespace Emulator
                                 {
                                     relays.Add(temp2, checkBox);
                                     relays_tree.Add(temp2, thisNode2);
-                                    if (!treeView_Outputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Contains(thisNode2))
+                                    if (!treeView_Outputs.Nodes[Convert.ToInt16(key)].Nodes.Contains(thisNode2))
                                     {
-                                        treeView_Outputs.Nodes[(short)Convert.ToInt16(key)].Nodes.Add(thisNode2);
+                                        treeView_Outputs.Nodes[Convert.ToInt16(key)].Nodes.Add(thisNode2);
                                     }
                                 }
                             }

@@ -614,7 +614,7 @@ namespace Emulator
 
             index = zugriffsindex >> 1;
 
-            eingang = (byte)EmulatorForm.CoreCycle.getSignalValueModular(482 + index);
+            eingang = EmulatorForm.CoreCycle.getSignalValueModular(482 + index);
 
             if ((zugriffsindex & 1) != 0)
             {
@@ -672,10 +672,10 @@ namespace Emulator
 
                 // Instance ii uses bit ii % 16 of enable word ii / 16.
                 tempvar1 = (uint)Math.Pow(2, ii % 16);
-                enable = (uint)(Config_Enable & tempvar1);
+                enable = Config_Enable & tempvar1;
                 Achsnummer = this.EmulatorForm.SMXmodular1.Supervision.PSC[ii].Axis;
                 Fr_Freigabe = this.EmulatorForm.SMXmodular1.Supervision.PSC[ii].General_flags & 1;
-                rotate = (int)Achsnummer >> 1;
+                rotate = Achsnummer >> 1;
                 laenge = 1;
                 fr = 1;
 
@@ -2269,12 +2269,12 @@ namespace Emulator
             for (ii = 0; ii < 48; ii++)
             {
 
-                Ausgangsbyte = (uint)(ii >> 4);
+                Ausgangsbyte = ii >> 4;
 
                 ushort enable = GetPAA_MSCEnable((int)Ausgangsbyte);
 
                 testvar = (uint)Math.Pow(2, ii % 16);
-                tempvar = (uint)(enable & testvar);
+                tempvar = enable & testvar;
 
                 if (tempvar != 0)
                 {
@@ -2498,7 +2498,7 @@ namespace Emulator
             for (ZSC_Nummer = 0; ZSC_Nummer < 12; ZSC_Nummer++)
             {
                 Fr_Freigabe = 1;
-                Achsnummer = (byte)this.EmulatorForm.SMXmodular1.Supervision.ZSC[ZSC_Nummer].Axis;
+                Achsnummer = this.EmulatorForm.SMXmodular1.Supervision.ZSC[ZSC_Nummer].Axis;
                 laenge = 1;
                 ausgang_bit = (uint)Math.Pow(2, ZSC_Nummer);
                 enable = GetPAA_ZSCEnable();
@@ -2694,7 +2694,7 @@ namespace Emulator
                 test = (uint)Math.Pow(2, ii % 16);
                 enable &= (ushort)test;
 
-                Achsnummer = (int)ii >> 1;
+                Achsnummer = ii >> 1;
 
                 Fr_Freigabe = 1;
                 MSC_Fr_Freigabe = MSC_Schwellenberechnung((uint)ii, (uint)Achsnummer);
@@ -3410,7 +3410,7 @@ namespace Emulator
             if (enabled == true)
             {
 
-                tPlcTimer[ii].ulValue = (uint)(EmulatorForm.SMXmodular1.PLC_Timer.PLC_Timer[ii] & 0x0FFFFFFF);
+                tPlcTimer[ii].ulValue = EmulatorForm.SMXmodular1.PLC_Timer.PLC_Timer[ii] & 0x0FFFFFFF;
                 tPlcTimer[ii].bState = 1;
             }
 
@@ -3501,7 +3501,7 @@ namespace Emulator
             }
             else
             {
-                tPlcTimer[ii].ulValue = (uint)(EmulatorForm.SMXmodular1.PLC_Timer.PLC_Timer[ii] & 0x0FFFFFFF);
+                tPlcTimer[ii].ulValue = EmulatorForm.SMXmodular1.PLC_Timer.PLC_Timer[ii] & 0x0FFFFFFF;
                 tPlcTimer[ii].bState = 0;
             }
 
