@@ -151,9 +151,9 @@ namespace SafePLCDialogs.Dialogs
             if (invalidRowIdxs.Any())
             {
                 var builder = new StringBuilder();
-                invalidRowIdxs.ForEach(r => builder.AppendLine(string.Format("{0} {1}", (string)SafePLCBase.SafePlcBaseResources.LocalizationMgr.GetStringInstance("IDS_Table_Position"), r)));
-                var error = (string)SafePLCBase.SafePlcBaseResources.LocalizationMgr.GetStringInstance("IDS_Table_Positions_Ascending_Order_Zero_Error");
-                var table = (string)SafePLCBase.SafePlcBaseResources.LocalizationMgr.GetStringInstance("IDS_Table_Invalid_Cells");
+                invalidRowIdxs.ForEach(r => builder.AppendLine(string.Format("{0} {1}", SafePLCBase.SafePlcBaseResources.LocalizationMgr.GetStringInstance("IDS_Table_Position"), r)));
+                var error = SafePLCBase.SafePlcBaseResources.LocalizationMgr.GetStringInstance("IDS_Table_Positions_Ascending_Order_Zero_Error");
+                var table = SafePLCBase.SafePlcBaseResources.LocalizationMgr.GetStringInstance("IDS_Table_Invalid_Cells");
                 var infoMsg = string.Format("{0}\n\n{1}\n{2}", error, table, builder);
                 SafePLCBase.SafePlcBaseResources.SimpleDialog.ShowMessageBox(infoMsg, Window.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
 
