@@ -53,7 +53,7 @@ namespace Emulator
             int RR, AK;
             uint ii;
             uint eingang, ausgang;
-            uint tempvar1 = 0x0001;
+            uint bitMask = 0x0001;
             byte status;
             uint status_fb, control_fb;
             uint EMU_Runde = 4;
@@ -160,17 +160,17 @@ namespace Emulator
                             }
                             break;
                         case 5:
-                            // Clears the channel's bit. tempvar1 holds 1 << ii because it is
+                            // Clears the channel's bit. bitMask holds 1 << ii because it is
                             // shifted on every pass, including passes for channels that are not
                             // supervised.
-                            EMUOutRegister = (ushort)(EMUOutRegister ^ tempvar1);
+                            EMUOutRegister = (ushort)(EMUOutRegister ^ bitMask);
                             break;
                         default:
                             break;
                     }
                     emu[ii].TM_Status = status;
                 }
-                tempvar1 = (ushort)(tempvar1 << 1);
+                bitMask = (ushort)(bitMask << 1);
             }
         }
         public ushort Get_EMU_result()
@@ -653,7 +653,7 @@ namespace Emulator
             int laenge;
             int ausgangsbyte;
             int Richtung;
-            uint tempvar1;
+            uint bitMask;
             uint enable;
             uint freigabe_1oo2;
             int Fr_Freigabe;
@@ -671,8 +671,8 @@ namespace Emulator
                 ushort Config_Enable = GetPAA_PSCEnable(ausgangsbyte);
 
                 // Instance ii uses bit ii % 16 of enable word ii / 16.
-                tempvar1 = (uint)Math.Pow(2, ii % 16);
-                enable = Config_Enable & tempvar1;
+                bitMask = (uint)Math.Pow(2, ii % 16);
+                enable = Config_Enable & bitMask;
                 Achsnummer = this.EmulatorForm.SMXmodular1.Supervision.PSC[ii].Axis;
                 Fr_Freigabe = this.EmulatorForm.SMXmodular1.Supervision.PSC[ii].General_flags & 1;
                 rotate = Achsnummer >> 1;
@@ -1009,7 +1009,7 @@ namespace Emulator
         public void A_DriveDMC()
         {
             int DMC_Nummer;
-            uint tempvar1, ausgangsbyte;
+            uint bitMask, ausgangsbyte;
             int Achsnummer, frei, freigabe_stoerung, Position;
             int Speed;
             bool Flanke;
@@ -1028,7 +1028,7 @@ namespace Emulator
                 freigabe_stoerung = 1;
 
                 enable = GetPAA_DMCEnable((uint)DMC_Nummer);
-                tempvar1 = (uint)Math.Pow(2, DMC_Nummer);
+                bitMask = (uint)Math.Pow(2, DMC_Nummer);
 
                 Flanke = EmulatorForm.CoreCycle.getAxisAlignChange(Achsnummer + 3);
                 Position = (int)EmulatorForm.CoreCycle.getAxisPos(Achsnummer + 3);
@@ -1163,7 +1163,7 @@ namespace Emulator
                 }
                 if (freigabe_stoerung == 0)
                 {
-                    DMCOutRegister &= (ushort)(tempvar1 ^ 0xFFF);
+                    DMCOutRegister &= (ushort)(bitMask ^ 0xFFF);
                 }
             }//for DMC_Nummer=0...
             // Latches faults: a bit once cleared stays cleared in the _PA register until
@@ -1288,7 +1288,7 @@ namespace Emulator
             float Distanz_1, Distanz_2, Distanz_3, Distanz_4, Distanz_5, Distanz_6;
             int SkalierungQ, BSkalierung, Normativ, Achnummer;
             int Timebase;
-            uint tempvar1, Ausgangsbyte;
+            uint bitMask, Ausgangsbyte;
             uint ELC_Nummer, Erlaubnis_Steuersignalbehandlung;
             uint akt_axis;
             uint Fr_Freigabe, stoerung;
@@ -1304,9 +1304,9 @@ namespace Emulator
                 Achnummer = this.EmulatorForm.SMXmodular1.Supervision.ELC[ii].Axis;
                 Fr_Freigabe = (uint)(this.EmulatorForm.SMXmodular1.Supervision.ELC[ii].General_flags & 0x01);
                 laenge = 1;
-                tempvar1 = (uint)Math.Pow(2, ii);
+                bitMask = (uint)Math.Pow(2, ii);
 
-                Erlaubnis_Steuersignalbehandlung = GetPAA_ELCEnable() & tempvar1;
+                Erlaubnis_Steuersignalbehandlung = GetPAA_ELCEnable() & bitMask;
                 stoerung = 1;
 
 
@@ -1467,7 +1467,7 @@ namespace Emulator
                 }
                 if (stoerung == 0)
                 {
-                    ELC_OutRegister &= (ushort)(tempvar1 ^ 0xFFF);
+                    ELC_OutRegister &= (ushort)(bitMask ^ 0xFFF);
                 }
             } //end for(ii=0;ii... 
 
@@ -1529,7 +1529,7 @@ namespace Emulator
         public void A_DriveJSS()
         {
             int Position, Speed, PositionAkt;
-            uint tempvar1, Instanz, Freigabe;
+            uint bitMask, Instanz, Freigabe;
             uint JSS_Nummer, Ausgang_Bit, Fr_Freigabe, Ausgangsbyte;
             uint enable, eingang, Achsnummer;
             int jj, hilfs_Position, hilfs_Position2, Tiefe, Sollwert, Istwert_Diff, sollwinkel;
@@ -1546,7 +1546,7 @@ namespace Emulator
                 Freigabe = 1;
 
                 enable = GetPAA_JSSEnable(JSS_Nummer);
-                tempvar1 = (uint)Math.Pow(2, JSS_Nummer);
+                bitMask = (uint)Math.Pow(2, JSS_Nummer);
 
                 PositionAkt = (int)this.EmulatorForm.CoreCycle.getAxisPos((int)Achsnummer + 3);
                 Flanke = this.EmulatorForm.CoreCycle.getAxisAlignChange((int)Achsnummer + 3);
@@ -1610,7 +1610,7 @@ namespace Emulator
 
                 if (Freigabe == 0)
                 {
-                    JSSOutRegister &= (ushort)(tempvar1 ^ 0xFFF);
+                    JSSOutRegister &= (ushort)(bitMask ^ 0xFFF);
                 }
             }//for JSS_NUMMER =0...
 
@@ -1746,7 +1746,7 @@ namespace Emulator
 
             int Position, Position_R, Drehzahl, Beschleunigung;
             int BeschleunigungMax, BeschleunigungAbs, Ruckbegrenzung, Skalierung, laenge;
-            int tempvar1;
+            int bitMask;
             float Distanz_1, Distanz_2, Distanz_3, Distanz_4, Distanz_5, Distanz_6;
             int BSkalierung, Speed, Achsnummer;
 
@@ -1762,7 +1762,7 @@ namespace Emulator
             uint akt_axis;
             int akt_pos;
             uint taktung;
-            uint tempvar_3, tempvar_4;
+            uint teachStart, teachSignal;
             int OLC_Enable;
 
             OLCOutRegister = 0xFFF;
@@ -1780,7 +1780,7 @@ namespace Emulator
                 Achsnummer = this.EmulatorForm.SMXmodular1.Supervision.OLC[ii].Axis;
                 fr_Freigabe = 1;
                 stoerung = 1;
-                tempvar1 = (int)Math.Pow(2, ii);
+                bitMask = (int)Math.Pow(2, ii);
                 OLC_Fr_Freigabe = (uint)(this.EmulatorForm.SMXmodular1.Supervision.OLC[ii].General_flags & 0x01);
 
                 OLC_Enable = GetPAA_OLC_Enable((uint)ii);
@@ -1946,18 +1946,18 @@ namespace Emulator
                                 break;
                             }
 
-                            // tempvar_3 always equals ~tempvar_4 here, so after 12 cycles the
+                            // teachStart always equals ~teachSignal here, so after 12 cycles the
                             // target becomes 1 and is marked valid.
-                            tempvar_3 = 0x01;
-                            tempvar_4 = ~tempvar_3;
+                            teachStart = 0x01;
+                            teachSignal = ~teachStart;
 
                             OLCT_VFRAM_count[ii] += 1;
 
                             if (OLCT_VFRAM_count[ii] >= 12)
                             {
-                                if (tempvar_3 == (~tempvar_4))
+                                if (teachStart == (~teachSignal))
                                 {
-                                    OLCT_Ziel_Pos[ii] = tempvar_3;
+                                    OLCT_Ziel_Pos[ii] = teachStart;
                                     OLCT_Valid[ii] = 1;
                                 }
                                 else
@@ -1980,13 +1980,13 @@ namespace Emulator
                             OLCT_ZSC_Enable[ii] = 0;
                             OLCT_Timer[ii] = 0;
 
-                            tempvar_4 = OLCT_Enable[ii] & 2;
-                            tempvar_3 = OLCT_Enable[ii] & 1;
+                            teachSignal = OLCT_Enable[ii] & 2;
+                            teachStart = OLCT_Enable[ii] & 1;
 
                             // Both buttons: the sequence starts when bit 0 is released while bit 1
                             // stays pressed. OLCT_Enable_K1 keeps the previous cycle's buttons for
                             // edge detection.
-                            if (tempvar_3 == 0 && (OLCT_Enable_K1[ii] & 1) != 0 && tempvar_4 != 0)
+                            if (teachStart == 0 && (OLCT_Enable_K1[ii] & 1) != 0 && teachSignal != 0)
                             {
                                 OLCT_State[ii] = 2;
                             }
@@ -1996,10 +1996,10 @@ namespace Emulator
                         case 2:                                                 //State 2 Plus Taste wurde gedrückt ZSC frei, Pos speichern bis Zeit abgelaufen
                             OLCT_ZSC_Enable[ii] = 1;
                             OLCT_Valid[ii] = 0;
-                            tempvar_4 = OLCT_Enable[ii] & 2;
-                            tempvar_3 = OLCT_Enable[ii] & 1;
+                            teachSignal = OLCT_Enable[ii] & 2;
+                            teachStart = OLCT_Enable[ii] & 1;
 
-                            if (tempvar_3 != 0 && (OLCT_Enable_K1[ii] & 1) == 0 && tempvar_4 != 0)
+                            if (teachStart != 0 && (OLCT_Enable_K1[ii] & 1) == 0 && teachSignal != 0)
                             {
                                 OLCT_Timer[ii] = 0;
                                 OLCT_State[ii] = 3;
@@ -2013,7 +2013,7 @@ namespace Emulator
                             }
                             OLCT_Timer[ii] += hilfsvar;
 
-                            if (tempvar_4 == 0)
+                            if (teachSignal == 0)
                             {
                                 OLCT_State[ii] = 6;
                             }
@@ -2021,10 +2021,10 @@ namespace Emulator
                         case 3:                                                 //State 3 auf Minus warten
                             OLCT_ZSC_Enable[ii] = 1;
 
-                            tempvar_4 = OLCT_Enable[ii] & 2;
-                            tempvar_3 = OLCT_Enable[ii] & 1;
+                            teachSignal = OLCT_Enable[ii] & 2;
+                            teachStart = OLCT_Enable[ii] & 1;
 
-                            if (tempvar_4 == 0 && (OLCT_Enable_K1[ii] & 2) != 0 && tempvar_3 != 0)
+                            if (teachSignal == 0 && (OLCT_Enable_K1[ii] & 2) != 0 && teachStart != 0)
                             {
                                 OLCT_Timer[ii] = 0;
                                 OLCT_State[ii] = 4;
@@ -2061,10 +2061,10 @@ namespace Emulator
                             {
                                 OLCT_Ziel_Pos[ii] = (uint)Position;
                             }
-                            tempvar_4 = OLCT_Enable[ii] & 2;
-                            tempvar_3 = OLCT_Enable[ii] & 1;
+                            teachSignal = OLCT_Enable[ii] & 2;
+                            teachStart = OLCT_Enable[ii] & 1;
 
-                            if (tempvar_4 != 0 && (OLCT_Enable_K1[ii] & 2) == 0 && tempvar_3 != 0)
+                            if (teachSignal != 0 && (OLCT_Enable_K1[ii] & 2) == 0 && teachStart != 0)
                             {
                                 OLCT_Timer[ii] = 0;
                                 OLCT_VFRAM_count[ii] = 0;
@@ -2115,7 +2115,7 @@ namespace Emulator
 
                 if (OLC_stoerung == 0)
                 {
-                    OLCOutRegister &= (ushort)(tempvar1 ^ 0xFFF);
+                    OLCOutRegister &= (ushort)(bitMask ^ 0xFFF);
                 }
             } //end for(ii=0...
             OLCOutRegister_PA &= OLCOutRegister;
@@ -2241,7 +2241,7 @@ namespace Emulator
 
         public void DriveMSC()
         {
-            uint testvar, tempvar;
+            uint bitMask, enabled;
             uint Mode;
             uint Achsnummer;
             int MSC_Fr_Freigabe;
@@ -2273,10 +2273,10 @@ namespace Emulator
 
                 ushort enable = GetPAA_MSCEnable((int)Ausgangsbyte);
 
-                testvar = (uint)Math.Pow(2, ii % 16);
-                tempvar = enable & testvar;
+                bitMask = (uint)Math.Pow(2, ii % 16);
+                enabled = enable & bitMask;
 
-                if (tempvar != 0)
+                if (enabled != 0)
                 {
 
                     Achsnummer = this.EmulatorForm.SMXmodular1.Supervision.MSC[ii].Axis;
@@ -2318,7 +2318,7 @@ namespace Emulator
                         if (MSC_state[ii] == 1)
                         {
                             MSC_stoerung = 0;
-                            if ((tempvar != 0) & (MSCOutRegister_PA[Ausgangsbyte] != 0))
+                            if ((enabled != 0) & (MSCOutRegister_PA[Ausgangsbyte] != 0))
 
                             {
                                 Put_ESS_von_MSC_Schwellen(ESS_Nummer, (uint)this.EmulatorForm.SMXmodular1.Supervision.MSC[ii].SpeedMax);
@@ -2328,7 +2328,7 @@ namespace Emulator
                         else if (MSC_state[ii] == 2)
                         {
                             MSC_stoerung = 0;
-                            if ((tempvar != 0) & (MSCOutRegister_PA[Ausgangsbyte] != 0))
+                            if ((enabled != 0) & (MSCOutRegister_PA[Ausgangsbyte] != 0))
                             {
                                 Put_ESS_von_MSC_Schwellen(ESS_Nummer, (uint)this.EmulatorForm.SMXmodular1.Supervision.MSC[ii].SpeedMax);
                             }
@@ -2380,7 +2380,7 @@ namespace Emulator
 
                     if (fr == 0)
                     {
-                        MSCOutRegister[Ausgangsbyte] &= (ushort)(testvar ^ 0xFFFF);
+                        MSCOutRegister[Ausgangsbyte] &= (ushort)(bitMask ^ 0xFFFF);
                     }
                 }
                 else
