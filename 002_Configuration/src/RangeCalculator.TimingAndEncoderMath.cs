@@ -900,8 +900,7 @@ namespace Configuration
             byte[] data = System.BitConverter.GetBytes(f);
             // Round-trips through the 4-byte IEEE-754 single representation, so the result equals
             // f widened to double.
-            float ret1 = BitConverter.ToSingle(data, 0);
-            return ret1;
+            return BitConverter.ToSingle(data, 0);
         }
     }
 }
