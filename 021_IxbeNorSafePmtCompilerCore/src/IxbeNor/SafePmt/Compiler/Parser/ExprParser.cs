@@ -234,8 +234,7 @@ namespace IxbeNor.SafePmt.Compiler.Parser
             if (place == -1)
                 return Source;
 
-            string result = Source.Remove(place, Find.Length).Insert(place, Replace);
-            return result;
+            return Source.Remove(place, Find.Length).Insert(place, Replace);
         }
         public static MatchCollection getAllInnerExpr(string expression)
         {
