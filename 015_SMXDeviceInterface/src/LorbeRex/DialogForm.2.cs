@@ -1,7 +1,0 @@
-using System.Windows.Forms;
-namespace SMXDeviceInterface
-{
-    public partial class DialogForm : Form
-    {
-    }
-}
