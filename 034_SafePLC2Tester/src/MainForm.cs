@@ -258,7 +258,7 @@ namespace SafePLC2_Tester
                     // A DataList length mismatch is reported, and the value loop below runs only
                     // over the values present in both lists.
                     if (TOC1.Get_entries[i].Get_cstruct[j].DataList.Count != TOC2.Get_entries[i].Get_cstruct[j].DataList.Count)
-                        Result.Add("Different Struct count! at " + ((CData)TOC1.Get_entries[i].Get_cstruct[j]).Name);
+                        Result.Add("Different Struct count! at " + TOC1.Get_entries[i].Get_cstruct[j].Name);
 
                     for (int k = 0; k < TOC1.Get_entries[i].Get_cstruct[j].DataList.Count && k < TOC2.Get_entries[i].Get_cstruct[j].DataList.Count; k++)
                         if (TOC1.Get_entries[i].Get_cstruct[j].DataList[k].Value != TOC2.Get_entries[i].Get_cstruct[j].DataList[k].Value)
