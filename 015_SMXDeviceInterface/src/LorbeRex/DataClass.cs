@@ -74,7 +74,7 @@ namespace SMXDeviceInterface
             }
             // The device state is captured before StartDevice, so that after the upload the
             // controller can be returned to Stop or Run to match how it was found.
-            int state = (int)ConnectClass.Device_State;
+            int state = ConnectClass.Device_State;
             if (!StartDevice(warn, true))
                 return false;
             Boarding = FastTranslate.Translate("Checking Firmware Version ...", MyParentClass.languageID);
@@ -396,7 +396,7 @@ namespace SMXDeviceInterface
             }
             // The state is captured before StartDevice so the controller can be put back into Stop
             // or Run afterwards.
-            int state = (int)ConnectClass.Device_State;
+            int state = ConnectClass.Device_State;
             if (!StartDevice(warn, true)) return UploadState.Error;
             UploadState result3 = UploadState.None;
 

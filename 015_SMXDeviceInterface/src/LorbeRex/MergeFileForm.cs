@@ -345,7 +345,7 @@ namespace SMXDeviceInterface
                 {
                     // Full address is the 16-bit record address plus the current extended linear
                     // offset. For example, 0x1234 + 0x08000000 = 0x08001234.
-                    Location = (UInt32)(Address) + addressOffset;
+                    Location = Address + addressOffset;
                     data = new byte[Length];
                     // Two hex characters per byte, so i steps by 2 and the data index is i / 2.
                     for (int i = 0; i < (Length * 2); i += 2)
