@@ -192,7 +192,7 @@ namespace SMXDeviceInterface
                 // into a managed byte array.
                 IntPtr p = System.Runtime.InteropServices.Marshal.AllocHGlobal(buffer.Length);
                 System.Runtime.InteropServices.Marshal.StructureToPtr(P_Struct, p, true);
-                System.Runtime.InteropServices.Marshal.Copy(p, buffer, 0, (int)buffer.Length);
+                System.Runtime.InteropServices.Marshal.Copy(p, buffer, 0, buffer.Length);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(p);
                 return buffer;
             }
@@ -244,7 +244,7 @@ namespace SMXDeviceInterface
                 System.Runtime.InteropServices.Marshal.StructureToPtr(P_Struct, p, true);
                 // Copies the full original length back, so the caller's array now holds the
                 // converted struct.
-                System.Runtime.InteropServices.Marshal.Copy(p, peripherieStruct_Ori, 0, (int)peripherieStruct_Ori.Length);
+                System.Runtime.InteropServices.Marshal.Copy(p, peripherieStruct_Ori, 0, peripherieStruct_Ori.Length);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(p);
                 return peripherieStruct_Ori;
             }

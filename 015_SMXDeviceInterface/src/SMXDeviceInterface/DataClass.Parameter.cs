@@ -942,19 +942,19 @@ namespace SMXDeviceInterface
                     if (this.ParentClass.CompactCase)
                     {
                         if (MyAchsBG != null && MyAxis != null)
-                            return (Int16)Device.SMX.Config.AchsBG[MyAchsBG.ID].Peripherie.Axis[MyAxis.ID].Einheit;
+                            return Device.SMX.Config.AchsBG[MyAchsBG.ID].Peripherie.Axis[MyAxis.ID].Einheit;
                     }
 
                     if (ParentClass.ModularCase)
                     {
                         if (MyAchsBG != null && MyAxis != null)
-                            return (Int16)Device.SMX100.AchsBG[MyAchsBG.ID].Axis[MyAxis.ID].Einheit;
+                            return Device.SMX100.AchsBG[MyAchsBG.ID].Axis[MyAxis.ID].Einheit;
                     }
 
                     if (ParentClass.dcsCase)
                     {
                         if (MyAchsBG != null && MyAxis != null)
-                            return (Int16)Device.SMX.Config.AchsBG[MyAchsBG.ID].Peripherie.Axis[MyAxis.ID].Einheit;
+                            return Device.SMX.Config.AchsBG[MyAchsBG.ID].Peripherie.Axis[MyAxis.ID].Einheit;
                     }
                     return 0;
                 }

@@ -329,9 +329,9 @@ namespace SMXDeviceInterface
             ReportGen.AddSetting("language", MyParentClass.languageID);
             // Serial, firmware version and upload counter come from the last device info read. In
             // Direct mode they hold whatever was read earlier.
-            ReportGen.AddSetting("FIRMWARE_SERIAL", (UInt32)DeviceSerialNumber);
-            ReportGen.AddSetting("FIRMWARE_VERSION", (String)DeviceFirmwareVersion);
-            ReportGen.AddSetting("FIRMWARE_UPLOAD_CNT", (UInt32)DeviceUploadCounter);
+            ReportGen.AddSetting("FIRMWARE_SERIAL", DeviceSerialNumber);
+            ReportGen.AddSetting("FIRMWARE_VERSION", DeviceFirmwareVersion);
+            ReportGen.AddSetting("FIRMWARE_UPLOAD_CNT", DeviceUploadCounter);
             FillReportWithDescriptions(useDynamicDesc);
             // ConnectedDeviceType is checked here, not the project's Device_Type as above. The two
             // must agree for the downloaded CRC table to be the one reported.

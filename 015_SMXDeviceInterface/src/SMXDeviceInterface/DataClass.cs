@@ -218,7 +218,7 @@ namespace SMXDeviceInterface
         public void XMLParser(XmlNode document, TreeNodeCollection TreeViewNodes = null)
         {
             // create a start element for export
-            StartElement = new DataClass.Element((XmlNode)document, document, null, Device.Cfg, this, ExportDataClass.PMT, true);
+            StartElement = new DataClass.Element(document, document, null, Device.Cfg, this, ExportDataClass.PMT, true);
 
             foreach (XmlNode node in document.ChildNodes)
             {

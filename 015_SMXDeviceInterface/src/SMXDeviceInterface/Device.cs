@@ -1074,7 +1074,7 @@ namespace SMXDeviceInterface
                 Stream stream = new MemoryStream(From_Toc, 0, From_Toc.Length);
                 BinaryReader reader = new BinaryReader(stream);
               
-                ClassIdToClassName.InitializeClassIdToClassNameMap((XmlNode)SMXDeviceInterface_pmt_xml_org.DocumentElement);
+                ClassIdToClassName.InitializeClassIdToClassNameMap(SMXDeviceInterface_pmt_xml_org.DocumentElement);
                 ClassIdToClassName.InitializecHeaderParser();
                 TOC = new TocHead();
                 // The header length must match the 500 bytes skipped above, so that offsets in the
@@ -1369,8 +1369,8 @@ namespace SMXDeviceInterface
             // Same order as for PRF: the frame field is zeroed, the table CRC is set, then the
             // frame CRC is computed over the result.
             PDFStruct.CRC_Frame = 0;
-            PDFStruct.CRC_PDFTable = (ushort) CreateCRC(StructureToByteArray(PDFStruct.PDFTable), 0);
-            PDFStruct.CRC_Frame =(ushort) CreateCRC(StructureToByteArray(PDFStruct), 0);
+            PDFStruct.CRC_PDFTable = CreateCRC(StructureToByteArray(PDFStruct.PDFTable), 0);
+            PDFStruct.CRC_Frame = CreateCRC(StructureToByteArray(PDFStruct), 0);
 
             StructureToByteArray(PDFStruct).CopyTo(PDFBuffer, 0);
 

@@ -24,7 +24,7 @@ namespace SMXDeviceInterface
           this.D_SendSMFcheckBox.Checked = Properties.Settings.Default.D_SendSMF;
           this.D_GenerateReportcheckBox.Checked = Properties.Settings.Default.D_Report;
           if (Properties.Settings.Default.D_ReportType != null)
-            this.D_ReportTypecomboBox.SelectedItem = (object)Properties.Settings.Default.D_ReportType;
+            this.D_ReportTypecomboBox.SelectedItem = Properties.Settings.Default.D_ReportType;
           // If the stored type matched no item, fall back to the first entry. Index 0 needs at
           // least one item in the list, or the assignment throws.
           if (this.D_ReportTypecomboBox.SelectedIndex == -1)
@@ -65,16 +65,16 @@ namespace SMXDeviceInterface
           this.E_GenerateReportcheckBox.Checked = Properties.Settings.Default.E_Report;
           this.E_GenerateExportReportcheckBox.Checked = Properties.Settings.Default.E_ExportReport;
           if (Properties.Settings.Default.E_ExportReportType != null)
-            this.E_ExportReportTypecomboBox.SelectedItem = (object)Properties.Settings.Default.E_ExportReportType;
+            this.E_ExportReportTypecomboBox.SelectedItem = Properties.Settings.Default.E_ExportReportType;
           if (Properties.Settings.Default.E_ReportType != null)
-            this.E_ReportTypecomboBox.SelectedItem = (object)Properties.Settings.Default.E_ReportType;
+            this.E_ReportTypecomboBox.SelectedItem = Properties.Settings.Default.E_ReportType;
           if (Config.PDFReport)
             this.E_ReportTypecomboBox.Visible = this.E_ExportReportTypecomboBox.Visible = false;
           this.E_ValidateSavecheckBox.Checked = Properties.Settings.Default.E_ValidateSave;
           // Setting Checked to the value it already has raises no CheckedChanged event, so the
           // handler is called directly to bring the dependent controls in line with the restored
           // value.
-          this.E_ValidateSavecheckBox_CheckedChanged((object)null, EventArgs.Empty);
+          this.E_ValidateSavecheckBox_CheckedChanged(null, EventArgs.Empty);
           if (this.E_ReportTypecomboBox.SelectedIndex == -1)
             this.E_ReportTypecomboBox.SelectedIndex = 0;
           if (this.E_ExportReportTypecomboBox.SelectedIndex == -1)
@@ -114,9 +114,9 @@ namespace SMXDeviceInterface
             this.P_GeneratePMTReportcheckBox.Checked = Properties.Settings.Default.P_PMTReport;
             this.P_GenerateReportcheckBox.Checked = Properties.Settings.Default.P_Report;
             if (Properties.Settings.Default.P_PMTReportType != null)
-              this.P_PMTReportTypecomboBox.SelectedItem = (object)Properties.Settings.Default.P_PMTReportType;
+              this.P_PMTReportTypecomboBox.SelectedItem = Properties.Settings.Default.P_PMTReportType;
             if (Properties.Settings.Default.P_ReportType != null)
-              this.P_ReportTypecomboBox.SelectedItem = (object)Properties.Settings.Default.P_ReportType;
+              this.P_ReportTypecomboBox.SelectedItem = Properties.Settings.Default.P_ReportType;
             this.P_GenerateCompleteReportcheckBox.Checked = Properties.Settings.Default.P_Complete;
             this.P_LockcheckBox.Checked = Properties.Settings.Default.P_Lock;
             // Re-enabling happens only inside this branch. With a configuration loaded, the

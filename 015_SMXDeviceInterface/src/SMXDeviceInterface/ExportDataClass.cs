@@ -633,7 +633,7 @@ namespace SMXDeviceInterface
         {
             get
             {
-                return (XmlNode)_parameter;
+                return _parameter;
             }
             set
             {

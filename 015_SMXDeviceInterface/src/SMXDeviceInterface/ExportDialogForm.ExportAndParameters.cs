@@ -202,7 +202,7 @@ namespace SMXDeviceInterface
             // When the layout turns out empty, ActiveParamsExp becomes null and the caller clears
             // them again.
             Titlelabel.Text = ElementstreeView.SelectedNode.Text;
-            ElementSymbolpictureBox.Image = (Image)BigIconsimageList.Images[ElementstreeView.SelectedNode.ImageKey];
+            ElementSymbolpictureBox.Image = BigIconsimageList.Images[ElementstreeView.SelectedNode.ImageKey];
             List<ExportLayoutObject> LO = ExportDataDoc.getLayoutObject(node);
             // A null or empty layout leaves ActiveParamsExp null. The caller treats that as
             // "nothing to show".

@@ -368,7 +368,7 @@ namespace SMXDeviceInterface
                 return tocs.Offset;
             else if (tocs.CDataType == TocExtractor.CDataType.ARRAY)
             {
-                foreach (TocExtractor.CStruct c in ((TocExtractor.CStruct)tocs).DataList)
+                foreach (TocExtractor.CStruct c in tocs.DataList)
                 {
                     structOffet = GetStructureOffset(c, StructureName);
                     // A result of 0 is treated as "not found", so the search goes on to the next
