@@ -707,8 +707,7 @@ namespace SMXDeviceInterface
                     MessageBox.Show("The file could not be opened.");
                     return;
                 }
-                bool x = m_Binary_file.ConvertFile();
-                if (!x)
+                if (!m_Binary_file.ConvertFile())
                 {
                     MessageBox.Show("The file contains an invalid record.");
                     return;
@@ -775,8 +774,7 @@ namespace SMXDeviceInterface
                     MessageBox.Show("The file could not be opened.");
                     return;
                 }
-                bool x = m_Binary_file.ConvertFile();
-                if (!x)
+                if (!m_Binary_file.ConvertFile())
                 {
                     MessageBox.Show("The file contains an invalid record.");
                     return;
@@ -843,8 +841,7 @@ namespace SMXDeviceInterface
                     MessageBox.Show("The file could not be opened.");
                     return;
                 }
-                bool x = m_Binary_file.ConvertFile();
-                if (!x)
+                if (!m_Binary_file.ConvertFile())
                 {
                     MessageBox.Show("The file contains an invalid record.");
                     return;
