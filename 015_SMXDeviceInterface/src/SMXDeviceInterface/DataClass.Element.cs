@@ -623,8 +623,7 @@ namespace SMXDeviceInterface
                 {
                     P.EncodedVal = Math.Round(P.EncodedVal, P.RoundFkt, MidpointRounding.AwayFromZero);
                 }
-                string t = P.Function;
-                switch (t)
+                switch (P.Function)
                 {
                     case "SSX":
                         // For SSX and ESS, AccMax is additionally divided by 12.5 after general

@@ -591,8 +591,7 @@ namespace SMXDeviceInterface
                         {
                             // The PE XML entry is re-pointed to the renamed parameter so that its
                             // selection and display text stay attached.
-                            string locStr = locNode["PMT_ID"].InnerText.Replace(oldParameterID, this.PMT_ID);
-                            locNode["PMT_ID"].InnerText = locStr;
+                            locNode["PMT_ID"].InnerText = locNode["PMT_ID"].InnerText.Replace(oldParameterID, this.PMT_ID);
                         }
                     }
                 }            
@@ -1105,8 +1104,7 @@ namespace SMXDeviceInterface
                 if (int.TryParse(XML_FieldsWithID["General_flags"]["ByteOffs"].InnerText, out offs))
                 {
                     BinFileHandler bs = new BinFileHandler(Configuration);
-                    bool val = bs.GetOffsetBit(offs, 0, 1).ToBool();
-                    return val;
+                    return bs.GetOffsetBit(offs, 0, 1).ToBool();
                 }
                 else return false;
             }

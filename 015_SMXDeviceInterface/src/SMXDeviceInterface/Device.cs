@@ -361,8 +361,7 @@ namespace SMXDeviceInterface
                     // of 128 per column, so cell (x, y) sits at x*128 + y. With Anzahl_X = 10,
                     // cell (2, 3) is read from 2*128 + 3 = 259 and written to 208 + 2 + 10*3 =
                     // 240.
-                    byte tmpValue = SMF_Struct.Cellvalue[(x * 128) + y];
-                    DeviceBuffer[208 + x + SMF_Struct.Anzahl_X * y] = tmpValue;
+                    DeviceBuffer[208 + x + SMF_Struct.Anzahl_X * y] = SMF_Struct.Cellvalue[(x * 128) + y];
                 }
             }
             return DeviceBuffer;
@@ -388,8 +387,7 @@ namespace SMXDeviceInterface
                     // This is the inverse of ReconstructSMF_Prog2Device. The device buffer is read
                     // row by row and written into the 128-stride column layout after the 208-byte
                     // header.
-                    byte tmpValue = bArray[208 + x + SMF_Struct.Anzahl_X * y];
-                    ProgBuffer[208 + (x * 128) + y] =tmpValue;
+                    ProgBuffer[208 + (x * 128) + y] = bArray[208 + x + SMF_Struct.Anzahl_X * y];
                 }
             }
             return ProgBuffer;

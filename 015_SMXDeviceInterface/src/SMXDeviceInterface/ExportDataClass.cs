@@ -928,8 +928,7 @@ namespace SMXDeviceInterface
                         headindex = -1;
                 }
             }
-            double result = evaluate(MyParentClass.ReportGen, classid, index, Offset, len, headindex);
-            return result.ToString();
+            return evaluate(MyParentClass.ReportGen, classid, index, Offset, len, headindex).ToString();
         }
 
         /// <summary>
