@@ -514,8 +514,8 @@ namespace SMXDeviceInterface
                             // The first four bytes of a record are a signed count of seconds,
                             // shown as days.hours:minutes:seconds; for example 90061 seconds
                             // prints as 01.01:01:01.
-                            double myuint = BitConverter.ToInt32(temp, 0);
-                            TimeSpan t = TimeSpan.FromSeconds(myuint);
+                            double seconds = BitConverter.ToInt32(temp, 0);
+                            TimeSpan t = TimeSpan.FromSeconds(seconds);
                             alldevices += string.Format(@"{0:dd\.hh\:mm\:ss}", t);
                             startPos += 4;
                             // The remaining six bytes are three 16-bit fields; the last one is a
