@@ -348,12 +348,12 @@ namespace SafePLC.MVVM.Model
 				Vector          dir = conPntHelper.Pos - conPnt.Pos;
 				dir.Normalize();
 
-				bool    flag = Math.Abs(dir.X) > Math.Abs(dir.Y);
-				if (flag && (dir0.Length != 0.0) && Math.Abs(dir0.X) > 0.0)
-					flag = false;
+				bool    horizontal = Math.Abs(dir.X) > Math.Abs(dir.Y);
+				if (horizontal && (dir0.Length != 0.0) && Math.Abs(dir0.X) > 0.0)
+					horizontal = false;
 
 				Vector dir1;
-				if (flag)
+				if (horizontal)
 					if (dir.X > 0.0)
 						dir1 = new Vector(1.0, 0.0);
 					else

@@ -173,10 +173,10 @@ namespace SafePLC.MVVM.Model
 
     public override bool IsEqualValue(object left)
     {
-      TableString tempstString = left as TableString;
-      if (tempstString == null) return false;
+      TableString leftTable = left as TableString;
+      if (leftTable == null) return false;
       // Compares references, so an equal copy of the table counts as different.
-      return tempstString == _table;
+      return leftTable == _table;
     }
 
     public override object DefaultValue()
