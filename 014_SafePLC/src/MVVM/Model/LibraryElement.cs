@@ -443,9 +443,7 @@ namespace SafePLC.MVVM.Model
             string xamlError = "";
             // Parse errors are not reported; a failed parse shows up only through the returned
             // element.
-            FrameworkElement fe = libSystem.ParseXaml<FrameworkElement>(xamlContent, ref xamlError);
-
-            return fe;
+            return libSystem.ParseXaml<FrameworkElement>(xamlContent, ref xamlError);
         }
 
         #endregion METHODS

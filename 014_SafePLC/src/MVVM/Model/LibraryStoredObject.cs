@@ -140,8 +140,7 @@ namespace SafePLC.MVVM.Model
 
 			// The clone gets new ids, so several instances from one stored object do not collide.
 			CloneMgr cloneMgr = new CloneMgr(null, true); // it changes cloned id too
-			ILibExportableObjectM cloned = (ILibExportableObjectM)cloneMgr.Clone(_deserializedObj);
-			return cloned;
+			return (ILibExportableObjectM)cloneMgr.Clone(_deserializedObj);
 		}
 
 		public string PathToFolder

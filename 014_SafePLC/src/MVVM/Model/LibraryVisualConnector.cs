@@ -55,8 +55,7 @@ namespace SafePLC.MVVM.Model
 
 			VisualConnectorM visualConnectorM = new VisualConnectorM(this.Version, elementData, visualData);
 
-			var lst = new List<ObjectM>() { visualConnectorM };
-			return lst;
+			return new List<ObjectM>() { visualConnectorM };
 		}
 	}
 }

@@ -20,8 +20,7 @@ namespace SafePLC.MVVM.Model
         /// </summary>
         public override ICloneableObj Clone(CloneMgr mgr)
         {
-            ManualConnectionAttrib clone = (ManualConnectionAttrib)base.Clone(mgr);
-            return clone;
+            return (ManualConnectionAttrib)base.Clone(mgr);
         }
         #endregion // Methods
 

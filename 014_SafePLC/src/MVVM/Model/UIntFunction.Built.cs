@@ -35,9 +35,7 @@ namespace SafePLC.MVVM.Model
 
                     if (o is uint)
                     {
-                        uint num = (uint)o;
-
-                        return num;
+                        return (uint)o;
                     }
                     else if (o is string)
                     {

@@ -25,8 +25,7 @@ namespace SafePLC.MVVM.Model
 
 		public override ICloneableObj Clone(CloneMgr mgr)
 		{
-			var res = (VisualItemM)base.Clone(mgr);
-			return res;
+			return (VisualItemM)base.Clone(mgr);
 		}
 
 		public IEnumerable<VisualConnectorM> GetAllVisualConnectors()

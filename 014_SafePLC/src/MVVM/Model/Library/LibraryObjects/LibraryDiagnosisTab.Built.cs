@@ -33,8 +33,7 @@ namespace SafePLC.MVVM.Model.Library.LibraryObjects
             // Categories that are not TableViewCategory become null values under their key rather
             // than being dropped.
             var categories = LibraryElementData.Categories.ToDictionary(pair => pair.Key, pair => pair.Value as TableViewCategory);
-            var instance = new DiagnosisTabM(ProtocolXml, elementData, categories);
-            return instance;
+            return new DiagnosisTabM(ProtocolXml, elementData, categories);
         }
 
         /// <summary>

@@ -24,8 +24,7 @@ namespace SafePLC.MVVM.Model.TreeViewScheme.FilterGroups
         {
             // If Update has not run yet, every logical type in the first input counts as selected.
             _selectedItemNames = _selectedItemNames ?? TreeViewHelpers.TreeViewFilterExtensions.ToTreeViewPropertyFiltersByLogicalType(input).Select(f => f.Name).ToList();
-            var result = input.Where(d => _selectedItemNames.Any(s => s == d.LogicalType));
-            return result;
+            return input.Where(d => _selectedItemNames.Any(s => s == d.LogicalType));
         }
 
         public override IEnumerable<ITreeViewPropertyFilter> ConvertToFilters(object[] arguments)
