@@ -263,7 +263,7 @@ namespace SafePLC.MVVM.Model
 
             // A missing image falls back to the default item icon, but a missing library system or
             // icon name returns null, so callers must handle both.
-            return (ImageSource) ls.GetImage(System.IO.Path.Combine(path, LibraryIcon)) ?? Branding.Icon_Item_16;
+            return ls.GetImage(System.IO.Path.Combine(path, LibraryIcon)) ?? Branding.Icon_Item_16;
         }
 
 	    /// <summary>

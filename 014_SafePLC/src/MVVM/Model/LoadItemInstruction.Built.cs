@@ -77,7 +77,7 @@ namespace SafePLC.MVVM.Model
                     return null;
                 }
 
-                ObjectM itemM = (ObjectM)instances.First();
+                ObjectM itemM = instances.First();
                 Dictionary<ICloneableObj, IObjectVM> objectDictionary = new Dictionary<ICloneableObj, IObjectVM>();
                 ObjectVM itemVM = ObjectVM.CreateInstance(itemM, null, objectDictionary);
                 if (itemVM == null)

@@ -63,7 +63,7 @@ namespace SafePLC.MVVM.Model
                         }
                         if (currentType == typeof(double))
                         {
-                            return (double)val.Value;
+                            return val.Value;
                         }
                     }
                 }

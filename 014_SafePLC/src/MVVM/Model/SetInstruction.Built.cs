@@ -97,7 +97,7 @@ namespace SafePLC.MVVM.Model
                     }
                     else if (targetType == typeof(double))
                     {
-                        targetObject[property.Id] = (double)((double?)rightItem).Value;
+                        targetObject[property.Id] = ((double?)rightItem).Value;
                     }
                     else
                     {
@@ -165,7 +165,7 @@ namespace SafePLC.MVVM.Model
                     }
                     else if (targetType == typeof(double))
                     {
-                        inputs[_targetVariable] = (double)((double?)rightItem).Value;
+                        inputs[_targetVariable] = ((double?)rightItem).Value;
                     }
                     else
                     {

@@ -163,7 +163,7 @@ namespace SafePLC.MVVM.Model
 
                 if (dll.Name.LocalName == "DllFunction")
                 {
-                    result.DllFunction = (MethodInfo)LoadDllFunction(dll, result.Inputs, ref error, result);
+                    result.DllFunction = LoadDllFunction(dll, result.Inputs, ref error, result);
                 }
                 else
                 {
