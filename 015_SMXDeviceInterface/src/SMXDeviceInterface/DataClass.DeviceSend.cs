@@ -39,9 +39,9 @@ namespace SMXDeviceInterface
                     // The first 500 bytes of Device.Cfg are a header and are not sent. For
                     // example, a 1500-byte Cfg sends 1000 bytes. A Cfg shorter than 500 bytes
                     // gives a negative array size and throws.
-                    Byte[] tmp_Data = new Byte[Device.Cfg.Length - 500];
-                    tmp_Data = new Byte[Device.Cfg.Length - 500];
-                    Buffer.BlockCopy(Device.Cfg, 500, tmp_Data, 0, tmp_Data.Length);
+                    Byte[] tmp_Data = new Byte[Device.Cfg.Length - ConnectionClassLibrary.ConnectionConfig.HeaderLen];
+                    tmp_Data = new Byte[Device.Cfg.Length - ConnectionClassLibrary.ConnectionConfig.HeaderLen];
+                    Buffer.BlockCopy(Device.Cfg, ConnectionClassLibrary.ConnectionConfig.HeaderLen, tmp_Data, 0, tmp_Data.Length);
 
                     if (!ConnectClass.isEmulatorConnected())
                     {

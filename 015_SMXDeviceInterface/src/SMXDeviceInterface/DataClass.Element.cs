@@ -570,7 +570,7 @@ namespace SMXDeviceInterface
                         if (ParentClass.ModularCase)
                             peripherieStruct_buf = CompactToModularAxis_Cfg(peripherieStruct_buf, P.Parent.MyAchsBG.Achs_PeripherieStruct(Configuration));
                         //Writing back the ovserhead into the main configuration
-                        System.Array.Copy(peripherieStruct_buf, 0, Device.Cfg, PeripherieByteOffset + 500, peripherieStruct_buf.Length);
+                        System.Array.Copy(peripherieStruct_buf, 0, Device.Cfg, PeripherieByteOffset + ConnectionClassLibrary.ConnectionConfig.HeaderLen, peripherieStruct_buf.Length);
                     }
                     }
                     catch (Exception ex)

@@ -413,7 +413,7 @@ namespace SMXDeviceInterface
                         case 8:
                         case 10:// (SLP)Selectboolean config from bit to numerical data
                             bt = new byte[1];
-                            bt[0] = Device.Cfg[ByteOffs + 500];
+                            bt[0] = Device.Cfg[ByteOffs + ConnectionClassLibrary.ConnectionConfig.HeaderLen];
                             BitArray locBitArray = new BitArray(bt);
                             // Type 8 values are 1-based and bit positions are 0-based, so 1
                             // selects bit 0. Type 10 is already 0-based.
@@ -449,7 +449,7 @@ namespace SMXDeviceInterface
                     // them.
                     if (bt != null)
                     {
-                        for (int i = 0; i < bt.Length; i++) Device.Cfg[ByteOffs + i + 500] = bt[i];
+                        for (int i = 0; i < bt.Length; i++) Device.Cfg[ByteOffs + i + ConnectionClassLibrary.ConnectionConfig.HeaderLen] = bt[i];
                     }
                 }
                 else
@@ -464,13 +464,13 @@ namespace SMXDeviceInterface
                     switch (PType)
                     {
                         case 1:
-                            locCfgBitArray = new BitArray(BitConverter.GetBytes(BitConverter.ToInt16(Device.Cfg, ByteOffs + 500)));
+                            locCfgBitArray = new BitArray(BitConverter.GetBytes(BitConverter.ToInt16(Device.Cfg, ByteOffs + ConnectionClassLibrary.ConnectionConfig.HeaderLen)));
                             locBitArray = new BitArray(BitConverter.GetBytes(Convert.ToInt16(EncodedVal)));
 
                             break;
 
                         case 7:
-                            locCfgBitArray = new BitArray(BitConverter.GetBytes(BitConverter.ToUInt16(Device.Cfg, ByteOffs + 500)));
+                            locCfgBitArray = new BitArray(BitConverter.GetBytes(BitConverter.ToUInt16(Device.Cfg, ByteOffs + ConnectionClassLibrary.ConnectionConfig.HeaderLen)));
                             locBitArray = new BitArray(BitConverter.GetBytes(Convert.ToUInt16(EncodedVal)));
                             break;
 
@@ -479,20 +479,20 @@ namespace SMXDeviceInterface
                         case 5:
                         case 6:
                         case 9:                            
-                            tempByteArray[0] = Device.Cfg[ByteOffs + 500];
+                            tempByteArray[0] = Device.Cfg[ByteOffs + ConnectionClassLibrary.ConnectionConfig.HeaderLen];
                             locCfgBitArray = new BitArray(tempByteArray);
                             tempByteArray[0] = Convert.ToByte(EncodedVal);
                             locBitArray = new BitArray(tempByteArray);
                             break;
 
                         case 4:
-                            locCfgBitArray = new BitArray(BitConverter.GetBytes(BitConverter.ToInt32(Device.Cfg, ByteOffs + 500)));
+                            locCfgBitArray = new BitArray(BitConverter.GetBytes(BitConverter.ToInt32(Device.Cfg, ByteOffs + ConnectionClassLibrary.ConnectionConfig.HeaderLen)));
                             locBitArray = new BitArray(BitConverter.GetBytes(Convert.ToInt32(EncodedVal)));
                             break;
 
                         case 8:
                         case 10:// (SLP)Selectboolean config from bit to numerical data
-                            tempByteArray[0] = Device.Cfg[ByteOffs + 500];
+                            tempByteArray[0] = Device.Cfg[ByteOffs + ConnectionClassLibrary.ConnectionConfig.HeaderLen];
                             locCfgBitArray = new BitArray(tempByteArray);
 
                             // This shifts the selector into the field. For example, with BitOffs
@@ -525,7 +525,7 @@ namespace SMXDeviceInterface
                         // Device.Cfg.
                         for (int i = 0; i < BitLength; i++) locCfgBitArray[i + BitOffs] = locBitArray[i];
                     }
-                    locCfgBitArray.CopyTo(Device.Cfg, ByteOffs + 500);
+                    locCfgBitArray.CopyTo(Device.Cfg, ByteOffs + ConnectionClassLibrary.ConnectionConfig.HeaderLen);
 
                 }
             }

@@ -141,10 +141,10 @@ namespace SMXDeviceInterface
             Boarding = FastTranslate.Translate("Sending Original Configuration", MyParentClass.languageID);
 
             // original config must not sent on com_pc_500.skip the first 500 bytes
-            Byte[] OrgCfg_without_com_orc_500 = new Byte[Device.OrgCfg.Length - 500];
+            Byte[] OrgCfg_without_com_orc_500 = new Byte[Device.OrgCfg.Length - ConnectionConfig.HeaderLen];
             // Example: a 4500-byte OrgCfg sends bytes 500..4499, which is 4000 bytes. An OrgCfg
             // shorter than 500 bytes makes the array size negative and throws.
-            Buffer.BlockCopy(Device.OrgCfg, 500, OrgCfg_without_com_orc_500, 0, OrgCfg_without_com_orc_500.Length);
+            Buffer.BlockCopy(Device.OrgCfg, ConnectionConfig.HeaderLen, OrgCfg_without_com_orc_500, 0, OrgCfg_without_com_orc_500.Length);
 
             // sendState is always None here, so this guard never skips the upload. The following
             // if/else forms its single statement.

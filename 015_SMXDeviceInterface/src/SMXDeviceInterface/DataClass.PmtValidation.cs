@@ -195,14 +195,14 @@ namespace SMXDeviceInterface
             else
             {
                 // Set Configuration
-                byte[] dbody = new byte[Device.Cfg.Length - 500];
-                System.Buffer.BlockCopy(Device.Cfg, 500, dbody, 0, dbody.Length);
+                byte[] dbody = new byte[Device.Cfg.Length - ConnectionConfig.HeaderLen];
+                System.Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, dbody, 0, dbody.Length);
                 if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Compact", DeviceId))
                 {
                     // For Compact devices the CRC-updated body is written back into Device.Cfg
                     // after the header, so the project copy matches what goes into the report.
                     dbody = Device.StructureToByteArray(MyParentClass.SetCRC_Compact(dbody), 0);
-                    System.Buffer.BlockCopy(dbody, 0, Device.Cfg, 500, dbody.Length);
+                    System.Buffer.BlockCopy(dbody, 0, Device.Cfg, ConnectionConfig.HeaderLen, dbody.Length);
                 }
                 else if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Modular", DeviceId))
                 {

@@ -187,14 +187,14 @@ namespace SMXDeviceInterface
                 int initOffset = 0;
                 // The Direct path works on Device.Cfg from byte 500 onward, so Cfg must be at
                 // least 500 bytes long. For example, a 1500-byte Cfg gives a 1000-byte buffer.
-                byte[] transfBuffer = new byte[Device.Cfg.Length - 500];
-                Buffer.BlockCopy(Device.Cfg, 500, transfBuffer, 0, transfBuffer.Length);
+                byte[] transfBuffer = new byte[Device.Cfg.Length - ConnectionConfig.HeaderLen];
+                Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, transfBuffer, 0, transfBuffer.Length);
                 if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Compact", this.DeviceId))
                 {
                     transfBuffer = Device.StructureToByteArray(MyParentClass.SetCRC_Compact(transfBuffer), initOffset);
                     // Copy the checksummed block back to offset 500, so Device.Cfg holds the same
                     // bytes that go into the report.
-                    Buffer.BlockCopy(transfBuffer, 0, Device.Cfg, 500, transfBuffer.Length);
+                    Buffer.BlockCopy(transfBuffer, 0, Device.Cfg, ConnectionConfig.HeaderLen, transfBuffer.Length);
                 }
                 else if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Modular", this.DeviceId))
                 {

@@ -114,8 +114,8 @@ namespace SMXDeviceInterface
                 // The first 500 bytes of Cfg are skipped; only the remainder goes through the CRC
                 // step and is written back at offset 500. Cfg must therefore be longer than 500
                 // bytes, or the array size is negative and the constructor throws.
-                byte[] temp = new byte[Device.Cfg.Length - 500];
-                Buffer.BlockCopy(Device.Cfg, 500, temp, 0, temp.Length);
+                byte[] temp = new byte[Device.Cfg.Length - ConnectionConfig.HeaderLen];
+                Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, temp, 0, temp.Length);
 
                 if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Compact", DeviceId))
                 {
@@ -123,7 +123,7 @@ namespace SMXDeviceInterface
                     // again and copied back over Cfg from offset 500. This updates Cfg in place
                     // before it is saved.
                     temp = Device.StructureToByteArray(MyParentClass.SetCRC_Compact(temp), 0);
-                    Buffer.BlockCopy(temp, 0, Device.Cfg, 500, temp.Length);
+                    Buffer.BlockCopy(temp, 0, Device.Cfg, ConnectionConfig.HeaderLen, temp.Length);
                     if (MyParentClass.OriCRC_Table_Compact != null)
                     {
                         // The original CRC table is marshalled to unmanaged memory and copied into

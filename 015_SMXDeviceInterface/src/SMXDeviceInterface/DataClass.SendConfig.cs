@@ -184,8 +184,8 @@ namespace SMXDeviceInterface
             // The first 500 bytes of Device.Cfg are dropped before the CRC is applied. Device.Cfg
             // must therefore hold at least 500 bytes, or the array size becomes negative and the
             // allocation throws.
-            byte[] sdata = new byte[Device.Cfg.Length - 500]; // remove 500 CRC
-            Buffer.BlockCopy(Device.Cfg, 500, sdata, 0, sdata.Length);
+            byte[] sdata = new byte[Device.Cfg.Length - ConnectionConfig.HeaderLen]; // remove 500 CRC
+            Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, sdata, 0, sdata.Length);
             if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Compact", DeviceId))
             {
                 sdata = Device.StructureToByteArray(MyParentClass.SetCRC_Compact(sdata));
@@ -410,9 +410,9 @@ namespace SMXDeviceInterface
                 // warn is false.
                 if (Device.Cfg != null && Device.Cfg.Length > 0)
                 {
-                    byte[] sdata = new byte[Device.Cfg.Length - 500]; // remove 500 CRC
-                    sdata = new byte[Device.Cfg.Length - 500]; // remove 500 CRC
-                    Buffer.BlockCopy(Device.Cfg, 500, sdata, 0, sdata.Length);
+                    byte[] sdata = new byte[Device.Cfg.Length - ConnectionConfig.HeaderLen]; // remove 500 CRC
+                    sdata = new byte[Device.Cfg.Length - ConnectionConfig.HeaderLen]; // remove 500 CRC
+                    Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, sdata, 0, sdata.Length);
                     if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Compact", DeviceId))
                     {
                         // A configuration of exactly 8692 bytes selects the SetCRC_Compact

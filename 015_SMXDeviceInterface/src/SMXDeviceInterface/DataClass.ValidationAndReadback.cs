@@ -64,11 +64,11 @@ namespace SMXDeviceInterface {
 				}
 				if ( MyParentClass.Device_Type == DynEnums.ValueOf( "Connected_Device_Type.EncoderBox", DeviceId ) || MyParentClass.Device_Type == DynEnums.ValueOf( "Connected_Device_Type.SCP", DeviceId ) || MyParentClass.Device_Type == DynEnums.ValueOf( "Connected_Device_Type.Modular200", DeviceId ) ) {
 					// copy data from TOC buffer
-					if ( Device.Cfg == null || Device.Cfg.Length < Cfg.Length + 500 ) {
-						Device.Cfg = new byte[ Cfg.Length + 500 ];
+					if ( Device.Cfg == null || Device.Cfg.Length < Cfg.Length + ConnectionConfig.HeaderLen ) {
+						Device.Cfg = new byte[ Cfg.Length + ConnectionConfig.HeaderLen ];
 					}
 
-					Buffer.BlockCopy( Cfg, 0, Device.Cfg, 500, Cfg.Length );
+					Buffer.BlockCopy( Cfg, 0, Device.Cfg, ConnectionConfig.HeaderLen, Cfg.Length );
 
 					TocHead CRCTest = new TocHead();
 					Stream stream = new MemoryStream( Cfg, 0, Cfg.Length );
@@ -174,9 +174,9 @@ namespace SMXDeviceInterface {
 
 			} else {
 				// Direct
-				byte[] Cfg = new byte[ Device.Cfg.Length - 500 ];
+				byte[] Cfg = new byte[ Device.Cfg.Length - ConnectionConfig.HeaderLen ];
 				// copy data from TOC buffer
-				Buffer.BlockCopy( Device.Cfg, 500, Cfg, 0, Cfg.Length );
+				Buffer.BlockCopy( Device.Cfg, ConnectionConfig.HeaderLen, Cfg, 0, Cfg.Length );
 
 				uint CRC = 0;
 
@@ -187,7 +187,7 @@ namespace SMXDeviceInterface {
 					// Larger buffers are reported unchanged.
 					if ( Cfg.Length < 6000 ) {
 						Cfg = Device.StructureToByteArray( MyParentClass.SetCRC_Compact( Cfg ), 0 );
-						Buffer.BlockCopy( Cfg, 0, Device.Cfg, 500, Cfg.Length );
+						Buffer.BlockCopy( Cfg, 0, Device.Cfg, ConnectionConfig.HeaderLen, Cfg.Length );
 					}
 				} else if ( MyParentClass.Device_Type == DynEnums.ValueOf( "Connected_Device_Type.Modular", DeviceId ) ) {
 					// SetCRC_Modular updates both the configuration and ProgBuffer by reference.
@@ -197,7 +197,7 @@ namespace SMXDeviceInterface {
 					// The CRC-updated TOC configuration is written back into Device.Cfg at offset
 					// 500, so the project buffer matches what is reported.
 					Cfg = MyParentClass.SetCRC_TOC( Cfg, out CRC, ref m_OffsetTable );
-					Buffer.BlockCopy( Cfg, 0, Device.Cfg, 500, Cfg.Length );
+					Buffer.BlockCopy( Cfg, 0, Device.Cfg, ConnectionConfig.HeaderLen, Cfg.Length );
 
 					TocHead CRCTest = new TocHead();
 					Stream stream = new MemoryStream( Cfg, 0, Cfg.Length );
@@ -446,8 +446,8 @@ namespace SMXDeviceInterface {
 			if ( ConnectClass.GotoStop == true ) {
 				ConnectClass.Wait( 1000 );
 				Boarding = FastTranslate.Translate( "Sending Configuration", MyParentClass.languageID );
-				byte[] Cfg = new byte[ Device.Cfg.Length - 500 ];
-				Buffer.BlockCopy( Device.Cfg, 500, Cfg, 0, Cfg.Length );
+				byte[] Cfg = new byte[ Device.Cfg.Length - ConnectionConfig.HeaderLen ];
+				Buffer.BlockCopy( Device.Cfg, ConnectionConfig.HeaderLen, Cfg, 0, Cfg.Length );
 
 				if ( MyParentClass.Device_Type == DynEnums.ValueOf( "Connected_Device_Type.Compact", DeviceId ) ) {
 					// The CRC is set before sending, so the device receives a consistent
@@ -529,7 +529,7 @@ namespace SMXDeviceInterface {
 				if ( Cfg != null ) {
 					// The device configuration overwrites Device.Cfg from offset 500, and the file
 					// handler is rebuilt from the new buffer.
-					Cfg.CopyTo( Device.Cfg, 500 );
+					Cfg.CopyTo( Device.Cfg, ConnectionConfig.HeaderLen );
 					MyParentClass.binfilehandler = new BinFileHandler( Device.Cfg );
 					result = true;
 					DiMessageHelper.ShowMessage( FastTranslate.Translate( "Configuration exchanged successfully.", MyParentClass.languageID ), "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk );

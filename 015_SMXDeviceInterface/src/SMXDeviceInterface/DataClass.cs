@@ -552,11 +552,11 @@ namespace SMXDeviceInterface
                 // remove the first 500 bytes
                 
                 
-                Byte[] ConfigWithoutID = new Byte[Device.Cfg.Length - 500];
+                Byte[] ConfigWithoutID = new Byte[Device.Cfg.Length - ConnectionConfig.HeaderLen];
                 // Only the bytes after the first 500 of Device.Cfg are sent; the copy needs
                 // Device.Cfg to be at least 500 bytes long, or the array size goes negative and
                 // throws.
-                Buffer.BlockCopy(Device.Cfg, 500, ConfigWithoutID, 0, ConfigWithoutID.Length);
+                Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, ConfigWithoutID, 0, ConfigWithoutID.Length);
                 // The type is checked before any upload; if it does not match, no bytes are sent.
                 if (!(MyParentClass.Device_Type == ConnectClass.ConnectedDeviceType)) UploadFin = UploadState.NotCompatible;
                 if (UploadFin == UploadState.None)
