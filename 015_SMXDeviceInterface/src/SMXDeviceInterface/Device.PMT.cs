@@ -289,11 +289,11 @@ namespace SMXDeviceInterface
 				}
 
 				// create config
-				byte[] Config = new byte[Device.Cfg.Length - 500];
+				byte[] Config = new byte[Device.Cfg.Length - ConnectionConfig.HeaderLen];
 				// Skips the first 500 bytes of Device.Cfg. Cfg must hold at least 500 bytes: with
 				// exactly 500 the config is empty, and with fewer the array size is negative and
 				// the allocation throws OverflowException.
-				Buffer.BlockCopy(Device.Cfg, 500, Config, 0, Config.Length);
+				Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, Config, 0, Config.Length);
 
 				//calculate CRC
 				if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Compact", DeviceId))
@@ -301,7 +301,7 @@ namespace SMXDeviceInterface
 					Config = Device.StructureToByteArray(MyParentClass.SetCRC_Compact(Config));
 
 					//Write CRC to Cfg
-					Buffer.BlockCopy(Config, 0, Device.Cfg, 500, Config.Length);
+					Buffer.BlockCopy(Config, 0, Device.Cfg, ConnectionConfig.HeaderLen, Config.Length);
 				}
 				else if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Modular", DeviceId))
 				{
@@ -412,8 +412,8 @@ namespace SMXDeviceInterface
 				PMT_CRC_Modular CRC_TAB_MOD = new PMT_CRC_Modular();
 				// Rebuilt from Cfg so that, for Compact devices, it includes the CRC written back
 				// above.
-				Config = new byte[Device.Cfg.Length - 500];
-				Buffer.BlockCopy(Device.Cfg, 500, Config, 0, Config.Length);
+				Config = new byte[Device.Cfg.Length - ConnectionConfig.HeaderLen];
+				Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, Config, 0, Config.Length);
 
 				if (ConnectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Compact", DeviceId))
 				{

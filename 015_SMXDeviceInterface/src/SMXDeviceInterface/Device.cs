@@ -1067,8 +1067,8 @@ namespace SMXDeviceInterface
                 // The class-name map is built from PMT_Modular.xml next to the executable,
                 // whatever the device type.
                 SMXDeviceInterface_pmt_xml_org.Load(GetDirectoryNameX(Application.ExecutablePath) + "PMT_Modular.xml");
-                byte[] From_Toc = new byte[Buffer.Length - 500];
-                Buffer_Manipulation.BlockCopy(Buffer, 500, From_Toc, 0, From_Toc.Length);
+                byte[] From_Toc = new byte[Buffer.Length - ConnectionConfig.HeaderLen];
+                Buffer_Manipulation.BlockCopy(Buffer, ConnectionConfig.HeaderLen, From_Toc, 0, From_Toc.Length);
                 Stream stream = new MemoryStream(From_Toc, 0, From_Toc.Length);
                 BinaryReader reader = new BinaryReader(stream);
               
@@ -1077,7 +1077,7 @@ namespace SMXDeviceInterface
                 TOC = new TocHead();
                 // The header length must match the 500 bytes skipped above, so that offsets in the
                 // tree refer to the full buffer.
-                TOC.ConfigHeaderLen = 500;
+                TOC.ConfigHeaderLen = ConnectionConfig.HeaderLen;
                 TOC.ReadRecurently(reader, ReportGen, 0);
             }
         }
