@@ -395,7 +395,7 @@ namespace SMXDeviceInterface
                 ConnectionClassLibrary.ConnectClass.Wait(1000);
                 DataDoc.Boarding = FastTranslate.Translate("Reading Configuration", MyParentClass.languageID);
                 DataDoc.SavefileRequest(ConnectClass.Download(DynEnums.ValueOf("Command_Code.DL_REQDATABLOCK_CFG", DeviceId), 0),
-                    "Binary Files|*" + extend_filter, 500, MyParentClass.GetDirectoryNameX(MyParentClass.outputFilename) + Path.GetFileNameWithoutExtension(MyParentClass.outputFilename) + extension);
+                    "Binary Files|*" + extend_filter, ConnectionClassLibrary.ConnectionConfig.HeaderLen, MyParentClass.GetDirectoryNameX(MyParentClass.outputFilename) + Path.GetFileNameWithoutExtension(MyParentClass.outputFilename) + extension);
             }
         }
         private void DL_configurationToolStripMenuItem_Click(object sender, EventArgs e)

@@ -96,10 +96,10 @@ namespace SMXDeviceInterface
                     {
                         {
                             //TOC has added with the configuration data, split it and remove from configuration data
-                            byte[] TocDeviceConfig = new byte[Device.Cfg.Length - 500];
+                            byte[] TocDeviceConfig = new byte[Device.Cfg.Length - ConnectionConfig.HeaderLen];
                             //normal unknown has no toc data and has only the 500 bytes device struct
                             //Copy the data following the device struct
-                            System.Buffer.BlockCopy(Device.Cfg, 500, TocDeviceConfig, 0, TocDeviceConfig.Length);
+                            System.Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, TocDeviceConfig, 0, TocDeviceConfig.Length);
                             //Install stream properties
                             Stream TocByteStream = new MemoryStream(TocDeviceConfig, 0, TocDeviceConfig.Length);
                             BinaryReader BinTocParser = new BinaryReader(TocByteStream);

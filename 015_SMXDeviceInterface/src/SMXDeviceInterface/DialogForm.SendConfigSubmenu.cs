@@ -40,7 +40,7 @@ namespace SMXDeviceInterface
                     // fails, the method returns without a message.
                     if (ConnectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular", DeviceId))
                         if (!ConnectClass.SetFlashSector(DynEnums.ValueOf("Command_Code.DS_SETFLASHSECTOR1", DeviceId))) return;
-                    int stateCode = ConnectClass.Upload(DataDoc.LoadfileRequest(extend_filter, 500), DynEnums.ValueOf("UploadCommand.Config", DeviceId), false);
+                    int stateCode = ConnectClass.Upload(DataDoc.LoadfileRequest(extend_filter, ConnectionClassLibrary.ConnectionConfig.HeaderLen), DynEnums.ValueOf("UploadCommand.Config", DeviceId), false);
                     // Any state other than success is shown to the user with its numeric code.
                     if (stateCode != DynEnums.ValueOf("Upload_State.Success", DeviceId))
                         DiMessageHelper.ShowMessage(FastTranslate.Translate("Configuration Data send state : ", MyParentClass.languageID) + stateCode);

@@ -286,8 +286,8 @@ namespace SMXDeviceInterface
             // The first 500 bytes of Cfg are dropped. For example, a 1500-byte Cfg gives a
             // 1000-byte SubPacket. A Cfg shorter than 500 bytes gives a negative array size, which
             // throws OverflowException.
-            byte[] SubPacket = new byte[Device.Cfg.Length - 500];
-            Buffer.BlockCopy(Device.Cfg, 500, SubPacket, 0, SubPacket.Length);
+            byte[] SubPacket = new byte[Device.Cfg.Length - ConnectionConfig.HeaderLen];
+            Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, SubPacket, 0, SubPacket.Length);
 
             int size = Marshal.SizeOf(typeof(smx_cfg.SMXTransfer_TYP_NoHeader));
             IntPtr tempBuffer = Marshal.AllocHGlobal(size);
@@ -314,15 +314,15 @@ namespace SMXDeviceInterface
             // Modular saves nothing.
             if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Unknown",DeviceId))
             {
-                DataDoc.SavefileRequest(SubPacket, "Binary Files|*.bin",500);
+                DataDoc.SavefileRequest(SubPacket, "Binary Files|*.bin",ConnectionConfig.HeaderLen);
             }
             else if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Compact",DeviceId))
             {
-                DataDoc.SavefileRequest(SubPacket, "Binary Files|*.CFG2",500);
+                DataDoc.SavefileRequest(SubPacket, "Binary Files|*.CFG2",ConnectionConfig.HeaderLen);
             }
             else if (MyParentClass.Device_Type == DynEnums.ValueOf("Connected_Device_Type.Modular",DeviceId))
             {
-                DataDoc.SavefileRequest(SubPacket, "Binary Files|*.CFD100CONF2",500);
+                DataDoc.SavefileRequest(SubPacket, "Binary Files|*.CFD100CONF2",ConnectionConfig.HeaderLen);
             }
         }
 
@@ -418,7 +418,7 @@ namespace SMXDeviceInterface
             // Both files are requested before the stop check, and either may come back null on
             // cancel. A null file only skips its own upload, and the VALINIT/VALFIN framing is
             // still sent.
-            byte[] Cfg2File = DataDoc.LoadfileRequest("Binary Files|*.cfd100Conf1",500);
+            byte[] Cfg2File = DataDoc.LoadfileRequest("Binary Files|*.cfd100Conf1",ConnectionConfig.HeaderLen);
             byte[] LoadingFileArray = DataDoc.LoadfileRequest("Offset Table Files|*.ot");
 
             if (ConnectClass.GotoStop)
@@ -469,7 +469,7 @@ namespace SMXDeviceInterface
                     DataDoc.Boarding = FastTranslate.Translate("Sending Original Configuration", MyParentClass.languageID);
                     // The file is loaded with 500 as the second argument, and its result,
                     // including null on cancel, is passed straight to Upload.
-                    int send_state = ConnectClass.Upload(DataDoc.LoadfileRequest("Binary Files|*.cfd",500), DynEnums.ValueOf("UploadCommand.Config_Ori",DeviceId), false);
+                    int send_state = ConnectClass.Upload(DataDoc.LoadfileRequest("Binary Files|*.cfd",ConnectionConfig.HeaderLen), DynEnums.ValueOf("UploadCommand.Config_Ori",DeviceId), false);
                     if (send_state != DynEnums.ValueOf("Upload_State.Success",DeviceId)) DiMessageHelper.ShowMessage(FastTranslate.Translate("Original Configuration Data send state : ", MyParentClass.languageID) + send_state.ToString());
                 }
             }
