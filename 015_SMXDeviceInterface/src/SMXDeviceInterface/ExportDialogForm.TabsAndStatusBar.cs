@@ -75,8 +75,8 @@ namespace SMXDeviceInterface
         {
             // The first 500 bytes of Device.Cfg are skipped; FixedBuffer holds only what follows
             // them. Device.Cfg shorter than 500 bytes makes the length negative and throws.
-            Byte[] FixedBuffer = new Byte[Device.Cfg.Length - 500];
-            Buffer.BlockCopy(Device.Cfg, 500, FixedBuffer, 0, FixedBuffer.Length);
+            Byte[] FixedBuffer = new Byte[Device.Cfg.Length - ConnectionConfig.HeaderLen];
+            Buffer.BlockCopy(Device.Cfg, ConnectionConfig.HeaderLen, FixedBuffer, 0, FixedBuffer.Length);
 
             // Only sz bytes are copied into unmanaged memory, so FixedBuffer must hold at least
             // the size of SMXTransfer_TYP_NoHeader or Marshal.Copy throws.
