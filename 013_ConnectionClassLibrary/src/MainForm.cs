@@ -686,8 +686,8 @@ namespace ConnectionClassLibrary
             // program upload handlers skip those 500 bytes when reading. For example, 2048 bytes
             // from the device give a 2548-byte file with the data at offsets 500 to 2547. PRF and
             // SMF files have no such header.
-            byte[] cfd = new byte[data.Length + 500];
-            data.CopyTo(cfd, 500);
+            byte[] cfd = new byte[data.Length + ConnectionConfig.HeaderLen];
+            data.CopyTo(cfd, ConnectionConfig.HeaderLen);
 
             FileStream stream = null;
             // FileMode.Create replaces an existing file and CreateNew makes a new one. Either way
@@ -718,7 +718,7 @@ namespace ConnectionClassLibrary
             // Skips the 500-byte header written by DL_ConfigToolStripMenuItem_Click. The buffer
             // length comes from Device_ConfigLen, not from the file. If the file holds fewer bytes
             // past offset 500, the rest of the buffer stays zero.
-            stream.Position = 500;
+            stream.Position = ConnectionConfig.HeaderLen;
             stream.Read(data, 0, data.Length);
             stream.Close();
 
