@@ -1,6 +1,6 @@
+using SafePLC.MVVM.ViewModel.Document;
 using System;
 using System.Windows;
-using SafePLC.MVVM.ViewModel.Document;
 
 namespace SafePLC.Core
 {
@@ -12,7 +12,6 @@ namespace SafePLC.Core
         public Point? SrcPos { get; set; }
         public Orientation? SrcOrientation { get; set; }
         public Guid SrcTerminalId { get; set; }
-
         public Point? TrgPos { get; set; }
         public Orientation? TrgOrientation { get; set; }
         public Guid TrgTerminalId { get; set; }
