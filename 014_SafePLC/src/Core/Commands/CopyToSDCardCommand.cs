@@ -100,9 +100,9 @@ namespace SafePLC.Core.Commands
                             // The selected index goes straight into the folder name, so list order
                             // must match the master numbering above; cancelling returns true
                             // without copying.
-                            int? num = SafePlcApi.Current.SimpleDialogProvider.ShowSingleSelectionListBox("IDS_Select_Master_Label", "IDS_Select_Device_For_Copy_To_SDHC_Card_Label", mastersdisplay, 0);
+                            int? masterIndex = SafePlcApi.Current.SimpleDialogProvider.ShowSingleSelectionListBox("IDS_Select_Master_Label", "IDS_Select_Device_For_Copy_To_SDHC_Card_Label", mastersdisplay, 0);
 
-                            if (num != null)
+                            if (masterIndex != null)
                             {
                                 // The save dialog only serves to pick a target folder; the file
                                 // name typed or kept is discarded below.
@@ -132,7 +132,7 @@ namespace SafePLC.Core.Commands
                                 bool errCopyFiles = false;
                                 // Subfolders are copied here; the single-master branch copies only
                                 // the top level of bin.
-                                errCopyFiles = DirectoryCopy(InitialPath + "\\" + docname + "_Master_" + num + "_MC" + "\\bin", destPath + "bin", true);
+                                errCopyFiles = DirectoryCopy(InitialPath + "\\" + docname + "_Master_" + masterIndex + "_MC" + "\\bin", destPath + "bin", true);
 
                                 // DirectoryCopy returns true on failure, not on success.
                                 if (errCopyFiles)
@@ -164,9 +164,9 @@ namespace SafePLC.Core.Commands
                         {
                             // The selection is only a confirmation here; its index is not used in
                             // the path.
-                            int? num1 = SafePlcApi.Current.SimpleDialogProvider.ShowSingleSelectionListBox("IDS_Select_Master_Label", "IDS_Select_Device_For_Copy_To_SDHC_Card_Label", mastersdisplay, 0);
+                            int? masterIndex = SafePlcApi.Current.SimpleDialogProvider.ShowSingleSelectionListBox("IDS_Select_Master_Label", "IDS_Select_Device_For_Copy_To_SDHC_Card_Label", mastersdisplay, 0);
 
-                            if (num1 != null)
+                            if (masterIndex != null)
                             {
                                 SaveFileDialog fileDialog = new SaveFileDialog()
                                 {
