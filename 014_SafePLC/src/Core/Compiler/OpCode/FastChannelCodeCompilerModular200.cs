@@ -174,7 +174,7 @@ namespace SafePLC.Core.Compiler.OpCode {
 				error += "Missing Configuration parameter: 'PathToPLCData'.\r\n";
 				return false;
 			}
-			string pathToPLCData = (string)obj.ToString();
+			string pathToPLCData = obj.ToString();
 
 			int setInstructionsCount = 0;
 			// This value is optional and defaults to 0. When it is present, writing starts at that
