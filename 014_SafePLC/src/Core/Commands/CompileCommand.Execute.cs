@@ -60,7 +60,6 @@ namespace SafePLC.Core.Commands
             {
                 if (masterDev != null)
                 {
-                    // #18074
                     masterDev.ReorganizeResourcesOfSlaves(masterDev.GetResourcesTiedToLogDevAddr());
 
                     // mark this device as dirty
@@ -100,7 +99,6 @@ namespace SafePLC.Core.Commands
             {
                 MainVM.DocVM.LogicalTreeVM.MasterToMasterNetwork.UpdateProperties(false);
 
-                // #18284, #1.1.1.2.1.1.1.7.1.1	
                 SchemeCompiler.PrintValidationResults(compilerMergedStatuses, MainVM.DocVM.LogicalTreeVM.MasterToMasterNetwork);
 
                 string MasterToMasterNetworkValResult = MainVM.DocVM.LogicalTreeVM.MasterToMasterNetwork.GetValidationResults(true);
@@ -435,7 +433,7 @@ namespace SafePLC.Core.Commands
                 ((DocumentVM)SafePlcApi.Current.Main.Document).ActiveMasterDevice.IsCompilationDirty = true;
             }
 
-            // #18865 compile was started from menu Device Interface -> Open
+            // compile was started from menu Device Interface -> Open
             if (MainVM.DocVM.isExecutingDeviceInterfaceOpenCommand)
             {
                 MainVM.DocVM.isExecutingDeviceInterfaceOpenCommand = false;
@@ -443,7 +441,6 @@ namespace SafePLC.Core.Commands
                 MainVM.DocVM.IsDocumentDirty = true;
             }
 
-            // #18962
             if (!someErrors)
             {
                 bool exportOrPmt = false;
