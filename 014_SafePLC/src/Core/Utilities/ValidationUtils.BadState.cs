@@ -61,7 +61,7 @@ namespace SafePLC.Core.Utilities
                 return false;
             }
 
-            // VIRTUAL #22922/750 -> requirements existence errors are disabled.
+            // Requirements existence errors are disabled for device connectors.
             if(requirement.ResourceName == "InputDeviceConnectors" || requirement.ResourceName == "OutputDeviceConnectors")
             {
                 return false;
