@@ -188,8 +188,7 @@ namespace SafePLC.Core.Commands
 		#region BaseCommand members
 		protected override bool OnPreExecute(object parameter)
 		{
-			bool retVal = base.OnPreExecute(parameter);
-			return retVal;
+			return base.OnPreExecute(parameter);
 		}
 
 		protected override bool OnExecute(object parameter)
