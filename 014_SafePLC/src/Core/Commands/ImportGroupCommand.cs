@@ -161,8 +161,7 @@ namespace SafePLC.Core.Commands
                 return null;
             }
             string menuDescTitle = "";
-            FrameworkElement content = lbSystem.ParseXaml<FrameworkElement>("D:\\Desc\\desc_confirm_button.de-de.xaml", ref menuDescTitle);
-            return content;
+            return lbSystem.ParseXaml<FrameworkElement>("D:\\Desc\\desc_confirm_button.de-de.xaml", ref menuDescTitle);
         }
 
         #endregion Overrides
