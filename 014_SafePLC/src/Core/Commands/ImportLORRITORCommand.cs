@@ -646,8 +646,7 @@ namespace SafePLC.Core.Commands
         {
             var s = SafePlcApi.Current.MainVM.LibraryVM.getAllSlaves();
 
-            Object[] temp = s.ToArray();
-            return temp;
+            return s.ToArray();
         }
 
         /// <summary>
