@@ -147,8 +147,7 @@ namespace SafePLC.Core.Library
 
 		public bool ParseObjectRest(ref LibraryObject libO, ref string error)
 		{
-			bool b = LibrarySystem.ParseObjectRest(ref libO, ref error);
-			return b;
+			return LibrarySystem.ParseObjectRest(ref libO, ref error);
 		}
 
 		public LibraryObject GetParsedLibraryObject(string id, ref string error)
@@ -175,8 +174,7 @@ namespace SafePLC.Core.Library
 			}
 			else if(parse)
 			{
-				bool success = ParseObjectRest(ref lO, ref error);
-				return success;
+				return ParseObjectRest(ref lO, ref error);
 			}
 
 			return false;
