@@ -82,19 +82,19 @@ namespace SafePLC.MVVM.Model
                 {
                     // This counts every brace in the whole input, not only the braces after
                     // startIndex. It is only used to turn on the nesting scan below.
-                    int numberOfObjects_ = input.Count(c => c == '{');
+                    int openBraceCount = input.Count(c => c == '{');
 
-                    int test2 = 0;
+                    int nestedPairCount = 0;
                     int lastOpenIndex = nextPos;
                     int tempIndex = input.IndexOf('{', lastOpenIndex + 1);
                     // Walks past brace pairs that begin before the next close brace. The goal is
-                    // to choose a closing brace for a key that contains a nested {..}. test2
+                    // to choose a closing brace for a key that contains a nested {..}. nestedPairCount
                     // records whether that happened.
-                    while (numberOfObjects_ > 1 && tempIndex > 0 && tempIndex < input.IndexOf('}', lastOpenIndex + 1))
+                    while (openBraceCount > 1 && tempIndex > 0 && tempIndex < input.IndexOf('}', lastOpenIndex + 1))
                     {
                         lastOpenIndex = input.IndexOf('}', lastOpenIndex + 1);
                         tempIndex = input.IndexOf('{', lastOpenIndex + 1);
-                        test2 += 1;
+                        nestedPairCount += 1;
                     }
                     int closeIndex = input.IndexOf('}', lastOpenIndex + 1);
 
@@ -139,7 +139,7 @@ namespace SafePLC.MVVM.Model
                         // After a nested match, scanning restarts just after the outer '{', so the
                         // inner keys are visited too. Otherwise it continues after the closing
                         // brace.
-                        if (test2 > 0)
+                        if (nestedPairCount > 0)
                         {
                             startIndex = nextPos + 1;
                         }
@@ -486,16 +486,16 @@ namespace SafePLC.MVVM.Model
 
                 if (nextPos != -1)
                 {
-                    int numberOfObjects_ = input.Count(c => c == '{');
+                    int openBraceCount = input.Count(c => c == '{');
 
-                    int test2 = 0;
+                    int nestedPairCount = 0;
                     int lastOpenIndex = nextPos;
                     int tempIndex = input.IndexOf('{', lastOpenIndex + 1);
-                    while (numberOfObjects_ > 1 && tempIndex > 0 && tempIndex < input.IndexOf('}', lastOpenIndex + 1))
+                    while (openBraceCount > 1 && tempIndex > 0 && tempIndex < input.IndexOf('}', lastOpenIndex + 1))
                     {
                         lastOpenIndex = input.IndexOf('}', lastOpenIndex + 1);
                         tempIndex = input.IndexOf('{', lastOpenIndex + 1);
-                        test2 += 1;
+                        nestedPairCount += 1;
                     }
                     int closeIndex = input.IndexOf('}', lastOpenIndex + 1);
 
@@ -515,7 +515,7 @@ namespace SafePLC.MVVM.Model
                             inputs[key] = null;
                         }
 
-                        if (test2 > 0)
+                        if (nestedPairCount > 0)
                         {
                             startIndex = nextPos + 1;
                         }
