@@ -25,16 +25,16 @@ namespace SafePLC.MVVM.Model
 
         public override Object Evaluate(Dictionary<string, Object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            Object device1;
+            Object masterDeviceObject;
             // Master device, mapping, configuration name and data all come from inputs; each
             // missing or mistyped entry stops the instruction with null.
-            if(!inputs.TryGetValue("MasterDevice", out device1) || !(device1 is LogicalDeviceVM))
+            if(!inputs.TryGetValue("MasterDevice", out masterDeviceObject) || !(masterDeviceObject is LogicalDeviceVM))
             {
                 AddErrorLine(ref error, "Missing MasterDevice object.");
                 return null;
             }
-            var device2 = (LogicalDeviceVM)device1;
-            if (device2 == null)
+            var masterDevice = (LogicalDeviceVM)masterDeviceObject;
+            if (masterDevice == null)
                 return null;
 
             Object config;
@@ -151,16 +151,16 @@ namespace SafePLC.MVVM.Model
             }
 
             // add export element to tree
-            if (device2.ExportTreeVM == null || !device2.ExportTreeVM.AttachChild(exportElementVM, false))
+            if (masterDevice.ExportTreeVM == null || !masterDevice.ExportTreeVM.AttachChild(exportElementVM, false))
             {
                 AddErrorLine(ref error, "Cannot add ExportElementVM to ExportTreeVM.");
                 return false;
             }
-            device2.ExportTreeVM.RefreshBrowserFolders();
+            masterDevice.ExportTreeVM.RefreshBrowserFolders();
 
             // get variables from configuration
             error2 = null;
-            if(!exportElementVM.GetDataFromConfiguration(device2, name, data, mapping, ref error))
+            if(!exportElementVM.GetDataFromConfiguration(masterDevice, name, data, mapping, ref error))
             {
                 AddErrorLine(ref error, error2);
                 return false;
