@@ -71,8 +71,7 @@ namespace SafePLC.MVVM.Model
                 }
                 if (!found)
                 {
-                    XAttribute xAttribute1 = new XAttribute(attributeName, attributeValue);
-                    result.Add(xAttribute1);
+                    result.Add(new XAttribute(attributeName, attributeValue));
                 }
             }
             else
