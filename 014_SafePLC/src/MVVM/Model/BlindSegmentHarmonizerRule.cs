@@ -29,8 +29,8 @@ namespace SafePLC.MVVM.Model
                 deleted.Delete();
                 itemsToDelete.RemoveAt(itemsToDelete.Count - 1); // del 'deleted' from that list in a case if 'deleted' would be added to the list in the next step
 
-                if (start.SegmentsCount == 1) itemsToDelete.Add((ConSegmentM)start.GetSegmentAt(0));
-                if (end.SegmentsCount == 1) itemsToDelete.Add((ConSegmentM)end.GetSegmentAt(0));
+                if (start.SegmentsCount == 1) itemsToDelete.Add(start.GetSegmentAt(0));
+                if (end.SegmentsCount == 1) itemsToDelete.Add(end.GetSegmentAt(0));
             }
 
             // True only if the first collection found something to delete.
