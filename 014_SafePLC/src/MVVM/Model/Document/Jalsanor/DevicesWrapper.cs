@@ -95,7 +95,7 @@ namespace SafePLC.MVVM.Model.Document.Jalsanor
             // Only direct children are checked, and only those that are LogicalDeviceVM.
             foreach (ObjectVM slave in master.ChildrenVM)
             {
-                if ((object)slave is LogicalDeviceVM)
+                if (slave is LogicalDeviceVM)
                 {
                     legacyPLCs.Add(((LogicalDeviceVM)(object)slave).GetLibraryObjectVM().LibObject);
                 }
