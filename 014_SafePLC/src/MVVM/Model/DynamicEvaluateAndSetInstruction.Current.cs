@@ -151,7 +151,7 @@ namespace SafePLC.MVVM.Model
                 }
                 else if (t == typeof(double))
                 {
-                    inputs[_targetVariable] = (double)(value.Value);
+                    inputs[_targetVariable] = value.Value;
                 }
 
                 return null;
