@@ -256,8 +256,7 @@ namespace SafePLC.MVVM.Model
         /// </summary>
         public ObjectM NewInstanceFromChildrenArray()
         {
-            var retList = CreateOneChildInstance(new Point(), SchemeTypeM.NotDefined);
-            return retList;
+            return CreateOneChildInstance(new Point(), SchemeTypeM.NotDefined);
         }
 
         public override void InitializeChildIstance(ObjectM objectM)
