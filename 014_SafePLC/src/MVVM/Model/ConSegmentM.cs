@@ -425,10 +425,8 @@ namespace SafePLC.MVVM.Model
         {
             ConSegmentM clone = (ConSegmentM)base.Clone(mgr);
             clone._connection = (ConnectionM)mgr.Clone(this._connection);
-            ICloneableObj tempStartPnt = _pntS as ICloneableObj;
-            clone._pntS = (IConPoint)mgr.Clone(tempStartPnt);
-            ICloneableObj tempEndPnt = _pntE as ICloneableObj;            
-            clone._pntE = (IConPoint)mgr.Clone(tempEndPnt);
+            clone._pntS = (IConPoint)mgr.Clone(_pntS as ICloneableObj);
+            clone._pntE = (IConPoint)mgr.Clone(_pntE as ICloneableObj);
             return clone;
         }
     }
