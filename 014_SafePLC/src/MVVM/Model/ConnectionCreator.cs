@@ -71,8 +71,7 @@ namespace SafePLC.MVVM.Model {
         _lastPnt = sourceDeviceM.GetOffsetPointM(_connection);
       }
       else if (conItem is ConSegmentM) {
-        ConSegmentM conSeg = (ConSegmentM)conItem;
-        _lastPnt = conSeg.SplitAt(pnt);
+        _lastPnt = ((ConSegmentM)conItem).SplitAt(pnt);
       }
       else if (conItem is IConPoint) {
         _lastPnt = (IConPoint)conItem;
@@ -206,8 +205,7 @@ namespace SafePLC.MVVM.Model {
       if (conItem is VisualConnectorM)
         conItem = ((VisualConnectorM)conItem).GetOffsetPointM(_connection);
       else if (conItem is ConSegmentM) {
-        ConSegmentM conSegm = ((ConSegmentM)conItem);
-        conItem = OnSplitSegment(conSegm, pnt);
+        conItem = OnSplitSegment((ConSegmentM)conItem, pnt);
       }
 
       IConPoint endPnt = conItem as IConPoint;
