@@ -17,11 +17,11 @@ namespace SafePLC.MVVM.Behaviors
         {
             // Always targets the main window's content, not the element the trigger is attached
             // to. Nothing happens if that content is not a FrameworkElement.
-            var window = Application.Current.MainWindow.Content as FrameworkElement;
+            var mainWindowContent = Application.Current.MainWindow.Content as FrameworkElement;
 
             // false: the state is applied without transitions.
-            if (window != null)
-                VisualStateManager.GoToElementState(window, StateName, false);
+            if (mainWindowContent != null)
+                VisualStateManager.GoToElementState(mainWindowContent, StateName, false);
         }
     }
 }
