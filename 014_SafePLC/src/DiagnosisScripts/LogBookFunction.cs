@@ -59,7 +59,7 @@ namespace DiagnosisScripts
             // command went out first, so the block returned then reflects whatever device the
             // controller already had selected. 504 is the requested block size in bytes, noted in
             // hex beside it.
-            return connectClass.GetDiagData(DynEnums.ValueOf("Command_Code.FL_PASS1_PT", connectClass.DeviceId), (int)504);//0x1f8
+            return connectClass.GetDiagData(DynEnums.ValueOf("Command_Code.FL_PASS1_PT", connectClass.DeviceId), 504);//0x1f8
         }
 
     }
