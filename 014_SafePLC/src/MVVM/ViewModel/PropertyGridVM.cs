@@ -270,7 +270,7 @@ namespace SafePLC.MVVM.ViewModel
             if (msg.Identifier.Equals("showComponentInPropertyGrid"))
             {
                 // Content that is not an ElementObjectVM clears the grid.
-                Instance = msg.Content == null ? null : msg.Content as ElementObjectVM;
+                Instance = msg.Content == null ? null : msg.Content;
             }
         }
 

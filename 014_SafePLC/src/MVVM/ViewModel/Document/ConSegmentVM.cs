@@ -399,13 +399,13 @@ namespace SafePLC.MVVM.ViewModel.Document
             // The segment is split at one third and then at the midpoint of what is left. For
             // example, 0→90 gives a junction at 30 and a second one at 60, with a new middle
             // segment of 30 to 60 between them.
-            Vector vec = (Vector)(pnteM.Pos - pntsM.Pos);
+            Vector vec = pnteM.Pos - pntsM.Pos;
             var pos = pntsM.Pos + 1.0 / 3.0 * vec;
 
             var junction = segM.SplitAt(pos) as ConPointM;
             // The piece that runs from the new junction to the original end point is the one split
             // again. This assumes SplitAt returned a ConPointM.
-            var segM2 = (ConSegmentM)junction.CommonSegment(pnteM);
+            var segM2 = junction.CommonSegment(pnteM);
 
             pos = junction.Pos + 0.5 * (pnteM.Pos - junction.Pos);
             segM2.SplitAt(pos);

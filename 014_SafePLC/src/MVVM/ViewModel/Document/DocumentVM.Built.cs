@@ -1381,7 +1381,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                     if (isGlobalNetworkMode && dev.IsNetworkEnabled("MasterToMaster"))
                         dev["IDP_LogSMMCMasterAddr"] = counter++;
                     else
-                        dev["IDP_LogSMMCMasterAddr"] = (int)-1;
+                        dev["IDP_LogSMMCMasterAddr"] = -1;
 
                     dev.RaiseAllNamesProperties();
                 }

@@ -1325,10 +1325,10 @@ namespace SafePLC.MVVM.ViewModel.Document
 
             //get device -- cannot be parametrized as other parameters, because Natural Based Check need original VM devVM; this methods was called also from outside where this require
             //geting dev VM and device connector
-            LogicalConnectorVM devConVM = this.ParentVM is LogicalDeviceVM ? (LogicalConnectorVM)this : secondConVM;
+            LogicalConnectorVM devConVM = this.ParentVM is LogicalDeviceVM ? this : secondConVM;
             // The non-device side of the pair; it is only treated as an encoder connector when an
             // encoder-combination ancestor is found below.
-            LogicalConnectorVM encoderConnectorVM = ReferenceEquals(this, devConVM) ? secondConVM : (LogicalConnectorVM)this;
+            LogicalConnectorVM encoderConnectorVM = ReferenceEquals(this, devConVM) ? secondConVM : this;
 
             LogicalDeviceVM deviceVM = (LogicalDeviceVM)(devConVM).ParentVM;
 

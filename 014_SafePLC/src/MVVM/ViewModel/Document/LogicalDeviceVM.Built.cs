@@ -1669,7 +1669,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 // that property must exist and be false. A named property that the device lacks
                 // excludes the combination, and an empty or null id leaves that side
                 // unconstrained.
-                return this.ModelAsLogicalDeviceM.EncoderCombinations.Where(comb => (string.IsNullOrEmpty(comb.PropertyValueIsTrueId) || (HasProperty(comb.PropertyValueIsTrueId) && (bool)this[comb.PropertyValueIsTrueId])) && (string.IsNullOrEmpty(comb.PropertyValueIsFalseId) || (HasProperty(comb.PropertyValueIsFalseId) && (bool)!(bool)this[comb.PropertyValueIsFalseId])));
+                return this.ModelAsLogicalDeviceM.EncoderCombinations.Where(comb => (string.IsNullOrEmpty(comb.PropertyValueIsTrueId) || (HasProperty(comb.PropertyValueIsTrueId) && (bool)this[comb.PropertyValueIsTrueId])) && (string.IsNullOrEmpty(comb.PropertyValueIsFalseId) || (HasProperty(comb.PropertyValueIsFalseId) && !(bool)this[comb.PropertyValueIsFalseId])));
             }
         }
 

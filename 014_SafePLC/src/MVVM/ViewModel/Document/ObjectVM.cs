@@ -573,7 +573,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                     return ChildrenVMReadOnly.OfType<ElementObjectVM>().ToList();
                 default:
                     var device = Core.Utilities.TreeViewHelpers.TreeViewExtensions.GetParentLogicalDevice(this);
-                    var master = device != null ? (device.RootAsMasterDevice as Document.LogicalDeviceVM ?? device) : null;
+                    var master = device != null ? (device.RootAsMasterDevice ?? device) : null;
                     return master == null
                         ? Enumerable.Empty<ElementObjectVM>()
                         : new ElementObjectVM[] { master }.Concat(master.GetAllDescendantsAs<ElementObjectVM>()).ToList();

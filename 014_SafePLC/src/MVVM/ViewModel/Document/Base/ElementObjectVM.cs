@@ -322,9 +322,9 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                                 }
                             }
                         }
-                        if ((RootDocument as DocumentVM).Schemes.Count > 0)
+                        if (RootDocument.Schemes.Count > 0)
                         {
-                            ObjectVM documentFunctionalSheetVM = (RootDocument as DocumentVM).Schemes.Where(o => o.BrowserName == LocalizationMgr.GetString("IDS_Groups")).ElementAt(0);
+                            ObjectVM documentFunctionalSheetVM = RootDocument.Schemes.Where(o => o.BrowserName == LocalizationMgr.GetString("IDS_Groups")).ElementAt(0);
                             foreach (ObjectVM connectorVM in documentFunctionalSheetVM.ChildrenVM)
                             {
                                 List<VisualTerminalInVM> listVisualTerrminalIn = new List<VisualTerminalInVM>();
@@ -2008,7 +2008,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
             }
             else if (destinationProp is PropertyString)
             {
-                owner[destinationProp.Id] = (string)newValue.ToString();
+                owner[destinationProp.Id] = newValue.ToString();
             }
             else
             {

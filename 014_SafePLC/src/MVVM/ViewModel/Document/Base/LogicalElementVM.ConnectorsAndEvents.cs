@@ -184,7 +184,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 				return;
 
 			// If there is no parent scheme, the value 0 is cast to a scheme type.
-			SchemeTypeM schemeType = (SchemeTypeM)(changedVisConnectorVM.ParentSchemeVM?.SchemeType ?? 0);
+			SchemeTypeM schemeType = changedVisConnectorVM.ParentSchemeVM?.SchemeType ?? 0;
 
 			// To avoid multiple calling of updating function when one logEl takes part in multiple pieces of connection path.
 			HashSet<LogicalElementVM> logElAlreadyCalledPropUpdate = new HashSet<LogicalElementVM>();
@@ -456,7 +456,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
 					{
 						List<ObjectVM> childrenToAdd = new List<ObjectVM>();
 
-						AddedItemToChildrenArray(this as LogicalElementVM, this.ModelAsLogicalElementM, ref childrenToAdd, (int)newValue - (int)originalValue, childrenArrayCategory);
+						AddedItemToChildrenArray(this, this.ModelAsLogicalElementM, ref childrenToAdd, (int)newValue - (int)originalValue, childrenArrayCategory);
 						childrenChanged = true;
 					}
 					else if ((int)newValue < (int)originalValue)

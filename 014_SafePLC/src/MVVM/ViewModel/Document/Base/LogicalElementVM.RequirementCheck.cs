@@ -43,7 +43,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                     // DefinedByConnectionId are disconnected from it.
                     if ((resNames != null) && (resNames.Contains(res.Name)))
                     {
-                        if (res.DisconnectUser((LogicalElementM)((VisualItemM)visEl.Model).LogicalElementM, true, true))
+                        if (res.DisconnectUser(((VisualItemM)visEl.Model).LogicalElementM, true, true))
                         {
                             // Add a proper change caused by actually removing resource.
                             resOwnerChanges.Add(ResourceCheckerM.ResourceCheckerChangeType.DisconnectedUser);
