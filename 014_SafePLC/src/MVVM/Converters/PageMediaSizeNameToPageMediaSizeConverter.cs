@@ -49,8 +49,7 @@ namespace SafePLC.MVVM.Converters
                 // PageMediaSizeName is nullable on a PageMediaSize; entries without a name never
                 // match.
                 PageMediaSizeName? temp = size.PageMediaSizeName;
-                var mediaSize = selectedtype;
-                if (temp != null && temp == mediaSize)
+                if (temp != null && temp == selectedtype)
                 {
                     // The first matching entry wins when names repeat.
                     return size;
