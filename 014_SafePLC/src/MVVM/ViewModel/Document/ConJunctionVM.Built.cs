@@ -48,8 +48,7 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
             get
             {
-                bool pntHighlight = base.IsHighlighted;
-                if (pntHighlight)
+                if (base.IsHighlighted)
                     return true;
 
                 ConItemVM selected = FindSelectedSegment();
@@ -72,8 +71,7 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
             get
             {
-                bool pntSelected = base.IsSelected;
-                if (pntSelected)
+                if (base.IsSelected)
                     return true;
 
                 ConItemVM selected = FindSelectedSegment();

@@ -1066,9 +1066,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 return null;
             }
 
-            LogicalConnectorVM pairConn = ((LogicalElementVM)this.ParentVM).LogicalConnectorsVM.FirstOrDefault(con => con.LibraryId == this.InputOutputPairId);
-
-            return pairConn;
+            return ((LogicalElementVM)this.ParentVM).LogicalConnectorsVM.FirstOrDefault(con => con.LibraryId == this.InputOutputPairId);
         }
 
         public void OnMyInputOutputPairChangedState(LogicalConnectorVM myPair)

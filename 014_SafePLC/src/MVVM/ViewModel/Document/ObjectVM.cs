@@ -343,8 +343,7 @@ namespace SafePLC.MVVM.ViewModel.Document
                 // raised again.
                 if (HasDefaultName)
                 {
-                    string inirstStr = LocalizationMgr.GetString(DefaultNameIDS, true);
-                    return inirstStr;
+                    return LocalizationMgr.GetString(DefaultNameIDS, true);
                 }
                 return Model.Name;
             }

@@ -71,8 +71,7 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
             var viewModelM = viewModel.Model as VisualItemM;
             var logicalElement = viewModelM?.LogicalElementM;
-            var libLogElem = logicalElement?.LibraryLogElement;
-            return libLogElem;
+            return logicalElement?.LibraryLogElement;
         }
     }
 }

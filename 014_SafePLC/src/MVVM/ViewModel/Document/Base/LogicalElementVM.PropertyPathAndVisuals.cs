@@ -546,8 +546,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                 // The return value of the generation step is ignored here, so Get_FC_MX is read
                 // even when no new address was produced.
                 symbolAddressGenerator.GeneteraNextFC_MX();
-                var ret = symbolAddressGenerator.Get_FC_MX();
-                return ret;
+                return symbolAddressGenerator.Get_FC_MX();
             }
             else
             {

@@ -711,9 +711,7 @@ namespace SafePLC.MVVM.ViewModel.Document.Base
                     outChanges.Add(ResourceCheckerM.ResourceCheckerChangeType.DisconnectedUser);
                     touchedResNames.Add(res.Name);
 
-                    bool isOwnerNameOrId = isResOwnerProp;
-
-                    if (isOwnerNameOrId)
+                    if (isResOwnerProp)
                     {   // On resource owner modify => Refresh resource and resource visualization on it ...
                         this.ReloadResourceProperties();
                         // On owner change => Refresh property grid.
