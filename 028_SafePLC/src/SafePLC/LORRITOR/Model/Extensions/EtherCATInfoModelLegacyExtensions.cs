@@ -576,10 +576,7 @@ namespace SafePLC.LORRITOR.Model.Extensions
             Regex _regex = new Regex("[*'\",.&#^@/]");
             string _id = name == null ? "" : _regex.Replace(name, "_");
 
-            string id = ("IDP_" + _id + "_" + index + "_" + subIndex).Replace('[', '-').Replace(']', '-');
-
-            
-            return id;
+            return ("IDP_" + _id + "_" + index + "_" + subIndex).Replace('[', '-').Replace(']', '-');
         }
 
         /// <summary>
