@@ -3,101 +3,112 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using System.Security;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Xml;
-
+using SafePLC.Core.Interfaces;
+using SafePLC.Core.Utilities;
+using SafePLC.MVVM.Model;
+using SafePLC.MVVM.ViewModel;
 using SafePLCBase.Core.RelayCommands;
-
-using Button = System.Windows.Controls.Button;
-using CheckBox = System.Windows.Controls.CheckBox;
-using ComboBox = System.Windows.Controls.ComboBox;
-using ContentControl = System.Windows.Controls.ContentControl;
-using Grid = System.Windows.Controls.Grid;
-using ListBox = System.Windows.Controls.ListBox;
-using Orientation = System.Windows.Controls.Orientation;
-using PasswordBox = System.Windows.Controls.PasswordBox;
-using ProgressBar = System.Windows.Controls.ProgressBar;
-using RowDefinition = System.Windows.Controls.RowDefinition;
-using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
-using StackPanel = System.Windows.Controls.StackPanel;
-using TextBlock = System.Windows.Controls.TextBlock;
-using TextBox = System.Windows.Controls.TextBox;
-using TreeView = System.Windows.Controls.TreeView;
+using SafePLCBase.Interfaces;
+using System.Security;
+using System.Xml;
 
 namespace SafePLC.Core
 {
     /// <summary>
-    /// Builds the application's standard modal dialogs in code. Message boxes requested before the
-    /// main window is shown are queued and replayed by OnAppLaunched. Derived classes supply the
-    /// actual message box display.
+    /// Base for the application's modal dialogs. Message boxes requested before OnAppLaunched are
+    /// queued and replayed in order later; every dialog suspends auto-recovery and clears the
+    /// override cursor while it is open.
     /// </summary>
-    public abstract class BaseSimpleDialog : Core.Interfaces.ISimpleDialog, SafePLCBase.Interfaces.ISimpleDialogPublic
+    public abstract class BaseSimpleDialog : ISimpleDialog, ISimpleDialogPublic
     {
+        #region Fields
 
-        #region Menber variables
         /// <summary>
-        /// Message boxes requested before OnAppLaunched, in request order. Used only on the calling
-        /// thread.
+        /// Stays false until OnAppLaunched. While false, ShowMessageBoxInternal queues its work
+        /// instead of showing anything.
+        /// </summary>
+        private bool _isAppLaunched;
+        /// <summary>
+        /// Deferred message boxes in request order. Their results are discarded when they are
+        /// replayed, because each caller has already received its answer.
         /// </summary>
         private readonly List<Func<MessageBoxResult>> _functionsQueue = new List<Func<MessageBoxResult>>();
-        private bool _isAppLaunched = false;
+
         #endregion
 
-        #region Protected methods
+        #region Constructors
 
+        protected BaseSimpleDialog()
+        {
+        }
+
+        #endregion
+
+        #region Helpers
+
+        /// <summary>
+        /// Shows an already localized message and title. The subclass decides which message box
+        /// implementation is used.
+        /// </summary>
         protected abstract MessageBoxResult DoShowMessageBoxInternal(string message, string title, MessageBoxButton button, MessageBoxImage icon);
 
         /// <summary>
-        /// Must be paired with AfterShowing. Clears any override cursor, such as a wait cursor, so
-        /// the dialog gets a normal pointer. Auto-recovery is blocked while the modal dialog is
-        /// open. The main view model may not exist yet during startup, so it is null-checked.
+        /// Call this before every modal ShowDialog, and pair it with AfterShowing. A busy override
+        /// cursor would otherwise stay over the dialog. Blocking auto-recovery keeps it from
+        /// running while the user is answering.
         /// </summary>
         protected void BeforeShowing(out Cursor oldCursor)
         {
+            // The previous cursor is returned so that AfterShowing can restore it after the dialog
+            // closes.
             oldCursor = ResetOverrideCursor();
-            var mainVm = new MVVM.ViewModel.ViewModelLocator().MainVmOrDefault;
+            MainVM mainVm = new ViewModelLocator().MainVmOrDefault;
+            // The main view model can still be absent early in startup. In that case only the
+            // cursor is handled.
             if (mainVm != null)
-            {
                 mainVm.IsAutoRecoveryBlocked = true;
-            }
         }
 
         /// <summary>
-        /// Undoes BeforeShowing: re-enables auto-recovery and restores the cursor that
-        /// BeforeShowing returned.
+        /// Undoes BeforeShowing. It unblocks auto-recovery first and then puts back the cursor that
+        /// was active before the dialog.
         /// </summary>
         protected void AfterShowing(Cursor oldCursor)
         {
-            var mainVm = new MVVM.ViewModel.ViewModelLocator().MainVmOrDefault;
+            MainVM mainVm = new ViewModelLocator().MainVmOrDefault;
+            // This unconditionally sets the flag to false. An outer block that was active before
+            // the dialog is not preserved.
             if (mainVm != null)
-            {
                 mainVm.IsAutoRecoveryBlocked = false;
-            }
             SetBackOverrideCursor(oldCursor);
         }
 
         /// <summary>
-        /// All message boxes go through here. It localizes the ids, wraps the display in
-        /// BeforeShowing and AfterShowing, and either shows the box now or postpones it until
-        /// OnAppLaunched. A null or empty title id gives an empty title instead of a lookup.
+        /// Both keys are localized at the time of the call. If the application has not launched
+        /// yet, the box is queued and the caller gets OK right away, whatever buttons were
+        /// requested.
         /// </summary>
         protected MessageBoxResult ShowMessageBoxInternal(string idsMessage, string idsTitle, MessageBoxButton button, MessageBoxImage icon)
         {
             MessageBoxResult result;
-            var title = string.IsNullOrEmpty(idsTitle) ? "" : LocalizationMgr.GetString(idsTitle);
-            var message = LocalizationMgr.GetString(idsMessage);
-            var showFunc = new Func<MessageBoxResult>(() =>
+            // A null or empty title key gives an empty title and is never looked up. The message
+            // key is always looked up.
+            string title = string.IsNullOrEmpty(idsTitle) ? "" : LocalizationMgr.GetString(idsTitle, true);
+            string message = LocalizationMgr.GetString(idsMessage, true);
+            // Wrapping the display in a closure lets the same code run now or be replayed later
+            // from OnAppLaunched.
+            Func<MessageBoxResult> showFunc = () =>
             {
                 Cursor oldCursor;
                 BeforeShowing(out oldCursor);
-                result = DoShowMessageBoxInternal(message, title, button, icon);
+                MessageBoxResult dialogResult = DoShowMessageBoxInternal(message, title, button, icon);
                 AfterShowing(oldCursor);
-
-                return result;
-            });
+                return dialogResult;
+            };
 
             if (_isAppLaunched)
             {
@@ -105,36 +116,23 @@ namespace SafePLC.Core
             }
             else
             {
-                // Before the main window is up, the box is queued and the caller gets OK at once
-                // without waiting for the user. Message and title are already localized here, so a
-                // box is shown in the language active at request time, not at display time.
                 _functionsQueue.Add(showFunc);
+                // Callers asking a Yes/No or OK/Cancel question before launch always receive OK.
+                // They must not rely on a real answer at that point.
                 result = MessageBoxResult.OK;
-
-                // When the caller asked for more than OK, the real answer can never reach it. A
-                // second box is queued right after the original, and will show next, to make that
-                // visible.
+                // For any button set other than OK, an extra placeholder is added to the queue.
+                // OnAppLaunched runs it and ignores its result.
                 if (button != MessageBoxButton.OK)
-                {
-                    _functionsQueue.Add(new Func<MessageBoxResult>(() =>
-                    {
-                        DoShowMessageBoxInternal("Caller expected Message box result other than MessageBoxResult.OK but it cannot be obtained due to postponed execution!", "Debug", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                        return MessageBoxResult.OK;
-                    }));
-                }
+                    _functionsQueue.Add(() => MessageBoxResult.OK);
             }
             return result;
-
         }
 
-        /// <summary>
-        /// Returns the previous override cursor, which may be null, so it can be restored later.
-        /// </summary>
         protected Cursor ResetOverrideCursor()
         {
-            var cursor = Mouse.OverrideCursor;
+            Cursor oldCursor = Mouse.OverrideCursor;
             Mouse.OverrideCursor = null;
-            return cursor;
+            return oldCursor;
         }
 
         protected void SetBackOverrideCursor(Cursor cursor)
@@ -143,155 +141,399 @@ namespace SafePLC.Core
         }
 
         /// <summary>
-        /// The caller must add the returned button panel to its own content. Cancel is IsCancel, so
-        /// it or Escape closes a ShowDialog window with DialogResult false. OK does nothing until
-        /// the caller hooks Click. The maximum height keeps the auto-sized window 10 pixels inside
-        /// the work area.
+        /// Builds the common modal shell: an owned, centred window that sizes to its content and
+        /// cannot be resized. The OK and Cancel buttons are returned unattached, so the caller must
+        /// add okCancelStackPanel to its own layout and set DialogResult in okButton's Click
+        /// handler.
         /// </summary>
-        protected virtual Window CreateDialogOkCancel(string title, object content,
-            out StackPanel okCancelStackPanel, out Button okButton)
+        protected virtual Window CreateDialogOkCancel(string title, object content, out StackPanel okCancelStackPanel, out Button okButton)
         {
-            var dialog = SafePlcApi.Current.WindowProvider.GetWindow();
+            Window window = SafePlcApi.Current.WindowProvider.GetWindow();
+            window.Title = title;
+            window.Icon = Branding.Icon_SafePLC_16;
+            window.Content = content;
+            window.MinWidth = 300d;
+            window.SizeToContent = SizeToContent.WidthAndHeight;
+            // Application.Current.MainWindow becomes the owner, so the dialog stays above it and
+            // is centred on it.
+            window.Owner = Application.Current.MainWindow;
+            window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            window.ResizeMode = ResizeMode.NoResize;
+            // The height is capped at 10 units below the work area, so a tall dialog sized to its
+            // content does not run off screen. For example, a 1040 work area gives a maximum of
+            // 1030.
+            window.MaxHeight = SystemParameters.WorkArea.Height - 10d;
 
-            dialog.Title = title;
-            dialog.Icon = Branding.Icon_SafePLC_16;
-            dialog.Content = content;
-            dialog.MinWidth = 300;
-            dialog.SizeToContent = SizeToContent.WidthAndHeight;
-            dialog.Owner = Application.Current.MainWindow;
-            dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            dialog.ResizeMode = ResizeMode.NoResize;
-            dialog.MaxHeight = SystemParameters.WorkArea.Height - 10;
-
-            okButton = new Button { Content = LocalizationMgr.GetString("IDS_OK"), IsDefault = true, MinWidth = 65 };
-            var okCancelButton = new Button { Content = LocalizationMgr.GetString("IDS_Cancel"), IsCancel = true, MinWidth = 65, Margin = new Thickness(5, 0, 0, 0) };
-            okCancelStackPanel = new StackPanel
-            {
-                Orientation = Orientation.Horizontal,
-                Margin = new Thickness(10, 10, 10, 10),
-                HorizontalAlignment = HorizontalAlignment.Right,
-            };
+            // IsDefault lets Enter press OK. IsCancel on the next button lets Escape close the
+            // dialog with a result other than true.
+            okButton = new Button { Content = LocalizationMgr.GetString("IDS_OK", true), IsDefault = true, MinWidth = 65d };
+            Button cancelButton = new Button { Content = LocalizationMgr.GetString("IDS_Cancel", true), IsCancel = true, MinWidth = 65d, Margin = new Thickness(5d, 0d, 0d, 0d) };
+            okCancelStackPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 10d, 10d, 10d), HorizontalAlignment = HorizontalAlignment.Right };
             okCancelStackPanel.Children.Add(okButton);
-            okCancelStackPanel.Children.Add(okCancelButton);
+            okCancelStackPanel.Children.Add(cancelButton);
+            return window;
+        }
 
-            return dialog;
+        /// <summary>
+        /// Switches between the plain-text box and the password box. The text is copied from the
+        /// box being hidden into the box being shown, so edits made in either are not lost.
+        /// </summary>
+        protected void ShowPasswordCheckChanged(bool isChecked, UIElement editbox, UIElement passwordBox, Action<string> setTextAction, Func<string> getTextAction, Action<string> setPwdAction, Func<string> getPwdAction)
+        {
+            editbox.Visibility = isChecked ? Visibility.Visible : Visibility.Collapsed;
+            passwordBox.Visibility = isChecked ? Visibility.Collapsed : Visibility.Visible;
+            if (isChecked)
+            {
+                setTextAction(getPwdAction());
+                return;
+            }
+            setPwdAction(getTextAction());
+        }
+
+        /// <summary>
+        /// Defers the box through the application dispatcher so that warnings and errors are safe
+        /// to raise from within other work. It also passes through the launch queue, because it
+        /// ends in ShowMessageBoxInternal.
+        /// </summary>
+        private void ShowMessageBoxByDispatcher(string idsMessage, string idsTitle, MessageBoxImage icon)
+        {
+            SafePlcApi.Current.App.Dispatcher.BeginInvoke(
+                new Action<string, string, MessageBoxImage>((message, title, image) => ShowMessageBoxInternal(message, title, MessageBoxButton.OK, image)),
+                new object[] { idsMessage, idsTitle, icon });
         }
 
         #endregion
 
-        #region Public methods
-
-        #region ISimpleDialog implementation
+        #region Public dialogs
 
         /// <summary>
-        /// Action mode is switched off and mouse capture released for the message box's lifetime,
-        /// so the box can receive the mouse. Both are restored afterwards, even if the user's
-        /// answer is ignored.
+        /// Temporarily leaves the current action mode and releases the mouse capture, so the user
+        /// can click the message box. Both are restored afterwards, so the sender is captured again
+        /// even if it did not hold the capture before.
         /// </summary>
         public MessageBoxResult ShowMessageBoxInActionMode(string idsMessage, ActionModes actionMode, UIElement sender)
         {
-            var mainVm = SafePlcApi.Current.Main;
-            mainVm.ActionMode = ActionModes.None;
+            IMainVM main = SafePlcApi.Current.Main;
+            main.ActionMode = ActionModes.None;
             sender.ReleaseMouseCapture();
-
-            var result = ShowMessageBox(idsMessage);
-
+            MessageBoxResult result = ShowMessageBox(idsMessage);
             sender.CaptureMouse();
-            mainVm.ActionMode = actionMode;
+            main.ActionMode = actionMode;
             return result;
         }
 
+        /// <summary>
+        /// Returns null on Cancel or close and the edited text on OK. An empty string is a valid OK
+        /// result.
+        /// </summary>
         public virtual string ShowEditBox(string idsTitle, string idsLabel, string defaultEditboxText)
         {
-            var title = LocalizationMgr.GetString(idsTitle);
-            var label = LocalizationMgr.GetString(idsLabel);
+            string title = LocalizationMgr.GetString(idsTitle, true);
+            string label = LocalizationMgr.GetString(idsLabel, true);
+            TextBlock labelBlock = new TextBlock { Text = label, Margin = new Thickness(10d, 10d, 10d, 5d) };
+            TextBox editBox = new TextBox { Text = defaultEditboxText, Margin = new Thickness(10d, 0d, 10d, 10d) };
+            StackPanel panel = new StackPanel();
+            panel.Children.Add(labelBlock);
+            panel.Children.Add(editBox);
 
-            var textBlock = new TextBlock { Text = label, Margin = new Thickness(10, 10, 10, 5) };
-            var textBox = new TextBox { Text = defaultEditboxText, Margin = new Thickness(10, 0, 10, 10) };
-
-            var stackpanel = new StackPanel();
-            stackpanel.Children.Add(textBlock);
-            stackpanel.Children.Add(textBox);
-
-            StackPanel okCancelStackPanel;
+            StackPanel okCancelPanel;
             Button okButton;
-            var window = CreateDialogOkCancel(title, stackpanel, out okCancelStackPanel, out okButton);
-            okButton.Click += (sender, args) =>
-            {
-                // Setting DialogResult on a window opened with ShowDialog also closes it.
-                window.DialogResult = true;
-            };
-            stackpanel.Children.Add(okCancelStackPanel);
-            // Focus is requested before ShowDialog so the prefilled text is selected and ready to
-            // be overtyped when the window opens.
-            textBox.SelectAll();
-            textBox.Focusable = true;
-            textBox.Focus();
-            Keyboard.Focus(textBox);
+            Window dialog = CreateDialogOkCancel(title, panel, out okCancelPanel, out okButton);
+            okButton.Click += (sender, args) => { dialog.DialogResult = true; };
+            panel.Children.Add(okCancelPanel);
+
+            // The text is preselected so that typing replaces the default value.
+            editBox.SelectAll();
+            editBox.Focusable = true;
+            editBox.Focus();
+            Keyboard.Focus(editBox);
 
             Cursor oldCursor;
             BeforeShowing(out oldCursor);
-            window.ShowDialog();
+            dialog.ShowDialog();
             AfterShowing(oldCursor);
 
-            // Null means cancelled or closed. An accepted empty field returns an empty string, not
-            // null.
-            if (window.DialogResult != true) { return null; }
-            return textBox.Text;
+            // Closing with Escape, the close box or Cancel leaves DialogResult false or null, and
+            // all of these yield null.
+            if (dialog.DialogResult != true)
+                return null;
+            return editBox.Text;
         }
 
-
-        public virtual string ShowPasswordEditBox(string idsTitle, string idsLabel, string defaultText, bool checkboxShowPassword = false)
+        /// <summary>
+        /// Same as the plain edit box, but with an optional picture chooser. imgPath is set even
+        /// when the dialog is cancelled; it is empty unless a file was picked.
+        /// </summary>
+        public virtual string ShowEditBox(string idsTitle, string idsLabel, string defaultEditboxText, bool changePicture, out string imgPath)
         {
-            var title = LocalizationMgr.GetString(idsTitle);
-            var label = LocalizationMgr.GetString(idsLabel);
+            string title = LocalizationMgr.GetString(idsTitle, true);
+            string label = LocalizationMgr.GetString(idsLabel, true);
+            TextBlock labelBlock = new TextBlock { Text = label, Margin = new Thickness(10d, 10d, 10d, 5d) };
+            TextBox editBox = new TextBox { Text = defaultEditboxText, Margin = new Thickness(10d, 0d, 10d, 10d) };
+            StackPanel panel = new StackPanel();
+            panel.Children.Add(labelBlock);
+            panel.Children.Add(editBox);
 
-            var textBlock = new TextBlock { Text = label, Margin = new Thickness(10, 10, 10, 5) };
-            // Hidden plain-text twin of the password box, shown only when "show password" is
-            // checked.
-            var editbox = new TextBox { Text = defaultText, Margin = new Thickness(10, 0, 10, 10), Visibility = System.Windows.Visibility.Collapsed };
-            var passwordBox = new PasswordBox { Password = defaultText, Margin = new Thickness(10, 0, 10, 10) };
-
-            var stackpanel = new StackPanel();
-            stackpanel.Children.Add(textBlock);
-            stackpanel.Children.Add(editbox);
-            stackpanel.Children.Add(passwordBox);
-
-            CheckBox checkbox = null;
-
-            if (checkboxShowPassword)
+            // The click handler captures this local, so the last file chosen wins. Cancelling the
+            // file dialog keeps the earlier choice.
+            string imagePath = "";
+            if (changePicture)
             {
-                var subPanel = new StackPanel
+                Button changePictureButton = new Button();
+                changePictureButton.Content = LocalizationMgr.GetString("IDS_Change_Picture", true);
+                changePictureButton.Click += (sender, args) =>
                 {
-                    Orientation = Orientation.Horizontal,
-                    Margin = new Thickness(10, 5, 10, 5)
+                    System.Windows.Forms.OpenFileDialog fileDialog = new System.Windows.Forms.OpenFileDialog();
+                    if (fileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                        imagePath = fileDialog.FileName;
                 };
-                checkbox = new CheckBox { IsChecked = false };
-                var checkboxLabel = new TextBlock { Text = LocalizationMgr.GetString("IDS_Show_Password"), Margin = new Thickness(3, 0, 0, 0) };
-                subPanel.Children.Add(checkbox);
-                subPanel.Children.Add(checkboxLabel);
-                stackpanel.Children.Add(subPanel);
-                checkbox.Checked += (sender, args) =>
-                {
-                    ShowPasswordCheckChanged(true, editbox, passwordBox, text => editbox.Text = text, () => editbox.Text,
-                        pwd => passwordBox.Password = pwd, () => passwordBox.Password);
-                };
-                checkbox.Unchecked += (sender, args) =>
-                {
-                    ShowPasswordCheckChanged(false, editbox, passwordBox, text => editbox.Text = text, () => editbox.Text,
-                        pwd => passwordBox.Password = pwd, () => passwordBox.Password);
-                };
+                panel.Children.Add(changePictureButton);
             }
 
-
-            StackPanel okCancelStackPanel;
+            StackPanel okCancelPanel;
             Button okButton;
-            var window = CreateDialogOkCancel(title, stackpanel, out okCancelStackPanel, out okButton);
-            okButton.Click += (sender, args) =>
+            Window dialog = CreateDialogOkCancel(title, panel, out okCancelPanel, out okButton);
+            okButton.Click += (sender, args) => { dialog.DialogResult = true; };
+            panel.Children.Add(okCancelPanel);
+
+            editBox.SelectAll();
+            editBox.Focusable = true;
+            editBox.Focus();
+            Keyboard.Focus(editBox);
+
+            Cursor oldCursor;
+            BeforeShowing(out oldCursor);
+            dialog.ShowDialog();
+            AfterShowing(oldCursor);
+
+            imgPath = imagePath;
+            if (dialog.DialogResult != true)
+                return null;
+            return editBox.Text;
+        }
+
+        /// <summary>
+        /// Convenience overload without the lock-for-user checkbox. The lock result is discarded.
+        /// </summary>
+        public virtual string ShowPasswordEditBox(string idsTitle, string idsLabel, string defaultText, bool checkboxShowPassword = false, Dictionary<string, List<IBaseProperty>> dict = null)
+        {
+            bool lockForUser;
+            return ShowPasswordEditBox(idsTitle, idsLabel, defaultText, checkboxShowPassword, false, out lockForUser, dict);
+        }
+
+        /// <summary>
+        /// Password prompt with optional show-password and lock checkboxes. When dict is given and
+        /// the library uses the extended group, it also offers an editor for property access
+        /// rights, keyed by group name. Edits go to clones and are copied to the originals only on
+        /// OK with the extended box checked and a password that meets the minimum length.
+        /// </summary>
+        public virtual string ShowPasswordEditBox(string idsTitle, string idsLabel, string defaultText, bool checkboxShowPassword, bool checkboxLockForUser, out bool LockForUser, Dictionary<string, List<IBaseProperty>> dict = null)
+        {
+            string title = LocalizationMgr.GetString(idsTitle, true);
+            string label = LocalizationMgr.GetString(idsLabel, true);
+            TextBlock labelBlock = new TextBlock { Text = label, Margin = new Thickness(10d, 10d, 10d, 5d) };
+            // The plain text box starts hidden; the password box is the visible editor until
+            // show-password is checked.
+            TextBox editbox = new TextBox { Text = defaultText, Margin = new Thickness(10d, 0d, 10d, 10d), Visibility = Visibility.Collapsed };
+            PasswordBox passwordBox = new PasswordBox { Password = defaultText, Margin = new Thickness(10d, 0d, 10d, 10d) };
+            StackPanel panel = new StackPanel();
+            panel.Children.Add(labelBlock);
+            panel.Children.Add(editbox);
+            panel.Children.Add(passwordBox);
+
+            CheckBox showPasswordCheckBox = null;
+            if (checkboxShowPassword)
             {
-                window.DialogResult = true;
-            };
-            stackpanel.Children.Add(okCancelStackPanel);
+                StackPanel showPasswordPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
+                showPasswordCheckBox = new CheckBox { IsChecked = false };
+                TextBlock showPasswordText = new TextBlock { Text = LocalizationMgr.GetString("IDS_Show_Password", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
+                showPasswordPanel.Children.Add(showPasswordCheckBox);
+                showPasswordPanel.Children.Add(showPasswordText);
+                panel.Children.Add(showPasswordPanel);
+
+                showPasswordCheckBox.Checked += (sender, args) => ShowPasswordCheckChanged(true, editbox, passwordBox,
+                    text => { editbox.Text = text; }, () => editbox.Text,
+                    pwd => { passwordBox.Password = pwd; }, () => passwordBox.Password);
+                showPasswordCheckBox.Unchecked += (sender, args) => ShowPasswordCheckChanged(false, editbox, passwordBox,
+                    text => { editbox.Text = text; }, () => editbox.Text,
+                    pwd => { passwordBox.Password = pwd; }, () => passwordBox.Password);
+            }
+
+            CheckBox extendedCheckBox = null;
+            // Maps each editable clone to its original. Keys are the clones, so the loop at the
+            // end can copy the clone's state back onto the matching original.
+            Dictionary<IBaseProperty, IBaseProperty> cachedProperties = new Dictionary<IBaseProperty, IBaseProperty>();
+            // The cast assumes that the library system is a LibraryBaseSystem whenever dict is
+            // supplied.
+            if (dict != null && ((LibraryBaseSystem)SafePlcApi.Current.LibraryProvider.LibrarySystem).ExtendedGroup)
+            {
+                StackPanel extendedPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
+                extendedCheckBox = new CheckBox { IsChecked = false };
+                TextBlock extendedText = new TextBlock { Text = LocalizationMgr.GetString("IDS_Extended_Property_Management", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
+                extendedPanel.Children.Add(extendedCheckBox);
+                extendedPanel.Children.Add(extendedText);
+                panel.Children.Add(extendedPanel);
+
+                ScrollViewer propertiesScrollViewer = new ScrollViewer { Visibility = Visibility.Collapsed };
+                propertiesScrollViewer.MaxHeight = 200d;
+                propertiesScrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
+                StackPanel propertiesPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Vertical, Margin = new Thickness(10d, 5d, 40d, 5d) };
+
+                foreach (string groupName in dict.Keys)
+                {
+                    StackPanel headerPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
+                    TextBlock groupText = new TextBlock { Width = 150d, Text = groupName, Margin = new Thickness(3d, 0d, 0d, 0d) };
+                    TextBlock nameText = new TextBlock { Width = 140d, Text = LocalizationMgr.GetString("IDS_Name", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
+                    TextBlock minimumText = new TextBlock { Width = 70d, Text = LocalizationMgr.GetString("IDS_Minimum", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
+                    TextBlock maximumText = new TextBlock { Width = 70d, Text = LocalizationMgr.GetString("IDS_Maximum", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
+                    headerPanel.Children.Add(groupText);
+                    headerPanel.Children.Add(nameText);
+                    headerPanel.Children.Add(minimumText);
+                    headerPanel.Children.Add(maximumText);
+                    propertiesPanel.Children.Add(headerPanel);
+                    propertiesPanel.Children.Add(new Separator { Width = 420d });
+
+                    foreach (IBaseProperty property in dict[groupName])
+                    {
+                        // Only BaseProperty instances that have a library property and a display
+                        // name get a row. All other entries are skipped and never written back.
+                        if (property is BaseProperty && ((BaseProperty)property).LibraryProperty != null && property.GetDisplayName() != null)
+                        {
+                            // All the controls below edit the clone. The original stays untouched
+                            // until OK is accepted.
+                            IBaseProperty cachedProperty = property.GetClone();
+                            cachedProperties.Add(cachedProperty, property);
+
+                            StackPanel propertyPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
+                            CheckBox activeCheckBox = new CheckBox { IsChecked = cachedProperty.IsActive() };
+                            propertyPanel.Children.Add(activeCheckBox);
+                            activeCheckBox.Checked += (sender, args) => cachedProperty.SetIsActive(true);
+                            activeCheckBox.Unchecked += (sender, args) => cachedProperty.SetIsActive(false);
+
+                            string displayName = LocalizationMgr.GetString(cachedProperty.GetDisplayName(), true);
+                            TextBlock displayNameText = new TextBlock { Width = 130d, Text = displayName, ToolTip = new ToolTip { Content = displayName }, Margin = new Thickness(3d, 0d, 0d, 0d) };
+                            propertyPanel.Children.Add(displayNameText);
+
+                            string propertyGroupName = LocalizationMgr.GetString(cachedProperty.GetPropertGroupName(), true);
+                            TextBox textBoxName = new TextBox { Width = 140d, Text = propertyGroupName, Margin = new Thickness(3d, 0d, 0d, 0d) };
+                            propertyPanel.Children.Add(textBoxName);
+                            textBoxName.TextChanged += (sender, args) => cachedProperty.SetPropertGroupName(textBoxName.Text);
+
+                            // A minimum cache marks a numeric property and gets minimum and
+                            // maximum boxes. Any other property shows a value checkbox only if it
+                            // has a boolean value.
+                            if (cachedProperty.GetMinimumCache() != null)
+                            {
+                                TextBox textBoxMinimum = new TextBox { Width = 70d, Text = cachedProperty.GetMinimumCache(), Margin = new Thickness(3d, 0d, 0d, 0d) };
+                                propertyPanel.Children.Add(textBoxMinimum);
+                                // Entries are committed when the box loses focus, not on every
+                                // keystroke. Text that is not an integer is reverted to the cached
+                                // value; for example, "1.5" is rejected and the previous value is
+                                // shown again.
+                                textBoxMinimum.LostFocus += (sender, args) =>
+                                {
+                                    int minimum;
+                                    // Even float properties only accept whole numbers here,
+                                    // because the input is parsed with int.TryParse.
+                                    if (int.TryParse(textBoxMinimum.Text, out minimum))
+                                    {
+                                        if (cachedProperty is PropertyInt)
+                                        {
+                                            ((PropertyInt)cachedProperty).MinimumCache = minimum;
+                                            return;
+                                        }
+                                        if (cachedProperty is PropertyFloat)
+                                        {
+                                            ((PropertyFloat)cachedProperty).MinimumCache = minimum;
+                                            return;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        string previous = "";
+                                        if (cachedProperty is PropertyInt)
+                                            previous = ((PropertyInt)cachedProperty).MinimumCache.Value.ToString();
+                                        else if (cachedProperty is PropertyFloat)
+                                            previous = ((PropertyFloat)cachedProperty).MinimumCache.Value.ToString();
+                                        textBoxMinimum.Text = previous;
+                                    }
+                                };
+
+                                TextBox textBoxMaximum = new TextBox { Width = 70d, Text = cachedProperty.GetMaximumCache(), Margin = new Thickness(3d, 0d, 0d, 0d) };
+                                propertyPanel.Children.Add(textBoxMaximum);
+                                textBoxMaximum.LostFocus += (sender, args) =>
+                                {
+                                    int maximum;
+                                    if (int.TryParse(textBoxMaximum.Text, out maximum))
+                                    {
+                                        if (cachedProperty is PropertyInt)
+                                        {
+                                            ((PropertyInt)cachedProperty).MaximumCache = maximum;
+                                            return;
+                                        }
+                                        if (cachedProperty is PropertyFloat)
+                                        {
+                                            ((PropertyFloat)cachedProperty).MaximumCache = maximum;
+                                            return;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        string previous = "";
+                                        if (cachedProperty is PropertyInt)
+                                            previous = ((PropertyInt)cachedProperty).MaximumCache.Value.ToString();
+                                        else if (cachedProperty is PropertyFloat)
+                                            previous = ((PropertyFloat)cachedProperty).MaximumCache.Value.ToString();
+                                        textBoxMaximum.Text = previous;
+                                    }
+                                };
+                            }
+                            else
+                            {
+                                bool? valueBool = cachedProperty.GetValueBool();
+                                if (valueBool.HasValue)
+                                {
+                                    CheckBox valueCheckBox = new CheckBox();
+                                    // The value checkbox is display only. No handler is attached,
+                                    // so toggling it never changes the property.
+                                    valueBool = cachedProperty.GetValueBool();
+                                    valueCheckBox.IsChecked = valueBool.Value;
+                                    propertyPanel.Children.Add(valueCheckBox);
+                                }
+                            }
+                            propertiesPanel.Children.Add(propertyPanel);
+                        }
+                    }
+                }
+
+                propertiesScrollViewer.Content = propertiesPanel;
+                panel.Children.Add(propertiesScrollViewer);
+                // The property editor is only shown while the extended checkbox is ticked.
+                // Unticking it hides the editor but keeps the edits on the clones.
+                extendedCheckBox.Checked += (sender, args) => { propertiesScrollViewer.Visibility = Visibility.Visible; };
+                extendedCheckBox.Unchecked += (sender, args) => { propertiesScrollViewer.Visibility = Visibility.Collapsed; };
+            }
+
+            CheckBox lockCheckBox = null;
+            // The out parameter has to be assigned on every path. It stays false unless the lock
+            // checkbox exists and is checked.
+            LockForUser = false;
+            if (checkboxLockForUser)
+            {
+                StackPanel lockPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 5d, 10d, 5d) };
+                lockCheckBox = new CheckBox { IsChecked = false };
+                TextBlock lockText = new TextBlock { Text = LocalizationMgr.GetString("IDS_Lock_For_Custom", true), Margin = new Thickness(3d, 0d, 0d, 0d) };
+                lockPanel.Children.Add(lockCheckBox);
+                lockPanel.Children.Add(lockText);
+                panel.Children.Add(lockPanel);
+            }
+
+            StackPanel okCancelPanel;
+            Button okButton;
+            Window dialog = CreateDialogOkCancel(title, panel, out okCancelPanel, out okButton);
+            okButton.Click += (sender, args) => { dialog.DialogResult = true; };
+            panel.Children.Add(okCancelPanel);
+
             passwordBox.SelectAll();
             passwordBox.Focusable = true;
             passwordBox.Focus();
@@ -299,294 +541,290 @@ namespace SafePLC.Core
 
             Cursor oldCursor;
             BeforeShowing(out oldCursor);
-            window.ShowDialog();
+            dialog.ShowDialog();
             AfterShowing(oldCursor);
 
-            // Only the visible control is kept current, so the result is read from the plain text
-            // box when "show password" is checked at close. The checkbox is non-null whenever
-            // checkboxShowPassword is true, so the short-circuit guards the access.
-            if (checkboxShowPassword && checkbox.IsChecked == true)
+            // The lock state is read even after Cancel, so callers must check the returned text
+            // for null before using it.
+            if (lockCheckBox != null)
+                LockForUser = lockCheckBox.IsChecked.GetValueOrDefault();
+
+            if (dialog.DialogResult.GetValueOrDefault() && extendedCheckBox != null)
             {
-                if (window.DialogResult != true) { return null; }
+                // A password shorter than Constants.MinimumLengthOfPassword silently discards all
+                // property edits, even when OK was pressed.
+                if (extendedCheckBox.IsChecked.GetValueOrDefault() && (showPasswordCheckBox != null && showPasswordCheckBox.IsChecked.GetValueOrDefault() ? editbox.Text : passwordBox.Password).Length >= Constants.MinimumLengthOfPassword)
+                {
+                    foreach (IBaseProperty cached in cachedProperties.Keys)
+                    {
+                        IBaseProperty original = cachedProperties[cached];
+                        // An inactive clone only deactivates its original. Its other edits are
+                        // dropped.
+                        if (cached.IsActive())
+                        {
+                            original.SetIsActive(true);
+                            original.SetPropertGroupName(cached.GetPropertGroupName());
+                            if (cached is PropertyInt)
+                            {
+                                ((PropertyInt)original).Value = ((PropertyInt)cached).Value;
+                                ((PropertyInt)original).MinimumCache = ((PropertyInt)cached).MinimumCache;
+                                ((PropertyInt)original).MaximumCache = ((PropertyInt)cached).MaximumCache;
+                            }
+                            else if (cached is PropertyFloat)
+                            {
+                                ((PropertyFloat)original).Value = ((PropertyFloat)cached).Value;
+                                ((PropertyFloat)original).MinimumCache = ((PropertyFloat)cached).MinimumCache;
+                                ((PropertyFloat)original).MaximumCache = ((PropertyFloat)cached).MaximumCache;
+                            }
+                            else if (cached is PropertyEnum)
+                            {
+                                ((PropertyEnum)original).Value = ((PropertyEnum)cached).Value;
+                                ((PropertyEnum)original).LibraryProperty = ((PropertyEnum)cached).LibraryProperty;
+                            }
+                            else if (cached is PropertyString)
+                            {
+                                ((PropertyString)original).Value = ((PropertyString)cached).Value;
+                                ((PropertyString)original).LibraryProperty = ((PropertyString)cached).LibraryProperty;
+                                ((PropertyString)original).EnableCache = false;
+                            }
+                        }
+                        else
+                        {
+                            // Properties unchecked in the editor are turned off on the original.
+                            original.SetIsActive(false);
+                        }
+                    }
+                }
+            }
+
+            // When show-password is checked at close, the visible text box holds the current
+            // value, so it is returned instead of the password box.
+            if (checkboxShowPassword && showPasswordCheckBox.IsChecked.GetValueOrDefault())
+            {
+                if (dialog.DialogResult != true)
+                    return null;
                 return editbox.Text;
             }
 
-            if (window.DialogResult != true) { return null; }
+            if (dialog.DialogResult != true)
+                return null;
             return passwordBox.Password;
         }
 
         /// <summary>
-        /// Both controls hold the same value, but only the visible one is edited. On each toggle,
-        /// the value is copied from the control being hidden into the one being shown, so nothing
-        /// typed is lost.
+        /// Lists auto-recovery files with open and delete actions. The window opens later through
+        /// the dispatcher, so this method returns before the user makes a choice.
         /// </summary>
-        protected void ShowPasswordCheckChanged(bool isChecked, UIElement editbox, UIElement passwordBox,
-            Action<string> setTextAction, Func<string> getTextAction,
-            Action<string> setPwdAction, Func<string> getPwdAction)
-        {
-            editbox.Visibility = isChecked ? Visibility.Visible : Visibility.Collapsed;
-            passwordBox.Visibility = isChecked ? Visibility.Collapsed : Visibility.Visible;
-            if (isChecked)
-            {
-                setTextAction(getPwdAction());
-            }
-            else
-            {
-                setPwdAction(getTextAction());
-            }
-        }
-
         public void ShowAutoRecoveryListBox(IEnumerable<Tuple<string, DateTime>> items)
         {
-            var dialog = SafePlcApi.Current.WindowProvider.GetWindow();
-            dialog.Title = LocalizationMgr.GetString("IDS_AutoRecovery");
-            dialog.Icon = Branding.Icon_SafePLC_16;
-            dialog.Owner = Application.Current.MainWindow;
-            dialog.SizeToContent = SizeToContent.WidthAndHeight;
-            dialog.ResizeMode = ResizeMode.NoResize;
-            dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            Window window = SafePlcApi.Current.WindowProvider.GetWindow();
+            window.Title = LocalizationMgr.GetString("IDS_AutoRecovery", true);
+            window.Icon = Branding.Icon_SafePLC_16;
+            window.Owner = Application.Current.MainWindow;
+            window.SizeToContent = SizeToContent.WidthAndHeight;
+            window.ResizeMode = ResizeMode.NoResize;
+            window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-            var tempItemList = items.Select(t => new AutoRecoveryItemWrapper
+            List<AutoRecoveryItemWrapper> wrappers = items.Select(t => new AutoRecoveryItemWrapper { FileName = t.Item1, WriteDateTime = t.Item2 }).ToList();
+            ObservableCollection<AutoRecoveryItemWrapper> collection = new ObservableCollection<AutoRecoveryItemWrapper>(wrappers);
+
+            foreach (AutoRecoveryItemWrapper item in collection)
             {
-                FileName = t.Item1,
-                WriteDateTime = t.Item2
-            }).ToList();
-            var tempObservableCol = new ObservableCollection<AutoRecoveryItemWrapper>(tempItemList);
-
-            foreach (var tempItem in tempObservableCol)
-            {
-                // Each command captures this per-iteration copy. In older C# compilers the foreach
-                // variable is one shared variable, so capturing it directly would bind every Open
-                // and Delete command to the last item.
-                var tempItemWrapper = tempItem;
-                tempItem.OpenCommand = new SafePlcRelayCommand(() =>
-                    {
-                        // The open command is handed the path derived after the chosen name is put
-                        // into AppInfo.Paths. If opening fails, the previous name is put back so
-                        // the global setting stays unchanged. On success the chosen name stays in
-                        // place.
-                        var tempAutoRecoveryFileName = AppInfo.Paths.AutoRecoveryFileName;
-                        AppInfo.Paths.AutoRecoveryFileName = tempItemWrapper.FileName;
-                        if (Core.Commands.Commands.OpenAutoRecoveryCommand.TryExecute(AppInfo.Paths.AutoRecoveryFilePath))
-                        {
-                            dialog.Close();
-                        }
-                        else
-                        {
-                            AppInfo.Paths.AutoRecoveryFileName = tempAutoRecoveryFileName;
-                        }
-                    }
-                );
-
-                tempItem.DeleteCommand = new SafePlcRelayCommand(() =>
+                // Copy of the loop variable for the closures. Under C# 4 the foreach variable is
+                // shared between iterations.
+                AutoRecoveryItemWrapper local = item;
+                item.OpenCommand = new SafePlcRelayCommand(() =>
                 {
-                    var pathToDel = Path.Combine(AppInfo.Paths.AutoRecoveryTempDir, tempItemWrapper.FileName);
-                    if (Core.Commands.Commands.DeleteAutoRecoveryCommand.TryExecute(pathToDel))
+                    // The open command reads the active auto-recovery path. The file name is
+                    // swapped in first and restored if the open fails, so a failed attempt leaves
+                    // the previous setting in place.
+                    string previousFileName = AppInfo.Paths.AutoRecoveryFileName;
+                    AppInfo.Paths.AutoRecoveryFileName = local.FileName;
+                    if (Commands.Commands.OpenAutoRecoveryCommand.TryExecute(AppInfo.Paths.AutoRecoveryFilePath))
                     {
-                        // Removing the wrapper from the bound ObservableCollection takes the row
-                        // out of the template's list. An item is removed only when the delete
-                        // command reports success.
-                        tempObservableCol.Remove(tempItemWrapper);
+                        window.Close();
+                        return;
                     }
+                    AppInfo.Paths.AutoRecoveryFileName = previousFileName;
+                });
+                item.DeleteCommand = new SafePlcRelayCommand(() =>
+                {
+                    // An entry is removed from the list only after the file was actually deleted.
+                    if (Commands.Commands.DeleteAutoRecoveryCommand.TryExecute(Path.Combine(AppInfo.Paths.AutoRecoveryTempDir, local.FileName)))
+                        collection.Remove(local);
                 });
             }
-            {
-                var tempContentControl = new ContentControl();
-                tempContentControl.DataContext = tempObservableCol;
-                tempContentControl.Template = Application.Current.TryFindResource("AutoRecoveryDialogTemplate") as System.Windows.Controls.ControlTemplate;
-                dialog.Content = tempContentControl;
 
-                // Shown through BeginInvoke, so this method returns before the dialog appears and
-                // never blocks its caller. The dialog is still modal once it opens.
-                SafePlcApi.Current.App.Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    Cursor oldCursor;
-                    BeforeShowing(out oldCursor);
-                    dialog.ShowDialog();
-                    AfterShowing(oldCursor);
-                }));                
-            }
+            ContentControl content = new ContentControl
+            {
+                DataContext = collection,
+                Template = Application.Current.TryFindResource("AutoRecoveryDialogTemplate") as ControlTemplate
+            };
+            window.Content = content;
+
+            // Showing is deferred so that the caller's current work finishes before this modal
+            // loop starts.
+            SafePlcApi.Current.App.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                Cursor oldCursor;
+                BeforeShowing(out oldCursor);
+                window.ShowDialog();
+                AfterShowing(oldCursor);
+            }), new object[0]);
         }
 
         /// <summary>
-        /// Plain strings are wrapped with no icon and no item template.
+        /// Plain-string overload. No icons, default item template and no checkbox.
         /// </summary>
         public int? ShowSingleSelectionListBox(string idsTitle, string idsLabel, IEnumerable<string> stringItems, int? preselectedIndex)
         {
-            return ShowSingleSelectionListBox(idsTitle, idsLabel,
-                stringItems.Select(item => new Tuple<string, ImageSource>(item, null)), preselectedIndex, null);
+            return ShowSingleSelectionListBox(idsTitle, idsLabel, stringItems.Select(item => new Tuple<string, ImageSource>(item, null)), preselectedIndex, null);
         }
 
-        public int? ShowSingleSelectionListBox(string idsTitle, string idsLabel,
-            IEnumerable<Tuple<string, ImageSource>> nameIconList, int? preselectedIndex, string itemTemplateName)
+        public int? ShowSingleSelectionListBox(string idsTitle, string idsLabel, IEnumerable<Tuple<string, ImageSource>> nameIconList, int? preselectedIndex, string itemTemplateName)
         {
-            // A null checkbox value means the overload shows no checkbox.
             bool? checkboxValue = null;
+            // A null checkbox value means no checkbox is shown.
             return ShowSingleSelectionListBoxWithCheckbox(idsTitle, idsLabel, nameIconList, preselectedIndex, itemTemplateName, null, ref checkboxValue);
         }
 
-        public int? ShowSingleSelectionListBoxWithCheckbox(string idsTitle, string idsLabel,
-            IEnumerable<Tuple<string, ImageSource>> nameIconList, int? preselectedIndex, string itemTemplateName,
-            string checkboxLabel, ref bool? checkboxValue)
+        /// <summary>
+        /// Returns the selected index, or null on cancel or when no list is given. The checkbox
+        /// appears only if checkboxValue has a value on entry, and it is written back even after
+        /// Cancel.
+        /// </summary>
+        public int? ShowSingleSelectionListBoxWithCheckbox(string idsTitle, string idsLabel, IEnumerable<Tuple<string, ImageSource>> nameIconList, int? preselectedIndex, string itemTemplateName, string checkboxLabel, ref bool? checkboxValue)
         {
-            // A null list yields null at once, without showing a dialog.
-            if (nameIconList == null) { return null; }
+            if (nameIconList == null)
+                return null;
 
-            var title = LocalizationMgr.GetString(idsTitle);
-            var label = LocalizationMgr.GetString(idsLabel);
-            var textBlock = new TextBlock { Text = label, Margin = new Thickness(10, 10, 10, 10) };
+            string title = LocalizationMgr.GetString(idsTitle, true);
+            string label = LocalizationMgr.GetString(idsLabel, true);
+            TextBlock labelBlock = new TextBlock { Text = label, Margin = new Thickness(10d, 10d, 10d, 10d) };
+            ListBox listBox = VisualUtils.CreateListBox(nameIconList, preselectedIndex, itemTemplateName);
+            StackPanel panel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Vertical };
+            panel.Children.Add(labelBlock);
+            panel.Children.Add(listBox);
 
-            var theListBox = Utilities.VisualUtils.CreateListBox(nameIconList, preselectedIndex, itemTemplateName);
-
-            var stackpanel = new StackPanel
-            {
-                Orientation = Orientation.Vertical
-            };
-            stackpanel.Children.Add(textBlock);
-            stackpanel.Children.Add(theListBox);
-
-            CheckBox checkbox = null;
-            // A checkbox is shown only when the caller passes a non-null checkboxValue. Null means
-            // no checkbox, and the value is then left untouched.
+            CheckBox checkBox = null;
             if (checkboxValue.HasValue)
             {
-                var checkboxText = LocalizationMgr.GetString(checkboxLabel);
-                var subPanel = new StackPanel
-                {
-                    Orientation = Orientation.Horizontal,
-                    Margin = new Thickness(10, 10, 10, 5)
-                };
-                checkbox = new CheckBox { IsChecked = checkboxValue };
-                var checkboxLabelTextBlock = new TextBlock { Text = checkboxText, Margin = new Thickness(3, 0, 0, 0) };
-                subPanel.Children.Add(checkbox);
-                subPanel.Children.Add(checkboxLabelTextBlock);
-                stackpanel.Children.Add(subPanel);
+                string checkboxText = LocalizationMgr.GetString(checkboxLabel, true);
+                StackPanel checkBoxPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(10d, 10d, 10d, 5d) };
+                checkBox = new CheckBox { IsChecked = checkboxValue };
+                TextBlock checkBoxText = new TextBlock { Text = checkboxText, Margin = new Thickness(3d, 0d, 0d, 0d) };
+                checkBoxPanel.Children.Add(checkBox);
+                checkBoxPanel.Children.Add(checkBoxText);
+                panel.Children.Add(checkBoxPanel);
             }
 
-            StackPanel okCancelStackPanel;
+            StackPanel okCancelPanel;
             Button okButton;
-            var window = CreateDialogOkCancel(title, stackpanel, out okCancelStackPanel, out okButton);
-            okButton.Click += (sender, args) =>
-            {
-                window.DialogResult = true;
-            };
-            // OK stays disabled until something is selected. With no preselection, the user must
-            // pick an item first.
+            Window dialog = CreateDialogOkCancel(title, panel, out okCancelPanel, out okButton);
+            okButton.Click += (sender, args) => { dialog.DialogResult = true; };
+            // Without a preselected item, OK stays disabled until something is selected.
             okButton.IsEnabled = preselectedIndex.HasValue;
-            stackpanel.Children.Add(okCancelStackPanel);
+            panel.Children.Add(okCancelPanel);
 
-            theListBox.MouseDoubleClick += (s, e) =>
+            // Double-click accepts at once, even on empty space, as long as an item is selected.
+            listBox.MouseDoubleClick += (s, e) =>
             {
-                window.DialogResult = true;
-                window.Close();
+                if (listBox.SelectedItem == null)
+                    return;
+                dialog.DialogResult = true;
+                dialog.Close();
             };
-
-            theListBox.SelectionChanged += (sender, args) =>
-            {
-                okButton.IsEnabled = theListBox.SelectedItem != null;
-            };
-
-            theListBox.Focus();
+            listBox.SelectionChanged += (sender, args) => { okButton.IsEnabled = listBox.SelectedItem != null; };
+            listBox.Focus();
 
             Cursor oldCursor;
             BeforeShowing(out oldCursor);
-            window.ShowDialog();
+            dialog.ShowDialog();
             AfterShowing(oldCursor);
 
-            // The checkbox state is written back on every exit, including Cancel and the window's
-            // close button.
-            if (checkbox != null) { checkboxValue = checkbox.IsChecked; }
-            // Returns the index into the caller's sequence, or null on Cancel or close.
-            if (window.DialogResult == true) { return theListBox.SelectedIndex; }
+            if (checkBox != null)
+                checkboxValue = checkBox.IsChecked;
+
+            if (dialog.DialogResult == true)
+                return listBox.SelectedIndex;
             return null;
         }
 
-        public Core.Interfaces.ISimpleDialogTreeItem ShowTreeView(string idsTitle, string idsLabel,
-            IEnumerable<Core.Interfaces.ISimpleDialogTreeItem> rootItems, Core.Interfaces.ISimpleDialogTreeItem preselectedItem,
-            string itemTemplateName, bool expandAll)
+        /// <summary>
+        /// Returns the chosen tree item, or null. Only items with CanBeChosen can be confirmed,
+        /// whether by OK or by double-click.
+        /// </summary>
+        public ISimpleDialogTreeItem ShowTreeView(string idsTitle, string idsLabel, IEnumerable<ISimpleDialogTreeItem> rootItems, ISimpleDialogTreeItem preselectedItem, string itemTemplateName, bool expandAll)
         {
-            // A null root list yields null at once, without showing a dialog.
-            if (rootItems == null) { return null; }
+            if (rootItems == null)
+                return null;
 
-            var title = LocalizationMgr.GetString(idsTitle);
-            var label = LocalizationMgr.GetString(idsLabel);
-            var textBlock = new TextBlock { Text = label, Margin = new Thickness(10, 10, 10, 10) };
+            string title = LocalizationMgr.GetString(idsTitle, true);
+            string label = LocalizationMgr.GetString(idsLabel, true);
+            TextBlock labelBlock = new TextBlock { Text = label, Margin = new Thickness(10d, 10d, 10d, 10d) };
+            TreeView treeView = VisualUtils.CreateTreeView(rootItems, preselectedItem, itemTemplateName, expandAll);
+            treeView.Margin = new Thickness(5d, 0d, 5d, 0d);
 
-            var theTreeView = Utilities.VisualUtils.CreateTreeView(rootItems, preselectedItem, itemTemplateName, expandAll);
-            theTreeView.Margin = new Thickness(5, 0, 5, 0);
-
-            // Layout:
-            // Label
-            // Tree
-            // OK/Cancel buttons
-            var grid = new Grid
+            Grid grid = new Grid
             {
                 RowDefinitions =
                 {
                     new RowDefinition { Height = GridLength.Auto },
-                    new RowDefinition { Height = new GridLength(1.0, GridUnitType.Star) },
+                    new RowDefinition { Height = new GridLength(1d, GridUnitType.Star) },
                     new RowDefinition { Height = GridLength.Auto }
                 }
             };
-            Grid.SetRow(textBlock, 0);
-            Grid.SetRow(theTreeView, 1);
-            grid.Children.Add(textBlock);
-            grid.Children.Add(theTreeView);
+            Grid.SetRow(labelBlock, 0);
+            Grid.SetRow(treeView, 1);
+            grid.Children.Add(labelBlock);
+            grid.Children.Add(treeView);
 
-            StackPanel okCancelStackPanel;
+            StackPanel okCancelPanel;
             Button okButton;
-            var window = CreateDialogOkCancel(title, grid, out okCancelStackPanel, out okButton);
-            // The tree sits in the star row, so this minimum height gives it room even when the
+            Window dialog = CreateDialogOkCancel(title, grid, out okCancelPanel, out okButton);
+            // The tree row takes the star height, and this minimum keeps it usable when the
             // content is small.
-            window.MinHeight = 300;
+            dialog.MinHeight = 300d;
             okButton.Click += (sender, args) =>
             {
-                var t = theTreeView.SelectedItem as Core.Interfaces.ISimpleDialogTreeItem;
-                // Non-selectable items, for example group nodes, neither enable OK nor close the
-                // dialog. OK is then a no-op, and the dialog stays open.
-                if (t != null && t.CanBeChosen) { window.DialogResult = true; }
+                ISimpleDialogTreeItem selected = treeView.SelectedItem as ISimpleDialogTreeItem;
+                // OK leaves the dialog open when the selected item cannot be chosen.
+                if (selected != null && selected.CanBeChosen)
+                    dialog.DialogResult = true;
             };
-            Grid.SetRow(okCancelStackPanel, 2);
-            grid.Children.Add(okCancelStackPanel);
+            Grid.SetRow(okCancelPanel, 2);
+            grid.Children.Add(okCancelPanel);
 
-            theTreeView.MouseDoubleClick += (s, e) =>
+            treeView.MouseDoubleClick += (s, e) =>
             {
-                // Only a double-click that lands inside a TreeViewItem accepts. Double-clicks on
-                // empty space or the scrollbar are ignored.
-                var treeViewItem = Utilities.VisualUtils.FindAncestor<System.Windows.Controls.TreeViewItem>((DependencyObject)e.OriginalSource);
-                if (treeViewItem != null)
+                // Double-clicks are accepted only on an actual tree item, not on empty space or
+                // the scroll bars.
+                if (VisualUtils.FindAncestor<TreeViewItem>((DependencyObject)e.OriginalSource) != null)
                 {
-                    var dstItem = theTreeView.SelectedItem as Core.Interfaces.ISimpleDialogTreeItem;
-                    if (dstItem != null && dstItem.CanBeChosen)
+                    ISimpleDialogTreeItem selected = treeView.SelectedItem as ISimpleDialogTreeItem;
+                    if (selected != null && selected.CanBeChosen)
                     {
-                        window.DialogResult = true;
-                        window.Close();
+                        dialog.DialogResult = true;
+                        dialog.Close();
                     }
                 }
             };
-
-            theTreeView.SelectedItemChanged += (s, e) =>
+            treeView.SelectedItemChanged += (s, e) =>
             {
-                var item = theTreeView.SelectedItem as Core.Interfaces.ISimpleDialogTreeItem;
-                okButton.IsEnabled = item != null && item.CanBeChosen;
+                ISimpleDialogTreeItem selected = treeView.SelectedItem as ISimpleDialogTreeItem;
+                okButton.IsEnabled = selected != null && selected.CanBeChosen;
             };
-
-            theTreeView.Focus();
+            treeView.Focus();
 
             Cursor oldCursor;
             BeforeShowing(out oldCursor);
-            window.ShowDialog();
+            dialog.ShowDialog();
             AfterShowing(oldCursor);
 
-            if (window.DialogResult == true)
-            {
-                return theTreeView.SelectedItem as Core.Interfaces.ISimpleDialogTreeItem;
-            }
+            if (dialog.DialogResult == true)
+                return treeView.SelectedItem as ISimpleDialogTreeItem;
             return null;
         }
-        #endregion
-
-        #region ISimpleDialogPublic implementation
 
         public virtual MessageBoxResult ShowMessageBox(string idsMessage)
         {
@@ -608,75 +846,583 @@ namespace SafePLC.Core
             return ShowMessageBoxInternal(idsMessage, idsTitle, button, icon);
         }
 
-        /// <summary>
-        /// The log gets the bare localized message, while the box shows it wrapped in the warning
-        /// format. Returns before the box is shown.
-        /// </summary>
         public void ShowWarning(string idsMessage, bool writeToLogAndOutput = true)
         {
-            var message = LocalizationMgr.GetString(idsMessage);
-            var msgBoxMessage = LocalizationMgr.GetStringFormat("IDS_Warning_Reason", message);
-
-            if (writeToLogAndOutput)
-            {
-                SafePlcApi.Current.Log.AddWarning(message);
-            }
-            ShowMessageBoxByDispatcher(msgBoxMessage, LocalizationMgr.GetString("IDS_Warning"), MessageBoxImage.Warning);
+            ShowWarning(true, idsMessage, writeToLogAndOutput);
         }
 
         /// <summary>
-        /// The log gets the bare localized message, while the box shows it wrapped in the error
-        /// format. Returns before the box is shown.
+        /// The message is logged without the warning prefix. The box shows the wrapped text unless
+        /// addWarning is false.
         /// </summary>
+        public void ShowWarning(bool addWarning, string idsMessage, bool writeToLogAndOutput = true)
+        {
+            string message = LocalizationMgr.GetString(idsMessage, true);
+            string text = addWarning ? LocalizationMgr.GetStringFormat("IDS_Warning_Reason", new object[] { message }) : message;
+            if (writeToLogAndOutput)
+                SafePlcApi.Current.Log.AddWarning(message, true, true, false);
+            ShowMessageBoxByDispatcher(text, LocalizationMgr.GetString("IDS_Warning", true), MessageBoxImage.Exclamation);
+        }
+
         public void ShowError(string idsMessage, bool writeToLogAndOutput = true)
         {
-            var message = LocalizationMgr.GetString(idsMessage);
-            var msgBoxMessage = LocalizationMgr.GetStringFormat("IDS_Error_Reason", message);
-
+            string message = LocalizationMgr.GetString(idsMessage, true);
+            string text = LocalizationMgr.GetStringFormat("IDS_Error_Reason", new object[] { message });
             if (writeToLogAndOutput)
-            {
-                SafePlcApi.Current.Log.AddError(message);
-            }
-
-            ShowMessageBoxByDispatcher(msgBoxMessage, LocalizationMgr.GetString("IDS_Error"), MessageBoxImage.Error);
+                SafePlcApi.Current.Log.AddError(message, true, true, false);
+            ShowMessageBoxByDispatcher(text, LocalizationMgr.GetString("IDS_Error", true), MessageBoxImage.Hand);
         }
 
-        #endregion
-
         /// <summary>
-        /// Should bne called after App.Window_Main is shown
+        /// Shows all queued message boxes in the order they were requested. From this call on,
+        /// message boxes are shown immediately.
         /// </summary>
         public void OnAppLaunched()
         {
-            // The flag is set before the queue runs so that anything shown while the queued boxes
-            // are on screen opens at once instead of being appended to the list being iterated.
-            // The queue is cleared afterwards, so each postponed box is shown exactly once, in the
-            // order it was requested.
+            // The flag is set before replaying, so any box requested during replay is shown
+            // directly instead of being added to the list being iterated.
             _isAppLaunched = true;
-
-            // Run postponed actions
-            _functionsQueue.ForEach(a => a());
+            _functionsQueue.ForEach(func => func());
             _functionsQueue.Clear();
         }
 
         #endregion
 
-        #region Private methods
-
         /// <summary>
-        /// Invoking from thread that is different than UI thread!
+        /// Same window setup, with Create and Cancel buttons whose meaning is set by the caller's
+        /// handlers.
         /// </summary>
-        private void ShowMessageBoxByDispatcher(string idsMessage, string idsTitle, MessageBoxImage icon)
+        protected virtual Window CreateDialogDescription(string title, object content,
+            out StackPanel okCancelStackPanel, out Button OkButton, out Button CancelButton)
         {
-            // BeginInvoke marshals to the UI thread without blocking the caller. The box still
-            // goes through ShowMessageBoxInternal, so before launch it joins the startup queue.
-            SafePlcApi.Current.App.Dispatcher.BeginInvoke(new Action<string, string, MessageBoxImage>((m, t, i) =>
+            var dialog = SafePlcApi.Current.WindowProvider.GetWindow();
+
+            dialog.Title = title;
+            dialog.Icon = Branding.Icon_SafePLC_16;
+            dialog.Content = content;
+            dialog.MinWidth = 400;
+            dialog.SizeToContent = SizeToContent.WidthAndHeight;
+            dialog.Owner = Application.Current.MainWindow;
+            dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            dialog.ResizeMode = ResizeMode.NoResize;
+            dialog.MaxHeight = SystemParameters.WorkArea.Height - 10;
+
+            OkButton = new Button { Content = LocalizationMgr.GetString("IDS_Group_Description_Create"), IsDefault = true, MinWidth = 65 };
+            CancelButton = new Button { Content = LocalizationMgr.GetString("IDS_Cancel"), IsDefault = true, MinWidth = 65 };
+            okCancelStackPanel = new StackPanel
             {
-                // Show message box via dispatcher
-                ShowMessageBoxInternal(m, t, MessageBoxButton.OK, i);
-            }), idsMessage, idsTitle, icon);
+                Orientation = System.Windows.Controls.Orientation.Horizontal,
+                Margin = new Thickness(10, 10, 10, 10),
+                HorizontalAlignment = HorizontalAlignment.Left,
+            };
+            okCancelStackPanel.Children.Add(OkButton);
+            okCancelStackPanel.Children.Add(CancelButton);
+
+            return dialog;
         }
 
-        #endregion
+        /// <summary>
+        /// Same window setup as CreateDialogOkCancel, but with three buttons that carry no
+        /// DialogResult. The caller decides the outcome in their Click handlers.
+        /// </summary>
+        protected virtual Window CreateDialogTimerRound(string title, object content,
+            out StackPanel okCancelStackPanel, out Button floorButton, out Button ceilingButton, out Button ignoreButton, string val1, string val2, string unit)
+        {
+            var dialog = SafePlcApi.Current.WindowProvider.GetWindow();
+
+            dialog.Title = title;
+            dialog.Icon = Branding.Icon_SafePLC_16;
+            dialog.Content = content;
+            dialog.MinWidth = 400;
+            dialog.SizeToContent = SizeToContent.WidthAndHeight;
+            dialog.Owner = Application.Current.MainWindow;
+            dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            dialog.ResizeMode = ResizeMode.NoResize;
+            dialog.MaxHeight = SystemParameters.WorkArea.Height - 10;
+
+            floorButton = new Button { Content = LocalizationMgr.GetString("IDS_Timer_Floor") + " (" + val1 + unit + ")", IsDefault = true, MinWidth = 65 };
+            ceilingButton = new Button { Content = LocalizationMgr.GetString("IDS_Timer_Ceiling") + " (" + val2 + unit + ")", IsDefault = true, MinWidth = 65 };
+            ignoreButton = new Button { Content = LocalizationMgr.GetString("IDS_Timer_Ignore"), IsDefault = true, MinWidth = 65, Margin = new Thickness(10, 0, 0, 0) };
+            okCancelStackPanel = new StackPanel
+            {
+                Orientation = System.Windows.Controls.Orientation.Horizontal,
+                Margin = new Thickness(10, 10, 10, 10),
+                HorizontalAlignment = HorizontalAlignment.Left,
+            };
+            okCancelStackPanel.Children.Add(floorButton);
+            okCancelStackPanel.Children.Add(ceilingButton);
+            okCancelStackPanel.Children.Add(ignoreButton);
+
+            return dialog;
+        }
+
+        public virtual int ShowGroupOptionsMessageBox(string idsTitle, string name, string descPath, string groupname, string picpath)
+        {
+
+            int ret = 0;//1 is OK 2 is Cancel
+
+            var title = LocalizationMgr.GetString(idsTitle);
+            var labelinfo = LocalizationMgr.GetString("IDS_Group_Description_2");
+
+            var textBlock1 = new TextBlock { Text = labelinfo, Margin = new Thickness(10, 10, 10, 5) };
+
+            //combobox for selecting languages
+            var comboBoxLanguage = new ComboBox();
+            comboBoxLanguage.Items.Add("EN");
+            comboBoxLanguage.Items.Add("DE");
+            comboBoxLanguage.Items.Add("ES");
+            comboBoxLanguage.Items.Add("PT");
+            comboBoxLanguage.Items.Add("CN");
+
+            comboBoxLanguage.SelectedIndex = 0;
+
+            var grid = new Grid
+            {
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = new GridLength(1.0, GridUnitType.Star) },
+                    new RowDefinition { Height = GridLength.Auto }
+                },
+                Width = 300
+            };
+            Grid.SetRow(textBlock1, 0);
+            grid.Children.Add(textBlock1);
+            Grid.SetRow(comboBoxLanguage, 1);
+            grid.Children.Add(comboBoxLanguage);
+
+            var descriptionBoxEN = new System.Windows.Controls.TextBox();
+            descriptionBoxEN.Width = grid.Width;
+            descriptionBoxEN.Height = 200;
+            descriptionBoxEN.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxEN.AcceptsReturn = true;
+
+
+            var descriptionBoxDE = new System.Windows.Controls.TextBox();
+            descriptionBoxDE.Width = grid.Width;
+            descriptionBoxDE.Height = 200;
+            descriptionBoxDE.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxDE.AcceptsReturn = true;
+
+            var descriptionBoxES = new System.Windows.Controls.TextBox();
+            descriptionBoxES.Width = grid.Width;
+            descriptionBoxES.Height = 200;
+            descriptionBoxES.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxES.AcceptsReturn = true;
+
+            var descriptionBoxPT = new System.Windows.Controls.TextBox();
+            descriptionBoxPT.Width = grid.Width;
+            descriptionBoxPT.Height = 200;
+            descriptionBoxPT.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxPT.AcceptsReturn = true;
+
+            var descriptionBoxCN = new System.Windows.Controls.TextBox();
+            descriptionBoxCN.Width = grid.Width;
+            descriptionBoxCN.Height = 200;
+            descriptionBoxCN.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxCN.AcceptsReturn = true;
+
+            var descriptionBoxJP = new System.Windows.Controls.TextBox();
+            descriptionBoxJP.Width = grid.Width;
+            descriptionBoxJP.Height = 200;
+            descriptionBoxJP.TextWrapping = System.Windows.TextWrapping.Wrap;
+            descriptionBoxJP.AcceptsReturn = true;
+
+
+            // Read Text of selected language and show content in textbox
+            XmlTextReader reader = null;
+            try
+            {
+                // Each language lives in its own file: descPath plus a suffix. For example,
+                // descPath "C:\g\desc" gives "C:\g\desc_EN.xml". A missing file leaves that box
+                // empty.
+                if (File.Exists(descPath + "_EN.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_EN.xml");
+                    // A null XmlResolver stops the reader from fetching external entities or DTDs
+                    // referenced by the file.
+                    reader.XmlResolver = null;
+                    // Later Text nodes overwrite earlier ones. In a file written by this method,
+                    // the only Text node is the description body, so that is what ends up in the
+                    // box. The line feeds the writer places around the body are stripped, along
+                    // with any line feeds inside it.
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxEN.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+            try
+            {
+                if (File.Exists(descPath + "_DE.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_DE.xml");
+                    reader.XmlResolver = null;
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxDE.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+
+            try
+            {
+                if (File.Exists(descPath + "_ES.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_ES.xml");
+                    reader.XmlResolver = null;
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxES.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+
+            try
+            {
+                if (File.Exists(descPath + "_PT.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_PT.xml");
+                    reader.XmlResolver = null;
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxPT.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+
+            try
+            {
+                if (File.Exists(descPath + "_CN.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_CN.xml");
+                    reader.XmlResolver = null;
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxCN.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+
+            try
+            {
+                if (File.Exists(descPath + "_JP.xml"))
+                {
+                    reader = new XmlTextReader(descPath + "_JP.xml");
+                    reader.XmlResolver = null;
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                        {
+                            descriptionBoxJP.Text = reader.Value.Replace("\n", string.Empty);
+                        }
+                    }
+                    reader.Close();
+                }
+            }
+            catch (Exception)
+            {
+                reader.Close();
+            }
+            Grid.SetRow(descriptionBoxEN, 2);
+            grid.Children.Add(descriptionBoxEN);
+
+
+            // Tracks which box is currently in the grid so the SelectionChanged handler can remove
+            // it before adding the next one.
+            System.Windows.Controls.TextBox selectedTextBox = descriptionBoxEN;
+
+            // Only one description box sits in grid row 2 at a time. The current one is removed
+            // before the chosen one is added. The boxes themselves persist, so text typed in one
+            // language survives switching to another.
+            comboBoxLanguage.SelectionChanged += (sender, args) =>
+            {
+                //selecting English  
+                if (comboBoxLanguage.SelectedIndex == 0)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxEN;
+                    Grid.SetRow(descriptionBoxEN, 2);
+                    grid.Children.Add(descriptionBoxEN);
+                }
+
+                //selecting German  
+                if (comboBoxLanguage.SelectedIndex == 1)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxDE;
+                    Grid.SetRow(descriptionBoxDE, 2);
+                    grid.Children.Add(descriptionBoxDE);
+                }
+
+                //selecting Spanish  
+                if (comboBoxLanguage.SelectedIndex == 2)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxES;
+                    Grid.SetRow(descriptionBoxES, 2);
+                    grid.Children.Add(descriptionBoxES);
+                }
+
+                //selecting Portuguese  
+                if (comboBoxLanguage.SelectedIndex == 3)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxPT;
+                    Grid.SetRow(descriptionBoxPT, 2);
+                    grid.Children.Add(descriptionBoxPT);
+                }
+
+                //selecting Chines  
+                if (comboBoxLanguage.SelectedIndex == 4)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxCN;
+                    Grid.SetRow(descriptionBoxCN, 2);
+                    grid.Children.Add(descriptionBoxCN);
+                }
+
+                //selecting Japanese 
+                if (comboBoxLanguage.SelectedIndex == 5)
+                {
+                    grid.Children.Remove(selectedTextBox);
+                    selectedTextBox = descriptionBoxJP;
+                    Grid.SetRow(descriptionBoxJP, 2);
+                    grid.Children.Add(descriptionBoxJP);
+                }
+
+            };
+
+            StackPanel okCancelStackPanel;
+            Button okButton;
+            Button CancelButton;
+            var window = CreateDialogDescription(title, grid, out okCancelStackPanel, out okButton, out CancelButton);
+            okButton.Click += (sender, args) =>
+            {
+                // SecurityElement.Escape replaces &, <, >, " and ' with entities. Quotes or angle
+                // brackets in the group name, picture path or description therefore cannot break
+                // the generated XAML markup.
+                var safeGroupName = SecurityElement.Escape(groupname);
+                var safePicPath = SecurityElement.Escape(picpath);
+
+                // OK rewrites all six language files from the current box contents, including
+                // languages never selected. A box left empty produces a file whose description is
+                // empty.
+                File.WriteAllText(descPath + "_EN.xml", "<Grid xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                          "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                          "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                          "<ScrollViewer>\n" +
+                                                         "<StackPanel Margin = \"10\">\n" +
+                                                        "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                             "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                            "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                              SecurityElement.Escape(descriptionBoxEN.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                File.WriteAllText(descPath + "_DE.xml", "<Grid xmlns =\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                        "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                        "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                        "<ScrollViewer>\n" +
+                                                        "<StackPanel Margin = \"10\">\n" +
+                                                        "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                        "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                        "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                        SecurityElement.Escape(descriptionBoxDE.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                File.WriteAllText(descPath + "_ES.xml", "<Grid xmlns =\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                       "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                       "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                       "<ScrollViewer>\n" +
+                                                       "<StackPanel Margin = \"10\">\n" +
+                                                       "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                       "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                       "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                       SecurityElement.Escape(descriptionBoxES.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                File.WriteAllText(descPath + "_PT.xml", "<Grid xmlns =\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                       "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                       "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                       "<ScrollViewer>\n" +
+                                                       "<StackPanel Margin = \"10\">\n" +
+                                                       "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                       "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                       "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                       SecurityElement.Escape(descriptionBoxPT.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                File.WriteAllText(descPath + "_CN.xml", "<Grid xmlns =\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                       "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                       "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                       "<ScrollViewer>\n" +
+                                                       "<StackPanel Margin = \"10\">\n" +
+                                                       "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                       "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                       "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                       SecurityElement.Escape(descriptionBoxCN.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                File.WriteAllText(descPath + "_JP.xml", "<Grid xmlns =\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\n" +
+                                                       "xmlns:x = \"http://schemas.microsoft.com/winfx/2006/xaml\"\n" +
+                                                       "xmlns:core = \"clr-namespace:SafePLC.Core;assembly=SafePLC\" >\n\n" +
+                                                       "<ScrollViewer>\n" +
+                                                       "<StackPanel Margin = \"10\">\n" +
+                                                       "<core:ImageLoader core:ImageLoader.ImageFullName=\"" + safePicPath + "\" Height=\"80\" HorizontalAlignment=\"Left\"/>\n" +
+                                                       "<TextBlock Text = \"" + safeGroupName + "\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" FontSize = \"20\" FontWeight = \"Light\" Margin = \"0,10,0,0\" />\n" +
+                                                       "<TextBlock xml:space = \"preserve\" HorizontalAlignment = \"Left\" TextWrapping = \"Wrap\" >\n" +
+                                                       SecurityElement.Escape(descriptionBoxJP.Text) + "\n</TextBlock>\n</StackPanel>\n</ScrollViewer>\n</Grid>");
+
+                ret = 1;
+                window.Close();
+            };
+            CancelButton.Click += (sender, args) =>
+            {
+                ret = 2;
+                window.Close();
+            };
+
+            Grid.SetRow(okCancelStackPanel, 3);
+
+            grid.Children.Add(okCancelStackPanel);
+
+
+
+            Cursor oldCursor;
+            BeforeShowing(out oldCursor);
+            window.ShowDialog();
+            AfterShowing(oldCursor);
+
+            return 1;
+        }
+
+        /// <summary>
+        /// Returns 1 for floor, 2 for ceiling, 3 for ignore, and 0 when the window is closed
+        /// without a button. selectAll is written back on every exit with the final state of the
+        /// "take selection" checkbox.
+        /// </summary>
+        public virtual int ShowSetTimerBox(string idsTitle, string name, string val1, string val2, string val3, string unit, ref bool selectAll, int cnt, int toevcnt)
+        {
+            bool _sA = false;
+
+            int ret = 0;
+
+            var title = LocalizationMgr.GetString(idsTitle);
+            var labelinfo = LocalizationMgr.GetStringFormat("IDS_Timer_Actual_CycleTime", name) + " " + val1 + unit;
+
+            var textBlock1 = new TextBlock { Text = labelinfo, Margin = new Thickness(10, 10, 10, 5) };
+
+            CheckBox selectAllcheckbox = null;
+
+            var subPanel = new StackPanel
+            {
+                Orientation = System.Windows.Controls.Orientation.Horizontal,
+                Margin = new Thickness(10, 5, 10, 5)
+            };
+            selectAllcheckbox = new CheckBox { IsChecked = false };
+            var checkboxLabel = new TextBlock { Text = LocalizationMgr.GetString("IDS_Take_Selection"), Margin = new Thickness(3, 0, 0, 0) };
+            subPanel.Children.Add(selectAllcheckbox);
+            subPanel.Children.Add(checkboxLabel);
+
+            selectAllcheckbox.Checked += (sender, args) =>
+            {
+                _sA = true;
+            };
+            selectAllcheckbox.Unchecked += (sender, args) =>
+            {
+                _sA = false;
+            };
+
+            var grid = new Grid
+            {
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = new GridLength(1.0, GridUnitType.Star) },
+                    new RowDefinition { Height = GridLength.Auto }
+                }
+            };
+            Grid.SetRow(textBlock1, 0);
+
+            grid.Children.Add(textBlock1);
+
+
+
+            StackPanel okCancelStackPanel;
+            Button FloorButton, CeilingButton, IgnoreButton;
+            // val2 and val3 become the floor and ceiling button captions. For example, val2 "10"
+            // and unit "ms" give "<floor text> (10ms)". val1 is the current value shown in the
+            // label.
+            var window = CreateDialogTimerRound(title, grid, out okCancelStackPanel, out FloorButton, out CeilingButton, out IgnoreButton, val2, val3, unit);
+            FloorButton.Click += (sender, args) =>
+            {
+                ret = 1;
+                window.Close();
+            };
+            CeilingButton.Click += (sender, args) =>
+            {
+                ret = 2;
+                window.Close();
+            };
+
+            IgnoreButton.Click += (sender, args) =>
+            {
+                ret = 3;
+                window.Close();
+            };
+
+
+            // The buttons take the star row and the checkbox sits below them in the last row.
+            Grid.SetRow(okCancelStackPanel, 1);
+
+            grid.Children.Add(okCancelStackPanel);
+
+            Grid.SetRow(subPanel, 2);
+            grid.Children.Add(subPanel);
+
+            Cursor oldCursor;
+            BeforeShowing(out oldCursor);
+            window.ShowDialog();
+            AfterShowing(oldCursor);
+
+            selectAll = _sA;
+            return ret;
+        }
     }
 }

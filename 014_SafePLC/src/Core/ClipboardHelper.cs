@@ -1,423 +1,321 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Diagnostics;
-using System.Linq;
-using System.Text;
-using System.Threading;
-using System.Windows;
-
-using SafePLC.Core;
-using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Model;
-using SafePLC.MVVM.Model.Document;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-
+using System.Collections.Generic;
+using SafePLC.MVVM.Model;
+using System.Windows;
+using System.Linq;
+using System.Reflection;
+using System.Diagnostics;
+using SafePLC.MVVM.Model.Document;
+using SafePLC.Core.Utilities;
 
 namespace SafePLC.Core
 {
-    /// <summary>
-    /// Copies the selection of the active sheet to the clipboard in two formats: a lightweight
-    /// record of ids and settings, and serialized clones. Paste either moves the cut items or
-    /// recreates the clones.
-    /// </summary>
-    class ClipboardHelper
+    internal class ClipboardHelper
     {
-        #region Constructors
+        protected List<ISelectionObj> _filteredSel;
+
+        #region ClipboardCutNotifier
+        public static string CutPastedCBFormat { get { return "SafePLCCutPasted"; } }
+        #endregion ClipboardCutNotifier
+
+
+        public SheetVM ActiveSheet { get; set; }
+        public List<ISelectionObj> SelSet { get; set; }
+
+        protected List<ConSegmentM> _fullConnections = new List<ConSegmentM>();
 
         public ClipboardHelper()
         {
             SelSet = new List<ISelectionObj>();
         }
 
-        #endregion Constructors
 
-        #region Public Properties
-
-        public static string CutPastedCBFormat { get { return "SafePLCCutPasted"; } }
-
-        public SheetVM ActiveSheet { get; set; }
-
-        public List<ISelectionObj> SelSet { get; set; }
-
-        #endregion Public Properties
-
-        #region Private Fields
-
-        protected List<ConSegmentM> _fullConnections = new List<ConSegmentM>();
-
-        protected List<ISelectionObj> _filteredSel;
-
-        #endregion Private Fields
-
-        #region Public Methods
-
+        /// <summary>
+        /// Устанавливает данные объекта в буфер обмена.
+        /// </summary>
+        /// <param name="isCutMode"></param>
+        /// <returns></returns>
         public bool SetToClipboard(bool isCutMode)
         {
-            if (ActiveSheet == null)
+            if (this.ActiveSheet == null)
                 return false;
 
-            // Only canvas items are copied, title items excluded.
-            _filteredSel = SelSet.Where(obj => CanCopyObject(obj)).ToList();
-
-            if (_filteredSel.Count == 0)
+            // _filteredSel must be set before cloning, since CloneFilter reads it.
+            this._filteredSel = this.SelSet.Where(obj => this.CanCopyObject(obj)).ToList();
+            // Nothing copyable leaves the clipboard untouched.
+            if (this._filteredSel.Count == 0)
                 return false;
+            
+            var data = new DataObject();
 
-            DataObject dataObj = new DataObject();
+            // Lightweight данные.
+            ClipboardLWData dataLW = new ClipboardLWData();
+            dataLW.AppId = Process.GetCurrentProcess().Id;
+            dataLW.DocId = this.ActiveSheet.RootDocument.Id;
+            dataLW.IsCutMode = isCutMode;
+            dataLW.Sheet = this.ActiveSheet.Id;
+            dataLW.ProgramVersion = Assembly.GetEntryAssembly().GetName().Version.ToString();
+            dataLW.ProgramBranding = AppInfo.BrandingNameOrDefault;
+            if (this.ActiveSheet.Owner != null)
+                dataLW.SheetOwner = ((ObjectVM)this.ActiveSheet.Owner).Id;
+            dataLW.SchemeType = this.ActiveSheet.SchemeType;
 
-            var exeAssembly = System.Reflection.Assembly.GetEntryAssembly();
-            string progVersion = exeAssembly.GetName().Version.ToString();
-
-            // заполняем объект легкого копирования
-            ClipboardLWData dataLW = new ClipboardLWData()
-            {
-                AppId = Process.GetCurrentProcess().Id,
-                DocId = ActiveSheet.RootDocument.Id,
-                IsCutMode = isCutMode,
-                Sheet = ActiveSheet.Id,
-
-                ProgramVersion = progVersion,
-                ProgramBranding = AppInfo.BrandingNameOrDefault
-            };
-
-            if (ActiveSheet.Owner != null)
-                dataLW.SheetOwner = ((ObjectVM)ActiveSheet.Owner).Id;
-
-            dataLW.SchemeType = ActiveSheet.SchemeType;
-
-            // заполняем объект полного копирования
+            // Подготавливаем полные данные.
             ClipboardFullData dataFull = new ClipboardFullData();
 
-            #region Заполнение коллекции полных соединений
-
-            var conVisualStartItems = new List<VisualConnectorVM>();
-            foreach (var iter in _filteredSel.OfType<VisualItemVM>())
+            //
+            // Обрабатываем соединения объектов.
+            //
+            var connectors = new List<VisualConnectorVM>();
+            foreach (VisualItemVM visI in this._filteredSel.OfType<VisualItemVM>())
             {
-                conVisualStartItems.AddRange(iter.GetAllConnectors().Where(obj => obj.ConnectionVM != null));
+                connectors.AddRange(visI.GetAllConnectors().Where(obj => obj.ConnectionVM != null));
             }
-
-            var connectors = conVisualStartItems; // уже не требуется указывать условие ConnectionVM != null, так как у всех conVisualStartItems оно есть
-            // Keeps only connections whose output connector belongs to a selected item. Branches
-            // are then built only to inputs that are also selected.
-            var connections = connectors.Select(obj => obj.ConnectionVM).Distinct().Where(obj => connectors.Contains(obj.OutConnectorVM)).ToList();
-
-            foreach (ConnectionVM fullCon in connections)
+            this._fullConnections = new List<ConSegmentM>();
+            // Only connections whose output connector is selected are walked. Each selected input
+            // gives one branch, and Union drops segments shared by several branches of the same
+            // connection.
+            foreach (var obj in connectors.Select(obj => obj.ConnectionVM).Where(obj => connectors.Contains(obj.OutConnectorVM)).Distinct().ToList())
             {
-                foreach (VisualConnectorVM inCon in fullCon.InConnectorsVM.Where(obj => connectors.Contains(obj)))
+                foreach (var obj2 in obj.InConnectorsVM.Where(obj2 => connectors.Contains(obj2)))
                 {
-                    Branch branch = Branch.CreateFrom(fullCon.OutConnectorVM.ModelAsConnector, inCon.ModelAsConnector);
-                    _fullConnections = _fullConnections.Union(branch.Segments).ToList();
+                    var b = Branch.CreateFrom(obj.OutConnectorVM.ModelAsConnector, obj2.ModelAsConnector);
+                    this._fullConnections = this._fullConnections.Union(b.Segments).ToList();
                 }
             }
 
-            #endregion Заполнение коллекции полных соединений
-
-            // CloneFilter reads _filteredSel and _fullConnections, so both must be filled before
-            // any Clone call. One manager is used for the whole copy so that ClonedObjs and
-            // CloneOf below see every clone made here.
+            // One CloneMgr for all objects keeps references between copied objects pointing at the
+            // copies. Its ClonedObjs also supplies the full connections below.
             CloneMgr cloneMgr = new CloneMgr(null, true);
-            cloneMgr.CloneFilter = CloneFilter;
+            cloneMgr.CloneFilter = this.CloneFilter;
 
-            // сначала клонируем логические элементы драйвера,
-            // при этом заодно заполняем массив соединений
-            foreach (LogicalElementM logE in _filteredSel.OfType<VisualItemVM>().Select(obj => obj.LogicalElementVM.ModelAsLogicalElementM))
+            foreach (LogicalElementM logE in this._filteredSel.OfType<VisualItemVM>().Select(obj => obj.LogicalElementVM.ModelAsLogicalElementM))
             {
                 dataLW.LogElements.Add(logE.Id);
-
-                // клонируем лог. элемент
-                LogicalElementM clone = (LogicalElementM)cloneMgr.Clone(logE);
+                var clone = (LogicalElementM) cloneMgr.Clone(logE);
+                // A null clone means CloneFilter rejected the element. Its id is still recorded in
+                // dataLW, but its master sheets are not copied.
                 if (clone != null)
                 {
-                    // добавляем его в список на вставку
                     dataFull.LogElements.Add(clone);
-
-                    // если мастер - добавляем все его сети
-                    if (logE is LogicalDeviceM && (logE as LogicalDeviceM).IsMaster)
+                    LogicalDeviceM dev = logE as LogicalDeviceM;
+                    if (dev != null && dev.IsMaster)
                     {
-                        // A master's sheets are copied with it, together with their scheme type,
-                        // so paste can find a matching scheme.
-                        foreach (SheetM sheet in (logE as LogicalDeviceM).GetAllMySheets())
+                        foreach (var sheet in dev.GetAllMySheets())
                         {
-                            SheetM cloneS = (SheetM)cloneMgr.Clone(sheet);
-                            if (cloneS != null)
-                                dataFull.MasterSheets.Add(new Tuple<SheetM, SchemeTypeM>(cloneS, sheet.ParentAsScheme.SchemeTypeM));
+                            var sheetDup = (SheetM) cloneMgr.Clone(sheet);
+                            if (sheetDup != null)
+                                dataFull.MasterSheets.Add(new Tuple<SheetM, SchemeTypeM>(sheetDup, sheet.ParentAsScheme.SchemeTypeM));
                         }
                     }
                 }
             }
 
-            // далее клонируем визуальные элементы
-            foreach (VisualCanvasItemM vis in _filteredSel.OfType<VisualCanvasItemVM>().Select(obj => obj.ModelAsVisualCanvasItemM))
+            foreach (VisualCanvasItemM vci in this._filteredSel.OfType<VisualCanvasItemVM>().Select(obj => obj.ModelAsVisualCanvasItemM))
             {
-                dataLW.VisualItems.Add(vis.Id);
-
-                VisualCanvasItemM clone = (VisualCanvasItemM)cloneMgr.Clone(vis);
+                dataLW.VisualItems.Add(vci.Id);
+                var clone = (VisualCanvasItemM) cloneMgr.Clone(vci);
                 if (clone != null)
-                {
                     dataFull.VisualItems.Add(clone);
-                }
             }
 
-            // добавляем коллекцию полных соединений
             dataFull.AddFullConnections(cloneMgr.ClonedObjs.OfType<ConnectionM>());
 
-            // перебираем все подсоединения
-            foreach (VisualConnectorVM partialCon in connectors.Where(obj => !_fullConnections.Any(obj2 => obj2.HasPoint(obj.ModelAsConnector))))
+            // Connectors not lying on any full branch are stored as partial connections, keyed by
+            // "partner item name\partner connector name".
+            foreach (VisualConnectorVM visC in connectors.Where(obj => !this._fullConnections.Any(obj2 => obj2.HasPoint(obj.ModelAsConnector))))
             {
-                var dataFullCon = (VisualConnectorM)cloneMgr.CloneOf(partialCon.ModelAsConnector);
-                var otherCon = partialCon.IsInput 
-                    ? partialCon.ConnectionVM.OutConnectorVM 
-                    : partialCon.ConnectionVM.InConnectorsVM.FirstOrDefault();
-
-                // Example key: item "K1" with connector "In2" gives "K1\In2".
-                string key = otherCon.ParentVisualItemVM.Name + @"\" + otherCon.Name;
-                dataFull.PartialConnections.Add(dataFullCon, key);
+                // CloneOf looks up the clone already made as a child of a copied visual item. It
+                // does not clone again.
+                var model = (VisualConnectorM) cloneMgr.CloneOf(visC.ModelAsConnector);
+                var otherConn = visC.IsInput ? visC.ConnectionVM.OutConnectorVM : visC.ConnectionVM.InConnectorsVM.FirstOrDefault();
+                string partner = otherConn.ParentVisualItemVM.Name + "\\" + otherConn.Name;
+                dataFull.PartialConnections.Add(model, partner);
             }
 
-            // The lightweight data goes in as an object and the full data as a byte array. Both
-            // formats are set on one DataObject.
-            dataObj.SetData(ClipboardLWData.CBFormat, dataLW);
-
-            byte[] fullData = dataFull.SaveToByteArray();
-            // If serialization fails, nothing has been put on the clipboard yet, so its previous
-            // content stays.
-            if (fullData == null)
-            {
+            
+            data.SetData(ClipboardLWData.CBFormat, dataLW);
+            var array = dataFull.SaveToByteArray();
+            // If serialization fails, the clipboard is left unchanged.
+            if (array == null)
                 return false;
-            }
+            data.SetData(ClipboardFullData.CBFormat, array);
 
-            dataObj.SetData(ClipboardFullData.CBFormat, fullData);
-            Clipboard.SetDataObject(dataObj);
+            Clipboard.SetDataObject(data);
 
             return true;
         }
 
-        /// <summary>
-        /// Both formats must be present and readable; otherwise nothing is pasted.
-        /// </summary>
         public bool PlaceFromClipboard(Point pos)
         {
             if (!Clipboard.ContainsData(ClipboardFullData.CBFormat))
                 return false;
 
-            byte[] dataBuff = Clipboard.GetData(ClipboardFullData.CBFormat) as byte[];
-            var dataFull = ClipboardFullData.LoadFromByteArray(dataBuff);
+            var dataFull = ClipboardFullData.LoadFromByteArray(Clipboard.GetData(ClipboardFullData.CBFormat) as byte[]);
             if (dataFull == null)
                 return false;
-
+            
             ClipboardLWData dataLW = Clipboard.GetData(ClipboardLWData.CBFormat) as ClipboardLWData;
             if (dataLW == null)
                 return false;
 
-            // проверяем, что вставка выполняется в тот же документ,
-            // в тот же экземпляр процесса и в режиме Cut
-            bool optimizedPaste = dataLW.IsCutMode
-                && dataLW.DocId == ActiveSheet.RootDocument.Id
-                && dataLW.AppId == Process.GetCurrentProcess().Id;
-
-            if (optimizedPaste)
+            // Оптимизация вставки: режим вырезания, тот же документ и тот же AppId.
+            bool isOptimized = dataLW.IsCutMode && dataLW.DocId == this.ActiveSheet.RootDocument.Id && dataLW.AppId == Process.GetCurrentProcess().Id;
+            if (isOptimized)
             {
-                // проверка на то, что все iVisualItems присутствуют в документе
-                var checkActiveSheet = new List<ObjectVM>();
-                ActiveSheet.RootDocument.GetAllDescendants(checkActiveSheet, 
-                    (obj => dataLW.VisualItems.Contains(obj.Id)));
-
-                // If any cut item has since been deleted, the counts differ and the full clone
-                // path is used instead.
-                optimizedPaste = checkActiveSheet.Count == dataLW.VisualItems.Count;
+                List<ObjectVM> all = new List<ObjectVM>();
+                this.ActiveSheet.RootDocument.GetAllDescendants(all, obj => dataLW.VisualItems.Contains(obj.Id));
+                // Falls back to a full paste if any cut visual item has been deleted since the
+                // cut, because a move would silently skip it.
+                isOptimized = all.Count == dataLW.VisualItems.Count;
             }
 
-
-            bool bResult = true;
-            if (optimizedPaste)
-            {
-                PasteOptimized(dataLW, pos);
-            }
+            bool res = true;
+            if (isOptimized)
+                this.PasteOptimized(dataLW, pos);
             else
+                res = this.PasteFull(dataLW, dataFull, pos);
+
+            if (dataLW.IsCutMode && res)
             {
-                bResult = PasteFull(dataLW, dataFull, pos);
+                // Serialized before the marker is written, because the marker wipes the clipboard
+                // and dataFull is needed to rebuild it. dataLW keeps IsCutMode, so the next paste
+                // takes this same path again.
+                var fullDataArray = dataFull.SaveToByteArray();
+                Clipboard.SetData(ClipboardHelper.CutPastedCBFormat, string.Empty);
+
+                // Clipboard.SetData replaces the whole clipboard content with this marker format,
+                // so the cut payload is lost at this point. It is put back below, after a pause
+                // that keeps the marker on the clipboard on its own for a while.
+                System.Threading.Thread.Sleep(500);
+                var data = new DataObject();
+                data.SetData(ClipboardLWData.CBFormat, dataLW);
+                data.SetData(ClipboardFullData.CBFormat, fullDataArray);
+                Clipboard.SetDataObject(data);
             }
 
-
-            // уничтожаем исходные объекты
-            if (dataLW.IsCutMode && bResult)
-            {
-                // Serialized before the clipboard is overwritten, from the data that was loaded,
-                // not from the pasted objects.
-                byte[] fullData = dataFull.SaveToByteArray();
-
-                Clipboard.SetData(CutPastedCBFormat, "");
-                Thread.Sleep(500);
-
-                var dataObj = new DataObject();
-                dataObj.SetData(ClipboardLWData.CBFormat, dataLW);
-                dataObj.SetData(ClipboardFullData.CBFormat, fullData);
-
-                Clipboard.SetDataObject(dataObj);
-            }
-
-            return bResult;
+            return res;
         }
 
-        /// <summary>
-        /// Clears the whole clipboard, including other applications' formats, but only when it
-        /// holds this application's data.
-        /// </summary>
         public static void ResetClipboard(DocumentVM doc)
         {
+            // Clears only when the clipboard holds this program's data, leaving other
+            // applications' content alone.
             if (!Clipboard.ContainsData(ClipboardLWData.CBFormat))
                 return;
 
             Clipboard.Clear();
         }
 
-        /// <summary>
-        /// Only the lightweight format is checked here. A copy may be pasted onto any sheet. A cut
-        /// must match the scheme type and, for an owned sheet, the owner id.
-        /// </summary>
         public static bool CanPasteTo(SheetVM sheet)
         {
-            if (!Clipboard.ContainsData(ClipboardLWData.CBFormat))
+            if (!Clipboard.ContainsData(ClipboardLWData.CBFormat) || sheet == null)
                 return false;
 
-            var clipboardLWData = Clipboard.GetData(ClipboardLWData.CBFormat) as ClipboardLWData;
-            if (clipboardLWData == null)
+            ClipboardLWData dataLW = Clipboard.GetData(ClipboardLWData.CBFormat) as ClipboardLWData;
+            if (dataLW == null)
                 return false;
 
-            // проверка на совпадение версии программы и брендинга
-            var exeAssembly = System.Reflection.Assembly.GetEntryAssembly();
-            string progVersion = exeAssembly.GetName().Version.ToString();
-            if (clipboardLWData.ProgramVersion != progVersion
-                || clipboardLWData.ProgramBranding != AppInfo.BrandingNameOrDefault)
+            // Paste is refused between different program versions or brandings.
+            if (dataLW.ProgramVersion != Assembly.GetEntryAssembly().GetName().Version.ToString() || dataLW.ProgramBranding != AppInfo.BrandingNameOrDefault)
+                return false;
+
+            // Cut data may only go to a sheet of the same scheme type and the same owner.
+            if (dataLW.IsCutMode)
             {
-                return false;
-            }
-
-            // проверяем, что это возможно вообще,
-            // то есть использован режим Cut (при обычном копировании не проверяем)
-            if (clipboardLWData.IsCutMode)
-            {
-                // проверяем на совпадение типа схемы
-                if (clipboardLWData.SchemeType != sheet.SchemeType)
+                if (dataLW.SchemeType != sheet.SchemeType)
                     return false;
-
-                // если это не основная схема, то проверяем на совпадения владельца + его тип
-                if ((ObjectVM)sheet.Owner != null)
-                {
-                    if (clipboardLWData.SheetOwner != ((ObjectVM)sheet.Owner).Id)
-                        return false;
-                }
-                else
-                {
-                    return true;
-                }
+                if (dataLW.SheetOwner != (sheet.Owner == null ? Guid.Empty : ((ObjectVM)sheet.Owner).Id))
+                    return false;
             }
 
             return true;
         }
 
-        #endregion Public Methods
-
-        #region Clone Filters
-
         protected bool CanCopyObject(ISelectionObj sel)
         {
-            var visItemVM = sel as VisualCanvasItemVM;
-            if (visItemVM == null)
+            if (!(sel is VisualCanvasItemVM))
                 return false;
 
+            // Не копируем заглавную надпись.
             if (sel is VisualTitleItemVM)
                 return false;
 
             return true;
         }
 
-        /// <summary>
-        /// Decides whether CloneMgr may clone obj. Segments and points are kept only when they
-        /// belong to a full connection, unless the connection lies on the inner sheet of a logical
-        /// group or of a selected element. Anything else is kept only if its owning logical
-        /// element, or one of that element's ancestors, is selected.
+         /// <summary>
+        /// Фильтр для CloneMgr, несмотря на то, что сортировка выбранных объектов и соединений уже выполнена, данный фильтр необходим для фильтрации клонов объектов, которые клонируются как дети копируемых визуалов.
         /// </summary>
+        /// <param name="obj"></param>
+        /// <returns></returns>
         protected bool CloneFilter(ICloneableObj obj)
         {
-            List<LogicalElementM> logElems = new List<LogicalElementM>();
+            if (obj == null)
+                return false;
 
-            // если это соединение или сегмент
+            List<LogicalElementM> logEList = new List<LogicalElementM>();
+            
+            // Connectors are excluded here because they are children of visual items and go
+            // through the ownership check below.
             if (obj is IConItem && !(obj is VisualConnectorM))
             {
-                IConItem iconItem = (IConItem)obj;
-                SheetM sheet = iconItem.ConnectionM != null
-                    ? iconItem.ConnectionM.Owner.GetFirstAncestorAs<SheetM>(false)
-                    : null;
+                var item = (IConItem)obj;
 
-                // проверяем, что соединение не деталей комплексного устр-ва
-                if (sheet != null && sheet.Owner != null
-                    && (sheet.Owner is LogicalGroupM
-                        || _filteredSel.OfType<VisualItemVM>().Any(visI => visI.LogicalElementVM != null && visI.LogicalElementVM.Model == sheet.Owner)))
+                var sheet = (item.ConnectionM != null)? item.ConnectionM.Owner.GetFirstAncestorAs<SheetM>(false) : null;
+
+                // Если мы копируем провод сети сразу с мастером, то делаем допустимыми все провода сети на копируемом листе.
+                if (sheet != null && sheet.Owner != null && (sheet.Owner is LogicalGroupM || this._filteredSel.OfType<VisualItemVM>().Any(visI => visI.LogicalElementVM != null && visI.LogicalElementVM.Model == sheet.Owner)))
+                    logEList = item.ConnectionM.Connectors.Select(iter => iter.GetFirstAncestorAs<VisualItemM>(false).LogicalElementM).Distinct().ToList();
+                else
                 {
-                    logElems = iconItem.ConnectionM.Connectors
-                        .Select(iter => iter.GetFirstAncestorAs<VisualItemM>(false).LogicalElementM)
-                        .Distinct()
-                        .ToList();
-                }
-                else // общая проверка на соответствие сегмента или точки полным соединениям
-                {
-                    if (obj is ConSegmentM && !_fullConnections.Contains((ConSegmentM)obj))
+                    // Otherwise a wire is kept only if it belongs to a branch whose both ends are
+                    // selected, as gathered into _fullConnections.
+                    if (obj is ConSegmentM)
+                    {
+                        if (!this._fullConnections.Contains((ConSegmentM)obj))
+                            return false;
+                    }
+                    else if (obj is ConPointM && !this._fullConnections.Any(iter => iter.HasPoint((ConPointM)obj)))
                         return false;
-                    else if (obj is ConPointM && !_fullConnections.Any(iter => iter.HasPoint((ConPointM)obj)))
-                        return false;
-                }
+                }         
             }
-
-            // если это текстовый блок
             if (obj is VisualTextItemM)
                 return true;
 
-            // Runs only when the connection branch above found no logical elements.
-            if (logElems.Count == 0 && obj is ObjectM)
+            // Skipped when the sheet-wire branch already filled the list.
+            if (logEList.Count == 0 && obj is ObjectM)
             {
-                // если это визуальный элемент (напр.устройство)
-                ObjectM element = (ObjectM)obj;
-
-                var visItem = element.GetFirstAncestorAs<VisualItemM>(true);
-                if (visItem != null)
-                {
-                    logElems.Add(visItem.LogicalElementM);
-                }
-                else // если схема устр-ва комплексного то использовать соответствующее устройство
+                var obj2 = (ObjectM)obj;
+                var visI = obj2.GetFirstAncestorAs<VisualItemM>(true);
+                if (visI != null)
+                    logEList.Add(visI.LogicalElementM);
+                else
                 {
                     var sheet = obj as SheetM;
                     if (sheet != null && sheet.Owner is LogicalElementM)
-                    {
-                        logElems.Add((LogicalElementM)sheet.Owner);
-                    }
+                        logEList.Add((LogicalElementM)sheet.Owner);
                     else
-                    {
-                        logElems.Add(element.GetFirstAncestorAs<LogicalElementM>(true));
-                    }
+                        logEList.Add(obj2.GetFirstAncestorAs<LogicalElementM>(true));
                 }
             }
 
-            if (logElems.Count != 0)
+            if (logEList.Count > 0)
             {
-                // проверяется, что родитель каждого log.элемента присутствует в выборке
-                foreach (var logE in logElems.Where(logE => !(logE is NetworkM)))
+                // Фактически нам необходимо убрать частичное копирование - частичное присутствие визуалов и логов.
+                foreach (LogicalElementM log in logEList.Where(logE => !(logE is NetworkM)))
                 {
-                    bool bFound = false;
+                    bool isLogMet = false;
+                    var iter = log;
+                    while (!isLogMet && iter != null)
                     {
-                        LogicalElementM iter = logE;
-                        // Walks up the logical tree. An element inside a selected complex device
-                        // passes even though the element itself is not selected.
-                        while (!bFound && iter != null)
-                        {
-                            bFound = _filteredSel.OfType<VisualItemVM>()
-                                .Any(sel => sel.LogicalElementVM.ModelAsLogicalElementM == iter);
-                            iter = iter.GetFirstAncestorAs<LogicalElementM>(false) as LogicalElementM;
-                        }
+                        isLogMet = this._filteredSel.OfType<VisualItemVM>().Any(sel => sel.LogicalElementVM.ModelAsLogicalElementM == iter);
+                        if (!isLogMet)
+                            iter = iter.GetFirstAncestorAs<LogicalElementM>(false);
                     }
-
-                    if (!bFound)
+                    if (!isLogMet)
                         return false;
                 }
             }
@@ -425,402 +323,280 @@ namespace SafePLC.Core
             return true;
         }
 
-        #endregion Clone Filters
-
-        #region Paste Handling
-
         /// <summary>
-        /// Order matters. View models are created first, then sheets and logical elements are
-        /// attached. After the error report come free items, reference resolution, OnPasted, sheet
-        /// loading, connections, positioning and selection.
+        /// Полная вставка из clipboard с клонированием объектов.
         /// </summary>
+        /// <param name="dataLW"></param>
+        /// <param name="dataFull"></param>
+        /// <param name="pos"></param>
         protected bool PasteFull(ClipboardLWData dataLW, ClipboardFullData dataFull, Point? pos = null)
-        {
-            CloneMgr cloneMgr = new CloneMgr(null, true);
+        {            
+            // A new CloneMgr makes each paste produce fresh objects. Later lookups such as
+            // modelToViewModelMap[clone.Clone(logE)] rely on the same manager returning the
+            // existing clone for a source it has already cloned.
+            CloneMgr clone = new CloneMgr(null, true);
+            DocumentVM doc = this.ActiveSheet.RootDocument;
 
-            DocumentVM doc = ActiveSheet.RootDocument;
+            var modelToViewModelMap = new Dictionary<ICloneableObj, IObjectVM>();
+            List<ObjectVM> objs = new List<ObjectVM>();
 
-            Dictionary<ICloneableObj, IObjectVM> modelToViewModelMap = new Dictionary<ICloneableObj, IObjectVM>();
-
-            // список всех созданных объектов (главной панели-родителя)
-            List<ObjectVM> createdObjects = new List<ObjectVM>();
-
-            // список всех схем из записей MasterSheets
-            var masterSchemesMap = new List<Tuple<SheetVM, SchemeTypeM>>(dataFull.MasterSheets.Count);
-
-            #region Clone Model Objects and Convert to their View Models
-
-            // сначала обрабатываем логические элементы
-            foreach (var logE in dataFull.LogElements)
+            foreach (LogicalElementM logE in dataFull.LogElements)
             {
-                // clone a new copy of logE so we don't have ViewModel reference existing Model
-                var logEClone = (LogicalElementM)cloneMgr.Clone(logE);
-                logEClone.SetReferencesToLibraryObjects();
-
-                IObjectVM newObjVM;
-                // ObjectVM.CreateInstance also registers child view models in the map. An element
-                // may already have a view model from an earlier, enclosing element.
-                if (modelToViewModelMap.TryGetValue(logEClone, out newObjVM))
-                {
-                    createdObjects.Add((ObjectVM)newObjVM);
-                }
+                var logE2 = (LogicalElementM) clone.Clone(logE);
+                logE2.SetReferencesToLibraryObjects();
+                IObjectVM vm;
+                // Creating a view model for a parent element can also create them for its cloned
+                // children and put them into the map. Such children reuse the mapped view model
+                // instead of getting a second one.
+                if (modelToViewModelMap.TryGetValue(logE2, out vm))
+                    objs.Add((ObjectVM) vm);
                 else
-                {
-                    createdObjects.Add(ObjectVM.CreateInstance(logEClone, null, modelToViewModelMap));
-                }
+                    objs.Add(ObjectVM.CreateInstance(logE2, null, modelToViewModelMap));
             }
-
-            // далее - визуальные
-            foreach (VisualCanvasItemM visItem in dataFull.VisualItems.Where(obj => !modelToViewModelMap.ContainsKey(obj)))
+            foreach (VisualCanvasItemM visI in ((IEnumerable<VisualCanvasItemM>) dataFull.VisualItems).Where(obj => !modelToViewModelMap.ContainsKey(obj)))
             {
-                // clone a new copy of visItem so we don't have ViewModel reference existing Model
-                var visItemClone = (VisualCanvasItemM)cloneMgr.Clone(visItem);
-                visItemClone.SetReferencesToLibraryObjects();
-
-                IObjectVM newObjVM;
-                if (modelToViewModelMap.TryGetValue(visItemClone, out newObjVM))
-                {
-                    createdObjects.Add((ObjectVM)newObjVM);
-                }
+                var visI2 = (VisualCanvasItemM) clone.Clone(visI);
+                visI2.SetReferencesToLibraryObjects();
+                IObjectVM vm;
+                if (modelToViewModelMap.TryGetValue(visI2, out vm))
+                    objs.Add((ObjectVM) vm);
                 else
+                    objs.Add(ObjectVM.CreateInstance(visI2, null, modelToViewModelMap));
+            }
+
+            List<Tuple<SheetVM, SchemeTypeM>> cachedMaster = new List<Tuple<SheetVM, SchemeTypeM>>(dataFull.MasterSheets.Count);
+            foreach (Tuple<SheetM, SchemeTypeM> data in dataFull.MasterSheets)
+            {
+                SheetM model = data.Item1;
+                SchemeTypeM scheme = data.Item2;
+                var obj2 = (SheetM) clone.Clone(model);
+                obj2.SetReferencesToLibraryObjects();
+                IObjectVM vm;
+                if (!modelToViewModelMap.TryGetValue(obj2, out vm))
+                    vm = ObjectVM.CreateInstance(obj2, null, modelToViewModelMap);
+                objs.Add((ObjectVM) vm);
+                cachedMaster.Add(new Tuple<SheetVM, SchemeTypeM>((SheetVM) vm, scheme));
+            }
+            
+
+            // Берем только logE верхнего уровня и сортируем их по зависимостям ресурсов.
+            List<LogicalElementVM> sortedLogE = new List<LogicalElementVM>();
+            // Only elements whose parent is not among the pasted ones are attached. Children come
+            // along with their parents.
+            foreach (LogicalElementM logE in dataFull.LogElements)
+            {
+                if (!dataFull.LogElements.Contains<ObjectM>(logE.ParentM))
                 {
-                    createdObjects.Add(ObjectVM.CreateInstance(visItemClone, null, modelToViewModelMap));
+                    LogicalElementVM vm = (LogicalElementVM) modelToViewModelMap[clone.Clone(logE)];
+                    sortedLogE.Add(vm);
                 }
             }
+            if (this.ActiveSheet.Owner != null)
+                sortedLogE = LogicalElementVM.SortObjectsByResourceDependencies(this.ActiveSheet.Owner.GetParentMasterOrComplexDevice(), sortedLogE).OfType<LogicalElementVM>().ToList();
 
-            // создаем массив схем документа, связанных с проектом
-            // тех, что ассоциированы с устройствами
-            foreach (Tuple<SheetM, SchemeTypeM> mSchemeTuple in dataFull.MasterSheets)
+            List<SheetVM> attachedSheetVMs = new List<SheetVM>();
+            foreach (SheetVM sheet in objs.OfType<SheetVM>())
             {
-                SheetM sheet = mSchemeTuple.Item1;
-                SchemeTypeM schemeType = mSchemeTuple.Item2;
-
-                SheetM cloneS = (SheetM)cloneMgr.Clone(sheet);
-                cloneS.SetReferencesToLibraryObjects();
-
-                IObjectVM newObjVM;
-                if (!modelToViewModelMap.TryGetValue(cloneS, out newObjVM))
-                {
-                    newObjVM = ObjectVM.CreateInstance(cloneS, null, modelToViewModelMap);
-                }
-
-                createdObjects.Add((ObjectVM)newObjVM);
-                masterSchemesMap.Add(new Tuple<SheetVM, SchemeTypeM>((SheetVM)newObjVM, schemeType));
+                // Every SheetVM in objs comes from MasterSheets, so First always finds its pair. A
+                // sheet whose scheme type the document lacks stays unattached.
+                SchemeTypeM type = cachedMaster.First(pair => pair.Item1 == sheet).Item2;
+                SchemeVM target = doc.GetSchemeChildByType(type);
+                if (target != null && target.AttachChild(sheet, false))
+                    attachedSheetVMs.Add(sheet);
             }
 
-            #endregion Clone Model Objects and Convert to their View Models
-
-            List<LogicalElementVM> mapLogE = new List<LogicalElementVM>();
-            foreach (var logE in dataFull.LogElements)
+            string errorMessage = string.Empty;
+            foreach (LogicalElementVM logE in sortedLogE)
             {
-                // если у этого элемента мастер был также скопирован, то 
-                // присоединять его к владельцу не нужно
-                if (dataFull.LogElements.Contains(logE.ParentM))
-                    continue;
-
-                // Relies on the shared cloneMgr returning the same clone for a source it has
-                // already cloned. A fresh object would not be a key of modelToViewModelMap, and
-                // the indexer would throw. The lookups further down that call cloneMgr.Clone on
-                // dataFull items rely on this too.
-                LogicalElementVM logEVM = (LogicalElementVM)modelToViewModelMap[cloneMgr.Clone(logE)];
-                mapLogE.Add(logEVM);
-            }
-
-            // Sorting happens only on an owned sheet. On a root sheet the clipboard order is kept.
-            if (ActiveSheet.Owner != null)
-            {
-                // устройства сортируются по связям ресурсов
-                mapLogE = LogicalElementVM.SortObjectsByResourceDependencies(ActiveSheet.Owner.GetParentMasterOrComplexDevice(), mapLogE)
-                            .OfType<LogicalElementVM>().ToList();
-            }
-
-            // присоединение схем
-            var attachedSheetVMs = new List<SheetVM>();
-
-            foreach (SheetVM sheetVM in createdObjects.OfType<SheetVM>())
-            {
-                SchemeTypeM schemeType = masterSchemesMap.First(pair => pair.Item1 == sheetVM).Item2;
-                // When the document has no scheme of this type, the sheet stays unattached. It is
-                // then not loaded, and it is excluded from positioning.
-                SchemeVM docSchemeVM = doc.GetSchemeChildByType(schemeType);
-
-                // схема с таким типом существует
-                if (docSchemeVM != null)
-                {
-                    // присоединяем к активной панели
-                    if (docSchemeVM.AttachChild(sheetVM))
-                        attachedSheetVMs.Add(sheetVM);
-                }
-            }
-
-            // присоединение логических элементов (и привязанных к ним визуальных)
-            string invalidMsg = string.Empty;
-            foreach (var logE in mapLogE)
-            {
-                logE.UpdateProperties();
+                logE.UpdateProperties(false);
                 logE.HandleConnectors();
 
-                // (1) проверка на возможность присоединения
-                var logDevVM = logE as LogicalDeviceVM;
-                ObjectVM targetParent;
+                #region LogDevAttach
+                ObjectVM parentVM;
+                LogicalDeviceVM logDevVM = logE as LogicalDeviceVM;
+                // Master devices go under the logical tree, all others under the sheet owner.
+                // Without an owner, the paste stops.
                 if (logDevVM != null && logDevVM.DevType == LogicalDeviceTypeM.Master)
-                {
-                    targetParent = doc.LogicalTreeVM;
-                }
+                    parentVM = doc.LogicalTreeVM;
                 else
                 {
-                    // A non-master element needs an owner of the active sheet. Returning here
-                    // leaves attachments from earlier iterations in place.
-                    targetParent = ActiveSheet.Owner as ObjectVM;
-                    if (targetParent == null)
+                    parentVM = this.ActiveSheet.Owner as ObjectVM;
+                    if (parentVM == null)
                         return false;
                 }
 
-                // Errors are collected so every element is tried. The paste then stops at the
-                // message below, before free visual items and connections are inserted.
-                string errMsg = targetParent.CheckChildForAttach(logE);
-                if (!String.IsNullOrEmpty(errMsg))
+                // Attach errors are collected, so every element is tried, and they are shown once
+                // after the loop.
+                string error = parentVM.CheckChildForAttach(logE);
+                if (!string.IsNullOrEmpty(error))
+                    errorMessage += error + "\n";
+                else if (parentVM.AttachChild(logE))
                 {
-                    invalidMsg += errMsg + "\n";
-                }
-                else
-                {
-                    // (2) непосредственнно само присоединение
-                    if (targetParent.AttachChild(logE))
-                    {
-                        logE.AttachVisualChildrenToSheets(null, false);
-                        logE.OnCapturedByNewDevice();
-                    }
+                    logE.AttachVisualChildrenToSheets();
+                    logE.OnCapturedByNewDevice();
                 }
 
-                // (3) если после всего лог.элемент остался без родителя, то
-                // особая обработка для мастер-устройств ("запасное" устр-во)
-                if (logE.ParentVM == null)
+                // A master that failed to attach has its sheets removed, since those sheets were
+                // attached to schemes earlier.
+                if (logE.ParentVM == null) // Если не attached
                 {
                     if (logDevVM != null && logDevVM.DevType == LogicalDeviceTypeM.Master)
                     {
-                        // удаляем все схемы устройства, которые только что были вставлены
-                        foreach (var scheme in doc.VisualTreeVM.ChildrenVMReadOnly
-                            .OfType<SchemeVM>())
+                        // Удаляем листы, принадлежащие неприсоединенному мастеру.
+                        foreach (var scheme in doc.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
                         {
-                            foreach (var sheet in scheme.SheetsVM.Where(s => s.Owner == logDevVM)
-                                .ToArray())
-                            {
+                            foreach (SheetVM sheet in scheme.SheetsVM.Where(s => s.Owner == logDevVM).ToArray())
                                 sheet.DoDelete();
-                            }
                         }
                     }
                 }
-                else
+                else if (logDevVM != null && logDevVM.DevType == LogicalDeviceTypeM.Master)
                 {
-                    // для мастерских устройств - проверить, достаточно ли места для вставки 
-                    // одного мастерского устройства на логич.поле - если нет - удалить дефолтное устр-во
+                    var logTree = doc.LogicalTreeVM;
 
-                    // причем замену следует производить только в том случае
-                    // если выбранное для удаления дефолтное устр-во не содержит соединений
-                    if (logDevVM != null && logDevVM.DevType == LogicalDeviceTypeM.Master)
+                    // В первую очередь проверяем, не является ли имеющийся мастер по-умолчанию Dummy.
+                    if (!doc.IsGlobalNetworkMode)
                     {
-                        LogicalTreeVM ltVM = ActiveSheet.RootDocument.LogicalTreeVM;
-                        bool isGlobalNetworkMode = ActiveSheet.RootDocument.IsGlobalNetworkMode;
-
-                        // In global network mode, several masters may coexist and nothing is
-                        // replaced.
-                        if (!isGlobalNetworkMode)
+                        LogicalDeviceVM dummyMaster = null;
+                        // A dummy master is always listed first. It and its sheets are removed
+                        // without asking.
+                        if (logTree.MasterDevicesVMWithDummy.Any() && logTree.MasterDevicesVMWithDummy.First().IsDummyDevice) // Если есть dummy.
+                            dummyMaster = logTree.MasterDevicesVMWithDummy.First();
+                        if (dummyMaster != null)
                         {
-                            LogicalDeviceVM defaultDeviceVM = null;
-                            // если присутствует устройство по умолчанию и нет других реальных устройств-кандидатов
-                            if (ltVM.MasterDevicesVMWithDummy.Any() && ltVM.MasterDevicesVMWithDummy.First().IsDummyDevice)
+                            foreach (var obj in dummyMaster.GetAllMySheets())
+                                obj.DoDelete();
+                            dummyMaster.DoDelete();
+                        }
+                        else if (logTree.RealMasterDevicesVM.Count() == 2) // Если master один и с ним попытались вставить мастер, то предложить замену или network.
+                        {
+                            var old = logTree.RealMasterDevicesVM.FirstOrDefault(dev => dev != logDevVM);
+                            if (old != null)
                             {
-                                defaultDeviceVM = ltVM.MasterDevicesVMWithDummy.First();
-                            }
-
-                            if (defaultDeviceVM != null)
-                            {
-                                foreach (var sheet in defaultDeviceVM.GetAllMySheets())
-                                    sheet.DoDelete();
-                                defaultDeviceVM.DoDelete();
-                            }
-                            else
-                            {
-                                // Exactly two real masters means the pasted one plus one already
-                                // in the document.
-                                if (ltVM.RealMasterDevicesVM.Count() == 2)
+                                bool doReplace = true;
+                                // Если оба девайса поддерживают MasterToMaster, то предлагать сделать документ глобалом.
+                                if (logTree.RealMasterDevicesVM.All(dev => dev.IsNetworkSupported("MasterToMaster")))
                                 {
-                                    // теперь проверяем наличие перемещаемого посторонего устройства, 
-                                    // если есть, и на листе заменяем только его
-                                    LogicalDeviceVM otherRealMaster = ltVM.RealMasterDevicesVM.FirstOrDefault(dev => dev != logDevVM);
-
-                                    if (otherRealMaster != null)
+                                    string[] variants = new[] { LocalizationMgr.GetString("IDS_Replace", true) + " " + old.Name, LocalizationMgr.GetString("IDS_Enable_Global_Network", true) };
+                                    var userChoice = SafePlcApi.Current.SimpleDialogProvider.ShowSingleSelectionListBox("IDS_Select_The_Action", "IDS_Select_The_Action_You_Want_Perform", variants, 1);
+                                    // Null means the dialog was cancelled. Index 1 is the global
+                                    // network option.
+                                    if (userChoice == null)
+                                        return false;
+                                    else if (userChoice == 1)
                                     {
-                                        bool mustEnableMultiNetwork = true;
-                                        // проверить, что все мастранно устр-ва поддерживают MasterToMaster тип связи
-                                        if (ltVM.RealMasterDevicesVM.All(dev => dev.IsNetworkSupported("MasterToMaster")))
-                                        {
-                                            // показать выбор диалоговое окно - заменить или включить многосетъ
-                                            string[] opts = 
-                                        {
-                                            string.Format("{0} {1}", LocalizationMgr.GetString("IDS_Replace"),
-                                                otherRealMaster.Name),
-                                            LocalizationMgr.GetString("IDS_Enable_Global_Network")
-                                        };
-
-                                            int? res = SafePlcApi.Current.SimpleDialogProvider.ShowSingleSelectionListBox(
-                                                "IDS_Select_The_Action",
-                                                "IDS_Select_The_Action_You_Want_Perform",
-                                                opts, 1);
-
-                                            // On cancel, the pasted master remains attached.
-                                            if (res == null)
-                                                return false;
-                                            else
-                                            {
-                                                res = res.Value;
-                                                // Index 1 is the second option, enabling the global
-                                                // network. Index 0 replaces the other master.
-                                                if (res == 1)
-                                                {
-                                                    if (!doc.SetGlobalNetworkMode(true, null))
-                                                        return false;
-                                                    mustEnableMultiNetwork = false;
-                                                }
-                                            }
-                                        }
-                                        else
-                                        {
-
-                                            string capt = LocalizationMgr.GetString("IDS_Sure_About_Replace") + "\n\n" + otherRealMaster.Name;
-                                            var showRes = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(
-                                                capt, "IDS_Replace",
-                                                MessageBoxButton.YesNo, MessageBoxImage.Warning);
-                                            // Both Yes and OK count as confirmation.
-                                            if (showRes != MessageBoxResult.Yes
-                                                && showRes != MessageBoxResult.OK)
-                                            {
-                                                return false;
-                                            }
-                                        }
-
-                                        // Still true on the replace path: the other master and its
-                                        // sheets are deleted.
-                                        if (mustEnableMultiNetwork)
-                                        {
-                                            // выполняем удаление от чужого мастра
-                                            foreach (var sheet in otherRealMaster.GetAllMySheets())
-                                                sheet.DoDelete();
-                                            otherRealMaster.DoDelete();
-                                        }
+                                        if (!doc.SetGlobalNetworkMode(true))
+                                            return false;
+                                        doReplace = false;
                                     }
-                                } // if (ltVM.RealMasterDevicesVM.Count() == 2)
+                                }
+                                else
+                                {
+                                    string question = LocalizationMgr.GetString("IDS_Sure_About_Replace", true) + "\n\n" + old.Name;
+                                    var messageResult = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(question, "IDS_Replace", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+                                    // Either Yes or OK confirms the replacement.
+                                    if (messageResult != System.Windows.MessageBoxResult.Yes && messageResult != System.Windows.MessageBoxResult.OK)
+                                        return false;
+                                }
+
+                                if (doReplace)
+                                {
+                                    foreach (var obj in old.GetAllMySheets())
+                                        obj.DoDelete();
+                                    old.DoDelete();
+                                }
                             }
                         }
                     }
                 }
-            } // перебираем mapLogE
-
-            if (!String.IsNullOrEmpty(invalidMsg))
+                #endregion LogDevAttach
+            }
+            if (!string.IsNullOrEmpty(errorMessage))
             {
-                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(invalidMsg, "IDS_Warning", 
-                    MessageBoxButton.OK, MessageBoxImage.Warning);
+                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(errorMessage, "IDS_Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return false;
             }
 
-            // присоединение независимых элементов (непривязанных ни к какому устройству)
-            List<VisualCanvasItemVM> mapVis = new List<VisualCanvasItemVM>();
-            foreach (var vis in dataFull.VisualItems)
+            List<VisualCanvasItemVM> visItems = new List<VisualCanvasItemVM>();
+            foreach (VisualCanvasItemM visI in dataFull.VisualItems)
             {
-                VisualCanvasItemVM visVM = (VisualCanvasItemVM)modelToViewModelMap[cloneMgr.Clone(vis)];
-                mapVis.Add(visVM);
-
-                // Items that are still parentless after the logical attach are not tied to any
-                // device. They are inserted into their own target scheme.
-                if (visVM.ParentVM == null)
+                VisualCanvasItemVM vis = (VisualCanvasItemVM) modelToViewModelMap[clone.Clone(visI)];
+                visItems.Add(vis);
+                // Visuals not already placed through their logical element are inserted into their
+                // target scheme.
+                if (vis.ParentVM == null)
                 {
-                    visVM.UpdateProperties();
-                    ActiveSheet.RootDocument.InsertVisualChildTo(visVM, visVM.TargetScheme);
+                    vis.UpdateProperties(false);
+                    this.ActiveSheet.RootDocument.InsertVisualChildTo(vis, vis.TargetScheme);
                 }
             }
 
-            // Only objects that actually got a parent are resolved, notified and selected.
-            var parentStackObjects = createdObjects.Where(obj => obj.ParentVM != null).ToList();
-            parentStackObjects.ForEach(obj => obj.ResolveViewModelReferences(modelToViewModelMap));
-            parentStackObjects.OfType<ElementObjectVM>().ToList().ForEach(obj => obj.UpdateProperties());
-
-            // (2) вызов обработчиков OnPasted
-            foreach (IPastableVM pastObj in parentStackObjects.OfType<IPastableVM>())
+            // Objects that did not end up attached are excluded from reference resolution,
+            // OnPasted and selection.
+            var objsWithParents = objs.Where(obj => obj.ParentVM != null).ToList();
+            objsWithParents.ForEach(obj => obj.ResolveViewModelReferences(modelToViewModelMap));
+            objsWithParents.OfType<ElementObjectVM>().ToList().ForEach(obj => obj.UpdateProperties(false));
+            foreach (IPastableVM vm in objsWithParents.OfType<IPastableVM>())
             {
-                pastObj.OnPasted();
+                vm.OnPasted();
             }
 
-            // (3) загрузка присоединенных схем мастер-устройств
             foreach (SheetVM sheetVM in attachedSheetVMs)
             {
                 sheetVM.OnLoaded();
             }
-
-            // (4) вставка соединений
-            foreach (var con in dataFull.FullConnections)
+            
+            foreach (ConnectionM conM in dataFull.FullConnections)
             {
-                // Each connection is registered with the manager of the sheet holding its first
-                // connector.
-                ConnectionM conFresh = (ConnectionM)cloneMgr.Clone(con);
-                SheetM sheetM = conFresh.Connectors.First().GetFirstAncestorAs<SheetM>(false);
-                sheetM.ConnectionManagerM.OnChanged(conFresh);
+                var conM2 = (ConnectionM)clone.Clone(conM);
+                conM2.Connectors.First().GetFirstAncestorAs<SheetM>(false).ConnectionManagerM.OnChanged(conM2);
             }
 
-
-            // The clones keep their relative layout and are shifted as a group. Example: top-left
-            // at (120, 80) and pos at (300, 200) give a delta of (180, 120). With no visual items,
-            // the top-left is (0, 0), so the delta equals pos.
             if (pos != null)
             {
-                Point leftTopOfClones = new Point(
-                    mapVis.Any() ? mapVis.Min(obj => obj.AbsLeft) : 0,
-                    mapVis.Any() ? mapVis.Min(obj => obj.AbsTop) : 0
-                    );
-                
-                var destPos = new Point(pos.Value.X, pos.Value.Y);
-                var delta = destPos - leftTopOfClones;
+                // Example: items at (100,40) and (60,80) give topLeft (60,40). With pos (200,200),
+                // delta is (140,160), so the group's top-left corner lands on pos. With no items,
+                // topLeft is (0,0).
+                Point topLeft = new Point(visItems.Any() ? visItems.Min(obj => obj.AbsLeft) : 0, visItems.Any() ? visItems.Min(obj => obj.AbsTop) : 0);
+                Point move = new Point(pos.Value.X, pos.Value.Y);
+                Vector delta = move - topLeft;
 
-                // Elements on attached master sheets are left out of the move, so those sheets
-                // keep their layout.
-                var visParent = cloneMgr.ClonedObjs.OfType<VisualElementM>()
-                                .Where(visE => attachedSheetVMs.All(s => s.Model != visE.ParentSheetM))
-                                .ToList();
-
-                ConnectionItemMover.Singleton.Start(visParent);
-
-                mapVis.ForEach(obj => obj.SetFinalPosition(obj.AbsPos + delta));
+                // Перемещаем клонированные элементы, кроме лежащих на присоединенных листах.
+                List<VisualElementM> elementsForMoving = (clone.ClonedObjs.OfType<VisualElementM>().Where(visE => attachedSheetVMs.All(s => s.Model != visE.ParentSheetM)).ToList());
+                // Start, Move and Finish must run in this order so that the wires follow the items
+                // moved between them.
+                ConnectionItemMover.Singleton.Start(elementsForMoving);
+                visItems.ForEach(obj => obj.SetFinalPosition(obj.AbsPos + delta));
                 ConnectionItemMover.Singleton.Move(delta);
-
                 ConnectionItemMover.Singleton.Finish(false);
             }
 
-            var newConVM = dataFull.FullConnections.Select(obj => (ConnectionM)cloneMgr.Clone(obj)).ToList();
-            // Harmonized after the move, so connections are adjusted to the final positions.
-            newConVM.ForEach(obj => Harmonizer.Singleton.Harmonize(obj));
+            // Пере-Harmonize полные соединения.
+            dataFull.FullConnections.Select(obj => (ConnectionM) clone.Clone(obj)).ToList().ForEach(obj => Harmonizer.Singleton.Harmonize(obj));
 
-            // выделяем вставленные объекты - кроме листов
             doc.ClearSelSet();
-            // Sheets are never selected.
-            parentStackObjects.Where(obj => !(obj is SheetVM)).ForEach(obj => obj.IsSelected = true);
+            // Pasted sheets are not selected.
+            objsWithParents.Where(obj => !(obj is SheetVM)).ForEach(obj => obj.IsSelected = true);
 
             return true;
         }
 
         /// <summary>
-        /// Moves the existing cut items to pos instead of recreating them, so their ids are kept.
+        /// Вставка из clipboard, optimized.
         /// </summary>
+        /// <param name="dataLW"></param>
+        /// <param name="pos"></param>
         protected void PasteOptimized(ClipboardLWData dataLW, Point pos)
         {
-            List<ObjectVM> visitems = new List<ObjectVM>();
-            ActiveSheet.RootDocument.GetAllDescendants(visitems,
-                (obj => dataLW.VisualItems.Contains(obj.Id)));
+            if (dataLW == null)
+                return;
 
-            var move = new ItemRestructure(ActiveSheet);
-            var vis = move.MoveItems(visitems.OfType<VisualCanvasItemVM>().ToList(), pos, true);
-            vis.ForEach(obj => obj.IsSelected = true);
+            List<ObjectVM> objs = new List<ObjectVM>();
+            this.ActiveSheet.RootDocument.GetAllDescendants(objs, obj => dataLW.VisualItems.Contains(obj.Id));
+
+            // Делаем релокацию выделенных объектов. Для этого клонировать визуалы не нужно.
+            var paster = new ItemRestructure(this.ActiveSheet);
+            paster.MoveItems(objs.OfType<VisualCanvasItemVM>().ToList(), pos).ForEach(obj => obj.IsSelected = true);
         }
-
-        #endregion Paste Handling
     }
 }

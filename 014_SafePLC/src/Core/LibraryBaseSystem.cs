@@ -2,838 +2,772 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
+using System.Web.Script.Serialization;
 using System.Windows.Media;
-using System.Xml;
-using GalaSoft.MvvmLight;
+using System.Xml.Linq;
 using SafePLC.Core.Interfaces;
 using SafePLC.Core.UndoFw;
-using AlneZo;
-using SafePLC.MVVM.Model;
-using System.Windows.Media.Imaging;
 using SafePLC.Core.Utilities;
-
+using SafePLC.MVVM.Model;
+using AlneZo;
 
 namespace SafePLC.Core
 {
-    /// <summary>
-    /// Shared library logic. Derived classes decide how relative paths are turned into files,
-    /// streams and listings.
-    /// </summary>
-    internal abstract class LibraryBaseSystem : ILibrarySystem
-    {
-        /// <summary>
-        /// Shared by every instance because it is static. Load resolves each entry against the
-        /// dictionary only after the whole root tree is parsed, then clears the list, so anything
-        /// queued since the last Load is consumed by the next one.
-        /// </summary>
-        public static List<KeyValuePair<LibraryObject, string>> LibraryObjectIncludes = new List<KeyValuePair<LibraryObject, string>>(); //library object with global scope that has an Include tag to fetch a library object through an id (LibraryObjectId, global scope): this resolution is done as last one
-
-        //Dictionaries
-        private readonly Dictionary<string, LibraryObject> _libDictionary = new Dictionary<string, LibraryObject>();
-        /// <summary>
-        /// Maps id to library object. Load and ReloadUserStoredObjects change this one instance in
-        /// place and never replace it.
-        /// </summary>
-        public Dictionary<string, LibraryObject> LibDictionary
-        {
-            get
-            {
-                return _libDictionary;
-            }
-        }
-
-        private readonly Dictionary<string, ImageSource> _imageCache = new Dictionary<string, ImageSource>();
-
-        public LibraryObject RootObject { get; protected set; }
-        public string RootPath { get; protected set; }
-        public LibraryStructures LibraryStructures { get; protected set; }
-
-        private string _branding;
-        public string Branding
-        {
-            get
-            {
-                if (this._branding == null)
-                {
-                    string error = null;
-                    // One parse fills all four library info fields. A value that stays null after
-                    // parsing makes the file be read again on every later access.
-                    PublicUtils.ParseLibraryInfo(this.RootPath, PropertiesProvider.LibraryInfoPath, out this._branding, out this._version, out this._defaulttheme, out this._brandingkey, ref error);
-                }
-                return this._branding;
-            }
-        }
-
-        private string _version;
-        public string Version
-        {
-            get
-            {
-                if (this._version == null)
-                {
-                    string error = null;
-                    PublicUtils.ParseLibraryInfo(this.RootPath, PropertiesProvider.LibraryInfoPath, out this._branding, out this._version, out this._defaulttheme, out this._brandingkey, ref error);
-                }
-                return this._version;
-            }
-        }
-        private string _defaulttheme;
-        public string DefaultTheme
-        {
-            get
-            {
-                if (this._defaulttheme == null)
-                {
-                    string error = null;
-                    PublicUtils.ParseLibraryInfo(this.RootPath, PropertiesProvider.LibraryInfoPath, out this._branding, out this._version, out this._defaulttheme, out this._brandingkey, ref error);
-                }
-                return this._defaulttheme;
-            }
-        }
-        private bool _brandingkey;
-        public bool BrandingKey
-        {
-            get
-            {
-                string error = null;
-                // A bool has no unset state to test, so the library info file is parsed again on
-                // every read of this property.
-                PublicUtils.ParseLibraryInfo(this.RootPath, PropertiesProvider.LibraryInfoPath, out this._branding, out this._version, out this._defaulttheme, out this._brandingkey, ref error);
-                return this._brandingkey;
-            }
-        }
-
-        protected LibraryBaseSystem(String rootPath)
-        {
-            this.RootPath = rootPath;
-        }
-
-        public abstract T ParseXaml<T>(String relPath, ref string error) where T : class;
-
-        public abstract Stream GetStream(string relPath, ref String error);
-        public abstract string GetText(string relPath);
-
-        /// <summary>
-        /// Images are cached by the relPath the caller passed, not by the resolved path, so two
-        /// spellings of one file get two cache entries. A missing image returns null and is not
-        /// cached, so it is looked up again on every call.
-        /// </summary>
-        public virtual ImageSource GetImage(String relPath)
-        {
-            //try get item from cache
-            if (_imageCache.ContainsKey(relPath))
-            {
-                return _imageCache[relPath];
-            }
-
-            //"Library" path for now has no meaning, so we need to remove it
-            var path = relPath;
-            if (!FileExists(path))
-            {
-                // Fallback only when relPath is not found under RootPath: for example
-                // "Library\\img\\a.png" is retried as RootPath + "img\\a.png".
-                if (path.StartsWith("Library\\"))
-                {
-                    path = path.Substring("Library\\".Length);
-                }
-
-                //Set current LibraryFolder path to picture path resolution
-                path = System.IO.Path.Combine(this.RootPath, path);
-
-                //Check if there is a file at location of lib object
-                if (!this.FileExists(path))
-                {
-                    //Element with no image
-                    return null;
-                }
-            }
-
-            //Get Image
-            string error = null;
-            // The error string is null here, so GetStream shows a dialog rather than collecting
-            // the message.
-            BitmapImage result = Utils.GetImage(GetStream(path, ref error), true);
-            // A frozen BitmapImage is read-only and can also be used from threads other than the
-            // one that created it.
-            result.Freeze(); //improve performance
-
-            //Add image to cache
-            _imageCache.Add(relPath, result);
-
-            return result;
-        }
-
-
-        public abstract bool FileExists(string relPath);
-        public abstract bool DirectoryExists(String relPath);
-
-        public abstract List<String> EnumerateFiles(string directoryRelPath, string fileNamePrefix, string extension);
-        public abstract List<String> EnumerateFilesRecursive(string directoryRelPath, string fileNamePrefix, string extension);
-        public abstract List<String> EnumerateDirectories(string directoryRelPath);
-
-        public abstract DateTime GetFileLastModifiedTime(string relPath);
-
-        public abstract bool ExportLibrary(string outputPath);
-
-        public bool Load(ref string error)
-        {
-            var rootObjXmlFile = "def_folder_library.xml";
-            //load library structure
-            if (!(Directory.Exists(RootPath) || File.Exists(RootPath)))
-            {
-                error += LocalizationMgr.GetString("IDS_File_System_Library_Not_Found");
-                return false;
-            }
-
-            //root element is not undoable
-            var undoEnabled = UndoRoot.Current.IsUndoEnabled;
-            // Undo stays off while the root and the user objects are parsed, and is turned back on
-            // before the structure file is read.
-            UndoRoot.Current.IsUndoEnabled = false;
-
-            //parse root (normally only does something with folders)
-            var tmp = LibDictionary;
-            RootObject = XmlExtension.GetLibraryObjectFromXml(null, rootObjXmlFile, null, ref tmp, ref error);
-            if (RootObject == null)
-            {
-                return false;
-            }
-
-            //param description view not yet active, cannot show error...
-            if (!(RootObject is LibraryFolder))
-            {
-                error += LocalizationMgr.GetString("IDS_File_System_Library_Not_Found");
-                return false;
-            }
-
-            //handle library object includes
-            var remove = new List<LibraryObject>();
-            // Include targets can sit anywhere in the tree, so they are resolved only now that the
-            // whole root has been parsed. An id that is missing or maps to null adds an error, and
-            // the including object is queued for removal.
-            foreach (var paramLibObjId in LibraryObjectIncludes)
-            {
-                var includeLibObj = paramLibObjId.Key;
-                var libObjId = paramLibObjId.Value;
-
-                if (!tmp.ContainsKey(libObjId) || tmp[libObjId] == null)
-                {
-                    error += LocalizationMgr.GetStringFormat("IDS_Error_Include_Lib_Object_Not_Found", paramLibObjId.Value, paramLibObjId.Key.Path) + Environment.NewLine;
-                    remove.Add(includeLibObj);
-                    continue;
-                }
-
-                includeLibObj.AddChild(tmp[libObjId]);
-            }
-            // Cleared so that a later Load does not resolve these entries again against a
-            // different dictionary.
-            LibraryObjectIncludes.Clear();
-
-            //delete library objects that are not in the tree structure (e.g. because of errors) - not really needed at this point...
-            while (remove.Count > 0)
-            {
-                var libObjToDel = remove.First();
-                foreach (var loEntry in tmp)
-                {
-                    var id = loEntry.Key;
-                    var curLibObj = loEntry.Value;
-                    //objects already marked for removal are skipped
-                    if (remove.Contains(curLibObj))
-                    {
-                        continue;
-                    }
-                    if (curLibObj.Children.Any(ch => ch == libObjToDel))
-                    {
-                        remove.Add(curLibObj);//we have to remove it and then the objects under it
-                    }
-                }
-                if (tmp.ContainsKey(libObjToDel.Id))
-                {
-                    tmp.Remove(libObjToDel.Id);
-                }
-                remove.Remove(libObjToDel);
-            }
-
-            //load user libraries
-            ParseUserStoredObjects(tmp, ref error);
-
-            //enable undo
-            UndoRoot.Current.IsUndoEnabled = undoEnabled;
-
-            //load library structure
-            LibraryStructures = LibraryStructures.ParseLibraryStructureXml("library_structure.xml", ref error);
-            if (LibraryStructures == null)
-            {
-                return false;
-            }
-
-            //load dynamic enums and dicts
-            DynEnums.Reset();
-            DynEnums.Parse(XmlExtension.LoadXmlWithVersionCheck(null, System.IO.Path.Combine("Devices", "Connection", "DiDyn", "di_dyn_enums.xml"), ref error, "Root"), null, ref error);
-            DynDicts.Reset();
-            DynDicts.Parse(XmlExtension.LoadXmlWithVersionCheck(null, System.IO.Path.Combine("Devices", "Connection", "DiDyn", "di_dyn_dicts.xml"), ref error, "Root"), null, ref error);
-
-            //done
-            return true;
-        }
-
-        /// <summary>
-        /// Only stored objects flagged IsUserObject are dropped; the rest of the library stays as
-        /// it is. Parse errors from the reload are discarded.
-        /// </summary>
-        public void ReloadUserStoredObjects()
-        {
-            //delete old items (user library only)
-            foreach (var paramLo in LibDictionary.ToArray())
-            {
-                var id = paramLo.Key;
-                var lo = paramLo.Value;
-                if (lo is LibraryStoredObject && ((LibraryStoredObject)lo).IsUserObject)
-                {
-                    LibDictionary.Remove(id);
-                }
-            }
-
-            string error = null;
-            ParseUserStoredObjects(LibDictionary, ref error);
-        }
-
-        /// <summary>
-        /// Each directory maps to the logical type given to every object loaded from it. Example
-        /// groups are tagged "StoredUserGroup" like user groups. A duplicate directory key would
-        /// make the initializer throw.
-        /// </summary>
-        private static void ParseUserStoredObjects(Dictionary<string, LibraryObject> libDictionary, ref string error)
-        {
-            //all user groups
-            var dirsToCheck = new Dictionary<string, string>
-            {
-                {PropertiesProvider.PathUserGroups, "StoredUserGroup"},
-                {PropertiesProvider.PathUserComplexProfiles, "StoredUserProfile" },
-                {PropertiesProvider.PathExampleGroups, "StoredUserGroup" },
-            };
-            foreach (var paramDirNameType in dirsToCheck)
-            {
-                var dirpath = paramDirNameType.Key;
-                var type = paramDirNameType.Value;
-
-                if (!Directory.Exists(dirpath))
-                {
-                    continue;
-                }
-
-                var directoryEnum = Enumerable.Empty<DirectoryInfo>();
-                try
-                {
-                    directoryEnum = new DirectoryInfo(dirpath).EnumerateDirectories();
-                }
-                catch (Exception)
-                {
-                }
-
-                foreach (var di in directoryEnum)
-                {
-                    // A failure in one folder is swallowed so that the remaining folders still
-                    // load.
-                    try
-                    {
-                        // Only the first def*.xml in each subfolder is loaded. The order of
-                        // EnumerateFiles is not guaranteed, so a folder should hold just one.
-                        var file = di.EnumerateFiles("def*.xml").FirstOrDefault();
-                        if (file == null)
-                        {
-                            continue;
-                        }
-
-                        var lo = XmlExtension.GetLibraryObjectFromXml(dirpath, System.IO.Path.Combine(di.Name, file.Name), null, ref libDictionary, ref error);
-                        if (lo == null)
-                        {
-                            continue;
-                        }
-                        // Replaces any logical types read from the XML with the single type for
-                        // this directory.
-                        lo.LogicalTypes = new[] { type };
-                    }
-                    catch (UnauthorizedAccessException)
-                    {
-                        //not a problem since not important for the system...
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
-
-            }
-        }
-        private static void ParseUserStoredObjects2(Dictionary<string, LibraryObject> libDictionary, ref string error)
-        {
-            //all example groups
-            var dirsToCheck = new Dictionary<string, string>
-            {
-                {PropertiesProvider.PathExampleGroups, "StoredExampleGroup" },
-            };
-            foreach (var paramDirNameType in dirsToCheck)
-            {
-                var dirpath = paramDirNameType.Key;
-                var type = paramDirNameType.Value;
-
-                if (!Directory.Exists(dirpath))
-                {
-                    continue;
-                }
-
-                var directoryEnum = Enumerable.Empty<DirectoryInfo>();
-                try
-                {
-                    directoryEnum = new DirectoryInfo(dirpath).EnumerateDirectories();
-                }
-                catch (Exception)
-                {
-                }
-
-                foreach (var di in directoryEnum)
-                {
-                    try
-                    {
-                        var file = di.EnumerateFiles("def*.xml").FirstOrDefault();
-                        if (file == null)
-                        {
-                            continue;
-                        }
-
-                        var lo = XmlExtension.GetLibraryObjectFromXml(dirpath, System.IO.Path.Combine(di.Name, file.Name), null, ref libDictionary, ref error);
-                        if (lo == null)
-                        {
-                            continue;
-                        }
-                        lo.LogicalTypes = new[] { type };
-                    }
-                    catch (UnauthorizedAccessException)
-                    {
-                        //not a problem since not important for the system...
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
-
-            }
-        }
-
-        public LibraryObject GetLibraryObject(string id)
-        {
-            // Returns null for an unknown id. A null id makes ContainsKey throw
-            // ArgumentNullException.
-            if (LibDictionary == null || !LibDictionary.ContainsKey(id))
-            {
-                return null;
-            }
-
-            return LibDictionary[id];
-        }
-
-        public bool ContainsLibraryObjectId(String id)
-        {
-            return LibDictionary.ContainsKey(id);
-        }
-
-        /// <summary>
-        /// Completes a partially parsed object. The returned success covers only libO; errors from
-        /// the referenced objects parsed on the way are appended to error.
-        /// </summary>
-        public bool ParseObjectRest(ref LibraryObject libO, ref string error)
-        {
-            //partially parsed, we have to parse the whole element to add IOUsages and so on.
-            var plErrors = new List<string>();
-            var success = false;
-            //library element is not undoable
-            var undoEnabled = UndoRoot.Current.IsUndoEnabled;
-            UndoRoot.Current.IsUndoEnabled = false;
-
-            var ele = libO as LibraryElement;
-            if (ele != null)
-            {
-                var parseErrors = "";
-                // plErrors receives the ids of other objects this element needs; those still
-                // partially parsed are completed recursively below.
-                if (XmlExtension.ParseElementRest(null, ele.Path, ele, ref parseErrors, plErrors) != null)
-                {
-                    success = true;
-                }
-                if (!String.IsNullOrEmpty(parseErrors))
-                {
-                    ele.ParseErrorsRest = parseErrors;
-                }
-                if (!String.IsNullOrEmpty(parseErrors))
-                {
-                    error += parseErrors;
-                }
-            }
-            else
-            {
-                // Objects that are not LibraryElement have nothing more to parse and count as
-                // success.
-                success = true;
-            }
-
-            foreach (var id in plErrors)
-            {
-                if (ContainsLibraryObjectId(id))
-                {
-                    var libObj = GetLibraryObject(id);
-                    if (libObj.IsParsedPartially)
-                    {
-                        //parse this element before going on...
-                        ParseObjectRest(ref libObj, ref error);
-                    }
-                }
-            }
-
-            //restore undo state
-            UndoRoot.Current.IsUndoEnabled = undoEnabled;
-            return success;
-        }
-
-        public string GetDescriptionFile(string libEleFolderPath, string fileBaseName, string extension)
-        {
-            // The Desc folder is a sibling of the given file, for example "Devices\\X\\def_x.xml"
-            // looks in "Devices\\X\\Desc".
-            var descfolder = Path.GetDirectoryName(libEleFolderPath);
-            if (descfolder == null)
-            {
-                return null;
-            }
-            descfolder = Path.Combine(descfolder, "Desc");
-            // Checked first because EnumerateFiles throws DirectoryNotFoundException for a missing
-            // folder.
-            if (!DirectoryExists(descfolder))
-            {
-                return null;
-            }
-
-            var filenamesInDir = EnumerateFiles(descfolder, fileBaseName, extension);
-
-            // Preference order: a name containing the current culture name (case-insensitive, for
-            // example "de-de"), then "en-us", then any matching file. EnumerateFiles returns bare
-            // names, so the folder is joined back on below.
-            var file = filenamesInDir.FirstOrDefault(f => (f.ToLowerInvariant()).Contains(SafePlcApi.Current.LocalizationMgr.CurrentCultureName.ToLowerInvariant())) ??
-                       filenamesInDir.FirstOrDefault(f => (f.ToLowerInvariant()).Contains("en-US".ToLowerInvariant())) ??
-                       filenamesInDir.FirstOrDefault();
-            if (file == null)
-            {
-                return null;
-            }
-            return Path.Combine(descfolder, file);
-        }
-    }
-
-
-    /// <summary>
-    /// Reads the library straight from a folder on disk. Every relPath is joined to RootPath; a
-    /// rooted relPath passes through Path.Combine unchanged.
-    /// </summary>
-    internal class LibraryFileSystem : LibraryBaseSystem
-    {
-        public LibraryFileSystem(string path)
-            : base(path)
-        {
-        }
-
-        /// <summary>
-        /// Any read failure is swallowed and turned into null.
-        /// </summary>
-        public override string GetText(string relPath)
-        {
-            try
-            {
-                return File.ReadAllText(System.IO.Path.Combine(RootPath, relPath));
-            }
-            catch (Exception)
-            {
-            }
-            return null;
-        }
-
-        public override T ParseXaml<T>(string relPath, ref string error)
-        {
-            var path = System.IO.Path.Combine(RootPath, relPath);
-
-            if (!File.Exists(path))
-            {
-                XmlExtension.AddError(ref error, LocalizationMgr.GetString("IDS_Error_File_Not_Found") + " " + path);
-                return null;
-            }
-
-            // Only XamlParseException is turned into an error message; other exceptions reach the
-            // caller.
-            try
-            {
-                var xtr = XmlReader.Create(path);
-
-                var parsedObj = System.Windows.Markup.XamlReader.Load(xtr) as T;
-                return parsedObj;
-            }
-            catch (System.Windows.Markup.XamlParseException e)
-            {
-                XmlExtension.AddError(ref error, LocalizationMgr.GetStringFormat("IDS_Error_Parsing_XML_File_Failed", path) + e.Message);
-                return null;
-            }
-        }
-
-        /// <summary>
-        /// The caller owns and must dispose the returned stream. Pass a non-null error (even "") to
-        /// collect messages; with null, a dialog is shown instead.
-        /// </summary>
-        public override Stream GetStream(string relPath, ref String error)
-        {
-            //Full path to file
-            string file = System.IO.Path.Combine(RootPath, relPath);
-
-            //Check if file exists
-            if (!File.Exists(file))
-            {
-                if (error != null)
-                {
-                    error += LocalizationMgr.GetString("IDS_Error_File_Not_Found") + " " + file + "\n";
-                }
-                else
-                {
-                    SafePlcApi.Current.SimpleDialogProvider.ShowError(LocalizationMgr.GetString("IDS_Error_File_Not_Found") + " " + file);
-                }
-                return null;
-            }
-
-            try
-            {
-                FileInfo fi = new FileInfo(file);
-                return fi.OpenRead();
-            }
-            catch (Exception exc)
-            {
-                if (error != null)
-                {
-                    error += LocalizationMgr.GetString("IDS_Error_Could_Not_Read_File") + " " + file + "\n";
-                }
-                else
-                {
-                    SafePlcApi.Current.SimpleDialogProvider.ShowError(LocalizationMgr.GetString("IDS_Error_Could_Not_Read_File") + " " + file + ", " + exc.Message);
-                }
-                return null;
-            }
-        }
-
-        public override bool FileExists(string relPath)
-        {
-            return System.IO.File.Exists(System.IO.Path.Combine(RootPath, relPath));
-        }
-
-        public override bool DirectoryExists(String relPath)
-        {
-            return Directory.Exists(System.IO.Path.Combine(RootPath, relPath));
-        }
-
-        public override List<String> EnumerateFiles(string directoryRelPath, string fileNamePrefix, string extension)
-        {
-            var fullPath = System.IO.Path.Combine(RootPath, directoryRelPath);
-
-            //need an exception if directory does not exist, so unlike DirectoryExists and FileExists we do not ignore the rootpath here...
-            if (!DirectoryExists(directoryRelPath))
-            {
-                throw new DirectoryNotFoundException();
-            }
-
-            var dirInfo = new DirectoryInfo(fullPath);
-
-            // Pattern "{prefix}*.{ext}", for example "desc" and "xaml" give "desc*.xaml". With a
-            // three-letter extension Windows also matches longer extensions that start with it.
-            // Returns file names only.
-            return dirInfo.EnumerateFiles(String.Format("{0}*.{1}", fileNamePrefix, extension)).Select(fi => fi.Name).ToList();
-        }
-
-        public override List<string> EnumerateFilesRecursive(string directoryRelPath, string fileNamePrefix, string extension)
-        {
-            var fullPath = System.IO.Path.Combine(RootPath, directoryRelPath);
-
-            //need an exception if directory does not exist, so unlike DirectoryExists and FileExists we do not ignore the rootpath here...
-            if (!DirectoryExists(directoryRelPath))
-            {
-                throw new DirectoryNotFoundException();
-            }
-
-            var pattern = String.Format("{0}*.{1}", fileNamePrefix, extension);
-
-            // Unlike EnumerateFiles, this returns full paths, including those from all subfolders.
-            return Directory.EnumerateFiles(fullPath, pattern, SearchOption.AllDirectories).ToList();
-        }
-
-        public static List<string> EnumerateFilesAbs(string absPath, string fileNamePrefix, string extension)
-        {
-            //need an exception if directory does not exist
-            if (!Directory.Exists(absPath))
-            {
-                throw new DirectoryNotFoundException();
-            }
-
-            var dirInfo = new DirectoryInfo(absPath);
-
-            return dirInfo.EnumerateFiles(String.Format("{0}*.{1}", fileNamePrefix, extension)).Select(fi => fi.Name).ToList();
-        }
-
-        public override List<String> EnumerateDirectories(string directoryRelPath)
-        {
-            var fullPath = System.IO.Path.Combine(RootPath, directoryRelPath);
-
-            //need an exception if directory does not exist, so unlike DirectoryExists and FileExists we do not ignore the rootpath here...
-            if (!DirectoryExists(directoryRelPath))
-            {
-                throw new DirectoryNotFoundException();
-            }
-
-            var dirInfo = new DirectoryInfo(fullPath);
-
-            return dirInfo.EnumerateDirectories().Select(di => di.Name).ToList();
-        }
-
-        public static List<string> EnumerateDirectoriesAbs(string absPath)
-        {
-            // Lists the folders next to absPath, not inside it: "C:\\Lib\\Devices" lists
-            // "C:\\Lib". A drive root gives null and returns an empty list.
-            var directory = Path.GetDirectoryName(absPath);
-            if (String.IsNullOrEmpty(directory))
-            {
-                return new List<string>();
-            }
-
-            //need an exception if directory does not exist
-            if (!Directory.Exists(directory))
-            {
-                throw new DirectoryNotFoundException();
-            }
-
-            var dirInfo = new DirectoryInfo(directory);
-
-            return dirInfo.EnumerateDirectories().Select(di => di.Name).ToList();
-        }
-
-        public static Stream GetStream(string rootPath, string relPath, ref String error)
-        {
-            string file = null;
-            // Either part may be empty; the other is then used alone. If both are empty, null is
-            // returned without any message.
-            if (String.IsNullOrEmpty(rootPath))
-            {
-                if (String.IsNullOrEmpty(relPath))
-                {
-                    return null;//empty, invalid parameters
-                }
-                file = relPath;
-            }
-            else if (String.IsNullOrEmpty(relPath))
-            {
-                file = rootPath;
-            }
-            else
-            {
-                file = System.IO.Path.Combine(rootPath, relPath);
-            }
-
-            //Check if file exists
-            if (!File.Exists(file))
-            {
-                if (error != null)
-                {
-                    error += LocalizationMgr.GetString("IDS_Error_File_Not_Found") + " " + file + "\n";
-                }
-                else
-                {
-                    SafePlcApi.Current.SimpleDialogProvider.ShowError(LocalizationMgr.GetString("IDS_Error_File_Not_Found") + " " + file);
-                }
-                return null;
-            }
-
-            try
-            {
-                FileInfo fi = new FileInfo(file);
-                return fi.OpenRead();
-            }
-            catch (Exception exc)
-            {
-                if (error != null)
-                {
-                    error += LocalizationMgr.GetString("IDS_Error_Could_Not_Read_File") + " " + rootPath + "\n";
-                }
-                else
-                {
-                    SafePlcApi.Current.SimpleDialogProvider.ShowError(LocalizationMgr.GetString("IDS_Error_Could_Not_Read_File") + " " + rootPath + ", " + exc.StackTrace);
-                }
-                return null;
-            }
-        }
-
-        public override DateTime GetFileLastModifiedTime(string relPath)
-        {
-            if (FileExists(relPath))
-            {
-                return File.GetLastWriteTime(Path.Combine(RootPath, relPath));
-            }
-            // DateTime.MinValue marks a missing file. Existing files report their local time.
-            return DateTime.MinValue;
-        }
-
-        public static string GetLibraryDescriptionXamlText(string rootPath, string currentCulture, string defaultCulture, ref String error)
-        {
-            try
-            {
-                if (!Directory.Exists(rootPath))
-                {
-                    error += "Given directory not found or file is not a zip file: " + rootPath;
-                    return null;
-                }
-
-                //Full path to file
-                String file = null;
-                // Lookup order: desc.<currentCulture>.xaml, then desc.<defaultCulture>.xaml, then
-                // desc.xaml. If none exists, null is returned without adding an error.
-                if (File.Exists(Path.Combine(rootPath, "Desc\\desc." + currentCulture + ".xaml")))
-                {
-                    file = Path.Combine(rootPath, "Desc\\desc." + currentCulture + ".xaml");
-                }
-                else if (File.Exists(Path.Combine(rootPath, "Desc\\desc." + defaultCulture + ".xaml")))
-                {
-                    file = Path.Combine(rootPath, "Desc\\desc." + defaultCulture + ".xaml");
-                }
-                else if (File.Exists(Path.Combine(rootPath, "Desc\\desc.xaml")))
-                {
-                    file = Path.Combine(rootPath, "Desc\\desc.xaml");
-                }
-                if (file != null)
-                {
-                    FileInfo fi = new FileInfo(file);
-                    using (Stream stream = fi.OpenRead())
-                    {
-                        // Read as UTF-8 unless the file starts with a different byte order mark,
-                        // which StreamReader honours.
-                        using (var sr = new StreamReader(stream, System.Text.Encoding.UTF8))
-                        {
-                            return sr.ReadToEnd();
-                        }
-                    }
-                }
-            }
-            catch (Exception exc)
-            {
-                error += "Could not read Library description: " + exc.StackTrace;
-            }
-
-            return null;
-        }
-
-        public override bool ExportLibrary(string outputPath)
-        {
-            string error;
-            // The error text from the archive tool is discarded; callers get only the bool.
-            return ZipLib.ZipMgr.LibraryToZip(RootPath, outputPath, out error);
-        }
-    }
+	internal abstract partial class LibraryBaseSystem : ILibrarySystem
+	{
+		private readonly Dictionary<String, LibraryObject> _libDictionary = new Dictionary<String, LibraryObject>();
+		
+		private readonly Dictionary<String, ImageSource> _imageCache = new Dictionary<String, ImageSource>(); 
+
+		private String _branding;
+		
+		private String _version;
+		
+		private String _defaulttheme;
+
+		private bool _brandingkey;
+
+		private bool _RPCActivate;
+
+		private bool _SelectEthernetPort;
+
+		private bool _SCXSerialDialog;
+
+		private bool _ShowK2S;
+
+		private bool _NoSaveAsPDF;
+
+		private String _HelpUrl;
+
+		private bool _ExtendedGroup;
+		private string _DefaultDiagnosis;
+		private string _DefaultMasterLibID;
+
+		// Stores each LibraryObject with the id of an included object, to be
+		// resolved after loading all lib objects
+		public static List<KeyValuePair<LibraryObject, string>> LibraryObjectIncludes = 
+			new List<KeyValuePair<LibraryObject, string>>();
+
+		#region Public Interface
+
+		protected LibraryBaseSystem(string rootPath)
+		{
+			RootPath = rootPath;
+		}
+
+		public abstract T ParseXaml<T>(string relPath, ref string error) where T : class;
+
+		public abstract Stream GetStream(string relPath, ref string error);
+
+		public abstract string GetText(string relPath);
+
+		public abstract bool FileExists(string relPath);
+
+		public abstract bool DirectoryExists(string relPath);
+
+		public abstract List<string> EnumerateFiles(string directoryRelPath, string fileNamePrefix, string extension);
+
+		public abstract List<string> EnumerateFilesRecursive(string directoryRelPath, string fileNamePrefix, string extension);
+
+		public abstract List<string> EnumerateDirectories(string directoryRelPath);
+
+		public abstract DateTime GetFileLastModifiedTime(string relPath);
+
+		public abstract bool ExportLibrary(string outputPath);
+
+		public abstract bool SaveLibrary();
+
+		public abstract void AddFile(string path, string content, ref string error);
+
+		public abstract void AddFile(string path, byte[] content, ref string error);
+
+		public abstract List<string> getExistingProfiles(string profilesLibraryPath);
+
+		public abstract List<string> getExistingProfilesIDs(string profilesLibraryPath);
+
+		public abstract void CreateDirectory(string newProfileFunctionalFolder);
+
+		public abstract void RemoveDirectory(string folderPath);
+
+		public abstract void CopyFile(string source, string target);
+
+		/// <summary>
+		/// Get the Dictionary(IdList) of all LibraryObjects. Id as Key and LibraryObject as Values
+		/// </summary>
+		public Dictionary<String, LibraryObject> LibDictionary
+		{
+			get { return _libDictionary; }
+		}
+
+		/// <summary>
+		/// Get the RootObject of the library.
+		/// <remarks>
+		/// The RootObject is the folder which has as parent null in the def_folder_library.xml.
+		/// </remarks>
+		/// </summary>
+		public LibraryObject RootObject { get; protected set; }
+
+		/// <summary>
+		/// Get the root Path of the library.
+		/// </summary>
+		public String RootPath { get; protected set; }
+
+		/// <summary>
+		/// Get Tree structure of library, it contains every structure that is
+		/// defined within the structure tags of library_structure.xml
+		/// </summary>
+		public LibraryStructures LibraryStructures { get; protected set; }
+		public String Branding
+		{
+			get
+			{
+				// All library-info values are read together by initParams; a null branding string
+				// is the marker that they have not been read yet, and the bool properties rely on
+				// that same marker.
+				if (_branding == null)
+				{
+					initParams();
+				}
+
+				return _branding;
+			}
+
+		}
+
+		public String Version
+		{
+			get
+			{
+				if (_version == null)
+				{
+					initParams();
+				}
+				
+				return _version;
+			}
+
+		}
+		
+		public String DefaultTheme
+		{
+			get
+			{
+				if (_defaulttheme == null)
+				{
+					initParams();
+				}
+				
+				return _defaulttheme;
+			}
+
+		}
+		
+		public bool BrandingKey
+		{
+			get
+			{
+				if (_branding == null)
+				{
+					initParams();
+				}
+				
+				return _brandingkey;
+			}
+		}
+
+		public bool RPCActivate
+		{
+			get
+			{
+				if (_branding == null)
+				{
+					initParams();
+				}
+				
+				return _RPCActivate;
+			}
+		}
+
+		public bool SelectEthernetPort
+		{
+			get
+			{
+				if (_branding == null)
+				{
+					initParams();
+				}
+				
+				return _SelectEthernetPort;
+			}
+		}
+		public bool SCXSerialDialog
+		{
+			get
+			{
+				if (_branding == null)
+				{
+					initParams();
+				}
+
+				return _SCXSerialDialog;
+			}
+		}
+
+		public bool ExtendedGroup
+		{
+			get
+			{
+				if (_branding == null)
+				{
+					initParams();
+				}
+
+				return _ExtendedGroup;
+			}
+		}
+
+		/// <summary>
+		/// Drops the cached image so the next GetImage call reads the file again.
+		/// </summary>
+		public virtual void RefreshImage(string relPath)
+		{
+			if (_imageCache.ContainsKey(relPath))
+			{
+				_imageCache.Remove(relPath);
+			}
+		}
+
+		public virtual ImageSource GetImage(string relPath)
+		{
+			if (_imageCache.ContainsKey(relPath))
+			{
+				return _imageCache[relPath];
+			}
+
+			var fullPath = relPath;
+			if (!FileExists(fullPath))
+			{
+				// A path not found as given is retried relative to RootPath, with a leading
+				// "Library\" stripped; for example "Library\Img\a.png" becomes RootPath\Img\a.png.
+				if (fullPath.StartsWith(@"Library\"))
+				{
+					fullPath = fullPath.Substring(@"Library\".Length); //remove 'Library\' from path
+				}
+				fullPath = Path.Combine(this.RootPath, fullPath);
+
+				if (!FileExists(fullPath))
+				{
+					return null;
+				}
+			}
+
+			string error = null;
+			var image = Utils.GetImage(GetStream(fullPath, ref error));
+
+			if (image == null)
+			{
+				return null;
+			}
+			// Freezing makes the image read-only so the cached instance can be shared and used
+			// across threads.
+			image.Freeze();
+			_imageCache.Add(relPath, image);
+			return image;
+		}
+
+		public bool Load(ref String error)
+		{
+			var fileName = "def_folder_library.xml";
+
+			// Root Path must exists
+			if (!Directory.Exists(RootPath) && !File.Exists(RootPath))
+			{
+				// check if path exists 
+				if (error != null)
+				{
+					error += LocalizationMgr.GetString("IDS_File_System_Library_Not_Found");
+				}
+
+				return false;
+			}
+
+			// Loading must not record undo steps; the previous undo state is restored before
+			// every return that follows.
+			var oldUndo = UndoRoot.Current.IsUndoEnabled;
+			UndoRoot.Current.IsUndoEnabled = false;
+			var _dict = LibDictionary;
+			RootObject = XmlExtension.GetLibraryObjectFromXml(null, fileName, null, ref _dict, ref error);
+
+			//there was an error
+			if (RootObject == null)
+			{
+				UndoRoot.Current.IsUndoEnabled = oldUndo;
+				return false;
+			}
+			//a LibraryFolder obj has been correctly created but it's the wrong one, an error occurred
+			if (!(RootObject is LibraryFolder))
+			{
+				error += LocalizationMgr.GetString("IDS_File_System_Library_Not_Found");
+				UndoRoot.Current.IsUndoEnabled = oldUndo;
+				return false;
+			}
+			
+			//sort to add back-includes
+			List<LibraryObject> toRemove = new List<LibraryObject>();
+			// Includes are queued during parsing because the target may not yet be loaded; they
+			// can only be resolved once every object is in the dictionary.
+			foreach (var pair in LibraryObjectIncludes)
+			{
+				LibraryObject obj = pair.Key;
+				String includeValue = pair.Value;
+
+				if (_dict.ContainsKey(includeValue) && _dict[includeValue] != null)
+				{
+					obj.AddChild(_dict[includeValue]);
+				}
+				else
+				{
+					if (error != null)
+					{
+						error += LocalizationMgr.GetStringFormat(
+							"IDS_Error_Include_Lib_Object_Not_Found", pair.Value,
+							pair.Key.Path) + Environment.NewLine;
+						// An object is marked for removal only when the caller passed a non-null
+						// error string; with a null error the missing include is silently skipped
+						// and the object stays.
+						toRemove.Add(obj);
+					}
+				}
+			}
+
+			// The include list is static and shared across loads, so it must be emptied here or
+			// the next load would resolve these pairs again.
+			LibraryObjectIncludes.Clear();
+			
+			//remove all child of lib objects with errors
+			while (toRemove.Count > 0)
+			{
+				var toDel = toRemove.First();
+				foreach (var lib in _dict)
+				{
+					var libObj = lib.Value;
+					if (!toRemove.Contains(libObj) && libObj.Children.Any(ch => ch == toDel))
+					{
+						toRemove.Add(libObj);
+					}
+				}
+
+				if (_dict.ContainsKey(toDel.Id))
+					_dict.Remove(toDel.Id);
+				toRemove.Remove(toDel);
+			}
+			
+			// User groups and profiles are parsed after include resolution, so they are not
+			// checked against the include list built above.
+			ParseUserStoredObjects(_dict, ref error);
+			UndoRoot.Current.IsUndoEnabled = oldUndo;
+			return loadStructure();
+		}
+
+		public bool loadStructure()
+		{
+			var error = "";
+			SafePLC.SafePlcApi.Current.LibraryProvider.ImportedItemList = new List<String>();
+			// Load LibraryStructures itself
+			LibraryStructures = MVVM.Model.LibraryStructures.ParseLibraryStructureXml("library_structure.xml",
+				ref error);
+
+			if (LibraryStructures == null)
+			{
+				return false;
+			}
+
+			XElement xml;
+
+			// Load Dyn Enums
+			xml = XmlExtension.LoadXmlWithVersionCheck(null, System.IO.Path.Combine("Devices", "Connection", "DiDyn", "di_dyn_enums.xml"), ref error, "Root");
+			DynEnums.Reset();
+			DynEnums.Parse(xml, null, ref error);
+
+			// Load Dyn Dicts
+			xml = XmlExtension.LoadXmlWithVersionCheck(null, System.IO.Path.Combine("Devices", "Connection", "DiDyn", "di_dyn_dicts.xml"), ref error, "Root");
+			DynDicts.Reset();
+			DynDicts.Parse(xml, null, ref error);
+
+			return true;
+		}
+
+		public LibraryObject LoadProfile(String path, LibraryObject parent, ref String error)
+		{
+			var profileFile = XmlExtension.LoadXmlWithVersionCheck(null, path, ref error);
+			return LoadProfile(profileFile, path, parent, false, ref error);
+		}
+
+		public LibraryObject LoadProfile(XElement element, string path, LibraryObject parent, bool replace, ref String error)
+		{
+			//Root Path has to exists
+			if (!Directory.Exists(RootPath) && !File.Exists(RootPath))
+			{
+				//check if path exists 
+				if (error != null)
+				{
+					error += LocalizationMgr.GetString("IDS_File_System_Library_Not_Found");
+				}
+
+				return null;
+			}
+			var _dict = LibDictionary;
+			
+			// Profiles with no explicit parent are attached under the shared profiles parent.
+			if (parent == null)
+			{
+				parent = XmlExtension.ProfilesParent;
+			}
+
+			if (element == null)
+			{
+				var obj = XmlExtension.GetLibraryObjectFromXml(null, path, parent, ref _dict, ref error);
+				// Only a folder result replaces RootObject; any other object is returned directly
+				// without touching the root.
+				if (obj is LibraryFolder)
+				{
+					RootObject = (LibraryFolder)obj;
+				}
+				else
+				{
+					return obj;
+				}
+			}
+			else
+			{
+				var obj = XmlExtension.GetLibraryObjectFromRootXElement(element, null, path, parent, replace, ref _dict, ref error);
+				if (obj is LibraryFolder)
+				{
+					RootObject = (LibraryFolder)obj;
+				}
+				else
+				{
+					return obj;
+				}
+			}
+
+			return RootObject;
+		}
+
+		public LibraryObject LoadSlave(string path, LibraryObject parent, ref String error)
+		{
+			XElement slaveFile = XmlExtension.LoadXmlWithVersionCheck(null, path, ref error);
+			return LoadSlave(slaveFile, path, parent, ref error);
+		}
+
+		public LibraryObject LoadSlave(XElement element, string path, LibraryObject parent, ref String error)
+		{
+			try
+			{
+				//Root Path has to exists
+				if (!Directory.Exists(RootPath) && !File.Exists(RootPath))
+				{
+					//check if path exists 
+					if (error != null)
+					{
+						error += LocalizationMgr.GetString("IDS_File_System_Library_Not_Found");
+					}
+
+					return null;
+				}
+
+				// If the first child of the element carries an Id already in the dictionary, the
+				// existing object is returned instead of parsing the slave again.
+				if (element != null)
+				{
+					var id = ((XElement)element.FirstNode).Attribute("Id").Value;
+					if (LibDictionary.ContainsKey(id))
+					{
+						return LibDictionary[id];
+					}
+				}
+
+				var _dict = LibDictionary;
+
+				if (element == null)
+				{
+					RootObject = XmlExtension.GetLibraryObjectFromXml(null, path, parent, ref _dict, ref error);
+				}
+				else
+				{
+					RootObject = XmlExtension.GetLibraryObjectFromRootXElement(element, null, path, parent, ref _dict, ref error);
+				}
+			}
+			catch (IOException)
+			{
+			}
+
+			// When an IOException is swallowed, this returns whatever RootObject held before the
+			// call.
+			return RootObject;
+		}
+
+		public void RemoveSlave(LibraryObject libObject)
+		{
+			var error = "";
+			XElement libStructure = XmlExtension.LoadXmlWithVersionCheck(null, "library_structure.xml", ref error, "LibraryStructures");
+			// Every Item whose value equals the slave's id is removed from all structures before
+			// the slave's folder is deleted. The structure file is then rewritten and reloaded.
+			foreach (XElement structure in libStructure.Elements())
+			{
+				if (structure.Name == "Structure")
+				{
+					// ToArray takes a snapshot so items can be removed while iterating.
+					foreach (XElement item in structure.Descendants().ToArray())
+					{
+						if (item.Name.LocalName == "Item")
+						{
+							if (!String.IsNullOrEmpty(item.Value) && item.Value.Equals(libObject.Id))
+							{
+								item.Remove();
+							}
+						}
+					}
+				}
+			}
+
+			RemoveDirectory(Path.GetDirectoryName(libObject.Path));
+
+			SafePlcApi.Current.LibraryProvider.LibrarySystem.AddFile("library_structure.xml", libStructure.ToString(), ref error);
+			((LibraryBaseSystem)SafePlcApi.Current.LibraryProvider.LibrarySystem).loadStructure();
+		}
+
+		public void ClearObjectByID(String id, LibraryObject libraryObject)
+		{
+			if (LibDictionary != null)
+			{
+				if (LibDictionary.ContainsKey(id))
+				{
+					// The passed-in object is replaced by the dictionary entry; the entry is
+					// removed first so re-parsing its file from disk adds a fresh instance under
+					// the same id.
+					libraryObject = LibDictionary[id];
+					LibDictionary.Remove(id);
+					var _dict = LibDictionary;
+					String error = "";
+					XmlExtension.GetLibraryObjectFromXml(null, libraryObject.Path, libraryObject.Parent, ref _dict, ref error);
+				}
+
+			}
+		}
+
+		/// <summary>
+		/// Reload all imported Profiles from the UserProfilesFolder and UserGroupsFolder.
+		/// <remarks>Only those that are described in the def.xml Information with IsUser="1"</remarks> 
+		/// </summary>
+		public void ReloadUserStoredObjects()
+		{
+			//update the profiles in the loaded library
+			foreach (var obj in LibDictionary.ToArray())
+			{
+				var id = obj.Key;
+				var libObj = obj.Value as LibraryStoredObject;
+
+				if (libObj == null)
+				{
+					continue;
+				}
+				if (!libObj.IsUserObject)
+				{
+					continue;
+				}
+				// Only user-stored objects are removed; ToArray above allows removing while
+				// iterating. They are then parsed again from their folders.
+				LibDictionary.Remove(id);
+			}
+			String error = null;
+			ParseUserStoredObjects(LibDictionary, ref error);
+		}
+
+		public LibraryObject GetLibraryObject(string id)
+		{
+			if (LibDictionary == null)
+			{
+				return null;
+			}
+			if (!LibDictionary.ContainsKey(id))
+			{
+				return null;
+			}
+			return LibDictionary[id];
+		}
+
+		public bool ContainsLibraryObjectId(string id)
+		{
+			return LibDictionary.ContainsKey(id);
+		}
+
+		public void ReloadAllObjects()
+		{
+			var error = "";
+			SafePlcApi.Current.LibraryProvider.ReloadLibrary(ref error);
+			ClearCaches();
+			Load(ref error);
+		}
+
+		public void ClearCaches()
+		{
+			LibDictionary.Clear();
+			LibraryObjectIncludes.Clear();
+		}
+
+		public bool ParseObjectRest(ref LibraryObject libO, ref string error)
+		{
+			var includeIds = new List<String>();
+			bool unparsed = false;
+			var oldUndo = UndoRoot.Current.IsUndoEnabled;
+			UndoRoot.Current.IsUndoEnabled = false;
+			var asLibE = libO as LibraryElement;
+
+			if (asLibE != null)
+			{
+				string errorRest = "";
+				if (XmlExtension.ParseElementRest(null, asLibE.Path, asLibE, ref errorRest, includeIds) != null)
+				{
+					// Returns true when the element-rest parse returns a non-null value, or when
+					// the object is not a LibraryElement.
+					unparsed = true;
+				}
+
+				if (!String.IsNullOrEmpty(errorRest))
+				{
+					asLibE.ParseErrorsRest = errorRest;
+				}
+
+				if (!String.IsNullOrEmpty(errorRest))
+					error += errorRest;
+			}
+			else
+			{
+				unparsed = true;
+			}
+
+			// Included objects that were only partly parsed are fully parsed recursively, so
+			// parsing an element also completes its includes.
+			foreach (string id in includeIds)
+			{
+				if (ContainsLibraryObjectId(id))
+				{
+					var libO_inc = GetLibraryObject(id);
+					if (libO_inc.IsParsedPartially)
+						ParseObjectRest(ref libO_inc, ref error);
+				}
+			}
+
+			UndoRoot.Current.IsUndoEnabled = oldUndo;
+			return unparsed;
+		}
+
+		public string GetDescriptionFile(string libEleFolderPath, string fileBaseName, string extension)
+		{
+			 // Get "Desc" folder path, which is in the Element folder itself
+			var descPath = Path.GetDirectoryName(libEleFolderPath);
+			if (descPath == null)
+			{
+				return null;
+			}
+			descPath = Path.Combine(descPath, "Desc");
+			if (!DirectoryExists(descPath))
+			{
+				return null;
+			}
+			var files = EnumerateFiles(descPath, fileBaseName, extension);
+
+			// Picks a description file whose name contains the current culture, then one
+			// containing en-US, then any file; null when the Desc folder is missing or empty.
+			var file = files.FirstOrDefault(f => f.ToLowerInvariant().Contains(SafePLC.SafePlcApi.Current.LocalizationMgr.CurrentCultureName.ToLowerInvariant()));
+			if (file == null)
+			{
+				file = files.FirstOrDefault(f => f.ToLowerInvariant().Contains("en-US".ToLowerInvariant()));
+			}
+			if (file == null)
+			{
+				file = files.FirstOrDefault();
+			}
+			if (file == null)
+			{
+				return null;
+			}
+			return Path.Combine(descPath, file);
+		}
+
+		#endregion
+
+		#region X
+
+		/// <summary>
+		/// Read informations from the library info file
+		/// </summary>
+		private void initParams()
+		{
+			String error = null;
+			PublicUtils.ParseLibraryInfo(RootPath, PropertiesProvider.LibraryInfoPath,  out _branding, out _version, out _defaulttheme, out _brandingkey, out _RPCActivate, out _SCXSerialDialog, out _ShowK2S, out _HelpUrl, out _ExtendedGroup , out _DefaultDiagnosis ,out _SelectEthernetPort, out _DefaultMasterLibID, out _NoSaveAsPDF, ref error);
+		}
+
+		/// <summary>
+		/// Parse all user-imported GroupProfiles and ComplexProfiles from their folders
+		/// </summary>
+		/// <param name="libDictionary"></param>
+		private static void ParseUserStoredObjects(Dictionary<String, LibraryObject> libDictionary, ref String error)
+		{
+			// Each user folder maps to the logical type assigned to every object loaded from it.
+			var userFoldersType = new Dictionary<String, String>(2)
+			{
+				{ PropertiesProvider.PathUserGroups, "StoredUserGroup" },
+				{ PropertiesProvider.PathUserComplexProfiles, "StoredUserProfile" }
+			};
+
+			foreach (var fType in userFoldersType)
+			{
+				var pathUserObject = fType.Key;
+				var logicalType = fType.Value;
+
+				if (!Directory.Exists(pathUserObject))
+				{
+					continue;
+				}
+
+				IEnumerable<DirectoryInfo> functionalNameDirectories = Enumerable.Empty<DirectoryInfo>();
+				try
+				{
+					functionalNameDirectories = new DirectoryInfo(pathUserObject).EnumerateDirectories();
+				}
+				catch (Exception)
+				{
+				}
+
+				foreach (var functionalNameDirInfo in functionalNameDirectories)
+				{
+					try
+					{
+						// Only the first def*.xml in each subfolder is loaded; subfolders without
+						// one are skipped, and a failure in one subfolder does not stop the rest.
+						var def = functionalNameDirInfo.EnumerateFiles("def*.xml").FirstOrDefault();
+						if (def != null)
+						{
+							var obj = XmlExtension.GetLibraryObjectFromXml(pathUserObject, Path.Combine(functionalNameDirInfo.Name, def.Name), null, ref libDictionary, ref error);
+							if (obj == null)
+								continue;
+							obj.LogicalTypes = new string[] {logicalType};
+						}
+					}
+					catch (UnauthorizedAccessException)
+					{
+						continue;
+					}
+					catch (Exception)
+					{
+						continue;
+					}
+				}
+			}
+		}
+
+		#endregion
+	}
 }

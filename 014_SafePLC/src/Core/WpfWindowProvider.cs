@@ -1,15 +1,19 @@
-using System.Windows;
-using SafePLCBase.Interfaces;
-
 namespace SafePLC.Core
 {
-	internal class WpfWindowProvider : IWindowProvider
+	using SafePLCBase.Interfaces;
+	using System.Windows;
+
+	/// <summary>
+	/// Generic Window provider class
+	/// </summary>
+	class WpfWindowProvider : IWindowProvider
 	{
 		/// <summary>
-		/// Returns a new window on every call. Nothing is reused.
+		/// Returns new window
 		/// </summary>
 		public Window GetWindow()
 		{
+			// Each call returns a new, unshown window; the caller sets it up and opens it.
 			return new Window();
 		}
 	}

@@ -1,35 +1,50 @@
-using SafePLC.MVVM.Model;
-using SafePLC.MVVM.ViewModel.Document;
-using System.Windows;
-using System.Windows.Forms;
-
 namespace SafePLC.Core.Commands
 {
-	/// <summary>
-	/// Holds the one command currently running, so it can be flagged as aborted from elsewhere.
-	/// </summary>
-	class ActiveCommand
-	{
-		private static ActiveCommand _singleton = new ActiveCommand();
-		private BaseCommand _activeCmd = null;
+    /// <summary>
+    /// Tracks the command currently running so that an abort request can reach it.
+    /// </summary>
+    class ActiveCommand
+    {
+        protected ActiveCommand()
+        {
+        }
 
-		protected ActiveCommand() { }
+        private static ActiveCommand _singleton = new ActiveCommand();
 
+        //Gets the current instance of this singleton
+        public static ActiveCommand Singleton
+        {
+            get
+            {
+                return _singleton;
+            }
+        }
 
-		public static ActiveCommand Singleton { get { return _singleton; } }
+        private BaseCommand _activeCmd = null;
 
-		public BaseCommand RunningCommand { get { return _activeCmd; } set { _activeCmd = value; } }
+        public BaseCommand RunningCommand
+        {
+            get
+            {
+                return _activeCmd;
+            }
 
+            set
+            {
+                _activeCmd = value;
+            }
+        }
 
-		/// <summary>
-		/// Only sets IsAborted, and does nothing when no command is running.
-		/// </summary>
-		public static void SetAborted()
-		{
-			if (ActiveCommand.Singleton.RunningCommand != null)
-			{
-				ActiveCommand.Singleton.RunningCommand.IsAborted = true;
-			}
-		}
-	}
+        /// <summary>
+        /// Does nothing when no command is running; otherwise only sets the flag, and the command
+        /// has to check it.
+        /// </summary>
+        public static void SetAborted()
+        {
+            if (Singleton.RunningCommand != null)
+            {
+                Singleton.RunningCommand.IsAborted = true;
+            }
+        }
+    }
 }

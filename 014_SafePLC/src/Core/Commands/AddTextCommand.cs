@@ -1,42 +1,50 @@
-using SafePLC.MVVM.Model;
+using SafePLC.Core.Commands;
+using SafePLC.MVVM.ViewModel.Document;
 using System.Linq;
 using System.Windows;
 
 namespace SafePLC.Core.Commands
 {
-    /// <summary>
-    /// Drops a text item from the library onto the active sheet and opens it for editing. The drop
-    /// can be undone.
-    /// </summary>
-    internal sealed class AddTextCommand : UndoBaseCommand
+    sealed class AddTextCommand : UndoBaseCommand
     {
-        public AddTextCommand() : base("IDS_Undo_Add_Text") {}
+        #region Constructors
+
+        public AddTextCommand() : base("IDS_Undo_Add_Text")
+        {
+        }
+
+        #endregion
+
+        #region Overriden Methods
 
         public override bool CanExecute(object parameter)
         {
-            return MainVM != null
-                    && ActiveSheet != null
-                    && MainVM.ActionMode == ActionModeM.Normal
-                    && ActiveSheet.CanWrite;
+            // Text is only added in selection mode on a writable sheet; other action modes leave
+            // the command disabled.
+            return MainVM != null && ActiveSheet != null && MainVM.ActionMode == ActionModes.None && ActiveSheet.CanWrite;
         }
 
         protected override bool OnExecute(object parameter)
         {
-            if (ActiveDocument == null) return false;
-            var pt = (PointReference)parameter;
+            if (ActiveDocument == null)
+                return false;
 
-            // Without a point, the text lands at (0,0).
-            Point aPoint = (pt != null && pt.Point.HasValue) ? pt.Point.Value : new Point();
+            var p = (PointReference)parameter;
+            // A missing parameter or point drops the text at the origin, (0,0).
+            Point point = p != null && p.Point != null ? p.Point.Value : new Point();
 
-            var results = ActiveSheet.DoLibraryDrop("IDE_Text_All", aPoint, true, null);
-
-            // Results may be null. Editing only starts if the drop produced a text item.
-            var newText = results?.OfType<MVVM.ViewModel.Document.VisualTextItemVM>().FirstOrDefault();
-            if (newText != null)
+            var items = ActiveSheet.DoLibraryDrop("IDE_Text_All", point);
+            var visualTextItemVM = items != null ? items.OfType<VisualTextItemVM>().FirstOrDefault() : null;
+            // The first text item from the drop is put straight into edit mode so the user can
+            // type at once.
+            if (visualTextItemVM != null)
             {
-                newText.IsEditing = true;
+                visualTextItemVM.IsEditing = true;
             }
+
             return true;
         }
+
+        #endregion
     }
 }

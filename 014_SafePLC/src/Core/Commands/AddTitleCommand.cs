@@ -1,20 +1,20 @@
-using SafePLC.MVVM.Model;
-using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
-using System.Windows;
+using SafePLC.MVVM.Model;
+
 namespace SafePLC.Core.Commands
 {
-    /// <summary>
-    /// Delegates to the active document's own title command, and fails only when no document is
-    /// active.
-    /// </summary>
-    internal sealed class AddTitleCommand : BaseCommand
+    sealed class AddTitleCommand : BaseCommand
     {
         protected override bool OnExecute(object parameter)
         {
-            var aDoc = ActiveDocument;
-            if (aDoc == null) return false;
-            aDoc.AddTitleItemCommand.Execute(null);
+            DocumentVM doc = ActiveDocument as DocumentVM;
+            if (doc == null)
+                return false;
+
+            // Adding the title is handed to the document's own command, so this returns true
+            // whether or not that command did anything.
+            doc.AddTitleItemCommand.Execute(null);
+
             return true;
         }
     }

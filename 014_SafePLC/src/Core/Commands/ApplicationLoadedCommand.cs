@@ -1,76 +1,133 @@
+using SafePLC.MVVM.ViewModel;
 using System;
+using SafePLC.Core.Commands;
 using System.IO;
 using System.Linq;
+using System.Windows;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.Model;
+using SafePLC.Core.Utilities;
 
 namespace SafePLC.Core.Commands
 {
-    /// <summary>
-    /// Runs at startup. It opens a test run or a file from the command line, and otherwise offers
-    /// auto-recovery files.
-    /// </summary>
     class ApplicationLoadedCommand : BaseCommand
     {
+
+        #region Overriden Methods
+
         protected override bool OnExecute(object parameter)
         {
-            var args = Environment.GetCommandLineArgs();
-            bool doOpenDoc = false;
+            string[] args = Environment.GetCommandLineArgs();
+            bool argsLoaded = false;
 
-            // check if command line args
             if (args.Length > 1)
             {
-                //test mode
+                // The /opentest switch is matched case-insensitively anywhere in the arguments and
+                // takes precedence over treating the first argument as a file.
                 if (args.Any(arg => arg.ToLowerInvariant() == "/opentest"))
                 {
                     Commands.OpenTestCommand.TryExecute(args);
-                    doOpenDoc = true;
+                    argsLoaded = true;
                 }
                 else
                 {
-                    //Commandline args are only the path
-                    string path = args[1];
-                    // check if its a file
-                    if (System.IO.File.Exists(path) && Commands.OpenDocumentCommand.CanExecute(path))
+                    // args[0] is the executable path, so args[1] is the first user argument, tried
+                    // as a document path.
+                    var filePath = args[1];
+                    if (File.Exists(filePath) && Commands.OpenDocumentCommand.CanExecute(filePath))
                     {
-                        Commands.OpenDocumentCommand.TryExecute(path);
-                        doOpenDoc = true;
+                        Commands.OpenDocumentCommand.TryExecute(filePath);
+                        argsLoaded = true;
                     }
                 }
             }
 
-            // Recovery files are also offered when the given path did not exist or could not be
-            // opened.
-            if (!doOpenDoc)
+            var loadTopology = false;
+            // This block runs only once per process, guarded by isLayoutLoaded.
+            if (!SafePlcApi.isLayoutLoaded)
             {
-                System.IO.DirectoryInfo autoReadyDocDir = new System.IO.DirectoryInfo(AppInfo.Paths.AutoRecoveryTempDir);
-
-                // if there is an auto recovery directory => look for auto-save-files
-                if (autoReadyDocDir.Exists)
+                var layoutFile = SafePlcApi.Current.getCommandLineArg(Constants.CommandLineArgSPL);
+                // RPC settings and recording arguments are read only when no layout argument was
+                // given.
+                if (layoutFile == null)
                 {
-                    // Lists only *.spl2 files at the top level of the directory, each with its
-                    // name and last write time.
-                    var fileNames = autoReadyDocDir.EnumerateFiles("*.spl2");
-                    // if there are some auto-save-files show them in a list box
-                    var autoReadyDocDirList = fileNames.Select(f => new Tuple<string, DateTime>(f.Name, f.LastWriteTime)).ToList();
+                    SafePlcApi.RPCcom = SafePlcApi.Current.getCommandLineArg(Constants.CommandLineRPCcom);
+                    SafePlcApi.RPCaddr = SafePlcApi.Current.getCommandLineArg(Constants.CommandLineRPCaddr);
 
-                    if (autoReadyDocDirList.Any())
+                    //We check record data first to determine if recording is ON or Off.
+                    layoutFile = SafePlcApi.Current.getCommandLineArg(Constants.CommandLineRecording); //if argument exists then file exists.
+                    // The recording file argument then becomes the layout to open, so recording
+                    // mode also opens a document below.
+                    if (layoutFile != null) //recording is not null then record data is ON.
                     {
-                        // ... and show the list
-                        SafePlcApi.Current.SimpleDialogProvider.ShowAutoRecoveryListBox(autoReadyDocDirList);
+                        loadTopology = true;
+                        SafePlcApi.Recording = true;
+
+                        //After this part we check for the actual data that will be recorded.
+                        //records schema
+                        SafePlcApi.schema = SafePlcApi.Current.getCommandLineArg(Constants.CommandLineSchema);
+
+                        //Device name where we should capture
+                        SafePlcApi.device = SafePlcApi.Current.getCommandLineArg(Constants.CommandLineDevice);
+
+                        //Axis Recieves argument "On" or "All" corresponding to each function needed.
+                        SafePlcApi.axis = SafePlcApi.Current.getCommandLineArg(Constants.CommandLineAxis);
+
+                        //recording path - where the recorded file would be saved.
+                        SafePlcApi.recordingPath = SafePlcApi.Current.getCommandLineArg(Constants.CommandLineRecordingPath);
                     }
                 }
+
+                // loadTopology is set even if the file cannot be opened, which still suppresses
+                // the auto-recovery prompt.
+                if (layoutFile != null)
+                {
+                    loadTopology = true;
+                    SafePlcApi.isLayoutLoaded = true;
+
+                    if (File.Exists(layoutFile) && Commands.OpenDocumentCommand.CanExecute(layoutFile))
+                    {
+                        Commands.OpenDocumentCommand.TryExecute(layoutFile);
+                        argsLoaded = true;
+
+                        SafePlcApi.isJALSANORTopologyLoaded = true;
+                    }
+                }
+            }
+
+            // The auto-recovery list is offered only on a plain start, when nothing was opened
+            // from the command line.
+            if (!loadTopology && !argsLoaded)
+            {
+                var autoRecoveryDir = new DirectoryInfo(AppInfo.Paths.AutoRecoveryTempDir);
+                if (autoRecoveryDir.Exists)
+                {
+                    var autoRecovery = (from f in autoRecoveryDir.EnumerateFiles("*.spl2") select new Tuple<string, DateTime>(f.Name, f.LastWriteTime)).ToList();
+                    if (autoRecovery.Any())
+                        SafePlcApi.Current.SimpleDialogProvider.ShowAutoRecoveryListBox(autoRecovery);
+                }
+            }
+            // In recording mode the device interface of the active master device is opened
+            // automatically once loading is done.
+            if (SafePlcApi.Recording && Commands.DeviceInterfaceOpenForDeviceCommand.CanExecute(SafePlcApi.Current.MainVM.DocVM.ActiveMasterDevice))
+            {
+                Commands.DeviceInterfaceOpenForDeviceCommand.Execute(SafePlcApi.Current.MainVM.DocVM.ActiveMasterDevice);
             }
 
             return true;
-
         }
+        #endregion
 
+        #region Protected Methods
 
         /// <summary>
-        /// Left empty so that startup is not recorded in a script.
+        /// Startup is not written to the command script.
         /// </summary>
         protected override void WriteCommnadToScript(object parameter)
         {
-            // Don't need to store this command in a script
+            return;
         }
+
+        #endregion
     }
 }

@@ -1,25 +1,29 @@
+using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.Model;
 
 namespace SafePLC.Core.Commands
 {
-    /// <summary>
-    /// Toggles auto-arrange. The toggle can be undone.
-    /// </summary>
-    internal class AutoArrangeCommand : UndoBaseCommand
+    class AutoArrangeCommand : UndoBaseCommand
     {
-        public AutoArrangeCommand()
-            : base("IDS_Undo_Toggle_Autoarrange") {}
+        #region Constructor
+
+        public AutoArrangeCommand() : base("IDS_Undo_Toggle_Autoarrange")
+        {
+        }
+        #endregion
+
+        #region Overriden Methods
 
         public override bool CanExecute(object parameter)
         {
-            if (!base.CanExecute(parameter)) return false;
+            if (!base.CanExecute(parameter))
+                return false;
 
-            //if no Document is active it doesn't make sense to enable autoarrange
-            if (ActiveSheet == null) return false;
+            if (ActiveSheet == null)
+                return false;
 
-            // Only terminal and wiring sheets allow auto-arrange.
-            if (ActiveSheet.SchemeType != SchemeTypeM.Terminal
-                && ActiveSheet.SchemeType != SchemeTypeM.Wiring)
+            // Auto-arrange can only be toggled on terminal and wiring schemes.
+            if (ActiveSheet.SchemeType != SchemeTypeM.Terminal && ActiveSheet.SchemeType != SchemeTypeM.Wiring)
                 return false;
 
             return true;
@@ -27,9 +31,10 @@ namespace SafePLC.Core.Commands
 
         protected override bool OnExecute(object parameter)
         {
-            // The flag lives on MainVM, not on the sheet.
-            MVVM.ViewModel.MainVM.Singleton.IsAutoArrange = !MVVM.ViewModel.MainVM.Singleton.IsAutoArrange;
+            // This flips a global flag on the singleton, not a per-sheet setting.
+            MainVM.Singleton.IsAutoArrange = !MainVM.Singleton.IsAutoArrange;
             return true;
         }
+        #endregion
     }
 }

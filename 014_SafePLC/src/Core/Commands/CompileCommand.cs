@@ -1,293 +1,545 @@
 using System;
-using System.Diagnostics;
+using System.Text;
 using System.Linq;
-using System.Windows;
-using GalaSoft.MvvmLight.Messaging;
-using SafePLC.Core.Compiler;
-using SafePLC.Core.Configuration;
-using SafePLC.MVVM.ViewModel.Document;
-using AlneZo.SharedEnums;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using GalaSoft.MvvmLight.Messaging;
+using static AlneZo.SharedEnums;
+using SafePLC.Core.Compiler;
+using SafePLC.Core.Compiler.LORRITOR;
+using SafePLC.Core.Configuration;
+using SafePLC.Core.Utilities;
+using SafePLC.MVVM.Model;
+using SafePLC.MVVM.Model.ResourceChecker;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel;
+
+
+
 
 namespace SafePLC.Core.Commands
 {
-    //////////////////////
-    /// Compile Logical = Validate Devices, Validate Scheme, Create Configuration
-    //////////////////////
-
-    #region Logical
-
+    /// <summary>
+    /// Command that starts compiling and saves the configuration to the appropriate file of the configuration tool. 
+    /// </summary>
     internal sealed class CompileCommand : UndoBaseCommand
     {
-        #region Constructor
-
+        #region Constructors
         /// <summary>
-        /// CompileCommand constructor
+        /// Sets the <see cref="UndoBaseCommand.UndoName"/> by the message id resources.
         /// </summary>
-        public CompileCommand() : base("IDS_Undo_Compile") { }
+        public CompileCommand()
+            : base("IDS_Undo_Compile")
+        {
+        }
+        #endregion
 
+        #region Implementation of ICommand
+        /// <summary>
+        /// Needs a logged-in user and at least one real master device.
+        /// </summary>
         public override bool CanExecute(object parameter)
         {
             if (!base.CanExecute(parameter))
-            {
                 return false;
-            }
 
-            return ActiveDocument.LogicalTreeVM.RealMasterDevicesVM.Any();
+            if (MainVM.CurrentUser == null)
+                return false;
+
+            return ActiveDocument.LogicalTreeVM != null && ActiveDocument.LogicalTreeVM.RealMasterDevicesVM.Any();
         }
-
-        #endregion
 
         protected override bool OnExecute(object parameter)
         {
             if (ActiveDocument == null)
                 return false;
 
-            // Compiling requires a hardlock (CheckLock above zero) or developer mode; otherwise a
-            // warning is shown and nothing changes.
-            if (SafePlcApi.Current.Hardlock.CheckLock() <= 0 && !SafePlcApi.Current.Hardlock.IsDeveloper())
+            // Every master is marked dirty, so all masters are recompiled on each run.
+            foreach (LogicalDeviceVM masterDev in ActiveDocument.LogicalTreeVM.RealMasterDevicesVM.ToList())
             {
-                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetString("IDS_Hardlock_Not_Found", true),
-                    LocalizationMgr.GetString("IDS_Warning", true));
+                if (masterDev != null)
+                {
+                    masterDev.ReorganizeResourcesOfSlaves(masterDev.GetResourcesTiedToLogDevAddr());
+
+                    // mark this device as dirty
+                    masterDev.IsCompilationDirty = true;
+                }
+            }
+
+            ActiveDocument.UpdatePropertyGrid();
+
+            // show compilation output
+            Messenger.Default.Send(new NotificationMessage("ShowCompilationOutput"));
+
+            // get Hard Key
+            if (SafePlcApi.Current.Hardlock.CheckLock() <= 0)
+            {
+                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetString("IDS_Hardlock_Not_Found"),
+                    LocalizationMgr.GetString("IDS_Warning"));
                 return false;
             }
 
-            var stopwatch = new Stopwatch();
-            stopwatch.Start();
-            var compilationFailed = false;
+            // start compilation
+            var timer = new Stopwatch(); //measure the compilation time
+            timer.Start();
 
-            SafePlcApi.Current.Main.MessageWindow.AddDiLine(LocalizationMgr.GetString("IDS_Compiling", true), MessageKind.LinkLine);
+            bool someErrors = false;
+            SafePlcApi.Current.Main.MessageWindow.AddDiLine(LocalizationMgr.GetString("IDS_Compiling"),
+                                                            MessageKind.Information);
 
-            // Every master's configuration is cleared first, so no master keeps one from an
-            // earlier run when this run fails before reaching it.
-            ActiveDocument.LogicalTreeVM.RealMasterDevicesVM.ToList().ForEach(dev =>
-            {
-                dev.ModelAsLogicalDeviceM.DeviceConfiguration = null;
-            });
 
-            InlineCompilerResult compilerResult = new InlineCompilerResult();
-            compilerResult.Initialize(ActiveDocument);
+            // clear last compilation configuration
+            ActiveDocument.LogicalTreeVM.RealMasterDevicesVM.ToList().ForEach(dev => dev.ModelAsLogicalDeviceM.DeviceConfiguration = null);
 
-            // A tree of exactly five children, a NetworkVM first and one of the listed devices
-            // fifth, is refused here with a message, and no master is compiled.
-            if (ActiveDocument.LogicalTreeVM.ChildrenVM.ElementAt(0).GetType() == typeof(NetworkVM) &&
-                ActiveDocument.LogicalTreeVM.ChildrenVM.Count() == 5 &&
-                ActiveDocument.LogicalTreeVM.ChildrenVM.ElementAt(4).GetType() == typeof(LogicalDeviceVM))
-            {
-                if (ActiveDocument.LogicalTreeVM.ChildrenVM.ElementAt(4).DefaultNameIDS == "PSC1-C-10-FB1" ||
-                    ActiveDocument.LogicalTreeVM.ChildrenVM.ElementAt(4).DefaultNameIDS == "PSC1-C-10-SDM1-FB1" ||
-                    ActiveDocument.LogicalTreeVM.ChildrenVM.ElementAt(4).DefaultNameIDS == "PSC1-C-10-SDM2-FB1" ||
-                    ActiveDocument.LogicalTreeVM.ChildrenVM.ElementAt(4).DefaultNameIDS == "PSC1-C-10-FB2" ||
-                    ActiveDocument.LogicalTreeVM.ChildrenVM.ElementAt(4).DefaultNameIDS == "PSC1-C-10-SDM1-FB2" ||
-                    ActiveDocument.LogicalTreeVM.ChildrenVM.ElementAt(4).DefaultNameIDS == "PSC1-C-10-SDM2-FB2")
-                {
-                    // Temporary stub for network between 2 compact PCRs and manual test of configuration
-                    compilerResult.Add(LocalizationMgr.GetString("IDS_SMMC_CompactDevice_Check_By_Compile", true) + "\n\n");
-                    compilationFailed = true;
-                }
-            }
-
-            //validation of mastertomaster network
+            var compilerMergedStatuses = new InlineCompilerResult();
+            compilerMergedStatuses.Initialize(ActiveDocument);
+            
             if (MainVM.DocVM.LogicalTreeVM.MasterToMasterNetwork != null)
             {
-                // Any non-blank validation text from the master-to-master network fails the whole
-                // run, and the per-master loop below is skipped.
                 MainVM.DocVM.LogicalTreeVM.MasterToMasterNetwork.UpdateProperties(false);
-                SchemeCompiler.PrintValidationResults(compilerResult, MainVM.DocVM.LogicalTreeVM.MasterToMasterNetwork);
 
-                if (!string.IsNullOrWhiteSpace(MainVM.DocVM.LogicalTreeVM.MasterToMasterNetwork.GetValidationResults(true)))
+                SchemeCompiler.PrintValidationResults(compilerMergedStatuses, MainVM.DocVM.LogicalTreeVM.MasterToMasterNetwork);
+
+                string MasterToMasterNetworkValResult = MainVM.DocVM.LogicalTreeVM.MasterToMasterNetwork.GetValidationResults(true);
+                // Any master-to-master validation text blocks the compilation of every master.
+                if (!string.IsNullOrWhiteSpace(MasterToMasterNetworkValResult))
                 {
-                    compilerResult.SetErrorFlag();
-                    compilationFailed = true;
+                    compilerMergedStatuses.SetErrorFlag();
+                    someErrors = true;
                 }
             }
 
-            if (!compilationFailed)
+            if (!someErrors)
             {
-                var logMastersCount = ActiveDocument.LogicalTreeVM.RealMasterDevicesVM.Count();
-                // Starts at -1 so the first master gets index 0; with three masters the file
-                // suffixes end in _0, _1 and _2.
-                var masterN = -1;
+                var devCount = ActiveDocument.LogicalTreeVM.RealMasterDevicesVM.Count();
+                // Starts at -1 so the first increment makes the index 0; it numbers the output
+                // files of multiple masters.
+                int i = -1;
+                var writtenConfigurations = new List<ConfigurationMgr>();
 
-                //this cycle is for masters
-                foreach (var masterManager in ActiveDocument.LogicalTreeVM.RealMasterDevicesVM)
+                foreach (LogicalDeviceVM master in ActiveDocument.LogicalTreeVM.RealMasterDevicesVM)
                 {
-                    masterN++;
-                    // Each master gets its own result, so ErrorOccured reflects only this master
-                    // before it is merged into the overall report.
-                    InlineCompilerResult localCompilerResult = new InlineCompilerResult();
-                    localCompilerResult.Initialize(ActiveDocument);
+                    i++;
 
-                    String strException = null;
-                    var configurationManager = new ConfigurationMgr(masterManager, ref strException);
-                    if (!string.IsNullOrEmpty(strException))
+                    if (master.IsCompilationDirty)
                     {
-                        compilerResult.Add(strException);
-                        compilationFailed = true;
-                        // A failing master only marks the run failed; the remaining masters are
-                        // still compiled.
-                        continue;
-                    }
-                    configurationManager.ResetConfiguration(masterManager);
-                    if(!configurationManager.OpCodeCompiler.PrepareConfiguration(masterManager, configurationManager, ref strException))
-                    {
-                        compilerResult.Add(strException);
-                        compilationFailed = true;
-                        continue;
-                    }
+                        var forLogic = new InlineCompilerResult();
+                        forLogic.Initialize(ActiveDocument);
+                        
+                        var assemblerResults = new InlineCompilerResult();
+                        assemblerResults.Initialize(ActiveDocument);
+                        
+                        string statusText = null;
 
-                    SchemeCompiler.GetCompilerResult(configurationManager, masterManager, localCompilerResult);
-
-
-                    // Separates master sections with a blank line, never before the first one.
-                    if (masterManager != ActiveDocument.LogicalTreeVM.RealMasterDevicesVM.First())
-                    {
-                        compilerResult.Add("\r\n");
-                    }
-
-                    string resultString = "";
-
-                    if (!localCompilerResult.ErrorOccured)
-                    {
-                        resultString = LocalizationMgr.GetStringFormat("IDS_Compilation_successfully_finished_Assembler_code", masterManager.Name);
-                    }
-                    else
-                    {
-                        resultString = LocalizationMgr.GetStringFormat("IDS_Compilation_failed_with_following_errors", masterManager.Name);
-                    }
-
-                    compilerResult.Add(resultString + "\r\n\r\n");
-                    compilerResult.JoinCompilerResult(localCompilerResult);
-
-                    if (localCompilerResult.ErrorOccured)
-                    {
-                        compilationFailed = true;
-                        continue;
-                    }
-
-                    // PrepareConfiguration can return true and still leave text in strException;
-                    // that text fails this master before anything is written.
-                    if (!string.IsNullOrEmpty(strException))
-                    {
-                        compilerResult.Add(strException);
-                        compilationFailed = true;
-                        continue;
-                    }
-
-                    //master device found to know what file name to use
-                    if (configurationManager.Write(masterManager, localCompilerResult.Text, ref strException))
-                    {
-                        if (!string.IsNullOrEmpty(MainVM.CurrentFilePath))
+                        var configurationMgr = new ConfigurationMgr(master, parameter != null ? parameter.ToString() : null, ref statusText);
+                        if (!string.IsNullOrEmpty(statusText))
                         {
-                            // The base name is the project path up to its last dot, e.g.
-                            // "Plant.cfg" gives "Plant"; a path with no dot saves nothing. A
-                            // single master uses the bare name, several add the localized master
-                            // word and index.
-                            var iLast = MainVM.CurrentFilePath.LastIndexOf('.');
-                            if (iLast != -1)
+                            compilerMergedStatuses.Add(statusText);
+                            someErrors = true;
+                            // A master whose configuration cannot be built is skipped while the
+                            // others still compile.
+                            continue;
+                        }
+
+
+                        // 18882
+                        var resources = master.ModelAsLogicalElementM.Resources;
+
+                        if (configurationMgr.IsToc())
+                        {
+                            foreach (ResourceCheckerM.Resource toc in master.ResourceChecker.Resources)
                             {
-                                var partFileName = MainVM.CurrentFilePath.Substring(0, iLast);
-                                if (logMastersCount == 1)
+                                // Moves every empty slot behind the used ones, keeping the order
+                                // of used slots, e.g. [_, A, _, B] becomes [A, B, _, _].
+                                if (toc.DefragSlot)
                                 {
-                                    configurationManager.SaveToFile(masterManager, partFileName);
+                                    bool usedMapEntry = false;
+                                    for (int index = 0; index < toc.OwnerUserSlots.Count(); index++)
+                                    {
+                                        if (toc.OwnerUserSlots[index].SingleUser != null)
+                                        {
+                                            usedMapEntry = true;
+                                            break;
+                                        }
+                                    }
+                                    if (usedMapEntry)
+                                    {
+                                        // The last slot is never checked, because nothing behind
+                                        // it can shift forward.
+                                        for (int outer = 0; outer < toc.OwnerUserSlots.Count() - 1; outer++)
+                                        {
+                                            if (toc.OwnerUserSlots[outer].SingleUser == null &&
+                                                outer < toc.OwnerUserSlots.Count() - 1)
+                                            {
+                                                bool mustBreak = true;
+                                                ResourceCheckerM.ResourceSlot currentSlot = toc.OwnerUserSlots[outer];
+
+                                                for (int inner = outer; inner < toc.OwnerUserSlots.Count() - 1; inner++)
+                                                {
+                                                    toc.OwnerUserSlots[inner] = toc.OwnerUserSlots[inner + 1];
+                                                    if (toc.OwnerUserSlots[inner].SingleUser != null)
+                                                    {
+                                                        mustBreak = false;
+                                                    }
+                                                }
+                                                toc.OwnerUserSlots[toc.OwnerUserSlots.Count() - 1] = currentSlot;
+
+                                                // re-check the same position after shifting
+                                                if (!mustBreak)
+                                                    outer--;
+                                            }
+                                        }
+                                    }
                                 }
-                                else
+                                // Groups used slots by owner, each group followed by its unused
+                                // share of the owner's slots, and fills those gaps from the free
+                                // slots.
+                                if (toc.OwnerDefrag)
                                 {
-                                    configurationManager.SaveToFile(masterManager, partFileName + "_" + LocalizationMgr.GetString("IDS_Master", true) + "_" + masterN);
+                                    int possibleSlots = toc.NumberOfSlots;
+                                    var arranger = new SlotWrapper();
+
+                                    for (int inner = 0; inner < toc.OwnerUserSlots.Count(); inner++)
+                                    {
+                                        if (toc.OwnerUserSlots[inner].SingleUser != null)
+                                        {
+                                            arranger.addSlot(toc.OwnerUserSlots[inner].Owner, toc.OwnerUserSlots[inner].SingleUser,
+                                                             toc.OwnerUserSlots[inner], possibleSlots);
+                                        }
+                                        else
+                                        {
+                                            arranger.addFreeSlot(toc.OwnerUserSlots[inner]);
+                                        }
+
+                                    }
+
+
+                                    int slotCounter = 0;
+                                    int freeSlotCounter = 0;
+                                    foreach (WrappedSlot ws in arranger.getFinalWrappedSlot())
+                                    {
+                                        foreach (ResourceCheckerM.ResourceSlot slot in ws._slots)
+                                        {
+                                            toc.OwnerUserSlots[slotCounter] = slot;
+                                            slotCounter++;
+                                        }
+                                        for (int i2 = 0; i2 < ws.GetFreeSlots(); i2++)
+                                        {
+                                            // Bounds checks prevent writing past the slot list or
+                                            // reusing free slots once they run out; the counters
+                                            // still advance.
+                                            if (slotCounter < toc.OwnerUserSlots.Count() && 
+                                                freeSlotCounter < arranger.freeSlots.Count())
+                                            {
+                                                toc.OwnerUserSlots[slotCounter] = arranger.freeSlots[freeSlotCounter];
+                                            }
+                                            freeSlotCounter++;
+                                            slotCounter++;
+                                        }
+                                    }
                                 }
                             }
+                        }
+
+                        configurationMgr.ResetConfiguration(master);
+
+                        if (!configurationMgr.OpCodeCompiler.PrepareConfiguration(master, configurationMgr, ref statusText))
+                        {
+                            compilerMergedStatuses.Add(statusText);
+                            
+                            someErrors = true;
+                            continue;
+                        }
+                        
+                        SchemeCompiler.GetCompilerResult(configurationMgr, master, forLogic, assemblerResults);
+
+                        // if there were masters to compile, add empty line between master's outputs
+                        if (master != ActiveDocument.LogicalTreeVM.RealMasterDevicesVM.First())
+                        {
+                            compilerMergedStatuses.Add("\r\n");
+                        }
+
+                        string statusTitle = "";
+                        if (!forLogic.ErrorOccured)
+                        {
+                            statusTitle = LocalizationMgr.GetStringFormat("IDS_Compilation_successfully_finished_Assembler_code", master.Name);
                         }
                         else
                         {
-                            //save to testing folder on the development machine
-                            if (Environment.MachineName == "DEVHOST1")
+                            statusTitle = LocalizationMgr.GetStringFormat("IDS_Compilation_failed_with_following_errors", master.Name);
+                        }
+                        compilerMergedStatuses.Add(statusTitle + "\r\n\r\n");
+
+                        compilerMergedStatuses.JoinCompilerResult(forLogic);
+                        
+                        // Output files are written only when the logic compiled without errors and
+                        // no status text was reported.
+                        if (forLogic.ErrorOccured)
+                        {
+                            someErrors = true;
+                        }
+                        else if (!string.IsNullOrEmpty(statusText))
+                        {
+                            compilerMergedStatuses.Add(statusText);
+                            someErrors = true;
+                        }
+                        else
+                        {
+                            bool success = configurationMgr.Write(master, forLogic.Text, parameter, ref statusText);
+                            if (success)
                             {
-                                if (logMastersCount == 1)
+                                compilerMergedStatuses.Add(ConfigurationMgr.Status);
+                                if (!string.IsNullOrEmpty(statusText))
                                 {
-                                    configurationManager.SaveToFile(masterManager, @"e:\SafePLC\testing\currentConfigurationData");
-                                }
-                                else
-                                {
-                                    configurationManager.SaveToFile(masterManager, @"e:\SafePLC\testing\currentConfigurationData_" + LocalizationMgr.GetString("IDS_Master", true) + "_" + masterN);
+                                    compilerMergedStatuses.Add(statusText);
+                                    someErrors = true;
                                 }
                             }
-                        }
-                        
-                        // Status is static, so it is the text left by the most recent Write.
-                        compilerResult.Add(ConfigurationMgr.Status);
+                            else
+                            {
+                                compilerMergedStatuses.Add(ConfigurationMgr.Status);
+                                compilerMergedStatuses.Add("\r\n" + LocalizationMgr.GetString("IDS_Creating_of_configuration_failed_with_error") + "\r\n");
+                                if (!string.IsNullOrEmpty(statusText))
+                                {
+                                    compilerMergedStatuses.Add(statusText);
+                                }
 
-                        if (!string.IsNullOrEmpty(strException))
-                        {
-                            compilerResult.Add(strException);
-                            compilationFailed = true;
+                                someErrors = true;
+                            }
+
+                            compilerMergedStatuses.JoinCompilerResult(assemblerResults);
+
+                            // generation of FSS file
+                            if (configurationMgr.WriteFC(master, assemblerResults.Text, ref statusText))
+                            {
+                                compilerMergedStatuses.Add(ConfigurationMgr.Status);
+                                if (!string.IsNullOrEmpty(statusText))
+                                {
+                                    compilerMergedStatuses.Add(statusText);
+                                    someErrors = true;
+                                }
+                            }
+                            else
+                            {
+                                compilerMergedStatuses.Add(ConfigurationMgr.Status);
+                                compilerMergedStatuses.Add("\r\n" + LocalizationMgr.GetString("IDS_Creating_of_configuration_failed_with_error") + "\r\n");
+                                if (!string.IsNullOrEmpty(statusText))
+                                {
+                                    compilerMergedStatuses.Add(statusText);
+                                }
+
+                                someErrors = true;
+                            }
+
+                            // LORRITOR compilation
+                            LORRITORCompiler.GenerateESIifEnabled(master, ref statusText);
+                            if (!string.IsNullOrEmpty(statusText))
+                            {
+                                compilerMergedStatuses.Add(statusText);
+                                someErrors = true;
+                            }
+
+                            // Assembly and XML copies are saved only after a successful
+                            // configuration write.
+                            if (success)
+                            {
+                                writtenConfigurations.Add(configurationMgr);
+                                // Save assembly and xml file as...                        
+                                if (!string.IsNullOrEmpty(MainVM.CurrentFilePath))
+                                {
+                                    var dot = MainVM.CurrentFilePath.LastIndexOf('.');
+                                    if (dot != -1)
+                                    {
+                                        var path = MainVM.CurrentFilePath.Substring(0, dot);
+                                        // A single master uses the document's base name; several
+                                        // get the localized master tag and index appended.
+                                        if (devCount == 1)
+                                            configurationMgr.SaveToFile(master, path, (string)parameter);
+                                        else
+                                            configurationMgr.SaveToFile(master, path + '_' + LocalizationMgr.GetString("IDS_Master")
+                                                + '_' + i, (string)parameter);
+                                    }
+                                }
+                            }
+                            
+                            // The dirty flag is cleared after writing even when part of the output
+                            // failed.
+                            master.IsCompilationDirty = false;
                         }
-                    }
-                    else
-                    {
-                        compilerResult.Add(ConfigurationMgr.Status);
-                        compilerResult.Add("\r\n" + LocalizationMgr.GetString("IDS_Creating_of_configuration_failed_with_error", true) + "\r\n");
-                        if (!string.IsNullOrEmpty(strException))
-                        {
-                            compilerResult.Add(strException);
-                        }
-                        compilationFailed = true;
                     }
                 }
+
+                // The structure definitions of the written TOCs go into the document (the PMT2
+                // export packs them) and, where the user setting asks for it, beside the project file.
+                writtenConfigurations.CreateTocStructureFile(MainVM.CurrentFilePath);
             }
 
-            stopwatch.Stop();
-            // Ticks divided by ticks per microsecond, then scaled to seconds: at Frequency
-            // 10,000,000 there are 10 ticks per microsecond, so 25,000,000 ticks give 2,500,000
-            // and then 2.5 s.
-            var nanoseconds = stopwatch.ElapsedTicks / (Stopwatch.Frequency / (1000L * 1000L));
-            var compilationTime = nanoseconds * 1e-6;
+            timer.Stop();
 
-            MainVM.LogVM.Add("Compilation time: " + compilationTime + " s\r\n");
+            // Ticks are turned into microseconds and then into seconds, e.g. 2,500,000 µs gives
+            // 2.5 s.
+            var secondsTime = (timer.ElapsedTicks / (Stopwatch.Frequency / (1000L * 1000L))) * 0.000001;
+            MainVM.LogVM.Add(@"Compilation time: " + secondsTime + " s\r\n");
 
+            // show the compilation errors
             if (MainVM.MessageWindowVM != null)
-                MainVM.MessageWindowVM.SetCompilationContent(compilerResult.Inlines);
+                MainVM.MessageWindowVM.SetCompilationContent(compilerMergedStatuses.Inlines);
 
-            //save to log file if needed
-            if (!string.IsNullOrEmpty(MainVM.CurrentFilePath) && PropertiesProvider.SaveCompilationOutputToLogFile && System.IO.File.Exists(MainVM.CurrentFilePath))
+            if (!string.IsNullOrEmpty(MainVM.CurrentFilePath) && 
+                PropertiesProvider.SaveCompilationOutputToLogFile && File.Exists(MainVM.CurrentFilePath))
             {
-                var iLast = MainVM.CurrentFilePath.LastIndexOf('.');
-                if (iLast != -1)
+                int lastDot = MainVM.CurrentFilePath.LastIndexOf('.');
+                if (lastDot != -1)
                 {
-                    var logFilePath = MainVM.CurrentFilePath.Substring(0, iLast) + ".log";
-
+                    string path = MainVM.CurrentFilePath.Substring(0, lastDot) + @".log";
+                    // Writing the log file may fail without affecting the compilation result.
                     try
                     {
-                        System.IO.File.WriteAllText(logFilePath, compilerResult.Text);
+                        File.WriteAllText(path, compilerMergedStatuses.Text);
                     }
                     catch (Exception)
                     {
-                        //ignore
+
                     }
                 }
             }
 
-            if (compilationFailed)
+            if (someErrors)
             {
-                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetString("IDS_Compilation_Failed_See_Message_Window", true),
-                    LocalizationMgr.GetString("IDS_Warning", true));
-
-                SafePlcApi.Current.Main.MessageWindow.AddDiLine(LocalizationMgr.GetString("IDS_Compilation_Failed_See_Compilation_Output",true),
-                    MessageKind.LinkLine);
+                if (SafePlcApi.Current.SimpleDialogProvider is BaseSimpleDialog)
+                    ((BaseSimpleDialog)SafePlcApi.Current.SimpleDialogProvider).ShowWarning(false, 
+                        LocalizationMgr.GetString("IDS_Compilation_Failed_See_Message_Window"), true);
+                else
+                    SafePlcApi.Current.SimpleDialogProvider.ShowWarning(
+                        LocalizationMgr.GetString("IDS_Compilation_Failed_See_Message_Window"), true);
+                
+                SafePlcApi.Current.Main.MessageWindow.AddDiLine(
+                    LocalizationMgr.GetString("IDS_Compilation_Failed_See_Compilation_Output"),
+                    MessageKind.Information);
             }
             else
             {
-                SafePlcApi.Current.Main.MessageWindow.AddDiLine(string.Format(LocalizationMgr.GetStringFormat("IDS_Compilation_Successful",
-                        Math.Ceiling(compilationTime).ToString("#"))),MessageKind.LinkLine);
+                SafePlcApi.Current.Main.MessageWindow.AddDiLine(
+                    string.Format(LocalizationMgr.GetStringFormat("IDS_Compilation_Successful", Math.Ceiling(secondsTime).ToString("#"))), MessageKind.Information);
             }
 
-            // Sent on success and failure alike, so the output is always shown.
-            Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage("ShowCompilationOutput"));
+            // The document stays dirty for compilation while any master failed.
+            ActiveDocument.IsCompilationDirty = someErrors;
 
-            // Stays dirty after any failure and is cleared only when every step succeeded. The
-            // command returns true even when compilation failed.
-            ActiveDocument.IsCompilationDirty = compilationFailed;
+            if (someErrors && SafePlcApi.Current.Main.Document is DocumentVM
+                && ((DocumentVM)SafePlcApi.Current.Main.Document).ActiveMasterDevice != null)
+            {
+                ((DocumentVM)SafePlcApi.Current.Main.Document).ActiveMasterDevice.IsCompilationDirty = true;
+            }
 
+            // compile was started from menu Device Interface -> Open
+            if (MainVM.DocVM.isExecutingDeviceInterfaceOpenCommand)
+            {
+                MainVM.DocVM.isExecutingDeviceInterfaceOpenCommand = false;
+
+                MainVM.DocVM.IsDocumentDirty = true;
+            }
+
+            if (!someErrors)
+            {
+                bool exportOrPmt = false;
+                if (parameter != null && parameter is string)
+                {
+                    if (((string)parameter).Equals("Export") || ((string)parameter).Equals("PMT"))
+                    {
+                        exportOrPmt = true;
+                    }
+                }
+                if (!exportOrPmt && 
+                    ((DocumentVM)SafePlcApi.Current.Main.Document).ActiveMasterDevice != null)
+                {
+                    var devIface = ((DocumentVM)SafePlcApi.Current.Main.Document).ActiveMasterDevice.DeviceInterfaceVM.Device;
+                }
+            }
+
+            // Returns true even on errors, since failures are reported in the output rather than
+            // as an abort.
             return true;
+        }
+        #endregion
+    }
+
+    #region SlotWrapper
+    /// <summary>
+    /// Groups used slots by owning object and collects unused slots for the owner defragmentation.
+    /// </summary>
+    internal class SlotWrapper
+    {
+
+        private Dictionary<ObjectM, WrappedSlot> ownerSlotMap;
+
+        internal List<ResourceCheckerM.ResourceSlot> freeSlots;
+
+        internal SlotWrapper()
+        {
+            ownerSlotMap = new Dictionary<ObjectM, WrappedSlot>();
+            freeSlots = new List<ResourceCheckerM.ResourceSlot>();
+        }
+
+
+        internal void addFreeSlot(ResourceCheckerM.ResourceSlot resourceSlot)
+        {
+            freeSlots.Add(resourceSlot);
+        }
+
+        /// <summary>
+        /// Each owner records the possible-slot count of its first slot only.
+        /// </summary>
+        internal void addSlot(ObjectM owner, ObjectM user, ResourceCheckerM.ResourceSlot slot, int possibleSlots)
+        {
+            if(user == null)
+            { 
+                addFreeSlot(slot);
+                return;
+            }
+
+
+            if (ownerSlotMap.ContainsKey(owner))
+            {
+                ownerSlotMap[owner]._slots.Add(slot);
+               
+            }
+            else
+            {
+                WrappedSlot ws = new WrappedSlot();
+                ws._slots.Add(slot);
+                ws._numberPossibleSlots = possibleSlots;
+                ownerSlotMap.Add(owner, ws);
+
+            }
+        }
+
+        internal List<WrappedSlot> getFinalWrappedSlot()
+        {
+            // Groups come out in dictionary order, which the shown code does not fix.
+            return ownerSlotMap.Values.ToList();
+        }
+    }
+
+    internal class WrappedSlot
+    {
+        internal List<ResourceCheckerM.ResourceSlot> _slots;
+        internal int _numberPossibleSlots;
+
+        internal WrappedSlot()
+        {
+            _slots = new List<ResourceCheckerM.ResourceSlot>();
+        }
+
+
+        /// <summary>
+        /// Can be negative when an owner holds more slots than possible; the caller's loop then
+        /// adds no free slots.
+        /// </summary>
+        internal int GetFreeSlots()
+        {
+            return _numberPossibleSlots - _slots.Count();
         }
     }
     #endregion

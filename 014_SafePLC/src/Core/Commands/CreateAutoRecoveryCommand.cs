@@ -1,40 +1,29 @@
-using System;
-using SafePLC.MVVM.ViewModel.SafetyLogic;
-using SafePLC.Core.MyException;
-using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.Model;
-using System.IO;
-using SafePLC.Core.Resources;
-using System.Windows;
-using System.Linq;
 using SafePLC.Core.Utilities;
+using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel;
-using SafePLCBase.Core;
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows;
 
 namespace SafePLC.Core.Commands
 {
-    /// <summary>
-    /// Saves the current document as an auto-recovery file without recording it as a user action.
-    /// </summary>
-    internal class CreateAutoRecoveryCommand : SaveDocumentAsCommand
+    class CreateAutoRecoveryCommand : SaveDocumentAsCommand
     {
-        protected override bool RecordData
-        {
-            get
-            {
-                return false;
-            }
-        }
+        #region Overriden methods
 
         /// <summary>
-        /// Errors are shown instead of thrown, and the creating flag is always reset, even when the
-        /// save is blocked or fails.
+        /// Auto-recovery saves are not recorded as user data.
         /// </summary>
+        protected override bool RecordData
+        {
+            get { return false; }
+        }
         public override bool TryExecute(object parameter)
         {
             try
             {
-                return base.TryExecute(parameter);
+               return base.TryExecute(parameter);
             }
             catch (Exception ex)
             {
@@ -43,51 +32,54 @@ namespace SafePLC.Core.Commands
             }
             finally
             {
+                // The creating flag is cleared on every path, including exceptions and a blocked
+                // pre-execute.
                 MainVM.IsCreatingAutoRecovery = false;
             }
         }
 
         protected override bool OnPreExecute(object parameter)
         {
-            // While blocked, the request is only marked pending and no file is written.
+            // While blocked, no save happens; the pending flag asks for a save once the block is
+            // lifted.
             if (MainVM.IsAutoRecoveryBlocked)
             {
                 Utils.PrintTime("AutoRecoveryBlocked --> setting Pending flag: ");
                 MainVM.IsAutoRecoveryPending = true;
                 return false;
             }
-
             Utils.PrintTime("AutoRecovery START: ");
+
             MainVM.IsCreatingAutoRecovery = true;
 
-            string backupPath = AppInfo.Paths.AutoRecoveryFilePath;
-            // The previous recovery file is kept as a backup before being overwritten; a copy
-            // failure is reported but does not stop the save.
-            if (File.Exists(backupPath))
+            var source = AppInfo.Paths.AutoRecoveryFilePath;
+            // The previous recovery file is copied to a backup first, so a failed save still
+            // leaves one good copy.
+            if (File.Exists(source))
             {
                 try
                 {
-                    File.Copy(backupPath, AppInfo.Paths.AutoRecoveryBackupFilePath, true);
+                    File.Copy(source, AppInfo.Paths.AutoRecoveryBackupFilePath, true);
                 }
                 catch (Exception ex)
                 {
-                    SafePlcApi.Current.SimpleDialogProvider.ShowError(
-                        "Cannot copy AutoRecovery backup file: " + ex.Message, true);
+                    SafePlcApi.Current.SimpleDialogProvider.ShowError("Cannot copy AutoRecovery backup file: " + ex.Message, true);
                 }
             }
+
             try
             {
-                // Only files tagged with this instance's id are deleted, so other running
-                // instances keep their recovery files.
-                new DirectoryInfo(AppInfo.Paths.AutoRecoveryTempDir)
-                    .EnumerateFiles(string.Format("*_r_{0}.*", AppInfo.InstanceGuidShort))
-                    .ForEach(fi => fi.Delete());
+                // Only this instance's recovery files, those matching _r_ plus its short GUID, are
+                // removed, leaving other running instances' files alone.
+                new DirectoryInfo(AppInfo.Paths.AutoRecoveryTempDir).EnumerateFiles(string.Format("*_r_{0}.*", AppInfo.InstanceGuidShort)).ForEach(fi => fi.Delete());
             }
             catch (Exception ex)
             {
-                SafePlcApi.Current.SimpleDialogProvider.ShowError(
-                    "Cannot delete AutoRecovery file: " + ex.Message, true);
+                SafePlcApi.Current.SimpleDialogProvider.ShowError("Cannot delete AutoRecovery file: " + ex.Message, true);
             }
+
+            // Clearing the name makes the file-path property produce a fresh path, which is then
+            // passed as the save target.
             AppInfo.Paths.AutoRecoveryFileName = null;
             return base.OnPreExecute(AppInfo.Paths.AutoRecoveryFilePath);
         }
@@ -96,11 +88,10 @@ namespace SafePLC.Core.Commands
         {
             base.OnPostExecute(parameter, isAborted);
 
-            // After the save, whether aborted or not, the first backup file of this instance is
-            // removed.
-            var dirInfo = new DirectoryInfo(AppInfo.Paths.AutoRecoveryTempDir);
-            var backupFileInfo = dirInfo.EnumerateFiles(
-                "backup_b_" + AppInfo.InstanceGuidShort + "*.*").FirstOrDefault();
+            var dir = new DirectoryInfo(AppInfo.Paths.AutoRecoveryTempDir);
+            // Once the save has run, this instance's backup is deleted, even when the save was
+            // aborted.
+            var backupFileInfo = dir.EnumerateFiles("backup_b_" + AppInfo.InstanceGuidShort + "*.*").FirstOrDefault();
             if (backupFileInfo != null)
             {
                 try
@@ -109,22 +100,20 @@ namespace SafePLC.Core.Commands
                 }
                 catch (Exception ex)
                 {
-                    SafePlcApi.Current.SimpleDialogProvider.ShowError(
-                        "Cannot delete AutoRecovery backup file: " + ex.Message, true);
+                    SafePlcApi.Current.SimpleDialogProvider.ShowError("Cannot delete AutoRecovery backup file: " + ex.Message, true);
                 }
             }
-            
             if (!isAborted)
             {
                 Utils.PrintTime("AutoRecovery END: ");
             }
         }
 
-        /// <summary>
-        /// Left empty so auto-recovery saves add nothing to the command script.
-        /// </summary>
         protected override void WriteCommnadToScript(object parameter)
         {
+            return;
         }
+
+        #endregion
     }
 }

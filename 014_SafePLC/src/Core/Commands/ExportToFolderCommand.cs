@@ -1,118 +1,143 @@
-using System.Windows;
-using Microsoft.Win32;
 using System.Collections.Generic;
-using System.Text;
-using System;
+using SafePLC.MVVM.ViewModel;
 using System.IO;
+using Ionic.Zip;
 using SafePLC.MVVM.Model;
+using System;
+using SafePLC.MVVM.ViewModel.Library;
+using SafePLC.MVVM.ViewModel.Document.Export;
+using Microsoft.Win32;
+using System.Windows;
 
 namespace SafePLC.Core.Commands
 {
-    /// <summary>
-    /// Exports a library group folder as a zip archive at a place the user chooses.
-    /// </summary>
-    internal class ExportToFolderCommand : BaseCommand
+    class ExportToFolderCommand : BaseCommand
     {
-        #region Overrides
-        /// <summary>
-        /// Always enabled; the parameter is not checked here, so OnExecute refuses anything but a
-        /// LibraryStoredGroup.
-        /// </summary>
         public override bool CanExecute(object parameter)
         {
-            ILibExportableObjectM libExpObj = parameter as ILibExportableObjectM;
             return true;
         }
-
-        #endregion Overrides
 
         protected override bool OnExecute(object parameter)
         {
-            LibraryStoredGroup libStoredGroup = parameter as LibraryStoredGroup;
-            if (libStoredGroup == null)
-            {
+            if(parameter == null)
                 return false;
-            }
-            string path = libStoredGroup.PathToFolder;
-            // A group whose folder is missing is refused without any message.
-            if (!Directory.Exists(path))
-            {
-                return false;
-            }
-            string InitialPath = "";
 
-            InitialPath = AppInfo.SettingFile.RecentFilesSettings.DefaultDocumentPath;
-            if (!Directory.Exists(InitialPath))
-            {
-                InitialPath = "";
+            var libGroup = parameter as LibraryStoredGroup;
+
+            // A logical group is first exported into the user library, and then the new library
+            // entry is found by the name it was saved under.
+            if (parameter is LogicalGroupM)
+            { 
+                var group = parameter as LogicalGroupM;
+                if (group == null)
+                    return false;
+
+                string savedName;
+                if (!group.ExportToLibrary("IDS_Export_To_Folder", out savedName, false))
+                    return false;
+
+                // The library is reloaded so the newly exported group shows up before it is
+                // searched.
+                var l = MainVM.DocVM.Library.ReloadUserStoredObjects(typeof (LibraryStoredGroup));
+
+                MainVM.DocVM.UpdateLibraryView();
+
+                // Every reloaded node is expanded; if several children have the saved name, the
+                // last match wins.
+                foreach (var a in l)
+                {
+                    a.IsExpanded = true;
+
+                    foreach (var child in a.Children)
+                    {
+                        if (child.Name.Equals(savedName))
+                        {
+                            libGroup = child.LibObject as LibraryStoredGroup;
+                            break;
+                        }
+                    }
+                }
             }
-            var dialog = new SaveFileDialog()
+
+            if(libGroup == null)
+                return false;
+
+
+            string pathToSource = libGroup.PathToFolder;
+
+            if (!System.IO.Directory.Exists(pathToSource))
+                return false;
+
+            string defaultFolder = "";
+            // Falls back to the dialog's own default when the stored folder no longer exists.
+            defaultFolder = AppInfo.SettingFile.RecentFilesSettings.DefaultDocumentPath;
+            if (!Directory.Exists(defaultFolder))
+                defaultFolder = "";
+
+            var saveDialog = new SaveFileDialog()
             {
-                Title = LocalizationMgr.GetString("IDS_Choose_SaveFolder", true),
+                Title = LocalizationMgr.GetString("IDS_Choose_SaveFolder"),
                 Filter = "zip files (*.zip)|*.zip",
-                InitialDirectory = InitialPath,
-                FileName = libStoredGroup.DisplayName
+                InitialDirectory = defaultFolder,
+                FileName = libGroup.DisplayName,                    //proposed name
             };
 
-            if (!dialog.ShowDialog().Value)
-            {
+            if (!saveDialog.ShowDialog().Value)
                 return false;
-            }
 
-            string setname = dialog.FileName;
+            string pathToDestination = saveDialog.FileName;
 
-            // The folder of the chosen file, with trailing backslash, becomes the default for
-            // later dialogs, e.g. "D:\Out\Pumps.zip" stores "D:\Out\".
-            string[] firstPaths = setname.Split('\\');
-            string destPath = "";
-            for (int i = 0; i < (firstPaths.Length - 1); i++)
+            // Keeps everything up to the last backslash, including the trailing one; for example
+            // C:\a\b.zip gives C:\a\.
+            string[] split = pathToDestination.Split('\\');
+            string tempPath = "";
+            for (int i = 0; i < split.Length - 1; i++)
             {
-                destPath = destPath + firstPaths[i] + "\\";
+                tempPath = tempPath + split[i] + "\\";
             }
-            AppInfo.SettingFile.RecentFilesSettings.DefaultDocumentPath = destPath;
+            AppInfo.SettingFile.RecentFilesSettings.DefaultDocumentPath = tempPath;
 
             try
             {
-                using (Ionic.Zip.ZipFile zip1 = new Ionic.Zip.ZipFile())
+
+                using (ZipFile zip = new ZipFile())
                 {
-                    // DotNetZip puts the folder's top-level files at the archive root, which is
-                    // where the import expects def_<name>.xml, <name>.png and <name>.zip.
-                    zip1.AddDirectory(path);
-                    zip1.Save(setname);
+                    // The contents of the library folder are added at the archive root.
+                    zip.AddDirectory(pathToSource);       //source file path
+                    zip.Save(pathToDestination);          //destination file path
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                // Any archive error is reported once and the command fails.
-                MessageBoxResult overWriteResult = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox("IDS_Zip_Archive_Error", "IDS_Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                // Any zip failure is shown as one localized warning.
+                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox("IDS_Zip_Archive_Error", "IDS_Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return false;
             }
+
+
             return true;
         }
 
         /// <summary>
-        /// Returns true when an exception stopped the copy and false otherwise, including when the
-        /// source folder does not exist.
+        /// Copies recursively and returns true when an exception occurred, false otherwise.
         /// </summary>
         private static bool DirectoryCopy(string sourceDirName, string destDirName, bool copySubDirs)
         {
-            // Get the subdirectories for the specified directory.
-            DirectoryInfo dir = new DirectoryInfo(sourceDirName);
 
+            var dir = new DirectoryInfo(sourceDirName);
+            DirectoryInfo[] dirs;
             try
             {
                 if (dir.Exists)
                 {
-                    DirectoryInfo[] dirs = dir.GetDirectories();
-                    // If the destination directory doesn't exist, create it.
+                    dirs = dir.GetDirectories();
                     if (!Directory.Exists(destDirName))
                     {
                         Directory.CreateDirectory(destDirName);
                     }
-
-                    // Get the files in the directory and copy them to the new location.
-                    FileInfo[] files = dir.GetFiles();
-                    foreach (FileInfo file in files)
+                    var files = dir.GetFiles();
+                    foreach (var file in files)
                     {
                         string temppath = Path.Combine(destDirName, file.Name);
                         file.CopyTo(temppath, true);
@@ -121,7 +146,7 @@ namespace SafePLC.Core.Commands
                     // If copying subdirectories, copy them and their contents to new location.
                     if (copySubDirs)
                     {
-                        foreach (DirectoryInfo subdir in dirs)
+                        foreach (var subdir in dirs)
                         {
                             string temppath = Path.Combine(destDirName, subdir.Name);
                             DirectoryCopy(subdir.FullName, temppath, copySubDirs);
@@ -129,11 +154,12 @@ namespace SafePLC.Core.Commands
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return true;
             }
             return false;
         }
+
     }
 }

@@ -1,19 +1,18 @@
 using System.Windows.Input;
-using SafePLC.MVVM.View.Library.Tabs;
-using SafePLC.Core.GlobalObjects;
+
 namespace SafePLC.Core.Commands
 {
+    /// <summary>
+    /// Hands the key on to the main view model, which raises its key-pressed event.
+    /// </summary>
     internal sealed class KeyPressedCommand : BaseCommand
     {
-
         protected override bool OnExecute(object parameter)
         {
-            
-            // The parameter must be a boxed Key; null or any other type throws here.
-            Key key = (Key) parameter;
+            // The parameter must be a boxed Key; any other type makes this cast throw.
+            Key key = (Key)parameter;
             MainVM.InvokeKeyPressedEvent(key);
             return true;
         }
-
     }
 }

@@ -1,8 +1,9 @@
+using System;
 using SafePLC.Core.UndoFw;
-using SafePLC.Core.GlobalObjects;
-using SafePLC.MVVM.ViewModel;
+using System.Windows;
+using System.Windows.Input;
+using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePlcBase;
 
 namespace SafePLC.Core.Commands
 {
@@ -10,17 +11,17 @@ namespace SafePLC.Core.Commands
     {
         public NewDocumentCommand()
         {
-            Gesture = new System.Windows.Input.KeyGesture(System.Windows.Input.Key.N, System.Windows.Input.ModifierKeys.Control,LocalizationMgr.GetString("IDS_Key_Ctrl", true)+"+N");    
+            // Ctrl+N, with the shortcut text built from the localized name of the Ctrl key.
+            Gesture = new KeyGesture(Key.N, ModifierKeys.Control, LocalizationMgr.GetString("IDS_Key_Ctrl") + "+N");
         }
 
         public override bool CanExecute(object parameter)
         {
             if (!base.CanExecute(parameter))
-            {
                 return false;
-            }
-
-            return MainVM.CanManipulateDocument;
+            // Blocked while a JALSANOR topology is loaded, and also when the main view model does not
+            // allow changes to the document.
+            return MainVM.CanManipulateDocument && !SafePlcApi.isJALSANORTopologyLoaded;
         }
 
         public void WriteNewDocumentCommandToScript()
@@ -30,56 +31,56 @@ namespace SafePLC.Core.Commands
 
         protected override bool OnExecute(object parameter)
         {
-            //попытка закрыть текущий документ
-            if (!Commands.CloseDocumentCommand.TryExecute(null))
-            {
-                // The close was refused or failed, so the open document stays and nothing is
-                // reset.
+            // Asks to save the current document first; Cancel or a failed save stops the new
+            // document from being made.
+            if (!Commands.CloseDocumentCommand.TryExecute())
                 return false;
-            }
 
-            // Undo is off while the library and document are rebuilt; both exits below restore the
-            // previous setting.
-            bool isUndoEnabled = UndoRoot.Current.IsUndoEnabled;
+            bool undoEnabled = UndoRoot.Current.IsUndoEnabled;
+            // Undo is turned off so that resetting the paths and loading the library leave no undo
+            // entries.
             UndoRoot.Current.IsUndoEnabled = false;
-
             MainVM.CurrentFilePath = string.Empty;
             MainVM.LastExportedLibraryPath = string.Empty;
-            
-            string errMsg = "";
-            SafePlcApi.Current.LibraryProvider.LoadLibrary(ref errMsg, null);
-            if (!string.IsNullOrEmpty(errMsg))
+
+            string libErrors = "";
+            // Library errors come back in libErrors rather than as an exception; any text at all
+            // counts as a failure.
+            SafePlcApi.Current.LibraryProvider.LoadLibrary(ref libErrors);
+            if (!string.IsNullOrEmpty(libErrors))
             {
-                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(errMsg);
-                UndoRoot.Current.IsUndoEnabled = isUndoEnabled;
+                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(libErrors);
+                // On failure the undo setting is put back but the paths stay cleared and the old
+                // document is already closed.
+                UndoRoot.Current.IsUndoEnabled = undoEnabled;
                 return false;
             }
-              
+
             MainVM.DocVM = new DocumentVM(MainVM.LibraryVM);
-            SafePlcApi.Current.LocalizationMgr.ReloadLanguage(null);
+            // Load localized strings
+            SafePlcApi.Current.LocalizationMgr.ReloadLanguage();
 
-            UndoRoot.Current.IsUndoEnabled = isUndoEnabled;
-	        // The history starts empty, so no step from the closed document remains undoable.
-	        UndoRoot.Current.Clear();
-
+            UndoRoot.Current.IsUndoEnabled = undoEnabled;
+            // Clears the undo history so that undo cannot reach into the previous document.
+            UndoRoot.Current.Clear();
+            // Forces a collection so the memory held by the old document is freed now.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             return true;
         }
 
         protected override void WriteCommnadToScript(object parameter)
         {
-            // Recording restarts, so this becomes the script's first line, for example
-            // "NewDocumentCommand;Filename=a.plc", or just "NewDocumentCommand" when the parameter
-            // is null.
+            // Restarts the recording, so the script begins with this command.
             RestartScriptRecording();
-            
-            string strCommand = GetType().Name;
-            string filename = parameter as string;
-            if (!string.IsNullOrEmpty(filename))
-            {
-                strCommand += ";Filename=" + filename;
-            }
+            string cmd = GetType().Name;
+            string pr = parameter as string;
+            // The file name is only added for a non-empty string parameter;
+            // WriteNewDocumentCommandToScript passes null and writes the bare command name.
+            if (!string.IsNullOrEmpty(pr))
+                cmd += ";Filename=" + pr;
 
-            AddLineToScript(strCommand);
+            AddLineToScript(cmd);
         }
     }
 }

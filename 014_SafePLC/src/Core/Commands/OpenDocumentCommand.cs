@@ -1,49 +1,48 @@
-using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Win32;
-using SafePLC.Core.DebugUtils;
-using SafePLC.Core.UndoFw;
-using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Model;
-using SafePLC.MVVM.Model.Document;
-using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLCBase.Core.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.IO.Packaging;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
-using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using System.Xml;
+using Microsoft.Win32;
+using SafePLC.Core.Interfaces;
+using SafePLC.MVVM.Model;
+using SafePLC.MVVM.Model.Document.Jalsanor;
+using SafePLC.MVVM.ViewModel;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLCBase.Core.Utilities;
 using ZipLib;
 
 namespace SafePLC.Core.Commands
 {
+    #region OpenDocument
     /// <summary>
-    /// Opens the document
+    /// Opens a saved document by extension and, once per session, imports a topology named on the
+    /// command line before the first file opens.
     /// </summary>
-    class OpenDocumentCommand : IODocumentCommand
+    internal class OpenDocumentCommand : IODocumentCommand
     {
-        #region constructor
         public OpenDocumentCommand()
         {
-            KeyGesture kg = new KeyGesture(Key.O, ModifierKeys.Control, LocalizationMgr.GetString("IDS_Key_Ctrl") + "+O");
-            this.Gesture = kg;
+            Gesture = new KeyGesture(Key.O, ModifierKeys.Control, LocalizationMgr.GetString("IDS_Key_Ctrl", true) + "+O");
         }
-        #endregion constructor
 
-        #region overrides
         /// <summary>
-        /// Closing the current document comes first. If the close is refused or fails, FileName is
-        /// cleared and the open stops, so the current document stays loaded.
+        /// A command for callers without a window (the TOC compiler provider): useWaitCursor false
+        /// shows no wait cursor.
         /// </summary>
+        public OpenDocumentCommand(bool useWaitCursor) : this()
+        {
+            UseWaitCursor = useWaitCursor;
+        }
+
         protected override bool OnPreExecute(object parameter)
         {
+            // The current document must close first; if the user cancels that, the stored file
+            // name is cleared so no later step reuses it.
             if (!Commands.CloseDocumentCommand.TryExecute(null))
             {
                 FileName = null;
@@ -52,500 +51,773 @@ namespace SafePLC.Core.Commands
             return base.OnPreExecute(parameter);
         }
 
-        /// <summary>
-        /// The parameter is the file path. An empty path is reported and fails. A failed open with
-        /// an empty error, such as declining the newer-version prompt, returns false without a
-        /// message box.
-        /// </summary>
+        public override bool CanExecute(object parameter)
+        {
+            if (!base.CanExecute(parameter)) return false;
+            // Opening is blocked while a topology is loaded, so a topology session cannot be
+            // replaced by another document.
+            if (SafePlcApi.isJALSANORTopologyLoaded)
+            {
+                return false;
+            }
+            return true;
+        }
+
         protected override bool OnExecute(object parameter)
         {
-
-            WriteCommnadToScript(parameter);
-            var inputString = parameter as string;
             string error = "";
-            if (String.IsNullOrEmpty(inputString))
+            JalsanorTopologyM jalsanorTopologyM = null;
+            // The command-line topology import runs only on the first open; isXmlLoaded is set
+            // further down after the document opens.
+            if (!SafePlcApi.isXmlLoaded)
             {
-                error = LocalizationMgr.GetString("IDS_Cannot_open_document_because_file_name_is_missing_or_empty");
-                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(error, LocalizationMgr.GetString("IDS_Cannot_open_document"), MessageBoxButton.OK, MessageBoxImage.Error);
-                return false;
-            }
-            var success = OpenDocument(inputString, ref error);
-            if (!success && !string.IsNullOrEmpty(error))
-            {
-                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(error, LocalizationMgr.GetString("IDS_Cannot_open_document"), MessageBoxButton.OK, MessageBoxImage.Error);
-                return false;
-            }
-            return success;
-        }
-        protected override void OnPostExecute(object parameter, bool isAborted)
-        {
-            MainVM.FunctionalOutputTableVM.Refresh();
-            Messenger.Default.Send(new NotificationMessage("CloseApplicationMenuPopup"));
-            base.OnPostExecute(parameter, isAborted);
-        }
-        /// <summary>
-        /// The filter is preselected from the open document's extension when there is one,
-        /// otherwise from the configured save setting. Returns null when the dialog is cancelled.
-        /// </summary>
-        protected override string ShowFileDialog()
-        {  
-            var saveMode = Utils.SaveDocumentSettingsToExtension(PropertiesProvider.SaveDocumentSetting);
-            if (!String.IsNullOrEmpty(this.MainVM.CurrentFilePath))
-            {
-                saveMode = Utils.GetFileNameExtension(this.MainVM.CurrentFilePath);
-            }
-
-            var dlg = new OpenFileDialog
-            {
-                Title = LocalizationMgr.GetString("IDS_Open_SafePLC2_Document"),
-                DefaultExt = Utils.GetDocumentLabelAndExtension(PropertiesProvider.SaveDocumentSetting),
-                Filter = Utils.GetDocumentFilterString(),
-                FilterIndex = Utils.GetFilterIndexForFileDialog(saveMode),
-                InitialDirectory = AppInfo.SettingFile.RecentFilesSettings.DefaultDocumentPath
-            };
-
-            if (dlg.ShowDialog().Value == false)
-                return null;            
-            return dlg.FileName;
-        }
-
-        /// <summary>
-        /// Records the command name plus ";Filename=" and the path. A null parameter records
-        /// nothing; an empty string records only the name.
-        /// </summary>
-        protected override void WriteCommnadToScript(object parameter)
-        {
-            if (parameter == null)
-                return;
-
-            string commandString = this.GetType().Name;
-            var filename = parameter as string;
-            if (!String.IsNullOrEmpty(filename))
-            {
-                commandString += ";Filename=" + filename;
-            }
-            this.AddLineToScript(commandString);
-        }
-        #endregion overrides
-
-        /// <summary>
-        /// The undo command opens before any format is read. Both XML extensions share one reader,
-        /// and only splbzip requires a bundled library. An unknown extension only appends to error;
-        /// the caller shows it.
-        /// </summary>
-        public bool OpenDocument(string filename, ref string error)
-        {
-
-            Undo.NewUndoCommand("IDS_Undo_Open_Document");
-
-            DocumentFileExtension extension = Utils.GetDocumentExtensionFromFileName(filename);
-            switch (extension)
-            {
-                case DocumentFileExtension.splczip:
-                    return OpenDocumentZip(filename, SaveDocumentSetting.Document, ref error);
-                case DocumentFileExtension.splbzip:
-                    return OpenDocumentZip(filename, SaveDocumentSetting.DocumentWithLibrary, ref error);
-                case DocumentFileExtension.spljson:
-                    return OpenDocumentXml(filename, ref error);
-                case DocumentFileExtension.splbjson:
-                    return OpenDocumentXml(filename, ref error);
-                case DocumentFileExtension.splbgz:
-                    return OpenDocumentGz(filename, ref error);
-                default:
-                    error += "Cannot open document because file extension: " + extension.ToString() + " is not supported!";
-                    return false;
-            }
-        }
-
-        /// <summary>
-        /// Deserializes the document from an xml stream
-        /// </summary>
-        private DocumentM DeserializeDocument(Stream input, ref string error, Version docVersion)
-        {
-            
-            DocumentM openedDocument = null;
-            // preserveObjectReferences makes the serializer honour z:Id/z:Ref links, and
-            // maxItemsInObjectGraph at int.MaxValue keeps large documents from hitting the item
-            // quota.
-            var settings = new DataContractSerializer(typeof(DocumentM), knownTypes: null, maxItemsInObjectGraph: int.MaxValue, ignoreExtensionDataObject: false, preserveObjectReferences: true, dataContractSurrogate: null);
-
-            try
-            {
-                using (MemoryStream ms = new MemoryStream())
+                var eSIfolder = SafePlcApi.Current.getCommandLineArg(Constants.CommandLineArgLORRITORFolder);
+                if (eSIfolder != null)
                 {
-                    // The input is rewritten by PostProcess into a gzip buffer in memory.
-                    // leaveOpen keeps ms alive, and the using block must end before rewinding so
-                    // the compressor writes all its data.
-                    using (var gs = new GZipStream(ms, CompressionMode.Compress, leaveOpen: true))
-                        PostProcess(input, gs);
-
-                    ms.Position = 0;
-
-                    using (var gs = new GZipStream(ms, CompressionMode.Decompress))
-                    using (var reader = XmlReader.Create(gs))
+                    var xmlFilename = SafePlcApi.Current.getCommandLineArg(Constants.CommandLineArgXML);
+                    if (!string.IsNullOrEmpty(xmlFilename))
                     {
-                        openedDocument = (DocumentM)settings.ReadObject(reader, verifyObjectName: true);
+                        // This import ends by running the new-document command and saving the
+                        // library, so it has to run before the requested file is opened.
+                        jalsanorTopologyM = LoadAllLORRITORAndImportByTopology(xmlFilename, eSIfolder, ref error);
+                        // The flag is set even if the import returned null, and OpenDocument sets
+                        // it back to false before it picks a loader.
+                        SafePlcApi.isJALSANORTopologyLoaded = true;
                     }
                 }
             }
-            catch (SerializationException ex)
+
+            WriteCommnadToScript(parameter);
+            string filename = parameter as string;
+            if (string.IsNullOrEmpty(filename))
             {
-                // Only the first two lines of the exception text are kept, followed by "...".
-                // Example: "A\nB\nC" becomes "A\nB...". With fewer than two line breaks the full
-                // text stays.
-                string exs = ex.ToString();
-                int idx = 0;
-                for (int cnt = 2; cnt > 0 && idx < exs.Length; cnt--)
+                // Cannot open document because file name is missing or empty
+                error = LocalizationMgr.GetString("IDS_Cannot_open_document_because_file_name_is_missing_or_empty", true);
+                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(error, LocalizationMgr.GetString("IDS_Cannot_open_document", true), MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
+            }
+
+            var ret = OpenDocument(filename, ref error);
+
+            // A failed open with an empty error returns false without a message, as when the user
+            // answers No to the newer-version question.
+            if (!ret && !string.IsNullOrEmpty(error))
+            {
+                // Cannot open document because {0}
+                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(error, LocalizationMgr.GetString("IDS_Cannot_open_document", true), MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
+            }
+
+            if (!SafePlcApi.isXmlLoaded)
+            {
+                SafePlcApi.isXmlLoaded = true;
+                // The topology is applied only after the document loaded, because
+                // OpenDocumentFinish replaces the document view the topology needs.
+                if (jalsanorTopologyM != null)
                 {
-                    idx = exs.IndexOf('\n', idx + 1);
-                    if (idx == -1) break;
+                    if (OpenJalsanorTopology(jalsanorTopologyM, ref error))
+                    {
+                        SafePlcApi.isJALSANORTopologyLoaded = true;
+                        SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetStringFormat("IDS_JALSANOR_Can_not_add_device"), "IDS_Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                    }
                 }
-                if (idx != -1) exs = exs.Substring(0, idx) + "...";
-                error += LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception") + " " + exs;
-                return null;
             }
-
-
-            catch (Exception ex)
-            {
-                error += LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception") + " " + ex.ToString();
-                return null;
-            }
-            // A null result without an exception is also reported as a failure.
-            if (openedDocument == null)
-                error += "Deserialization failed ReadObject returned null.";
-            return openedDocument;
+            return ret;
         }
+
+        protected override void OnPostExecute(object parameter, bool isAborted)
+        {
+            // The output table is refreshed before the base post-step, and the property grid after
+            // it, so both show the newly opened document.
+            MainVM.FunctionalOutputTableVM.Refresh();   //Update fot row name after opening a file
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage("CloseApplicationMenuPopup"));
+            base.OnPostExecute(parameter, isAborted);
+            MainVM.DocVM.UpdatePropertyGrid();
+        }
+
+        protected override string ShowFileDialog()
+        {
+            // The filter starts from the save setting's extension, but the current file's
+            // extension wins so the dialog reopens in the same format.
+            string filesettingname = SafePLC.Core.Utilities.Utils.SaveDocumentSettingsToExtension(PropertiesProvider.SaveDocumentSetting);
+            if (!string.IsNullOrEmpty(MainVM.CurrentFilePath))
+            {
+                filesettingname = SafePLC.Core.Utilities.Utils.GetFileNameExtension(MainVM.CurrentFilePath);
+            }
+            OpenFileDialog dlg = new OpenFileDialog()
+            {
+                Title=LocalizationMgr.GetString("IDS_Open_SafePLC2_Document", true),
+                DefaultExt = SafePLC.Core.Utilities.Utils.GetDocumentLabelAndExtension(PropertiesProvider.SaveDocumentSetting),
+                Filter = SafePLC.Core.Utilities.Utils.GetDocumentFilterString(includeDefaultExtensions: false),
+                FilterIndex = SafePLC.Core.Utilities.Utils.GetFilterIndexForFileDialog(filesettingname, includeDefaultExtensions: false),
+                InitialDirectory = AppInfo.SettingFile.RecentFilesSettings.DefaultDocumentPath
+            };
+            var returnValue = dlg.ShowDialog();
+            // ShowDialog returns a nullable; Value is false on cancel, which turns into a null
+            // file name.
+            if (!returnValue.Value) return null;
+            return dlg.FileName;
+        }
+
+        protected override void WriteCommnadToScript(object parameter)
+        {
+            // A null parameter records no script line; a non-empty name is added as
+            // ";Filename=name".
+            if (parameter == null) return;
+            string line = GetType().Name;
+            string name = parameter as string;
+            if (!string.IsNullOrEmpty(name))
+            {
+                line += ";Filename=" + name;
+            }
+            AddLineToScript(line);
+        }
+
+        private bool OpenDocument(string filename, ref string error)
+        {
+            // The undo entry is opened before loading, and OpenDocumentFinish clears the undo
+            // stack once the load succeeds.
+            SafePLC.Core.UndoFw.Undo.NewUndoCommand("IDS_Undo_Open_Document");
+
+            DocumentFileExtension ext = SafePLC.Core.Utilities.Utils.GetDocumentExtensionFromFileName(filename);
+            // The flag is reset here so OpenDocumentK2s can set it again when it calls this method
+            // recursively.
+            SafePlcApi.isJALSANORTopologyLoaded = false;
+            switch (ext)
+            {
+                // SP2, SP2_S and K2S4 all share the zip loader; the setting decides whether a
+                // library is loaded and whether info parts are read.
+                case DocumentFileExtension.SP2: return OpenDocumentZip(filename, SaveDocumentSetting.Default, ref error);
+                case DocumentFileExtension.SP2_S: return OpenDocumentZip(filename, SaveDocumentSetting.WithLibrary, ref error);
+                case DocumentFileExtension.xml: return OpenDocumentXml(filename, ref error);
+                case DocumentFileExtension.XML: return OpenDocumentXml(filename, ref error);
+                case DocumentFileExtension.gz:  return OpenDocumentGz(filename, ref error);
+                case DocumentFileExtension.K2S: return OpenDocumentK2s(filename, ref error);
+                case DocumentFileExtension.K2S4: return OpenDocumentZip(filename, SaveDocumentSetting.Project, ref error);
+            }
+            // An unsupported extension adds to any earlier error text instead of replacing it.
+            error = error + "Cannot open document because file extension: " + ext.ToString() + " is not supported!";
+            return false;
+        }    
+
+        /// <summary>
+        /// The version argument is accepted but never read inside this method.
+        /// </summary>
+        internal DocumentM DeserializeDocument(Stream input, ref string error, Version docVersion)
+        {
+            DocumentM result = null;
+            var ser = new System.Runtime.Serialization.DataContractSerializer(typeof(DocumentM), null, int.MaxValue, false, true, null);
+
+            try
+            {
+                using (MemoryStream decompressedStream = new MemoryStream())
+                {
+                    // The input is first rewritten by PostProcess into a gzip buffer; leaveOpen
+                    // keeps the buffer readable after the compressor is closed.
+                    using (GZipStream decompressor = new GZipStream(decompressedStream, CompressionMode.Compress, true))
+                    {
+                        PostProcess(input, decompressor);
+                    }
+                    // The buffer is rewound so the second GZipStream decompresses the rewritten
+                    // XML from its first byte.
+                    decompressedStream.Position = 0;
+                    using (GZipStream decompressor = new GZipStream(decompressedStream, CompressionMode.Decompress))
+                    {
+                        MemoryStream decompressedStream2 = new MemoryStream();
+                        decompressor.CopyTo(decompressedStream2);
+                        decompressedStream2.Position = 0;
+                        string newXmlStr = new System.IO.StreamReader(decompressedStream2).ReadToEnd();
+                        // Every bare anyType element gets an explicit unsignedByte type, so the
+                        // serializer reads those values as bytes and not as untyped objects.
+                        newXmlStr = newXmlStr.Replace("<d12p1:anyType>", "<d12p1:anyType xmlns:d17p1=\"http://www.w3.org/2001/XMLSchema\" i:type=\"d17p1:unsignedByte\">");
+                        // The text is encoded back as UTF-8, so every character is kept before it
+                        // is parsed.
+                        using (var succ = System.Xml.XmlReader.Create(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(newXmlStr))))
+                        {
+                            // The serializer was built with preserveObjectReferences true, so z:Id
+                            // and z:Ref links in the XML are resolved.
+                            result = (DocumentM)ser.ReadObject(succ, true);
+                        }      
+                    }
+                }
+            }
+            catch (System.Runtime.Serialization.SerializationException exc)
+            {
+                string message = exc.ToString();
+                // Only the exception's first two lines are kept, with "..." appended; for example
+                // "A\nB\nC" becomes "A\nB...".
+                int startIndex = 0;
+                int skipLines = 2;
+                while (skipLines-- > 0 && startIndex < message.Length)
+                {
+                    startIndex = message.IndexOf('\n', startIndex + 1);
+                    if (startIndex == -1) break;
+                }
+                if (startIndex != -1)
+                {
+                    message = message.Substring(0, startIndex) + "...";
+                }
+                error = error + LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception", true) + " " + message;
+                return null;
+            }
+            catch (Exception exc)
+            {
+                error = error + LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception", true) + " " + exc.ToString();
+                return null;
+            }
+            // A null result with no exception still adds an error, so callers can rely on null
+            // meaning the error text was set.
+            if (result == null) error = error + "Deserialization failed ReadObject returned null.";
+            return result;
+        }
+
         private bool OpenDocumentXml(string filename, ref string error)
         {
-            DocumentM openedDocument = null;
+            DocumentM deserializedDocument = null;
             try
             {
                 using (FileStream fs = File.OpenRead(filename))
                 {
-                    openedDocument = DeserializeDocument(fs, ref error, docVersion: null);
+                    deserializedDocument = DeserializeDocument(fs, ref error, null);
                 }
             }
-            catch (Exception ex)
+            catch (Exception exc)
             {
-                error += LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception") + " " + ex.ToString();
+                error = error + LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception", true) + " " + exc.ToString();
                 return false;
             }
-            if (openedDocument == null)
+            if (deserializedDocument == null) return false;
+            OpenDocumentFinish(deserializedDocument, filename);
+            return true;
+  
+        }
+
+        private bool OpenDocumentGz(string filename, ref string error)
+        {
+            DocumentM deserializedDocument = null;
+            try
+            {
+                using (FileStream fs = File.OpenRead(filename))
+                {
+                    using (GZipStream gzip = new GZipStream(fs, CompressionMode.Decompress))
+                    {
+                        deserializedDocument = DeserializeDocument(gzip, ref error, null);
+                    }
+                }
+            }
+            catch(Exception exc)
+            {
+                error = error + LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception", true) + " " + exc.ToString();
                 return false;
-            OpenDocumentFinish(openedDocument, filename);
+            }
+            if (deserializedDocument == null) return false;
+            OpenDocumentFinish(deserializedDocument, filename);
             return true;
         }
 
         /// <summary>
-        /// Open gz document
+        /// This method matches OpenDocumentGz and is not reached from the extension switch.
         /// </summary>
-        private bool OpenDocumentGz(string filename, ref string error)
+        private bool OpenDocumentPMT(string filename, ref string error)
         {
-            DocumentM openedDocument = null;
+            DocumentM deserializedDocument = null;
             try
             {
                 using (FileStream fs = File.OpenRead(filename))
-                using (var gs = new GZipStream(fs, CompressionMode.Decompress))
                 {
-                    openedDocument = DeserializeDocument(gs, ref error, docVersion: null);
-                }                
+                    using (GZipStream gzip = new GZipStream(fs, CompressionMode.Decompress))
+                    {
+                        deserializedDocument = DeserializeDocument(gzip, ref error, null);
+                    }
+                }
             }
-            catch (Exception ex)
+            catch(Exception exc)
             {
-                error += LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception") + " " + ex.ToString();
+                error = error + LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception", true) + " " + exc.ToString();
                 return false;
             }
-
-
-            if (openedDocument == null )
-                return false;
-            OpenDocumentFinish(openedDocument, filename);
+            if (deserializedDocument == null) return false;
+            OpenDocumentFinish(deserializedDocument, filename);
             return true;
         }
 
-
         private bool OpenDocumentZip(string filename, SaveDocumentSetting setting, ref string error)
         {
-            string fileOrg = filename;
-            // Work continues on a temp copy. fileOrg keeps the original path for the document's
-            // saved path and messages.
-            filename = ZipMgr.CopyZipToTemp(filename, AppInfo.Paths.OpenedDocumentTempDir, ref error);
+            // The error is reset, so text collected before this call, such as from a topology
+            // import, is dropped.
+            error = "";
+            string origFileName = filename;
 
-            if (String.IsNullOrEmpty(filename) || !String.IsNullOrEmpty(error))
+            // Copy the sp2 file to the application temp folder
+            filename = ZipMgr.CopyZipToTemp(filename, AppInfo.Paths.OpenedDocumentTempDir, ref error);
+            // Any error text counts as failure even when a temp path came back.
+            if ( string.IsNullOrEmpty(filename) || !string.IsNullOrEmpty(error) )
             {
-                error += "Copy file: " + fileOrg + " to temp folder failed!";
+                error = error + "Copy file: " + origFileName + " to temp folder failed!";
                 return false;
             }
-            if (setting == SaveDocumentSetting.DocumentWithLibrary)
+
+            // Load library from the sp2 file to the application temp folder
+            if (setting == SaveDocumentSetting.WithLibrary)
             {
-                // The bundled library is loaded before the document is read, so validation below
-                // runs against it. If it is missing, any earlier error text is replaced rather
-                // than appended.
                 if (ZipMgr.ContainsLibrary(filename, ref error))
+                {
+                    // The library is loaded from the temp copy before the document, because
+                    // references to library objects are resolved later against it.
                     SafePlcApi.Current.LibraryProvider.LoadLibrary(ref error, filename);
-                else
-                    error = "File should contain library but no library found!";
+                }
+                else error = "File should contain library but no library found!";
             }
-            // Any error from the copy or library step aborts before the document is read.
+
+
+            // This also catches a LoadLibrary failure that is only reported through the error
+            // text.
             if (!string.IsNullOrEmpty(error))
             {
                 return false;
             }
-            
-            DocumentInfoM docInfo = null;
 
-            // Document info is optional. Without it, str is null, docInfo stays null and the
-            // version falls back to 1.0.0.1.
-            try
+            // Load WizApp info from the sp2 file to the application temp folder
+            bool isOlderVersion = false;
+            Version version = null;
+            // Project files skip the version check and the slave and profile import, and are set
+            // directly as the model further below.
+            if (setting != SaveDocumentSetting.Project)
             {
-                string logText = "";
-                using (MemoryStream str = ZipMgr.GetDocumentInfoFromZip(filename, ref logText))
+                SafePLC.MVVM.Model.Document.DocumentInfoM docInfo = null;
+                try
                 {
-                    if (str != null)
+                    string err = "";
+                    using (MemoryStream stream = ZipMgr.GetDocumentInfoFromZip(filename, ref err))
                     {
-                        using (StreamReader sr = new StreamReader(str))
+                        if (stream != null)
                         {
-                            var settings = new DataContractSerializer(typeof(DocumentInfoM), knownTypes: null, maxItemsInObjectGraph: int.MaxValue, ignoreExtensionDataObject: false, preserveObjectReferences: true, dataContractSurrogate: null);
-                            using (var reader = XmlReader.Create(sr))
+                            using (StreamReader reader = new StreamReader(stream))
                             {
-                                docInfo = (DocumentInfoM)settings.ReadObject(reader, verifyObjectName: true);
+                                var ser = new System.Runtime.Serialization.DataContractSerializer(typeof(SafePLC.MVVM.Model.Document.DocumentInfoM));
+                                using (var succ = System.Xml.XmlReader.Create(reader))
+                                {
+                                    docInfo = (SafePLC.MVVM.Model.Document.DocumentInfoM)ser.ReadObject(succ, true);
+                                    succ.Close();
+                                }
                             }
+                            stream.Dispose();
+                            stream.Close();
                         }
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                error += LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception") + " " + ex.ToString();
-                return false;
-            }
-            Version progVersion = null;
-            if (docInfo != null)
-                progVersion = new Version(docInfo.ProgramVersion);
-
-            if (progVersion == null)
-                progVersion = new Version(major: 1, minor: 0, build: 0, revision: 1);
-            
-            // A document from a newer program version needs the user's confirmation. Answering No
-            // returns false with an empty error, so no further message appears.
-            if (progVersion > Assembly.GetEntryAssembly().GetName().Version )
-            {                
-                if( SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetStringFormat("IDS_File_saved_in_version_question", progVersion), LocalizationMgr.GetString("IDS_Undo_Open_Document"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
-                    return false;
-            }
-
-            
-            DocumentM openedDocument = null;
-            using (Stream str = ZipMgr.GetDocumentFromZip(filename, ref error))
-            {
-                if (str != null)
+                catch (Exception exc)
                 {
-                    openedDocument = DeserializeDocument(str, ref error, progVersion);
-                }
-            }
-
-            if (openedDocument == null)
-                return false;
-
-            // Missing parents are repaired before the library version is checked and view models
-            // are built.
-            DocumentReview.ReviewForMissingParents(openedDocument);
-            var lvm = SafePlcApi.Current.LibraryProvider.LibrarySystem;
-            var lastVersionInRev15OrOlder = new DateTime(2017, 11, 27);
-            var lastChange = new DateTime(2017, 7, 12);
-            // LibraryVersion must hold at least three dot-separated integers forming a valid date.
-            // Fewer parts throws an index exception; non-numeric parts throw a format exception.
-            var currentDate = new DateTime(Convert.ToInt32(openedDocument.LibraryVersion.Split('.')[0]), Convert.ToInt32(openedDocument.LibraryVersion.Split('.')[1]), Convert.ToInt32(openedDocument.LibraryVersion.Split('.')[2]));
-            
-            // last change in this library version that affects saved document was 2017-07-12
-            if (DateTime.Compare(currentDate, lastVersionInRev15OrOlder) < 0 && setting != SaveDocumentSetting.DocumentWithLibrary
-                && DateTime.Compare(currentDate, lastChange) != 0)
-            {
-                // used old library version
-                SafePlcApi.Current.LibraryProvider.LoadLibrary(ref error, AppInfo.Paths.ExecutingDir + "\\Resources\\Branding\\Alleza\\PrevLibraryVersion\\library7854_rev15.splib");
-                // lvm is refreshed so the validation below checks against the library just loaded.
-                lvm = SafePlcApi.Current.LibraryProvider.LibrarySystem;
-                if (!string.IsNullOrEmpty(error))
-                {
+                    error = error + LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception", true) + " " + exc.ToString();
                     return false;
                 }
-                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox("IDS_Info_Open_Project_With_Old_Lib", "IDS_Old_Library_Version_is_used", MessageBoxButton.OK, MessageBoxImage.Information);
+                if (docInfo != null)
+                    version = new Version(docInfo.ProgramVersion);
+                if (version == null)
+                    version = new Version(1, 0, 0, 1);
+
+                // Only a file newer than the running program raises the question; No cancels the
+                // open with no error text.
+                if (version > System.Reflection.Assembly.GetEntryAssembly().GetName().Version)
+                {
+                    if (SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetStringFormat("IDS_File_saved_in_version_question", version), LocalizationMgr.GetString("IDS_Undo_Open_Document", true), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
+                    {
+                        return false;
+                    }
+                    isOlderVersion = true;
+                }
+                // Load slaves and profiles info from the sp2 file
+                SafePLC.MVVM.Model.SlavesAndProfilesM slavesAndProfilesInfo = null;
+                try
+                {
+                    string err = "";
+                    using (MemoryStream stream = ZipMgr.GetSlavesAndProfilesFromZip(filename, ref err))
+                    {
+                        if (stream != null)
+                        {
+                            using (StreamReader reader = new StreamReader(stream))
+                            {
+                                var ser = new System.Runtime.Serialization.DataContractSerializer(typeof(SlavesAndProfilesM));
+                                using (var succ = System.Xml.XmlReader.Create(reader))
+                                {
+                                    slavesAndProfilesInfo = (SlavesAndProfilesM)ser.ReadObject(succ, true);
+                                    succ.Close();
+                                }
+                            }
+                            stream.Dispose();
+                            stream.Close();
+                        }
+                    }
+                }
+                catch (Exception exc)
+                {
+                    error = error + LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception", true) + " " + exc.ToString();
+                    return false;
+                }
+                // Slave and profile definitions are imported before the document is read, so the
+                // lookups during deserialization can find them.
+                if (slavesAndProfilesInfo != null) slavesAndProfilesInfo.ImportAll();
             }
-            
-            // A null library system fails here; a message box appears only if validation set an
-            // error.
-            if (lvm != null && PublicUtils.ValidateDocumentBrandingAndVersion(openedDocument.LibraryBranding, openedDocument.LibraryVersion, lvm.Branding, lvm.Version, ref error))
+           
+            // Load document from the sp2 file to the application temp folder
+            DocumentM deserializedDocument = null;
+            using (Stream stream = ZipMgr.GetDocumentFromZip(filename, ref error))
             {
-                // The full original path is stored, not the temp copy.
-                OpenDocumentFinish(openedDocument, fileOrg);
+                if (stream != null)
+                    deserializedDocument = DeserializeDocument(stream, ref error, version);
+            }
+            if (deserializedDocument == null)
+                return false;
+
+            if (setting == SaveDocumentSetting.Project)
+            {
+                // Set the document in MainViewModel if its request
+                SafePlcApi.Current.MainVM.DocVM.ModelAsDocumentM = deserializedDocument;
+                return true;
+            }
+
+            SafePLC.Core.DebugUtils.DocumentReview.ReviewForMissingParents(deserializedDocument);
+            
+            ILibrarySystem libSys = SafePlcApi.Current.LibraryProvider.LibrarySystem;
+            deserializedDocument.TempFileFullPath = origFileName;
+            // With no library system loaded, the document is rejected; a branding or version
+            // mismatch shows a Stop dialog if error text is present.
+            if (libSys != null && SafePLC.Core.Utilities.PublicUtils.ValidateDocumentBrandingAndVersion(deserializedDocument.LibraryBranding, deserializedDocument.LibraryVersion,
+            libSys.Branding, libSys.Version, ref error))
+            {
+                OpenDocumentFinish(deserializedDocument, origFileName, isOlderVersion);
             }
             else
             {
                 if (!string.IsNullOrEmpty(error))
-                    SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(error, "IDS_Library_Ids_Error_Title", MessageBoxButton.OK, MessageBoxImage.Error);
+                {
+                    SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(error, LocalizationMgr.GetString("IDS_Library_Ids_Error_Title", true), MessageBoxButton.OK, MessageBoxImage.Stop);
+                }
                 return false;
             }
             return true;
         }
 
-        /// <summary>
-        /// Undo is suspended while the document is built so that construction records no undo
-        /// steps. Afterwards it is restored to its previous state and the history is cleared.
-        /// </summary>
-        private void OpenDocumentFinish(DocumentM openedDocument, string fileName)
+        private bool OpenDocumentK2s(string filename, ref string error)
         {
-            bool isUndoEnabled = UndoRoot.Current.IsUndoEnabled;
-            UndoRoot.Current.IsUndoEnabled = false;
-            openedDocument.Name = Utils.GetFileNameWithoutExtension(Path.GetFileName(fileName));
-            openedDocument.SavedToFileFullPath = fileName;
-            openedDocument.SetReferencesToLibraryObjects();
+            error = "";
+            string origFileName = filename;
 
-            var modelVMDict = new Dictionary<ICloneableObj, IObjectVM>();
-            DocumentVM.IsOpening = true;
-            // The constructor fills modelVMDict with every model/view-model pair. References are
-            // resolved only afterwards, when all view models exist, and OnLoaded runs after
-            // resolution.
-            DocumentVM document = new DocumentVM(MainVM.LibraryVM, openedDocument, modelVMDict);
-            document.ResolveViewModelReferences(modelVMDict);
-            document.OnLoaded();
+            // Copy the zip file to the application temp folder
+            filename = ZipMgr.CopyZipToTemp(filename, AppInfo.Paths.OpenedDocumentTempDir, ref error);
+            if (string.IsNullOrEmpty(filename) || !string.IsNullOrEmpty(error))
+            {
+                error = error + "Copy file: " + origFileName + " to temp folder failed!";
+                return false;
+            }
+            string xmlFilename = "";
+            // The LORRITOR folder path is built from the temp zip path, because the extracted contents
+            // go into "<zip>_dir".
+            var eSIfolder = filename + "_dir" + "\\" + "LORRITOR";
 
-            DocumentVM.IsOpening = false;
-            openedDocument.UpdateGroupList();
+            filename = ZipMgr.ExtractJALSANORZip(filename, AppInfo.Paths.OpenedDocumentTempDir, ref error, ref xmlFilename);
 
-            MainVM.DocVM = document;
+            if (!string.IsNullOrEmpty(error))
+            {
+                error = "It is not simple ZIP file(" + origFileName + ")." + "\n" + "Err: " + error;
+                return false;
+            }
 
-            UndoRoot.Current.IsUndoEnabled = isUndoEnabled;
-            UndoRoot.Current.Clear();
+            // The topology path is rebuilt from the LORRITOR folder, which replaces whatever path
+            // ExtractJALSANORZip returned.
+            xmlFilename = eSIfolder.Replace("\\LORRITOR", "\\SafePLC2\\ECATSafeTopology_from_JALSANOR.xml");
+            JalsanorTopologyM jalsanorTopologyM = LoadAllLORRITORAndImportByTopology(xmlFilename, eSIfolder, ref error);
+
+            // The extracted document is opened recursively by its own extension; the topology is
+            // applied only if that open succeeds.
+            if (OpenDocument(filename, ref error))
+            {
+ 
+                if (jalsanorTopologyM != null)
+                {
+                    return OpenJalsanorTopology(jalsanorTopologyM, ref error);
+                }
+                else
+                {
+                    // With no JALSANOR export present, the topology saved earlier by SafePLC2 is loaded
+                    // instead, and a null result is accepted.
+                    MainVM.JalsanorTopologyM = LoadTopology(xmlFilename.Replace("ECATSafeTopology_from_JALSANOR", "ECATSafeTopology_from_SafePLC2"), ref error);
+                    return true;
+                }
+            }
+            return false;
         }
 
-        /// <summary>
-        /// Copies the XML and inlines shared text. A text element carrying z:Id loses that
-        /// attribute, and a later empty element whose z:Ref points to it receives the text instead
-        /// of its attributes. Only references after their target resolve; a repeated z:Id throws
-        /// from Dictionary.Add.
-        /// </summary>
-        private static void PostProcess(Stream inStream, Stream outStream)
+        //Check if we have all LORRITOR info (import it by logic Device type
+        internal JalsanorTopologyM LoadAllLORRITORAndImportByTopology(string xmlFilename, string eSIfolder, ref string error)
         {
-            var replacements = new Dictionary<string, string>();
-            string lastParentNodeName = "";
-            // attribute namespace prefix, local name, value, name space
-            Dictionary<string, Tuple<string, string, string, string>> lastParentAtrributes = new Dictionary<string, Tuple<string, string, string, string>>();
-            XmlNodeType lastNodeType = XmlNodeType.None;
+            JalsanorTopologyM jalsanorTopologyM = LoadTopology(xmlFilename, ref error);
+            if (jalsanorTopologyM == null) return null;
 
-            XmlWriterSettings xmlWriterSettings = new XmlWriterSettings()
-            {
-                Indent = false,
-                Encoding = Encoding.UTF8
-            };
+            var moduleList = ExtractLORRITORMap(eSIfolder);
 
-            // Node types not handled in the switch, such as comments, CDATA and insignificant
-            // whitespace, are not copied.
-            using (XmlReader reader = XmlReader.Create(inStream))
-            using (XmlWriter writer = XmlWriter.Create(outStream, xmlWriterSettings))
+            Dictionary<LibraryObject, List<PrilaVo.Core.Module>> newLibraryModules = new Dictionary<LibraryObject, List<PrilaVo.Core.Module>>();
+
+
+            foreach (var jalsanorDevice in jalsanorTopologyM.JalsanorDevices)
             {
-                while (reader.Read())
+                foreach (var jalsanorSlave in jalsanorDevice._jalsanorSafeModules)
                 {
-                    // after attributes of Element node was fully read - finish work with Element node attributes
-                    if (lastNodeType == XmlNodeType.Element 
-                        && !string.IsNullOrEmpty(lastParentNodeName) 
-                        && lastParentAtrributes.Any())
+                    // The key must match the format used in ExtractLORRITORMap exactly: ident, vendor,
+                    // product and revision.
+                    string key = jalsanorSlave.ModuleIdentInt() + "-vendor-" + jalsanorDevice.eCatVendorID + "-product-" + jalsanorDevice.eCatProductCode + "-" + jalsanorDevice.eCatRevision;
+
+                    foreach (var logicalDevice in jalsanorDevice.getSlavesOrMaster())
                     {
-                        // Example: <a z:Id="i5">x</a> … <b z:Ref="i5"/> becomes <a>x</a> …
-                        // <b>x</b>.
-                        var nodeWithRef = (reader.NodeType == XmlNodeType.Text && lastParentAtrributes.ContainsKey("z:Id")); // it is a text node with an id
-                        if (nodeWithRef)
+                        if ((string.IsNullOrEmpty(logicalDevice.ProfileModuleIdent)) &&
+                            (logicalDevice.CanBeSlaveDevice()) &&
+                            (jalsanorDevice.getProfile(jalsanorSlave.ModuleIdentInt(), jalsanorDevice.RevisionInt(), logicalDevice, ref error) == null) &&
+                            (moduleList.ContainsKey(key)))
                         {
-                            string refVal = lastParentAtrributes["z:Id"].Item3;
-                            replacements.Add(refVal, reader.Value);
-                        }
-                        foreach (var attr in lastParentAtrributes)
-                        {
-                            string attr_name = attr.Key;
-                            string attr_attr = attr.Value.Item1;
-                            string attr_lName = attr.Value.Item2;
-                            string attr_value = attr.Value.Item3;
-                            string attr_ns = attr.Value.Item4;
-                            if (nodeWithRef && attr_name == "z:Id")
-                            { 
-                                // the id attribute is removed from text nodes, their text replaces the empty nodes referencing them
-                                continue;
+                            // One device may gather several modules, so they are grouped into a
+                            // single import call.
+                            if (newLibraryModules.ContainsKey(logicalDevice))
+                            {
+                                newLibraryModules[logicalDevice].Add(moduleList[key]);
                             }
                             else
                             {
-                                writer.WriteAttributeString(attr_attr, attr_lName, attr_ns, attr_value);
+                                newLibraryModules.Add(logicalDevice, new List<PrilaVo.Core.Module> { moduleList[key] });
                             }
                         }
-                    }
-                    lastNodeType = reader.NodeType;
+                    }                    
+                }
+            }
 
+            //Add new devices to Library
+            foreach (var masterLogical in newLibraryModules.Keys)
+            {
+                ((ImportLORRITORCommand)Commands.ImportLORRITORCommand).importModules((LibraryLogicalDevice)masterLogical, newLibraryModules[masterLogical], true, ref error);
+            }
+            SafePlcApi.Current.LibraryProvider.LibrarySystem.SaveLibrary();
+            Commands.NewDocumentCommand.Execute(null);
+            return jalsanorTopologyM;
+
+        }
+
+        internal static JalsanorTopologyM LoadTopology(string xmlFilename, ref string error)
+        {
+            //if file doesn't exits we should try if we have document from convert under SafePLC2 dir
+            if (!File.Exists(xmlFilename))
+            {
+                // When the JALSANOR export is missing, the copy converted by SafePLC2 in the same
+                // folder is tried.
+                xmlFilename = xmlFilename.Replace("from_JALSANOR.xml", "from_SafePLC2.xml");
+            }
+
+            //if file exists go ahead and open JALSANOR_Topology.xml
+            if (!File.Exists(xmlFilename))
+            {
+                return null;
+            }
+            JalsanorTopologyM topology = null;
+            try
+            {
+                System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(JalsanorTopologyM));
+                using (FileStream fs = new FileStream(xmlFilename, FileMode.Open))
+                {
+                    topology = (JalsanorTopologyM)serializer.Deserialize(fs);
+                }
+            }
+            catch (Exception exc)
+            {
+                error = error + LocalizationMgr.GetString("IDS_Cannot_open_file_because_exception", true) + " " + exc.ToString();
+                // On a parse failure the result is null and the error text is extended.
+                return topology;
+            }
+
+            return topology;
+        }
+
+        private Dictionary<string, PrilaVo.Core.Module> ExtractLORRITORMap(string eSIfolder)
+        {
+            var productNameTag = "EtherCATInfo";
+            Dictionary<string, PrilaVo.Core.Module> moduleList = new Dictionary<string, PrilaVo.Core.Module>();
+
+            // A trailing quote, as left by a quoted command-line path ending in a backslash, is
+            // removed before the directory is listed.
+            if (eSIfolder.EndsWith("\""))
+            {
+                eSIfolder = eSIfolder.Substring(0, eSIfolder.Length - 1);
+            }
+            //foreach * theoretical we need only one XML file;
+            foreach (var fileName in Directory.GetFiles(eSIfolder, "*.xml"))
+            {
+                PrilaVo.LORRITORModel lorritorModel = new PrilaVo.LORRITORModel(fileName, Path.GetFileName(fileName), productNameTag, true);
+
+                
+                foreach (var module in lorritorModel.AllModules)
+                {
+                    string key = module.ModuleIdentInt() + "-vendor-" + module.VendorId + "-product-" + module.ProductCode + "-" + module.Revision;
+                    // The first module with a given key wins, and later duplicates from other
+                    // files are ignored.
+                    if (!moduleList.ContainsKey(key))
+                        moduleList.Add(key, module);
+                }
+            }
+            return moduleList;
+        }
+
+        internal bool OpenJalsanorTopology(JalsanorTopologyM documentM, ref string error)
+        {
+            SafePlcApi.isXmlLoaded = true;
+            MainVM.JalsanorTopologyM = documentM;
+            return MainVM.JalsanorTopologyM.Load(ref error);
+            
+        }
+        private void OpenDocumentFinish(SafePLC.MVVM.Model.DocumentM openedDocument, string fileName, bool isOlderVersion = false)
+        {
+            // Undo is switched off while the view model is built, then restored to its previous
+            // state and cleared, so opening leaves no undo history.
+            bool isUndoEnabled = SafePLC.Core.UndoFw.UndoRoot.Current.IsUndoEnabled;
+            SafePLC.Core.UndoFw.UndoRoot.Current.IsUndoEnabled = false;
+            openedDocument.Name = SafePLC.Core.Utilities.Utils.GetFileNameWithoutExtension(Path.GetFileName(fileName));
+            openedDocument.SavedToFileFullPath = fileName;
+            // If library references cannot be resolved, the dirty flag is cleared so the fallback
+            // to a new document does not ask to save.
+            if (!openedDocument.SetReferencesToLibraryObjects())
+            {
+                ActiveDocument.IsDocumentDirty = false;
+                Commands.NewDocumentCommand.TryExecute(null);
+                SafePLC.Core.UndoFw.UndoRoot.Current.IsUndoEnabled = isUndoEnabled;
+                return;
+            }
+
+            Dictionary<ICloneableObj, IObjectVM> clonedToSourceDict = new Dictionary<ICloneableObj, IObjectVM>();
+            // IsOpening stays true only while the view model is built and loaded; other code may
+            // read it during that time.
+            DocumentVM.IsOpening = true;
+            var docVM = new DocumentVM(SafePlcApi.Current.MainVM.LibraryVM, openedDocument, clonedToSourceDict);
+            docVM.ResolveViewModelReferences(clonedToSourceDict);
+            docVM.OnLoaded();
+            if(docVM.ActiveMasterDevice != null)
+                docVM.ActiveMasterDevice.setFastChannelVisibility();
+            DocumentVM.IsOpening = false;
+            DocumentVM.HasEncodersChildrenRequirements = false;
+            DocumentVM.EncoderChecked = false;
+            openedDocument.UpdateGroupList();
+            SafePlcApi.Current.MainVM.DocVM = docVM;
+            SafePLC.Core.UndoFw.UndoRoot.Current.IsUndoEnabled = isUndoEnabled;
+            SafePLC.Core.UndoFw.UndoRoot.Current.Clear();
+        }
+
+        /// <summary>
+        /// Copies the XML and inlines referenced text values: an element with z:Id and text content
+        /// has that text recorded and its z:Id dropped, and an empty element with a matching z:Ref
+        /// gets the text written in.
+        /// </summary>
+        private static void PostProcess(Stream inStream, Stream outStream)
+        {
+            var idToValueDict = new Dictionary<string, string>();
+            var elementName = "";
+            var attributesDict = new Dictionary<string, Tuple<string, string, string, string>>();
+
+            XmlNodeType lastNodeType = XmlNodeType.None;
+            var settings = new System.Xml.XmlWriterSettings { Indent = false, Encoding = System.Text.Encoding.UTF8 };
+            using (var xmlReader = System.Xml.XmlReader.Create(inStream))
+            using (var xmlWriter = System.Xml.XmlWriter.Create(outStream, settings))
+            {
+                while (xmlReader.Read())
+                {
+                    // Attributes are written one read later, when the next node shows whether the
+                    // element holds text; this keeps them ahead of any content.
+                    if (lastNodeType == XmlNodeType.Element && !string.IsNullOrEmpty(elementName) && attributesDict.Any())
+                    {
+                        bool id = xmlReader.NodeType == XmlNodeType.Text && attributesDict.ContainsKey("z:Id");
+                        if (id)
+                        {
+                            string idValue = attributesDict["z:Id"].Item3;
+                            // A duplicate z:Id value throws here and stops the deserialization.
+                            idToValueDict.Add(idValue, xmlReader.Value);
+                        }
+
+                        foreach (var pair in attributesDict)
+                        {
+                            string key = pair.Key;
+                            string prefix = pair.Value.Item1;
+                            string localName = pair.Value.Item2;
+                            string value = pair.Value.Item3;
+                            string namespaceURI = pair.Value.Item4;
+
+                            if (id && key == "z:Id")
+                            {
+                                continue;
+                            }
+                            xmlWriter.WriteAttributeString(prefix, localName, namespaceURI, value);
+                        }
+                    }
+
+                    lastNodeType = xmlReader.NodeType;
                     switch (lastNodeType)
                     {
                         case XmlNodeType.Element:
-                            writer.WriteStartElement(reader.Prefix, reader.LocalName, reader.NamespaceURI);
-                            lastParentNodeName = reader.Name;
-                            lastParentAtrributes.Clear();
-
-                            if (reader.HasAttributes)
                             {
-                                while (reader.MoveToNextAttribute())
+                                xmlWriter.WriteStartElement(xmlReader.Prefix, xmlReader.LocalName, xmlReader.NamespaceURI);
+                                elementName = xmlReader.Name;
+                                attributesDict.Clear();
+                                if (xmlReader.HasAttributes)
                                 {
-                                    lastParentAtrributes.Add(reader.Name, new Tuple<string, string, string, string>(reader.Prefix, reader.LocalName, reader.Value, reader.NamespaceURI));
-                                }
-                                // Returns the reader to the element so IsEmptyElement and
-                                // WriteAttributes below see the element, not its last attribute.
-                                reader.MoveToElement();
-                            }
-                            // Empty elements are closed at once, so their buffered attributes are
-                            // cleared and cannot be applied to the next node.
-                            if (reader.IsEmptyElement)
-                            {
-                                string replacement = "";
-                                if (lastParentAtrributes.ContainsKey("z:Ref"))
-                                {
-                                    string refVal = lastParentAtrributes["z:Ref"].Item3;
-                                    if (replacements.ContainsKey(refVal))
+                                    while (xmlReader.MoveToNextAttribute())
                                     {
-                                        replacement = replacements[refVal];
+                                        attributesDict.Add(xmlReader.Name, new Tuple<string, string, string, string>(xmlReader.Prefix, xmlReader.LocalName, xmlReader.Value, xmlReader.NamespaceURI));
                                     }
+                                    xmlReader.MoveToElement();
                                 }
-                                // With no replacement, an unknown reference or empty text, the
-                                // attributes are copied unchanged. With a replacement, all
-                                // attributes including z:Ref are dropped.
-                                if (!string.IsNullOrEmpty(replacement))
+                                if (xmlReader.IsEmptyElement)
                                 {
-                                    writer.WriteString(replacement);
+                                    string val = "";
+                                    if (attributesDict.ContainsKey("z:Ref"))
+                                    {
+                                        string refValue = attributesDict["z:Ref"].Item3;
+                                        if (idToValueDict.ContainsKey(refValue))
+                                        {
+                                            val = idToValueDict[refValue];
+                                        }
+                                    }
+                                    if (!string.IsNullOrEmpty(val))
+                                    {
+                                        xmlWriter.WriteString(val);
+                                    }
+                                    else xmlWriter.WriteAttributes(xmlReader, true);
+                                    xmlWriter.WriteEndElement();
+                                    elementName = "";
+                                    attributesDict.Clear();
                                 }
-                                else
-                                {
-                                    writer.WriteAttributes(reader, defattr: true);
-                                }
-                                writer.WriteEndElement();
-                                // clear last parent
-                                lastParentNodeName = "";
-                                lastParentAtrributes.Clear();
+                                break;
                             }
-                            break;
                         case XmlNodeType.Text:
-                            writer.WriteString(reader.Value);
-                            break;
+                            {
+                                xmlWriter.WriteString(xmlReader.Value);
+                                break;
+                            }
                         case XmlNodeType.EndElement:
-                            // Forces an explicit end tag even when only deferred attributes were
-                            // written inside.
-                            writer.WriteFullEndElement();
-                            break;
+                            {
+                                 xmlWriter.WriteFullEndElement();
+                                break;
+                            }
                         case XmlNodeType.ProcessingInstruction:
                         case XmlNodeType.XmlDeclaration:
-                            // The XML declaration passes through as a processing instruction named
-                            // xml.
-                            writer.WriteProcessingInstruction(reader.Name, reader.Value);
-                            break;
+                            {
+                                xmlWriter.WriteProcessingInstruction(xmlReader.Name, xmlReader.Value);
+                                break;
+                            }
+
                         case XmlNodeType.SignificantWhitespace:
-                            writer.WriteWhitespace(reader.Value);
-                            break;
+                            {
+                                xmlWriter.WriteWhitespace(xmlReader.Value);
+                                break;
+                            }
+
                     }
                 }
+                return;
             }
         }
     }
+    #endregion
 }

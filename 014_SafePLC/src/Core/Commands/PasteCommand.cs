@@ -1,50 +1,39 @@
-using SafePLC.MVVM.ViewModel;
-using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Document.Base;
+using System.Text;
 using System.Windows.Input;
+using SafePLC.Core.Commands;
+using SafePLC.Core.UndoFw;
 
 namespace SafePLC.Core.Commands
 {
-    /// <summary>
-    /// Paste Document Library Objects from clipboard to active sheet
-    /// </summary>
-    class PasteCommand : UndoBaseCommand
+    #region Paste
+    internal class PasteCommand : UndoBaseCommand
     {
-        public PasteCommand() : base("IDS_Undo_Paste_Items")
-        {
-            KeyGesture ks = new KeyGesture(Key.V, ModifierKeys.Control, LocalizationMgr.GetString("IDS_Key_Ctrl") + "+V");
-            this.Gesture = ks;
-        }
-
-        /// <summary>
-        /// Pasting needs an active, writable sheet, and the clipboard content must fit that sheet.
-        /// </summary>
+            public PasteCommand()
+            : base("IDS_Undo_Paste_Items")
+            {
+                Gesture = new KeyGesture(Key.V, ModifierKeys.Control, LocalizationMgr.GetString("IDS_Key_Ctrl", true) + "+V");
+            }
         public override bool CanExecute(object parameter)
         {
-            if (!base.CanExecute(parameter))
-                return false;
+            if (!base.CanExecute(parameter)) return false;
 
-            if (this.ActiveSheet == null)
-                return false;
-
-            if (!this.ActiveSheet.CanWrite || !ClipboardHelper.CanPasteTo(this.ActiveSheet))
-                return false;
-
+            if (ActiveSheet == null) return false;
+            if (!ActiveSheet.CanWrite || !ClipboardHelper.CanPasteTo(ActiveSheet)) return false;
             return true;
         }
+        /// <summary>
+        /// The action mode and the current selection are reset first, so that only the pasted items
+        /// end up selected at the cursor.
+        /// </summary>
         protected override bool OnExecute(object parameter)
         {
-            var vml = new ViewModelLocator();
+            var vml = new MVVM.ViewModel.ViewModelLocator();
             vml.MainVM.ActionMode = ActionModes.None;
+            ActiveDocument.ClearSelSet();
 
-            // pri vkladani by se fokus elementu mel ztratit tak, aby element nebyl ani vybrany
-            ActiveDocument.ClearSelSet(null);
-
-            ClipboardHelper helper = new ClipboardHelper();
-            helper.ActiveSheet = ActiveSheet;
-
-            // Items are placed at the sheet's cursor position.
-            return helper.PlaceFromClipboard(this.ActiveSheet.CursorPos);
+            ClipboardHelper helper = new ClipboardHelper() { ActiveSheet = ActiveSheet };
+            return helper.PlaceFromClipboard(ActiveSheet.CursorPos);
         }
     }
+    #endregion
 }

@@ -1,5 +1,5 @@
-using System;
 using GalaSoft.MvvmLight.Messaging;
+using System;
 
 namespace SafePLC.Core.Commands
 {
@@ -7,22 +7,17 @@ namespace SafePLC.Core.Commands
     {
         protected override bool OnExecute(object parameter)
         {
-            // Null, empty or non-string parameters throw; the text is broadcast through the
-            // default messenger.
+            // An empty string throws; a null parameter makes ToString throw a
+            // NullReferenceException first.
             if (string.IsNullOrEmpty(parameter as string))
-            {
-                throw new ArgumentNullException("parameter");
-            }
-            Messenger.Default.Send(new NotificationMessage((string)parameter));
-
+                throw new ArgumentNullException(parameter.ToString());
+            Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(parameter as string));
             return true;
         }
 
-        /// <summary>
-        /// Left empty so notifications are never scripted.
-        /// </summary>
         protected override void WriteCommnadToScript(object parameter)
         {
+            //do not need to write SendNotificationCommand to script file
         }
     }
 }

@@ -1,16 +1,12 @@
 namespace SafePLC.Core.Commands
 {
-    class ZoomToCommand : BaseCommand
+    class ZoomToCommand: BaseCommand
     {
-        /// <summary>
-        /// Determines whether the command can execute in its current state.
-        /// </summary>
         public override bool CanExecute(object parameter)
         {
-            // Enabled only while a sheet is active; execution itself only reports success.
+            // Only enabled while a sheet is active; executing does nothing by itself.
             return MainVM.IsAnyActiveSheet();
         }
-
         protected override bool OnExecute(object parameter)
         {
             return true;

@@ -1,27 +1,33 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
-using System.Text;
-using System.Windows;
-
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+using SafePLC.Core;
 using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.MVVM.Model;
 using SafePLC.Core.Configuration;
-using SafePLC.Resources.Strings;
-using System.Text.RegularExpressions;
-
+using SafePLC.Core.Compiler;
 using SafePLC.Core.Compiler.OpCode;
 
 namespace SafePLC.Core.Compiler
 {
+    /// <summary>
+    /// Compiler class to generate assembly codes for different layouts
+    /// </summary>
     static class SchemeCompiler
     {
         public const bool GenerateTheSameAssemblyCodeTheirCompiler = true;
-        #region Compiling
 
-        public static void GetCompilerResult(ConfigurationMgr configurationMgr, LogicalDeviceVM masterDevice, ICompilerResult compilerResult)
+        /// <summary>
+        /// Writes the main code into compilerResult and the fast channel code into
+        /// compilerResultFC. It stops early, with the error flag set, when the master device is
+        /// missing, when validation fails or when the device ID table cannot be built.
+        /// </summary>
+        static public void GetCompilerResult(ConfigurationMgr configurationMgr, LogicalDeviceVM masterDevice, ICompilerResult compilerResult, ICompilerResult compilerResultFC)
         {
             if (masterDevice == null)
             {
@@ -30,213 +36,196 @@ namespace SafePLC.Core.Compiler
                 return;
             }
 
-            #region SDDC Serial validation
-            // Check if sddc serial number is set on device!
+            // This one generator hands out all addresses in the run, so its count of used
+            // addresses is the total reported at the end.
+            var symbolAddressGenerator = new SymbolAddressGenerator(masterDevice.GetStartMXAddressIndex(), masterDevice.GetTimeMonitoredCount(),
+                masterDevice.GetTimeMonitoredFCount(), masterDevice.GetMEACount(), 144u);
 
-            List<int> sdSerialList = new List<int>();
+            var allBlocks = masterDevice.GetAllDescendantsAs<LogicalElementVM>().ToList();
 
-            bool sdSerialIsEmpty = false;
-            int serialCount = 0;
-
-            List<ObjectVM> all = masterDevice.CollectAllDirectAndIndirectDescendants(null);
-            IEnumerable<LogicalDeviceVM> devices = all.OfType<LogicalDeviceVM>();
-
-            for (int i = 0; i < devices.Count(); i++)
-            {
-                if (devices.ElementAt(i).LibraryId == "ID_Dev_PSC1-E-37-14DI-4DO-2RO-RIO" ||
-                    devices.ElementAt(i).LibraryId == "ID_Dev_PSC1-E-38-14DI-4DO-10DIO-2RO-RIO")
-                {
-                    IEnumerable<KeyValuePair<String, BaseProperty>> properties = devices.ElementAt(i).ElementData.Properties.Where(o => o.Key == "IDP_SDDC_Serial");
-
-                    foreach (var item in properties)
-                    {
-                        serialCount++;
-                        // Convert.ToInt32 turns a null value into 0, so a missing serial counts as
-                        // empty. A non-numeric value throws.
-                        sdSerialList.Add(Convert.ToInt32(item.Value.PropertyGridValue));
-                    }
-                }
-            }
-
-            for (int i = 0; i < sdSerialList.Count(); i++)
-            {
-                if (sdSerialList.ElementAt(i) == 0)
-                {
-                    sdSerialIsEmpty = true;
-                }
-            }
-
-            // The dialog is only a notice. Compilation continues and the error flag is not set.
-            if (sdSerialIsEmpty)
-            {
-                MessageBoxResult sddcSerialMessageBoxResult = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox("IDS_SDDC_Serial_Identical", "IDS_Attention", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-            }
-            
-            #endregion
-
-            // One generator is shared by all blocks, so addresses are unique across the whole
-            // listing. Its count of used addresses is checked against the capacity at the end.
-            SymbolAddressGenerator symbolAddressGenerator = new SymbolAddressGenerator(masterDevice.GetStartMXAddressIndex(), masterDevice.GetTimeMonitoredCount(), 64, 2);
-
-            // 1) Create list of blocks for compilation
-            // 2) Create validation results for every block and master device!
-            List<LogicalElementVM> blocksToCompile = masterDevice.GetAllDescendantsAs<LogicalElementVM>().ToList();
-
-            // Device connectors get addresses before sorting because GetOutputPITotalBitIntex
-            // substitutes connector addresses into code to find each output's ST target.
+            // Addresses are cleared and reassigned before sorting so that the sort and validation
+            // see the current connections.
             masterDevice.ClearSymbolAddressOfConnectors();
-            foreach (LogicalElementVM block in blocksToCompile)
+            foreach (var block in allBlocks)
             {
                 block.ClearSymbolAddressOfConnectors();
             }
 
             masterDevice.AssignSymbolAddressForConnectors();
-            foreach (LogicalDeviceVM device in blocksToCompile.OfType<LogicalDeviceVM>())
+
+            // Complex devices can have own scheme - therefore the symbol address asignment for them must me called separatly
+            foreach (var device in allBlocks.OfType<LogicalDeviceVM>())
             {
                 device.AssignSymbolAddressForConnectors();
             }
 
-            #region sorting of blocks
             List<List<LogicalElementVM>> sortedBlocks = null;
-            // Sorting needs the connector addresses assigned above. It also empties
-            // blocksToCompile.
-            SortBlockAccordingConnectionsAndOutputs(masterDevice, configurationMgr, blocksToCompile, out sortedBlocks);
-            #endregion
+            // Sorting removes items from allBlocks, so allBlocks must not be used after this call.
+            SortBlockAccordingConnectionsAndOutputs(masterDevice, configurationMgr, allBlocks, false, out sortedBlocks);
+
+            // The slots of resources tied to the compilation order follow the order of the sorted blocks.
+            CompilationOrderRearranger.RearrangeTiedToCompilationOrderResources(masterDevice, configurationMgr, sortedBlocks);
 
             masterDevice.UpdateProperties(false);
-            foreach (List<LogicalElementVM> lst in sortedBlocks)
+
+            foreach (var blocks in sortedBlocks)
             {
-                foreach (LogicalElementVM block in lst)
+                foreach (var block in blocks)
                 {
                     block.UpdateProperties(false);
                 }
             }
 
             PrintValidationResults(compilerResult, masterDevice);
-            foreach (List<LogicalElementVM> lst in sortedBlocks)
+
+            foreach (var blocks in sortedBlocks)
             {
-                foreach (LogicalElementVM block in lst)
+                foreach (var block in blocks)
                 {
                     PrintValidationResults(compilerResult, block);
                 }
             }
 
-            // Only the master device's result decides whether to stop. Block messages printed
-            // above do not set the error flag on their own.
             if (!String.IsNullOrWhiteSpace(masterDevice.GetValidationResults(true)))
             {
                 compilerResult.SetErrorFlag();
+                // Don't generate assembly code when errors found in model
                 return;
             }
 
-            #region compilation
             compilerResult.Add("// ---------- " + LocalizationMgr.GetStringFormat("IDS_Code_for_device", masterDevice.Name) + " ----------\r\n");
 
-            // Device ID table
-            string isValidResult = "";
-            // Without a device ID table no code can be emitted, so compilation stops with an
-            // error.
-            Dictionary<int, int> deviceIDTable = OpCodeCompiler.GetLogicalDeviceAddressToDeviceIdMap(masterDevice, ref isValidResult);
-            if (deviceIDTable == null)
+            string error = "";
+            var addressToDeviceIdMap = OpCodeCompiler.GetLogicalDeviceAddressToDeviceIdMap(masterDevice, ref error);
+            if (addressToDeviceIdMap == null)
             {
                 compilerResult.Add("Error: Cannot create Device ID table!");
                 compilerResult.SetErrorFlag();
                 return;
             }
 
-            // Print ID table
-            compilerResult.Add("// " + LocalizationMgr.GetString("IDS_Device_Id_table") + " ");
-            string content = "";
-            // Printed as "key: value" pairs joined by ", ", for example "1: 5, 2: 7".
-            foreach (KeyValuePair<int, int> pair in deviceIDTable)
+            compilerResult.Add("// " + LocalizationMgr.GetString("IDS_Device_Id_table", true) + " " );
             {
-                if (!String.IsNullOrEmpty(content)) content += ", ";
-                content += pair.Key.ToString() + ": " + pair.Value.ToString();
+                string idInt = "";
+                foreach (KeyValuePair<int, int> kvp in addressToDeviceIdMap)
+                {
+                    if (!String.IsNullOrEmpty(idInt))
+                        idInt += ", ";
+                    idInt += kvp.Key.ToString() + ": " + kvp.Value.ToString();
+                }
+                compilerResult.Add(idInt + "\r\n");
             }
-            compilerResult.Add(content + "\r\n");
-
             compilerResult.Add("// ");
-            compilerResult.Add(String.Format("{0:d.M.yyyy HH:mm:ss}", DateTime.Now));
+            compilerResult.Add($"{DateTime.Now:d.M.yyyy HH:mm:ss}");
             compilerResult.Add("\r\n\r\n");
 
             if (masterDevice.IsCompact)
             {
-                compilerResult.Add("// " + LocalizationMgr.GetString("IDS_3_initialization_OP_Code_commands") + "\r\n");
+                compilerResult.Add("// " + LocalizationMgr.GetString("IDS_3_initialization_OP_Code_commands", true) + "\r\n");
             }
 
-            // Addresses are reset before emitting code so that only device connectors start out
-            // addressed. Every other block becomes ready only as its sources are compiled.
+            // Addresses are assigned again from scratch, because sorting filled in code with the
+            // throwaway generator.
             masterDevice.ClearSymbolAddressOfConnectors();
-            foreach (List<LogicalElementVM> lst in sortedBlocks)
+            foreach (var blocks in sortedBlocks)
             {
-                foreach (LogicalElementVM block in lst)
+                foreach (var block in blocks)
                 {
                     block.ClearSymbolAddressOfConnectors();
                 }
             }
 
             masterDevice.AssignSymbolAddressForConnectors();
-            foreach (List<LogicalElementVM> lst in sortedBlocks)
+            foreach (var blocks in sortedBlocks)
             {
-                foreach (LogicalDeviceVM device in lst.OfType<LogicalDeviceVM>())
+                // Complex devices can have own scheme - therefore the symbol address asignment for them must me called separatly
+                foreach (var device in blocks.OfType<LogicalDeviceVM>())
                 {
                     device.AssignSymbolAddressForConnectors();
                 }
             }
-
-            // print compiled blocks to result
-            LinkedList<LogicalElementVM> notCompiledBlocks = new LinkedList<LogicalElementVM>();
-            foreach (List<LogicalElementVM> lst in sortedBlocks)
+                
+            var notCompileBlocks = new LinkedList<LogicalElementVM>();
+            bool bAddFCCaption = false;
+            foreach (var blocks in sortedBlocks)
             {
-                LinkedList<LogicalElementVM> lst2 = new LinkedList<LogicalElementVM>();
-                foreach (LogicalElementVM block in lst)
+                var blocksToCompile = new LinkedList<LogicalElementVM>();
+                var blocksToCompileFC = new LinkedList<LogicalElementVM>();
+
+                foreach (var block in blocks)
                 {
-                    // These types are the ones CompileBlock has a label for. The types in the
-                    // second list are skipped silently, and anything else is warned about and not
-                    // compiled.
-                    if (block.IsAnyLogTypeOf(new string[] { "LogicalBlock", "SafeMonitoringBlock", "MutingFunction", "TimerBlock", "FunctionalInput", "FunctionalOutput", "SDBusGroupPeripheral", "InputPeripheral", "OutputPeripheral", "ProfileBlock" }))
+                    if (block.IsAnyLogTypeOf("LogicalBlock", "SafeMonitoringBlock", "MutingFunction", "TimerBlock", "FunctionalInput", "FunctionalOutput", 
+                        "SDBusGroupPeripheral", "InputPeripheral", "OutputPeripheral", "ProfileBlock"))
                     {
-                        lst2.AddLast(block);
+                        // A block is compiled in the main code when it has no usable visual
+                        // element or when one of its visual elements is on the functional or
+                        // groups scheme. The same block can also go into the fast channel code.
+                        if ((block.VisualElementsVM == null) || (block.VisualElementsVM.FirstOrDefault() == null) || (block.VisualElementsVM.FirstOrDefault().ParentSchemeVM == null) ||
+                            block.VisualElementsVM.Count() == 0 || (block.VisualElementsVM.Count() > 0 && block.VisualElementsVM.FirstOrDefault(ebc => (ebc.TargetScheme == SchemeTypeM.Functional) || (ebc.TargetScheme == SchemeTypeM.Groups)) != null))
+                        {
+                            blocksToCompile.AddLast(block);
+                        }
+
+                        if (block.VisualElementsVM != null)
+                        {
+                            if ((configurationMgr.IsFastChannelConfigured() == true) && block.VisualElementsVM.FirstOrDefault(ebc => ebc.TargetScheme == SchemeTypeM.FastChannel) != null)
+                            {
+                                blocksToCompileFC.AddLast(block);
+
+                                if (!bAddFCCaption)
+                                {
+                                    compilerResultFC.Add("\n\n// ---------- " + LocalizationMgr.GetStringFormat("IDS_FC_Code_for_device", masterDevice.Name) + " ----------\r\n");
+                                    compilerResultFC.Add("// ");
+                                    compilerResultFC.Add($"{DateTime.Now:d.M.yyyy HH:mm:ss}");
+                                    compilerResultFC.Add("\r\n\r\n");
+                                }
+
+                                bAddFCCaption = true;
+                            }
+                        }
                     }
-                    else if (!(block is LogicalDeviceVM) && !block.IsTerminal &&
-                        !block.IsAnyLogTypeOf(new string[] { "Axis", "Group", "Axis", "GroupInput", "GroupOutput", "AnalogAdder", "SafeMonitoringChild", "SDBusElement", "Network", "EncoderPeripheral", "EncoderCombination" }))
+                    else if (!(block is LogicalDeviceVM) && !block.IsTerminal && !block.IsAnyLogTypeOf("Axis", "Group", "Axis", "GroupInput", "GroupOutput", "AnalogAdder",
+                        "SafeMonitoringChild", "SDBusElement", "Network", "EncoderPeripheral", "EncoderCombination"))
                     {
+                        // Not supported block
                         compilerResult.Add("// Warning: Block with unknown type " + block.InstanceLogicalType.ToString() + " was found: ");
                         compilerResult.Add(block.Name + "\r\n", block.Id);
+
                     }
                 }
 
-                // CompileBlocks removes every block it compiles or drops from lst2. Whatever is
-                // left is reported as not compiled.
-                CompileBlocks(symbolAddressGenerator, lst2, compilerResult);
+                CompileBlocks(symbolAddressGenerator, blocksToCompile, compilerResult);
+                CompileBlocks(symbolAddressGenerator, blocksToCompileFC, compilerResultFC, true);
 
-                foreach (LogicalElementVM block in lst2)
+                // CompileBlocks removes every block it compiles or rejects, so the blocks left in
+                // the list here are the ones that were never compiled.
+                foreach (var block in blocksToCompile)
                 {
-                    notCompiledBlocks.AddLast(block);
+                    notCompileBlocks.AddLast(block);
                 }
             }
 
             compilerResult.Add("\n");
-            PrintNotCompiledBlocks(notCompiledBlocks, compilerResult);
 
-            // Usage as a percentage with one decimal and a '.' separator in any locale. For
-            // example, 96 used of 128 prints "75.0". Double division means a zero capacity gives
-            // non-numeric text instead of throwing.
-            string MXAdressesCountStr = ((((double)symbolAddressGenerator.GetCountOfUsedSymbolAddresses()) / ((double)masterDevice.MXAdressesCount)) * 100.0).ToString("F1", System.Globalization.CultureInfo.InvariantCulture);
-            compilerResult.AddLine("// " + LocalizationMgr.GetStringFormat("IDS_Used_MX_Addresses", symbolAddressGenerator.GetCountOfUsedSymbolAddresses().ToString(), MXAdressesCountStr));
-            // The listing is still produced when capacity is exceeded. Only the error flag marks
-            // it unusable.
+            if (bAddFCCaption)
+                compilerResultFC.Add("\n");
+
+            PrintNotCompiledBlocks(notCompileBlocks, compilerResult);
+
+            // Symbol address usage information
+            string usedPercentage = ((double)symbolAddressGenerator.GetCountOfUsedSymbolAddresses() / masterDevice.MXAdressesCount * 100).ToString("F1", CultureInfo.InvariantCulture);
+            compilerResult.AddLine("// " + LocalizationMgr.GetStringFormat("IDS_Used_MX_Addresses", symbolAddressGenerator.GetCountOfUsedSymbolAddresses().ToString(), usedPercentage));
+
             if (symbolAddressGenerator.GetCountOfUsedSymbolAddresses() > masterDevice.MXAdressesCount)
             {
                 compilerResult.AddLine("// " + LocalizationMgr.GetStringFormat("IDS_Error_MX_address_capacity_is_exceeded", masterDevice.MXAdressesCount.ToString()));
                 compilerResult.SetErrorFlag();
             }
-            #endregion
         }
-
+       
         private static void PrintNotCompiledBlocks(LinkedList<LogicalElementVM> blocks, ICompilerResult compilerResult)
         {
-            foreach (LogicalElementVM block in blocks)
+            foreach (var block in blocks)
             {
                 compilerResult.Add("// Warning: Following block was not compiled: ");
                 compilerResult.Add(block.Name + "\r\n", block.Id);
@@ -245,233 +234,230 @@ namespace SafePLC.Core.Compiler
 
         public static void PrintValidationResults(ICompilerResult compilerResult, LogicalElementVM block)
         {
-            // A device result carries its own errors and its children's errors separated by '*'.
-            // The first part is the device's own, the second its children's.
-            string result = block.GetValidationResults(true).Trim();
-            if (String.IsNullOrWhiteSpace(result)) return;
+            string validation = block.GetValidationResults(true).Trim();
+            
+            // Trim turns a lone newline into an empty string, so the Length == 1 test only catches
+            // a single leftover character.
+            if (string.IsNullOrWhiteSpace(validation) || validation.Length == 1) // Empty string return by devices is 1 newline character
+                return;
 
-            // This is because of some springs have comments with asterisk thats why we check also 1 characters lenght
-            if (result.Length == 1) return;
-
-            #region LogicalDeviceVM
-            if (block is LogicalDeviceVM)
+            if (block is LogicalDeviceVM) // Distinguish Children with validation errors
             {
-                // device error is separated by asterisk from other devices errors
-                string[] mixedValidationResults = result.Split('*');
-                if (!String.IsNullOrWhiteSpace(mixedValidationResults[0]))
+                // A device's validation text puts its own errors before the '*' and its children's
+                // errors after it. Reading validations[1] requires that a '*' is present.
+                var validations = validation.Split('*');
+
+                if (!string.IsNullOrWhiteSpace(validations[0]))
                 {
                     compilerResult.AddLine(LocalizationMgr.GetStringFormat("IDS_Error_Errors_In_Element", block.Name), block.Id);
-                    string[] lines = Regex.Split(mixedValidationResults[0], "\r\n|\r|\n");
-                    foreach (string line in lines)
-                    {
+
+                    foreach (var line in Regex.Split(validations[0], "\r\n|\r|\n"))
                         compilerResult.Add(String.Format("  {0}\r\n", line));
-                    }
                 }
-                if (!String.IsNullOrWhiteSpace(mixedValidationResults[1]))
+
+                if (!string.IsNullOrWhiteSpace(validations[1]))
                 {
                     compilerResult.AddLine(LocalizationMgr.GetStringFormat("IDS_Error_Children_With_Errors_Of_Element", block.Name), block.Id);
-                    string[] lines = Regex.Split(mixedValidationResults[1], "\r\n|\r|\n");
-                    foreach (string line in lines)
-                    {
+
+                    foreach (var line in Regex.Split(validations[1], "\r\n|\r|\n"))
                         compilerResult.Add(String.Format("  {0}\r\n", line));
-                    }
                 }
             }
-            #endregion
             else
             {
                 compilerResult.AddLine(LocalizationMgr.GetStringFormat("IDS_Error_Errors_In_Element", block.Name), block.Id);
 
-                string[] lines = Regex.Split(result, "\r\n|\r|\n");
-                foreach (string line in lines)
-                {
+                foreach (var line in Regex.Split(validation, "\r\n|\r|\n"))
                     compilerResult.Add(String.Format("  {0}\r\n", line));
-                }
             }
             compilerResult.Add("\r\n");
         }
 
-        private static void CompileBlocks(SymbolAddressGenerator symbolAddressGenerator, LinkedList<LogicalElementVM> blocks, ICompilerResult compilerResult)
+
+        /// <summary>
+        /// Compiles one block at a time, choosing each time the first block whose inputs all have
+        /// addresses. When none is ready, the first remaining block is handled: an address is
+        /// forced on one of its unassigned source blocks (reported as a loop), or the block is
+        /// reported as impossible to compile and dropped. It ends when a round changes nothing.
+        /// </summary>
+        private static void CompileBlocks(SymbolAddressGenerator symbolAddressGenerator, LinkedList<LogicalElementVM> blocks, ICompilerResult compilerResult, bool isFC = false)
         {
-            #region Blocks compilation
-            bool blockIsCompiled = false;
-            // Each pass compiles at most one block whose inputs all carry addresses, then rescans
-            // from the start. The loop ends only after a pass where nothing was compiled, no loop
-            // was broken and no block was dropped, which happens once blocks is empty.
+            bool foundCompileableBlock = false;
             do
             {
-                blockIsCompiled = false;
+                foundCompileableBlock = false;
+                LogicalElementVM removeBlock = null;
 
-                // V ramci jednoho nasazeni bylo zjitseno, ze se vyhledany blok byl za cyklu davat z kolekce blocks pryc.
-                // Proto se provede zapoumatku vyhledani platnych bloku a vyhledanny platny blok se pak dava z kolekce blocks pryc.
-                LogicalElementVM foundLogicalBlock = null;
-                foreach (LogicalElementVM block in blocks)
+                foreach (var block in blocks)
                 {
-                    // all input connectors have assigned symbol address -> compile block;
-                    if (block.AllInputConnectorsHaveSymbolAddressAssigned())
+                    if (block.AllInputConnectorsHaveSymbolAddressAssigned() &&
+                        CompileBlock(block, symbolAddressGenerator, compilerResult, isFC))
                     {
-                        if (CompileBlock(block, symbolAddressGenerator, compilerResult))
-                        {
-                            blockIsCompiled = true;
+                        foundCompileableBlock = true;
+                        removeBlock = block;
+                        break;
+                    }
+                }
 
-                            foundLogicalBlock = block;
-                            break;
+                if (removeBlock != null)
+                {
+                    blocks.Remove(removeBlock);
+                }
+
+                if (!foundCompileableBlock)
+                {
+                    // A first block marked IDP_Inactive ends the loop here, and it and the blocks
+                    // after it stay in the list. The caller then reports them as not compiled.
+                    LogicalElementVM block = blocks.FirstOrDefault();
+
+                    if (block != null)
+                    {
+                        if (!block.HasProperty("IDP_Inactive") || !(bool)block["IDP_Inactive"])
+                        {
+                            LogicalElementVM prevBlock = block.GetInputBlockWithNotAssignedSymbolAddress();
+
+                            // Giving the unaddressed source its addresses early breaks the cycle
+                            // so the waiting block can be compiled in the next round.
+                            if (prevBlock != null && prevBlock.AssignSymbolAddressForConnectors(symbolAddressGenerator))
+                            {
+                                foundCompileableBlock = true;
+                                compilerResult.Add("// " + LocalizationMgr.GetString("IDS_Warning_Loop_detected", true) + " ");
+                                compilerResult.Add(prevBlock.Name + "\r\n", prevBlock.Id);
+                            }
+                            else
+                            {
+                                compilerResult.Add("// " + LocalizationMgr.GetString("IDS_Error_Cannot_compile_block", true) + " ");
+                                compilerResult.Add(block.Name + "\r\n", block.Id);
+                                compilerResult.SetErrorFlag();
+
+                                blocks.Remove(block);
+                                // Compilation continues after the failing block is removed, so all
+                                // remaining blocks still get a chance.
+                                foundCompileableBlock = true;
+                            }
                         }
                     }
                 }
-                if (foundLogicalBlock != null)
-                {
-                    // The block is removed only after the foreach ends, because removing from a
-                    // LinkedList while enumerating it makes the enumerator throw
-                    // InvalidOperationException.
-                    blocks.Remove(foundLogicalBlock);
-                }
-
-                // no block was compiled, but compilation was not done yet
-                if (!blockIsCompiled)
-                {
-                    // infinite loop error
-                    // if there are no compatibile blocks which can be compiled!
-                    // but there are not compiled blocks yet!!!
-
-                    LogicalElementVM firstFoundBlock = blocks.FirstOrDefault();
-                    // No block is ready. First it tries to break a feedback loop by giving
-                    // addresses to an unaddressed input block of the first remaining block. That
-                    // consumes addresses from the shared generator and is reported as a warning.
-                    // If that fails, the block is reported, flagged as an error and dropped so the
-                    // loop can continue.
-                    if (firstFoundBlock != null)
-                    {
-                        LogicalElementVM inputBlock = firstFoundBlock.GetInputBlockWithNotAssignedSymbolAddress();
-                        // SAG is modified !!!
-                        if (inputBlock != null && inputBlock.AssignSymbolAddressForConnectors(symbolAddressGenerator))
-                        {
-                            blockIsCompiled = true;
-                            compilerResult.Add("// " + LocalizationMgr.GetString("IDS_Warning_Loop_detected") + " ");
-                            compilerResult.Add(inputBlock.Name + "\r\n", inputBlock.Id);
-                        }
-                        else
-                        {
-                            compilerResult.Add("// " + LocalizationMgr.GetString("IDS_Error_Cannot_compile_block") + " ");
-                            compilerResult.Add(firstFoundBlock.Name + "\r\n", firstFoundBlock.Id);
-                            compilerResult.SetErrorFlag();
-                            blocks.Remove(firstFoundBlock);
-                            blockIsCompiled = true;
-                        }
-                    }
-                }
-            } while (blockIsCompiled);
-            #endregion
+            }
+            while (foundCompileableBlock);
         }
 
-        private static bool CompileBlock(LogicalElementVM block, SymbolAddressGenerator symbolAddressGenerator, ICompilerResult compilerResult)
+        /// <summary>
+        /// Always returns true. It writes a caption, replaces placeholders and connector addresses,
+        /// and appends the code.
+        /// </summary>
+        private static bool CompileBlock(LogicalElementVM block, SymbolAddressGenerator symbolAddressGenerator, ICompilerResult compilerResult, bool isFC = false)
         {
-            #region compile
-
             compilerResult.Add("// ");
-            // A block of a type not listed here is emitted with just ": name" as its header.
             if (block.IsLogTypeOf("InputPeripheral"))
-            {
-                compilerResult.Add(LocalizationMgr.GetString("IDS_Input_peripheral"));
-            }
+                compilerResult.Add(LocalizationMgr.GetString("IDS_Input_peripheral", true));
             else if (block.IsLogTypeOf("OutputPeripheral"))
-            {
-                compilerResult.Add(LocalizationMgr.GetString("IDS_Output_peripheral"));
-            }
+                compilerResult.Add(LocalizationMgr.GetString("IDS_Output_peripheral", true));
             else if (block.IsLogTypeOf("SDBusGroupPeripheral"))
-            {
-                compilerResult.Add(LocalizationMgr.GetString("IDS_SD_Bus_Group_peripheral"));
-            }
+                compilerResult.Add(LocalizationMgr.GetString("IDS_SD_Bus_Group_peripheral", true));
             else if (block.IsLogTypeOf("LogicalBlock"))
-            {
-                compilerResult.Add(LocalizationMgr.GetString("IDS_Logic_block"));
-            }
+                compilerResult.Add(LocalizationMgr.GetString("IDS_Logic_block", true));
             else if (block.IsLogTypeOf("TimerBlock"))
-            {
-                compilerResult.Add(LocalizationMgr.GetString("IDS_Timer_block"));
-            }
+                compilerResult.Add(LocalizationMgr.GetString("IDS_Timer_block", true));
             else if (block.IsLogTypeOf("SafeMonitoringBlock"))
-            {
-                compilerResult.Add(LocalizationMgr.GetString("IDS_Safety_Monitoring"));
-            }
+                compilerResult.Add(LocalizationMgr.GetString("IDS_Safety_Monitoring", true));
             else if (block.IsLogTypeOf("MutingFunction"))
-            {
-                compilerResult.Add(LocalizationMgr.GetString("IDS_Muting_Function"));
-            }
+                compilerResult.Add(LocalizationMgr.GetString("IDS_Muting_Function", true));
             else if (block.IsLogTypeOf("FunctionalInput"))
-            {
-                compilerResult.Add(LocalizationMgr.GetString("IDS_Functional_Input"));
-            }
+                compilerResult.Add(LocalizationMgr.GetString("IDS_Functional_Input", true));
             else if (block.IsLogTypeOf("FunctionalOutput"))
-            {
-                compilerResult.Add(LocalizationMgr.GetString("IDS_Functional_Output"));
-            }
+                compilerResult.Add(LocalizationMgr.GetString("IDS_Functional_Output", true));
             else if (block.IsLogTypeOf("ProfileBlock"))
-            {
-                compilerResult.Add(LocalizationMgr.GetString("IDS_Profile"));
-            }
+                compilerResult.Add(LocalizationMgr.GetString("IDS_Profile", true));
             compilerResult.Add(": ");
             compilerResult.Add(block.Name + "\r\n", block.Id);
 
-            // The address is stored only when both properties exist and IDP_Start_Test is true.
-            if (block.ModelAsElementObjectM.HasDynamicProperty("IDP_Start_Test") &&
-                (bool)block["IDP_Start_Test"] &&
+            if (block.ModelAsElementObjectM.HasDynamicProperty("IDP_Start_Test") && (bool)block["IDP_Start_Test"] == true &&
                 block.ModelAsElementObjectM.HasDynamicProperty("IDP_Start_Test_Symbol_Address"))
-            {
-                // The order of these steps decides the address numbering. The start-test address
-                // is taken first, then the block's MX_ placeholders, then its output connectors.
-                // Reordering them shifts every address in the listing.
                 block["IDP_Start_Test_Symbol_Address"] = symbolAddressGenerator.GetNextSymbolAddress();
+
+            string s;
+            if (isFC)
+            {
+                s = block.GetAssemblyCodeFC();
             }
-            string code = block.GetAssemblyCode();
-            FillMXRegisters(ref code, symbolAddressGenerator, block.GetResourceIDForCompiler());
-            // Output connectors get their addresses only after the block is emitted. Downstream
-            // blocks become ready through AllInputConnectorsHaveSymbolAddressAssigned only at this
-            // point.
+            else
+            {
+                s = block.GetAssemblyCode();
+            }
+
+            FillMXRegisters(ref s, symbolAddressGenerator, block.GetResourceIDForCompiler());
+
+            // Output connectors get addresses only after the MX fill, and before the connector
+            // placeholders in the code are replaced.
             block.AssignSymbolAddressForConnectors(symbolAddressGenerator);
-            block.FillSymbolAddressAccordingConnectorsInAssemblyCode(ref code);
-            compilerResult.Add(code);
+
+            block.FillSymbolAddressAccordingConnectorsInAssemblyCode(ref s);
+
+            compilerResult.Add(s);
+
             return true;
-            #endregion
         }
 
         /// <summary>
-        /// True only when the block has at least one input and no output connector in either the
-        /// Functional or Groups scheme. A block with no connectors is not an output block.
+        /// An output block has no outputs on any active scheme and has inputs on the functional or
+        /// groups scheme, and also on the fast channel scheme when that scheme is enabled. A block
+        /// with no connectors at all is not counted as an output.
         /// </summary>
-        private static bool IsOutputBlock(LogicalElementVM block)
+        static bool IsOutputBlock(LogicalElementVM block)
         {
-            if (block.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Functional).Any(con => !con.IsInput)) return false;
-            if (block.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Groups).Any(con => !con.IsInput)) return false;
-
-            if (!block.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Functional).Any(con => con.IsInput) &&
-                !block.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Groups).Any(con => con.IsInput))
+            if (block.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Functional).Any(con => !con.IsInput))
                 return false;
+
+            if (block.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Groups).Any(con => !con.IsInput))
+                return false;
+
+            if (block.GetParentMasterOrComplexDevice().IsFastChannelSchemeEnabled())
+            {
+                if (block.GetAllConnectorVMsAccordingScheme(SchemeTypeM.FastChannel).Any(con => !con.IsInput))
+                    return false;
+            }
+
+            if (!block.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Functional).Any(con => con.IsInput))
+            {
+                if (!block.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Groups).Any(con => con.IsInput))
+                    return false;
+            }
+
+            if (block.GetParentMasterOrComplexDevice().IsFastChannelSchemeEnabled())
+            {
+                if (!block.GetAllConnectorVMsAccordingScheme(SchemeTypeM.FastChannel).Any(con => con.IsInput))
+                    return false;
+            }
+
             return true;
         }
 
         /// <summary>
-        /// Depth-first post-order: upstream blocks are added before currentBlock. processingBlocks
-        /// holds the blocks on the current path and stops recursion around a cycle. Requiring
-        /// membership in blocksToCompile means a block shared by several outputs lands only in the
-        /// first output's list.
+        /// Recursively collects output blocks and blocks connected to them.
+        /// Note that this search is not limited just for logical blocks but also goes trough the peripherals.
         /// </summary>
-        private static void CollectBlocks(List<LogicalElementVM> blocksToCompile, List<LogicalElementVM> currentBlockList, List<LogicalElementVM> processingBlocks, LogicalElementVM currentBlock)
+        static void CollectBlocks(List<LogicalElementVM> blocksToCompile, List<LogicalElementVM> currentBlockList, 
+            List<LogicalElementVM> processingBlocks, LogicalElementVM currentBlock)
         {
+            // processingBlocks holds the current recursion path, and skipping blocks on it stops
+            // endless recursion on feedback loops.
             processingBlocks.Add(currentBlock);
 
-            List<VisualConnectorVM> inputConnectors = currentBlock.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Functional).Where(con => con.IsInput).ToList();
+            var inputConnectors = currentBlock.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Functional).Where(con => con.IsInput).ToList();
             inputConnectors.AddRange(currentBlock.GetAllConnectorVMsAccordingScheme(SchemeTypeM.Groups).Where(con => con.IsInput));
+            inputConnectors.AddRange(currentBlock.GetAllConnectorVMsAccordingScheme(SchemeTypeM.FastChannel).Where(con => con.IsInput));
 
-            foreach (VisualConnectorVM con in inputConnectors)
+            foreach (var outConnector in inputConnectors)
             {
-                if (con != null && con.ConnectionVM != null)
+                if (outConnector != null && outConnector.ConnectionVM != null)
                 {
-                    LogicalElementVM outBlock = con.ConnectionVM.GetRealOutLogicalElement(null, null);
-                    if (outBlock != null && !processingBlocks.Contains(outBlock) && blocksToCompile.Contains(outBlock))
-                    {
+                    var outBlock = outConnector.ConnectionVM.GetRealOutLogicalElement(null, null);
+
+                    // A block already taken by an earlier output's group is not in blocksToCompile
+                    // any more, so it is not visited again.
+                    if (outBlock != null && !processingBlocks.Contains(outBlock) && (blocksToCompile.Contains(outBlock)))
                         CollectBlocks(blocksToCompile, currentBlockList, processingBlocks, outBlock);
-                    }
                 }
             }
 
@@ -481,451 +467,573 @@ namespace SafePLC.Core.Compiler
         }
 
         /// <summary>
-        /// Resulting groups: all devices first, then one group per output block in order-number
-        /// order holding that output and its upstream blocks, then a final group for blocks that
-        /// feed no output. blocksToCompile is emptied.
+        /// Builds the compile order as groups. The first group holds the subdevices, then there is
+        /// one group per output block sorted by PI containing that output and everything feeding
+        /// it, and a last group for blocks that no output reaches. The blocksToCompile list is
+        /// emptied by this method.
         /// </summary>
-        private static void SortBlockAccordingConnectionsAndOutputs(LogicalDeviceVM masterDevice, ConfigurationMgr configurationMgr, List<LogicalElementVM> blocksToCompile, out List<List<LogicalElementVM>> sortedBlocks)
+        static void SortBlockAccordingConnectionsAndOutputs(LogicalDeviceVM masterDevice, ConfigurationMgr configurationMgr, 
+            List<LogicalElementVM> blocksToCompile, bool isFC, out List<List<LogicalElementVM>> sortedBlocks)
         {
             sortedBlocks = new List<List<LogicalElementVM>>();
-
-            // Devices form the first group and are never treated as output blocks.
-            List<LogicalElementVM> masterDeviceList = blocksToCompile.Where(block => block is LogicalDeviceVM).ToList();
-            sortedBlocks.Add(masterDeviceList);
+            var subdevices = blocksToCompile.Where(block => block is LogicalDeviceVM).ToList();
+            // The output connectors of subdevices must get addresses before any block that reads
+            // them is compiled.
+            sortedBlocks.Add(subdevices);               // Subdevice must be at first, because output connectors must be assigned
             blocksToCompile.RemoveAll(block => block is LogicalDeviceVM);
 
-            List<LogicalElementVM> outputBlocks = blocksToCompile.Where(block => IsOutputBlock(block)).ToList();
-            SortAccordingPI(masterDevice, configurationMgr, outputBlocks);
-
-            foreach (LogicalElementVM block in outputBlocks)
+            // Sort all output blocks according PI
+            var outputBlocks = blocksToCompile.Where(block => IsOutputBlock(block)).ToList();
+            SortAccordingPI(masterDevice, configurationMgr, outputBlocks, isFC);
+                
+            foreach (var outputBlock in outputBlocks)
             {
-                List<LogicalElementVM> currentBlockList = new List<LogicalElementVM>();
-                List<LogicalElementVM> processingBlocks = new List<LogicalElementVM>();
-                CollectBlocks(blocksToCompile, currentBlockList, processingBlocks, block);
-                sortedBlocks.Add(currentBlockList);
+                var locksToCompile = new List<LogicalElementVM>();
+                var processingBlocks = new List<LogicalElementVM>();
+                CollectBlocks(blocksToCompile, locksToCompile, processingBlocks, outputBlock);
+                sortedBlocks.Add(locksToCompile);
             }
-            // Blocks that feed no output block are still compiled, as one last group in their
-            // original order.
+                
             if (blocksToCompile.Any())
             {
-                List<LogicalElementVM> currentBlockList = new List<LogicalElementVM>(blocksToCompile);
-                sortedBlocks.Add(currentBlockList);
+                var blocksOutsideSchema = new List<LogicalElementVM>(blocksToCompile);
+                sortedBlocks.Add(blocksOutsideSchema);
                 blocksToCompile.Clear();
             }
         }
 
-        private static ulong GetOutputPITotalBitIntex(LogicalDeviceVM masterDevice, ConfigurationMgr configurationMgr, LogicalElementVM block)
+        /// <summary>
+        /// Finds the sort key of an output block: the compilation order number of the address
+        /// written by the block's first ST instruction. It returns UInt64.MaxValue when there is no
+        /// ST or no compiler, which places such blocks last.
+        /// </summary>
+        static ulong GetOutputPITotalBitIntex(LogicalDeviceVM masterDevice, ConfigurationMgr configurationMgr, LogicalElementVM block, bool isFC = false)
         {
-            string code = block.GetAssemblyCode();
+            string s = block.GetAssemblyCode();
+            if (isFC)
+            {
+                s = block.GetAssemblyCodeFC();
+            }
 
-            // Blocks without their own code can supply code used only for sorting. Without either,
-            // the key falls back to UInt64.MaxValue.
-            if (String.IsNullOrEmpty(code))
+            if (String.IsNullOrEmpty(s))
             {
                 if (block.HasDynamicProperty("IDP_AssemblyCode_For_Sorting_Blocks"))
                 {
-                    code = block["IDP_AssemblyCode_For_Sorting_Blocks"] as string;
+                    s = block["IDP_AssemblyCode_For_Sorting_Blocks"] as string;
                 }
-                if (code == null)
-                {
-                    code = "";
-                }
+
+                if (s == null)
+                    s = "";
             }
 
-            // A throwaway generator is used so that rendering code just for sorting never consumes
-            // addresses from the real generator.
-            FillMXRegisters(ref code, new SymbolAddressGenerator(1, 64, 64, 2), block.GetResourceIDForCompiler());
-            block.FillSymbolAddressAccordingConnectorsInAssemblyCode(ref code);
+            // A throwaway generator is used so that this sorting pass does not use up real
+            // addresses. Its results only fill the code well enough to find the ST operand.
+            FillMXRegisters(ref s, new SymbolAddressGenerator(1u, 64u, 64u, 2u, 144u), block.GetResourceIDForCompiler());
 
-            // The sort key is the operand of the first "ST " in the code, up to the next '\r'
-            // (else '\n', else end of text). For example, "ST abc\r\n" yields "abc".
-            int stIndex = code.IndexOf("ST ");
-            // UInt64.MaxValue sorts the block after every block with a real order number. It is
-            // also returned when there is no op-code compiler.
-            if (stIndex == -1 || stIndex + 3 >= code.Length) return UInt64.MaxValue;
+            block.FillSymbolAddressAccordingConnectorsInAssemblyCode(ref s);
 
-            int endLineIndex = code.IndexOf('\r', stIndex + 3);
-            if (endLineIndex == -1)
+            // Fetch ST instruction
+            int findStBeginPos = s.IndexOf("ST ");
+
+            // "ST " must be followed by at least one character, or else there is no operand to
+            // read.
+            if (findStBeginPos == -1 || findStBeginPos + 3 >= s.Length)
+                return UInt64.MaxValue;
+
+            // The operand ends at the first CR, or else at the first LF, or else at the end of the
+            // text.
+            int findStEndPos = s.IndexOf('\r', findStBeginPos + 3);
+            if (findStEndPos == -1)
+                findStEndPos = s.IndexOf('\n', findStBeginPos + 3);
+
+            string outSymbolAddress = null;
+
+            if (findStEndPos != -1)
             {
-                endLineIndex = code.IndexOf('\n', stIndex + 3);
-            }
-
-            String symbolAddressForPI = null;
-            if (endLineIndex != -1)
-            {
-                symbolAddressForPI = code.Substring(stIndex + 3, endLineIndex - (stIndex + 3));
+                outSymbolAddress = s.Substring(findStBeginPos + 3, findStEndPos - (findStBeginPos + 3));
             }
             else
             {
-                symbolAddressForPI = code.Substring(stIndex + 3);
+                outSymbolAddress = s.Substring(findStBeginPos + 3);
             }
 
-            // The same fallback key applies when no op-code compiler is configured. Such blocks
-            // sort by name after all others.
-            if (configurationMgr == null || configurationMgr.OpCodeCompiler == null) return UInt64.MaxValue;
+            if (configurationMgr == null || configurationMgr.OpCodeCompiler == null)
+                return UInt64.MaxValue;
 
-            string isValid = "";
-            Dictionary<int, int> deviceIDTable = OpCodeCompiler.GetLogicalDeviceAddressToDeviceIdMap(masterDevice, ref isValid);
-            Dictionary<int, int> deviceSubIDTable = OpCodeCompiler.GetLogicalDeviceAddressToDeviceSubIdMap(masterDevice, ref isValid);
-            UInt64 pi;
-            configurationMgr.OpCodeCompiler.GetCompilationOrderNumberForSymbolAddress(deviceIDTable, deviceSubIDTable,
-                symbolAddressForPI, out pi, ref isValid);
+            string error = "";
+            var addressToDeviceId = OpCodeCompiler.GetLogicalDeviceAddressToDeviceIdMap(masterDevice, ref error);
+            var addressToDeviceSubId = OpCodeCompiler.GetLogicalDeviceAddressToDeviceSubIdMap(masterDevice, ref error);
 
-            return pi;
+            ulong outTotalBitIndex = UInt64.MaxValue;
+            configurationMgr.OpCodeCompiler.GetCompilationOrderNumberForSymbolAddress(addressToDeviceId, addressToDeviceSubId, outSymbolAddress, out outTotalBitIndex, ref error);
+
+            return outTotalBitIndex;
         }
 
-        private static int CompareOutputBlocksAccordingPI(KeyValuePair<UInt64, LogicalElementVM> a, KeyValuePair<UInt64, LogicalElementVM> b)
+        /// <summary>
+        /// Orders blocks by PI index first and by name when the indexes are equal, so blocks
+        /// without a PI index (MaxValue) still come out in a stable, repeatable order.
+        /// </summary>
+        static int CompareOutputBlocksAccordingPI(KeyValuePair<ulong, LogicalElementVM> a, KeyValuePair<ulong, LogicalElementVM> b)
         {
-            if (a.Key > b.Key) return 1;
-            if (a.Key < b.Key) return -1;
-            // Equal order numbers are ordered by name so the output-block order does not depend on
-            // List.Sort, which is not stable.
+            if (a.Key > b.Key)
+                return 1;
+            if (a.Key < b.Key)
+                return -1;
+
             return String.Compare(a.Value.Name, b.Value.Name);
         }
 
-        private static void SortAccordingPI(LogicalDeviceVM masterDevice, ConfigurationMgr configurationMgr, List<LogicalElementVM> outputBlocks)
+        static void SortAccordingPI(LogicalDeviceVM masterDevice, ConfigurationMgr configurationMgr, List<LogicalElementVM> outputBlocks, bool isFC = false)
         {
-            List<KeyValuePair<UInt64, LogicalElementVM>> outputBlockPis = new List<KeyValuePair<UInt64, LogicalElementVM>>();
-            foreach (LogicalElementVM block in outputBlocks)
-            { 
-                outputBlockPis.Add(new KeyValuePair<UInt64, LogicalElementVM>(GetOutputPITotalBitIntex(masterDevice, configurationMgr, block), block));
+            List<KeyValuePair<ulong, LogicalElementVM>> outputBlocksWithPI = new List<KeyValuePair<ulong, LogicalElementVM>>();
+
+            foreach (var block in outputBlocks)
+            {
+                outputBlocksWithPI.Add(new KeyValuePair<ulong, LogicalElementVM>(GetOutputPITotalBitIntex(masterDevice, configurationMgr, block, isFC), block));
             }
 
-            outputBlockPis.Sort(CompareOutputBlocksAccordingPI);
+            outputBlocksWithPI.Sort(CompareOutputBlocksAccordingPI);
 
             outputBlocks.Clear();
-            foreach (var pair in outputBlockPis)
+
+            foreach (var bi in outputBlocksWithPI)
             {
-                outputBlocks.Add(pair.Value);
+                outputBlocks.Add(bi.Value);
             }
         }
 
-        private static void FillMXRegisters(ref string code, SymbolAddressGenerator symbolAddressGenerator, int safeMonitoringResourceID)
+        static void FillMXRegisters(ref string code, SymbolAddressGenerator symbolAddressGenerator, int safeMonitoringResourceID)
         {
-            // We have different assemblyCode then opCodeCompiler!
-            // assembly code has mapping in symbol addresses: MX_1, MEA.1, MET.1, MEZ.1 and so..
-
-            Dictionary<String, String> symbolAddresses = new Dictionary<String, String>();
-            // A placeholder repeated within one block's code maps to one address, in order of
-            // first appearance. For example, "MX_a … MX_b … MX_a" uses two addresses, and the
-            // first and third become equal. The map is local to this call, so blocks never share a
-            // placeholder.
+            // Identical MX_ placeholders within one block's code share one generated address. The
+            // map is local, so the same placeholder name in another block gets a fresh address.
+            Dictionary<string, string> symbolMappings = new Dictionary<string, string>();
+            
             int startPos = 0;
-            while (true)
+            int previousStartPos;
+            do
             {
-                int findBeginPos = 0;
-                int findEndPos = -1;
-                String foundString = GetNextSymbol(code, "MX_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString == null) break;
+                int beginPos = 0, endPos = -1;
+                string symbol = GetNextSymbol(code, "MX_", startPos, ref beginPos, ref endPos);
 
-                String newSymbolAddress;
-                if (symbolAddresses.ContainsKey(foundString))
+                if (symbol == null)
+                    break;
+
+                // FC_MX_ placeholders are left for the fast channel pass below.
+                if (beginPos >= 3 && String.CompareOrdinal(code, beginPos - 3, "FC_", 0, 3) == 0)
                 {
-                    newSymbolAddress = symbolAddresses[foundString];
+                    startPos = beginPos + 3;
+                    continue;
+                }
+
+                string newSymbol = null;
+
+                if (symbolMappings.ContainsKey(symbol))
+                {
+                    newSymbol = symbolMappings[symbol];
                 }
                 else
                 {
-                    newSymbolAddress = symbolAddressGenerator.GetNextSymbolAddress();
-                    symbolAddresses.Add(foundString, newSymbolAddress);
+                    newSymbol = symbolAddressGenerator.GetNextSymbolAddress();
+                    symbolMappings.Add(symbol, newSymbol);
                 }
-                ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
 
-                // The search resumes after the inserted text, so a substituted address is never
-                // rescanned as a placeholder.
-                startPos = findBeginPos + newSymbolAddress.Length;
-                if (startPos >= code.Length) break;
+                ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                // Scanning resumes after the inserted text, so a replacement is never matched
+                // again even if it starts with the same prefix.
+                startPos = beginPos + newSymbol.Length;
             }
+            while (startPos < code.Length);
 
-            #region Timers
-            // Process MET_EN, METB_EN, MET
+            //FC_MX
             startPos = 0;
-            // Each pass replaces at most one of each prefix, in the order META_EN_, METB_EN_,
-            // MET_. Only META_EN_ advances the timer, so METB_EN_ and MET_ found after it in the
-            // same pass refer to that same timer. The loop stops once a pass replaces nothing or
-            // reaches the end of the code.
-            while (true)
+            do
             {
-                int findBeginPos = 0;
-                int findEndPos = -1;
-
-                int restartStartPos = startPos;
-
-                // GetNextSymbol2 also ends the token at '.', so any suffix after a dot stays in
-                // place.
-                String foundString = GetNextSymbol2(code, "META_EN_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+                int beginPos = 0, endPos = -1;
+                // The remembered start position ends the loop once a pass makes no replacement,
+                // because startPos then stays unchanged.
+                previousStartPos = startPos;
+                // GetNextSymbol2 also stops at '.', so a suffix such as ".1" after the placeholder
+                // stays in the code.
+                if (GetNextSymbol2(code, "FC_MX_", startPos, ref beginPos, ref endPos) != null)
                 {
+                    // Each FC_MX_ occurrence advances the generator, so repeated FC_MX_
+                    // placeholders get distinct addresses rather than shared ones.
+                    symbolAddressGenerator.GeneteraNextFC_MX();
+                    string newSymbol = symbolAddressGenerator.Get_FC_MX();
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
+            }
+            while (startPos != previousStartPos && startPos < code.Length);
+
+            //METB
+            startPos = 0;
+            do
+            {
+                int beginPos = 0, endPos = -1;
+
+                previousStartPos = startPos;
+
+                // META_EN
+                if (GetNextSymbol2(code, "META_EN_", startPos, ref beginPos, ref endPos) != null)
+                {
+                    // Only the META_EN step advances the generator. METB_EN and MET found in the
+                    // same pass reuse that current value, so the three are expected to appear
+                    // together and in this order.
                     symbolAddressGenerator.GeneteraNextMET();
-                    String newSymbolAddress = symbolAddressGenerator.Get_META_EN();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    string newSymbol = symbolAddressGenerator.Get_META_EN();
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
                 }
-                foundString = GetNextSymbol2(code, "METB_EN_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+
+                // METB_EN
+                if (GetNextSymbol2(code, "METB_EN_", startPos, ref beginPos, ref endPos) != null)
                 {
-                    String newSymbolAddress = symbolAddressGenerator.Get_METB_EN();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    string newSymbol = symbolAddressGenerator.Get_METB_EN();
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
                 }
-                foundString = GetNextSymbol2(code, "MET_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+
+                // MET
+                if (GetNextSymbol2(code, "MET_", startPos, ref beginPos, ref endPos) != null)
                 {
-                    String newSymbolAddress = symbolAddressGenerator.Get_MET();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    string newSymbol = symbolAddressGenerator.Get_MET();
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
                 }
-
-                if (startPos == restartStartPos || startPos >= code.Length) break;
             }
+            while (startPos != previousStartPos && startPos < code.Length);
 
-            // Process METF_EN, METF
+            //METBSCU
             startPos = 0;
-            // Unlike the MET group, every METF prefix found advances the generator, whether it is
-            // an _EN_ variant or not.
-            while (true)
+            do
             {
-                int findBeginPos = 0;
-                int findEndPos = -1;
+                int beginPos = 0, endPos = -1;
 
-                int restartStartPos = startPos;
+                previousStartPos = startPos;
 
-                String foundString = GetNextSymbol2(code, "METFA_EN_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+                // META_EN
+                if (GetNextSymbol2(code, "METASCU_EN_", startPos, ref beginPos, ref endPos) != null)
                 {
-                    symbolAddressGenerator.GeneteraNextMETF_EN();
-                    String newSymbolAddress = symbolAddressGenerator.Get_METFA_EN();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    // The SCU set advances the same MET counter as the plain set, so both families
+                    // take their numbers from one sequence.
+                    symbolAddressGenerator.GeneteraNextMET();
+                    string newSymbol = symbolAddressGenerator.Get_SCUMETA_EN();
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
-                }
-                foundString = GetNextSymbol2(code, "METFB_EN_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
-                {
-                    symbolAddressGenerator.GeneteraNextMETF_EN();
-                    String newSymbolAddress = symbolAddressGenerator.Get_METFB_EN();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
-                }
-                foundString = GetNextSymbol2(code, "METFC_EN_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
-                {
-                    symbolAddressGenerator.GeneteraNextMETF_EN();
-                    String newSymbolAddress = symbolAddressGenerator.Get_METFC_EN();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
-
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    startPos = beginPos + newSymbol.Length;
                 }
 
-                foundString = GetNextSymbol2(code, "METFA_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+                // METB_EN
+                if (GetNextSymbol2(code, "METBSCU_EN_", startPos, ref beginPos, ref endPos) != null)
+                {
+                    string newSymbol = symbolAddressGenerator.Get_SCUMETB_EN();
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
+
+                // MET
+                if (GetNextSymbol2(code, "METSCU_", startPos, ref beginPos, ref endPos) != null)
+                {
+                    string newSymbol = symbolAddressGenerator.Get_MET();
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
+            }
+            while (startPos != previousStartPos && startPos < code.Length);
+
+            startPos = 0;
+            do
+            {
+            int beginPos = 0, endPos = -1;
+            previousStartPos = startPos;
+
+                // In this pass every EN form and every plain form advances its own counter, so
+                // each METF placeholder gets its own number.
+                if (GetNextSymbol2(code, "METFA_EN_", startPos, ref beginPos, ref endPos) != null)
+                {
+                    symbolAddressGenerator.GeneteraNextMETF_EN();
+                    string newSymbol = symbolAddressGenerator.Get_METFA_EN();
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
+
+                if (GetNextSymbol2(code, "METFB_EN_", startPos, ref beginPos, ref endPos) != null)
+                {
+                    symbolAddressGenerator.GeneteraNextMETF_EN();
+                    string newSymbol = symbolAddressGenerator.Get_METFB_EN();
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
+
+                if (GetNextSymbol2(code, "METFC_EN_", startPos, ref beginPos, ref endPos) != null)
+                {
+                    symbolAddressGenerator.GeneteraNextMETF_EN();
+                    string newSymbol = symbolAddressGenerator.Get_METFC_EN();
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
+
+                // "METFA_" also occurs inside "METFA_EN_"; those have already been replaced
+                // earlier in the same pass, so only the plain form is left to match here.
+                if (GetNextSymbol2(code, "METFA_", startPos, ref beginPos, ref endPos) != null)
                 {
                     symbolAddressGenerator.GeneteraNextMETF();
-                    String newSymbolAddress = symbolAddressGenerator.Get_METFA();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    string newSymbol = symbolAddressGenerator.Get_METFA();
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
                 }
-                foundString = GetNextSymbol2(code, "METFB_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+
+                if (GetNextSymbol2(code, "METFB_", startPos, ref beginPos, ref endPos) != null)
                 {
                     symbolAddressGenerator.GeneteraNextMETF();
-                    String newSymbolAddress = symbolAddressGenerator.Get_METFB();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    string newSymbol = symbolAddressGenerator.Get_METFB();
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
                 }
-
-                if (startPos == restartStartPos || startPos >= code.Length) break;
             }
+            while (startPos != previousStartPos && startPos < code.Length);
 
-            #endregion
-
-            #region Analog Adder
-            // Process MEAA_EN
+            //MEA
             startPos = 0;
-            // Only MEAA_EN_1_ advances the MEA counter. MEAA_EN_2_ and MEA_ found later in the
-            // same pass reuse it. Here tokens end only at whitespace, so a dotted suffix is
-            // replaced too.
-            while (true)
+            do
             {
-                int findBeginPos = 0;
-                int findEndPos = -1;
+                int beginPos = 0, endPos = -1;
 
-                int restartStartPos = startPos;
+                previousStartPos = startPos;
 
-                String foundString = GetNextSymbol(code, "MEAA_EN_1_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+                // MEAA_EN_1
+                if (GetNextSymbol(code, "MEAA_EN_1_", startPos, ref beginPos, ref endPos) != null)
                 {
                     symbolAddressGenerator.GeneteraNextMEA();
-                    String newSymbolAddress = symbolAddressGenerator.Get_MEAA_EN_1();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    string newSymbol = symbolAddressGenerator.Get_MEAA_EN_1();
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
                 }
-                foundString = GetNextSymbol(code, "MEAA_EN_2_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+
+                // MEAA_EN_2
+                if (GetNextSymbol(code, "MEAA_EN_2_", startPos, ref beginPos, ref endPos) != null)
                 {
-                    String newSymbolAddress = symbolAddressGenerator.Get_MEAA_EN_2();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    string newSymbol = symbolAddressGenerator.Get_MEAA_EN_2();
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
                 }
-                foundString = GetNextSymbol(code, "MEA_", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+
+                // MEA
+                if (GetNextSymbol(code, "MEA_", startPos, ref beginPos, ref endPos) != null)
                 {
-                    String newSymbolAddress = symbolAddressGenerator.Get_MEA();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    string newSymbol = symbolAddressGenerator.Get_MEA();
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
                 }
-
-                if (startPos == restartStartPos || startPos >= code.Length) break;
             }
-            #endregion
+            while (startPos != previousStartPos && startPos < code.Length);
 
-            #region Average
-            // Process MEZ_EN
+            //MEZ
             startPos = 0;
-            // These placeholders map to fixed addresses and never touch the generator.
-            while (true)
+            do
             {
-                int findBeginPos = 0;
-                int findEndPos = -1;
+                int beginPos = 0, endPos = -1;
 
-                int restartStartPos = startPos;
+                previousStartPos = startPos;
 
-                String foundString = GetNextSymbol(code, "MEZ_EN_1", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+                // MEZ_EN_1
+                if (GetNextSymbol(code, "MEZ_EN_1", startPos, ref beginPos, ref endPos) != null)
                 {
-                    String newSymbolAddress = "MEZ_EN.1";
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    string newSymbol = "MEZ_EN.1";
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
-                }
-                foundString = GetNextSymbol(code, "MEZ_EN_2", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
-                {
-                    String newSymbolAddress = "MEZ_EN.2";
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
-                }
-                foundString = GetNextSymbol(code, "MEZ_EN_3", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
-                {
-                    String newSymbolAddress = "MEZ_EN.3";
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
-
-                    startPos = findBeginPos + newSymbolAddress.Length;
-                }
-                foundString = GetNextSymbol(code, "MEZ_1", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
-                {
-                    String newSymbolAddress = "MEZ.1";
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
-
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    startPos = beginPos + newSymbol.Length;
                 }
 
-                if (startPos == restartStartPos || startPos >= code.Length) break;
+                // MEZ_EN_2
+                if (GetNextSymbol(code, "MEZ_EN_2", startPos, ref beginPos, ref endPos) != null)
+                {
+                    string newSymbol = "MEZ_EN.2";
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
+
+                // MEZ_EN_3
+                if (GetNextSymbol(code, "MEZ_EN_3", startPos, ref beginPos, ref endPos) != null)
+                {
+                    string newSymbol = "MEZ_EN.3";
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
+
+                // MEZ_1
+                if (GetNextSymbol(code, "MEZ_1", startPos, ref beginPos, ref endPos) != null)
+                {
+                    string newSymbol = "MEZ.1";
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
             }
-            #endregion
+            while (startPos != previousStartPos && startPos < code.Length);
 
-            #region Safe monitoring pair
-
-            // Each resource ID gets a fixed slot of SLP_EN bits. For ID 1, CW, CCW, S and Q become
-            // .1, .2, .5 and .6. For ID 3 (zero-based 2), they become .5, .6, .9 and .10.
-            Int32 bfuZeroBased = safeMonitoringResourceID - 1;
-
-            // Process SLP_EN
             startPos = 0;
-            while (true)
+            do
             {
-                int findBeginPos = 0;
-                int findEndPos = -1;
+                int beginPos = 0, endPos = -1;
 
-                int restartStartPos = startPos;
+                previousStartPos = startPos;
 
-                String foundString = GetNextSymbol(code, "SLP_EN_CW", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+                if (GetNextSymbol(code, "SLP_EN_CW", startPos, ref beginPos, ref endPos) != null)
                 {
-                    String newSymbolAddress = "SLP_EN." + ((2 * bfuZeroBased) + 1).ToString();                    
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    // Debug.Assert only fires in debug builds. In release builds a negative ID
+                    // still produces a bit index.
+                    if (safeMonitoringResourceID < 0)
+                    {
+                        Debug.Assert(false);
+                    }
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
-                }
-                foundString = GetNextSymbol(code, "SLP_EN_CCW", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
-                {                    
-                    String newSymbolAddress = "SLP_EN." + ((2 * bfuZeroBased) + 2).ToString();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    // Each resource owns two consecutive bits for its direction pair. For example,
+                    // ID 3 gives CW bit 5 and CCW bit 6, while S and Q give bits 9 and 10.
+                    string newSymbol = "SLP_EN." + (2 * safeMonitoringResourceID - 1).ToString();
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
-                }
-                foundString = GetNextSymbol(code, "SLP_EN_S", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
-                {                    
-                    String newSymbolAddress = "SLP_EN." + ((2 * bfuZeroBased) + 5).ToString();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    startPos = beginPos + newSymbol.Length;
                 }
-                foundString = GetNextSymbol(code, "SLP_EN_Q", startPos, ref findBeginPos, ref findEndPos);
-                if (foundString != null)
+
+                // "SLP_EN_CW" is not a prefix of "SLP_EN_CCW", so checking CW first cannot consume
+                // a CCW placeholder.
+                if (GetNextSymbol(code, "SLP_EN_CCW", startPos, ref beginPos, ref endPos) != null)
                 {
-                    // WB flag is always BFU*2 + 4 !!!
-                    String newSymbolAddress = "SLP_EN." + ((2 * bfuZeroBased) + 6).ToString();
-                    ReplaceSymbol(ref code, newSymbolAddress, findBeginPos, findEndPos);
+                    if (safeMonitoringResourceID < 0)
+                    {
+                        Debug.Assert(false);
+                    }
 
-                    startPos = findBeginPos + newSymbolAddress.Length;
+                    string newSymbol = "SLP_EN." + (2 * safeMonitoringResourceID).ToString();
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
                 }
 
-                if (startPos == restartStartPos || startPos >= code.Length) break;
+                if (GetNextSymbol(code, "SLP_EN_S", startPos, ref beginPos, ref endPos) != null)
+                {
+                    if (safeMonitoringResourceID < 0)
+                    {
+                        Debug.Assert(false);
+                    }
+
+                    string newSymbol = "SLP_EN." + (2 * safeMonitoringResourceID + 3).ToString();
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
+
+                if (GetNextSymbol(code, "SLP_EN_Q", startPos, ref beginPos, ref endPos) != null)
+                {
+                    if (safeMonitoringResourceID < 0)
+                    {
+                        Debug.Assert(false);
+                    }
+
+                    string newSymbol = "SLP_EN." + (2 * safeMonitoringResourceID + 4).ToString();
+
+                    ReplaceSymbol(ref code, newSymbol, beginPos, endPos);
+
+                    startPos = beginPos + newSymbol.Length;
+                }
             }
-            #endregion
+            while (startPos != previousStartPos && startPos < code.Length);
         }
 
         /// <summary>
-        /// The token runs from the prefix to the first space, tab, CR or LF, or to the end of the
-        /// code. In that last case findEndPos is -1, which ReplaceSymbol reads as "through the
-        /// end".
+        /// Returns the token that starts at the first symbolPrefix at or after startPos and runs up
+        /// to whitespace or the end of the code. It returns null if the prefix does not occur, and
+        /// in that case findEndPos is left unchanged.
         /// </summary>
-        private static String GetNextSymbol(String code, String symbolPrefix, int startPos, ref int findBeginPos, ref int findEndPos)
+        static string GetNextSymbol(string code, string symbolPrefix, int startPos, ref int findBeginPos, ref int findEndPos)
         {
             findBeginPos = code.IndexOf(symbolPrefix, startPos);
-            if (findBeginPos == -1) return null;
+
+            if (findBeginPos == -1)
+                return null;
 
             findEndPos = code.IndexOfAny(new char[] { ' ', '\t', '\r', '\n' }, findBeginPos);
+
             if (findEndPos != -1)
             {
                 return code.Substring(findBeginPos, findEndPos - findBeginPos);
             }
-
-            return code.Substring(findBeginPos);
-        }
-
-        private static String GetNextSymbol2(String code, String symbolPrefix, int startPos, ref int findBeginPos, ref int findEndPos)
-        {
-            findBeginPos = code.IndexOf(symbolPrefix, startPos);
-            if (findBeginPos == -1) return null;
-
-            findEndPos = code.IndexOfAny(new char[] { ' ', '\t', '\r', '\n', '.' }, findBeginPos);
-            if (findEndPos != -1)
+            else
             {
-                return code.Substring(findBeginPos, findEndPos - findBeginPos);
+                return code.Substring(findBeginPos);
             }
-
-            return code.Substring(findBeginPos);
         }
 
         /// <summary>
-        /// endPos -1 means the symbol reaches the end of the code, so nothing follows the new text.
+        /// Works like GetNextSymbol but also stops at '.', so a bit suffix after the placeholder is
+        /// kept.
         /// </summary>
-        private static void ReplaceSymbol(ref String code, String newSymbol, int beginPos, int endPos)
+        static string GetNextSymbol2(string code, string symbolPrefix, int startPos, ref int findBeginPos, ref int findEndPos)
+        {
+            findBeginPos = code.IndexOf(symbolPrefix, startPos);
+
+            if (findBeginPos == -1)
+                return null;
+
+            findEndPos = code.IndexOfAny(new char[] { ' ', '\t', '\r', '\n', '.' }, findBeginPos);
+
+            if (findEndPos != -1)
+            {
+                return code.Substring(findBeginPos, findEndPos - findBeginPos);
+            }
+            else
+            {
+                return code.Substring(findBeginPos);
+            }
+        }
+
+        /// <summary>
+        /// An endPos of -1 means the symbol runs to the end of the code, so nothing follows the new
+        /// symbol.
+        /// </summary>
+        static void ReplaceSymbol(ref string code, string newSymbol, int beginPos, int endPos)
         {
             if (endPos != -1)
             {
@@ -936,6 +1044,5 @@ namespace SafePLC.Core.Compiler
                 code = code.Substring(0, beginPos) + newSymbol;
             }
         }
-        #endregion
     }
 }

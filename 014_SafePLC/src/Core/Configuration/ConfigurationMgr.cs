@@ -2,108 +2,168 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using SafePLC.MVVM.Model;
+using System.IO;
+using LORRITORMergeTool.Core;
+
+using SMXDeviceInterface;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.Core;
+using SafePLC.Core.Compiler;
+using SafePLC.Core.Configuration;
 using SafePLC.Core.Compiler.OpCode;
-using SafePLC.Core.Utilities;
 using SafePLCBase.Core.Utilities;
-using Path = System.IO.Path;
-using File = System.IO.File;
-using Directory = System.IO.Directory;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.MVVM.ViewModel.Library;
+using SafePLC.MVVM.Model;
+using SafePLC.Core.Interfaces;
 
 namespace SafePLC.Core.Configuration
 {
-	   /// <summary>
-	   /// Holds one mapping per configuration name from the device's definition file, plus the
-	   /// opcode compiler for that device.
-	   /// </summary>
-	   internal class ConfigurationMgr
+    /// <summary>
+    /// Turns a master device and its descendants into the device configuration buffers, one buffer
+    /// per mapping read from the configuration definition file.
+    /// </summary>
+    internal class ConfigurationMgr
     {
-        Dictionary<string, ConfigurationMapping> _mapConfigurations = new Dictionary<string, ConfigurationMapping>();
         /// <summary>
-        /// Provides functions for OpCode creation and getting from OpCode
+        /// Set to null at the start of each write; the fast-channel write appends one CRC line per
+        /// TOC block so the caller can show it.
+        /// </summary>
+        public static string Status
+        { get; set; }
+        #region Fields
+
+        /// <summary>
+        /// The configuration mapping. Maps names to offset.
+        /// </summary>
+        private Dictionary<string, ConfigurationMapping> _mapConfigurations = new Dictionary<string, ConfigurationMapping>();
+
+        #region Fast channel
+        /// <summary>
+        /// Always set once the op-code definition file name is found; Write fails when it is still
+        /// null.
         /// </summary>
         IOpCodeCompiler _opCode;
         /// <summary>
-        /// Static and shared. Write clears it and then appends one CRC line per compiled TOC
-        /// configuration, with no separator between lines.
+        /// Stays null unless the device is Modular200 with the fast-channel scheme enabled, which
+        /// is what IsFastChannelConfigured reports.
         /// </summary>
-        public static string Status
-        {
-            get;
-            set;
-        }
-        
+        IOpCodeCompiler _fastChannelCode;
+        IOpCodeCompiler _lorritorCode;
+        #endregion Fast channel
+
+        #endregion Fields
+
+        #region Constructors
 
         /// <summary>
-        /// Problems are only appended to error. The object is then left with fewer mappings or no
-        /// opcode compiler, and the caller must check error.
+        /// Initializes a new instance of the <see cref="ConfigurationMgr"/> class.
         /// </summary>
-        public ConfigurationMgr(LogicalDeviceVM device, ref string error)
+        /// <param name="device">The master device that names the definition files.</param>
+        /// <param name="typeCfg">The configuration type to parse.</param>
+        /// <param name="error">Collects the error messages.</param>
+        public ConfigurationMgr(LogicalDeviceVM device, string typeCfg, ref string error)
         {
-            if(device == null)
+            // Every early return leaves the mapping dictionary empty or the compilers unset, and
+            // the reason is added to error so the caller can report it.
+            if (device == null)
             {
                 error += "No master device.\r\n";
                 return;
             }
-            string configurationsXMLfile = null;
+
+            //Load parsing rule for datas
+            string configDefinitionFileName = null;
             if (device.ModelAsElementObjectM.HasDynamicProperty("IDP_ConfigDefinitionFile"))
             {
-                configurationsXMLfile = device["IDP_ConfigDefinitionFile"] as string;
+                configDefinitionFileName = device["IDP_ConfigDefinitionFile"] as string;
             }
             else
             {
-                error += "Missing property: " + "IDP_ConfigDefinitionFile" + " in Master device: " + device.Name + ".\r\n";
-                return;
-            }
-            //parse confiugrations
-            if(ConfigurationParser2.ParseConfigurationFile(configurationsXMLfile, _mapConfigurations, ref error) == false)
-            {
+                error += "Missing property: IDP_ConfigDefinitionFile in Master device: " + device.Name + ".\r\n";
                 return;
             }
 
-            //now opCode
-            string opCodeDefinitionFile = null;
+            // The mappings must be parsed before any compiler is built, because Write refuses to
+            // run while the dictionary is empty.
+            if (!ConfigurationParser2.ParseConfigurationFile(configDefinitionFileName, _mapConfigurations, typeCfg, ref error))
+            {
+                // A failed parse clears the shared compilation helper so no partial state from
+                // this file stays behind for the next compile.
+                CompilationHelper.Instance().Clear();
+                return;
+            }
+
+            string opCodeDefinitionFileName = null;
             if (device.ModelAsElementObjectM.HasDynamicProperty("IDP_OpCodeDefinitionFile"))
             {
-                opCodeDefinitionFile = device["IDP_OpCodeDefinitionFile"] as string;
+                opCodeDefinitionFileName = device["IDP_OpCodeDefinitionFile"] as string;
             }
             else
             {
-                error += "Missing property: " + "IDP_OpCodeDefinitionFile" + " in Master device: " + device.Name + ".\r\n";
+                error += "Missing property: IDP_OpCodeDefinitionFile in Master device: " + device.Name + ".\r\n";
                 return;
             }
+
+            // Modular200 devices use their own op-code compiler; every other device type uses the
+            // general one, fed from the same definition file property.
             if (device.IsModular200)
             {
                 _opCode = new OpcodeCompilerModular200();
-                _opCode.Parse(opCodeDefinitionFile, ref error);
-                // The return keeps the standard compiler from replacing the Modular200 one.
-                return;
+                if (!_opCode.Parse(opCodeDefinitionFileName, ref error))
+                {
+                    return;
+                }
             }
-            _opCode = new OpCodeCompiler();
-            _opCode.Parse(opCodeDefinitionFile, ref error);
+            else
+            {
+                _opCode = new OpCodeCompiler();
+                if (!_opCode.Parse(opCodeDefinitionFileName, ref error))
+                {
+                    return;
+                }
+            }
+
+            // The fast-channel definition is only read when both conditions hold, so other devices
+            // never need the IDP_FcCodeDefinitionFile property.
+            if (device.IsModular200 && device.IsFastChannelSchemeEnabled())
+            {
+                string fastChannelCodeDefinitionFileName = null;
+                if (device.ModelAsElementObjectM.HasDynamicProperty("IDP_FcCodeDefinitionFile"))
+                {
+                    fastChannelCodeDefinitionFileName = device["IDP_FcCodeDefinitionFile"] as string;
+                }
+                else
+                {
+                    error += "Missing property: IDP_FcCodeDefinitionFile in Master device: " + device.Name + ".\r\n";
+                    return;
+                }
+                _fastChannelCode = new FastChannelCodeCompilerModular200();
+                // The parse result is ignored here; any messages only reach the caller through
+                // error, and the compiler is kept even when parsing fails.
+                _fastChannelCode.Parse(fastChannelCodeDefinitionFileName, ref error);
+            }
+
         }
+        #endregion Constructors
+
+        #region Indexer
+
         /// <summary>
-        /// Indexer to get mapped configurations
+        /// Gets the <see cref="ConfigurationMapping"/> at the specified key.
         /// </summary>
-        /// <param name="key"></param>
-        /// <returns></returns>
         public ConfigurationMapping this[string key]
         {
             get
             {
-                // Unknown names give null instead of throwing.
-                if(_mapConfigurations.ContainsKey(key) == false)
-                {
+                // Returns null for an unknown key instead of throwing, so callers can probe for
+                // optional mappings.
+                if (!_mapConfigurations.ContainsKey(key))
                     return null;
-                }
+
                 return _mapConfigurations[key];
             }
         }
-        /// <summary>
-        /// Provides functions for OpCode creation and getting
-        /// </summary>
+
         public IOpCodeCompiler OpCodeCompiler
         {
             get
@@ -112,381 +172,412 @@ namespace SafePLC.Core.Configuration
             }
         }
 
+        /// <summary>
+        /// The mappings read from the configuration definition file, by name.
+        /// </summary>
+        public Dictionary<string, ConfigurationMapping> MapConfigurations
+        {
+            get { return _mapConfigurations; }
+        }
+
+        /// <summary>
+        /// Type name of a structure definition where it differs from the definition's name; a
+        /// definition not listed here is its own type.
+        /// </summary>
+        public Dictionary<string, string> StructureTypes { get; } = new Dictionary<string, string>();
+
+        #endregion Indexer 
+
+        /// <summary>
+        /// Does nothing; calls to it only serve as trace points.
+        /// </summary>
         public static void Log(string text, bool configurationWrite = false)
         {
         }
 
-        public bool Write(LogicalDeviceVM masterDevice, string assemblyCode, ref string error)
+        /// <summary>
+        /// Rebuilds the whole configuration: reset the buffers, write the master, then the devices,
+        /// then the other elements, then the op codes, then the TOC arrays, then run the range
+        /// check.
+        /// </summary>
+        public bool Write(LogicalDeviceVM masterDevice, string assemblyCode, object parameter, ref string error)
         {
             Status = null;
-            // Returns false without adding any text to error.
+            // With no parsed mappings there are no buffers to fill, so nothing is written.
             if (masterDevice == null || _mapConfigurations.Count() == 0)
-            {
                 return false;
-            }
-            // Property-change notifications are suspended for the whole write. Every return path
-            // below sets this back to true, and any new early return must do the same.
+
+            // Property change notifications stay off during the bulk write; every exit path below
+            // turns them back on.
             PropertyEvaluator.Current.CallRaisePropertyChanged = false;
-            // Clears the previous result and gives each mapping a fresh buffer before anything is
-            // written.
+
+            // Every buffer is reallocated at its mapped size and zeroed, so values from a previous
+            // run never remain.
             ResetConfiguration(masterDevice);
 
-            //master device is also logical device, standard function calls
+            //Évaluer les propriétés du master
             masterDevice.WriteToConfiguration(masterDevice, this, false, false, ref error);
 
-
-
-            //call all other calls except logical devices
-            //either for primary or secundary (DgnDevice is such), datasecuence needs to be same. With same sequence there is no logic damage, but if sequence is different is would be fatal
-            //Implemented logic is:
-            //All devices are called first and then all other logical elements
-            //Good enough solution.
-
-            var descendants = masterDevice.GetAllDescendantsAs<LogicalElementVM>();
-            // Errors from any WriteToConfiguration call only accumulate in error. Only the opcode
-            // compile, the range check and the TOC compile stop the write.
-            var devices = descendants.OfType<LogicalDeviceVM>().ToList();
-            foreach(var desc in devices)
+            //Evaluer les propriétés de tout les éléments
+            var allchild = masterDevice.GetAllDescendantsAs<LogicalElementVM>();
+            //Chargement
+            foreach (var logicalDevice in allchild.OfType<LogicalDeviceVM>().ToList())
             {
-                desc.WriteToConfiguration(masterDevice, this, false, false, ref error);
+                // Devices are written before the other elements, which the second loop then skips.
+                logicalDevice.WriteToConfiguration(masterDevice, this, false, false, ref error);
             }
 
-            foreach (var desc in descendants)
+
+            //Chargement des axes.
+            foreach (var child in allchild)
             {
-                if(desc is LogicalDeviceVM)
+                //Les équipements ont été évalués plus haut
+                if (child is LogicalDeviceVM == false)
                 {
-                    continue;
+                    child.WriteToConfiguration(masterDevice, this, false, false, ref error);
                 }
-                desc.WriteToConfiguration(masterDevice, this, false, false, ref error);
             }
 
-
-
-            // Kept separate so the compiler's text reaches error only when the compile fails.
-            string functionError = null;
-
-            //compile OpCodeString to OpCode array and write to master device
-            if (_opCode.WriteToConfiguration(masterDevice, this, assemblyCode, ref functionError) == false)
+            //Evaluer les op code
+            string errorOpCode = null;
+            // Op codes are written after all element values and before the TOC blocks are built.
+            if (_opCode == null || _opCode.WriteToConfiguration(masterDevice, this,assemblyCode, ref errorOpCode) == false)
             {
-                error += functionError;
+                error += errorOpCode;
                 PropertyEvaluator.Current.CallRaisePropertyChanged = true;
                 return false;
             }
 
-            //male second normal write = all desribed.
-            masterDevice.WriteToConfiguration(masterDevice, this, true, false, ref error);
 
-            string rangeCheckerMessage = null;
-            // Runs after every write is done and before the TOC images are built, so no TOC image
-            // is stored if the check fails.
-            if(RangeChecker(masterDevice, ref rangeCheckerMessage) == false)
-            {
-                error += rangeCheckerMessage;
-                PropertyEvaluator.Current.CallRaisePropertyChanged = true;
-                return false;
-            }
+            #region TOC
 
-            //Now parse TOC configurations in mapped configurations - create TOC head
-            //if configuration is not TOC, it is skipped
-            foreach(KeyValuePair<string, ConfigurationMapping> cfg in _mapConfigurations)
+            //Pour les blocks TOC, on transforme le buffer en array
+            foreach (var item in _mapConfigurations)
             {
-                // Only TOC mappings are compiled here. Their empty placeholder from
-                // ResetConfiguration is replaced with the compiled image.
-                if(cfg.Value is ConfigurationMappingToc)
+                // TOC blocks are built last because they are made from the buffers the earlier
+                // steps filled; the result replaces the buffer stored under the same key.
+                if (item.Value is ConfigurationMappingToc)
                 {
-                    ConfigurationMappingToc createToc = (ConfigurationMappingToc)cfg.Value;
-                    byte[] data = null;
-                    if (createToc.CompileTocArray(out data, ref error) == false)
+                    var currentToc = (ConfigurationMappingToc)item.Value;
+                    byte[] tocArray = null;
+                    if (currentToc.CompileTocArray(out tocArray, parameter, ref error) == false)
                     {
                         PropertyEvaluator.Current.CallRaisePropertyChanged = true;
                         return false;
                     }
-                    Status += "// CRC : " + createToc.GetTocHead.Crc.ToString() ;
-                    //successful toc array parse, store it to master device configurations
-                    DeviceConfigurationM config = masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration;
-                    config[cfg.Key] = data;
+                    masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration[item.Key] = tocArray;
                 }
             }
+
+            #endregion
+
+            #region RangeChecker
+            ////-----------RangeChecker----------///
+            string rangeErrors = null;
+
+            // The range check reads the finished configuration, so it has to run after the TOC
+            // arrays are stored.
+            if (!RangeChecker(masterDevice, ref rangeErrors))
+            {
+                error += rangeErrors;
+                PropertyEvaluator.Current.CallRaisePropertyChanged = true;
+                return false;
+            }
+            ///////////////////////////////////////////
+
+            #endregion RangeChecker
 
             PropertyEvaluator.Current.CallRaisePropertyChanged = true;
             return true;
         }
 
+        #region Fast channel
+        /// <summary>
+        /// Builds the fast-channel configuration: writes the FC code, writes only the master with
+        /// the fast-channel flag, rebuilds the TOC blocks with the "FC" parameter, then runs the
+        /// range check.
+        /// </summary>
+        public bool WriteFC(LogicalDeviceVM masterDevice, string assemblyCodeFC, ref string error)
+        {
+            Status = null;
+            // Unlike Write, the buffers are not reset here, so the FC values are written over the
+            // configuration that is already there.
+            PropertyEvaluator.Current.CallRaisePropertyChanged = false;
+        
+                string errorFC = null;
+            
+                // Without a fast-channel compiler the FC code step is skipped and only the master
+                // values and the TOC blocks are rebuilt.
+                if (_fastChannelCode != null)
+                {
+                    if (!_fastChannelCode.WriteToConfiguration(masterDevice, this, assemblyCodeFC, ref errorFC))
+                    {
+                        error += errorFC;
+                        PropertyEvaluator.Current.CallRaisePropertyChanged = true;
+                        return false;
+                    }
+                }
+
+                    //Évaluer les propriétés du master
+                    masterDevice.WriteToConfiguration(masterDevice, this, true, false, ref error);
+
+                    #region TOCFC
+
+                    //Pour les blocks TOC, on transforme le buffer en array
+                    foreach (var item in _mapConfigurations)
+                    {
+                        if (item.Value is ConfigurationMappingToc)
+                        {
+
+                            var currentToc = (ConfigurationMappingToc)item.Value;
+                            byte[] tocArray = null;
+                            if (currentToc.CompileTocArray(out tocArray, "FC", ref error) == false)
+                            {
+                                PropertyEvaluator.Current.CallRaisePropertyChanged = true;
+                                return false;
+                            }
+
+                            // The CRC is appended in decimal and hex, for example 4660 (0x1234),
+                            // one line for each TOC block.
+                            Status += "// CRC : " + currentToc.GetTocHead.Crc.ToString() + " (0x" + currentToc.GetTocHead.Crc.ToString("X") + ")"; 
+
+                            masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration[item.Key] = tocArray;
+                        }
+                    }
+
+                    #endregion
+            
+            ////-----------RangeChecker----------///
+            string rangeErrors = null;
+                       
+             if (!RangeChecker(masterDevice, ref rangeErrors))
+             {
+                 error += rangeErrors;
+                 PropertyEvaluator.Current.CallRaisePropertyChanged = true;
+                 return false;
+             }
+             ///////////////////////////////////////////
+
+            PropertyEvaluator.Current.CallRaisePropertyChanged = true;
+            return true;
+        }
+        #endregion Fast channel
+
+        /// <summary>
+        /// Resets the configuration.
+        /// </summary>
         public void ResetConfiguration(LogicalDeviceVM masterDevice)
         {
-            // Created on first use so Reset always has an object to clear.
+            //S'il n'y a pas de configuration on en crée un
             if (masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration == null)
             {
+                // Creates the configuration container on first use so that the indexer below
+                // always has a target.
                 masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration = new DeviceConfigurationM();
             }
-            DeviceConfigurationM deviceConfiguration = masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration;
-            deviceConfiguration.Reset();
+            DeviceConfigurationM configuration = masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration;
+            configuration.Reset();
 
-            //Now call GetConfigurationSize of all mappings - when size is needed is called and configuration is created
-            foreach (KeyValuePair<string, ConfigurationMapping> key in _mapConfigurations)
+
+            foreach (var item in _mapConfigurations)
             {
-                int configSize = key.Value.GetConfigurationSize();
+                // Each mapping gets a zero-filled buffer of its own size, for example 256 bytes
+                // for a 256-byte mapping, under the mapping's name.
+                int configSize = item.Value.GetConfigurationSize();
                 ConfigurationMgr.Log("Creating empty configuration with size: " + configSize.ToString(), false);
-                byte[] cfg = new byte[configSize];
-                deviceConfiguration[key.Key] = cfg;
+                byte[] buffer = new byte[configSize];
+                configuration[item.Key] = buffer;
             }
         }
 
+
         /// <summary>
-        /// Save configurations to binary files
+        /// Saves the configuration to a file.
         /// </summary>
-        /// <param name="masterDevice"></param>
-        /// <param name="fileName"></param>
+        /// <param name="fileName">Name of the file.</param>
         /// <returns></returns>
-        public bool SaveToFile(LogicalDeviceVM masterDevice, string fileName)
+        public bool SaveToFile(LogicalDeviceVM masterDevice, string fileName, string parameter)
         {
-            // When binary saving is off, nothing is written and the result is still true.
-            if(PropertiesProvider.SaveConfigurationToBinaryFiles == true)
+            // When binary export is off, nothing is written and the call still reports success.
+            if (PropertiesProvider.SaveConfigurationToBinaryFiles)
             {
-                foreach(KeyValuePair<string, ConfigurationMapping> mapping in _mapConfigurations)
+                foreach (var item in _mapConfigurations)
                 {
-                    //cheap solution now - all saving is not refactored after db created, this is only temporarly
-                    string deviceName = masterDevice.DefaultNameIDS;
-                    // The listed device names go through SaveToFileWithMCCard, which also receives
-                    // IsCompact. All other devices use SaveToFile.
-                    if(deviceName == "PSC1-C-10-MC" ||
-                        deviceName == "PSC1-C-10-MC" ||
-                        deviceName == "PSC1-C-10-FB1" ||
-                         deviceName == "PSC1-C-10-FB2" ||
-                        deviceName == "PSC1-C-10-SDM1-MC" ||
-                        deviceName == "PSC1-C-10-SDM1-FB1" ||
-                        deviceName == "PSC1-C-10-SDM1-FB2" ||
-                        deviceName == "PSC1-C-10-SDM2-MC" ||
-                        deviceName == "PSC1-C-10-SDM2-FB1" ||
-                        deviceName == "PSC1-C-10-SDM2-FB2" ||
-                        deviceName == "PSC1-C-100-MC" ||
-                        deviceName == "PSC1-C-100-FB1" ||
-                        deviceName == "PSC1-C-100-FB2" ||
-                        deviceName == "PSC1-C-10-FB1-PBPS" ||
-                        deviceName == "PSC1-C-10-FB1-PNPS" ||
-                        deviceName == "PSC1-C-10-FB1-ECFS" ||
-                        deviceName == "PSC1-C-10-FB1-MT" ||
-                        deviceName == "PSC1-C-10-SDM1-FB1-PNPS" ||
-                        deviceName == "PSC1-C-10-SDM1-FB1-ECFS" ||
-                        deviceName == "PSC1-C-10-SDM1-FB1-MT" ||
-                        deviceName == "PSC1-C-10-SDM1-FB2-PBPS" ||
-                        deviceName == "PSC1-C-10-SDM2-FB1-PNPS" ||
-                        deviceName == "PSC1-C-10-SDM2-FB1-ECFS" ||
-                        deviceName == "PSC1-C-10-SDM2-FB1-MT" ||
-                        deviceName == "PSC1-C-10-SDM2-FB2-PBPS" ||
-                        deviceName == "PSC1-C-10-FB10-MT" ||
-                        deviceName == "PSC1-C-10-FB10" ||
-                        deviceName == "PSC1-C-10-FB20" ||
-                        deviceName == "PSC1-C-10-SDM1-FB10" ||
-                        deviceName == "PSC1-C-10-SDM1-FB10-MT" ||
-                        deviceName == "PSC1-C-10-SDM1-FB20" ||
-                        deviceName == "PSC1-C-10-SDM2-FB10" ||
-                        deviceName == "PSC1-C-10-SDM2-FB10-MT" ||
-                        deviceName == "PSC1-C-10-SDM2-FB20" ||
-                        deviceName == "PSC1-C-100-FB10" ||
-                        deviceName == "PSC1-C-100-FB10-MT" ||
-                        deviceName == "PSC1-C-100-FB20")
-                    {
-                        if(mapping.Value.SaveToFileWithMCCard(fileName, masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration[mapping.Key], masterDevice.IsCompact) == false)
-                        {
-                            // The first failed save stops the loop. Files already written for
-                            // earlier mappings are left in place.
-                            return false;
-                        }
-                        continue;
-                    }
-                    if (mapping.Value.SaveToFile(fileName, masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration[mapping.Key]) == false)
+                    // Stops at the first mapping that fails to save; mappings after it are not
+                    // saved.
+                    if (item.Value.SaveToFile(fileName, masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration[item.Key], parameter) == false)
                     {
                         return false;
+                    }
+
+                    if(item.Value is ConfigurationMappingToc)
+                    {
+                        // The TOC buffer is copied into the export array, so later writes to the
+                        // configuration do not change what was exported.
+                        Device.CfgExport = new byte[masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration[item.Key].Length];
+                        masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration[item.Key].CopyTo(Device.CfgExport, 0);
+                        masterDevice.ExportCfg = new byte[masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration[item.Key].Length];
                     }
                 }
             }
             return true;
         }
 
-        /// <summary>
-        /// Make range check of current dynamic properties weight against the device
-        /// </summary>
-        /// <param name="error"></param>
-        /// <returns></returns>
-        bool RangeChecker(LogicalDeviceVM masterDevice, ref string error)
+        public bool IsToc()
         {
-            // Only these two master types run an external check. If the DLL property is missing or
-            // the copy fails, no check runs and the result is true.
-            if(masterDevice.InstanceLogicalType == "CompactMasterDevice")
+            foreach (var item in _mapConfigurations)
             {
-                //this device has implemeneted a range checker library
-                //BYF_331: The library is just in library so has te be copied to temporary directory
-                if (masterDevice.HasDynamicProperty("IDP_RangeCheckerDll"))
+                if (item.Value is ConfigurationMappingToc)
                 {
-                    string libraryPathTemp = "";
-                    // The library file is copied out so it can be passed to the checker as a file
-                    // path.
-                    if(CopyFileFromLibraryToTempFolder(masterDevice["IDP_RangeCheckerDll"] as string, ref libraryPathTemp))
-                    {
-                        RangeCheckerCompact rangeCheckerCompact = new RangeCheckerCompact();
-                        bool result = rangeCheckerCompact.RangeCheckerCompactFunc(this, masterDevice, libraryPathTemp, ref error);
-
-                        //cleanup temporary directory
-                        try 
-                        {
-
-                            // Cleanup errors are swallowed, so they can never turn a passed check
-                            // into a failure. The folder delete is non-recursive and fails if
-                            // anything else is left inside it.
-                            File.Delete(libraryPathTemp);
-                            Directory.Delete(Path.GetDirectoryName(libraryPathTemp));
-                        } 
-                        catch 
-                        {
-                        }
-
-                        if(result == false)
-                        {
-                            return false;
-                        }
-                    }
+                    return true;
                 }
             }
-            else if(masterDevice.InstanceLogicalType == "ModularMasterDevice")
+            return false;
+
+        }
+
+        #region Fast channel
+        public bool IsFastChannelConfigured()
+        {
+            return (_fastChannelCode != null);
+        }
+        #endregion Fast channel
+
+        /// <summary>
+        /// Only the three known master types are checked, and only when they name a checker
+        /// library; any other type, a missing property or a failed copy counts as a pass.
+        /// </summary>
+        private bool RangeChecker(LogicalDeviceVM masterDevice, ref string error)
+        {
+            if (masterDevice.InstanceLogicalType == "CompactMasterDevice")
             {
-                //this device has implemeneted a range checker library
-                //BYF_331: The library is just in library so has te be copied to temporary directory
                 if (masterDevice.HasDynamicProperty("IDP_RangeCheckerDll"))
                 {
-                    string libraryPathTemp = "";
-                    if (CopyFileFromLibraryToTempFolder(masterDevice["IDP_RangeCheckerDll"] as string, ref libraryPathTemp))
+                    string tempDllFullPath = "";
+                    // The checker library is copied into a fresh temporary folder and loaded from
+                    // there, and that folder is deleted after the check.
+                    if (CopyFileFromLibraryToTempFolder(masterDevice["IDP_RangeCheckerDll"] as string, ref tempDllFullPath))
                     {
-                        RangeCheckerModular rangeCheckerCompact = new RangeCheckerModular();
-                        bool result = rangeCheckerCompact.RangeCheckerModularFunc(this, masterDevice, libraryPathTemp, ref error);
+                        RangeCheckerCompact rangeChecker = new RangeCheckerCompact();
 
-                        //cleanup temporary directory
+                        bool res = rangeChecker.RangeCheckerCompactFunc(this, masterDevice, tempDllFullPath, ref error);
+                        // Cleanup errors are ignored so that a locked file or folder does not
+                        // change the result of the check.
                         try
                         {
-
-                            File.Delete(libraryPathTemp);
-                            Directory.Delete(Path.GetDirectoryName(libraryPathTemp));
+                            File.Delete(tempDllFullPath);
+                            Directory.Delete(Path.GetDirectoryName(tempDllFullPath));
                         }
                         catch
                         {
                         }
-
-                        if (result == false)
+                        if (res == false)
                         {
                             return false;
                         }
                     }
                 }
             }
+            else if (masterDevice.InstanceLogicalType == "ModularMasterDevice")
+            {
+                if (masterDevice.HasDynamicProperty("IDP_RangeCheckerDll"))
+                {
+                    string tempDllFullPath = "";
+                    if (CopyFileFromLibraryToTempFolder(masterDevice["IDP_RangeCheckerDll"] as string, ref tempDllFullPath))
+                    {
+                        RangeCheckerModular rangeChecker = new RangeCheckerModular();
+
+                        bool res = rangeChecker.RangeCheckerModularFunc(this, masterDevice, tempDllFullPath, ref error);
+                        try
+                        {
+                            File.Delete(tempDllFullPath);
+                            Directory.Delete(Path.GetDirectoryName(tempDllFullPath));
+                        }
+                        catch
+                        {
+                        }
+                        if (res == false)
+                        {
+                            return false;
+                        }
+                    }
+                }
+
+            }
+            else if (masterDevice.InstanceLogicalType == "Modular200MasterDevice")
+            {
+                if (masterDevice.HasDynamicProperty("IDP_RangeCheckerDll"))
+                {
+                    string tempDllFullPath = "";
+                    if (CopyFileFromLibraryToTempFolder(masterDevice["IDP_RangeCheckerDll"] as string, ref tempDllFullPath))
+                    {
+                        RangeCheckerModular200 rangeChecker = new RangeCheckerModular200();
+
+                        bool res = rangeChecker.RangeCheckerModular200Func(this, masterDevice, tempDllFullPath, ref error);
+                        try
+                        {
+                            File.Delete(tempDllFullPath);
+                            Directory.Delete(Path.GetDirectoryName(tempDllFullPath));
+                        }
+                        catch
+                        {
+                        }
+                        if (res == false)
+                        {
+                            return false;
+                        }
+                    }
+                }
+            }
+
             return true;
         }
 
-        bool CopyFileFromLibraryToTempFolder(string libraryFilePath, ref string tempFilePath)
+        /// <summary>
+        /// Copies file from library to temporary folder.
+        /// </summary>
+        /// <param name="libraryFilePath">
+        /// Path to file in library.
+        /// </param>
+        /// <param name="tempFilePath">
+        /// Path to copied file in tempfolder.
+        /// </param>
+        /// <returns>
+        /// True if success, false otherwise
+        /// </returns>
+        private bool CopyFileFromLibraryToTempFolder(string libraryFilePath, ref string tempFilePath)
         {
-            if(string.IsNullOrEmpty(libraryFilePath))
+            // A missing library path makes the caller skip the range check, not fail.
+            if (string.IsNullOrEmpty(libraryFilePath))
             {
                 return false;
             }
-            // A new GUID folder per call keeps repeated checks from colliding on the same file
-            // name.
-            string tempFolder = Path.Combine(AppInfo.Paths.RangeCheckerTempDir, Guid.NewGuid().ToString());
-            tempFilePath = Path.Combine(tempFolder, Path.GetFileName(libraryFilePath));
+
+            // A new GUID subfolder for each call keeps copies from different runs from colliding
+            // and lets the whole folder be deleted afterwards.
+            string secureDirApplicationTemp = Path.Combine(AppInfo.Paths.RangeCheckerTempDir, Guid.NewGuid().ToString());
+            tempFilePath = Path.Combine(secureDirApplicationTemp, Path.GetFileName(libraryFilePath));
 
             try
             {
-                var libProvider = SafePlcApi.Current.LibraryProvider;
-                var libSystem = libProvider.LibrarySystem;
-                if (libSystem == null)
+                ILibrarySystem currentLibSys = SafePlcApi.Current.LibraryProvider.LibrarySystem;
+                if (currentLibSys == null)
                 {
                     return false;
                 }
-                string hash = null;
-                var stream = libSystem.GetStream(libraryFilePath, ref hash);
-                Utils.CopyStreamToFile(stream, tempFilePath);
+
+                string ResName = null;
+                
+                Utils.CopyStreamToFile(currentLibSys.GetStream(libraryFilePath,ref ResName), tempFilePath);
             }
             catch
             {
                 return false;
             }
-            // Success is judged only by the copied file existing.
+
+            // Success means the copied file actually exists on disk.
             return File.Exists(tempFilePath);
         }
     }
 
-    /// <summary>
-    /// Filled by ConfigurationParser.ParseProperty. The offsets and the bit length accept decimal
-    /// or hex text.
-    /// </summary>
-    class CfgProperty
-    {
-        public int ByteOffs { get; set; }
-        public int BitOffs { get; set; }
-        public int BitLength { get; set; }
-        public string DataList { get; set; }
-        public DataType DataType { get; set; }
-    }
-
-    class CfgNames
-    {
-        public const string AchsBG = "AchsBG";
-        public const string Axis = "Axis";
-        public const string Sensor = "Sensor";
-        public const string Addierer = "Addierer";
-        public const string Analog = "Analog";
-        public const string ConfigNode = "Config";
-        public const string Export = "Export";
-        public const string Visible = "Visible";
-        public const string Structure = "Structure";
-        public const string Properties = "Properties";
-        public const string Definitions = "Definitions";
-        public const string ExportDef = "ExportDef";
-        /// <summary>
-        /// Name of the XML root element that ConfigurationParser requires.
-        /// </summary>
-        public const string BaseStruct = "PMT";
-        public const string Element = "Element";
-        public const string Initial = "Initial";
-        public const string Count = "Count";
-        public const string IsExpanded = "IsExpanded";
-        public const string Removable = "Removable";
-        public const string GetId = "GetId";
-        public const string IsMultiple = "IsMultiple";
-        public const string Title = "Title";
-        public const string bytes = "bytes";
-        public const string bytesTitle = "Length (Bytes)";
-        public const string InsertAfter = "InsertAfter";
-        public const string IncOff = "IncOff";
-        public const string StructReDef = "StructReDef";
-        public const string ForceAfter = "ForceAfter";
-        public const string ForceBefore = "ForceBefore";
-        public const string ByteOffs = "ByteOffs";
-        public const string BitOffs = "BitOffs";
-        public const string BitLength = "BitLength";
-        public const string DataList = "DataList";
-        public const string ID = "Id";
-        public const string IsReadOnly = "IsReadOnly";
-        /// <summary>
-        /// Alias, so IsVisible and Visible read the same attribute name.
-        /// </summary>
-        public const string IsVisible = Visible;
-        public const string HeaderID = "HeaderID";
-        public const string Direct = "Direct";
-        public const string condition = "condition";
-        public const string SpecialName = "SpecialName";
-        public const string pem = "pem->";
-
-        public const string Supervision = "Supervision";
-        public const string Timer = "Timer";
-
-        //structure primitive elements
-        public const string Typ = "Typ";
-        /// <summary>
-        /// ParseProperty types a property with this name as a 16-bit short when its data-type node
-        /// has no Typ entry.
-        /// </summary>
-        public const string General_flags = "General_flags";
-
-
-        
-    }
 }

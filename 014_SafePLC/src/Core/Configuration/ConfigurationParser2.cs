@@ -1,89 +1,86 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
+using System.Linq;
+using System.Text;
 using System.Xml;
-using SafePLC.Core.Configuration.Toc;
+using System.Xml.Linq;
+using System.Security;
+using System.Xml.XPath;
+using System.IO;
+
 using SafePLC.Core.Interfaces;
+using SafePLC.Core.Configuration.Toc;
 using SafePLC.Core.Utilities;
+using SafePLC.Core.Compiler;
+using SafePLC.Core.Library;
+
+/// <summary>
+/// New version of xml configuration file parser.
+/// Internally represents a flat structure suitable for reading single values.
+/// </summary>
 
 namespace SafePLC.Core.Configuration
 {
-    /// <summary>
-    /// Turns layout XML into ConfigurationMapping objects keyed by configuration name. Every step
-    /// appends messages to a shared error string and returns false to stop the parse.
-    /// </summary>
-    internal static class ConfigurationParser2
+    static class ConfigurationParser2
     {
-        /// <summary>
-        /// Fills configurations from the file and its includes and appends readable messages to
-        /// error. False means failure, but a true result can still come with messages.
-        /// </summary>
-        public static bool ParseConfigurationFile(string fileName, Dictionary<string, ConfigurationMapping> configurations, ref string error)
-        {
-            var root = (XmlElement) null;
 
+        /// <summary>
+        /// Parses the file, including its includes, into configurations keyed by Name. Returns
+        /// false when the file cannot be loaded, an include fails, or no configuration is produced.
+        /// Messages are appended to error.
+        /// </summary>
+        public static Boolean ParseConfigurationFile(
+            String fileName,
+            Dictionary<String, ConfigurationMapping> configurations,
+            String typeCfg,
+            ref String error
+        )
+        {
+            XElement root = null;
             if (!OpenXmlFile(fileName, ref root, ref error))
             {
                 return false;
             }
-
-            // The dictionary is cleared only once the file has opened, so an open failure leaves
-            // earlier content in place. A later parse failure leaves it partly filled.
+            // The map is cleared only after the file opens, so a missing file leaves the caller's
+            // previous configurations untouched.
             configurations.Clear();
-
-            var structureDefinitions = new Dictionary<string, Dictionary<string, CfgProperty2>>();
-
-            if (!ParseConfigurationXml(root, configurations, structureDefinitions, ref error))
+            Dictionary<String, Dictionary<String, CfgProperty2>> structureDefinitions = new Dictionary<string, Dictionary<string, CfgProperty2>>();
+            if (!ParseConfigurationXml(root, configurations, structureDefinitions, typeCfg, ref error))
             {
                 return false;
             }
-            
             if (configurations.Count == 0)
             {
                 error += "No Configuration defined.\r\n";
                 return false;
             }
-
-
             return true;
         }
 
-        /// <summary>
-        /// Tries a "File" root element first and falls back to "Root", so either top-level name is
-        /// accepted.
-        /// </summary>
-        private static bool OpenXmlFile(string fileName, ref XmlElement root, ref string error)
+        static private Boolean OpenXmlFile(String fileName, ref XElement root, ref String error)
         {
-            if (string.IsNullOrEmpty(fileName))
+            if (String.IsNullOrEmpty(fileName))
             {
                 error += "File name is empty or null.\r\n";
                 return false;
             }
-            
-            // Check that file exists.
 
-            var librarySystem = SafePlcApi.Current.LibraryProvider.LibrarySystem;
-
-            // A missing library system is reported the same way as a missing file.
-            if (librarySystem == null || !librarySystem.FileExists(fileName))
+            var fileSystem = SafePlcApi.Current.LibraryProvider.LibrarySystem;
+            if (fileSystem == null || !fileSystem.FileExists(fileName))
             {
                 error += "File not found. Path: " + fileName + ".\r\n";
                 return false;
             }
 
-            // Open Configuration file and load configuration parameters.
-
-            root = XmlExtension.LoadXmlWithVersionCheck(null, fileName, ref error, "File");
-
+            String previousError = error;
+            root = XmlExtension.LoadXmlWithVersionCheck((String)null, fileName, ref error, "File"); //load XML
             if (root == null)
             {
-                // Clearing here discards the failure from the "File" attempt, and also every
-                // message gathered earlier in the same parse, because include files are opened
-                // with the caller's error string.
-                error = "";
-                root = XmlExtension.LoadXmlWithVersionCheck(null, fileName, ref error, "Root");
-
+                // The error from the "File" attempt is discarded before retrying with "Root", so a
+                // success on the retry leaves no stale message behind. If both fail, only the
+                // second error remains.
+                error = previousError;
+                root = XmlExtension.LoadXmlWithVersionCheck((String)null, fileName, ref error, "Root");
                 if (root == null)
                 {
                     return false;
@@ -93,650 +90,667 @@ namespace SafePLC.Core.Configuration
             return true;
         }
 
-
-        private static bool ParseConfigurationXml(XmlNode parent, Dictionary<string, ConfigurationMapping> configurations, Dictionary<string, Dictionary<string, CfgProperty2>> structureDefinitions, ref string error)
+        static private Boolean ParseConfigurationXml(
+            XElement parent,
+            Dictionary<String, ConfigurationMapping> configurations,
+            Dictionary<String, Dictionary<String, CfgProperty2>> structureDefinitions,
+            String typeCfg,
+            ref String error
+            )
         {
-            foreach (XmlNode node in parent.ChildNodes)
+            // Includes are parsed in place, in document order. Structure definitions must
+            // therefore appear before any Configuration that uses them. An include cycle recurses
+            // without limit.
+            foreach (XElement element in parent.Elements())
             {
-                if (node is XmlComment)
+                if (element.NodeType == XmlNodeType.Comment)
                 {
                     continue;
                 }
-                
-                // Check if Include node.
 
-                if (node.Name == "Include" && node.Attributes?["File"] != null)
+                // An Include element without a File attribute falls through to the
+                // unsupported-node branch.
+                if (element.Name == "Include" && element.Attribute("File") != null)
                 {
-                    var root = (XmlElement) null;
-
-                    if (!OpenXmlFile(node.Attributes["File"].Value, ref root, ref error))
+                    XElement includeRoot = null;
+                    if (!OpenXmlFile(element.Attribute("File").Value, ref includeRoot, ref error))
                     {
                         return false;
                     }
 
-                    if (!ParseConfigurationXml(root, configurations, structureDefinitions, ref error))
+                    if (!ParseConfigurationXml(includeRoot, configurations, structureDefinitions, typeCfg, ref error))
                     {
                         return false;
                     }
-
-                    continue;
                 }
-
-                // Parse StructureDefinition nodes.
-
-                if (node.Name == "StructureDefinitions")
+                else if (element.Name == "StructureDefinitions")
                 {
-                    if (!ParseStructureDefinitions(node, structureDefinitions, ref error))
-                    {
-                        return false;
-                    }
-
-                    continue;
+                    // The result is ignored, so a failing structure definition does not stop the
+                    // outer loop. Its message stays in error, though, and then fails every later
+                    // AddCfgProperty2 call.
+                    ParseStructureDefinitions(
+                        element,
+                        structureDefinitions,
+                        ref error);
                 }
-
-                // Parse Configuration nodes.
-
-                if (node.Name == "Configuration")
+                else if (element.Name == "Configuration")
                 {
-                    if (!ParseConfigurationNode(node, configurations, structureDefinitions, ref error))
-                    {
-                        return false;
-                    }
-                    
-                    continue;
+                    // The result is ignored as well. A rejected Configuration node is skipped, and
+                    // only an empty set of configurations is reported as a failure by the caller.
+                    ParseConfigurationNode(element, configurations, structureDefinitions, typeCfg, ref error);
                 }
-
-                // An unsupported node does not stop parsing. The message makes any later property
-                // addition fail, but if nothing follows, the parse can still return true with this
-                // text in error.
-                error += "Found not supported node: " + node.Name + ".\r\n";
+                else
+                {
+                    // Unsupported nodes are reported but do not stop parsing. The text they leave
+                    // in error will still make later property additions fail.
+                    error += "Found not supported node: " + element.Name + ".\r\n";
+                }
             }
-
             return true;
         }
 
-        private static bool ParseConfigurationNode(XmlNode nodeConfiguration, Dictionary<string, ConfigurationMapping> configurations, Dictionary<string, Dictionary<string, CfgProperty2>> structureDefinitions, ref string error)
+        static private Boolean ParseConfigurationNode(
+            XElement nodeConfiguration,
+            Dictionary<String, ConfigurationMapping> configurations,
+            Dictionary<String, Dictionary<String, CfgProperty2>> structureDefinitions,
+            String typeCfg,
+            ref String error
+        )
         {
-            string cfgName = null;
-
-            if (nodeConfiguration.Attributes["Name"] == null)
+            String name = null;
+            if (nodeConfiguration.Attribute("Name") == null)
             {
                 error += "Missing Name attribute in Configuration node.\r\n";
                 return false;
             }
-            else
+            name = nodeConfiguration.Attribute("Name").Value;
+            if (configurations.ContainsKey(name))
             {
-                cfgName = nodeConfiguration.Attributes["Name"].InnerText;
-
-                // Names are unique across the main file and all included files, because they share
-                // one dictionary.
-                if (configurations.ContainsKey(cfgName))
-                {
-                    error += "Configuration: " + cfgName + " already defined.\r\n";
-                    return false;
-                }
+                error += "Configuration: " + name + " already defined.\r\n";
+                return false;
             }
-
-            if (nodeConfiguration.Attributes["SaveExtension"] == null)
+            if (nodeConfiguration.Attribute("SaveExtension") == null)
             {
-                error += "Missing SaveExtension attribute in Configuration node: " + cfgName + ".\r\n";
+                error += "Missing SaveExtension attribute in Configuration node: " + name + ".\r\n";
                 return false;
             }
 
-            // Parse confiugration element.
-
-            bool isTocFormat = false;
-
-            // Only the exact, case-sensitive value "Toc" selects the table-of-contents format; any
-            // other value or no Type gives a flat mapping.
-            if (nodeConfiguration.Attributes["Type"] != null && nodeConfiguration.Attributes["Type"].InnerText == "Toc")
+            Boolean toc = false;
+            if (nodeConfiguration.Attribute("Type") != null
+                    && nodeConfiguration.Attribute("Type").Value == "Toc")
             {
-                isTocFormat = true;
+                toc = true;
             }
-
-            if (isTocFormat)
+            if (toc)
             {
-                var cfgMapToc = new ConfigurationMappingToc(null, nodeConfiguration.Attributes["SaveExtension"].InnerText);
-
-                // The TOC mapping holds the same dictionary object, so structures parsed after
-                // this node or in later includes are visible to it. Non-TOC configurations do not
-                // use structure definitions.
+                ConfigurationMappingToc cfgMapToc = new ConfigurationMappingToc(
+                    null, nodeConfiguration.Attribute("SaveExtension").Value
+                );
                 cfgMapToc.StructureDefinitions = structureDefinitions;
-
-                if (nodeConfiguration.Attributes["HeaderSize"] != null)
+                if (nodeConfiguration.Attribute("HeaderSize") != null)
                 {
-                    var size = nodeConfiguration.Attributes["HeaderSize"].InnerText;
-
-                    int sizeInt;
-
-                    // A missing, empty or unparsable HeaderSize is skipped without a message,
-                    // leaving the mapping's default.
-                    if (!string.IsNullOrEmpty(size) && MathUtils.TryParseIntegerOrHexNumber(size, out sizeInt))
+                    String mbSizeString = nodeConfiguration.Attribute("HeaderSize").Value;
+                    Int32 mbSizeInt;
+                    if (!String.IsNullOrEmpty(mbSizeString) &&
+                        MathUtils.TryParseIntegerOrHexNumber(mbSizeString, out mbSizeInt))
                     {
-                        cfgMapToc.HeaderSize = sizeInt;
+                        cfgMapToc.HeaderSize = mbSizeInt;
                     }
                 }
-
-                // The Head child is required and is the only child read here; other children of a
-                // TOC configuration are ignored.
-                if (nodeConfiguration[TocHead.HeadStructureType] == null)
+                if (nodeConfiguration.Element(TocHead.HeadStructureType) == null)
                 {
-                    error += "Missing Head xml element in: " + cfgName + ".\r\n";
+                    error += "Missing Head xml element in: " + name + ".\r\n";
                     return false;
                 }
-
-                if (!ParseTocNode("", nodeConfiguration[TocHead.HeadStructureType], cfgMapToc, true, ref error))
+                // The Head element directly under Configuration is parsed as root, so its children
+                // get no ENTRY prefix.
+                if (!ParseTocNode("", nodeConfiguration.Element(TocHead.HeadStructureType), cfgMapToc, true, ref error))
                 {
                     return false;
                 }
 
-                configurations.Add(cfgName, cfgMapToc);
+                configurations.Add(name, cfgMapToc);
+                // Compiler export data is merged only when the compilation helper is initialized.
+                // Otherwise the TOC holds just the layout taken from the XML.
+                if (CompilationHelper.Instance().isInitialized)
+                {
+                    AddTocElementFromExport(cfgMapToc, CompilationHelper.Instance());
+                }
             }
             else
             {
-                var configFormat = new Dictionary<string, CfgProperty2>();
-
-                foreach (XmlNode node in nodeConfiguration.ChildNodes)
+                Dictionary<String, CfgProperty2> configFormat = new Dictionary<string, CfgProperty2>();
+                foreach (XElement element in nodeConfiguration.Elements())
                 {
-                    if (node is XmlComment)
+                    if (element.NodeType == XmlNodeType.Comment)
                     {
                         continue;
                     }
 
-                    if (!ParseNode("", node, configFormat, ref error))
+                    if (!ParseNode("", element, configFormat, ref error))
                     {
                         return false;
                     }
                 }
-
-                // A configuration that yields no properties, for example one containing only
-                // comments, is rejected.
+                // A plain configuration with no parameters is rejected and not added.
                 if (configFormat.Count == 0)
                 {
-                    error += "No Configuration parameter defined in Configuration node: " + cfgName + ".\r\n";
+                    error += "No Configuration parameter defined in Configuration node: " + name + ".\r\n";
                     return false;
                 }
-
-                configurations.Add(cfgName, new ConfigurationMapping(configFormat, nodeConfiguration.Attributes["SaveExtension"].InnerText));
+                configurations.Add(name, new ConfigurationMapping(configFormat, nodeConfiguration.Attribute("SaveExtension").Value));
             }
 
             return true;
         }
 
-        private static bool ParseStructureDefinitions(XmlNode parent, Dictionary<string, Dictionary<string, CfgProperty2>> structureDefinitions, ref string error)
+        static private void AddTocElementFromExport(
+            ConfigurationMappingToc cfgMapToc,
+            CompilationHelper compilationHelper
+        )
         {
-            foreach (XmlNode node in parent.ChildNodes)
+            // Nothing is added when the export holds at most one struct: an export without active
+            // items holds only its closing entry.
+            if(compilationHelper.PMT_ExportStructs.Count <= 1)
             {
-                if (node is XmlComment)
+                return;
+            }
+            cfgMapToc.AddStructFromExport(compilationHelper.xElement);
+            foreach (TocElementItem item in compilationHelper.TocElementItems)
+            {
+                cfgMapToc.AddTocElement(item);
+
+                // dataIndex restarts at zero for each TOC item, so every item numbers its DATA
+                // slots from 0 in the sorted export order.
+                int dataIndex = 0;
+                // The list is re-sorted for every TOC item. Entries are ordered by TocIndex.
+                // Within one TocIndex, entries with a nonzero EntryClassId come first and
+                // zero-class entries come last, each group ordered by Offset.
+                compilationHelper.PMT_ExportStructs.Sort((x, y) =>
+                {
+                    if (x.TocIndex!=y.TocIndex)
+                    {
+                        return x.TocIndex.CompareTo(y.TocIndex);
+                    }
+                    if (x.EntryClassId == 0)
+                    {
+                        if (y.EntryClassId == 0)
+                        {
+                            return x.Offset.CompareTo(y.Offset);
+                        }
+                        else
+                        {
+                            return 1;
+                        }
+                    }
+                    else
+                    {
+                        if (y.EntryClassId == 0)
+                        {
+                            return -1;
+                        }
+                        else
+                        {
+                            return x.Offset.CompareTo(y.Offset);
+                        }
+                    }
+                });
+
+                foreach (PMT_ExportStruct pmt in compilationHelper.PMT_ExportStructs)
+                {
+                    // Example: with Path "X", ClassId 0x12 and StructName "S", the path for the
+                    // third export entry is "X.DATA[0].ENTRY[0x0012].DATA[2].S.".
+                    String path = item.Path +
+                        ".DATA[0].ENTRY[0x" + item.ClassId.ToString("X4") + "]"+
+                        ".DATA["+ dataIndex.ToString() + "]." +
+                        item.StructName + ".";
+                    cfgMapToc.SetPMTPropertyValue(path + "TocIndex", pmt.TocIndex, 0);
+                    cfgMapToc.SetPMTPropertyValue(path + "EntryClassId", pmt.EntryClassId, 0);
+                    cfgMapToc.SetPMTPropertyValue(path + "EntryIndex", pmt.EntryIndex, 0);
+                    cfgMapToc.SetPMTPropertyValue(path + "Offset", pmt.Offset, 0);
+                    cfgMapToc.SetPMTPropertyValue(path + "Encoding", pmt.Encoding, 0);
+                    dataIndex++;
+                }
+
+                // Every exported value is written again for each TOC item. The same paths are
+                // therefore set once per item.
+                foreach (PMT_ExportValue decl in compilationHelper.PMT_ExportValues)
+                {
+                    cfgMapToc.SetPMTPropertyValue(decl.StructPath, decl.Value, decl.Encoding);
+                }
+            }
+        }
+
+        static internal Boolean ParseStructureDefinitions(
+            XElement parent,
+            Dictionary<String, Dictionary<String, CfgProperty2>> structureDefinitions,
+            ref String error
+        )
+        {
+            if (parent == null)
+            {
+                return false;
+            }
+            foreach (XElement element in parent.Elements())
+            {
+                if (element.NodeType == XmlNodeType.Comment)
                 {
                     continue;
                 }
 
-                // Check if Include node.
-
-                if (node.Name == "Include" && node.Attributes?["File"] != null)
+                if (element.Name == "Include" && element.Attribute("File") != null)
                 {
-                    var root = (XmlElement) null;
-
-                    if (!OpenXmlFile(node.Attributes["File"].Value, ref root, ref error))
+                    XElement includeRoot = null;
+                    if (!OpenXmlFile(element.Attribute("File").Value, ref includeRoot, ref error))
                     {
                         return false;
                     }
 
-                    // Only the included file's top-level children are read, and each must be an
-                    // Include or a structure definition.
-                    if (!ParseStructureDefinitions(root, structureDefinitions, ref error))
+                    if (!ParseStructureDefinitions(
+                        includeRoot,
+                        structureDefinitions,
+                        ref error))
                     {
                         return false;
                     }
-
                     continue;
                 }
 
-                if (!ParseStructureDefinition(node, structureDefinitions, ref error))
+                if (!ParseStructureDefinition(element, structureDefinitions, ref error))
                 {
                     return false;
                 }
             }
-
             return true;
         }
 
-        private static bool ParseStructureDefinition(XmlNode node, Dictionary<string, Dictionary<string, CfgProperty2>> structureDefinitions, ref string error)
+        static private Boolean ParseStructureDefinition(
+            XElement node,
+            Dictionary<String, Dictionary<String, CfgProperty2>> structureDefinitions,
+            ref String error
+        )
         {
-            var structure = new Dictionary<string, CfgProperty2>();
-
-            // The definition node's own name becomes the key prefix. A Struct node gives keys such
-            // as "Name.Field", while a leaf node gives a single entry keyed by its name.
-            if (!ParseNode("", node, structure, ref error))
+            Dictionary<String, CfgProperty2> structDefinition = new Dictionary<String, CfgProperty2>();
+            if (!ParseNode("", node, structDefinition, ref error))
             {
                 return false;
             }
-
-            // A repeated name is reported through error; names share one dictionary across all
-            // includes.
-            if (structureDefinitions.ContainsKey(node.Name))
+            // When a structure name appears twice, the first definition is kept and later ones are
+            // silently dropped.
+            if (!structureDefinitions.ContainsKey(node.Name.LocalName))
             {
-                error += "Structure definition: " + node.Name + " already defined.\r\n";
-                return false;
+                structureDefinitions.Add(node.Name.LocalName, structDefinition);
             }
-
-            structureDefinitions.Add(node.Name, structure);
-
             return true;
         }
 
-        private static bool ParseNode(string path, XmlNode parent, Dictionary<string, CfgProperty2> configFormat, ref string error)
+        /// <summary>
+        /// Flattens one XML element into path-to-property entries. Leaves require Offset, ByteSize
+        /// and Type. Missing or unparsable attributes append a message to error.
+        /// </summary>
+        static private Boolean ParseNode(
+            String path,
+            XElement parent,
+            Dictionary<String, CfgProperty2> configFormat,
+            ref String error
+        )
         {
-            if (parent.Attributes["Struct"] != null)
+            // An element with a Struct attribute only contributes a path prefix. Its own Offset
+            // and ByteSize attributes are never read.
+            if (parent.Attribute("Struct") != null)
             {
-                var arrayIndexAttribute = parent.Attributes["ArrayIndex"];
-                var arrayIndex = -1;
-
-                if (arrayIndexAttribute != null && !MathUtils.TryParseIntegerOrHexNumber(arrayIndexAttribute.InnerText, out arrayIndex))
+                //struct
+                XAttribute arrayIndexAttribute = parent.Attribute("ArrayIndex");
+                int arrayIndex = -1;
+                if (arrayIndexAttribute != null &&
+                    !MathUtils.TryParseIntegerOrHexNumber(
+                    arrayIndexAttribute.Value, out arrayIndex)
+                    )
                 {
                     arrayIndex = -1;
-                    error += "Cannot parse: " + arrayIndexAttribute.InnerText + ".\r\n";
+                    error += "Cannot parse: " + arrayIndexAttribute.Value + ".\r\n";
                     return false;
                 }
-                
-                // A struct node contributes only a name prefix, and its children's offsets are
-                // kept as written. For example, "Axis" with ArrayIndex 2 and a child "Speed"
-                // yields the key "Axis[2].Speed".
-                var childrenPath = path + parent.Name;
+                // Struct children get a prefix of the element name, with "[n]" when ArrayIndex is
+                // set, followed by a dot. Example: element A with ArrayIndex 2 yields "A[2].".
+                String childPath = "" + path + parent.Name + (arrayIndex != -1 ? "[" + arrayIndex + "]." : ".");
 
-                if (arrayIndex != -1)
+                foreach (XElement element in parent.Elements())
                 {
-                    childrenPath += "[" + arrayIndex + "].";
-                }
-                else
-                {
-                    childrenPath += ".";
-                }
-
-                // Parse children.
-
-                foreach (XmlNode childNode in parent.ChildNodes)
-                {
-                    if (childNode is XmlComment)
+                    if (element.NodeType == XmlNodeType.Comment)
                     {
                         continue;
                     }
 
-                    if (!ParseNode(childrenPath, childNode, configFormat, ref error))
+                    if (!ParseNode(childPath, element, configFormat, ref error))
                     {
                         return false;
                     }
+                }
+
+                return true;
+            }
+
+            //unit16/bool or array
+            CfgProperty2 cfg = new CfgProperty2();
+
+            XAttribute offsetAttribute = parent.Attribute("Offset");
+            if (offsetAttribute != null)
+            {
+                String tempString = offsetAttribute.Value;
+                // A trailing 'h' or 'H' marks assembler-style hex, so "1Ah" reaches the parser as
+                // "0x1A".
+                if (tempString.Length > 0 && (tempString[tempString.Length - 1] == 'h' || tempString[tempString.Length - 1] == 'H'))
+                {
+                    tempString = "0x" + tempString.Substring(0, tempString.Length - 1);
+                }
+                Int32 offset = 0;
+                if (MathUtils.TryParseIntegerOrHexNumber(tempString, out offset))
+                {
+                    cfg.Offset = offset;
+                }
+                else
+                {
+                    error += "Cannot parse: " + tempString + ".\r\n";
+                    return false;
                 }
             }
             else
             {
-                var cfg = new CfgProperty2();
+                error += "Missing Offset attribute.\r\n";
+                return false;
+            }
 
-                // Offset.
-
-                var offsetAttribute = parent.Attributes["Offset"];
-
-                if (offsetAttribute != null)
+            XAttribute byteSizeAttribute = parent.Attribute("ByteSize");
+            if (byteSizeAttribute != null)
+            {
+                Int32 byteSize = 0;
+                if (MathUtils.TryParseIntegerOrHexNumber(byteSizeAttribute.Value, out byteSize))
                 {
-                    var val = offsetAttribute.InnerText;
-                    var isHex = false;
-
-                    if (val.Length > 0)
-                    {
-                        // Strip a trailing h or H used to mark a hexadecimal number.
-
-                        if ((val[val.Length - 1] == 'h' || val[val.Length - 1] == 'H'))
-                        {
-                            val = val.Substring(0, val.Length - 1);
-                            isHex = true;
-                        }
-                    }
-
-                    var parse = 0;
-
-                    if (isHex
-                        ? (int.TryParse(val, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out parse) || MathUtils.TryParseIntegerOrHexNumber(val, out parse))
-                        : MathUtils.TryParseIntegerOrHexNumber(val, out parse))
-                    {
-                        cfg.Offset = parse;
-                    }
-                    else
-                    {
-                        error += "Cannot parse: " + val + ".\r\n";
-                        return false;
-                    }
+                    cfg.Size = byteSize;
                 }
                 else
                 {
-                    error += "Missing Offset attribute.\r\n";
+                    // An unparsable ByteSize does not stop parsing here. The message it leaves in
+                    // error makes AddCfgProperty2 reject the property afterwards.
+                    error += "Cannot parse: " + byteSizeAttribute.Value + ".\r\n";
+                }
+            }
+            else
+            {
+                error += "Missing ByteSize attribute.\r\n";
+                return false;
+            }
+
+            XAttribute typeAttribute = parent.Attribute("Type");
+            if (typeAttribute != null)
+            {
+                cfg.TypeString = typeAttribute.Value;
+            }
+            else
+            {
+                error += "Missing Type attribute.\r\n";
+                return false;
+            }
+
+            XAttribute arrayIndex1Attribute = parent.Attribute("ArrayIndex");
+            int arrayIndex1 = -1;
+            if (arrayIndex1Attribute != null &&
+                !MathUtils.TryParseIntegerOrHexNumber(
+                arrayIndex1Attribute.Value, out arrayIndex1)
+                )
+            {
+                arrayIndex1 = -1;
+                error += "Cannot parse: " + arrayIndex1Attribute.Value + ".\r\n";
+                return false;
+            }
+
+            int arraySize1 = -1;
+            int arraySize2 = -1;
+            if (parent.Attribute("ArraySize") != null)
+            {
+                XAttribute arraySizeAttribute = parent.Attribute("ArraySize");
+                if (arraySizeAttribute != null &&
+                    !MathUtils.TryParseIntegerOrHexNumber(
+                        arraySizeAttribute.Value, out arraySize1))
+                {
+                    arraySize1 = -1;
+                    error += "Cannot parse: " + arraySizeAttribute.Value + ".\r\n";
                     return false;
                 }
-
-                // ByteSize.
-
-                var byteSizeAttribute = parent.Attributes["ByteSize"];
-
-                if (byteSizeAttribute != null)
+                if (parent.Attribute("ArraySize2") != null)
                 {
-                    var parse = 0;
-
-                    if (MathUtils.TryParseIntegerOrHexNumber(byteSizeAttribute.InnerText, out parse))
+                    XAttribute arraySize2Attribute = parent.Attribute("ArraySize2");
+                    if (arraySize2Attribute != null &&
+                        !MathUtils.TryParseIntegerOrHexNumber(
+                            arraySize2Attribute.Value, out arraySize2))
                     {
-                        cfg.Size = parse;
-                    }
-                    else
-                    {
-                        // Parsing continues with Size left at 0; the message makes the next
-                        // AddCfgProperty2 call return false.
-                        error += "Cannot parse: " + byteSizeAttribute.InnerText + ".\r\n";
-                    }
-                }
-                else
-                {
-                    error += "Missing ByteSize attribute.\r\n";
-                    return false;
-                }
-
-                // Type.
-
-                var typeAttribute = parent.Attributes["Type"];
-
-                if (typeAttribute != null)
-                {
-                    cfg.TypeString = typeAttribute.InnerText;
-                }
-                else
-                {
-                    error += "Missing Type attribute.\r\n";
-                    return false;
-                }
-
-                // Array index.
-
-                var arrayIndexAttribute = parent.Attributes["ArrayIndex"];
-                var arrayIndex = -1;
-
-                if (arrayIndexAttribute != null && !MathUtils.TryParseIntegerOrHexNumber(arrayIndexAttribute.InnerText, out arrayIndex))
-                {
-                    arrayIndex = -1;
-                    error += "Cannot parse: " + arrayIndexAttribute.InnerText + ".\r\n";
-                    return false;
-                }
-
-                // Array size.
-
-                var arraySize = -1;
-                var arraySize2 = -1;
-                
-                if (parent.Attributes["ArraySize"] != null)
-                {
-                    var arraySizeAttribute = parent.Attributes["ArraySize"];
-
-                    if (arraySizeAttribute != null && !MathUtils.TryParseIntegerOrHexNumber(arraySizeAttribute.InnerText, out arraySize))
-                    {
-                        arraySize = -1;
-                        error += "Cannot parse: " + arraySizeAttribute.InnerText + ".\r\n";
-                        return false;
-                    }
-
-                    // ArraySize2 is only read when ArraySize is present; on its own it is ignored.
-                    if (parent.Attributes["ArraySize2"] != null)
-                    {
-                        var arraySize2Attribute = parent.Attributes["ArraySize2"];
-
-                        if (arraySize2Attribute != null && !MathUtils.TryParseIntegerOrHexNumber(arraySize2Attribute.InnerText, out arraySize2))
-                        {
-                            arraySize2 = -1;
-                            error += "Cannot parse: " + arraySize2Attribute.InnerText + ".\r\n";
-                            return false;
-                        }
-                    }
-                }
-
-                // Add Parameter.
-
-                var childPath = path + parent.Name;
-
-                // ArrayIndex takes precedence, so ArraySize and ArraySize2 are ignored for an
-                // indexed element. A literal -1 in either attribute counts as absent.
-                if (arrayIndex != -1)
-                {
-                    childPath += "[" + arrayIndex + "]";
-
-                    if (!AddCfgProperty2(configFormat, childPath, cfg, ref error))
-                    {
+                        arraySize2 = -1;
+                        error += "Cannot parse: " + arraySize2Attribute.Value + ".\r\n";
                         return false;
                     }
                 }
-                else if (arraySize != -1)
+            }
+
+            String childPath1 = path + parent.Name + (arrayIndex1 != -1 ? "[" + arrayIndex1 + "]" : "");
+            // ArraySize only expands into elements when no ArrayIndex is given. With an
+            // ArrayIndex, a single entry is stored under that index and the sizes are ignored.
+            if (arrayIndex1 == -1)
+            {
+                //add array to Dictionary
+                if (arraySize1 != -1)
                 {
                     if (arraySize2 != -1)
                     {
-                        // Two dimentional array.
-
-                        for (var i = 0; i < arraySize; i++)
+                        for (int i = 0; i < arraySize1; i++)
                         {
-                            for (var j = 0; j < arraySize2; j++)
+                            for (int j = 0; j < arraySize2; j++)
                             {
-                                // Each element gets its own clone because cfg keeps being mutated.
-                                // Elements are laid out row by row: with Offset 0, ByteSize 2,
-                                // ArraySize 2 and ArraySize2 3, [0][1] is at 2 and [1][0] is at 6.
-                                if (!AddCfgProperty2(configFormat, childPath + "[" + i + "][" + j + "]", cfg.Clone(), ref error))
+                                // Each element gets its own clone, because cfg keeps being
+                                // advanced and must not alias entries already stored.
+                                if (!AddCfgProperty2(configFormat, childPath1 + "[" + i + "][" + j + "]", cfg.Clone(), ref error))
                                 {
                                     return false;
                                 }
-
-                                cfg.Offset += cfg.Size;
+                                // Array elements are laid out back to back. Example: Offset 0x10,
+                                // ByteSize 2 and ArraySize 3 give [0] at 0x10, [1] at 0x12 and [2]
+                                // at 0x14. In two dimensions the second index runs fastest.
+                                cfg.Offset = cfg.Offset + cfg.Size;
                             }
                         }
+                        return true;
                     }
                     else
                     {
-                        // Array.
-
-                        for (var i = 0; i < arraySize; i++)
+                        for (int i = 0; i < arraySize1; i++)
                         {
-                            // With Offset 16, ByteSize 4 and ArraySize 3, the entries are [0] at
-                            // 16, [1] at 20 and [2] at 24. An ArraySize of 0 or a negative one
-                            // other than -1 adds nothing.
-                            if (!AddCfgProperty2(configFormat, childPath + "[" + i + "]", cfg.Clone(), ref error))
+                            if (!AddCfgProperty2(configFormat, childPath1 + "[" + i + "]", cfg.Clone(), ref error))
                             {
                                 return false;
                             }
-
-                            cfg.Offset += cfg.Size;
+                            cfg.Offset = cfg.Offset + cfg.Size;
                         }
-                    }
-                }
-                else
-                {
-                    if (!AddCfgProperty2(configFormat, childPath, cfg, ref error))
-                    {
-                        return false;
+                        return true;
                     }
                 }
             }
-
-            return true;
+            return AddCfgProperty2(configFormat, childPath1, cfg, ref error);
         }
 
-        private static bool AddCfgProperty2(Dictionary<string, CfgProperty2> configFormat, string childPath, CfgProperty2 cfg, ref string error)
+        /// <summary>
+        /// Checks that the declared size matches the type name, then adds the property under a path
+        /// that must be unique within this map.
+        /// </summary>
+        static private Boolean AddCfgProperty2(
+            Dictionary<String, CfgProperty2> configFormat,
+            String childPath,
+            CfgProperty2 cfg,
+            ref String error
+        )
         {
-            // Check that type and sizes are compatible.
-
             if (cfg.TypeString == "long" || cfg.TypeString == "LONG" || cfg.TypeString == "int")
             {
-                if (cfg.Size != 4)
+                if (cfg.Size != sizeof(Int32))
                 {
-                    error += "Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(int) is " + 4 + ".\r\n";
+                    error += ("Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(int) is " + sizeof(Int32) + ".\r\n");
                 }
             }
             else if (cfg.TypeString == "ULONG" || cfg.TypeString == "UINT32" || cfg.TypeString == "unsigned long")
             {
-                if (cfg.Size != 4)
+                if (cfg.Size != sizeof(UInt32))
                 {
-                    error += "Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(uint) is " + 4 + ".\r\n";
+                    error += ("Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(uint) is " + sizeof(UInt32) + ".\r\n");
                 }
             }
             else if (cfg.TypeString == "short")
             {
-                if (cfg.Size != 2)
+                if (cfg.Size != sizeof(Int16))
                 {
-                    error += "Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(short) is " + 2 + ".\r\n";
+                    error += ("Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(short) is " + sizeof(Int16) + ".\r\n");
                 }
             }
             else if (cfg.TypeString == "unsigned short" || cfg.TypeString == "USHORT" || cfg.TypeString == "UINT16")
             {
-                if (cfg.Size != 2)
+                if (cfg.Size != sizeof(UInt16))
                 {
-                    error += "Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(ushort) is " + 2 + ".\r\n";
+                    error += ("Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(ushort) is " + sizeof(UInt16) + ".\r\n");
                 }
             }
             else if (cfg.TypeString == "char")
             {
-                if (cfg.Size != 1)
+                if (cfg.Size != sizeof(sbyte))
                 {
-                    error += "Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(sbyte) is " + 1 + ".\r\n";
+                    error += ("Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(sbyte) is " + sizeof(sbyte) + ".\r\n");
                 }
             }
             else if (cfg.TypeString == "UCHAR" || cfg.TypeString == "BYTE" || cfg.TypeString == "UINT8")
             {
-                if (cfg.Size != 1)
+                if (cfg.Size != sizeof(byte))
                 {
-                    error += "Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(byte) is " + 1 + ".\r\n";
+                    error += ("Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(byte) is " + sizeof(byte) + ".\r\n");
                 }
             }
             else if (cfg.TypeString == "string")
             {
-                // A string only needs a non-negative size; any length, including 0, is accepted.
+                // A string only needs a non-negative size, so zero is accepted.
                 if (cfg.Size < 0)
                 {
-                    error += "Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + ".\r\n";
+                    error += ("Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + ".\r\n");
                 }
             }
             else if (cfg.TypeString == "FLOAT")
             {
-                if (cfg.Size != 4)
+                if (cfg.Size != sizeof(float))
                 {
-                    error += "Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(float) is " + 4 + ".\r\n";
+                    error += ("Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(float) is " + sizeof(float) + ".\r\n");
                 }
             }
             else if (cfg.TypeString == "BOOL")
             {
-                if (cfg.Size != 1)
+                if (cfg.Size != sizeof(bool))
                 {
-                    error += "Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(bool) is " + 1 + ".\r\n";
+                    error += ("Size not match with type. Type is " + cfg.TypeString + " size is " + cfg.Size + " but sizeof(bool) is " + sizeof(bool) + ".\r\n");
                 }
             }
             else
             {
-                error += "Unknows type found. Type string is: " + cfg.TypeString + " size is " + cfg.Size + ".\r\n";
+                error += ("Unknows type found. Type string is: " + cfg.TypeString + " size is " + cfg.Size + ".\r\n");
             }
 
-            // This tests the whole accumulated error string, not only messages from this call, so
-            // any earlier message fails every later property: an unparsable ByteSize, an
-            // unsupported node or a failed check in a previous call.
-            if (!string.IsNullOrEmpty(error))
+            // Any text already in error, including messages from earlier siblings, stops every
+            // further property from being added, not just one that failed its own type check.
+            if (!String.IsNullOrEmpty(error))
             {
                 return false;
             }
-
-            // Add to list.
 
             if (configFormat.ContainsKey(childPath))
             {
-                error += "Path already exists: " + childPath + ".\r\n";
+                error += ("Path already exists: " + childPath + ".\r\n"); ;
                 return false;
             }
-
             configFormat.Add(childPath, cfg);
-
             return true;
         }
 
-        private static bool ParseTocNode(string path, XmlNode parentNode, ConfigurationMappingToc cfgMapToc, bool parentIsRoot, ref string error)
+        /// <summary>
+        /// Recursively registers the Head and Entry elements of a TOC with their class ids. Any
+        /// other element, or a missing or unparsable ClassId, aborts the whole TOC.
+        /// </summary>
+        static private Boolean ParseTocNode(
+            String path,
+            XElement parentNode,
+            ConfigurationMappingToc cfgMapToc,
+            Boolean parentIsRoot,
+            ref String error
+        )
         {
-            if (parentNode.Attributes["ClassId"] == null)
+            if(parentNode.Attribute("ClassId") == null)
             {
                 error += "ParseTocNode: Missing ClassId attribute.\r\n";
                 return false;
             }
-            
-            var classIdText = parentNode.Attributes["ClassId"].InnerText;
-
+            String classIdLocal = parentNode.Attribute("ClassId").Value;
             ushort classId;
-
-            if (!MathUtils.TryParseIntegerOrHexNumberUshort(classIdText, out classId))
+            if(!MathUtils.TryParseIntegerOrHexNumberUshort(classIdLocal, out classId))
             {
-                error += "ParseTocNode: Cannot parse: " + classIdText + "\r\n";
+                error += "ParseTocNode: Cannot parse: " + classIdLocal+"\r\n";
                 return false;
             }
 
             if (parentNode.Name == TocHead.HeadStructureType)
             {
-                // The Head is registered under its parent's path with a count of 1, before its
-                // children get the extended path.
                 cfgMapToc.AddTocElement(path, TocHead.HeadStructureType, classId, 1);
-
-                var newPath = "";
-
-                // The root Head adds no path segment. A nested Head adds "ENTRY[0x" plus the
-                // four-digit hex class id, e.g. ClassId 0x12 then 0x34 gives
-                // "ENTRY[0x0012].ENTRY[0x0034]".
+                String newPath = "";
                 if (!parentIsRoot)
                 {
+                    // A nested Head is addressed as ENTRY[0x....] with its class id as four hex
+                    // digits. Example: ClassId 5 gives "ENTRY[0x0005]".
                     newPath = "ENTRY[0x" + classId.ToString("X4") + "]";
                 }
-                
-                if (!string.IsNullOrEmpty(path))
+                if (!String.IsNullOrEmpty(path))
                 {
                     newPath = path + "." + newPath;
                 }
-
-                foreach (XmlNode childNode in parentNode.ChildNodes)
+                foreach (XElement element in parentNode.Elements())
                 {
-                    if (childNode is XmlComment)
+                    if (element.NodeType == XmlNodeType.Comment)
                     {
                         continue;
                     }
-
-                    if (!ParseTocNode(newPath, childNode, cfgMapToc, false, ref error))
+                    if (!ParseTocNode(newPath, element, cfgMapToc, false, ref error))
                     {
                         return false;
                     }
                 }
             }
-            else if (parentNode.Name == "Entry")
+            else if (parentNode.Name == "Entry") //Entry
             {
-                if (parentNode.Attributes["Type"] == null)
+                if (parentNode.Attribute("Type") == null)
                 {
                     error += "ParseTocNode: Missing Type attribute in Entry with ClassId: " + classId + "\r\n";
                     return false;
                 }
-
-                var classType = parentNode.Attributes["Type"].InnerText;
-
-                // Count defaults to 1 and must fit in a ushort.
+                String type = parentNode.Attribute("Type").Value;
+                // Count defaults to 1 when the attribute is absent. It must fit in an unsigned
+                // 16-bit value.
                 ushort count = 1;
-            
-                if (parentNode.Attributes["Count"] != null)
+                if (parentNode.Attribute("Count")!=null)
                 {
-                    if (!MathUtils.TryParseIntegerOrHexNumberUshort(parentNode.Attributes["Count"].InnerText, out count))
+                    if(!MathUtils.TryParseIntegerOrHexNumberUshort(parentNode.Attribute("Count").Value, out count))
                     {
-                        error += "ParseTocNode: Cannot parse count from string: " + parentNode.Attributes["Count"].InnerText + " for Entry with ClassId: " + classId + "\r\n";
+                        error += "ParseTocNode: Cannot parse count from string: " + parentNode.Attribute("Count").Value + " for Entry with ClassId: " + classId + "\r\n";
                         return false;
                     }
                 }
-                
-                cfgMapToc.AddTocElement(path, classType, classId, count);
+
+                cfgMapToc.AddTocElement(path, type, classId, count);
             }
             else
             {
                 error += "Unknow xml element: " + parentNode.Name + "\r\n";
                 return false;
             }
-
             return true;
         }
     }

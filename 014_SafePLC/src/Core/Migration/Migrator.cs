@@ -1,68 +1,79 @@
-using GalaSoft.MvvmLight.Messaging;
 using SafePLC.Core.Observers;
-using SafePLC.Core.Utilities;
 using SafePLC.MVVM.ViewModel.Document;
 using System;
 using System.Linq;
 using System.Text;
+using System.Collections.Generic;
+using SafePLC.Core.Utilities;
 
 namespace SafePLC.Core.Migration
 {
     /// <summary>
-    /// Migrates one document tree and gathers a log for the error dialog. The log is kept per
-    /// instance, so a reused Migrator also shows lines from earlier runs.
+    /// Brings a loaded document's object tree up to the current library by migrating each object,
+    /// then forces a visual refresh.
     /// </summary>
     class Migrator
     {
+        /// <summary>
+        /// Log accumulates across calls on the same instance, so the error text shows every earlier
+        /// run as well.
+        /// </summary>
         private readonly StringBuilder _log = new StringBuilder();
+
 
         public bool MigrateDocumentByLibrary(DocumentVM docVM)
         {
             WriteLineToLog("Migration started...");
+            
+            if (docVM == null)
+            {
+                WriteLineToLog("Migration failed DocumentVM is null");
+                return false;
+            }
 
-            // All direct and indirect descendants and the docVM itself
-            var allObjectVMs = docVM.CollectAllDirectAndIndirectDescendants();
+            List<ObjectVM> allChildren = docVM.CollectAllDirectAndIndirectDescendants(null);
+            // The document itself goes first, so it is migrated before any of its descendants.
+            allChildren.Insert(0, docVM);
 
-            // The document goes first, so it migrates before its descendants.
-            allObjectVMs.Insert(0, docVM);
+            WriteLineToLog("All ObjectVMs collected, Count = " + allChildren.Count);
 
-            WriteLineToLog("All ObjectVMs collected, Count = " + allObjectVMs.Count);
 
-            bool success = true;
+            bool result = true;
             try
             {
-                // Every object migrates before any refresh event is raised. An exception stops the
-                // loop, and the objects after it are not migrated.
-                allObjectVMs.ForEach(o => o.Migrate());
+                // Stops at the first exception; objects before it stay migrated, and later ones
+                // are not touched.
+                allChildren.ForEach(o => o.Migrate());
 
-                // Both events are raised inside this scope, and disposal ends it even if an event
-                // throws.
+                // Property observers are disabled while the update events are raised.
                 using (new DisablePropertyObserverFilter())
                 {
-                    allObjectVMs.OfType<LogicalDeviceVM>().ForEach(d => VisualUpdateDispatcher.Singleton.RaiseEvent(d, VisualUpdateDispatcher.EventDirty));
-
-                    // Force update
+                    allChildren
+                        .OfType<LogicalDeviceVM>()
+                        .ForEach(d => VisualUpdateDispatcher.Singleton.RaiseEvent(d, VisualUpdateDispatcher.EventDirty));
+                    // Only one forced update is raised, after every logical device has been marked
+                    // dirty.
                     VisualUpdateDispatcher.Singleton.RaiseEvent(null, VisualUpdateDispatcher.EventForceUpdate);
                 }
             }
-            catch (Exception ex)
+            catch (Exception e)
             {
-                WriteLineToLog("Exception throwed!: " + ex.Message + ", " + ex.StackTrace);
-                success = false;
+                WriteLineToLog($"Exception throwed!: {e.Message}, {e.StackTrace}");
+                result = false;
             }
             finally
             {
                 WriteLineToLog("Migration finished.");
             }
 
-            // The dialog is shown after finally, so the logged text ends with "Migration
-            // finished.".
-            if (!success)
+            if (!result)
             {
+                // Failure is reported to the user with the whole log; the method still returns
+                // false.
                 SafePlcApi.Current.SimpleDialogProvider.ShowError("Migration failed: " + Environment.NewLine + _log, true);
             }
 
-            return success;
+            return result;
         }
 
         private void WriteLineToLog(string line)

@@ -1,34 +1,35 @@
 using System;
+using SafePLCBase.Core.Utilities;
 using System.Runtime.Serialization;
 using System.Windows;
-using Microsoft.Win32;
+using System.Resources;
 using System.Reflection;
-using SafePLCBase.Core.Utilities;
+using System.Security;
+using Microsoft.Win32;
 
 namespace SafePLC.Core.Settings
 {
     /// <summary>
-    /// Stored inside SettingFile. The XML element names come from the private field names, so
-    /// renaming a field drops its stored value from existing files, and the Initialize default is
-    /// used instead.
+    /// IsReference=false writes the object by value, without reference ids.
     /// </summary>
-    [DataContract]
+    [DataContract(IsReference=false)]
     public class MainSettings
     {
+        
         [DataMember]
-        private String _currentCulture;
-
+        private string _currentCulture;
         [DataMember]
-        private String _currentTheme;
-
+        private string _currentTheme;
         [DataMember]
         private double _currentGridMult;
-
         [DataMember]
         private SaveDocumentSetting _saveDocumentSetting;
-
         [DataMember]
-        private String _deviceGroupSetting;
+        private string _deviceGroupSetting;
+
+        public const string DefaultCulture = "en-US";
+        public static string DefaultTheme = "Office2010Black";
+        
 
         public MainSettings()
         {
@@ -37,35 +38,42 @@ namespace SafePLC.Core.Settings
 
         private void Initialize()
         {
-            System.Version ver = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
-            object currentCultureCurrentVersion = Registry.GetValue("HKEY_CURRENT_USER\\Software\\" + AppInfo.BrandingNameOrDefault + "\\SafePLC2 " + ver.ToString(), "Installer Language", "");
-            object currentCulturePreviousVersion = Registry.GetValue("HKEY_CURRENT_USER\\Software\\" + AppInfo.BrandingNameOrDefault + "\\SafePLC2 " + ver.Major.ToString() + "." + ver.Minor.ToString(), "Installer Language", "");
+            // GetEntryAssembly returns null when no managed entry assembly exists, for example
+            // under some designers or test hosts, and this line then throws.
+            Version v = Assembly.GetEntryAssembly().GetName().Version;
+            // Looks first under the full four-part version key, then under Major.Minor only; only
+            // the value "1031" picks German, and a missing value yields the empty default string.
+            string registryLanguageSetting = (Registry.GetValue("HKEY_CURRENT_USER\\Software\\" + AppInfo.BrandingNameOrDefault + "\\SafePLC2 " + v.ToString(), "Installer Language", "")) as string;
+            string registryLanguageSetting2 = (Registry.GetValue("HKEY_CURRENT_USER\\Software\\" + AppInfo.BrandingNameOrDefault + "\\SafePLC2 " + v.Major.ToString() + "." + v.Minor.ToString(), "Installer Language", "")) as string;
 
-            // Only the string "1031" selects "de-DE". A missing key, a missing value or a
-            // non-string value gives "(Default)".
-            if (!String.IsNullOrEmpty(currentCultureCurrentVersion as String) && (String)currentCultureCurrentVersion == "1031")
+            // Test if registry key contains a string AND if that string is "1031" (German)
+            // IF YES: Set Culture to German (using string "de-DE")
+            if (!string.IsNullOrEmpty(registryLanguageSetting) && registryLanguageSetting == "1031")
             {
                 _currentCulture = "de-DE";
             }
-            else if (!String.IsNullOrEmpty(currentCulturePreviousVersion as String) && (String)currentCulturePreviousVersion == "1031")
+            else if (!string.IsNullOrEmpty(registryLanguageSetting2) && registryLanguageSetting2 == "1031")
             {
                 _currentCulture = "de-DE";
             }
             else
             {
+                // "(Default)" is a marker kept apart from DefaultCulture; it is not a culture
+                // name.
                 _currentCulture = "(Default)";
             }
 
             _currentTheme = "";
-            _currentGridMult = 1.0;
-            _saveDocumentSetting = SaveDocumentSetting.Default;
-            _deviceGroupSetting  = "";
+            // Default grid multiplier is 1, for example 1 × the base grid size.
+            _currentGridMult = 1;
+            _saveDocumentSetting = SaveDocumentSetting.None;
+            _deviceGroupSetting = "";
         }
-        
+
         /// <summary>
-        /// DataContractSerializer runs no constructor, so defaults are set here before the file is
-        /// read, and members absent from the file keep them. This also reads the registry again on
-        /// every load.
+        /// DataContractSerializer skips constructors, so fields missing from an older stored file
+        /// would stay null or zero; running Initialize first gives them the same defaults as a new
+        /// instance.
         /// </summary>
         [OnDeserializing]
         private void OnDeserializing(StreamingContext context)
@@ -73,38 +81,47 @@ namespace SafePLC.Core.Settings
             Initialize();
         }
 
-        public String CurrentCulture
+        public string CurrentCulture
         {
-            get { return _currentCulture;  }
+            get { return _currentCulture; }
             set { _currentCulture = value; }
         }
 
-        public String CurrentTheme
+        public string CurrentTheme
         {
-            get { return _currentTheme;  }
+            get { return _currentTheme; }
             set { _currentTheme = value; }
         }
 
         public double CurrentGridMult
         {
-            get { return _currentGridMult;  }
+            get { return _currentGridMult; }
             set { _currentGridMult = value; }
         }
 
         public SaveDocumentSetting SaveDocumentSetting
         {
-            get { return _saveDocumentSetting;  }
+            get { return _saveDocumentSetting; }
             set { _saveDocumentSetting = value; }
         }
 
-        public String DeviceGroupSetting
+        public string DeviceGroupSetting
         {
-            get { return _deviceGroupSetting;  }
+            get { return _deviceGroupSetting; }
             set { _deviceGroupSetting = value; }
         }
 
-        public static String DefaultTheme = "Office2010Black";
-        public const String DefaultCulture = "en-US";
-        public static bool BrandingKey = true;
+        /// <summary>
+        /// These static switches are not data members, so they are never saved with the settings.
+        /// </summary>
+        public static bool BrandingKey = true; 
+        public static bool RPCActivate = false;
+        public static bool SelectEthernetPort = false;
+        public static bool SCXSerialDialog = false;
+        public static bool ShowK2S = false;
+        public static bool NoSaveAsPDF = false;
+        public static string HelpUrl = null;
+        public static string DefaultDiagnosis = null;
+        public static string DefaultMasterLibID = null;
     }
 }

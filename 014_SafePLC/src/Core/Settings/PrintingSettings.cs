@@ -1,53 +1,43 @@
-using System.Printing;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Printing;
 
 namespace SafePLC.Core.Settings
 {
     /// <summary>
-    /// Page layout for printing. Every value is stored as given, and nothing here checks margins,
-    /// zoom or copy count against each other or against the page size.
+    /// Print preferences kept in the user settings XML file.
     /// </summary>
-    [DataContract]
+    [DataContractAttribute(IsReference = false)]
     public class PrintingSettings
     {
-        [DataMember]
+        #region Private Fields
+        [DataMemberAttribute]
         private double _zoom;
-
-        [DataMember]
+        [DataMemberAttribute]
         private string _unit;
-
-        [DataMember]
+        [DataMemberAttribute]
         private double _topMargin;
-
-        [DataMember]
+        [DataMemberAttribute]
         private double _rightMargin;
-
-        [DataMember]
+        [DataMemberAttribute]
         private string _pageRange;
-
-        [DataMember]
+        [DataMemberAttribute]
         private PageOrientation _pageOrientation;
-
-        [DataMember]
+        [DataMemberAttribute]
         private double _pageMediaSizeWidth;
-
-        [DataMember]
+        [DataMemberAttribute]
         private PageMediaSizeName _pageMediaSizeName;
-
-        [DataMember]
+        [DataMemberAttribute]
         private double _pageMediaSizeHeight;
-
-        [DataMember]
+        [DataMemberAttribute]
         private double _leftMargin;
-
-        [DataMember]
+        [DataMemberAttribute]
         private bool _isGridVisible;
-
-        [DataMember]
+        [DataMemberAttribute]
         private int _copyCount;
-
-        [DataMember]
+        [DataMemberAttribute]
         private double _bottomMargin;
+        #endregion
 
         public PrintingSettings()
         {
@@ -56,112 +46,46 @@ namespace SafePLC.Core.Settings
 
         private void Initialize()
         {
-            _zoom                 = 75;
-            // Unit is a free string, "mm" by default, and nothing here restricts it to known
-            // names.
-            _unit                 = "mm";
-            _topMargin            = 0;
-            _rightMargin          = 0;
-            _pageRange            = "";
-            _pageOrientation      = PageOrientation.Landscape;
-            // Width and height are A4 in WPF units of 1/96 inch, narrow side first: 210 mm / 25.4
-            // × 96 ≈ 793.70 and 297 mm / 25.4 × 96 ≈ 1122.52. Orientation is kept separately.
-            _pageMediaSizeWidth   = 793.70078740157477;
-            _pageMediaSizeName    = PageMediaSizeName.ISOA4;
-            _pageMediaSizeHeight  = 1122.5196850393702;
-            _leftMargin           = 0;
-            _isGridVisible        = true;
-            _copyCount            = 1;
-            _bottomMargin         = 0;
+            _zoom = 75d;
+            _unit = "mm";
+            _topMargin = 0d;
+            _rightMargin = 0d;
+            _pageRange = "";
+            _pageOrientation = PageOrientation.Landscape;
+            // A4 width in WPF units of 1/96 inch: 210 mm / 25.4 * 96 = 793.70. Keep this in step
+            // with the media size name.
+            _pageMediaSizeWidth = 793.7007874015748d;
+            _pageMediaSizeName = PageMediaSizeName.ISOA4;
+            // A4 height: 297 mm / 25.4 * 96 = 1122.52.
+            _pageMediaSizeHeight = 1122.5196850393702d;
+            _leftMargin = 0d;
+            _isGridVisible = true;
+            _copyCount = 1;
+            _bottomMargin = 0d;
         }
-        
+
         /// <summary>
-        /// Sets defaults before the file's values are read, so members missing from an older file
-        /// keep them instead of 0 or null.
+        /// Restores the defaults before deserialization, so members missing from the file keep
+        /// them.
         /// </summary>
         [OnDeserializing]
-        private void OnDeserializing(StreamingContext context)
+        void OnDeserializing(StreamingContext context)
         {
             Initialize();
         }
 
-        public double Zoom
-        {
-            get { return _zoom;  }
-            set { _zoom = value; }
-        }
-
-        public string Unit
-        {
-            get { return _unit;  }
-            set { _unit = value; }
-        }
-
-        public double TopMargin
-        {
-            get { return _topMargin;  }
-            set { _topMargin = value; }
-        }
-
-        public double RightMargin
-        {
-            get { return _rightMargin;  }
-            set { _rightMargin = value; }
-        }
-
-        public string PageRange
-        {
-            get { return _pageRange;  }
-            set { _pageRange = value; }
-        }
-
-        public PageOrientation PageOrientation
-        {
-            get { return _pageOrientation;  }
-            set { _pageOrientation = value; }
-        }
-
-        public double PageMediaSizeWidth
-        {
-            get { return _pageMediaSizeWidth;  }
-            set { _pageMediaSizeWidth = value; }
-        }
-
-        public PageMediaSizeName PageMediaSizeName
-        {
-            get { return _pageMediaSizeName;  }
-            set { _pageMediaSizeName = value; }
-        }
-
-        public double PageMediaSizeHeight
-        {
-            get { return _pageMediaSizeHeight;  }
-            set { _pageMediaSizeHeight = value; }
-        }
-
-        public double LeftMargin
-        {
-            get { return _leftMargin;  }
-            set { _leftMargin = value; }
-        }
-
-        public bool IsGridVisible
-        {
-            get { return _isGridVisible;  }
-            set { _isGridVisible = value; }
-        }
-
-        public int CopyCount
-        {
-            get { return _copyCount;  }
-            set { _copyCount = value; }
-        }
-
-        public double BottomMargin
-        {
-            get { return _bottomMargin;  }
-            set { _bottomMargin = value; }
-        }
+        public double Zoom { get { return _zoom; } set { _zoom = value; } }
+        public string Unit { get { return _unit; } set { _unit = value; } }
+        public double TopMargin { get { return _topMargin; } set { _topMargin = value; } }
+        public double RightMargin { get { return _rightMargin; } set { _rightMargin = value; } }
+        public string PageRange { get { return _pageRange; } set { _pageRange = value; } }
+        public PageOrientation PageOrientation { get { return _pageOrientation; } set { _pageOrientation = value; } }
+        public double PageMediaSizeWidth { get { return _pageMediaSizeWidth; } set { _pageMediaSizeWidth = value; } }
+        public PageMediaSizeName PageMediaSizeName { get { return _pageMediaSizeName; } set { _pageMediaSizeName = value; } }
+        public double PageMediaSizeHeight { get { return _pageMediaSizeHeight; } set { _pageMediaSizeHeight = value; } }
+        public double LeftMargin { get { return _leftMargin; } set { _leftMargin = value; } }
+        public bool IsGridVisible { get { return _isGridVisible; } set { _isGridVisible = value; } }
+        public int CopyCount { get { return _copyCount; } set { _copyCount = value; } }
+        public double BottomMargin { get { return _bottomMargin; } set { _bottomMargin = value; } }
     }
-    
 }

@@ -1,23 +1,22 @@
-using System;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 
 namespace SafePLC.Core.Settings
 {
     /// <summary>
-    /// Recent files are kept as one string rather than a list. Nothing here splits it or enforces
-    /// MaxNumberOfFiles, which defaults to 10.
+    /// Recent-file list and default document folder stored in the user settings XML file.
     /// </summary>
-    [DataContract]
+    [DataContractAttribute(IsReference = false)]
     public class RecentFilesSettings
     {
-        [DataMember]
+        #region Private Fields
+        [DataMemberAttribute]
         private string _recentFilesString;
-
-        [DataMember]
+        [DataMemberAttribute]
         private int _maxNumberOfFiles;
-
-        [DataMember]
-        private String _defaultDocumentPath;
+        [DataMemberAttribute]
+        private string _defaultDocumentPath;
+        #endregion
 
         public RecentFilesSettings()
         {
@@ -27,36 +26,46 @@ namespace SafePLC.Core.Settings
         private void Initialize()
         {
             _recentFilesString = "";
-            _maxNumberOfFiles  = 10;
+            _maxNumberOfFiles = 10;
             _defaultDocumentPath = "";
         }
-        
+
         /// <summary>
-        /// No constructor runs on load, so the defaults are set here first.
+        /// DataContractSerializer skips the constructor; this puts defaults in place for members
+        /// missing from the file.
         /// </summary>
         [OnDeserializing]
-        private void OnDeserializing(StreamingContext context)
+        void OnDeserializing(StreamingContext context)
         {
             Initialize();
         }
 
         public string RecentFilesString
         {
-            get { return _recentFilesString;  }
-            set { _recentFilesString = value; }
+            get { return _recentFilesString; }
+            set
+            {
+                // Writes made while SafePlcApi.isLayoutLoaded is true are dropped without notice,
+                // so the stored value stays as it was.
+                if (!SafePlcApi.isLayoutLoaded)
+                {
+                    _recentFilesString = value;
+                }
+            }
         }
-
-        public int MaxNumberOfFiles
-        {
-            get { return _maxNumberOfFiles;  }
-            set { _maxNumberOfFiles = value; }
-        }
-
-        public String DefaultDocumentPath
+        public int MaxNumberOfFiles { get { return _maxNumberOfFiles; } set { _maxNumberOfFiles = value; } }
+        public string DefaultDocumentPath
         {
             get { return _defaultDocumentPath; }
-            set { _defaultDocumentPath = value; }
+            set
+            {
+                // Same guard as RecentFilesString: while the layout is loaded, assignments are
+                // ignored.
+                if (!SafePlcApi.isLayoutLoaded)
+                {
+                    _defaultDocumentPath = value;
+                }
+            }
         }
     }
- 
 }

@@ -1,38 +1,42 @@
 using System;
-using System.Runtime.Serialization;
-using System.Xml;
-using System.Text;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows;
+using System.Xml;
 
 namespace SafePLC.Core.Settings
 {
     /// <summary>
-    /// Root of the settings XML. A section found in the file replaces its instance. A section
-    /// missing from the file keeps the fresh default instance made in Initialize.
+    /// This class is used to administer user settings.
+    /// This class is instantiated at the beginning of program
+    /// by deserializing an .xml file. 
+    /// At the end of the program, settings are serialized to
+    /// an .xml file.
     /// </summary>
-    [DataContract]
+    [DataContractAttribute(IsReference = false)]
     public class SettingFile
     {
-        [DataMember]
+        #region Private Fields
+
+        /// <summary>
+        /// One member per settings group; each one is written as a nested element in the XML file.
+        /// </summary>
+        [DataMemberAttribute]
         private PathSettings _pathSettings;
-
-        [DataMember]
+        [DataMemberAttribute]
         private DeviceInterfaceSettings _deviceInterfaceSettings;
-
-        [DataMember]
+        [DataMemberAttribute]
         private PrintingSettings _printingSettings;
-
-        [DataMember]
+        [DataMemberAttribute]
         private RecentFilesSettings _recentFilesSettings;
-
-        [DataMember]
+        [DataMemberAttribute]
         private CanvasSettings _canvasSettings;
-
-        [DataMember]
+        [DataMemberAttribute]
         private MainSettings _mainSettings;
-
-        [DataMember]
+        [DataMemberAttribute]
         private UserSettings _userSettings;
+        #endregion
 
         public SettingFile()
         {
@@ -49,153 +53,122 @@ namespace SafePLC.Core.Settings
             _mainSettings = new MainSettings();
             _userSettings = new UserSettings();
         }
-        
+
         /// <summary>
-        /// Creates every section before reading, so no section property returns null after loading
-        /// a file that lacks that section.
+        /// Builds every sub-settings object before reading, so a group missing from an older file
+        /// is still non-null.
         /// </summary>
         [OnDeserializing]
-        private void OnDeserializing(StreamingContext context)
+        void OnDeserializing(StreamingContext context)
         {
             Initialize();
         }
 
-        public PathSettings PathSettings
-        {
-            get { return _pathSettings; }
-        }
+        public PathSettings PathSettings { get { return _pathSettings; } }
+        public DeviceInterfaceSettings DeviceInterfaceSettings { get { return _deviceInterfaceSettings; } }
+        public PrintingSettings PrintingSettings { get { return _printingSettings; } }
+        public RecentFilesSettings RecentFilesSettings { get { return _recentFilesSettings; } }
+        public CanvasSettings CanvasSettings { get { return _canvasSettings; } }
+        public MainSettings MainSettings { get { return _mainSettings; } }
+        public UserSettings UserSettings { get { return _userSettings; } }
 
-        public DeviceInterfaceSettings DeviceInterfaceSettings
-        {
-            get { return _deviceInterfaceSettings; }
-        }
 
-        public PrintingSettings PrintingSettings
-        {
-            get { return _printingSettings; }
-        }
-
-        public RecentFilesSettings RecentFilesSettings
-        {
-            get { return _recentFilesSettings; }
-        }
-
-        public CanvasSettings CanvasSettings
-        {
-            get { return _canvasSettings; }
-        }
-
-        public MainSettings MainSettings
-        {
-            get { return _mainSettings; }
-        }
-
-        public UserSettings UserSettings
-        {
-            get { return _userSettings; }
-        }
-
+        /// <summary>
+        /// Writes every group to the user settings path. Any I/O or serialization error is
+        /// swallowed, so a failed save cannot be seen by the caller.
+        /// </summary>
         public void Save()
         {
-            // Arguments: no known types, no item limit, ignoreExtensionDataObject false, object
-            // references preserved (the XML carries id/ref attributes), no surrogate. Loading uses
-            // the same arguments.
-            DataContractSerializer serializer = new DataContractSerializer
-                (typeof(SettingFile), null, int.MaxValue, false, true, null);
-
-            XmlWriterSettings writerSettings = new XmlWriterSettings { Indent = true, Encoding = Encoding.UTF8 };
-
-            string settingsFilePath = AppInfo.Paths.UserSettingsXmlFilePath;
-
-            // Any write failure is swallowed, so callers get no signal that the file was not
-            // written.
+            // maxItemsInObjectGraph is Int32.MaxValue and preserveObjectReferences is true, so
+            // shared references are written once and pointed to with ids.
+            DataContractSerializer serializer = new DataContractSerializer(typeof(SettingFile), null, Int32.MaxValue, false, true, null);
+            XmlWriterSettings settings = new XmlWriterSettings
+            {
+                Indent = true,
+                Encoding = System.Text.Encoding.UTF8
+            };
+            string path = AppInfo.Paths.UserSettingsXmlFilePath;
             try
             {
-                using (XmlWriter writer = XmlWriter.Create(settingsFilePath, writerSettings))
+                using (XmlWriter writer = XmlWriter.Create(path, settings))
                 {
                     serializer.WriteObject(writer, this);
                 }
             }
-            catch (Exception)
-            {
-            }
-
+            catch (Exception) { }
         }
 
         /// <summary>
-        /// Returns the stored settings, or defaults. A missing file is created with defaults. An
-        /// unreadable file is left as it is and defaults are returned, so the same file is read
-        /// again at the next start.
+        /// Finds load file, loads it and deserializes it to object. 
+        /// If file cannot be found, new instance is created
+        /// and serialized to file.
         /// </summary>
+        /// <returns></returns>
         public static SettingFile GetNewInstance()
         {
-            SettingFile settings;
-
-            string settingsFilePath = AppInfo.Paths.UserSettingsXmlFilePath;
-
-            if (File.Exists(settingsFilePath))
+            SettingFile result;
+            string path = AppInfo.Paths.UserSettingsXmlFilePath;
+            if (File.Exists(path))
             {
-                DataContractSerializer serializer = new DataContractSerializer
-                    (typeof(SettingFile), null, int.MaxValue, false, true, null);
-
-                string settingsFileDetailedErrorMessage = "";
-
+                DataContractSerializer deserializer = new DataContractSerializer(typeof(SettingFile), null, Int32.MaxValue, false, true, null);
+                string errorInfo = "";
                 try
                 {
-                    using (XmlReader reader = XmlReader.Create(settingsFilePath))
+                    using (XmlReader reader = XmlReader.Create(path))
                     {
-                        // Passing true checks that the root element matches SettingFile's contract
-                        // name; a mismatch throws SerializationException.
-                        settings = (SettingFile)serializer.ReadObject(reader, true);
+                        // verifyObjectName true makes the read fail if the root element is not a
+                        // SettingFile.
+                        result = (SettingFile)deserializer.ReadObject(reader, true);
                     }
                 }
-                catch (SerializationException ex)
+                catch (SerializationException se)
                 {
-                    string exceptionMsg       = ex.ToString();
-                    int idx1 = 0;
-                    // Keeps the first two lines of the exception text. For example, "A\nB\nC"
-                    // becomes "A\nB...". With fewer than two line breaks the text stays whole. The
-                    // search starts at index 1, so a break at index 0 is not counted.
-                    for (int k=2; k>0 && idx1<exceptionMsg.Length; k--) { idx1 = exceptionMsg.IndexOf('\n', idx1+1); if (idx1 == -1) break; }
-                    if (idx1 != -1)
-                        exceptionMsg = exceptionMsg.Substring(0, idx1) + "...";
-                    settingsFileDetailedErrorMessage += "Cannot open file because exception: " + exceptionMsg;
-
+                    string err = se.ToString();
+                    int index = 0;
+                    // Each pass moves index to the next newline. Two passes leave index at the
+                    // second one, or at -1 if the text has fewer lines.
+                    for (int i = 2; i > 0 && index < err.Length; --i)
+                    {
+                        index = err.IndexOf('\n', index + 1);
+                        if (index == -1)
+                            break;
+                    }
+                    if (index != -1)
+                    {
+                        err = err.Substring(0, index) + "...";
+                    }
+                    errorInfo += "Cannot open file because exception: " + err;
+                    // A file that cannot be read yields defaults. The file on disk is not
+                    // overwritten here, and errorInfo is never shown.
                     return new SettingFile();
                 }
-                catch (Exception ex)
+                catch (Exception e)
                 {
-                    // Other exceptions can be handled silently - we will just create a new SettingsFile instance.
-                    settingsFileDetailedErrorMessage += "Cannot open file because exception: " + ex.ToString();
+                    errorInfo += "Cannot open file because exception: " + e.ToString();
                     return new SettingFile();
                 }
             }
             else
             {
-                // No file yet: defaults are written out so that later starts read them. A failed
-                // write still returns the defaults.
-                settings = new SettingFile();
-                // Save the file.
-                DataContractSerializer serializer = new DataContractSerializer
-                                                        (typeof(SettingFile), null, int.MaxValue, false, true, null);
-                XmlWriterSettings writerSettings = new XmlWriterSettings { Indent = true, Encoding = Encoding.UTF8 };
-
+                // First run: the defaults are written out at once so a file exists next time. A
+                // write failure is ignored and the defaults are still returned.
+                result = new SettingFile();
+                DataContractSerializer serializer = new DataContractSerializer(typeof(SettingFile), null, Int32.MaxValue, false, true, null);
+                XmlWriterSettings settings = new XmlWriterSettings
+                {
+                    Indent = true,
+                    Encoding = System.Text.Encoding.UTF8
+                };
                 try
                 {
-                    using (XmlWriter writer = XmlWriter.Create(settingsFilePath, writerSettings))
+                    using (XmlWriter writer = XmlWriter.Create(path, settings))
                     {
-                        serializer.WriteObject(writer, settings);
+                        serializer.WriteObject(writer, result);
                     }
                 }
-                catch (Exception)
-                {
-                    // Cannot save or create the file.
-                }
+                catch (Exception) { }
             }
-
-            // Reached only after a successful read or on the no-file path.
-            return settings;
+            return result;
         }
     }
-    
 }

@@ -1,109 +1,123 @@
-using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.Model.ResourceChecker;
-using SafePLC.MVVM.Model;
-using System.Linq;
-using System;
-
 namespace SafePLC.Core.Utilities
 {
-    static class ValidationUtils
+    using System;
+    using SafePLC.MVVM.Model;
+    using SafePLC.MVVM.ViewModel.Document;
+    using SafePLC.MVVM.ViewModel.Document.Base;
+
+    /// <summary>
+    /// Helper methods for validation.
+    /// </summary>
+    internal static class ValidationUtils
     {
+        #region Methods
+
         /// <summary>
-        /// Disabled connectors and connectors without a visual wiring connector are never reported.
-        /// Otherwise the connector is bad only while it has no linked connector.
+        /// A connector is bad when it is enabled and has a visual wiring connector but is linked to
+        /// nothing. Null is never bad.
         /// </summary>
         internal static bool IsLogicalConnectorInBadState(LogicalConnectorVM connectorVm)
         {
-            if (!connectorVm.IsEnabled || !connectorVm.HasVisualWiringConnector)
-                return false;
-
-            return connectorVm.LinkedConnectorVM == null;
+            return connectorVm != null && connectorVm.IsEnabled && connectorVm.HasVisualWiringConnector &&
+                   connectorVm.LinkedConnectorVM == null;
         }
-        
-        /// <summary>
-        /// The logical connector decides when one exists. Otherwise the connector is bad only when
-        /// its IDP_ValidOnlyIfConnected value equals true and it has no connection. A missing
-        /// property or a non-bool value means not bad.
-        /// </summary>
+
         internal static bool IsVisualConnectorInBadState(VisualConnectorVM connectorVm)
         {
-            if (connectorVm.LogicalConnectorVM != null)
-                return IsLogicalConnectorInBadState(connectorVm.LogicalConnectorVM);
-
-            if(!connectorVm.HasDynamicProperty("IDP_ValidOnlyIfConnected"))
+            if (connectorVm == null)
                 return false;
-            object dynamic = connectorVm["IDP_ValidOnlyIfConnected"];
-            return dynamic.Equals(true) && connectorVm.ConnectionVM == null;
+
+            // When a logical connector exists, its state alone decides.
+            if (connectorVm.LogicalConnectorVM != null)
+            {
+                return IsLogicalConnectorInBadState(connectorVm.LogicalConnectorVM);
+            }
+
+            // Fast Channel pseudo connectors aren't on visual layer (yet in normal mode), and should be ignored for errors.
+            if (connectorVm.ParentSchemeVM != null && connectorVm.ParentSchemeVM.SchemeType == SchemeTypeM.FastChannel
+                && connectorVm.ParentSchemeVM != null && !connectorVm.ParentSchemeVM.IsVisible)
+            {
+                return false;
+            }
+
+            // Only connectors that declare IDP_ValidOnlyIfConnected and are not inactive can be
+            // bad. Equals(true) needs the property to hold a boxed bool true.
+            if (!connectorVm.HasDynamicProperty("IDP_ValidOnlyIfConnected") || connectorVm.IsInactive)
+            {
+                return false;
+            }
+
+            return connectorVm["IDP_ValidOnlyIfConnected"].Equals(true) && connectorVm.ConnectionVM == null;
         }
 
         /// <summary>
-        /// Three results: true means the resource exists but this element is connected to none of
-        /// its slots; false means it is met or not checked; null means the resource is unknown and
-        /// the requirement does not depend on it existing.
+        /// True means the resource exists but this element is connected to none of its slots. False
+        /// means no error or not applicable. Null means the resource was not found at all.
         /// </summary>
         internal static bool? IsRequirementInBadState(LibraryRequirement requirement, LogicalElementVM element)
         {
-            if (requirement.OnlyConsume)
+            if (requirement == null || requirement.OnlyConsume)
+            {
                 return false;
+            }
 
-            //falls es kein device connector ist bzw ein input und output ist, nicht prüfen ...
-            if (requirement.ResourceName == "InputDeviceConnectors" || requirement.ResourceName == "OutputDeviceConnectors")
+            // Requirements existence errors are disabled for device connectors.
+            if(requirement.ResourceName == "InputDeviceConnectors" || requirement.ResourceName == "OutputDeviceConnectors")
+            {
                 return false;
-            if (requirement.ResourceName.StartsWith("ENCODER_COMBINATIONS_AXIS_"))
-                return false;
+            }
 
-            // The enabled switch applies only when the property exists and holds a bool. Any other
-            // value lets the check go on.
+            // ResourceName must not be null here, since StartsWith throws on null.
+            if(requirement.ResourceName.StartsWith("ENCODER_COMBINATIONS_AXIS_"))
+            {
+                return false;
+            }
+
+            // A requirement switched off by a false bool property on the element is skipped. A
+            // missing or non-bool property leaves it active.
             if (!string.IsNullOrEmpty(requirement.EnabledPropertyId))
-                if (element.HasProperty(requirement.EnabledPropertyId))
-                    if (element[requirement.EnabledPropertyId] is Boolean)
-                    {
-                        Boolean isEnabled = (Boolean)element[requirement.EnabledPropertyId];
-                        if (!isEnabled)
-                            return false;
-                    }
-
-            ResourceCheckerM resourceChecker = null;
-            // The resource checker comes either from the document's logical tree or from the
-            // parent device. If none is available, the requirement counts as met.
-            if (requirement.CheckOnRootLogicalTree)
             {
-                var doc = element.RootDocument;
-                resourceChecker = doc != null && doc.LogicalTreeVM != null ? doc.LogicalTreeVM.ResourceChecker : null;
-            }
-            else
-            {
-                var device = element.ParentDeviceVM;
-                resourceChecker = device != null ? device.ResourceChecker : null;
-            }
-
-            if (resourceChecker == null)
-                return false;
-
-            if (resourceChecker.ContainsResource(requirement.ResourceName))
-            {
-                //resource checker bridge sets the Io's user is connected only if the Io is not from safe module and not pouly request!
-                ResourceCheckerM.Resource resourceInRequest = resourceChecker.GetResource(requirement.ResourceName);
-                if (!resourceInRequest.IsUserConnectedToAnySlot(element.Model))
+                if (element.HasProperty(requirement.EnabledPropertyId)
+                    && element[requirement.EnabledPropertyId] is bool
+                    && !(bool)element[requirement.EnabledPropertyId])
                 {
-                    // With OnlyIfResourceExists set, a resource whose slots are all disabled is
-                    // not reported.
-                    if (requirement.OnlyIfResourceExists && resourceInRequest.HasAllSlotsDisabled())
+                    return false;
+                }
+            }
+
+            // Uses the root logical tree's checker or the parent device's checker. If either is
+            // missing, no error is reported.
+            var rc = requirement.CheckOnRootLogicalTree
+                ? element.RootDocument?.LogicalTreeVM?.ResourceChecker
+                : element.ParentDeviceVM?.ResourceChecker;
+            if (rc == null)
+            {
+                return false;
+            }
+            if (rc.ContainsResource(requirement.ResourceName))
+            {
+                var res = rc.GetResource(requirement.ResourceName);
+                if (!res.IsUserConnectedToAnySlot(element.Model))
+                {
+                    // OnlyIfResourceExists also suppresses the error when every slot of the
+                    // resource is disabled.
+                    if (requirement.OnlyIfResourceExists && res.HasAllSlotsDisabled())
+                    {
                         return false;
+                    }
                     return true;
                 }
             }
             else
             {
                 if (requirement.OnlyIfResourceExists)
+                {
                     return false;
-
-                return null; //not found and not based on existence
+                }
+                return null;
             }
-
             return false;
         }
-        
+        #endregion
     }
 }

@@ -1,33 +1,33 @@
 namespace SafePLC.Core.ViewHelpers
 {
     /// <summary>
-    /// List entry that keeps the raw value for binding and shows localized text for it.
+    /// For items with multiple localized strings (BOOL Values) used on Model but without
+    /// ViewModel. The LocalizedValue is not a Setting, so it isn't changed.
     /// </summary>
     internal class LocalizedItem
     {
-        public object Value
-        { get; private set; }
-
-        public string Ids
-        { get; private set; }
-
-        /// <summary>
-        /// Looked up on every read, so a culture change shows on the next read.
-        /// </summary>
-        public string LocalizedValue
-        {
-            get { return LocalizationMgr.GetString(this.Ids, true); }
-        }
-
         public LocalizedItem(object value, string ids)
         {
             this.Value = value;
             this.Ids = ids;
         }
 
+        public object Value { get; private set; }
+
+        public string Ids { get; private set; }
+
         /// <summary>
-        /// List controls with no item template display this text.
+        /// Looked up on every read, so the text follows the current language. ToString returns it
+        /// so lists show the localized text.
         /// </summary>
+        public string LocalizedValue
+        {
+            get
+            {
+                return LocalizationMgr.GetString(this.Ids, true);
+            }
+        }
+        
         public override string ToString()
         {
             return this.LocalizedValue;

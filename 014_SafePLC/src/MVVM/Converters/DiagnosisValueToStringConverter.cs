@@ -1,39 +1,27 @@
 using System;
+using System.Windows;
 using System.Windows.Data;
-using SafePLC.MVVM.ViewModel.DeviceInterface.Diagnosis;
 
 namespace SafePLC.MVVM.Converters
 {
-    /// <summary>
-    /// This converter takes a short amd converts it to a string
-    /// Where -1 is shown as "-".  This is used for Variables
-    /// in the Diangostics box.
-    /// </summary>
-    class DiagnosisValueToStringConverter : IValueConverter
+    internal class DiagnosisValueToStringConverter : IValueConverter
     {
-        #region constats
+        private const string NotValidString = "-";
 
-        private const String NotValidString = "-";
-
-        #endregion
-
-        #region IValueConverter Members
-
-        /// <summary>
-        /// The value must be a boxed short; any other type, including int, throws on unboxing. For
-        /// example, -1 gives "-" and 42 gives "42".
-        /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if ((short)value == -1) return NotValidString;
-            return value.ToString();
+            // The value must be a boxed long, or the unboxing throws. -1 marks an invalid reading
+            // and is shown as "-".
+            if ((long)value != -1L)
+            {
+                return value.ToString();
+            }
+            return NotValidString;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            throw new NotImplementedException();
+            throw new System.NotImplementedException();
         }
     }
-
-    #endregion
 }

@@ -5,11 +5,16 @@ using SafePLC.MVVM.ViewModel.Document;
 namespace SafePLC.MVVM.Messages
 {
     /// <summary>
-    /// Event data for a ConSegmentVM context menu, including its origin position.
+    /// Carries the segment a context menu belongs to and the point where it was opened.
     /// </summary>
     class ConSegmentContextMenuEventArgs : EventArgs
     {
+        #region Properties
+
         public Point OriginPosition { get; set; }
+
         public ConSegmentVM SegmentVM { get; set; }
+
+        #endregion
     }
 }

@@ -4,14 +4,16 @@ using System.Windows.Input;
 
 namespace SafePLC.MVVM.Messages
 {
-    internal class KeyPressedEventArgs : EventArgs
+    class KeyPressedEventArgs :EventArgs
     {
+        public Key KeyPressed { get; set; }
+
+        public List<Key> Modifiers { get; set; }
+
         public KeyPressedEventArgs()
         {
-            // Starts as an empty list, so handlers can read it without a null check.
+            // Starts as an empty list, so an event with no modifiers needs no null check.
             Modifiers = new List<Key>();
         }
-        public Key KeyPressed { get; set; }
-        public List<Key> Modifiers { get; set; }
     }
 }

@@ -1,65 +1,71 @@
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Common.Code;
-using SafePLC.Core.Utilities;
+using System.Xml.Linq;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.ViewModel;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel.Document.Base;
+
 
 namespace SafePLC.MVVM.Model
 {
-    /// <summary>
-    /// Appends "\r\n" to a string variable in the inputs. Without a To attribute the target is the
-    /// accumulator "Acc".
-    /// </summary>
     class AddEnterInstruction : BaseInstruction
     {
         private string _targetVariable;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        /// <summary>
+        /// Appends CRLF to a string input, writing the result back under the same key. Only the
+        /// default target "Acc" falls back to "AccDefault" when it is null, and that lookup throws
+        /// if the key is missing.
+        /// </summary>
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            if (!inputs.ContainsKey(_targetVariable)) {
+            if (!inputs.ContainsKey(_targetVariable))
+            {
                 AddErrorLine(ref error, "Missing input variable: {" + _targetVariable + "}");
                 return null;
             }
-
-            var input = inputs[_targetVariable];
-            // Only a null "Acc" falls back to "AccDefault". The dictionary indexer throws
-            // KeyNotFoundException if "AccDefault" is not present.
-            if (input == null && _targetVariable == "Acc") {
-                input = inputs["AccDefault"];
+            var target = inputs[_targetVariable];
+            if (target == null && _targetVariable == "Acc")
+            {
+                target = inputs["AccDefault"];
             }
-            if (input == null) {
+
+            if (target == null)
+            {
                 AddErrorLine(ref error, "{" + _targetVariable + "} is null");
                 return null;
             }
-            // String input.
-            if (input.GetType() == typeof(string)) {
-                 // Only a value of exactly type string is extended. Any other type is reported and
-                 // left unchanged.
-                 inputs[_targetVariable] = (string)input + "\r\n";
-            } else {
-                AddErrorLine(ref error, "Cannot add enter to {" + _targetVariable + "}. Type: " + input.GetType()); 
-                return null;
+            // An exact type check is used, so only string values are extended; other types produce
+            // an error and are left unchanged.
+            if (target.GetType() == typeof(string))
+            {
+                inputs[_targetVariable] = ((string)target) + "\r\n";
+            }
+            else
+            {
+                AddErrorLine(ref error, "Cannot add enter to {" + _targetVariable + "}. Type: " + target.GetType().ToString());
             }
 
             return null;
         }
 
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        /// <summary>
+        /// Without a To attribute the default target is "Acc".
+        /// </summary>
+        public new static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            var instruction = new AddEnterInstruction();
-
-            instruction._xmlPath = parentNode.GetXmlPath();
-
-            // Target variable is not {}, the value is read.
-
-            if (parentNode.Attributes["To"] != null) {
-                instruction._targetVariable = parentNode.Attributes["To"].InnerText;
-            } else {
-                instruction._targetVariable = "Acc";
+            AddEnterInstruction result = new AddEnterInstruction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
+            if (parentNode.Attribute("To") != null)
+            {
+                result._targetVariable = parentNode.Attribute("To").Value;
+            }
+            else
+            {
+                result._targetVariable = "Acc";
             }
 
-
-            return instruction; 
-
+            return result;
         }
     }
 }

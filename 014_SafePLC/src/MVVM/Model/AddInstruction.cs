@@ -1,132 +1,128 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Xml;
+using System.Xml.Linq;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.ViewModel.Document;
 
-using SafePLC.Core;
-using SafePLC.Core.Utilities;
-
-using SafePLC.MVVM.Model;
-using SafePLC.MVVM.Model.Library;
-
-using SafePLC.MVVM.Model.Library.Programs;
-using SafePLC.MVVM.Model.Library.ProGroups;
-using SafePLC.MVVM.Model.Library.Modules;
-using SafePLC.MVVM.Model.Library.LibraryObjects;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyInstruction;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-
-
-namespace SafePLC.MVVM.Model {
+namespace SafePLC.MVVM.Model
+{
     /// <summary>
-    /// Instruction adding right side to target variable.
+    /// Adds Right to a variable. By default this is Acc, or the variable named in the To attribute.
+    /// Strings concatenate, bools are OR-ed, and Int32, Int64 and Double are added as numbers. The
+    /// result is written back into inputs, and nothing is returned.
     /// </summary>
-    class AddInstruction : BaseInstruction {
-        #region Private Fields
+    class AddInstruction : BaseInstruction
+    {
+        string _targetVariable;
 
-        private string _targetVariable;
-
-        #endregion
-
-        #region Public Methods
-
-        /// <summary>
-        /// Evaluate instruction without for loop counter.
-        /// </summary>
-        /// <param name="inputs"></param>
-        /// <param name="error"></param>
-        /// <returns></returns>
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error) {
-            // The target name is not registered by FillInputs (only placeholders in Right are), so
-            // it has to be present already.
-            if (!inputs.ContainsKey(_targetVariable)) {
+        #region Callback
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
+        {
+            if (!inputs.ContainsKey(_targetVariable))
+            {
                 AddErrorLine(ref error, "Missing input variable: {" + _targetVariable + "}");
                 return null;
             }
-            object currentValue = inputs[_targetVariable];
-            if (currentValue == null) {
-                // When Acc is null it falls back to AccDefault. The indexer throws if AccDefault
-                // was never added.
-                if (_targetVariable == "Acc") {
-                    currentValue = inputs["AccDefault"];
-                }
+            object variable = inputs[_targetVariable];
+            // When Acc is null, the value of AccDefault is used. If AccDefault is missing, the
+            // indexer throws.
+            if(variable == null && _targetVariable == "Acc")
+            {
+                //If the acc default is set
+                variable = inputs["AccDefault"];
             }
-
-            if (currentValue == null) {
+            if (variable == null)
+            {
                 AddErrorLine(ref error, "{" + _targetVariable + "} is null");
             }
-            else if (currentValue.GetType() == typeof(string)) {
-                string right = EvaluateInputAsString(Right, inputs, ref error);
-                if (right == null) {
+            else if (variable.GetType() == typeof(string))
+            {
+                string inputString = EvaluateInputAsString(Right, inputs, ref error);
+                if (inputString == null)
+                {
                     AddErrorLine(ref error, "Cannot Add null to {" + _targetVariable + "}. Right side is: " + Right);
                 }
-                else {
-                    inputs[_targetVariable] = (string)currentValue + right;
+                else
+                {
+                    inputs[_targetVariable] = ((string)variable) + inputString;
                 }
             }
-            else if (currentValue.GetType() == typeof(bool)) {
-                bool? right = EvaluateInputAsBool(Right, inputs, ref error);
-                if (right == null) {
+            else if (variable.GetType() == typeof(bool))
+            {
+                bool? inputBool = EvaluateInputAsBool(Right, inputs, ref error);
+                if (inputBool == null)
+                {
                     AddErrorLine(ref error, "Cannot Add null to {" + _targetVariable + "}. Right side is: " + Right);
                 }
-                else {
-                    // Adding to a bool is a logical OR.
-                    inputs[_targetVariable] = (bool)currentValue || right.Value;
+                else
+                {
+                    // For bools, "adding" means logical OR. For example, false + True gives true.
+                    inputs[_targetVariable] = ((bool)variable) || inputBool.Value;
                 }
             }
-            else if (currentValue.GetType() == typeof(Int32) || currentValue.GetType() == typeof(Int64) || currentValue.GetType() == typeof(double)) {
-                double? right = EvaluateInputAsDouble(Right, inputs, ref error);
-                if (right == null) {
+            else if (variable.GetType() == typeof(Int32) || variable.GetType() == typeof(Int64) || variable.GetType() == typeof(Double))
+            {
+                double? inputDouble = EvaluateInputAsDouble(Right, inputs, ref error);
+                if (inputDouble == null)
+                {
                     AddErrorLine(ref error, "Cannot Add null to {" + _targetVariable + "}. Right side is: " + Right);
                 }
-                else {
-                    if (currentValue.GetType() == typeof(Int32)) {
-                        // The sum is computed in double and then truncated toward zero: 5 + 2.7 =
-                        // 7.7 becomes 7, and 5 + (-2.7) = 2.3 becomes 2.
-                        inputs[_targetVariable] = (int)((int)currentValue + (double)right);
+                else
+                {
+                    if (variable.GetType() == typeof(Int32))
+                    {
+                        // The sum is done in double and then truncated back to the variable's own
+                        // type, so the type stays the same. For example, 5 + 2.7 = 7.7 is stored
+                        // as 7. A result outside Int32 range is not checked, so the value stored
+                        // is undefined.
+                        inputs[_targetVariable] = (Int32)(((Int32)variable) + inputDouble);
                     }
-                    else if (currentValue.GetType() == typeof(Int64)) {
-                        inputs[_targetVariable] = (long)((long)currentValue + (double)right);
+                    else if (variable.GetType() == typeof(Int64))
+                    {
+                        inputs[_targetVariable] = (Int64)(((Int64)variable) + inputDouble);
                     }
-                    else if (currentValue.GetType() == typeof(double)) {
-                        inputs[_targetVariable] = (double)currentValue + (double)right;
+                    else if (variable.GetType() == typeof(Double))
+                    {
+                        inputs[_targetVariable] = ((Double)variable) + inputDouble;
                     }
                 }
             }
-            else {
-                AddErrorLine(ref error, "Cannot Add to {" + _targetVariable + "}. Type: " + currentValue.GetType().ToString());
+            else
+            {
+                AddErrorLine(ref error, "Cannot Add to {" + _targetVariable + "}. Type: " + variable.GetType().ToString());
             }
-            // Always returns null, so an enclosing Code goes on to the next instruction.
             return null;
         }
         #endregion
 
-        #region Public Static Methods
+        #region Parse
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
+        {
+            AddInstruction instruction = new AddInstruction();
+            instruction.NodeLocationInfo = parentNode.GetLocationInfo();
+            instruction.Right = parentNode.Value;
 
-        /// <summary>
-        /// Parse AddInstruction from XmlNode.
-        /// </summary>
-        /// <param name="parentNode"></param>
-        /// <returns></returns>
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error) {
-            // Right is the untrimmed inner text, and whitespace-only content is rejected. Without
-            // a To attribute the target is Acc.
-            AddInstruction addInstruction = new AddInstruction();
-            addInstruction._xmlPath = parentNode.GetXmlPath();
-            addInstruction.Right = parentNode.InnerText;
-            if (addInstruction.Right.Trim().Length == 0) {
-                addInstruction.AddErrorLine(ref error, "Empty AddInstruction instruction.");
+            // An empty or whitespace-only body means the instruction is dropped when parsed. Its
+            // parent block skips it.
+            if (instruction.Right.Trim().Length == 0)
+            {
+                instruction.AddErrorLine(ref error, "Empty AddInstruction instruction.");
                 return null;
             }
-            if (parentNode.Attributes["To"] != null) {
-                addInstruction._targetVariable = parentNode.Attributes["To"].InnerText;
+
+            if (parentNode.Attribute("To") != null)
+            {
+                instruction._targetVariable = parentNode.Attribute("To").Value;
             }
-            else {
-                addInstruction._targetVariable = "Acc";
+            else
+            {
+                instruction._targetVariable = "Acc";
             }
-            FillInputs(addInstruction.Right, inputs, ref error, addInstruction);
-            return addInstruction;
+
+            // Declares the variables used in Right, so they are present in inputs before Evaluate
+            // looks them up.
+            BaseCode.FillInputs(instruction.Right, inputs, ref error, instruction);
+            return instruction;
         }
         #endregion
     }

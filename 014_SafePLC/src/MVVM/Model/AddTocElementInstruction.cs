@@ -1,20 +1,19 @@
+using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Common.Code;
+using System.Xml.Linq;
 using SafePLC.Core;
+using SafePLC.Core.Compiler.LORRITOR;
 using SafePLC.Core.Configuration;
-using SafePLC.Core.Configuration.ConfigurationMappingTask;
 using SafePLC.Core.Utilities;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.ViewModel;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Document.ConfigurationEditor;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.MVVM.ViewModel.Library;
+
 
 namespace SafePLC.MVVM.Model
 {
-    /// <summary>
-    /// Adds one table-of-contents entry to the ConfigurationMappingToc held under the
-    /// "ConfigurationMapping" input. Evaluate always returns null, and every failure is reported
-    /// only through the error text.
-    /// </summary>
     class AddTocElementInstruction : BaseInstruction
     {
         private string _path;
@@ -22,99 +21,102 @@ namespace SafePLC.MVVM.Model
         private string _classId;
         private string _count;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        /// <summary>
+        /// Needs a ConfigurationMappingToc under "ConfigurationMapping". Type must evaluate to a
+        /// non-empty string; class id and count must evaluate within 0..65535. Any failure adds an
+        /// error and adds nothing. Returns null in all cases.
+        /// </summary>
+        public override object Evaluate(System.Collections.Generic.Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            object configurationMappingObject;
-            if (!inputs.TryGetValue("ConfigurationMapping", out configurationMappingObject) || !(configurationMappingObject is ConfigurationMappingToc)) {
+            object configurationMappingTocObj;
+            if(!inputs.TryGetValue("ConfigurationMapping", out configurationMappingTocObj) ||
+                !typeof(ConfigurationMappingToc).IsInstanceOfType(configurationMappingTocObj))
+            {
                 AddErrorLine(ref error, "No ConfigurationMappingToc object for evaluating AddTocElement instruction.");
                 return null;
             }
+            ConfigurationMappingToc configurationMappingTocObject =
+                (ConfigurationMappingToc)configurationMappingTocObj;
 
-            var configurationMappingToc = (ConfigurationMappingToc) configurationMappingObject;
-            // The path is passed on as evaluated. Parse stores "" when the Path attribute is
-            // absent, so an entry can be added with an empty path.
-            var evaluatedPath = EvaluateInputAsString(_path, inputs, ref error);
-
-            var structName = EvaluateInputAsString(_type, inputs, ref error);
-           
-            if (string.IsNullOrEmpty(structName)) {
+            string path = EvaluateInputAsString(_path, inputs, ref error);
+            string type = EvaluateInputAsString(_type, inputs, ref error);
+            if (String.IsNullOrEmpty(type))
+            {
                 AddErrorLine(ref error, "Cannot evaluate AddTocElement instruction because struct name is empty. Source struct name: " + _type + ".");
                 return null;
             }
-
-            var classId = EvaluateInputAsDouble(_classId, inputs, ref error);
-
-            ushort classIdushort = 0;
-            // ClassId must evaluate to a number within 0..65535 before the narrowing cast. A
-            // missing value or one outside that range stops the instruction, and no entry is
-            // added.
-            if (!classId.HasValue || classId < ushort.MinValue || classId > ushort.MaxValue) {
+            double? classIdEvaluated = EvaluateInputAsDouble(_classId, inputs, ref error);
+            ushort classId = 0;
+            // The range check keeps the ushort cast from wrapping. Example: 65536 is rejected,
+            // while 3.9 passes and becomes 3.
+            if (classIdEvaluated == null || classIdEvaluated < 0 || classIdEvaluated > 65535)
+            {
                 AddErrorLine(ref error, "Cannot evaluate AddTocElement instruction because class id is incorrect. Source ClassId: " + _classId + ".");
                 return null;
             }
-
-            // The cast drops any fraction, so 3.7 becomes 3.
-            classIdushort = (ushort)classId.Value;
-
-            var count = EvaluateInputAsDouble(_count, inputs, ref error);
-
-            ushort countushort = 0;
-            // Count follows the same 0..65535 rule as ClassId. A count of 0 is inside the range
-            // and is accepted.
-            if (!count.HasValue || count < ushort.MinValue || count > ushort.MaxValue) {
+            classId = (ushort)classIdEvaluated.Value;
+            double? countEvaluated = EvaluateInputAsDouble(_count, inputs, ref error);
+            ushort count = 0;
+            if (countEvaluated == null || countEvaluated < 0 || countEvaluated > 65535)
+            {
                 AddErrorLine(ref error, "Cannot evaluate AddTocElement instruction because count is incorrect. Source Count: " + _count + ".");
                 return null;
             }
+            count = (ushort)countEvaluated.Value;
 
-            countushort = (ushort) count.Value;
-
-            configurationMappingToc.AddTocElement(evaluatedPath, structName, classIdushort, countushort);
-
+            configurationMappingTocObject.AddTocElement(path, type, classId, count);
+            
             return null;
         }
-
+        
         /// <summary>
-        /// Type and a non-empty ClassId are required. Path defaults to "" and Count defaults to "1"
-        /// when absent or empty.
+        /// Type and ClassId are required; Path defaults to empty and Count to "1" when it is absent
+        /// or empty. Only then are the expressions registered as inputs.
         /// </summary>
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public new static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            var instruction = new AddTocElementInstruction();
-
-            instruction._xmlPath = parentNode.GetXmlPath();
-
-            if (parentNode.Attributes["Path"] != null) {
-                instruction._path = parentNode.Attributes["Path"].InnerText;
-            } else {
-                instruction._path = "";
+            AddTocElementInstruction result = new AddTocElementInstruction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
+            if(parentNode.Attribute("Path") != null)
+            {
+                result._path = parentNode.Attribute("Path").Value;
             }
-
-            if (parentNode.Attributes["Type"] != null) {
-                instruction._type = parentNode.Attributes["Type"].InnerText;
-            } else {
-                instruction.AddErrorLine(ref error, "Missing Type attribute in AddTocElement instruction.");
+            else
+            {
+                result._path = "";
+            }
+            if(parentNode.Attribute("Type") != null)
+            {
+                result._type = parentNode.Attribute("Type").Value;
+            }
+            else
+            {
+                result.AddErrorLine(ref error, "Missing Type attribute in AddTocElement instruction.");
                 return null;
             }
-
-            if (parentNode.Attributes["ClassId"] != null && !string.IsNullOrEmpty(parentNode.Attributes["ClassId"].InnerText)) {
-                instruction._classId = parentNode.Attributes["ClassId"].InnerText;
-            } else {
-                instruction.AddErrorLine(ref error, "Missing ClassId attribute in AddTocElement instruction.");
+            if(parentNode.Attribute("ClassId") != null && !String.IsNullOrEmpty(parentNode.Attribute("ClassId").Value))
+            {
+                result._classId = parentNode.Attribute("ClassId").Value;
+            }
+            else
+            {
+                result.AddErrorLine(ref error, "Missing ClassId attribute in AddTocElement instruction.");
                 return null;
             }
-
-            if (parentNode.Attributes["Count"] != null && !string.IsNullOrEmpty(parentNode.Attributes["Count"].InnerText)) {
-                instruction._count = parentNode.Attributes["Count"].InnerText;
-            } else {
-                instruction._count = "1";
+            if(parentNode.Attribute("Count") != null && !String.IsNullOrEmpty(parentNode.Attribute("Count").Value))
+            {
+                result._count = parentNode.Attribute("Count").Value;
             }
+            else
+            {
+                result._count = "1";
+            }
+            FillInputs(result._path, inputs, ref error, result);
+            FillInputs(result._type, inputs, ref error, result);
+            FillInputs(result._classId, inputs, ref error, result);
+            FillInputs(result._count, inputs, ref error, result);
 
-            FillInputs(instruction._path, inputs, ref error, instruction);
-            FillInputs(instruction._type, inputs, ref error, instruction);
-            FillInputs(instruction._classId, inputs, ref error, instruction);
-            FillInputs(instruction._count, inputs, ref error, instruction);
-
-            return instruction;
+            return result;
         }
     }
 }

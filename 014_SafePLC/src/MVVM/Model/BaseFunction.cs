@@ -3,248 +3,224 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Xml;
-
+using System.Xml.Linq;
 using SafePLC.Core.Utilities;
+using SafePLC.Core.Xml;
 using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
 namespace SafePLC.MVVM.Model
 {
-	/// <summary>
-	/// Base for library values defined in XML. Parse fills either a constant, a property reference,
-	/// a Code block or a DllFunction, and GetValue tries them in that order.
-	/// </summary>
-	internal abstract class BaseFunction : ICanHaveError
-	{
-		/// <summary>
-		/// Keyed by referenced property names. It also carries the scratch keys "Acc", "AccDefault"
-		/// and "Error" written during evaluation.
-		/// </summary>
-		private readonly Dictionary<string, object> _inputs = new Dictionary<string, object>();
-		public Dictionary<string, object> Inputs
-		{
-			get { return _inputs; }
-		}
+    /// <summary>
+    /// Common base of library functions: holds the input dictionary shared with parsed code and an
+    /// optional static plug-in method.
+    /// </summary>
+    internal abstract class BaseFunction : ICanHaveError
+    {
+        private Dictionary<string, object> _inputs = new Dictionary<string, object>();
+        private BaseCode _code;
+        private MethodInfo _dllFunction;
 
-		private BaseCode _code;
-		public BaseCode Code
-		{
-			get { return _code; }
-			set { _code = value; }
-		}
+        public abstract object GetValue(ref string error);
 
-		private MethodInfo _dllFunction;
-		protected MethodInfo DllFunction
-		{
-			get { return _dllFunction; }
-			set { _dllFunction = value; }
-		}
+        public Dictionary<string, object> Inputs
+        {
+            get { return _inputs; }
+        }
 
-		protected string _xmlPath;
+        public BaseCode Code
+        {
+            get { return _code; }
+            set { _code = value; }
+        }
 
-		public abstract object GetValue(ref string error);
+        protected MethodInfo DllFunction
+        {
+            get { return _dllFunction; }
+            set { _dllFunction = value; }
+        }
 
-		public void AddErrorLine(ref string error, string add)
-		{
-			string file = XmlExtension.GetLibraryFilePathFromXmlPath(_xmlPath);
-			int line = XmlExtension.GetLineNumberFromXmlPath(_xmlPath);
-			XmlExtension.AddError(ref error, add, file, true, null, line);
-		}
-
-		/// <summary>
-		/// Registers the destination property as a listener on every property this function reads,
-		/// so a change in a source recomputes it. A key is first tried as a property id of an owner
-		/// and then as a property path; keys resolving to neither are skipped.
-		/// </summary>
-		public void UpdateNofitications(ElementObjectVM destinationObjectVM, string destinationProperty)
-		{
-			foreach (var input in this.Inputs)
-			{
-				ElementObjectVM sourceObjectVM = destinationObjectVM.GetPropertyOwner(input.Key);
-				if (sourceObjectVM != null)
-				{
-					sourceObjectVM.AddPropertyNotification(input.Key, destinationObjectVM, destinationProperty, false);
-				}
-				else
-				{
-					BaseProperty prop = destinationObjectVM.GetPropertyFromPropertyPath(input.Key, out sourceObjectVM, false);
-					if (sourceObjectVM != null && prop != null)
-					{
-						sourceObjectVM.AddPropertyNotification(prop.Id, destinationObjectVM, destinationProperty, false);
-					}
-				}
-			}
-		}
-
-		/// <summary>
-		/// Reads the Dll and Function attributes. Messages from the string overload go to a
-		/// temporary buffer so they are reported once, with the library file and line.
-		/// </summary>
-		public static MethodInfo LoadDllFunction(XmlElement parentNode, Dictionary<string, object> inputs, ref string error, ICanHaveError objForError)
-		{
-			string dll = "";
-			string typeFunction = "";
-			if (parentNode.Attributes["Dll"] != null)
-			{
-				dll = parentNode.Attributes["Dll"].InnerText;
-			}
-			if (String.IsNullOrEmpty(dll))
-			{
-				objForError.AddErrorLine(ref error, "Dll attribute is missing in DllFunction specification.");
-				return null;
-			}
-
-			if (parentNode.Attributes["Function"] != null)
-			{
-				typeFunction = parentNode.Attributes["Function"].InnerText;
-			}
-			if (String.IsNullOrEmpty(typeFunction))
-			{
-				objForError.AddErrorLine(ref error, "Function attribute is missing in DllFunction specification.");
-				return null;
-			}
-
-			string errorTemp = "";
-			// Parse always passes a non-null Inputs here, so the companion "Variables" method is
-			// always required for DllFunction nodes.
-			MethodInfo function = LoadDllFunction(dll, typeFunction, inputs, ref errorTemp);
-			if (!String.IsNullOrEmpty(errorTemp))
-			{
-				objForError.AddErrorLine(ref error, errorTemp);
-			}
-
-			return function;
-		}
-
-		public static MethodInfo LoadDllFunction(string dllName, string typeFunctionName, Dictionary<string, object> inputs, ref string error)
-		{
-			if (String.IsNullOrEmpty(dllName))
-			{
-				error += "Dll name is empty.\r\n";
-				return null;
-			}
-			if (String.IsNullOrEmpty(typeFunctionName))
-			{
-				error += "Function name is empty.\r\n";
-				return null;
-			}
-
-			string typeName = "";
-			string functionName = "";
-			// Splits at the last dot: "Ns.Calc.GetMax" gives type "Ns.Calc" and method "GetMax". A
-			// leading or trailing dot leaves an empty part, which is rejected below.
-			int lastIndex = typeFunctionName.LastIndexOf('.');
-			if (lastIndex != -1)
-			{
-				typeName = typeFunctionName.Substring(0, lastIndex);
-				functionName = typeFunctionName.Substring(lastIndex + 1);
-			}
-			else
-			{
-				error += "Function attribute of DllFunction doesn't contains \".\"\r\n";
-				return null;
-			}
-			if (String.IsNullOrEmpty(typeName))
-			{
-				error += "Type part of Function attribute of DllFunction is empty.\r\n";
-				return null;
-			}
-
-			if (String.IsNullOrEmpty(functionName))
-			{
-				error += "Function name part of Function attribute of DllFunction is empty.\r\n";
-				return null;
-			}
+        protected XElementLocationInfo NodeLocationInfo { get; set; }
 
 
-			// Plug-ins are resolved only from the executable's directory. Assembly.LoadFile needs
-			// an absolute path, which Path.GetFullPath gives here.
-			string baseDir = Path.GetFullPath(AppInfo.Paths.ExecutingDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-			string dllPath = Path.GetFullPath(Path.Combine(baseDir, dllName));
-			if (Path.IsPathRooted(dllName) || !dllPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
-			{
-				error += "Dll path is outside the executable directory. Dll: " + dllName + "\r\n";
-				return null;
-			}
-			Assembly dll = null;
-			try
-			{
-				dll = Assembly.LoadFile(dllPath);
-			}
-			catch (Exception ex)
-			{
-				error += ex.Message;
-				return null;
-			}
-			if (dll == null)
-			{
-				error += "Loading of dll failed. Dll path: " + dllPath + "\r\n";
-				return null;
-			}
 
-			Type type = dll.GetType(typeName);
-			if (type == null)
-			{
-				error += "Not found requested type in dll. Dll: " + dllPath + " Type: " + typeName + "\r\n";
-				return null;
-			}
+        public void AddErrorLine(ref string error, string add)
+        {
+            // Errors are tagged with the file and line of the XML node, so NodeLocationInfo must
+            // be set before this is called.
+            XmlExtension.AddError(ref error, add, NodeLocationInfo.FileName, true, null, NodeLocationInfo.LineNumber);
+        }
 
-			// The method must not be overloaded, since GetMethod(name) throws
-			// AmbiguousMatchException on overloads. It is invoked with a null target, so it must
-			// be static.
-			MethodInfo func = type.GetMethod(functionName);
-			if (func == null)
-			{
-				error += "Not found requested function in dll. Dll: " + dllPath + " Type: " + typeName + " Function: " + functionName + "\r\n";
-				return null;
-			}
+        /// <summary>
+        /// Registers, for every input key, a change notification on the object owning that property
+        /// so the destination property is recomputed when it changes.
+        /// </summary>
+        public void UpdateNofitications(ElementObjectVM destinationObjectVM, string destinationProperty)
+        {
+            foreach (KeyValuePair<string, object> input in Inputs)
+            {
+                ElementObjectVM notificationOwnerObject = destinationObjectVM.GetPropertyOwner(input.Key);
+                if (notificationOwnerObject != null)
+                {
+                    notificationOwnerObject.AddPropertyNotification(input.Key, destinationObjectVM, destinationProperty, false);
+                }
+                else
+                {
+                    // Keys that are property paths rather than direct names are resolved here;
+                    // unresolved keys are skipped.
+                    BaseProperty property = destinationObjectVM.GetPropertyFromPropertyPath(input.Key, out notificationOwnerObject, false);
+                    if (notificationOwnerObject != null && property != null)
+                    {
+                        notificationOwnerObject.AddPropertyNotification(property.Id, destinationObjectVM, destinationProperty, false);
+                    }
+                }
+            }
+        }
 
-			if (!func.GetParameters().Any())
-			{
-				error += "DllFunction has " + func.GetParameters().Length + ", but requested is one or more parameters. Function path: " + dllName + ":" + typeName + "." + functionName + "\r\n";
-				return null;
-			}
+        //Parse functions need to use this version as ParsedCode is not complete yet.
+        public static MethodInfo LoadDllFunction(XElement parentNode, Dictionary<string, object> inputs, ref string error, ICanHaveError objForError)
+        {
+            string dllName = null;
+            string typeFunctionName = null;
+            if (parentNode.Attribute("Dll") != null)
+            {
+                dllName = parentNode.Attribute("Dll").Value;
+            }
+            if (string.IsNullOrEmpty(dllName))
+            {
+                objForError.AddErrorLine(ref error, "Dll attribute is missing in DllFunction specification.");
+                return null;
+            }
+            if (parentNode.Attribute("Function") != null)
+            {
+                typeFunctionName = parentNode.Attribute("Function").Value;
+            }
+            if (string.IsNullOrEmpty(typeFunctionName))
+            {
+                objForError.AddErrorLine(ref error, "Function attribute is missing in DllFunction specification.");
+                return null;
+            }
+            string errorLoadingFunction = "";
+            MethodInfo dllFunction = LoadDllFunction(dllName, typeFunctionName, inputs, ref errorLoadingFunction);
+            if (!string.IsNullOrEmpty(errorLoadingFunction))
+            {
+                objForError.AddErrorLine(ref error, errorLoadingFunction);
+            }
+            return dllFunction;
+        }
 
-			// Only the first parameter is checked, and it must be exactly IDictionary<string,
-			// object>. A Dictionary parameter fails this test.
-			if (func.GetParameters()[0].ParameterType != typeof(IDictionary<string, object>))
-			{
-				error += "DllFunction parameter type doesn't match. Function path: " + dllName + ":" + typeName + "." + functionName + "\r\n";
-				return null;
-			}
-
-			// Call Variables function if requested
-			if (inputs != null)
-			{
-				// The companion is the function name plus "Variables", e.g. GetMax and
-				// GetMaxVariables. It gets the inputs dictionary once, at load time, before any
-				// evaluation.
-				string variablesFunctionName = functionName + "Variables";
-				MethodInfo variablesFunc = type.GetMethod(variablesFunctionName);
-				if (variablesFunc == null)
-				{
-					error += "Not found requested variable function in dll. Missing function in " + dllPath + ", " + typeName + "." + variablesFunctionName + "\r\n";
-					return null;
-				}
-
-				if (!variablesFunc.GetParameters().Any())
-				{
-					error += "DllFunction has " + variablesFunc.GetParameters().Length + ", but requested is one or more parameters. Function path: " + dllName + ":" + typeName + "." + variablesFunctionName + "\r\n";
-					return null;
-				}
-
-				if (variablesFunc.GetParameters()[0].ParameterType != typeof(IDictionary<string, object>))
-				{
-					error += "DllFunction parameter type doesn't match. Function path: " + dllName + ":" + typeName + "." + variablesFunctionName + "\r\n";
-					return null;
-				}
-
-				variablesFunc.Invoke(null, new object[] { inputs });
-
-			}
-
-			return func;
-		}
-	}
+        public static MethodInfo LoadDllFunction(string dllName, string typeFunctionName, Dictionary<string, object> inputs, ref string error)
+        {
+            if (string.IsNullOrEmpty(dllName))
+            {
+                error += "Dll name is empty.\r\n";
+                return null;
+            }
+            if (string.IsNullOrEmpty(typeFunctionName))
+            {
+                error += "Function name is empty.\r\n";
+                return null;
+            }
+            //Find type and function name. Function attribute of DllFunction is in form namespace.type.functionname.
+            string typeName = "";
+            string functionName = "";
+            // Splits on the last dot: "Lib.Tools.Calc" gives type "Lib.Tools" and method "Calc".
+            int index = typeFunctionName.LastIndexOf('.');
+            if (index != -1)
+            {
+                typeName = typeFunctionName.Substring(0, index);
+                functionName = typeFunctionName.Substring(index + 1);
+            }
+            else
+            {
+                error += "Function attribute of DllFunction doesn't contains \".\"\r\n";
+                return null;
+            }
+            if (string.IsNullOrEmpty(typeName))
+            {
+                error += "Type part of Function attribute of DllFunction is empty.\r\n";
+                return null;
+            }
+            if (string.IsNullOrEmpty(functionName))
+            {
+                error += "Function name part of Function attribute of DllFunction is empty.\r\n";
+                return null;
+            }
+            // Plug-in files are looked up only next to the executing program, never by an absolute
+            // path from XML.
+            string baseDir = Path.GetFullPath(AppInfo.Paths.ExecutingDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string fullPath = Path.GetFullPath(Path.Combine(baseDir, dllName));
+            if (Path.IsPathRooted(dllName) || !fullPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+            {
+                error += "Dll path is outside the executable directory. Dll: " + dllName + "\r\n";
+                return null;
+            }
+            Assembly functionAssembly = null;
+            try
+            {
+                // Load failures are turned into error text instead of being thrown to the parser.
+                functionAssembly = Assembly.LoadFile(fullPath);
+            }
+            catch (Exception ex)
+            {
+                error += ex.Message;
+                return null;
+            }
+            if (functionAssembly == null)
+            {
+                error += "Loading of dll failed. Dll path: " + fullPath + "\r\n";
+                return null;
+            }
+            Type type = functionAssembly.GetType(typeName);
+            if (type == null)
+            {
+                error += "Not found requested type in dll. Dll: " + fullPath + " Type: " + typeName + "\r\n";
+                return null;
+            }
+            MethodInfo fucntion = type.GetMethod(functionName);
+            if (fucntion == null)
+            {
+                error += "Not found requested function in dll. Dll: " + fullPath + " Type: " + typeName + " Function: " + functionName + "\r\n";
+                return null;
+            }
+            // The method must take an IDictionary<string, object> as its first parameter because
+            // it is invoked with Inputs as its only argument.
+            if (!fucntion.GetParameters().Any())
+            {
+                error += "DllFunction has " + fucntion.GetParameters().Length + ", but requested is one or more parameters. Function path: " + dllName + ":" + typeName + "." + functionName + "\r\n";
+                return null;
+            }
+            if (fucntion.GetParameters()[0].ParameterType != typeof(IDictionary<string, object>))
+            {
+                error += "DllFunction parameter type doesn't match. Function path: " + dllName + ":" + typeName + "." + functionName + "\r\n";
+                return null;
+            }
+            if (inputs != null)
+            {
+                //Dictionary of defined inputs variables.
+                string variablesFunctionName = functionName + "Variables";
+                // With inputs given, a companion method named "<Function>Variables" must exist;
+                // for "Calc" it is "CalcVariables".
+                MethodInfo variablesFunction = type.GetMethod(variablesFunctionName);
+                if (variablesFunction == null)
+                {
+                    error += "Not found requested variable function in dll. Missing function in " + fullPath + ", " + typeName + "." + variablesFunctionName + "\r\n";
+                    return null;
+                }
+                if (!variablesFunction.GetParameters().Any())
+                {
+                    error += "DllFunction has " + fucntion.GetParameters().Length + ", but requested is one or more parameters. Function path: " + dllName + ":" + typeName + "." + variablesFunctionName + "\r\n";
+                    return null;
+                }
+                if (variablesFunction.GetParameters()[0].ParameterType != typeof(IDictionary<string, object>))
+                {
+                    error += "DllFunction parameter type doesn't match. Function path: " + dllName + ":" + typeName + "." + variablesFunctionName + "\r\n";
+                    return null;
+                }
+                //Inputs are empty dictionary - no need for copy
+                variablesFunction.Invoke(null, new[] { inputs });
+            }
+            return fucntion;
+        }
+    }
 }

@@ -1,84 +1,88 @@
 using System;
 using System.Collections.Generic;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.ViewModel.Document;
 
-using SafePLC.Core;
-using SafePLC.Core.Utilities;
-using SafePLC.Core.CommunicationProtocols;
-
-using SafePLC.MVVM.Model;
-using SafePLC.MVVM.Model.Library;
-
-using SafePLC.MVVM.Model.Library.Programs;
-using SafePLC.MVVM.Model.Library.ProGroups;
-using SafePLC.MVVM.Model.Library.Modules;
-using SafePLC.MVVM.Model.Library.LibraryObjects;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyInstruction;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-
-
-namespace SafePLC.MVVM.Model {
+namespace SafePLC.MVVM.Model
+{
     /// <summary>
-    /// Base class for all instructions.
+    /// Base for assignment-style instructions. Right holds the raw text of the element, which is
+    /// evaluated each time the instruction runs.
     /// </summary>
-    class BaseInstruction : BaseCode {
-        #region Public Properties
-
-        /// <summary>
-        /// Raw instruction text. Placeholders stay unresolved here and are evaluated on each call
-        /// to Evaluate.
-        /// </summary>
-        private string _right;
-
-        /// <summary>
-        /// Right side of instruction.
-        /// </summary>
-        public string Right {
-            get { return _right; }
-            set {
+    class BaseInstruction : BaseCode
+    {
+        #region Public properties
+        string _right;
+        public string Right
+        {
+            get
+            {
+                return _right;
+            }
+            set
+            {
                 _right = value;
             }
         }
-
         #endregion
 
-        #region Public Methods
+        #region Constructors
+        public BaseInstruction()
+        {
+        }
+        #endregion
+
+        #region Execute
 
         /// <summary>
-        /// Evaluate instruction without for loop counter.
+        /// Returns null by default. Inside a Code block, a null result lets the next statement run.
         /// </summary>
-        /// <param name="inputs"></param>
-        /// <param name="error"></param>
-        /// <returns></returns>
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error) {
-            // A null result makes Code continue with the next child, so an instruction never ends
-            // a sequence.
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
+        {
             return null;
         }
 
-        #endregion
-
-        #region Protected Methods
-
         /// <summary>
-        /// Accepts both short type names and CLR type names, case-sensitively. "Float" maps to
-        /// double. An unknown name returns null.
+        /// Gives the zero value for a type name used in scripts. Float maps to double. Unknown
+        /// names give null.
         /// </summary>
-        protected object GetDefaultVariableValue(string targetType) {
-            switch (targetType) {
-                case "Bool": return false;
-                case "Short":
-                case "Int16": return (Int16)0;
-                case "UShort":
-                case "UInt16": return (UInt16)0;
-                case "Int":
-                case "Int32": return (Int32)0;
-                case "Int64": return (Int64)0;
-                case "UInt":
-                case "UInt32": return (UInt32)0;
-                case "UInt64": return (UInt64)0;
-                case "Float": return (double)0;
-                case "String": return "";
+        protected object GetDefaultVariableValue(string targetType)
+        {
+            if (targetType == "Bool")
+            {
+                return false;
+            }
+            else if (targetType == "Short" || targetType == "Int16")
+            {
+                return (Int16)0;
+            }
+            else if (targetType == "UShort" || targetType == "UInt16")
+            {
+                return (UInt16)0;
+            }
+            else if (targetType == "Int" || targetType == "Int32")
+            {
+                return 0;
+            }
+            else if (targetType == "UInt" || targetType == "UInt32")
+            {
+                return (UInt32)0;
+            }
+            else if (targetType == "UInt64")
+            {
+                return (UInt64)0;
+            }
+            if (targetType == "Int64")
+            {
+                return (Int64)0;
+            }
+            else if (targetType == "Float")
+            {
+                return (double)0;
+            }
+            else if (targetType == "String")
+            {
+                return "";
             }
             return null;
         }

@@ -1,62 +1,69 @@
-using System.Windows;
-using SafePLC.Core;
 using System.Runtime.Serialization;
+using SafePLC.Core;
 using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.ViewModel;
+using SafePLC.Core.Utilities;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Base for object attributes held by an IAttribContainer. The only state here is the parent
-    /// link.
+    /// Base object class for all attachments using object model.
     /// </summary>
-    [DataContract]
+    [DataContract(IsReference = false)]
     abstract class BaseObjAttrib : IObjAttrib
     {
-        #region Methods
-        #endregion // Methods
-
-        #region Construction
-        #endregion // Construction
-
-        #region Model
+        /// <summary>
+        /// Container that holds this attribute; it is serialized with the object.
+        /// </summary>
         [DataMember]
-        IAttribContainer _parent;
+        private IAttribContainer _parent;
 
         public IAttribContainer Parent
         {
             get { return _parent; }
+            // Assigning the same value does nothing, so no undo entry is recorded.
             set
             {
-                // Assigning the same parent returns early, so no undo entry is recorded.
                 if (_parent == value)
+                {
                     return;
+                }
 
-                // The old and new values are recorded before the field changes so undo can restore
-                // the previous parent.
+                // The old value is recorded for undo before the field changes, so undo can restore
+                // the previous container.
                 Undo.OnChangingField(this, "_parent", _parent, value, true, false);
-
                 _parent = value;
             }
         }
-        #endregion
 
+        /// <summary>
+        /// The container is asked to remove the attribute; any change to Parent is left to the
+        /// container.
+        /// </summary>
         public void Disconnect()
         {
-            // Removal is delegated to the parent. With no parent this does nothing.
             if (_parent != null)
+            {
                 _parent.RemoveAttrib(this);
+            }
         }
 
+        #region IRCloneable implementation
+
+        /// <summary>
+        /// Registers the clone before cloning the parent so that reference cycles through the
+        /// parent resolve to the clone.
+        /// </summary>
         public virtual ICloneableObj Clone(CloneMgr mgr)
         {
-            // The copy is shallow. The parent is replaced by whatever the CloneMgr maps it to.
-            BaseObjAttrib clone = (BaseObjAttrib)this.MemberwiseClone();
+            BaseObjAttrib clone =(BaseObjAttrib) MemberwiseClone();
             mgr.AddMap(this, clone);
-
+            // If the parent is not part of the same clone operation, what this resolves to depends
+            // on CloneMgr.
             clone._parent = (IAttribContainer)mgr.CloneOf(_parent);
 
             return clone;
         }
+        #endregion
     }
+
 }

@@ -1,25 +1,28 @@
-using System.Xml;
-using SafePLC.Core.Common.Code;
-using SafePLC.Core.Utilities;
+using System.Collections.Generic;
+using System.Xml.Linq;
+using SafePLC.Core.Compiler;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.ViewModel.Document;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Evaluate changes nothing and returns this instance instead of null. The returned instance
-    /// itself is the signal.
+    /// Returns itself from Evaluate so the loop running this code can recognise the break by its
+    /// type.
     /// </summary>
-    class Break: Code
+    class Break : Code
     {
-        public override object Evaluate(System.Collections.Generic.Dictionary<string, object> inputs, ref string error)
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
             return this;
         }
 
-        public static BaseCode Parse(XmlNode parentNode, System.Collections.Generic.Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            var res = new Break();
-            res._xmlPath = parentNode.GetXmlPath();
-            return res;
+            Break result = new Break();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
+
+            return result;
         }
     }
 }

@@ -1,144 +1,197 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
-
-using SafePLC.Core.Configuration;
+using System.Linq;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.Core;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using System.Xml.Linq;
+using SafePLC.Core.Xml;
+using SafePLC.Core.Configuration.Toc;
 using SafePLC.Core.Utilities;
 
 namespace SafePLC.MVVM.Model
 {
-  /// <summary>
-  /// Wraps a parsed DllFunction. Before the call it prepares either the data of a TOC struct or a
-  /// byte range of the configuration data.
-  /// </summary>
-  class CRCFunction : DllFunction
-  {
-    int _index = 0;
-    int _dataStart = -1;
-    int _dataEnd = -1;
-    string _structName = "";
-
     /// <summary>
-    /// Takes the target variable and the method from the DllFunction parsed from the same node.
+    /// Script function that prepares inputs for a CRC routine loaded from an external library, then
+    /// runs it through DllFunction.Evaluate. The Function attribute picks one of three modes: TOC
+    /// struct, universal CRC with a polynomial, or a fixed byte range.
     /// </summary>
-    private CRCFunction(DllFunction src)
-      : base(src)
+    class CRCFunction : DllFunction
     {
-    }
+        /// <summary>
+        /// Stays -1 unless the byte-range mode is parsed, where Parse guarantees 0 &lt;= _dataStart
+        /// &lt; _dataEnd.
+        /// </summary>
+        private int _dataStart = -1;
+        private int _dataEnd = -1;
+        private int _index;
+        private string _polynom;
+        private string _structName = "";
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        private CRCFunction(DllFunction src) : base(src) { }
+
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            object configMapping;
-            // The "is" check also accepts derived mapping types. The exact-type tests below then
-            // decide which preparation runs.
-            if (!inputs.TryGetValue("ConfigurationMapping", out configMapping) || !(configMapping is SafePLC.Core.Configuration.ConfigurationMapping))
+            // Only the UniversalCRC32/UniversalCRC16 mode sets _polynom, so a non-null value
+            // selects that mode.
+            if (_polynom != null)
             {
-                AddErrorLine(ref error, "CRCFunction evaluate error: Configuration object missing.");
+                object structName = new object();
+                // The struct value must already be in the inputs under the name from structName.
+                // If it is absent, the routine returns null without an error line.
+                if (!inputs.ContainsKey(_structName))
+                {
+                    return null;
+                }
+                structName = inputs[_structName];
+                
+                // Removing before adding keeps Add from throwing when an earlier run left these
+                // keys in the shared inputs.
+                inputs.Remove("polynomial");
+                inputs.Remove("structName");
+                inputs.Add("polynomial", _polynom);
+                inputs.Add("structName", structName);
+            }
+            else
+            {
+                object outConfigurationMapping;
+                if (!inputs.TryGetValue("ConfigurationMapping", out outConfigurationMapping) || !(outConfigurationMapping is Core.Configuration.ConfigurationMapping))
+                {
+                    AddErrorLine(ref error, "CRCFunction evaluate error: Configuration object missing.");
+                    return null;
+                }
+                
+                // This is an exact type check, so a subclass of ConfigurationMappingToc falls
+                // through to neither branch and reaches the call with no data keys set.
+                if (outConfigurationMapping.GetType() == typeof(Core.Configuration.ConfigurationMappingToc))
+                {
+                    byte[] dummy;
+                    // The TOC array must be compiled before GetTocEntry can look up the entry. The
+                    // compiled bytes are discarded.
+                    if (!((Core.Configuration.ConfigurationMappingToc)outConfigurationMapping).CompileTocArray(out dummy, "CRCFunction", ref error))
+                    {
+                        return null;
+                    }
+
+                    TocEntry tocEntry = ((Core.Configuration.ConfigurationMappingToc)outConfigurationMapping).GetTocEntry(_structName, _index);
+                    // An unknown struct name or index ends the routine quietly, with no error
+                    // line.
+                    if (tocEntry == null)
+                    {
+                        return null;
+                    }
+                    inputs["Configuration.Data"] = tocEntry.GetData;
+                }
+                if (outConfigurationMapping.GetType() == typeof(Core.Configuration.ConfigurationMapping))
+                {
+                    object configurationData;
+                    if (!inputs.TryGetValue("ConfigurationData", out configurationData) || !(configurationData is byte[]))
+                    {
+                        AddErrorLine(ref error, "CRCFunction evaluate error: Data object missing.");
+                        return null;
+                    }
+                    byte[] configData = (byte[])configurationData;
+                    // _dataEnd is an exclusive-looking upper bound that may equal the buffer
+                    // length. For example, with a 100-byte buffer, DataEnd=100 passes and
+                    // DataEnd=101 is rejected.
+                    if (_dataEnd > configData.Length)
+                    {
+                        AddErrorLine(ref error, "CRCFunction evaluate error: DataEnd out of Configuration.Data range.");
+                        return null;
+                    }
+                    inputs["Configuration.Data"] = configData;
+                    inputs["DataStart"] = _dataStart;
+                    inputs["DataEnd"] = _dataEnd;
+                    
+                }
+
+            }
+            return base.Evaluate(inputs, device, item, ref error);
+        }
+
+        /// <summary>
+        /// Parses the DllFunction part first, without inputs, and then adds the mode-specific
+        /// attributes. Any missing attribute rejects the whole node.
+        /// </summary>
+        public static new BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
+        {
+            DllFunction baseResult = (DllFunction)DllFunction.Parse(parentNode, null, ref error);
+
+            if (baseResult == null)
+            {
                 return null;
             }
-            
-            // Exact type comparisons are used. A mapping of any other derived type matches neither
-            // branch and calls the function with the inputs as they already are.
-            if (configMapping.GetType() == typeof(ConfigurationMappingToc))
+
+            CRCFunction result = new CRCFunction(baseResult);
+
+            if (parentNode.Attribute("Function") == null)
             {
-        byte[] data;
-        // The TOC array has to compile successfully before the entry lookup. On failure this
-        // returns null.
-        if (!(configMapping as ConfigurationMappingToc).CompileTocArray(out data, ref error))
-          return null;
-
-        SafePLC.Core.Configuration.Toc.TocEntry tocEntry = (configMapping as ConfigurationMappingToc).GetTocEntry(_structName);
-        // An unknown struct name returns null without adding an error line.
-        if (tocEntry == null)
-          return null;
-        inputs["Configuration.Data"] = tocEntry.GetData;
-      }
-
-      if (configMapping.GetType() == typeof(ConfigurationMapping))
-      {
-        object dataObj;
-        if (!inputs.TryGetValue("ConfigurationData", out dataObj) || !(dataObj is byte[]))
-        {
-                    AddErrorLine(ref error, "CRCFunction evaluate error: Data object missing.");
+                result.AddErrorLine(ref error, "CRCFunction parsing error: Funtion attribute missing.");
+                return null;
+            }
+            // Matching uses Contains, so any function name containing this text selects the TOC
+            // mode. This check runs before the UniversalCRC checks.
+            if (parentNode.Attribute("Function").Value.Contains("CreateCRC_TOCSTRUCT"))
+            {
+                if (parentNode.Attribute("index") == null || !MathUtils.TryParseIntegerOrHexNumber(parentNode.Attribute("index").Value, out result._index))
+                {
+                    result.AddErrorLine(ref error, "CRCFunction parsing error: index attribute missing.");
                     return null;
-        }
-
-        byte[] data = (byte[])dataObj;
-
-        // Only the end is checked here, and DataEnd equal to data.Length passes. The start was
-        // already limited at parse time to 0 <= DataStart < DataEnd.
-        if (_dataEnd > data.Length)
-        {
-                    AddErrorLine(ref error, "CRCFunction evaluate error: DataEnd out of Configuration.Data range.");
+                }
+                if (parentNode.Attribute("structName") == null)
+                {
+                    result.AddErrorLine(ref error, "CRCFunction parsing error: structName attribute missing.");
                     return null;
-        }
+                }
+                result._structName = parentNode.Attribute("structName").Value;
 
-        inputs["Configuration.Data"] = data;
-        inputs["DataStart"] = _dataStart;
-        inputs["DataEnd"] = _dataEnd;
-      }
-      return base.Evaluate(inputs, ref error);
+            }
+            else if (parentNode.Attribute("Function").Value.Contains("UniversalCRC32") || parentNode.Attribute("Function").Value.Contains("UniversalCRC16"))
+            {
+                if (parentNode.Attribute("structName") == null)
+                {
+                    result.AddErrorLine(ref error, "CRCFunction parsing error: structName attribute missing.");
+                    return null;
+                }
+                result._structName = parentNode.Attribute("structName").Value;
+
+                if (parentNode.Attribute("Polynomial") == null)
+                {
+                    result.AddErrorLine(ref error, "CRCFunction parsing error: Polynomial attribute missing.");
+                    return null;
+                }
+                result._polynom = parentNode.Attribute("Polynomial").Value;
+            }
+            else
+            {
+                // The fallback mode needs both bounds. Both accept either decimal or hex through
+                // TryParseIntegerOrHexNumber.
+                if (parentNode.Attribute("DataStart") == null || !MathUtils.TryParseIntegerOrHexNumber(parentNode.Attribute("DataStart").Value, out result._dataStart))
+                {
+                    result.AddErrorLine(ref error, "CRCFunction parsing error: DataStart attribute missing or not a number.");
+                    return null;
+                }
+
+                if (parentNode.Attribute("DataEnd") == null || !MathUtils.TryParseIntegerOrHexNumber(parentNode.Attribute("DataEnd").Value, out result._dataEnd))
+                {
+                    result.AddErrorLine(ref error, "CRCFunction parsing error: DataEnd attribute missing or not a number.");
+                    return null;
+                }
+
+                if (result._dataStart < 0)
+                {
+                    result.AddErrorLine(ref error, "CRCFunction parsing error: DataStart < 0.");
+                    return null;
+                }
+
+                // An empty range is rejected. For example, DataStart=0x10 with DataEnd=0x10 fails.
+                if (result._dataStart >= result._dataEnd)
+                {
+                    result.AddErrorLine(ref error, "CRCFunction parsing error: DataStart >= DataEnd.");
+                    return null;
+                }
+            }
+            return result;
+        }
     }
-
-        new public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
-        {
-            DllFunction dllFunction = (DllFunction)DllFunction.Parse(parentNode, null, ref error);
-      if (dllFunction == null)
-        return null;
-
-      CRCFunction crcFunction = new CRCFunction(dllFunction);
-
-      if (parentNode.Attributes["Function"] == null)
-      {
-                crcFunction.AddErrorLine(ref error, "CRCFunction parsing error: Funtion attribute missing.");
-        return null;
-      }
-
-      // This is a substring test, so any function name containing CreateCRC_TOCSTRUCT selects TOC
-      // mode. In that mode index and structName are required and DataStart/DataEnd are never read.
-      if (parentNode.Attributes["Function"].InnerText.Contains("CreateCRC_TOCSTRUCT"))
-      {
-                if (parentNode.Attributes["index"] == null || !MathUtils.TryParseIntegerOrHexNumber(parentNode.Attributes["index"].InnerText, out crcFunction._index))
-        {
-                    crcFunction.AddErrorLine(ref error, "CRCFunction parsing error: index attribute missing.");
-          return null;
-        }
-
-        if (parentNode.Attributes["structName"] == null)
-        {
-                    crcFunction.AddErrorLine(ref error, "CRCFunction parsing error: structName attribute missing.");
-          return null;
-        }
-        crcFunction._structName = parentNode.Attributes["structName"].InnerText;
-      }
-      else
-      {
-                if (parentNode.Attributes["DataStart"] == null || !MathUtils.TryParseIntegerOrHexNumber(parentNode.Attributes["DataStart"].InnerText, out crcFunction._dataStart))
-        {
-                    crcFunction.AddErrorLine(ref error, "CRCFunction parsing error: DataStart attribute missing or not a number.");
-          return null;
-        }
-
-                if (parentNode.Attributes["DataEnd"] == null || !MathUtils.TryParseIntegerOrHexNumber(parentNode.Attributes["DataEnd"].InnerText, out crcFunction._dataEnd))
-        {
-                    crcFunction.AddErrorLine(ref error, "CRCFunction parsing error: DataEnd attribute missing or not a number.");
-          return null;
-        }
-                // Example: DataStart=0x10 with DataEnd=0x20 is accepted. DataStart=5 with
-                // DataEnd=5 is rejected, as is any negative start.
-                if (crcFunction._dataStart < 0)
-        {
-                    crcFunction.AddErrorLine(ref error, "CRCFunction parsing error: DataStart < 0.");
-          return null;
-        }
-                if (crcFunction._dataStart >= crcFunction._dataEnd)
-        {
-                    crcFunction.AddErrorLine(ref error, "CRCFunction parsing error: DataStart >= DataEnd.");
-          return null;
-        }
-      }
-
-      return crcFunction;
-    }
-  }
 }

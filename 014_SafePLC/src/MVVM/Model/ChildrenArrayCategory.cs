@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Windows;
+using System.Xml.Linq;
+using System.Runtime.Serialization;
 using SafePLC.Core;
 using SafePLC.Core.Utilities;
 using SafePLC.Core.UndoFw;
@@ -11,292 +12,339 @@ using SafePLC.Core.UndoFw;
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// This category provides a way to show a repeatable number of the same objects
-    /// (children) in a single block. So the logical internal structure can be described
-    /// in detail, but the presentation can be simple and much lighter.
+    /// The category which represents one child library object, which can have multiple instances when added
+    /// to the document (allows adding multiple children into one logic or visual parent object).
     /// </summary>
-    [DataContract]
-    internal class ChildrenArrayCategory : ChildCategory
+    [DataContract(IsReference = false)]
+    class ChildrenArrayCategory : ChildCategory
     {
         /// <summary>
-        /// Defines either a fixed number or a reference to a property that determines the 
-        /// number of children. If the string can be parsed as an integer, this value is
-        /// the number of children. If the value cannot be parsed as an integer, then it is
-        /// the ID of a property that contains the value for the number of children.
-        /// 
-        /// Example : "130" or "IDP_XX_Value"
+        /// Determines the number of childs to be added. This can be hardcoded number or a property of the parent.
         /// </summary>
         [DataMember]
-        private string _childrenNumber;
+        private String _childrenNumber;
 
         /// <summary>
-        /// Defines the children organization on parent object: in line or superposed.
+        /// Orientation of the children array.
         /// </summary>
         [DataMember]
-        private SafePLC.Core.Orientation _location;
+        private Orientation _location;
 
         /// <summary>
-        /// Defines the offset between two adjacent children.
+        /// Offset between two grid children
         /// </summary>
         [DataMember]
         private double _offset;
-
+        
+        /// <summary>
+        /// Determines the number of childs to be added. This can be hardcoded number or a property of the parent.
+        /// </summary>
         public string ChildrenNumber
         {
             get { return _childrenNumber; }
-            set
+            set 
             {
-                if (_childrenNumber == value)
-                    return;
-
-                Undo.OnChangingField(this, "_childrenNumber", _childrenNumber, value, true, true);
+                if (_childrenNumber == value) { return; }
+                Undo.OnChangingField(this, "_childrenNumber", _childrenNumber, value);
                 _childrenNumber = value;
             }
         }
 
-        public SafePLC.Core.Orientation Location
+        /// <summary>
+        /// Orientation applied to every created child, stored as its orientation property in
+        /// InitializeChildIstance.
+        /// </summary>
+        public Orientation Location
         {
             get { return _location; }
             set
             {
                 if (_location == value)
+                {
                     return;
-
-                Undo.OnChangingField(this, "_location", _location, value, true, true);
+                }
+                Undo.OnChangingField(this, "_location", _location, value);
                 _location = value;
             }
         }
 
+        /// <summary>
+        /// Spacing handed to each created child as its offset property; equal values are ignored so
+        /// no empty undo step is recorded.
+        /// </summary>
         public double Offset
         {
             get { return _offset; }
             set
             {
                 if (_offset == value)
+                {
                     return;
-
-                Undo.OnChangingField(this, "_offset", _offset, value, true, true);
+                }
+                Undo.OnChangingField(this, "_offset", _offset, value);
                 _offset = value;
             }
         }
 
         /// <summary>
-        /// Creates childNumber children. Logical elements attach to logicalParentM, all others to
-        /// visualParentM. Early exits return list as given; otherwise a new list holding only the
-        /// created children is returned.
+        /// Returns null unless the library object yields exactly one instance, so a multi-object
+        /// library entry can never be used as an array child.
+        /// </summary>
+        private ObjectM CreateOneChildInstance(Point mousePoint, SchemeTypeM requestTo)
+        {
+            var objects = ElementObjectM.CreateInstances(this.LibraryObjectId, mousePoint, requestTo, false, null, null, this, null);
+            if (objects == null || objects.Count() != 1)
+            {
+                return null;
+            }
+            return objects.FirstOrDefault();
+        }
+        /// <summary>
+        /// Creates ChildrenNumber instances and attaches each to the matching parent. Logical
+        /// children go to the logical parent and all others to the visual parent, and a child whose
+        /// parent is null is still returned unattached. An empty list comes back when library is
+        /// null, both parents are null or the count cannot be resolved.
         /// </summary>
         public override List<ObjectM> AddChildToObjectM(LibraryProvider library, ObjectM logicalParentM, ObjectM visualParentM, List<ObjectM> list = null)
         {
             if (list == null)
-                list = new List<ObjectM>();
-            if (library == null)
-                return list;
-
-            if (visualParentM == null && logicalParentM == null)
-                return list;            // Can't do anything: no parent
-
-            // Children are placed at the visual parent's absolute position, or at the origin when
-            // the parent is not a VisualElementM.
-            var mousePoint = new Point();
-
-            if (visualParentM is VisualElementM)
             {
-                mousePoint.X = (visualParentM as VisualElementM).VisualData.AbsPosInParent.X;
-                mousePoint.Y = (visualParentM as VisualElementM).VisualData.AbsPosInParent.Y;
+                list = new List<ObjectM>();
             }
 
-            var childNumber = 0;
-            var fromProperty = false;
-            // The visual parent is preferred for reading the count; the logical parent is used
-            // only when there is no visual one.
-            if (visualParentM != null)
+            if(library == null)
             {
-                BaseProperty prop = null;
-                if (!GetChildNumber(visualParentM, ref childNumber, ref fromProperty, ref prop))
-                    return list;           // Can't determine number of children
+                return list;
+            }
+
+            if(visualParentM == null && logicalParentM == null)
+            {
+                return list;
+            }
+
+            // fetch logical and visual parents
+            
+            Point visualParent = new Point();
+			// Children are created at the visual parent's absolute position; for a parent that is
+			// not visual they start at the origin.
+			if (visualParentM is VisualElementM)
+			{
+			visualParent.X = (visualParentM as VisualElementM).VisualData.AbsPosInParent.X;
+			visualParent.Y = (visualParentM as VisualElementM).VisualData.AbsPosInParent.Y;
+			}
+
+            // get the number of child objects to instantiate
+            int childNumber = 0;
+            bool parsedFromProperty = false;
+            BaseProperty property = null;
+            // The visual parent wins for count resolution when both parents are given, so a
+            // property named by ChildrenNumber must exist on it.
+            if(visualParentM != null)
+            {
+                if(! GetChildNumber(visualParentM, ref childNumber, ref parsedFromProperty, ref property))
+                {
+                    return list;
+                }
             }
             else
             {
-                BaseProperty prop = null;
-                if (!GetChildNumber(logicalParentM, ref childNumber, ref fromProperty, ref prop))
-                    return list;        // Can't determine number of children
+                if(! GetChildNumber(logicalParentM, ref childNumber, ref parsedFromProperty, ref property))
+                {
+                    return list;
+                }
             }
 
-            var retList = new List<ObjectM>();
-            // A count of zero or less creates nothing. The order property is 1-based and is added
-            // before InitializeChildIstance, which reads it to match indexed overrides.
-            for (var i = 0; i < childNumber; i++)
+            // instantiate the child objects
+            for(int i = 0; i < childNumber; ++i)
             {
-                var newInstance = CreateOneChildInstance(mousePoint, SchemeTypeM.NotDefined);
-                // A library ID that yields no instance or several is skipped, so fewer than
-                // childNumber children can result.
-                if (newInstance == null)
-                    continue;
-
-                if (newInstance is LogicalElementM)
+                // A failed instance is skipped and does not shift numbering, so order numbers can
+                // have gaps.
+                ObjectM child = CreateOneChildInstance(visualParent, SchemeTypeM.NotDefined);
+                if(child == null)
                 {
-                    if (logicalParentM != null)
-                        logicalParentM.AttachChild(newInstance);
+                    continue;
+                }
+
+                if(child is LogicalElementM)
+                {
+                    if(logicalParentM != null)
+                    {
+                        logicalParentM.AttachChild(child);
+                    }
                 }
                 else
                 {
-                    if (visualParentM != null)
-                        visualParentM.AttachChild(newInstance);
+                    if(visualParentM != null)
+                    {
+                        visualParentM.AttachChild(child);
+                    }
                 }
+                // add new dynamic property containing the children order number
+                ChildCategory.AddNewProperty(child, "IDP_ChildrenArrayProp_OrderNumber", PropertyType.PropertyInt, i + 1);
 
-                // Add order property
-                AddNewProperty(newInstance, "IDP_ChildrenArrayProp_OrderNumber", PropertyType.PropertyInt, i + 1);
+                InitializeChildIstance(child);
 
-                // Mark this child instance as child of children array category.
-                InitializeChildIstance(newInstance);
-
-                // Add the child to the resulting list
-                retList.Add(newInstance);
+                list.Add(child);
             }
 
-            return retList;
+            return list;
         }
 
         /// <summary>
-        /// The count comes from ChildrenNumber, read in this order: as an integer or hex literal,
-        /// then as a digits-only invariant number, then as the ID of an Int, Float or UInt property
-        /// on the parent. Returns false if none applies. property and parsedFromProperty are set
-        /// only in the property case.
+        /// Resolves ChildrenNumber as an integer or hex literal first, then as a plain unsigned
+        /// decimal, then as the name of an int, uint or float property on the parent. Example:
+        /// "3.7" yields 3 because the cast truncates. Property is written only on the property
+        /// path, and false is returned when nothing matches.
         /// </summary>
-        public bool GetChildNumber(ObjectM parentM,
-            ref int childNumber, ref bool parsedFromProperty, ref BaseProperty property)
+        public bool GetChildNumber(ObjectM parentM ,ref int childNumber, ref bool parsedFromProperty, ref BaseProperty property)
         {
             childNumber = 0;
             parsedFromProperty = false;
 
-            var doubleChildNumber = 0.0;
-            var propPresent = false; // Property exists
-
-            if (MathUtils.TryParseIntegerOrHexNumber(ChildrenNumber, out childNumber))
+            double doubleVal = 0;
+            bool success = false;
+            if(MathUtils.TryParseIntegerOrHexNumber(ChildrenNumber, out childNumber))
             {
-                propPresent = true; // integer, not property, is ok.
+                success = true;
             }
-            else if (double.TryParse(ChildrenNumber, NumberStyles.None, CultureInfo.InvariantCulture, out doubleChildNumber))
+            else if(Double.TryParse(ChildrenNumber, NumberStyles.None, CultureInfo.InvariantCulture, out doubleVal))
             {
-                childNumber = (int)doubleChildNumber;
-                propPresent = true;
+                // NumberStyles.None rejects signs, so a negative literal cannot reach this branch;
+                // truncation drops the fraction.
+                childNumber = (int)doubleVal;
+                success = true;
             }
             else
             {
-                // Get number from corresponding property
-                BaseProperty prop = null;
-                if (parentM is ElementObjectM)
-                    prop = (parentM as ElementObjectM).Property(ChildrenNumber);
-
-                if (prop is PropertyInt)
+                BaseProperty parsedProperty = null;
+                if(parentM is ElementObjectM)
                 {
-                    // Float values are truncated, so 2.9 gives 2 children.
-                    childNumber = (int)prop.Value;
-                    propPresent = true;
-                }
-                else if (prop is PropertyFloat)
-                {
-                    childNumber = (int)(double)prop.Value;
-                    propPresent = true;
-                }
-                else if (prop is PropertyUInt)
-                {
-                    childNumber = (int)(uint)prop.Value;
-                    propPresent = true;
+                    parsedProperty = ((ElementObjectM)parentM).Property(ChildrenNumber);
                 }
 
-                if (propPresent)
+                if(parsedProperty is PropertyInt)
                 {
-                    property = prop;
+                    childNumber = (int)((PropertyInt)parsedProperty).Value;
+                    success = true;
+                }
+                else if(parsedProperty is PropertyUInt)
+                {
+                    // A uint above int.MaxValue wraps negative in the cast, and the creation loop
+                    // then makes no children.
+                    childNumber = (int)((PropertyUInt)parsedProperty).Value;
+                    success = true;
+                }
+                else if(parsedProperty is PropertyFloat)
+                {
+                    childNumber = (int)((PropertyFloat)parsedProperty).Value;
+                    success = true;
+                }
+
+                if(success)
+                {
+                    property = parsedProperty;
                     parsedFromProperty = true;
                 }
             }
 
-            return propPresent;
+            return success;
         }
 
         /// <summary>
-        /// Creates a new instance of children array element.
+        /// Creates one unattached child at the origin, or null when the library object does not
+        /// yield exactly one instance.
         /// </summary>
-        /// 
-        /// <returns>A new instance from a library.</returns>
         public ObjectM NewInstanceFromChildrenArray()
         {
             return CreateOneChildInstance(new Point(), SchemeTypeM.NotDefined);
         }
 
-        /// <summary>
-        /// Creates one instance of a given element.
-        /// </summary>
-        private ObjectM CreateOneChildInstance(Point mousePoint, SchemeTypeM requestTo)
-        {
-            // Create a instance from a library.
-            var newInstances = ElementObjectM.CreateInstances(LibraryObjectId, mousePoint, requestTo, false, null, null, this);
-            // Exactly one instance is required; zero or several return null.
-            if (newInstances == null || (newInstances.Count() != 1))
-                return null;
-
-            var newInstance = newInstances.FirstOrDefault();
-            return newInstance;
-        }
-
         public override void InitializeChildIstance(ObjectM objectM)
         {
+            // initialize childerns with Id of a category which created them
+            // the category Id will be then used by the "embedded compiler" to determine whether
+            // "override properties" from the category should be applied on a specific child
+
             if (!(objectM is ElementObjectM))
-                return;
-
-            // InstanceId ties the child back to this category.
-            var visEl = (ElementObjectM)objectM;
-
-            // The model of the object shall have id of this category
-            visEl.InstanceId = Id;
-            var orderNum = -1;
-            if (visEl.HasDynamicProperty("IDP_ChildrenArrayProp_OrderNumber"))
-                orderNum = (int)visEl["IDP_ChildrenArrayProp_OrderNumber"];
-
-            // An override with a negative index applies to every child. A child without an order
-            // number receives every override. Index 2 applies only to the child with order number
-            // 2.
-            foreach (var ovrProp in OverrideProps)
             {
-                // Override only when the index matches the order number
-                if (ovrProp.Index < 0 || orderNum < 0 || ovrProp.Index == orderNum)
-                    OverrideProperty(objectM, ovrProp.PropertyId, ovrProp.NewValue);
+                return;
+            }
+            var elementM = (ElementObjectM)objectM;
+
+            // store id of this category to the created child
+            elementM.InstanceId = this.Id;
+            
+            // get the order number
+            int orderNumber = -1;
+            // Order numbers start at 1; -1 marks a child not created by the array loop, and every
+            // override then applies to it.
+            if(elementM.HasDynamicProperty("IDP_ChildrenArrayProp_OrderNumber"))
+            {
+                orderNumber = (int)elementM["IDP_ChildrenArrayProp_OrderNumber"];
             }
 
-            // Existing orientation and offset properties are overwritten and missing ones are
-            // added, so initializing the same child again gives the same result.
-            if (visEl.HasDynamicProperty("IDP_ChildrenArrayProp_Orientation"))
+            // override the children properties according to the category setting
+            foreach(var ovrd in OverrideProps)
             {
-                if (!OverrideProperty(objectM, "IDP_ChildrenArrayProp_Orientation", Location.ToString()))
+                // the override will be applied either if the order number (starting at 1) mathes the index or
+                // if index is undefined or order number is undefined
+                if( (ovrd.Index < 0) || (orderNumber < 0) || (ovrd.Index == orderNumber))
                 {
+                    ChildrenArrayCategory.OverrideProperty(objectM, ovrd.PropertyId, ovrd.NewValue);
+                }
+            }
+
+            // if children defines the orientation of itself, override it
+            if(elementM.HasDynamicProperty("IDP_ChildrenArrayProp_Orientation"))
+            {
+                if(ChildrenArrayCategory.OverrideProperty(objectM, "IDP_ChildrenArrayProp_Orientation", this.Location.ToString()) == false)
+                {
+                    // pro debugovani posledni override property zapsal nejaky error
                 }
             }
             else
-                AddNewProperty(objectM, "IDP_ChildrenArrayProp_Orientation", PropertyType.PropertyEnum, Location.ToString());
+            {
+                // the orientation ins't defined in library, create it
+                ChildrenArrayCategory.AddNewProperty(objectM, "IDP_ChildrenArrayProp_Orientation", PropertyType.PropertyEnum, this.Location.ToString());
+            }
 
-            if (visEl.HasDynamicProperty("IDP_ChildrenArrayProp_Offset"))
-                OverrideProperty(objectM, "IDP_ChildrenArrayProp_Offset", Offset);
+            // if children defines the offset of itself, override it
+            if(elementM.HasDynamicProperty("IDP_ChildrenArrayProp_Offset"))
+            {
+                ChildrenArrayCategory.OverrideProperty(objectM, "IDP_ChildrenArrayProp_Offset", this.Offset);
+            }
             else
-                AddNewProperty(objectM, "IDP_ChildrenArrayProp_Offset", PropertyType.PropertyFloat, Offset);
-        }
-
+            {
+                // the offset ins't defined in library, create it
+                ChildrenArrayCategory.AddNewProperty(objectM, "IDP_ChildrenArrayProp_Offset", PropertyType.PropertyFloat, this.Offset);
+            }        
+        }        
+        /// <summary>
+        /// Each array category reports its own Id; callers collect these across categories.
+        /// </summary>
         public override void ChildrenArrayCategoriesIds(ref List<string> categoriesIds)
         {
-            categoriesIds.Add(Id);
+            categoriesIds.Add(this.Id);
         }
 
+        /// <summary>
+        /// Matches only when ChildrenNumber is exactly the property name, so literal counts never
+        /// match.
+        /// </summary>
         public override void ChildrenArrayForAssocProperty(string associatedProp, ref List<BaseCategory> categories)
         {
-            // Matches only when ChildrenNumber holds exactly this property ID.
-            if (ChildrenNumber == associatedProp)
+            if(this.ChildrenNumber == associatedProp)
+            {
                 categories.Add(this);
+            }
         }
 
         public override void ChildrenArrayForAssociatedLibraryObjectId(string associatedLibraryObjectId, ref List<BaseCategory> categories)
         {
-            if (LibraryObjectId == associatedLibraryObjectId)
+            if(this.LibraryObjectId == associatedLibraryObjectId)
+            {
                 categories.Add(this);
+            }
         }
     }
 }

@@ -1,76 +1,68 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Xml;
+using System.Xml.Linq;
+using SafePLC.Core.Xml;
 
-using SafePLC.Core;
-using SafePLC.Core.Utilities;
-
-using SafePLC.MVVM.Model;
-using SafePLC.MVVM.Model.Library;
-
-using SafePLC.MVVM.Model.Library.Programs;
-using SafePLC.MVVM.Model.Library.ProGroups;
-using SafePLC.MVVM.Model.Library.Modules;
-using SafePLC.MVVM.Model.Library.LibraryObjects;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyInstruction;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-
-
-namespace SafePLC.MVVM.Model {
+namespace SafePLC.MVVM.Model
+{
     /// <summary>
-    /// Sequence of codes evaluated in order.
+    /// A list of statements run in order. The first non-null result stops the block and is passed
+    /// up, which is how Return leaves nested blocks.
     /// </summary>
-    class Code : BaseCode {
-        #region Public Properties
-
-        /// <summary>
-        /// Children are kept in document order, and that order is the evaluation order.
-        /// </summary>
-        private List<SafePLC.MVVM.Model.BaseCode> _codes = new List<SafePLC.MVVM.Model.BaseCode>();
-        public List<BaseCode> Codes {
-            get { return _codes; }
+    class Code : BaseCode
+    {
+        #region Public properties
+        public List<BaseCode> Codes
+        {
+            get
+            {
+                return _codes;
+            }
         }
-
+        List<BaseCode> _codes = new List<BaseCode>();
         #endregion
 
-        #region Public Methods
+        #region Constructors
+        public Code()
+        {
 
-        /// <summary>
-        /// Evaluate child codes and return the first non-null result.
-        /// </summary>
-        /// <param name="inputs"></param>
-        /// <param name="error"></param>
-        /// <returns></returns>
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error) {
-            // The first child returning a non-null value, such as a condition result, ends the
-            // sequence. Children returning null, as instructions do, let it continue.
-            object evaluationResult = null;
-            foreach (BaseCode code in _codes) {
-                evaluationResult = code.Evaluate(inputs, ref error);
-                if (evaluationResult != null) {
-                    return evaluationResult;
+        }
+        #endregion
+
+        #region Execute
+        public override object Evaluate(Dictionary<string, object> inputs, MVVM.ViewModel.Document.LogicalDeviceVM device, MVVM.ViewModel.Document.ObjectVM item, ref string error)
+        {
+            //If evaluation result is not null break the execution and return the value
+            object result = null;
+            foreach(var code in _codes)
+            {
+                result = code.Evaluate(inputs, device, item, ref error);
+                // Instructions that only change inputs return null, so the block carries on after
+                // them.
+                if(result != null)
+                {
+                    break;
                 }
             }
-            return evaluationResult;
+            return result;
         }
         #endregion
 
-        #region Public Static Methods
-
+        #region Parse
         /// <summary>
-        /// Parse Code from XmlNode.
+        /// Children that fail to parse are skipped. Their errors are recorded and the rest of the
+        /// block still loads.
         /// </summary>
-        /// <param name="parentNode"></param>
-        /// <returns></returns>
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error) {
-            // Parse returns null for comments and for children that failed to parse. Those are
-            // dropped here, so their siblings are still kept and evaluated.
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
+        {
             Code code = new Code();
-            foreach (XmlNode node in parentNode.ChildNodes) {
-                BaseCode childCode = BaseCode.Parse(node, inputs, ref error, code);
-                if (childCode != null) {
-                    code.Codes.Add(childCode);
+            code.NodeLocationInfo = parentNode.GetLocationInfo();
+
+            foreach (var node in parentNode.Elements())
+            {
+                var instruction = BaseCode.Parse(node, inputs, ref error, code);
+                if (instruction != null)
+                {
+                    code.Codes.Add(instruction);
                 }
             }
             return code;

@@ -1,124 +1,154 @@
-using SafePLC.Core.Communications.MainDevice;
-using SafePLC.Core.Configuration;
-using SafePLC.Core.Utilities;
-using SafePLC.MVVM.ViewModel.Document;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
+using SafePLC.Core.Configuration;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using System.Reflection;
+using DevExpress.Xpf.Core.Native;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Moves settings between the master device and the configuration data selected by its Name. It
-    /// never produces a value.
+    /// Function that writes library-defined values into a named configuration of a master device;
+    /// GetValue yields nothing for it.
     /// </summary>
     internal class ConfigurationFunction : BaseFunction
     {
-        /// <summary>
-        /// Method to evaluate the configuration code for the master device
-        /// </summary>
-        /// <param name="masterDevice">Master device whose configuration data is used</param>
-        /// <param name="configurations">Configuration mappings</param>
-        public void WriteToConfiguration(LogicalDeviceVM masterDevice, ConfigurationMgr configurations, Boolean usePresetValues, ref string error)
+        //Parsing of ConfigurationFunction should always set AllowToSetPropertyValuesFromCode to true.
+        //This code creates Dictionary<string,object> from Inputs.
+        public void WriteToConfiguration(LogicalDeviceVM masterDevice, ConfigurationMgr configurations, bool usePresetValues, ref string error)
         {
-            if (this.Code != null)
+            if (Code != null)
             {
-                // Inputs are reset on every call, so Acc and AccDefault start as Int32 0. Mapping
-                // and data are looked up by _name, and CanBeCalledForConfiguration tells whether a
-                // mapping exists.
                 Inputs["Acc"] = 0;
                 Inputs["AccDefault"] = 0;
                 Inputs["ConfigurationMgr"] = configurations;
+                // The indexer on configurations is also what CanBeCalledForConfiguration tests
+                // against null, so callers are expected to check that first.
                 Inputs["ConfigurationMapping"] = configurations[_name];
                 Inputs["ConfigurationData"] = masterDevice.ModelAsLogicalDeviceM.DeviceConfiguration[_name];
                 Inputs["MasterDevice"] = masterDevice;
-                // PRESET is stored as the string "True" or "False", not as a Boolean.
                 if (usePresetValues)
-                    Inputs["PRESET"] = "True";
-                else
-                    Inputs["PRESET"] = "False";
-
-
-                this.Code.Evaluate(Inputs, ref error);
-
-                // This runs only after Code has finished. Any ElementObjectVM left in Inputs
-                // without a ParentVM is then marked not alive.
-                foreach (var input in Inputs)
                 {
-                    if (input.Value is ElementObjectVM && ((ElementObjectVM)(input.Value)).ParentVM == null)
-                        ((ElementObjectVM)(input.Value)).IsAlive = false;
+                    Inputs["PRESET"] = "True";
+                }
+                else
+                {
+                    Inputs["PRESET"] = "False";
+                }
+                // Inputs is rebuilt from the copy because EvaluateInputs turns each ".UserDefined"
+                // entry into a bool; keys outside the copy would otherwise linger.
+                Dictionary<string, object> inputsCopy = EvaluateInputs(Inputs);
+                Inputs.Clear();
+                Inputs.AddRange(inputsCopy);
+                Code.Evaluate(Inputs, masterDevice, null, ref error);
+
+                // Element objects without a parent that are left in Inputs after evaluation are
+                // marked not alive, so temporary objects made by the code do not stay active.
+                foreach (var item in Inputs)
+                {
+                    if (item.Value is ElementObjectVM && ((ElementObjectVM)item.Value).ParentVM == null)
+                    {
+                        ((ElementObjectVM)item.Value).IsAlive = false;
+                    }
                 }
             }
             else
             {
-                this.AddErrorLine(ref error, "Code is null.");
+                // With no Code nothing is written; only an error line is added.
+                AddErrorLine(ref error, "Code is null.");
             }
+            return;
         }
 
-        String _name = "";
-
-        /// <summary>
-        /// Method returns true if there is configuration mapping for this configuration and false if doesn't
-        /// </summary>
-        /// <param name="configurations">Configuration mappings</param>
-        /// <returns>True if a mapping exists</returns>
-        public Boolean CanBeCalledForConfiguration(ConfigurationMgr configurations)
+        public bool CanBeCalledForConfiguration(ConfigurationMgr configurations)
         {
             return configurations[_name] != null;
         }
 
         public override object GetValue(ref string error)
         {
-            return null; //Configuration functions can only be called to read/write data to main device and not to calculate something
+            return null;
         }
 
-        /// <summary>
-        /// Method to parse function from xml node
-        /// </summary>
-        /// <param name="parentNode">Xml node with the function definition</param>
-        /// <param name="error">Collected error text</param>
-        /// <returns>Parsed function or null</returns>
-        public new static ConfigurationFunction Parse(XmlNode parentNode, ref string error)
+        //Creates copy of inputs. If input key ends with ".UserDefined", evaluate, rest just copy reference.
+        private Dictionary<string, object> EvaluateInputs(Dictionary<string, object> inputs)
         {
-            ConfigurationFunction function = new ConfigurationFunction();
-            function._xmlPath = parentNode.GetXmlPath();
-
-            if (parentNode.ChildNodes.Count == 0)
+            // Reads "CurrentObject" from the field Inputs, not from the argument; Parse seeds it
+            // with null, so it must be set to an object before writing, or the ".UserDefined"
+            // branch fails.
+            ElementObjectVM currentObject = (ElementObjectVM)Inputs["CurrentObject"];
+            Dictionary<string, object> copyInputs = new Dictionary<string, object>();
+            foreach (string key in inputs.Keys)
             {
-                function.AddErrorLine(ref error, "Empty function definition.");
-                return null;
-            }
+                object value = inputs[key];
 
-            IEnumerable<XmlElement> xmlElements = parentNode.ChildNodes.OfType<XmlElement>();
+                if (key.EndsWith(".UserDefined"))
+                {
+                    // For "Speed.UserDefined" the property name is "Speed"; only the part before
+                    // the first dot is used.
+                    string propertyName = key.Split('.')[0];
+                    BaseProperty property = currentObject.GetDynamicProperty(propertyName) as BaseProperty;
+                    if (property != null)
+                    {
+                        // The property counts as user defined when its current value differs from
+                        // its default, falling back to DefaultDefaultValue when DefaultValue gives
+                        // null.
+                        object defaultValue = property.DefaultValue() ?? property.DefaultDefaultValue();
+                        //bool value indicates if value of property should be set to configuration.
+                        value = !currentObject[propertyName].Equals(defaultValue);
+                    }
+                }
 
-            // Exactly one child element is required. Otherwise null is returned without an error
-            // line.
-            if (xmlElements.Count() != 1)
-            {
-                return null;
+                copyInputs.Add(key, value);
             }
-
-            if (parentNode.Attributes["Name"] == null)
-            {
-                function.AddErrorLine(ref error, "Missing Name attribute in <Configuration> node.");
-                return null;
-            }
-            function._name = parentNode.Attributes["Name"].InnerText;
-
-            // These must be set before Code is parsed. SetInstruction checks the flag while
-            // parsing, and Set's CurrentObject lookup needs the key to exist.
-            function.Inputs["AllowToSetPropertyValuesFromCode"] = true;
-            function.Inputs["CurrentObject"] = null;
-            function.Code = BaseCode.Parse(xmlElements.First(), function.Inputs, ref error, function);
-            if (function.Code == null)
-            {
-                function.AddErrorLine(ref error, "Other nodes than Code nodes not yet supported.");
-                return null;
-            }
-            return function;
+            return copyInputs;
         }
+
+        public static ConfigurationFunction Parse(XElement parentNode, ref string error)
+        {
+            ConfigurationFunction newInstance = new ConfigurationFunction();
+            newInstance.NodeLocationInfo = parentNode.GetLocationInfo();
+
+            // A node with no child elements yields null with an error; the check below then never
+            // finds a non-element among Elements().
+            if (!parentNode.HasElements)
+            {
+                newInstance.AddErrorLine(ref error, "Empty function definition.");
+                return null;
+            }
+
+            if (parentNode.Elements().All(t => t.NodeType != XmlNodeType.Element))
+            {
+                //No children - maybe dll function.
+                return null;
+            }
+
+            if (parentNode.Attribute("Name") == null)
+            {
+                newInstance.AddErrorLine(ref error, "Missing Name attribute in <Configuration> node.");
+                return null;
+            }
+            newInstance._name = parentNode.Attribute("Name").Value;
+
+            // Seeded before BaseCode.Parse so the parsed code sees these keys; the comment above
+            // the class requires this flag to be true.
+            newInstance.Inputs["AllowToSetPropertyValuesFromCode"] = true;
+            newInstance.Inputs["CurrentObject"] = null;
+            // Only the first child element is parsed as code; any further children are ignored.
+            newInstance.Code = BaseCode.Parse(parentNode.Elements().First(t => t.NodeType == XmlNodeType.Element), newInstance.Inputs, ref error, newInstance);
+
+            if (newInstance.Code == null)
+            {
+                newInstance.AddErrorLine(ref error, "Other nodes than Code nodes not yet supported.");
+                return null;
+            }
+
+            return newInstance;
+        }
+
+        private string _name = "";
     }
 }

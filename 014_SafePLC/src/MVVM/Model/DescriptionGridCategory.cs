@@ -1,73 +1,105 @@
 using System.Runtime.Serialization;
+using SafePLC.Core;
 using SafePLC.Core.UndoFw;
+
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Serialized layout and keys for one text entry in the description grid.
+    /// Serialisable settings for one category column of the description grid.
     /// </summary>
-    [DataContract]
+    [DataContract(IsReference = false)]
     class DescriptionGridCategory : BaseCategory
     {
-        #region Members to serialize
+        #region private attributes
+
+        [DataMember]
+        private UndoObservableCollection<PropertyInCategory> _propertiesIds = new UndoObservableCollection<PropertyInCategory>();
+
         /// <summary>
-        /// The collection is created once and exposed get-only, so callers always work on this same
-        /// instance.
+        /// These fields are assigned directly in their setters, without Undo.OnChangingField, so
+        /// changes to them are not undoable.
         /// </summary>
         [DataMember]
-        UndoObservableCollection<PropertyInCategory> _propertiesIds = new UndoObservableCollection<PropertyInCategory>();
+        private string _reportKey;
         [DataMember]
-        string _reportKey;
+        private string _xmlValueKey;
         [DataMember]
-        string _xmlValueKey;
+        private string _xmlLockKey;
         [DataMember]
-        string _xmlLockKey;
-        /// <summary>
-        /// Width and Height stay 0 when never assigned.
-        /// </summary>
+        private double _width;
         [DataMember]
-        double _width;
+        private double _height;
         [DataMember]
-        double _height;
+        private bool _wrapText;
         [DataMember]
-        bool _wrapText;
+        private bool _acceptsReturn;
         [DataMember]
-        bool _acceptsReturn;
+        private bool _neverLoseFocus;
+
         #endregion
 
-        #region Methods
+        #region public accessors
 
         /// <summary>
-        /// List of key of properties which will be shown in category. If PropertyId specify file name, e.g. devicePhoto.png, image will be loaded.
+        /// Callers change the contents but cannot replace the collection.
         /// </summary>
-        public UndoObservableCollection<PropertyInCategory> PropertiesIds { get { return _propertiesIds; } }
+        public UndoObservableCollection<PropertyInCategory> PropertiesIds
+        {
+            get { return _propertiesIds; }
+        }
+
+        public string ReportKey
+        {
+            get { return _reportKey; }
+            set { _reportKey = value; }
+        }
+
+        public string XmlValueKey
+        {
+            get { return _xmlValueKey; }
+            set { _xmlValueKey = value; }
+        }
+
+        public string XmlLockKey
+        {
+            get { return _xmlLockKey; }
+            set { _xmlLockKey = value; }
+        }
+
         /// <summary>
-        /// Key, that will be used when report will be exporetd. Can have same key as XmlValueKey.
+        /// The sizes are stored as given, without range checks.
         /// </summary>
-        public string ReportKey { get { return _reportKey; } set { _reportKey = value; } }
-        /// <summary>
-        /// Key, that will be used when .SPR project wil be saved/loaded. Can have same key as ReportKey.
-        /// </summary>
-        public string XmlValueKey { get { return _xmlValueKey; } set { _xmlValueKey = value; } }
-        /// <summary>
-        /// Key, that will be used when .SPR project wil be saved/loaded. Can have same key as ReportKey.
-        /// </summary>
-        public string XmlLockKey { get { return _xmlLockKey; } set { _xmlLockKey = value; } }
-        /// <summary>
-        /// Specify width of textbox
-        /// </summary>
-        public double Width { get { return _width; } set { _width = value; } }
-        /// <summary>
-        /// Specify height of textbox
-        /// </summary>
-        public double Height { get { return _height; } set { _height = value; } }
-        /// <summary>
-        /// These setters assign directly without Undo.OnChangingField, unlike BaseObjAttrib.Parent
-        /// and LogicalEncoderCombItemM.AxisNumber.
-        /// </summary>
-        public bool WrapText { get { return _wrapText; } set { _wrapText = value; } }
-        public bool AcceptsReturn { get { return _acceptsReturn; } set { _acceptsReturn = value; } }
-        #endregion // Methods
+        public double Width
+        {
+            get { return _width; }
+            set { _width = value; }
+        }
+
+        public double Height
+        {
+            get { return _height; }
+            set { _height = value; }
+        }
+
+        public bool WrapText
+        {
+            get { return _wrapText; }
+            set { _wrapText = value; }
+        }
+
+        public bool AcceptsReturn
+        {
+            get { return _acceptsReturn; }
+            set { _acceptsReturn = value; }
+        }
+
+        public bool NeverLoseFocus
+        {
+            get { return _neverLoseFocus; }
+            set { _neverLoseFocus = value; }
+        }
+
+        #endregion
     }
-
 }

@@ -1,45 +1,38 @@
-using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Hold device configuration. Useful when dynamic re-configuration is supported
+    /// Stores configuration blobs keyed by name.
     /// </summary>
-    [DataContract]
+    [DataContract(IsReference = false)]
     class DeviceConfigurationM
     {
-        #region Members to serialize
-        /// <summary>
-        /// mapping of configurationName: Byte[]
-        /// </summary>
         [DataMember]
-        Dictionary<string, byte[]> _mapConfigurations = new Dictionary<string, byte[]>();
-        #endregion
+        private Dictionary<string, byte[]> _mapConfigurations = new Dictionary<string, byte[]>();
 
         /// <summary>
-        /// The getter returns null for an unknown key instead of throwing, and the setter adds or
-        /// replaces. A stored null cannot be told apart from a missing key. A null key throws, as
-        /// in Dictionary.
+        /// The getter returns null for an unknown key instead of throwing. The setter adds or
+        /// replaces the entry, and stores null if null is assigned.
         /// </summary>
         public byte[] this[string key]
         {
-            get 
+            get
             {
-                if (_mapConfigurations.ContainsKey(key))
-                    return _mapConfigurations[key];
-                else
+                if (!_mapConfigurations.ContainsKey(key))
+                {
                     return null;
+                }
+
+                return _mapConfigurations[key];
             }
-            set
-            {
-                _mapConfigurations[key] = value;
-            } 
+            set { _mapConfigurations[key] = value; }
         }
 
         public void Reset()
         {
+            // Removes every stored configuration, and this is not recorded for undo.
             _mapConfigurations.Clear();
         }
     }

@@ -1,11 +1,12 @@
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Plain id and display-name pair with no validation.
+    /// Plain data holder for a device group.
     /// </summary>
     class DeviceGroup
     {
         public string Id { get; set; }
         public string DisplayName { get; set; }
+        public bool DongleNotRequired { get; set; }
     }
 }

@@ -1,113 +1,134 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Xml;
-
+using System.Linq;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel.Document.Base;
 using SafePLC.Core;
+using System.Xml.Linq;
+using System.Reflection;
+using SafePLC.Core.Xml;
 using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-
 
 namespace SafePLC.MVVM.Model
 {
-  /// <summary>
-  /// Calls a loaded static method with the inputs dictionary as its only argument, then writes the
-  /// result to the To variable (default Acc).
-  /// </summary>
-  class DllFunction : BaseCode
-  {
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
-        {
-            // Error is cleared before each call so that a message left by an earlier call is not
-            // reported again. The callee reports through this key.
-            inputs["Error"] = "";
-        // The instance argument is null, so the loaded method must be static.
-        object result = _dllFunction.Invoke(null, new object[] { inputs });
-
-      if (!string.IsNullOrEmpty(inputs["Error"] as string))
-                AddErrorLine(ref error, (string)inputs["Error"]);
-
-      if (result == null)
-      {
-        // A null result also clears the target variable.
-        inputs[_targetVariable] = null;
-        return null;
-      }
-
-      object target = null;
-      if (inputs.ContainsKey(_targetVariable))
-          target = inputs[_targetVariable];
-
-      // When Acc holds null, the value in AccDefault supplies the type to check against. That key
-      // must exist, otherwise the indexer throws.
-      if (target == null && _targetVariable == "Acc")
-        target = inputs["AccDefault"];
-
-      // The result is stored when there is no target, when the types match, or always when the
-      // result is UInt32.
-      if (target == null || target.GetType() == result.GetType() || result.GetType() == typeof(UInt32))
-      {
-        inputs[_targetVariable] = result;
-      }
-      else if (target.GetType() == typeof(string))
-      {
-        // A string target receives the result's ToString().
-        inputs[_targetVariable] = result.ToString();
-      }
-      else
-      {
-                // Should not happen!
-                AddErrorLine(ref error, "Target type is different then type returned from DllFunction. Target type is: " + target.GetType().ToString() + " Returned type is: " + result.GetType().ToString());
-      }
-      // Always returns null; the outcome reaches the script only through inputs.
-      return null;
-    }
-
     /// <summary>
-    /// Returns the raw result without clearing Error or writing any target variable.
+    /// Script instruction that calls a static method loaded from an external library. The method
+    /// receives the whole inputs dictionary and writes its result into the target variable, which
+    /// defaults to Acc.
     /// </summary>
-    public object EvaluateDirect(Dictionary<string, object> inputs)
+    class DllFunction : BaseCode
     {
-      return _dllFunction.Invoke(null, new object[] { inputs });
-    }
+        private string _targetVariable;
+        private MethodInfo _dllFunction;
 
-    public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
-    {
-      DllFunction newDllFunction = new DllFunction();
-      newDllFunction._xmlPath = SafePLC.Core.Utilities.XmlExtension.GetXmlPath(parentNode);
+        public DllFunction() {}
 
-            if (!(parentNode is XmlElement))
+        /// <summary>
+        /// Copy constructor that lets subclasses such as CRCFunction reuse an already parsed
+        /// DllFunction. A null source leaves both fields unset.
+        /// </summary>
+        protected DllFunction(DllFunction src)
+        {
+            if (src != null)
             {
-                newDllFunction.AddErrorLine(ref error, "DllFunction parsing error: parentNode is not XmlElement.");
+                _targetVariable = src._targetVariable;
+                _dllFunction = src._dllFunction;
+            }
+        }
+                
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
+        {
+            // Reset before each call so the library function can report a message through
+            // inputs["Error"]. Any non-empty message is appended to error.
+            inputs["Error"] = "";
+
+            object evaleResult = _dllFunction.Invoke(null, new object[] { inputs });
+
+            if (!String.IsNullOrEmpty(inputs["Error"] as string))
+            {
+                AddErrorLine(ref error, (string)inputs["Error"]);
+            }
+
+            if (evaleResult == null)
+            {
+                inputs[_targetVariable] = null;
                 return null;
             }
 
-            newDllFunction._dllFunction = BaseFunction.LoadDllFunction(parentNode as XmlElement, inputs, ref error, newDllFunction);
-      if (newDllFunction._dllFunction == null)
-        return null;
+            object _targetObj = null;
+            if (inputs.ContainsKey(_targetVariable))
+            {
+                _targetObj = inputs[_targetVariable];
+            }
 
-      if(parentNode.Attributes["To"] != null)
-        newDllFunction._targetVariable = parentNode.Attributes["To"].InnerText;
-      else
-        newDllFunction._targetVariable = "Acc";
+            // When Acc holds no value yet, AccDefault supplies the type that the result is checked
+            // against.
+            if(_targetObj == null && _targetVariable == "Acc")
+            {
+                _targetObj = inputs["AccDefault"];
+            }
 
-      return newDllFunction;
+            // A uint result is always stored, whatever the target type. A string target receives
+            // the result's ToString. Any other type mismatch only reports an error and leaves the
+            // target unchanged.
+            if (_targetObj == null || (_targetObj.GetType() == evaleResult.GetType() || evaleResult.GetType() == typeof(uint)))
+            {
+                inputs[_targetVariable] = evaleResult;
+            }
+            else if (_targetObj.GetType() == typeof(String))
+            {
+                inputs[_targetVariable] = evaleResult.ToString();
+            }
+            else if (evaleResult.GetType().FullName.Equals("System.UInt32"))
+            {
+                inputs[_targetVariable] = evaleResult;
+            }
+            else
+            {
+                AddErrorLine(ref error, "Target type is different then type returned from DllFunction. Target type is: " + _targetObj.GetType().ToString() + " Returned type is: " + evaleResult.GetType().ToString());
+            }
+            // The result goes into inputs, so the return value is always null.
+            return null;
+        }
+
+        /// <summary>
+        /// Calls the library method and returns its raw result, without the Error handling or
+        /// target assignment.
+        /// </summary>
+        public object EvaluateDirect(Dictionary<string, object> inputs)
+        {
+            return _dllFunction.Invoke(null, new object[] { inputs });
+        }
+
+
+        public static new BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
+        {
+            DllFunction result = new DllFunction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
+
+            if (parentNode == null)
+            {
+                result.AddErrorLine(ref error, "DllFunction parsing error: parentNode is not XElement.");
+                return null;
+            }
+
+            result._dllFunction = BaseFunction.LoadDllFunction(parentNode, inputs, ref error, result);
+
+            if (result._dllFunction == null)
+            {
+                return null;
+            }
+
+            if (parentNode.Attribute("To") != null)
+            {
+                result._targetVariable = parentNode.Attribute("To").Value;
+            }
+            else
+            {
+                result._targetVariable = "Acc";
+            }
+
+            return result;
+        }
     }
-
-    public DllFunction() { }
-
-    /// <summary>
-    /// A null source leaves both the method and the target unset.
-    /// </summary>
-    protected DllFunction(DllFunction src)
-    {
-      if (src != null)
-      {
-        _targetVariable = src._targetVariable;
-        _dllFunction = src._dllFunction;
-      }
-    }
-
-    string _targetVariable;
-    MethodInfo _dllFunction;
-  }
 }

@@ -2,483 +2,590 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.IO;
+using System.Xml;
+
+
 using SafePLC.Core;
 using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.ViewModel;
-using SafePLC.Core.Utilities.XmlParse;
-using SafePLC.Core.Settings;
-using System.Collections.ObjectModel;
-using SafePLC.Core.Utilities;
-using SafePLC.MVVM.View.Dialogs;
-using MsgBox = SafePLC.MVVM.ViewModel.MessageBoxVM;
-using MsgRes = SafePLC.MVVM.View.Dialogs.MessageResult;
 using SafePLC.Core.Utilities.UserRights;
+using SafePLC.Core.Settings;
+using SafePLC.Core.Utilities;
+using SafePLC.Core.Interfaces;
+
 
 namespace SafePLC.MVVM.Model
 {
+
     /// <summary>
-    /// Project document: the visual and logical trees, user groups with per-object rights, the
-    /// password lock and save details, serialized through the DataMember fields.
+    /// Project document root. Child 0 is always the visual tree and child 1 the logical tree. The
+    /// typed accessors below depend on that order.
     /// </summary>
-    [DataContract]
-    internal class DocumentM : ObjectM, ILockableObjectM
+    [DataContract(IsReference = false)]
+    class DocumentM : ObjectM, ILockableObjectM
     {
-        #region Serialized
-
         [DataMember]
-        private string _savedOnDateAsString;
-
+        string _savedOnDateAsString;
         [DataMember]
-        private string _savedToFileFullPath;
-
+        string _savedToFileFullPath;
         [DataMember]
-        private bool _isCompilationDirty = true;
-
+        string _tempFileFullPath;
         [DataMember]
-        private bool _isAutoArrangeActivated = true;
-
+        Guid? _activeSchemeId;
         [DataMember]
-        private Guid? _activeSchemeId;
-
+        bool _isGlobalNetworkMode;
         [DataMember]
-        private bool _isGlobalNetworkMode = false;
-
-        /// <summary>
-        /// List of User Groups in the page. Contains inforamtion about corresponding users.
-        /// </summary>
+        List<UserGroup> _userGroups = new List<UserGroup>();
         [DataMember]
-        private List<UserGroup> _userGroups = new List<UserGroup>();
-
+        string _libraryBranding;
         [DataMember]
-        private string _libraryBranding;
-
+        string _libraryVersion;
         [DataMember]
-        private string _libraryVersion;
-
+        string _developerName;
         [DataMember]
-        private string _developerName;
-
+        string _comment;
         [DataMember]
-        private string _comment;
-
+        bool _isCompilationDirty = true;
         [DataMember]
-        private string _deviceGroupId;
-
+        string _deviceGroupId;
         [DataMember]
-        private string _hashedPassword;
-
+        string _hashedPassword;
         [DataMember]
-        private DateTime _lockedTime;
-
+        DateTime _lockedTime;
         [DataMember]
-        private string _lockedBy;
-
+        string _lockedBy;
         [DataMember]
-        private bool _isBrowserFiltered;
-
+        bool _isBrowserFiltered;
         [DataMember]
-        private LibraryViewSettings _libraryViewSettings;
-
+        LibraryViewSettings _libraryViewSettings;
         [DataMember]
-        private string _creationDateAsString;
-
+        string _Import;
         [DataMember]
-        private string _licenceID;
+        Dictionary<string, byte[]> _packedDocuments;
+        [DataMember]
+        Dictionary<string, string> _configurationMappingTocMap;
 
-        #endregion Serialized
+        public DocumentM(string libraryBranding, string libraryVersion, String deviceGroupId)
+        {
+            // The attach order is fixed because VisualTreeM and LogicalTreeM read children by
+            // index 0 and 1. Attaching in another order would make those casts throw.
+            AttachChild(new VisualTreeM(), 0);
+            AttachChild(new LogicalTreeM(), 1);
 
-        #region Public Props
+            // A new document starts with a copy of every database group. The false flag is passed
+            // on to each copied group.
+            List<UserGroup> databaseGroups = SafePlcApi.Current.UserRightsManager.GetUserGroupsFromDatabase();
+            UserGroups = databaseGroups.ConvertAll(t => new UserGroup(t, false));
+
+            // The check comes after the trees and groups are built, so a null branding still
+            // throws, but only once that work is done.
+            if (libraryBranding == null)
+                throw new ArgumentNullException("libraryBranding");
+            _libraryBranding = libraryBranding;
+            _libraryVersion = libraryVersion;
+            _deviceGroupId = deviceGroupId;
+        }
+
         public VisualTreeM VisualTreeM
         {
-            get
-            {
-                // Relies on the constructor attaching the visual tree at index 0 and the logical
-                // tree at index 1.
-                return (VisualTreeM)this.ChildrenM.ElementAt<ObjectM>(0);
-            }
+            get { return (VisualTreeM)ChildrenM.ElementAt(0); }
         }
 
         public LogicalTreeM LogicalTreeM
         {
-            get
-            {
-                return (LogicalTreeM)this.ChildrenM.ElementAt<ObjectM>(1);
-            }
+            get { return (LogicalTreeM)ChildrenM.ElementAt(1); }
         }
 
         public string SavedOnDateAsString
         {
-            get { return this._savedOnDateAsString; }
+            get { return _savedOnDateAsString; }
             set
             {
-                if (value == this._savedOnDateAsString) return;
-                // Undo receives the field by name; keep the string in step with the field if it is
-                // renamed. Properties set without Undo, such as ActiveSchemeId, are not recorded.
-                Undo.OnChangingField(this, "_savedOnDateAsString", this._savedOnDateAsString, value, true, false);
-                this._savedOnDateAsString = value;
-            }
-        }
-
-        public string CreationDateAsString
-        {
-            get { return this._creationDateAsString; }
-            set
-            {
-                if (value == this._creationDateAsString) return;
-                Undo.OnChangingField(this, "_creationDateAsString", this._creationDateAsString, value, true, false);
-                this._creationDateAsString = value;
+                if (value == _savedOnDateAsString)
+                    return;
+                Undo.OnChangingField(this, "_savedOnDateAsString", _savedOnDateAsString, value);
+                _savedOnDateAsString = value;
             }
         }
 
         public string SavedToFileFullPath
         {
-            get { return this._savedToFileFullPath; }
+            get { return _savedToFileFullPath; }
             set
             {
-                if (value == this._savedToFileFullPath) return;
-                Undo.OnChangingField(this, "_savedToFileFullPath", this._savedToFileFullPath, value, true, false);
-                this._savedToFileFullPath = value;
+                if (value == _savedToFileFullPath)
+                    return;
+                Undo.OnChangingField(this, "_savedToFileFullPath", _savedToFileFullPath, value);
+                _savedToFileFullPath = value;
             }
         }
 
-        public string LicenceID
+        public string TempFileFullPath
         {
-            get { return this._licenceID; }
+            get { return _tempFileFullPath; }
             set
             {
-                if (value == this._licenceID) return;
-                Undo.OnChangingField(this, "_licenceID", this._licenceID, value, true, false);
-                this._licenceID = value;
+                if (value == _tempFileFullPath)
+                    return;
+                Undo.OnChangingField(this, "_tempFileFullPath", _tempFileFullPath, value);
+                _tempFileFullPath = value;
             }
         }
 
+        /// <summary>
+        /// Unlike the neighbouring properties, this setter bypasses undo tracking. Changing the
+        /// active scheme is therefore not undoable and does not mark the document dirty.
+        /// </summary>
         public Guid? ActiveSchemeId
         {
             get { return _activeSchemeId; }
             set { _activeSchemeId = value; }
         }
 
-        /// <summary>
-        /// If true, global network mode for page is activated
-        /// </summary>
         public bool IsGlobalNetworkMode
         {
-            get { return _isGlobalNetworkMode; }
+            get
+            {
+                return _isGlobalNetworkMode;
+            }
             set
             {
-                if (value == _isGlobalNetworkMode) return;
-
-                Undo.OnChangingField(this, "_isGlobalNetworkMode", this._isGlobalNetworkMode, value, true, true);
+                if (value == _isGlobalNetworkMode)
+                {
+                    return;
+                }
+                // The two trailing flags appear to map to makeDocumentDirty and forBackupOnly, as
+                // spelled out in DeviceGroupId below.
+                Undo.OnChangingField(this, "_isGlobalNetworkMode", _isGlobalNetworkMode, value, true, true);
                 _isGlobalNetworkMode = value;
             }
         }
 
-        /// <summary>
-        /// List of User Groups in the page. Contains inforamtion about corresponding users.
-        /// </summary>
         public List<UserGroup> UserGroups
         {
-            get { return this._userGroups; }
-            set { this._userGroups = value; }
+            get { return _userGroups; }
+            set { _userGroups = value; }
         }
 
-        public string LibraryBranding { get { return _libraryBranding; } }
+        public string LibraryBranding
+        {
+            get { return _libraryBranding; }
+        }
 
         public string LibraryVersion
         {
-            get { return this._libraryVersion; }
-            set { this._libraryVersion = value; }
+            get { return _libraryVersion; }
         }
 
+        /// <summary>
+        /// DeveloperName, Comment and IsCompilationDirty write the field directly, with no undo
+        /// record and no equality check.
+        /// </summary>
         public string DeveloperName
         {
-            get { return this._developerName; }
-            set { this._developerName = value; }
+            get { return _developerName; }
+            set
+            {
+                _developerName = value;
+            }
         }
 
-        public string  Comment
+        public string Comment
         {
-            get { return this._comment; }
-            set { this._comment = value; }
+            get { return _comment; }
+            set
+            {
+                _comment = value;
+            }
         }
 
         public bool IsCompilationDirty
         {
-            get { return this._isCompilationDirty; }
-            set { this._isCompilationDirty = value; }
-        }
-
-        public bool IsAutoArrangeActivated
-        {
-            get { return this._isAutoArrangeActivated; }
-            set { this._isAutoArrangeActivated = value; }
+            get { return _isCompilationDirty; }
+            set
+            {
+                _isCompilationDirty = value;
+            }
         }
 
         public string DeviceGroupId
         {
-            get { return this._deviceGroupId; }
+            get { return _deviceGroupId; }
             set
             {
-                if (value == this._deviceGroupId) return;
-                Undo.OnChangingField(this, "_deviceGroupId", this._deviceGroupId, value, true, true);
-                this._deviceGroupId = value;
+                if (value == _deviceGroupId)
+                    return;
+                // This is recorded only for backup and marks the document dirty, so it is not
+                // meant to appear as a normal user undo step.
+                Undo.OnChangingField(this, "_deviceGroupId", _deviceGroupId, value, makeDocumentDirty : true, forBackupOnly : true);
+                _deviceGroupId = value;
             }
         }
 
         public string HashedPassword
         {
-            get { return this._hashedPassword; }
+            get { return _hashedPassword; }
             private set
             {
-                if (this._hashedPassword == value) return;
-                Undo.OnChangingField(this, "_hashedPassword", this._hashedPassword, value, true, true);
-                this._hashedPassword = value;
+                if (_hashedPassword == value)
+                    return;
+                // The lock fields are recorded the same way as DeviceGroupId, so that locking and
+                // unlocking dirty the document.
+                Undo.OnChangingField(this, "_hashedPassword", _hashedPassword, value, makeDocumentDirty : true, forBackupOnly : true);
+                _hashedPassword = value;
             }
         }
 
         public DateTime LockedTime
         {
-            get { return this._lockedTime; }
+            get { return _lockedTime; }
             private set
             {
-                if (this._lockedTime == value) return;
-                Undo.OnChangingField(this, "_lockedTime", this._lockedTime, value, true, true);
-                this._lockedTime = value;
+                if (_lockedTime == value)
+                    return;
+                Undo.OnChangingField(this, "_lockedTime", _lockedTime, value, makeDocumentDirty: true, forBackupOnly: true);
+                _lockedTime = value;
             }
         }
 
-        public string LockedBy
+        public String LockedBy
         {
-            get { return this._lockedBy; }
+            get { return _lockedBy; }
             private set
             {
-                if (this._lockedBy == value) return;
-                Undo.OnChangingField(this, "_lockedBy", this._lockedBy, value, true, true);
-                this._lockedBy = value;
+                if (_lockedBy == value)
+                    return;
+                Undo.OnChangingField(this, "_lockedBy", _lockedBy, value, makeDocumentDirty: true, forBackupOnly: true);
+                _lockedBy = value;
             }
         }
 
         public bool IsBrowserFiltered
         {
-            get { return this._isBrowserFiltered; }
+            get { return _isBrowserFiltered; }
             set
             {
-                if (value == this._isBrowserFiltered) return;
-                Undo.OnChangingField(this, "_isBrowserFiltered", this._isBrowserFiltered, value, true, false);
-                this._isBrowserFiltered = value;
+                if (value == _isBrowserFiltered)
+                    return;
+                Undo.OnChangingField(this, "_isBrowserFiltered", _isBrowserFiltered, value);
+                _isBrowserFiltered = value;
             }
         }
 
         public LibraryViewSettings LibraryViewSettings
         {
-            get { return this._libraryViewSettings; }
-            set { this._libraryViewSettings = value; }
-        } 
-
-        #endregion Public Props
-
-        #region Public Methods
-
-        public DocumentM(string libraryBranding, string libraryVersion, string deviceGroupId)
-        {
-            // Order matters: VisualTreeM and LogicalTreeM read the children by these indexes.
-            this.AttachChild(new VisualTreeM(), 0);
-            this.AttachChild(new LogicalTreeM(), 1);
-            // Groups are copied from the user database before the branding check, so a null
-            // branding throws only after that query.
-            this.UserGroups = SafePlcApi.Current.UserRightsManager.GetUserGroupsFromDatabase().ConvertAll<UserGroup>(t => new UserGroup(t, false));
-            if (libraryBranding == null)
-            {
-                throw new ArgumentNullException("libraryBranding");
-            }
-            _libraryBranding = libraryBranding;
-            this._libraryVersion = libraryVersion;
-            _deviceGroupId = deviceGroupId;
+            get { return _libraryViewSettings; }
+            set { _libraryViewSettings = value; }
         }
 
         /// <summary>
-        /// Method which Save some information before serialization is done.
+        /// XML document created when a SafeP file is imported.
+        /// Allows us to show differences between old and new file revisions.
+        /// </summary>
+        public XmlDocument Import
+        {
+            // A new XmlDocument is parsed from the stored string on every get, so changes to the
+            // returned document are never kept. Call the setter to persist them.
+            get
+            {
+                if (_Import == null)
+                    return null;
+
+                var doc = new XmlDocument();
+                doc.LoadXml(_Import);
+                return doc;
+            }
+            // The XML is stored as a string so it serialises as plain data. Assigning null throws
+            // NullReferenceException instead of clearing the value.
+            set { _Import = value.OuterXml; }
+        }
+
+        /// <summary>
+        /// This is called on when the *Active Document* is saving, so we can
+        /// remove objects that should not be saved off the document.
+        /// For example, we have a LibraryProperty in the PDM that is a reference to
+        /// the System's library.  We don't need to save that off because our system
+        /// is already going to be saving it off, and it also adds to the filesize
         /// </summary>
         public override void BeforeSave()
         {
+            // Tree references must be pruned before the library view settings are reduced to their
+            // document form.
             base.BeforeSave();
-
-            // Rights for objects no longer in either tree are dropped before serialization, and
-            // view settings are captured anew on every save.
-            this.RemoveUserRightsNullReferences();
-            this.LibraryViewSettings = LibraryViewSettings.SaveForDocument();
+            RemoveUserRightsNullReferences();
+            LibraryViewSettings = LibraryViewSettings.SaveForDocument();
         }
 
         /// <summary>
-        /// Brings the document's groups and their users in line with the database. Matching uses
-        /// UserGroup equality, and the list is changed in place, so references to UserGroups stay
-        /// valid.
+        /// This method updates the current PDM going to be opened
+        /// so that any updates to the users list also get updated 
         /// </summary>
         public void UpdateGroupList()
         {
-            // gets database group list
-            List<UserGroup> databaseGroup = SafePlcApi.Current.UserRightsManager.GetUserGroupsFromDatabase();
-            // gets document group list
-            List<UserGroup> documentGroup = this.UserGroups;
+            List<UserGroup> databaseGroups = SafePlcApi.Current.UserRightsManager.GetUserGroupsFromDatabase();
+                        
+            var pdmGroups = UserGroups;
+            // Except compares with UserGroup equality, so groups match by whatever Equals defines
+            // rather than by reference.
+            UserGroup[] databaseOnly = databaseGroups.Except(pdmGroups).ToArray();
 
-            // create reciprocal lists
-            // groups that are present in database but absent in document
-            UserGroup[] intoDocsList = databaseGroup.Except(documentGroup).ToArray();
+            UserGroup[] pdmOnly = pdmGroups.Except(databaseGroups).ToArray();
 
-            // groups that are absent in database but present in document
-            UserGroup[] delFromDocsList = documentGroup.Except(databaseGroup).ToArray();
+            // Groups that exist only in the database are added at the end, and groups that exist
+            // only in the document are removed. After both steps the list has the same count as
+            // the database list.
+            foreach (UserGroup group in databaseOnly)
+                pdmGroups.Add(new UserGroup(group, false));
+          
+            foreach (UserGroup group in pdmOnly)
+                pdmGroups.Remove(group);
 
-            // add groups to document
-            foreach (UserGroup group in intoDocsList)
-            {
-                // Both difference sets are taken with ToArray before either loop, so documentGroup
-                // is not changed while Except still reads it. New groups are added as copies.
-                documentGroup.Add(new UserGroup(group, false));
-            }
-
-            // del groups from document
-            foreach (UserGroup group in delFromDocsList)
-            {
-                documentGroup.Remove(group);
-            }
-
-            // Runs after additions and removals, so newly added groups also get their users merged
-            // from the database group.
-            for (int i = 0; i < documentGroup.Count; ++i)
-            {
-                UserGroup matchingGroup = databaseGroup.FirstOrDefault(g => g.Equals(documentGroup[i]));
-                if (matchingGroup != null)
-                {
-                    UpdateUserList(documentGroup[i], matchingGroup);
-                }
-            }
+            // Users are paired with the database group that is equal to each document group, so
+            // the order of the two lists does not matter.
+            for (int i = 0; i < pdmGroups.Count; i++)
+                UpdateUserList(pdmGroups[i], databaseGroups.FirstOrDefault(g => g.Equals(pdmGroups[i])));
         }
 
         /// <summary>
-        /// Locked state is only the presence of a hash; ResetPassword clears it together with the
-        /// lock time and owner.
+        /// Determine if the PDM has a password and therefore is locked or not.
         /// </summary>
+        /// <returns></returns>
         public bool IsLocked()
         {
-            return this.HashedPassword != null;
+            // A document counts as locked exactly when a password hash is stored. ResetPassword
+            // clears the hash to null.
+            return HashedPassword != null;
         }
 
         public void SetPassword(string newPassword, string lockedBy)
         {
-            this.HashedPassword = PasswordHash.CreateHash(newPassword);
-            // Local time of the machine that sets the lock.
-            this.LockedTime = DateTime.Now;
-            this.LockedBy = lockedBy;
+            HashedPassword = PasswordHash.CreateHash(newPassword);
+            // The lock time uses local time, not UTC.
+            LockedTime = DateTime.Now;
+            LockedBy = lockedBy;
         }
 
         public bool ValidatePassword(string password)
         {
-            // An unlocked document accepts no password, not even an empty one.
-            return this.HashedPassword != null && PasswordHash.ValidatePassword(password, this.HashedPassword);
+            // Returns false for a document with no password, so it cannot be used to check an
+            // unlocked document.
+            return HashedPassword != null && PasswordHash.ValidatePassword(password, HashedPassword);
         }
 
+        /// <summary>
+        /// Clears the PDM's password so that the PDM is Unlocked and no longer hidden
+        /// </summary>
         public void ResetPassword()
         {
-            this.HashedPassword = null;
-            this.LockedTime = default(DateTime);
-            this.LockedBy = null;
+            HashedPassword = null;
+            // default(DateTime) marks the document as not locked. The equality check in the setter
+            // skips the undo record if the time was already the default.
+            LockedTime = new DateTime();
+            LockedBy = null;
         }
 
-        #endregion Public Methods
+        public Dictionary<String, List<IBaseProperty>> GetDictionaryOfProperties()
+        {
+            return null;
+        }
 
-        #region Private Methods
+        public List<String> AddProperties(Dictionary<String, List<IBaseProperty>> props)
+        {
+            return null;
+        }
+        public void ResetProperties()
+        {
+            return;
+        }
+        /// <summary>
+        /// An existing entry for the same path is replaced. Keys are compared case-sensitively, as
+        /// the default dictionary comparer does.
+        /// </summary>
+        public void AddDocument(string path, byte[] content)
+        {
+            // The dictionary is created lazily, so documents without packed files serialise it as
+            // null.
+            if (_packedDocuments == null) _packedDocuments = new Dictionary<string, byte[]>();
+            if (_packedDocuments.ContainsKey(path))
+            {
+                _packedDocuments.Remove(path);
+            }
+            _packedDocuments.Add(path, content);
+        }
+        public IEnumerable<string> PackedFileNames
+        {
+            get { return _packedDocuments != null ? _packedDocuments.Keys.ToList() : new List<string>(); }
+        }
+
+        public bool ContainsFile (string path)
+        {
+            return (_packedDocuments != null && _packedDocuments.ContainsKey(path));
+        }
+
+        public byte[] GetDocumentContent(string path)
+        {
+            if (_packedDocuments != null && _packedDocuments.ContainsKey(path))
+            {
+                return _packedDocuments[path];
+            }
+            else
+            {
+                // A missing file is reported to the user with a message box and then returns null.
+                // Do not call this from non-UI or batch code expecting silence.
+                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox( 
+                    LocalizationMgr.GetStringFormat("IDS_Save_SafePMT_Warning_Text", path),
+                    LocalizationMgr.GetString("IDS_Save_SafePMT_Warning"), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                return null;
+            }
+        }
+
+        internal void AddConfigurationMappingToc(string key, string configurationMappingToc)
+        {
+            if(_configurationMappingTocMap == null)
+            {
+                _configurationMappingTocMap = new Dictionary<string,string>();
+            }
+            if (_configurationMappingTocMap.ContainsKey(key))
+            {
+                _configurationMappingTocMap.Remove(key);
+            }            
+            _configurationMappingTocMap.Add(key, configurationMappingToc);
+        }
+
+        public Stream GetDocumentContentStream(string filePath)
+        {
+            var content = GetDocumentContent(filePath);
+            // A null stream is returned when the content is missing. The message box has already
+            // been shown by then.
+            return content != null ? new MemoryStream(content) : null;
+        }
 
         /// <summary>
-        /// Users are matched by User equality; added users are new objects owned by the document
-        /// group, not the database ones.
+        /// Writes all documents to disk, using the path specified.
         /// </summary>
-        private void UpdateUserList(UserGroup documentGroup, UserGroup databaseGroup)
+        /// <example>
+        /// When filename is "c:\somelib\somedoc.SafePLC", documents
+        /// will be saved to "c:\somelib\included\..."
+        /// </example>
+        /// <param name="filename"></param>
+        public void SaveDocuments(string filename)
         {
-            // gets database user list
-            List<User> databaseUser = databaseGroup.UserList;
-            // gets document user list
-            List<User> documentUser = documentGroup.UserList;
-
-            // create reciprocal lists
-            // users that are present in database but absent in document
-            User[] intoDocsList = databaseUser.Except(documentUser).ToArray();
-            // users that are absent in database but present in document
-            User[] delFromDocsList = documentUser.Except(databaseUser).ToArray();
-
-            // add users to document
-            foreach (User user in intoDocsList)
+            if (filename == null || _packedDocuments == null)
+                return;
+            // Only the file name of each stored path is used. Two entries with the same file name
+            // in different folders overwrite each other, and the last one enumerated wins.
+            string folder = Path.GetDirectoryName(filename) + "\\included";
+            if (!Directory.Exists(folder))
+                Directory.CreateDirectory(folder);
+            foreach (var path in _packedDocuments.Keys)
             {
-                documentUser.Add(new User(user.Name, documentGroup));
-            }
-            // del users from document
-            foreach (User user in delFromDocsList)
-            {
-                documentUser.Remove(user);
+                File.WriteAllBytes(folder
+                    + "\\"
+                    + Path.GetFileName(path), _packedDocuments[path]);
             }
         }
 
         /// <summary>
-        /// Keeps saved rights only for objects still in the visual or logical tree. Each id costs a
-        /// walk of both trees, so the work grows with the number of rights times the tree size.
+        /// This merges the slave and master UserGroup objects
+        /// so that when the PDM is opened we are always using the master user list.
         /// </summary>
-        private void RemoveUserRightsNullReferences()
+        /// <param name="documentGroup"></param>
+        /// <param name="databaseGroup"></param>
+
+        void UpdateUserList(UserGroup documentGroup, UserGroup databaseGroup)
         {
-            foreach (UserGroup group in this.UserGroups)
+            // Nulls are skipped. This protects against a null group produced by the pairing
+            // in UpdateGroupList.
+            if (documentGroup == null || databaseGroup == null)
+                return;
+
+            var databaseU = databaseGroup.UserList;
+            var documentU = documentGroup.UserList;
+
+            // Users are compared by User equality. Missing users are recreated by name so that
+            // they belong to the document group, and their rights start fresh.
+            User[] databaseO = databaseU.Except(documentU).ToArray();
+            User[] documentO = documentU.Except(databaseU).ToArray();
+
+            foreach (User user in databaseO)
+                documentU.Add(new User(user.Name, documentGroup));
+
+            foreach (User user in documentO)
+                documentU.Remove(user);
+        }
+
+        ///We need to remove any user rights that are applied to an object, but this object got deleted
+        void RemoveUserRightsNullReferences()
+        {
+            foreach (var group in UserGroups)
             {
-                foreach (User user in group.UserList)
+                foreach (var user in group.UserList)
                 {
-                    //id to delete from user rights
-                    List<Guid> toRemove = new List<Guid>();
-                    
-                    foreach (Guid id in user.UserRights.Select(t => t.Key))
+                    // Keys to remove are collected first. Removing them while enumerating
+                    // UserRights would throw InvalidOperationException.
+                    var cloneSet = new List<Guid>();
+
+                    foreach (var userRightKey in user.UserRights.Select(t => t.Key))
                     {
-                        bool isObjectPresent = IsObjectPresnetInTree(id, this.VisualTreeM) || IsObjectPresnetInTree(id, this.LogicalTreeM);
-                        if (!isObjectPresent)
-                        {
-                            toRemove.Add(id);
-                        }
+                        bool isID = IsObjectPresnetInTree(userRightKey, VisualTreeM) 
+                            || IsObjectPresnetInTree(userRightKey, LogicalTreeM);
+
+                        if (!isID)
+                            cloneSet.Add(userRightKey);
                     }
 
-                    // Removal waits until the keys have been read, so UserRights is not changed
-                    // while it is being enumerated.
-                    toRemove.ForEach(t =>
-                    {
-                        user.UserRights.Remove(t);
-                    });
+                    cloneSet.ForEach((t) => { user.UserRights.Remove(t); });
                 }
             }
         }
 
         /// <summary>
-        /// Depth-first search with an explicit stack, so deep trees need no recursion; the root
-        /// itself is not compared, only its descendants.
+        /// This method passed in the owning id and an owning tree. The tree is travere via DFS
+        /// to determine if the id exists
         /// </summary>
-        private bool IsObjectPresnetInTree(Guid id, ObjectM tree)
+        /// <param name="id"></param>
+        /// <param name="tree"></param>
+        /// <returns></returns>
+        bool IsObjectPresnetInTree(Guid id, ObjectM tree)
         {
-            ObservableCollection<ObjectM> children = tree.ChildrenM;
-            Stack<ObjectM> objectsForSearch = new Stack<ObjectM>();
-            foreach (ObjectM child in children)
+            // The root node itself is never compared. Only its descendants are searched, so an id
+            // equal to a tree root counts as absent.
+            if (tree == null) return false;
+
+            var treeChildren = tree.ChildrenM;
+
+            // An explicit stack is used instead of recursion, so deep trees cannot overflow the
+            // call stack.
+            var stack = new Stack<ObjectM>();
+
+            //Push each node's children to the stack for later transversal
+            foreach (var child in treeChildren)
+                stack.Push(child);
+
+            //Stack is empty meaning we have searched the whole tree
+            while (stack.Count > 0)
             {
-                objectsForSearch.Push(child);
-            }
-            while (objectsForSearch.Count > 0)
-            {
-                ObjectM temp = objectsForSearch.Pop();
-                if (temp.Id.Equals(id))
-                {
+                ObjectM node = stack.Pop();
+
+                //Node that owns this UsersRights Object is present return true
+                if (node.Id.Equals(id))
                     return true;
-                }
-                else
-                {
-                    foreach (ObjectM child in temp.ChildrenM)
-                    {
-                        objectsForSearch.Push(child);
-                    }
-                }
+
+                //Else add all the node's children
+                foreach (var child in node.ChildrenM)
+                    stack.Push(child);
             }
+
             return false;
         }
 
-        #endregion Private Methods
+        public bool IsHide()
+        {
+            return false;
+        }
+
+        public void SetHide(bool val)
+        {
+        }
     }
 }

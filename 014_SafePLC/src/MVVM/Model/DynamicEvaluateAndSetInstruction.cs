@@ -1,232 +1,287 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Windows;
-using System.Xml;
-using SafePLC.Core.Configuration;
+using System.Xml.Linq;
 using SafePLC.Core.Utilities;
-using SafePLC.Core;
-using SafePLC.Core.DebugExport;
-using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.Core.Xml;
 using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.MVVM.ViewModel.Document;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Evaluate expression {} and save it to Inputs["Acc"]. Type conversion: Expression result -> Target variable type (looks for target type or argument type).
+    /// Evaluates a brace-wrapped property path on the current element, which may contain nested
+    /// paths, and stores the result in a target variable converted to a chosen type.
     /// </summary>
     class DynamicEvaluateAndSetInstruction : BaseInstruction
     {
-        string _targetVariable;
-        string _targetType;
+        private string _targetVariable;
+        private string _targetType;
 
-        /// <summary>
-        /// Requires CurrentObject to be an ElementObjectVM. CurrentPropertyName is read with the
-        /// indexer, so both keys must exist; Parse adds them with null values.
-        /// </summary>
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            object currentObject = inputs["CurrentObject"];
-            if (currentObject == null || !(currentObject is ElementObjectVM))
+            // Indexing throws KeyNotFoundException if the key is absent, which is why the parser
+            // pre-registers CurrentObject and CurrentPropertyName.
+            object objectVM = inputs["CurrentObject"];
+
+            if (objectVM == null || !(objectVM is ElementObjectVM))
             {
                 AddErrorLine(ref error, "Missing CurrentObject in inputs");
                 return null;
             }
-            object currentPropertyName = inputs["CurrentPropertyName"];
-            
-            ElementObjectVM currentObjectVM = (ElementObjectVM)currentObject;
-            object result = CascadeEvaluation(inputs, currentObjectVM, (string)currentPropertyName, Right, ref error);
 
-            // A failed or empty lookup clears the target so a stale value is not kept.
-            if (result == null)// throw away old value
+            object currentPropertyName = inputs["CurrentPropertyName"];
+
+            ElementObjectVM eovm = (ElementObjectVM)objectVM;
+
+            object acc = CascadeEvaluation(inputs, eovm, (string)currentPropertyName, Right, ref error);
+
+            // A failed evaluation sets the target to null, so a stale value is never left behind.
+            if (acc == null)
             {
                 inputs[_targetVariable] = null;
                 return null;
             }
 
-            //set argument type from target type
-            Type setType = null;
+            // The target type is taken from the declared Type attribute first, then from the type
+            // the variable already holds, and finally from the type of AccDefault.
+            Type t = null;
+
             if (!string.IsNullOrEmpty(_targetType) && GetDefaultVariableValue(_targetType) != null)
-                setType = GetDefaultVariableValue(_targetType).GetType();
+            {
+                t = GetDefaultVariableValue(_targetType).GetType();
+            }
             else if (inputs.ContainsKey(_targetVariable) && inputs[_targetVariable] != null)
-                setType = inputs[_targetVariable].GetType();
-            //else infers from expression
-            else
-                setType = inputs["AccDefault"].GetType();
-
-            // This branch does not return early and falls through to the final return null.
-            if (setType == typeof(string))
             {
-                var convertedValue = result.ToStringInvariant();
-                if (convertedValue == null)
-                {
-                    AddErrorLine(ref error, "Cannot Set null to {" + _targetVariable + "}. Right side is: " + Right);
-                }
-                else
-                    inputs[_targetVariable] = convertedValue;
+                t = inputs[_targetVariable].GetType();
             }
-            else if (setType == typeof(bool))
+            else
             {
-                bool? convertedValue;
-                convertedValue = null;
-                if (result.GetType() == typeof(bool))
-                    convertedValue = (bool)result;
-                else if (result.GetType() == typeof(string))
-                {
-                    // Only the exact, case-sensitive strings "True" and "False" convert. "true" is
-                    // reported as a null assignment.
-                    if ((string)result == "True")
-                        convertedValue = true;
-                    else if ((string)result == "False")
-                        convertedValue = false;
-                }
+                t = inputs["AccDefault"].GetType();
+            }
 
-                if (convertedValue == null)
+            if (t == typeof(string))
+            {
+                var value = acc.ToStringInvariant();
+
+                if (value == null)
                 {
                     AddErrorLine(ref error, "Cannot Set null to {" + _targetVariable + "}. Right side is: " + Right);
+                    return null;
                 }
-                else
-                    inputs[_targetVariable] = convertedValue.Value;
+
+                inputs[_targetVariable] = value;
+                return null;
+            }
+
+            if (t == typeof(bool))
+            {
+                bool? value = null;
+
+                if (acc.GetType() == typeof(bool))
+                {
+                    value = (bool)acc;
+                }
+                else if (acc.GetType() == typeof(string))
+                {
+                    // Only the exact text "True" or "False" is accepted; other casing is treated
+                    // as no value.
+                    if (((string)acc) == "True")
+                    {
+                        value = true;
+                    }
+                    else if (((string)acc) == "False")
+                    {
+                        value = false;
+                    }
+                }
+
+                if (value == null)
+                {
+                    AddErrorLine(ref error, "Cannot Set null to {" + _targetVariable + "}. Right side is: " + Right);
+                    return null;
+                }
+
+                inputs[_targetVariable] = value.Value;
 
                 return null;
             }
-            else if (setType == typeof(short) || setType == typeof(ushort) || setType == typeof(int) || setType == typeof(long) || setType == typeof(double))
+
+            // Numeric targets accept only an int or double source. A string such as "5" is
+            // rejected.
+            if (t == typeof(Int16) || t == typeof(UInt16) || t == typeof(UInt32) || t == typeof(int) || t == typeof(Int64) || t == typeof(double))
             {
-                // Only int or double results convert. Any other source type, such as long, is
-                // reported as a null assignment. The value passes through double before the cast,
-                // so 2.7 stored to an int target becomes 2.
-                double? convertedValue;
-                convertedValue = null;
-                if (result.GetType() == typeof(int))
-                    convertedValue = (int)result;
-                else if (result.GetType() == typeof(double))
-                    convertedValue = (double)result;
-                
-                if (convertedValue == null)
+                double? value = null;
+
+                if (acc.GetType() == typeof(int))
+                {
+                    value = (int)acc;
+                }
+                else if (acc.GetType() == typeof(double))
+                {
+                    value = (double) acc;
+                }
+
+                if (value == null)
                 {
                     AddErrorLine(ref error, "Cannot Set null to {" + _targetVariable + "}. Right side is: " + Right);
+                    return null;
                 }
-                else if (setType == typeof(short))
-                    inputs[_targetVariable] = (short)convertedValue.Value;
-                else if (setType == typeof(ushort))
-                    inputs[_targetVariable] = (ushort)convertedValue.Value;
-                else if (setType == typeof(int))
-                    inputs[_targetVariable] = (int)convertedValue.Value;
-                else if (setType == typeof(long))
-                    inputs[_targetVariable] = (long)convertedValue.Value;
-                else if (setType == typeof(double))
-                    inputs[_targetVariable] = (double)convertedValue.Value;
-                
+
+                // Each cast from double truncates toward zero. Out of range values are not
+                // checked, so 70000.0 cast to Int16 gives an unspecified result.
+                if (t == typeof(Int16))
+                {
+                    inputs[_targetVariable] = (Int16)(value.Value);
+                }
+                else if (t == typeof(UInt16))
+                {
+                    inputs[_targetVariable] = (UInt16)(value.Value);
+                }
+                else if (t == typeof(UInt32))
+                {
+                    inputs[_targetVariable] = (UInt32)value.Value;
+                }
+                else if (t == typeof(int))
+                {
+                    inputs[_targetVariable] = (int)(value.Value);
+                }
+                else if (t == typeof(Int64))
+                {
+                    inputs[_targetVariable] = (Int64)(value.Value);
+                }
+                else if (t == typeof(double))
+                {
+                    inputs[_targetVariable] = value.Value;
+                }
+
                 return null;
             }
-            else
-                AddErrorLine(ref error, "Target type is not string, bool, int, int64 and double. Target type is: " + ((setType != null) ? setType.ToString() : "null"));
 
+            AddErrorLine(ref error, "Target type is not string, bool, int, int64 and double. Target type is: " + (t != null ? t.ToString() : "null"));
             return null;
         }
 
         /// <summary>
-        /// Resolves nested references innermost first. For "{Axis{Index}}" with Index = 2, the
-        /// inner "{Index}" is replaced to give "Axis2", which is then looked up as a property path.
+        /// Resolves the inner braces first, so "{{A}.B}" evaluates {A}, substitutes its text, and
+        /// then resolves the path that results.
         /// </summary>
         private object CascadeEvaluation(Dictionary<string, object> inputs, ElementObjectVM currentObjectVM, string currentPropertyName, string right, ref string error)
         {
-            // The text must start with '{' and end with '}' exactly. Right is the untrimmed node
-            // text, so surrounding whitespace fails this check.
             if (right.Length < 3 || right[0] != '{' || right[right.Length - 1] != '}')
             {
                 AddErrorLine(ref error, "Right side is not property path, cannot evalute it using DynamicEvaluateAndSetInstruction. Right side is: " + right);
                 return null;
             }
+
             right = right.Substring(1, right.Length - 2);
 
-            int start = right.IndexOf('{');
-            while (start != -1)
+            int openIndex = right.IndexOf('{');
+            while (openIndex != -1)
             {
-                int end = right.IndexOf('}');
-                // The first '}' is paired with the first '{'. A '}' occurring before that '{'
-                // rejects the path.
-                if (end == -1 || end - start < 1)
+                // This takes the first closing brace, not the matching one, so paths nested more
+                // than one level deep are not resolved as a whole.
+                int closeIndex = right.IndexOf('}');
+
+                if (closeIndex == -1 || (closeIndex - openIndex) < 1)
                 {
                     AddErrorLine(ref error, "Bracked are wrong placed in property path: " + right);
                     return null;
                 }
 
-                string subRight = right.Substring(start, end - start + 1);
-                object subResult = CascadeEvaluation(inputs, currentObjectVM, currentPropertyName, subRight, ref error);
-                // One unresolved inner reference aborts the whole path.
-                if (subResult == null)
-                    return null;
+                var inner = right.Substring(openIndex, (closeIndex - openIndex) + 1);
 
-                // Replace substitutes every occurrence of the same inner reference at once.
-                right = right.Replace(subRight, subResult.ToStringInvariant());
-                start = right.IndexOf('{');
-            }
-            
-            ElementObjectVM owner;
-            string ownerPropName;
-            // The property path is tried first. The inputs dictionary is only a fallback when the
-            // path yields null.
-            object result = currentObjectVM.GetValueFromPropertyPath(right, out owner, out ownerPropName, false);
+                var innerresult = CascadeEvaluation(inputs, currentObjectVM, currentPropertyName, inner, ref error);
 
-            if(result != null)
-            {
-                // Registers a change notification so the current property is re-evaluated when its
-                // source changes. This happens only when a current property name is known.
-                if (owner != null && !string.IsNullOrEmpty(currentPropertyName))
+                if (innerresult == null)
                 {
-                    if (!string.IsNullOrEmpty(ownerPropName))
-                        owner.AddPropertyNotification(ownerPropName, currentObjectVM, currentPropertyName, false);
-                    else//static property. Has no backing. Property value evaluation starts from right.
-                        PropertyEvaluator.AddNotificationForStaticProperty(right, owner, currentObjectVM, currentPropertyName);
+                    return null;
+                }
+
+                // Replace substitutes every occurrence of the same inner text at once.
+                right = right.Replace(inner, innerresult.ToStringInvariant());
+
+                openIndex = right.IndexOf('{');
+            }
+
+            // try to evaluate right as property path
+            ElementObjectVM leftObjectVM;
+            string leftPropertyName;
+            var acc = currentObjectVM.GetValueFromPropertyPath(right, out leftObjectVM, out leftPropertyName, false);
+
+            // Registers a change notification, so the current property is re-evaluated when the
+            // source property changes. This needs a property name to notify.
+            if (acc != null && leftObjectVM != null && !string.IsNullOrEmpty(currentPropertyName))
+            {
+                if (!string.IsNullOrEmpty(leftPropertyName))
+                {
+                    leftObjectVM.AddPropertyNotification(leftPropertyName, currentObjectVM, currentPropertyName, false);
+                }
+                else
+                {
+                    PropertyEvaluator.AddNotificationForStaticProperty(right, leftObjectVM, currentObjectVM, currentPropertyName);
                 }
             }
-            else if (result == null && inputs.ContainsKey(right))
-                result = inputs[right];
 
-            return result;
+            // try to evaluate right as local variable
+            if (acc == null && inputs.ContainsKey(right))
+            {
+                acc = inputs[right];
+            }
+
+            return acc;
         }
 
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            if (parentNode.Attributes["To"] != null)
+            if (parentNode.Attribute("To") != null)
             {
-                string type = null;
-                if (parentNode.Attributes["Type"] != null)
-                    type = parentNode.Attributes["Type"].InnerText;
+                string targetType = null;
 
-                return CreateSetInstructionFromString(parentNode, inputs, ref error, parentNode.Attributes["To"].InnerText, type);
+                if (parentNode.Attribute("Type") != null)
+                {
+                    targetType = parentNode.Attribute("Type").Value;
+                }
+
+                return CreateSetInstructionFromString(parentNode, inputs, ref error, parentNode.Attribute("To").Value, targetType);
             }
-            else
-            {
-                return CreateSetInstructionFromString(parentNode, inputs, ref error, null, null);
-            }
+
+            return CreateSetInstructionFromString(parentNode, inputs, ref error);
         }
-        public static BaseCode CreateSetInstructionFromString(XmlNode parentNode, Dictionary<string, object> inputs, ref string error, string targetVariable = null, string targetType = null)
-        {
-            DynamicEvaluateAndSetInstruction instr = new DynamicEvaluateAndSetInstruction();
-            instr._xmlPath = parentNode.GetXmlPath();
 
-            instr.Right = parentNode.InnerText;
-            if (instr.Right.Trim().Length == 0)
+        /// <summary>
+        /// The target variable defaults to Acc when no To attribute is given.
+        /// </summary>
+        public static BaseCode CreateSetInstructionFromString(XElement parentNode, Dictionary<string, object> inputs, ref string error, string targetVariable = null, string targetType = null)
+        {
+            DynamicEvaluateAndSetInstruction result = new DynamicEvaluateAndSetInstruction();
+
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
+
+            result.Right = parentNode.Value;
+
+            if (result.Right.Trim().Length == 0)
             {
-                instr.AddErrorLine(ref error, "Empty DynamicEvaluateAndSetInstruction instruction.");
+                result.AddErrorLine(ref error, "Empty DynamicEvaluateAndSetInstruction instruction.");
                 return null;
             }
 
             if (!string.IsNullOrEmpty(targetVariable))
-                instr._targetVariable = targetVariable;
+            {
+                result._targetVariable = targetVariable;
+            }
             else
-                instr._targetVariable = "Acc";//we can not specify variable, so lets default produce result to "Acc"
+            {
+                result._targetVariable = "Acc";
+            }
 
-            instr._targetType = targetType;
+            result._targetType = targetType;
 
-            // Both keys must exist because Evaluate reads them with the indexer. Callers fill the
-            // real values before evaluation.
+            // The keys are registered with null so that Evaluate can index them; the caller fills
+            // in the real values before evaluating.
             inputs["CurrentObject"] = null;
             inputs["CurrentPropertyName"] = null;
 
-            return instr;
+            return result;
         }
-     }
+    }
 }

@@ -1,12 +1,19 @@
 using System.Runtime.Serialization;
+using SafePLC.Core;
+using SafePLC.Core.UndoFw;
+using System.Windows;
+
 
 namespace SafePLC.MVVM.Model
 {
-    /// <summary>
-    /// Empty data contract type; everything it holds comes from ObjectM.
-    /// </summary>
-    [DataContract]
-    internal class ExportTreeM:ObjectM
+  /// <summary>
+  /// Data contract with no members of its own.
+  /// </summary>
+  [DataContract(IsReference = false)]
+  class ExportTreeM : ObjectM
+  {
+    public ExportTreeM()
     {
     }
+  }
 }

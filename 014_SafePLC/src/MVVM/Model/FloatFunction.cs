@@ -1,110 +1,118 @@
-using System;
 using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using SafePLC.Core.Utilities;
+using SafePLC.Core.Xml;
+using System;
+using System.Globalization;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Function that can hold property reference, sub code or string to be parsed as float
+    /// Double-valued function: a constant, a single {reference} into Inputs, parsed code, or a
+    /// plug-in library method, tried in that order.
     /// </summary>
-    class FloatFunction : BaseFunction
+    internal class FloatFunction : BaseFunction
     {
-        private double? _defaultValue = null;
-        private String _propertyReference = null;
+        private double? _defaultValue;
+        private string _propertyReference;
 
         /// <summary>
-        /// Sources are tried in order: literal constant, property reference, Code, DllFunction.
-        /// Every failure path returns 0.
+        /// For float return code, wrong float type can be returned. Every attempt to convert it to double is tried.
+        /// If unsuccessful error is set and 0 is returned. 
         /// </summary>
+        /// <param name="error"></param>
+        /// <returns></returns>
         public double GetDoubleValue(ref string error)
         {
+            // A parsed constant wins over every other source, including a reference or code set
+            // later.
             if (_defaultValue != null)
-                return (double)_defaultValue;
-            else if (_propertyReference != null)
+            {
+                return _defaultValue.Value;
+            }
+            if (_propertyReference != null)
             {
                 if (Inputs.ContainsKey(_propertyReference))
                 {
-                    object prop = Inputs[_propertyReference];
-                    if (prop is double)
-                        return (double)prop;
-                    else if (prop is String)
+                    object outValue = Inputs[_propertyReference];
+                    if (outValue is double)
+                    {
+                        return (double)outValue;
+                    }
+
+                    if (outValue is string)
                     {
                         double doubleValue;
-                        // The invariant culture makes "1.5" parse the same whatever the machine's
-                        // locale is.
-                        if (Double.TryParse(prop as String, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out doubleValue))
-                            return doubleValue;
-                        else
+                        // Invariant culture so "1.5" parses the same whatever the user's locale.
+                        if (double.TryParse(outValue as string, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
                         {
-                            AddErrorLine(ref error, "Input property " + _propertyReference + " is string, but value is not Double. Value is " + ((prop == null) ? null : prop.ToString()));
-                            return 0;
+                            return doubleValue;
                         }
-                    }
-                    else if (prop != null)
-                    {
-                        AddErrorLine(ref error, "Input property is " + prop.GetType().ToString() + " which is not supported as Double input.");
+                        AddErrorLine(ref error, "Input property " + _propertyReference + " is string, but value is not Double. Value is " + outValue);
                         return 0;
                     }
-                    else
+                    if (outValue != null)
                     {
-                        AddErrorLine(ref error, "Input property is null which is not supported as Double input.");
+                        AddErrorLine(ref error, "Input property is " + outValue.GetType() + " which is not supported as Double input.");
                         return 0;
                     }
-                }
-                else
-                {
-                    AddErrorLine(ref error, "Input property " + _propertyReference + " is not in Inputs dictionary");
+                    AddErrorLine(ref error, "Input property is null which is not supported as Double input.");
                     return 0;
                 }
+                AddErrorLine(ref error, "Input property " + _propertyReference + " is not in Inputs dictionary");
+                return 0;
             }
-            else if (Code != null)
+            if (Code != null)
             {
-                // Acc starts as a Double, so Set and Return treat Acc as Double by default.
+                // Acc and AccDefault are reset to doubles before each run so a null code return
+                // reads the accumulator; a non-double Acc falls back to AccDefault.
                 Inputs["Acc"] = 0.0;
                 Inputs["AccDefault"] = 0.0;
-                object value = Code.Evaluate(Inputs, ref error);
-                // When the code returns nothing, the result is Acc. If Acc no longer holds a
-                // Double, AccDefault is used instead, which starts at 0.0.
-                if (value == null)
+                object codeReturn = Code.Evaluate(Inputs, null, null, ref error);
+                if (codeReturn == null)
                 {
-                    if (Inputs["Acc"] is Double)
-                        return (Double)Inputs["Acc"];
-                    else
-                        return (Double)Inputs["AccDefault"];
+                    if ((Inputs["Acc"] is double))
+                    {
+                        return (double)Inputs["Acc"];
+                    }
+                    return (double)Inputs["AccDefault"];
                 }
-                else if (value.GetType() == typeof(Double))
-                    return (Double)value;
-                else if (value.GetType() == typeof(Int32))
-                    return (Int32)value;
-                else
-                    AddErrorLine(ref error, "Code return not Double type. Returned type is: " + value.GetType().ToString() + ".");
+                else if (codeReturn.GetType() == typeof(double))
+                {
+                    return (double)codeReturn;
+                }
+                else if (codeReturn.GetType() == typeof(int))
+                {
+                    // Int code returns are widened to double rather than reported as an error.
+                    return (int)codeReturn;
+                }
+                // After a wrong return type evaluation falls through to the plug-in method if one
+                // exists, otherwise returns 0.
+                AddErrorLine(ref error, "Code return not Double type. Returned type is: " + codeReturn.GetType() + ".");
             }
-
-            // Reached when Code is null or returned an unsupported type. The method is invoked as
-            // static and receives the Inputs dictionary.
             if (DllFunction != null)
             {
-                // Cleared before the call, because the DLL reports problems by leaving a non-empty
-                // string under "Error".
+                // "Error" is cleared before the call; the plug-in reports problems by writing a
+                // string into this key.
                 Inputs["Error"] = "";
-                object value = DllFunction.Invoke(null, new object[] { Inputs });
-                if (!String.IsNullOrEmpty(Inputs["Error"] as String))
-                    AddErrorLine(ref error, (String)Inputs["Error"]);
-                if (value == null)
+                object codeReturn = DllFunction.Invoke(null, new[] { Inputs });
+                if (!string.IsNullOrEmpty(Inputs["Error"] as string))
                 {
-                    return 0.0;
+                    AddErrorLine(ref error, (string)Inputs["Error"]);
                 }
-                else if (value.GetType() == typeof(Double))
-                    return (Double)value;
-                else
+                if (codeReturn == null)
                 {
-                    AddErrorLine(ref error, "DllFunction " + DllFunction.Name + " returned other then double type. Returned type is: " + value.GetType().ToString());
-                    return 0.0;
+                    return 0;
                 }
+                if (codeReturn.GetType() == typeof(double))
+                {
+                    return (double)codeReturn;
+                }
+                AddErrorLine(ref error, "DllFunction " + DllFunction.Name + " returned other then double type. Returned type is: " + codeReturn.GetType());
+                return 0;
             }
-
-            return 0.0;
+            return 0;
         }
 
         public override object GetValue(ref string error)
@@ -112,61 +120,59 @@ namespace SafePLC.MVVM.Model
             return GetDoubleValue(ref error);
         }
 
-        /// <summary>
-        /// Method to parse function from xml node
-        /// </summary>
-        /// <param name="parentNode">Xml node with the function definition</param>
-        /// <param name="error">Collected error text</param>
-        /// <returns>Parsed function</returns>
-        public new static FloatFunction Parse(XmlNode parentNode, ref string error)
+        public static FloatFunction Parse(XElement parentNode, ref string error)
         {
-            FloatFunction function = new FloatFunction();
-            function._xmlPath = parentNode.GetXmlPath();
+            FloatFunction newInstance = new FloatFunction();
+            newInstance.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            // Parse never returns null. On errors the function is returned empty, and
-            // GetDoubleValue then yields 0.0.
-            if (parentNode.ChildNodes.Count == 0)
+            if (!parentNode.HasElements && string.IsNullOrEmpty(parentNode.Value))
             {
-                function.AddErrorLine(ref error, "Empty function definition.");
+                newInstance.AddErrorLine(ref error, "Empty function definition.");
             }
-            else if (!parentNode.ChildNodes.OfType<XmlElement>().Any() && parentNode.ChildNodes.OfType<XmlText>().Any())
-            {
-                String innerText = parentNode.InnerText.Trim();
-                if (innerText.Length == 0)
+            else if (parentNode.Elements().Any(node => node.NodeType == XmlNodeType.Element))
+            {//Elements parentNode like Code, Execute...
+                XElement childNode = parentNode.Elements().First(t => t.NodeType == XmlNodeType.Element);
+                if (childNode.Name.LocalName == "DllFunction")
                 {
-                    function.AddErrorLine(ref error, "Empty function definition.");
+                    newInstance.DllFunction = LoadDllFunction(childNode, newInstance.Inputs, ref error, newInstance);
                 }
-                else if (IntFunction.TestForIntExpression(innerText))
+                else
+                {
+                    newInstance.Code = BaseCode.Parse(childNode, newInstance.Inputs, ref error, newInstance);
+                }
+                if (newInstance.DllFunction == null && newInstance.Code == null)
+                {
+                    newInstance.AddErrorLine(ref error, "Other nodes than Code nodes and DllFunction not yet supported.");
+                }
+            }
+            else
+            {//Everything else is parsed as inline code.
+                string code = parentNode.Value.Trim();
+                if (code.Length == 0)
+                {
+                    newInstance.AddErrorLine(ref error, "Empty function definition.");
+                }
+                    //if expression not contains "{}", return parent simple expression
+                else if (IntFunction.TestForIntExpression(code) || UIntFunction.TestForUIntExpression(code))
                 {
                     double value;
-                    if (Double.TryParse(innerText, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
-                        function._defaultValue = value;
+                    if (double.TryParse(code, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                    {
+                        newInstance._defaultValue = value;
+                    }
                     else
-                        function.AddErrorLine(ref error, "FloatFunction.Parse doen't support expression yet. Expression is: " + innerText + ".");
+                    {
+                        newInstance.AddErrorLine(ref error, "FloatFunction.Parse doen't support expression yet. Expression is: " + code + ".");
+                    }
                 }
                 else
                 {
-                    // Drops the first and last characters, so "{Speed}" becomes "Speed".
-                    function._propertyReference = innerText.Substring(1, innerText.Length - 2);
-                    FillInputs(innerText, function.Inputs, ref error, function);
+                    // Strips the braces: "{Speed}" gives the reference "Speed".
+                    newInstance._propertyReference = code.Substring(1, code.Length - 2);
+                    BaseCode.FillInputs(code, newInstance.Inputs, ref error, newInstance);
                 }
             }
-            else if (parentNode.ChildNodes.OfType<XmlElement>().Count() == 1)
-            {
-                XmlElement element = parentNode.ChildNodes.OfType<XmlElement>().First();
-                if (element.Name == "DllFunction")
-                {
-                    function.DllFunction = LoadDllFunction(element, function.Inputs, ref error, function);
-                }
-                else
-                    function.Code = BaseCode.Parse(element, function.Inputs, ref error, function);
-                if (function.DllFunction == null && function.Code == null)
-                {
-                    function.AddErrorLine(ref error, "Other nodes than Code nodes and DllFunction not yet supported.");
-                }
-
-            }
-            return function;
+            return newInstance;
         }
     }
 }

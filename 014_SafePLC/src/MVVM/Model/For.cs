@@ -1,134 +1,131 @@
-using System.Xml;
-using SafePLC.Core.Utilities;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using SafePLC.Core;
+using SafePLC.Core.Compiler.LORRITOR;
+using SafePLC.Core.Configuration;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.ViewModel.Document;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// For cycle in code language
+    /// Counted loop over an inclusive range that may run up or down. The index is stored in inputs
+    /// under the Index attribute name.
     /// </summary>
-	class For : Code
-	{
-        /// <summary>
-        /// Name of the input that receives the loop counter. It is overwritten on each pass and
-        /// keeps its last value after the loop.
-        /// </summary>
+    class For : Code
+    {
         private string _index;
-	    private string _from;
-	    private string _to;
-		/// <summary>
-		/// Evaluate <see cref="BaseCode"/> against inputs.
-		/// Call all child codes.
-		/// </summary>
-		/// <param name="inputs">Dictionary of inputs parameters</param>
-		/// <param name="error">String, to where error messages are set.</param>
-		/// <returns>Result of returning instruction</returns>
-		public override object Evaluate(Dictionary<string, object> inputs, ref string error)
-		{
-			object result = null;
+        private string _from;
+        private string _to;
 
-		    double? from = EvaluateInputAsDouble(_from, inputs, ref error);
-		    if (from == null)
-		    {
-		        AddErrorLine(ref error, "Cannot evaluated From attribute of For element, cannot evaludate: " + _from);
-				return null;
-		    }
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error) 
+        {
+            object retValue = null;
 
-		    double? to = EvaluateInputAsDouble(_to, inputs, ref error);
-            if (to == null)
+            double? from = EvaluateInputAsDouble(this._from, inputs, ref error);
+            if (from == null)
             {
-                AddErrorLine(ref error, "Cannot evaluated From attribute of For element, cannot evaludate: " + _to);
+                this.AddErrorLine(ref error, "Cannot evaluated From attribute of For element, cannot evaludate: " + this._from);
                 return null;
             }
 
-		    // Bounds are truncated toward zero, so From 2.7 starts at 2.
-		    int fromInt = (int) from.Value;
-		    int toInt = (int) to.Value;
-		    // Both ends are inclusive and direction follows the bounds. From 5 To 2 gives 5, 4, 3,
-		    // 2, and equal bounds run exactly once.
-		    int increment = fromInt > toInt ? -1 : 1;
-
-		    for (int i = fromInt; i != toInt + increment; i += increment)
-		    {
-		        inputs[_index] = i;
-				// Break and Continue results are consumed here and turned into null, so they never
-				// leave the For.
-				result = base.Evaluate(inputs, ref error);
-
-				//pokud je to break nebo continue, vrat null
-				if (result is Break)
-				{
-					result = null;
-					break;
-				}
-				if (result is Continue)
-				{
-					result = null;
-					continue;
-				}
-
-
-				//jinak
-		        if (result != null)
-		        {
-		            // Any other non-null result, such as a return value, exits the loop and is
-		            // passed up.
-		            return result;
-		        }
-		    }
-
-		    // Reaching this line, result is always null.
-		    return result;
-		}
-
-		/// <summary>
-		/// Needs child nodes plus Index, From and To attributes, otherwise returns null with an
-		/// error.
-		/// </summary>
-		public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
-		{
-            var instruction = new For();
-		    instruction._xmlPath = parentNode.GetXmlPath();
-
-			if (parentNode.ChildNodes.Count == 0)
-			{
-				instruction.AddErrorLine(ref error, "No code in For element.");
-				return null;
-			}
-
-			if (parentNode.Attributes["Index"] == null)
-			{
-                instruction.AddErrorLine(ref error, "Missing Index attribute in <For> node.");
+            double? to = EvaluateInputAsDouble(this._to, inputs, ref error);
+            if (to == null)
+            {
+                this.AddErrorLine(ref error, "Cannot evaluated From attribute of For element, cannot evaludate: " + this._to);
                 return null;
-			}
+            }
 
-			instruction._index = parentNode.Attributes["Index"].InnerText;
+            // Bounds are truncated toward zero. For example, From 1.9 and To 4.2 run 1, 2, 3, 4.
+            int start = (int)from;
+            int end = (int)to;
+            // The step is -1 when counting down, so From 3 To 1 runs 3, 2, 1. Equal bounds run
+            // exactly once.
+            int toPreIncrement = (start > end) ? -1 : 1;
 
-			if (parentNode.Attributes["From"] == null)
-			{
-                instruction.AddErrorLine(ref error, "Missing From attribute in <For> node.");
+            for (int i = start; i != (end + toPreIncrement); i += toPreIncrement)
+            {
+
+                inputs[_index] = i;
+                // Inputs that depend on the index are recomputed before every pass so the body
+                // sees values matching the current index.
+                LORRITORCompiler.evaluateDependentInputs(inputs, device, item);
+
+                retValue = base.Evaluate(inputs, device, item, ref error);
+
+                if(retValue is Break)
+                {
+                    retValue = null;
+                    break;
+                }
+                if(retValue is Continue)
+                {
+                    retValue = null;
+                    continue;
+                }
+                // Any other non-null result ends the loop and is passed up to the caller. The loop
+                // variable stays in inputs afterwards.
+                if(retValue != null)
+                {
+                    return retValue;
+                }
+
+            }
+
+            return retValue;
+        }
+
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
+        {
+            For retValue = new For();
+            retValue.NodeLocationInfo = parentNode.GetLocationInfo();
+
+            // The body must contain at least one child element. Children that fail to parse are
+            // skipped, so the loop may still end up with an empty body.
+            if (!parentNode.HasElements)
+            {
+                retValue.AddErrorLine(ref error, "No code in For element.");
                 return null;
-			}
+            }
 
-			instruction._from = parentNode.Attributes["From"].InnerText;
-		    FillInputs(instruction._from, inputs, ref error, instruction);
-
-			if (parentNode.Attributes["To"] == null)
-			{
-                instruction.AddErrorLine(ref error, "Missing To attribute in <For> node.");
+            if(parentNode.Attribute("Index") == null)
+            {
+                retValue.AddErrorLine(ref error, "Missing Index attribute in <For> node.");
                 return null;
-			}
+            }
 
-			instruction._to = parentNode.Attributes["To"].InnerText;
-            FillInputs(instruction._to, inputs, ref error, instruction);
+            retValue._index = parentNode.Attribute("Index").Value;
 
-			foreach (XmlNode node in parentNode.ChildNodes)
-			{
-				var code = Parse(node, inputs, ref error, instruction);
-				if (code != null) instruction.Codes.Add(code);
-			}
+            if (parentNode.Attribute("From") == null)
+            {
+                retValue.AddErrorLine(ref error, "Missing From attribute in <For> node.");
+                return null;
+            }
 
-			return instruction;
-		}
-	}
+            retValue._from = parentNode.Attribute("From").Value;
+            FillInputs(retValue._from, inputs, ref error, retValue);
+
+            if (parentNode.Attribute("To") == null)
+            {
+                retValue.AddErrorLine(ref error, "Missing To attribute in <For> node.");
+                return null;
+            }
+
+            retValue._to = parentNode.Attribute("To").Value;
+            FillInputs(retValue._to, inputs, ref error, retValue);
+
+            foreach (var item in parentNode.Elements())
+            {
+                BaseCode code = BaseCode.Parse(item, inputs, ref error, retValue);
+                if (code != null)
+                {
+                    retValue.Codes.Add(code);
+                }
+            }
+
+
+            return retValue;
+        }
+    }
 }

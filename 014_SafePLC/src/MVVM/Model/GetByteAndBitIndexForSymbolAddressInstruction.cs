@@ -1,96 +1,90 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Common.Code;
-using SafePLC.Core;
-using SafePLC.Core.Configuration;
-using SafePLC.Core.Module.Provider;
-using SafePLC.MVVM.ViewModel.Document;
+using System.Xml.Linq;
+using SafePLC.Core.Compiler;
 using SafePLC.Core.Compiler.OpCode;
-using SafePLC.Core.Utilities;
-using SafePLC.Core.Utilities.SimplePackage;
+using SafePLC.Core.Configuration;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.ViewModel.Document;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Resolves a symbol address to byte and bit indexes for the master device. The results always
-    /// go to the fixed variables "ByteIndex" and "BitIndex", never to a chosen target.
+    /// Resolves a symbol address to byte and bit indexes, written to the inputs "ByteIndex" and
+    /// "BitIndex".
     /// </summary>
     class GetByteAndBitIndexForSymbolAddressInstruction : BaseInstruction
     {
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override Object Evaluate(Dictionary<string, Object> inputs, LogicalDeviceVM device, ViewModel.Document.ObjectVM item, ref string error)
         {
-            var symbolAddress = EvaluateInputAsString(Right, inputs, ref error);
-            if (symbolAddress == null) {
+            string right = EvaluateInputAsString(Right, inputs, ref error);
+            if(right == null)
+            {
                 AddErrorLine(ref error, "Empty symbol address for GetByteAndBitAddressForSymbolAddress. Parameter: " + Right);
                 return null;
             }
 
-            // get configuration object:
-            object configurationMgrObject;
-            if (!inputs.TryGetValue("ConfigurationMgr", out configurationMgrObject) || !(configurationMgrObject is ConfigurationMgr)) {
+            Object config;
+            if (!inputs.TryGetValue("ConfigurationMgr", out config) || !(config is ConfigurationMgr))
+            {
                 AddErrorLine(ref error, "Missing Configuration object for writing configuration.");
                 return null;
             }
-            var configurationMgr = (ConfigurationMgr)configurationMgrObject;
+            var configMaapper = (ConfigurationMgr)config;
 
-            object masterDeviceObject;
-            if (!inputs.TryGetValue("MasterDevice", out masterDeviceObject) || !(masterDeviceObject is LogicalDeviceVM)) {
+            Object targetDevice;
+            if (!inputs.TryGetValue("MasterDevice", out targetDevice) || !(targetDevice is LogicalDeviceVM))
+            {
                 AddErrorLine(ref error, "Missing MasterDevice object for writing configuration.");
                 return null;
             }
-            var masterDevice = (LogicalDeviceVM)masterDeviceObject;
-            if (masterDevice == null) {
+            var device2 = (LogicalDeviceVM)targetDevice;
+            if (device2 == null)
                 return null;
-            }
-
-            // Get map of logical addresses -> device ids.
-            var deviceIdsLookup = OpCodeCompiler.GetLogicalDeviceAddressToDeviceIdMap(masterDevice, ref error);
-            // Both lookups are built from the master device. Only the device id map is checked
-            // before use; the sub-id map is passed on as returned.
-            if (deviceIdsLookup == null) return false;
-            var deviceSubIdsLookup = OpCodeCompiler.GetLogicalDeviceAddressToDeviceSubIdMap(masterDevice, ref error);
-
-            if (configurationMgr.OpCodeCompiler is Core.Compiler.OpCode.OpCodeCompiler) {
-                var opCodeCompiler = (Core.Compiler.OpCode.OpCodeCompiler) configurationMgr.OpCodeCompiler;
-
-                // When generation fails, both variables are set to null, so values from an earlier
-                // run are not reused.
-                int byteIndex, bitIndex;
-                // Generate byte and bit indexes for the symbol address.
-                if (opCodeCompiler.GenerateAddressIndexes(deviceIdsLookup, deviceSubIdsLookup, "ST", symbolAddress, out byteIndex, out bitIndex, ref error)) {
+            var deviceIds = OpCodeCompiler.GetLogicalDeviceAddressToDeviceIdMap(device2, ref error);
+            // This failure returns false rather than null, unlike the other early exits.
+            if (deviceIds == null)
+                return false;
+            var deviceSubIds = OpCodeCompiler.GetLogicalDeviceAddressToDeviceSubIdMap(device2, ref error);
+            int byteIndex, bitIndex;
+            
+            if (configMaapper.OpCodeCompiler is OpCodeCompiler)
+            {
+                if (((OpCodeCompiler) configMaapper.OpCodeCompiler).GenerateAddressIndexes(deviceIds, deviceSubIds,
+                    "ST", right, out byteIndex, out bitIndex, ref error))
+                {
                     inputs["ByteIndex"] = byteIndex;
                     inputs["BitIndex"] = bitIndex;
-                } else {
+                }
+                else
+                {
                     inputs["ByteIndex"] = null;
                     inputs["BitIndex"] = null;
                 }
-               
-            } else {
+                return null;
+            }
+            else
+            {
                 AddErrorLine(ref error, "GetByteAndBitIndexForSymbolAddress instruction is not implemented for Modular 200.");
                 return null;
             }
-
-            return null;
         }
 
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, Object> inputs, ref string error)
         {
-            var instruction = new GetByteAndBitIndexForSymbolAddressInstruction();
-                       
-            instruction._xmlPath = parentNode.GetXmlPath();
+            var retVal = new GetByteAndBitIndexForSymbolAddressInstruction();
+            retVal.NodeLocationInfo = parentNode.GetLocationInfo();
+            retVal.Right = parentNode.Value;
 
-            instruction.Right = parentNode.InnerText;
-
-            // A body made only of whitespace is rejected when parsing.
-            if (instruction.Right.Trim().Length == 0) {
-                instruction.AddErrorLine(ref error, "Empty input parameter for GetByteAndBitAddressForSymbolAddress instruction.");
+            // Whitespace-only content is rejected at parse time, so Evaluate always has an
+            // expression.
+            if(retVal.Right.Trim().Length == 0)
+            {
+                retVal.AddErrorLine(ref error, "Empty input parameter for GetByteAndBitAddressForSymbolAddress instruction.");
                 return null;
             }
-
-            FillInputs(instruction.Right, inputs, ref error, instruction);
-
-            return instruction;
+            FillInputs(retVal.Right, inputs, ref error, retVal);
+            return retVal;
         }
     }
 }

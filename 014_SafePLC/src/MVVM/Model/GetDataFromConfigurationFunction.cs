@@ -1,58 +1,51 @@
-using System;
-using System.Linq;
 using System.Xml;
-using System.Reflection;
-using SafePLC.MVVM.ViewModel.NetworkConfiguration;
-using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Model.Library;
-using SafePLC.Core.UndoFw;
-using SafePLC.Core;
-using SafePLC.Core.DebugExport;
+using System.Xml.Linq;
+using System.Xml.Serialization;
 using SafePLC.Core.Configuration;
+using SafePLC.Core.Utilities;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties;
-
+using System.Linq;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Runs library code against stored configuration bytes. Results come only from what the code
-    /// writes into Inputs, so GetValue always returns null.
+    /// Function that reads values out of one named configuration by running its script over the
+    /// configuration data with writes disabled.
     /// </summary>
     class GetDataFromConfigurationFunction : BaseFunction
     {
-        #region Members to serialize
-        private string _name = "";
-        #endregion
+        public string Name
+        {
+            get { return _name; }
+        }
 
-        public GetDataFromConfigurationFunction() : base() { }
-
-
-        public void GetDataFromConfiguration(LogicalDeviceVM masterDevice, byte[] configurationData, ConfigurationMapping mapping, ref string error)
+        public void GetDataFromConfiguration(LogicalDeviceVM masterDevice, byte[] configurationData, 
+                                             ConfigurationMapping mapping, ref string error)
         {
             if (Code != null)
             {
-                // Acc and AccDefault are reset to 0 on every call so a value from an earlier
-                // evaluation cannot leak into this one. The configuration data is handed over
-                // flagged read-only.
                 Inputs["Acc"] = 0;
-                Inputs["AccDefault"] = 0;
-                Inputs["ConfigurationMapping"] = mapping;
+				Inputs["AccDefault"] = 0;
+				Inputs["ConfigurationMapping"] = mapping;
+                Inputs["ConfigurationName"] = _name;
                 Inputs["ConfigurationData"] = configurationData;
+                // Marks the data as read only, so the Write instructions report an error instead
+                // of changing the configuration.
                 Inputs["ConfigurationDataAreReadOnly"] = true;
                 Inputs["MasterDevice"] = masterDevice;
-                Code.Evaluate(Inputs, ref error);
+                
+                Code.Evaluate(Inputs, masterDevice, null, ref error);
+                return;
             }
-            else
-            {
-                AddErrorLine(ref error, "Code is null.");
-            }
+
+            AddErrorLine(ref error, "Code is null.");
         }
-
-
+        
         public bool CanBeCalledForConfiguration(string configurationName)
         {
+            // The comparison is exact and case-sensitive.
             return _name == configurationName;
         }
 
@@ -61,44 +54,45 @@ namespace SafePLC.MVVM.Model
             return null;
         }
 
-        #region Parsing
-        public static GetDataFromConfigurationFunction Parse(XmlNode parentNode, ref string error)
+        public static GetDataFromConfigurationFunction Parse(XElement parentNode, ref string error)
         {
-            GetDataFromConfigurationFunction func = new GetDataFromConfigurationFunction();
-            func._xmlPath = parentNode.GetXmlPath();
+            GetDataFromConfigurationFunction result = new GetDataFromConfigurationFunction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            if (parentNode.ChildNodes.Count == 0)
+            if (!parentNode.HasElements)
             {
-                func.AddErrorLine(ref error, "Empty function definition.");
+                result.AddErrorLine(ref error, "Empty function definition.");
                 return null;
             }
-            // Exactly one element child is required. Text and comment nodes are not counted, and
-            // this rejection adds no error text.
-            if (parentNode.ChildNodes.OfType<XmlElement>().Count() != 1)
-                return null;
 
-            if (parentNode.Attributes["Name"] == null)
+            if (parentNode.Elements().All(t => t.NodeType != XmlNodeType.Element))
             {
-                func.AddErrorLine(ref error, "Missing Name attribute in <GetDataFromConfiguration> node.");
+                return null; // comments
+            }
+
+            // An attribute that is present but empty is accepted, and that function then only
+            // matches an empty configuration name.
+            if (parentNode.Attribute("Name") == null)
+            {
+                result.AddErrorLine(ref error, "Missing Name attribute in <GetDataFromConfiguration> node.");
                 return null;
             }
-            func._name = parentNode.Attributes["Name"].InnerText;
 
-            // The flag is placed in Inputs before BaseCode.Parse runs, so the parser already sees
-            // it.
-            func.Inputs["AllowToSetPropertyValuesFromCode"] = true;
-            func.Code = BaseCode.Parse(parentNode.ChildNodes.OfType<XmlElement>().First(), func.Inputs, ref error, func);
+            result._name = parentNode.Attribute("Name").Value;
+            
+            result.Inputs["AllowToSetPropertyValuesFromCode"] = true;
 
-            if (func.Code == null)
+            result.Code = BaseCode.Parse(parentNode.Elements().First(t => t.NodeType == XmlNodeType.Element), result.Inputs, ref error, result);
+            if (result.Code == null)
             {
-                func.AddErrorLine(ref error, "Other nodes than Code nodes not yet supported.");
+                result.AddErrorLine(ref error, "Other nodes than Code nodes not yet supported.");
                 return null;
             }
-            // The key exists with a null value until a caller supplies the current object.
-            func.Inputs["CurrentObject"] = null;
-
-            return func;
+            // Registered after parsing so that the key exists when the code runs.
+            result.Inputs["CurrentObject"] = null;
+            return result;
         }
-        #endregion
+
+        private string _name = "";
     }
 }

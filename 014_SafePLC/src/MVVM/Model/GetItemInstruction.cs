@@ -1,75 +1,80 @@
+using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Configuration;
 using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.Core;
+using SafePLC.Core.Configuration;
+using SafePLC.Core.Xml;
+using System.Xml.Linq;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.Core.Utilities;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Resolves an existing element under MasterDevice by Path and stores it in inputs under Id.
+    /// Looks up a logical element on the master device by property path and stores it in inputs
+    /// under Id.
     /// </summary>
     class GetItemInstruction : BaseInstruction
     {
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        private string _id;
+        private string _path;
+
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            object configurationMgr;
-            // ConfigurationMgr and MasterDevice must both be present with the expected types,
-            // otherwise an error is added.
-            if (!inputs.TryGetValue("ConfigurationMgr", out configurationMgr) || !(configurationMgr is ConfigurationMgr))
+            object outObject;
+
+            if (!inputs.TryGetValue("ConfigurationMgr", out outObject) || !(outObject is Core.Configuration.ConfigurationMgr))
             {
                 AddErrorLine(ref error, "Missing Configuration object for writing configuration.");
                 return null;
             }
-
-            object masterDeviceObject;
-            if (!inputs.TryGetValue("MasterDevice", out masterDeviceObject) || !(masterDeviceObject is LogicalDeviceVM))
+            object outLogicalDeviceVM;
+            if (!inputs.TryGetValue("MasterDevice", out outLogicalDeviceVM) || !(outLogicalDeviceVM is LogicalDeviceVM))
             {
                 AddErrorLine(ref error, "Missing MasterDevice object for writing configuration.");
                 return null;
             }
 
-            LogicalDeviceVM masterDevice = (LogicalDeviceVM)masterDeviceObject;
-            if (masterDevice == null)
-                return null;
+            LogicalDeviceVM masterVM = (LogicalDeviceVM)outLogicalDeviceVM;
 
-            // Without an Id nothing is stored and no error is added.
-            if (string.IsNullOrEmpty(_id))
+            if(masterVM == null)
+            {
                 return null;
+            }
 
-            string restPath;
-            // The "as" cast stores null when the path does not resolve to a LogicalElementVM.
-            // LoadItemInstruction treats a null Id value as "create from library".
-            inputs[_id] = masterDevice.GetElementObjectFromPropertyPath(_path, out restPath) as LogicalElementVM;
+            if (String.IsNullOrEmpty(_id))
+            {
+                return null;
+            }
+
+
+            string restPart;
+
+            // A path that resolves to a non-LogicalElementVM, or to nothing, stores null under
+            // _id.
+            inputs[_id] = masterVM.GetElementObjectFromPropertyPath(_path, out restPart) as LogicalElementVM;
 
             return null;
         }
 
-        new public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static new BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            GetItemInstruction newGetItemInstruction = new GetItemInstruction();
-            newGetItemInstruction._xmlPath = SafePLC.Core.Utilities.XmlExtension.GetXmlPath(parentNode);
-
-            XmlAttribute attribute = parentNode.Attributes["Id"];
-            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
+            GetItemInstruction result = new GetItemInstruction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
+            XAttribute attr = parentNode.Attribute("Id");
+            if (attr != null && !String.IsNullOrEmpty(attr.Value))
             {
-                newGetItemInstruction._id = attribute.Value;
-                // The Id is registered as null at parse time so that later instructions find the
-                // key.
-                inputs[newGetItemInstruction._id] = null;
+                result._id = attr.Value;
+                // Declares the Id variable at parse time so later instructions can refer to it
+                // before this one runs.
+                inputs[result._id] = null;
+            }
+            attr = parentNode.Attribute("Path");
+            if (attr != null && !String.IsNullOrEmpty(attr.Value))
+            {
+                result._path = attr.Value;
             }
 
-            attribute = parentNode.Attributes["Path"];
-            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
-            {
-                newGetItemInstruction._path = attribute.Value;
-            }
-
-            return newGetItemInstruction;
+            return result;
         }
-
-        string _id;
-        string _path;
     }
 }

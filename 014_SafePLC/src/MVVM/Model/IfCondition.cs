@@ -1,277 +1,291 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Xml;
-
 using SafePLC.Core;
 using SafePLC.Core.Utilities;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.ViewModel.Document;
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
 
-using SafePLC.MVVM.Model;
-using SafePLC.MVVM.Model.Library;
-
-using SafePLC.MVVM.Model.Library.Programs;
-using SafePLC.MVVM.Model.Library.ProGroups;
-using SafePLC.MVVM.Model.Library.Modules;
-using SafePLC.MVVM.Model.Library.LibraryObjects;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyInstruction;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-
-
-namespace SafePLC.MVVM.Model {
+namespace SafePLC.MVVM.Model
+{
     /// <summary>
-    /// Compares Left and Right with the chosen operator and returns the comparison result. It
-    /// returns null, with an error, when the two sides cannot be evaluated or cannot be brought to
-    /// one supported type.
+    /// Compares two script values with one operator and yields a bool, or null with an error line
+    /// when the sides cannot be brought to one supported type.
     /// </summary>
-    class IfCondition : BaseCode {
-        #region Public Properties
+    internal class IfCondition : BaseCode
+    {
+        string _left;
+        Operators _operator;
+        string _right;
 
-        private string _left;
-        public string Left {
-            get { return _left; }
-            set { _left = value; }
-        }
-
-        private Operators _operator;
-        public Operators Operator {
-            get { return _operator; }
-            set { _operator = value; }
-        }
-
-        private string _right;
-        public string Right {
-            get { return _right; }
-            set { _right = value; }
-        }
-
-        #endregion
-
-        #region Public Methods
+        public string Left { get { return _left; } set { _left = value; } }
+        public Operators Operator { get { return _operator; } set { _operator = value; } }
+        public string Right { get { return _right; } set { _right = value; } }
 
         /// <summary>
-        /// Evaluate IfCondition.
+        /// Both sides are evaluated before checking either, so one call can report errors for left
+        /// and right together.
         /// </summary>
-        /// <param name="inputs"></param>
-        /// <param name="error"></param>
-        /// <returns></returns>
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error) {
-            // Each side yields the raw input value for "{name}", or a bool, int, double or string
-            // for a literal.
-            object left = EvaluateInput(_left, inputs, ref error);
-            object right = EvaluateInput(_right, inputs, ref error);
-            // A null side, for example an input that is still unset, makes the condition return
-            // null. An enclosing Code then moves on to the next child.
-            if (left == null || right == null) {
-                if (left == null && right == null) {
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
+        {
+            var leftItem = EvaluateInput(_left, inputs, ref error);
+            var rightItem = EvaluateInput(_right, inputs, ref error);
+            // A side that evaluates to null is never compared; the result is null, not false, so
+            // callers can tell a failed comparison from a false one.
+            if (leftItem == null || rightItem == null)
+            {
+                if (leftItem == null && rightItem == null)
+                {
                     AddErrorLine(ref error, "Cannot compare left and right because both cannot be evaluated. Left: " + _left + " right " + _right + ".");
                 }
-                else if (left == null) {
+                else if (leftItem == null)
+                {
                     AddErrorLine(ref error, "Cannot compare left and right because left cannot be evaluated. Left: " + _left + ".");
                 }
-                else {
+                else
+                {
                     AddErrorLine(ref error, "Cannot compare left and right because right cannot be evaluated. Right " + _right + ".");
                 }
+                // Cannot evaluate one of the item
                 return null;
             }
-            // First pass of type alignment. An int is widened to double. A string facing an int is
-            // parsed as integer or hex and left unchanged if that fails. An enum becomes its name.
-            // A string facing a bool becomes true only if it is exactly "True", so "yes" gives
-            // false.
-            if (left.GetType() != right.GetType()) {
-                if (left.GetType() == typeof(double) && right.GetType() == typeof(int)) {
-                    right = (double)(int)right;
-                }
-                else if (left.GetType() == typeof(int) && right.GetType() == typeof(double)) {
-                    left = (double)(int)left;
-                }
-                else if (left.GetType() == typeof(int) && right.GetType() == typeof(string)) {
-                    int value;
-                    if (MathUtils.TryParseIntegerOrHexNumber((string)right, out value)) {
-                        right = value;
+            else
+            {
+                // Have to be same type, or int and double
+                if (leftItem.GetType() != rightItem.GetType())
+                {
+                    // Mixed int and double are widened to double, so 3 and 3.0 compare as equal.
+                    if (leftItem.GetType() == typeof(double) && rightItem.GetType() == typeof(int))
+                    {
+                        rightItem = (double)(int)rightItem;
+                    }
+                    else if (leftItem.GetType() == typeof(int) && rightItem.GetType() == typeof(double))
+                    {
+                        // The cast unboxes as int first, because a boxed int cannot be unboxed
+                        // directly as double.
+                        leftItem = (double)(int)leftItem;
+                    }
+                    else if (leftItem.GetType() == typeof(int) && rightItem.GetType() == typeof(string))
+                    {
+                        // Parse int or hex number from right item.
+                        if (MathUtils.TryParseIntegerOrHexNumber((string)rightItem, out int rightInt))
+                        {
+                            rightItem = rightInt;
+                        }
+                    }
+                    else if (leftItem.GetType() == typeof(string) && rightItem.GetType() == typeof(int))
+                    {
+                        // Parse int or hex number from left item.
+                        if (MathUtils.TryParseIntegerOrHexNumber((string)leftItem, out int leftInt))
+                        {
+                            leftItem = leftInt;
+                        }
+                    }
+                    else if (leftItem.GetType().IsEnum || rightItem.GetType().IsEnum)
+                    {
+                        if (leftItem.GetType().IsEnum)
+                        {
+                            leftItem = leftItem.ToString();
+                        }
+                        if (rightItem.GetType().IsEnum)
+                        {
+                            rightItem = rightItem.ToString();
+                        }
+                    }
+                    else if (leftItem.GetType() == typeof(bool) && rightItem.GetType() == typeof(string))
+                    {
+                        // Only the exact text "True" becomes true; "true", "1" or any other text
+                        // becomes false.
+                        if ((string)rightItem == "True")
+                        {
+                            rightItem = true;
+                        }
+                        else
+                        {
+                            rightItem = false;
+                        }
+                    }
+                    else if (leftItem.GetType() == typeof(string) && rightItem.GetType() == typeof(bool))
+                    {
+                        if ((string)leftItem == "True")
+                        {
+                            leftItem = true;
+                        }
+                        else
+                        {
+                            leftItem = false;
+                        }
                     }
                 }
-                else if (left.GetType() == typeof(string) && right.GetType() == typeof(int)) {
-                    int value;
-                    if (MathUtils.TryParseIntegerOrHexNumber((string)left, out value)) {
-                        left = value;
+                // Second pass: whatever still differs is turned into invariant-culture text when
+                // the other side is a string, so that 1.5 becomes "1.5" on any locale.
+                if (leftItem.GetType() != rightItem.GetType())
+                {
+                    if (leftItem.GetType() == typeof(string))
+                    {
+                        if (rightItem.GetType() == typeof(int))
+                        {
+                            rightItem = ((int)rightItem).ToStringInvariant();
+                        }
+                        else if (rightItem.GetType() == typeof(double))
+                        {
+                            rightItem = ((double)rightItem).ToStringInvariant();
+                        }
+                        else if (rightItem.GetType() == typeof(bool))
+                        {
+                            rightItem = ((bool)rightItem) ? "True" : "False";
+
+                        }
+                    }
+                    else if (rightItem.GetType() == typeof(string))
+                    {
+                        if (leftItem.GetType() == typeof(int))
+                        {
+                            leftItem = ((int)leftItem).ToStringInvariant();
+                        }
+                        else if (leftItem.GetType() == typeof(double))
+                        {
+                            leftItem = ((double)leftItem).ToStringInvariant();
+                        }
+                        else if (leftItem.GetType() == typeof(bool))
+                        {
+                            leftItem = ((bool)leftItem) ? "True" : "False";
+                        }
                     }
                 }
-                else if (left.GetType().IsEnum || right.GetType().IsEnum) {
-                    if (left.GetType().IsEnum) {
-                        left = left.ToString();
+                // Only bool, double, int and string are compared; other equal types, such as two
+                // enums of the same kind, end here with an error.
+                if (leftItem.GetType() == rightItem.GetType())
+                {
+                    if (leftItem.GetType() == typeof(bool))
+                    {
+                        return EnumsUtils.CompareBools((bool)leftItem, _operator, (bool)rightItem, ref error);
                     }
-                    if (right.GetType().IsEnum) {
-                        right = right.ToString();
+                    else if (leftItem.GetType() == typeof(double))
+                    {
+                        return EnumsUtils.CompareDoubles((double)leftItem, _operator, (double)rightItem, ref error);
+                    }
+                    else if (leftItem.GetType() == typeof(int))
+                    {
+                        return EnumsUtils.CompareInts((int)leftItem, _operator, (int)rightItem, ref error);
+                    }
+                    else if (leftItem.GetType() == typeof(string))
+                    {
+                        return EnumsUtils.CompareStrings((string)leftItem, _operator, (string)rightItem, ref error);
+                    }
+                    else
+                    {
+                        AddErrorLine(ref error, "Cannot compare left and right because they are of not supported type: " + leftItem.GetType().ToString() + ".");
                     }
                 }
-                else if (left.GetType() == typeof(bool) && right.GetType() == typeof(string)) {
-                    if ((string)right == "True") {
-                        right = true;
-                    }
-                    else {
-                        right = false;
-                    }
-                }
-                else if (left.GetType() == typeof(string) && right.GetType() == typeof(bool)) {
-                    if ((string)left == "True") {
-                        left = true;
-                    }
-                    else {
-                        left = false;
-                    }
+                else
+                {
+                    AddErrorLine(ref error, "Cannot compare left and right because different types. Left is " + leftItem.GetType().ToString() + " and right is " + rightItem.GetType().ToString() + ".");
                 }
             }
-            // Second pass. Any remaining mismatch that has a string side converts the other side
-            // to invariant text. For example, 5 against "abc" compares "5" with "abc", and an enum
-            // against 3 compares its name with "3".
-            if (left.GetType() != right.GetType()) {
-                if (left.GetType() == typeof(string)) {
-                    if (right.GetType() == typeof(int)) {
-                        right = ((int)right).ToStringInvariant();
-                    }
-                    else if (right.GetType() == typeof(double)) {
-                        right = ((double)right).ToStringInvariant();
-                    }
-                    else if (right.GetType() == typeof(bool)) {
-                        right = ((bool)right) ? "True" : "False";
-                    }
-                }
-                else if (right.GetType() == typeof(string)) {
-                    if (left.GetType() == typeof(int)) {
-                        left = ((int)left).ToStringInvariant();
-                    }
-                    else if (left.GetType() == typeof(double)) {
-                        left = ((double)left).ToStringInvariant();
-                    }
-                    else if (left.GetType() == typeof(bool)) {
-                        left = ((bool)left) ? "True" : "False";
-                    }
-                }
-            }
-
-            // continue if left and right is the same type
-            if (left.GetType() == right.GetType()) {
-                if (left.GetType() == typeof(bool)) {
-                    return EnumsUtils.CompareBools((bool)left, _operator, (bool)right, ref error);
-                }
-                if (left.GetType() == typeof(double)) {
-                    return EnumsUtils.CompareDoubles((double)left, _operator, (double)right, ref error);
-                }
-                if (left.GetType() == typeof(int)) {
-                    return EnumsUtils.CompareInts((int)left, _operator, (int)right, ref error);
-                }
-                if (left.GetType() == typeof(string)) {
-                    return EnumsUtils.CompareStrings((string)left, _operator, (string)right, ref error);
-                }
-
-                AddErrorLine(ref error, "Cannot compare left and right because they are of not supported type: " + left.GetType().ToString() + ".");
-
-                return null;
-            }
-
-            // Reached for pairs that neither pass could align, such as Int64 against int.
-            AddErrorLine(ref error, "Cannot compare left and right because different types. Left is " + left.GetType().ToString() + " and right is " + right.GetType().ToString() + ".");
             return null;
         }
-        #endregion
-
-        #region Public Static Methods
 
         /// <summary>
-        /// Parse IfCondition from XmlNode.
+        /// A non-None operatorInput overrides the Oper attribute, so callers can build a condition
+        /// from a node that has no Oper.
         /// </summary>
-        /// <param name="parentNode"></param>
-        /// <returns></returns>
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, Operators operatorInput, ref string error) {
-            IfCondition condition = new IfCondition();
-            condition._xmlPath = parentNode.GetXmlPath();
-            // Only Cond takes its operator from the Oper attribute. Enum.TryParse without
-            // ignoreCase is case-sensitive, and a failure leaves None, which the check below
-            // rejects.
-            if (operatorInput == Operators.None) {
-                XmlAttribute xmlOperator = parentNode.Attributes["Oper"];
-                if (xmlOperator != null) {
-                    if (!Enum.TryParse(xmlOperator.Value, out condition._operator)) {
-                        condition.AddErrorLine(ref error, "Cannot parse Operator from string: " + xmlOperator.Value + ".");
-                        condition._operator = Operators.None;
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, Operators operatorInput, ref string error)
+        {
+            var result = new IfCondition() { NodeLocationInfo = parentNode.GetLocationInfo() };
+            if (operatorInput == Operators.None)
+            {
+                var oper = parentNode.Attribute("Oper");
+                if (oper != null)
+                {
+                    // Enum.TryParse writes its out value even on failure, so the field is reset to
+                    // None afterwards.
+                    if (!Enum.TryParse(oper.Value, out result._operator))
+                    {
+                        result.AddErrorLine(ref error, "Cannot parse Operator from string: " + oper.Value + ".");
+                        result._operator = Operators.None; // Make sure the _operator is reseted
                     }
                 }
-                else {
-                    condition.AddErrorLine(ref error, "Missing Oper attributes for IfCondition node.");
-                    condition._operator = Operators.None;
+                else
+                {
+                    result.AddErrorLine(ref error, "Missing Oper attributes for IfCondition node.");
+                    result._operator = Operators.None;
                 }
             }
-            else {
-                condition._operator = operatorInput;
+            else
+            {
+                result._operator = operatorInput;
             }
-            if (condition._operator != Operators.Equal &&
-                condition._operator != Operators.NotEqual &&
-                condition._operator != Operators.Less &&
-                condition._operator != Operators.LessEqual &&
-                condition._operator != Operators.More &&
-                condition._operator != Operators.MoreEqual &&
-                condition._operator != Operators.Contains
-            ) {
-                condition.AddErrorLine(ref error, "IfCondition with not supported operator: " + condition._operator.ToString() + ".");
+            // None and any other operator are rejected here, so Evaluate only ever sees one of
+            // these seven.
+            if (result._operator != Operators.Equal
+                && result._operator != Operators.NotEqual
+                && result._operator != Operators.Less
+                && result._operator != Operators.LessEqual
+                && result._operator != Operators.More
+                && result._operator != Operators.MoreEqual
+                && result._operator != Operators.Contains)
+            {
+                result.AddErrorLine(ref error, "IfCondition with not supported operator: " + result._operator.ToString() + ".");
                 return null;
             }
-            // Left prefers the attribute over a child element, while Right prefers a child element
-            // over the attribute.
-            if (parentNode.Attributes["Left"] != null) {
-                condition._left = parentNode.Attributes["Left"].Value;
+            // The attribute wins over the child element for Left, but for Right the child element
+            // wins over the attribute.
+            if (parentNode.Attribute("Left") != null)
+            {
+                result._left = parentNode.Attribute("Left").Value;
             }
-            else if (parentNode["Left"] != null) {
-                condition._left = parentNode["Left"].InnerText;
+            else if (parentNode.Element("Left") != null)
+            {
+                result._left = parentNode.Element("Left").Value;
             }
-            if (parentNode["Right"] != null) {
-                condition._right = parentNode["Right"].InnerText;
+            if (parentNode.Element("Right") != null)
+            {
+                result._right = parentNode.Element("Right").Value;
             }
-            else if (parentNode.Attributes["Right"] != null) {
-                condition._right = parentNode.Attributes["Right"].Value;
+            else if (parentNode.Attribute("Right") != null)
+            {
+                result._right = parentNode.Attribute("Right").Value;
             }
-            else if (condition._left != null && parentNode.ChildNodes.Count == 1 && parentNode.ChildNodes[0].GetType() == typeof(XmlText)) {
-                condition._right = parentNode.InnerText;
+            else if (result._left != null && !string.IsNullOrEmpty(parentNode.Value))
+            {
+                result._right = parentNode.Value;
             }
-            else {
-                condition.AddErrorLine(ref error, "Missing Right side of IfContition.");
+            else
+            {
+                result.AddErrorLine(ref error, "Missing Right side of IfContition.");
                 return null;
             }
-
-            if (condition._left == null && parentNode.ChildNodes.Count == 1 && parentNode.ChildNodes[0].GetType() == typeof(XmlText)) {
-                condition._left = parentNode.InnerText;
+            if (result._left == null && !string.IsNullOrEmpty(parentNode.Value))
+            {
+                result._left = parentNode.Value;
             }
-            if (condition._left == null) {
-                condition.AddErrorLine(ref error, "Left side of IfContition is null.");
+            if (result._left == null)
+            {
+                result.AddErrorLine(ref error, "Left side of IfContition is null.");
                 return null;
             }
-            if (condition._right == null) {
-                condition.AddErrorLine(ref error, "Right side of IfContition is null.");
+            if (result._right == null)
+            {
+                result.AddErrorLine(ref error, "Right side of IfContition is null.");
                 return null;
             }
-
-            // Trimming comes before the emptiness check, so a whitespace-only side is rejected.
-            // The evaluators also test the first and last characters, so spaces around "{name}"
-            // would stop it being read as a placeholder.
-            condition._left = condition.Left.Trim();
-            condition._right = condition.Right.Trim();
-
-            if (string.IsNullOrEmpty(condition._left)) {
-                condition.AddErrorLine(ref error, "Left side of IfContition is empty.");
+            // Both sides are trimmed, so whitespace-only values count as empty and are rejected.
+            result._left = result.Left.Trim();
+            result._right = result.Right.Trim();
+            if (string.IsNullOrEmpty(result._left))
+            {
+                result.AddErrorLine(ref error, "Left side of IfContition is empty.");
                 return null;
             }
-            if (string.IsNullOrEmpty(condition._right)) {
-                condition.AddErrorLine(ref error, "Right side of IfContition is empty.");
+            if (string.IsNullOrEmpty(result._right))
+            {
+                result.AddErrorLine(ref error, "Right side of IfContition is empty.");
                 return null;
             }
-
-            // Registers the placeholders of both sides, so that EvaluateInput's indexer lookups
-            // find the keys during Evaluate.
-            FillInputs(condition._left, inputs, ref error, condition);
-            FillInputs(condition._right, inputs, ref error, condition);
-
-            return condition;
+            FillInputs(result._left, inputs, ref error, result);
+            FillInputs(result._right, inputs, ref error, result);
+            return result;
         }
-        #endregion
     }
 }

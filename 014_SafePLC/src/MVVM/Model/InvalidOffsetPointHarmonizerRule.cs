@@ -1,29 +1,39 @@
 using System.Linq;
+using System.Windows;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// An offset point that no longer touches any offset segment is replaced by a plain connection
-    /// point at the same position. The segments are moved onto the new point.
+    /// Replaces offset points that have no offset segment with plain contact points at the same
+    /// position.
     /// </summary>
     internal class InvalidOffsetPointHarmonizerRule : HarmonizerRule
     {
         public override bool Harmonize(ConnectionM connection)
         {
-            var harmonized = false;
+            var isHarmonized = false;
 
+            // if offset point is unconnected then convert it to simple contact point
             foreach (var offsetPnt in connection.OffsetPoints.Where(obj => !obj.Segments.OfType<OffsetSegmentM>().Any()))
             {
-                harmonized = true;
-                // The segments are copied to a list first, so that disconnecting can change
-                // Segments without disturbing the walk over them.
-                var conSegs = offsetPnt.Segments.ToList();
-                conSegs.ForEach(obj => obj.DisconnectFrom(offsetPnt));
-                var newPnt = new ConPointM(offsetPnt.Pos);
-                conSegs.ForEach(obj => obj.ConnectTo(newPnt));
-            }
+                isHarmonized = true;
 
-            return harmonized;
+                // take all segments connected to the offset point and save in segmentsCopy
+                // even if there are no segments connected - it's ok
+                var segmentsCopy = offsetPnt.Segments.ToList();
+
+                // disconnect all upstream
+                segmentsCopy.ForEach(obj => obj.DisconnectFrom(offsetPnt));
+
+                // create new contact point
+                // set position of the offset point to the newly added contact point
+                var newPnt = new ConPointM(offsetPnt.Pos);
+
+                // connect all downstream
+                segmentsCopy.ForEach(obj => obj.ConnectTo(newPnt));
+            }
+            // True if at least one point was replaced, even when it had no segments to move.
+            return isHarmonized;
         }
     }
 }

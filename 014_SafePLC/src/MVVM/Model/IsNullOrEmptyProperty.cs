@@ -1,98 +1,97 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
-using System.Xml;
-using System.Xml.Serialization;
-using SafePLC.Core.Configuration;
-using SafePLC.Core.Diagnosis;
+using System.Xml.Linq;
 using SafePLC.Core.Utilities;
-using SafePLC.Core;
-using SafePLC.Core.DebugExport;
+using SafePLC.Core.Xml;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Document.Base;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Tests one input for null or an empty string. Non-string values such as 0 or false count as
-    /// non-empty.
+    /// Condition that tests one input for null or an empty string, or the inverse when
+    /// ActAsIsNotNullAndNotEmpty is set.
     /// </summary>
     class IsNullOrEmptyProperty : BaseCode
     {
-        #region Members to serialize
-        #endregion Members to serialize
+        private string _left;
+        private bool _actAsIsNotNullAndNotEmpty;
 
-
-        string _left = null;
-        bool _actAsIsNotNullAndNotEmpty = false;
-
-        #region Properties
-        public string Left { get { return _left; } set { _left = value; } }
-        public bool ActAsIsNotNullAndNotEmpty { get { return _actAsIsNotNullAndNotEmpty; } set { _actAsIsNotNullAndNotEmpty = value; } }
-        #endregion
-
-        #region Methods
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public string Left
         {
-            // The indexer throws when the key is absent. Parse registers the key through
-            // FillInputs.
-            object leftResult = inputs[_left];
+            get { return _left; }
+            set { _left = value; }
+        }
+
+        public bool ActAsIsNotNullAndNotEmpty
+        {
+            get { return _actAsIsNotNullAndNotEmpty; }
+            set { _actAsIsNotNullAndNotEmpty = value; }
+        }
+
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
+        {
+            // Indexing throws if the key is missing; the parser registers it through FillInputs.
+            object o = inputs[_left];
+
             if (_actAsIsNotNullAndNotEmpty)
             {
-                // The inverted form returns true only for a non-null value that is not an empty
-                // string.
-                return !(leftResult == null || (leftResult is string && string.IsNullOrEmpty((string)leftResult)));
+                // A non-string value that is not null counts as not empty.
+                return (o != null && !(o is string && string.IsNullOrEmpty((string)o)));
             }
-            else
-            {
-                return (leftResult == null || (leftResult is string && string.IsNullOrEmpty((string)leftResult)));
-            }
-        }
-        #endregion
 
-        #region Parsing
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, bool actAsIsNotNullAndNotEmpty, ref string error)
+            return o == null || (o is string && string.IsNullOrEmpty((string)o));
+        }
+
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, bool actAsIsNotNullAndNotEmpty, ref string error)
         {
-            IsNullOrEmptyProperty cond = new IsNullOrEmptyProperty();
-            cond._xmlPath = parentNode.GetXmlPath();
-            
-            cond._actAsIsNotNullAndNotEmpty = actAsIsNotNullAndNotEmpty;
-            string condStr = parentNode.InnerText.Trim();
+            IsNullOrEmptyProperty result = new IsNullOrEmptyProperty();
 
-            if (condStr.Length == 0)
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
+            result._actAsIsNotNullAndNotEmpty = actAsIsNotNullAndNotEmpty;
+
+            string inp = parentNode.Value.Trim();
+
+            if (inp.Length == 0)
             {
-                cond.AddErrorLine(ref error, "Empty IsNullOrEmpty condition.");
+                result.AddErrorLine(ref error, "Empty IsNullOrEmpty condition.");
                 return null;
             }
-            else if (BoolFunction.TestForExpression(condStr))
-            {
-                string errorMsg = "Expression found in ";
-                if (cond._actAsIsNotNullAndNotEmpty)
-                    errorMsg += "IsNotNullAndNotEmpty";
-                else
-                    errorMsg += "IsNullOrEmpty";
-                errorMsg += " instead simple property.\r\nParsing text: " + condStr;
 
-                cond.AddErrorLine(ref error, errorMsg);
+            // Only a single property reference is allowed, not an expression.
+            if (BoolFunction.TestForExpression(inp))
+            {
+                string errorText = "Expression found in ";
+
+                if (result._actAsIsNotNullAndNotEmpty)
+                {
+                    errorText += "IsNotNullAndNotEmpty";
+                }
+                else
+                {
+                    errorText += "IsNullOrEmpty";
+                }
+
+                errorText += " instead simple property.\r\nParsing text: " + inp;
+
+                result.AddErrorLine(ref error, errorText);
+
                 return null;
+            }
+
+            FillInputs(inp, inputs, ref error, result);
+
+            // An input such as "!{X}" gives "X", and "{X}" also gives "X". The "!" prefix does not
+            // change the meaning of the test.
+            if (inp.IndexOf("!{") == 0)
+            {
+                result._left = inp.Substring(2, inp.Length - 3);
             }
             else
-            {//must be property e.g. {Property}
-
-                BaseCode.FillInputs(condStr, inputs, ref error, cond);
-
-                // A leading "!" is stripped along with the braces, so "!{Name}" and "{Name}" both
-                // test Name. Only actAsIsNotNullAndNotEmpty inverts the result.
-                if (condStr.IndexOf("!{") == 0)
-                    cond._left = condStr.Substring(2, condStr.Length - 3);
-                else
-                    cond._left = condStr.Substring(1, condStr.Length - 2);//remove {}
+            {
+                result._left = inp.Substring(1, inp.Length - 2);
             }
 
-            return cond;
+            return result;
         }
-
-        #endregion
-
     }
 }

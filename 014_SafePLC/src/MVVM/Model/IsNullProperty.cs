@@ -1,95 +1,81 @@
-using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Utilities;
-using SafePLC.Core;
+using System.Xml.Linq;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.Core.Xml;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Code that tests whether a property value is null (or not null)
+    /// Checks whether one input variable is null, or not null when ActAsIsNotNull is set.
     /// </summary>
-    class IsNullProperty: BaseCode
+    internal class IsNullProperty : BaseCode
     {
-        String _left = null;
-        Boolean _actAsIsNotNull = false;
+        #region Variables
 
-        public String Left
-        {
-            get
-            {
-                return _left;
-            }
-            set
-            {
-                _left = value;
-            }
-        }
+        string _left;
+        bool _actAsIsNotNull;
+        #endregion
 
-        public Boolean ActAsIsNotNull
-        {
-            get
-            {
-                return _actAsIsNotNull;
-            }
-            set
-            {
-                _actAsIsNotNull = value;
-            }
-        }
+        #region Methods
 
-        /// <summary>
-        /// Returns a Boolean. The indexer lookup needs _left to be a key in inputs.
-        /// </summary>
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public string Left { get { return _left; } set { _left = value; } }
+        public bool ActAsIsNotNull { get { return _actAsIsNotNull; } set { _actAsIsNotNull = value; } }
+
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            object left = inputs[_left];
+            // The dictionary indexer throws if the key is missing; Parse registers the key through
+            // FillInputs.
+            var leftItem = inputs[_left];
             if (_actAsIsNotNull)
-                return (left != null);
-            else
-                return (left == null);
+            {
+                return leftItem != null;
+            }
+            return leftItem == null;
         }
 
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, Boolean actAsIsNotNull, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, bool actAsIsNotNull, ref string error)
         {
-            IsNullProperty code = new IsNullProperty();
-            code._xmlPath = parentNode.GetXmlPath();
-            code._actAsIsNotNull = actAsIsNotNull;
-
-            // The text must be a single property reference such as {Name} or !{Name}. Expressions
-            // are rejected below.
-            String property = parentNode.InnerText.Trim();
-
-            if (property.Length == 0)
+            var result = new IsNullProperty() { NodeLocationInfo = parentNode.GetLocationInfo() };
+            result._actAsIsNotNull = actAsIsNotNull;
+            var value = parentNode.Value.Trim();
+            if (value.Length == 0)
             {
-                code.AddErrorLine(ref error, "Empty IsNullProperty condition.");
+                result.AddErrorLine(ref error, "Empty IsNullProperty condition.");
                 return null;
             }
-            else if (BoolFunction.TestForExpression(property))
+            // Test for expression
+            if (BoolFunction.TestForExpression(value))
             {
-                String errorText = "Expression found in ";
-                if (code._actAsIsNotNull)
+                string errorText = "Expression found in ";
+                if (result._actAsIsNotNull)
+                {
                     errorText += "IsNotNull";
+                }
                 else
+                {
                     errorText += "IsNull";
-
-                errorText += " instead simple property.\r\nParsing text: " + property;
-
-                code.AddErrorLine(ref error, errorText);
+                }
+                errorText += " instead simple property.\r\n" +
+                    "Parsing text: " + value;
+                result.AddErrorLine(ref error, errorText);
                 return null;
             }
-
-            FillInputs(property, inputs, ref error, code);
-
-            // Strips the braces. "!{Name}" (7 chars) gives Substring(2, 4) = "Name", and "{Name}"
-            // gives Substring(1, 4). The "!" is only removed; the null/not-null sense comes from
-            // actAsIsNotNull alone.
-            if (property.IndexOf("!{") == 0)
-                code._left = property.Substring(2, property.Length - 3);
+            FillInputs(value, inputs, ref error, result);
+            // Strips the braces: "{Name}" becomes "Name" and "!{Name}" becomes "Name". The text is
+            // assumed to end with "}".
+            if (value.IndexOf("!{") == 0)
+            {
+                // Remove "!{" from the beggining and "}" from the end
+                result._left = value.Substring(2, value.Length - 3);
+            }
             else
-                code._left = property.Substring(1, property.Length - 2);
-
-            return code;
+            {
+                // Remove "{" from the beggining and "}" from the end
+                result._left = value.Substring(1, value.Length - 2);
+            }
+            return result;
         }
+        #endregion
     }
 }

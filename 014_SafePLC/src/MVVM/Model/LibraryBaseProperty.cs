@@ -1,150 +1,205 @@
-using SafePLC.Core;
-using SafePLC;
-
-using SafePLC.MVVM.ViewModel.Document.Base;
+using System;
 using System.Linq;
 using System.Text;
+using System.Windows;
+using SafePLC.Core;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.Core.Xml;
 
-using GalaSoft.MvvmLight.Command;
-using SafePLC.MVVM.Model.Compilation.Code;
-using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.View;
+namespace SafePLC.MVVM.Model
+{
+    //**********************************
+    // Base LibraryProperty declaration
+    //**********************************
 
-namespace SafePLC.MVVM.Model {
-      /// <summary>
-      /// Shared base for library properties. An instance may override any setting. A setting left
-      /// null is read from the definition, which is the instance itself unless one is assigned.
-      /// </summary>
-      internal class LibraryBaseProperty {
+    /// <summary>
+    /// Describes compilation property
+    /// </summary>
+    class LibraryBaseProperty
+    {
+        //**********      STATE      **********
 
+        /// <summary>
+        /// Definition object
+        /// </summary>
         protected LibraryBaseProperty _definition;
-        public LibraryBaseProperty() {
-            // Pointing at itself lets every getter fall back without a null check. A root property
-            // simply reads its own empty field.
+
+        /// <summary>
+        /// Each own field below is null until set; getters then fall back to the same field on
+        /// _definition, so an instance only overrides what it sets.
+        /// </summary>
+        private string _id;
+        private string _displayName;
+        private string _description;
+
+        /// <summary>
+        /// True, if according property value should be set to null (use default value)
+        /// </summary>
+        private BoolFunction _useDefaultValueFunction;
+
+        /// <summary>
+        /// These condition functions follow the same override rule: a null own function means the
+        /// definition's function is used.
+        /// </summary>
+        private BoolFunction _visibleFunction;
+        private BoolFunction _enableFunction;
+        private BoolFunction _inputValidationFunction;
+        private BoolFunction _valueValidationFunction;
+
+        /// <summary>
+        /// Values are distinct powers of two so several flags can be combined in one int and tested
+        /// with a bitwise and.
+        /// </summary>
+        internal enum PropertyFlags
+        {
+            None = 0,
+            AcceptsReturn = 1,
+            UpdateSourceOnPropChange = 2,
+            DoNotMakeDocumentDirty = 4,
+            DoNotMakeCompilationDirty = 8,
+            CopyAtReplacingDevice = 16,
+            IsMacAddress = 32,
+            UpdateLocalPropertiesOnChange = 64,
+            UpdatePropertyGridOnChange = 128,
+            ZeroBasedResourceIndexing = 256,
+            LockWhenImported = 512,
+            NeverLoseFocus = 1024,
+        };
+
+        /// <summary>
+        /// Null means "no own flags", and IsFlag then reads the definition's flags; any non-null
+        /// value, even 0, hides the definition completely.
+        /// </summary>
+        private int? _flags = null;
+
+        private bool _isActive = false;
+
+        private string _propertyGroupName;
+
+        private bool _isGroupProperty;
+
+        //**********      CTOR      **********
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public LibraryBaseProperty()
+        {
+            // A standalone property is its own definition, so the fallback getters never see a
+            // null _definition and simply return the own field.
             _definition = this;
         }
 
-        public LibraryBaseProperty Definition {
-            set {
-                // Must not be set to null, since every inherited getter dereferences it.
-                _definition = value;
-            }
+        /// <summary>
+        /// Property definition
+        /// </summary>
+        public LibraryBaseProperty Definition
+        {
+            // Write-only; once set, every getter that finds its own field null reads the field
+            // from this object.
+            set { _definition = value; }
         }
-        
-        private string _id;
-        public string Id {
-            get { return _id; }
-            set {
-                _id = value;
-            }
-        }
-
-        private string _displayName;
-        public string DisplayName {
-            get {
-                if (_displayName != null) {
-                    return _displayName;
-                }
-                // This reads the definition's field, not its property. Inheritance therefore goes
-                // one level only, and a definition that itself inherits is not followed.
-                return _definition._displayName;
-            }
-            set {
-                _displayName = value;
-            }
-        }
-
-        private string _description;
-        public string Description {
-
-            get {
-                string desc;
-                if (_description != null) {
-                    desc = _description ;
-                } else {
-                    desc = _definition._description;
-                }
-
-                // Null or empty text is returned as it is. Anything else is treated as a
-                // localization key.
-                if (string.IsNullOrEmpty(desc))
-                    return desc;
-
-                return LocalizationMgr.GetString(desc, true);
-            }
-
-            set {
-                _description = value;
-            }
-        }
-
-        private BoolFunction _useDefaultValueFunction;
-        public BoolFunction UseDefaultValueFunction {
-            get {
-                if (_useDefaultValueFunction != null)
-                    return _useDefaultValueFunction;
-
-                return _definition._useDefaultValueFunction;
-            }
-            set {
-                _useDefaultValueFunction = value;
-            }
-        }
-
-        private BoolFunction _visibleFunction;
-        public BoolFunction VisibleFunction {
-            get {
-                if (_visibleFunction != null)
-                    return _visibleFunction;
-                return _definition._visibleFunction;
-            }
-            set {
-                _visibleFunction = value;
-            }
-        }
-
-        private BoolFunction _enableFunction;
-        public BoolFunction EnableFunction {
-            get {
-                if (_enableFunction != null)
-                    return _enableFunction;
-                return _definition._enableFunction;
-            }
-            set {
-                _enableFunction = value;
-            }
-        }
-
-        private BoolFunction _inputValidationFunction;
-        public BoolFunction InputValidationFunction {
-            get {
-                if (_inputValidationFunction != null)
-                    return _inputValidationFunction;
-                return _definition._inputValidationFunction;
-            }
-            set {
-                _inputValidationFunction = value;
-            }
-        }
-
-        private BoolFunction _valueValidationFunction;
-        public BoolFunction ValueValidationFunction {
-            get {
-                if (_valueValidationFunction != null)
-                    return _valueValidationFunction;
-                return _definition._valueValidationFunction;
-            }
-            set {
-                _valueValidationFunction = value;
-            }
-        }
-
         
         /// <summary>
-        /// Registers each function that is present, own or inherited, for change notifications on
-        /// the destination property.
+        /// Property id
         /// </summary>
-        public virtual void UpdateNofitications(ElementObjectVM destinationObjectVM, string destinationProperty) {
+        public string Id
+        {
+            get { return _id; }
+            set { _id = value; }
+        }
+
+        /// <summary>
+        /// Displayed name
+        /// </summary>
+        public string DisplayName
+        {
+            // Only null falls back to the definition; an empty string set here is kept and shown
+            // as it is.
+            get { return _displayName != null ? _displayName : _definition._displayName; }
+            set { _displayName = value; }
+        }
+
+
+        /// <summary>
+        /// Description of element (for ToolTip)
+        /// </summary>
+        public string Description
+        {
+            get {
+                 // Null or empty text is returned as is, without a localization lookup; anything
+                 // else goes through LocalizationMgr as a key.
+                 string desc= _description != null ? _description : _definition._description;
+                 if (String.IsNullOrEmpty(desc))
+                     return desc;
+                 return LocalizationMgr.GetString(desc, true);
+            }
+            set { _description = value; }
+        }
+
+        /// <summary>
+        /// True, if according property value should be set to null (use default value)
+        /// </summary>
+        public BoolFunction UseDefaultValueFunction
+        {
+            get { return _useDefaultValueFunction != null ? _useDefaultValueFunction : _definition._useDefaultValueFunction; }
+            set { _useDefaultValueFunction = value; }
+        }
+
+        /// <summary>
+        /// Where the property stands in the PMT export (its offset table); null for properties
+        /// that are not exported.
+        /// </summary>
+        public PMTExportParameter PMTExportParameter { get; set; }
+
+        public BoolFunction VisibleFunction
+        {
+            get { return _visibleFunction != null ? _visibleFunction : _definition._visibleFunction; }
+            set { _visibleFunction = value; }
+        }
+
+        public BoolFunction EnableFunction
+        {
+            get { return _enableFunction != null ? _enableFunction : _definition._enableFunction; }
+            set { _enableFunction = value; }
+        }
+
+        public BoolFunction InputValidationFunction
+        {
+            get { return _inputValidationFunction != null ? _inputValidationFunction : _definition._inputValidationFunction; }
+            set { _inputValidationFunction = value; }
+        }
+
+        public BoolFunction ValueValidationFunction
+        {
+            get { return _valueValidationFunction != null ? _valueValidationFunction : _definition._valueValidationFunction; }
+            set { _valueValidationFunction = value; }
+        }
+
+        /// <summary>
+        /// Name of the group 
+        /// </summary>
+        public string PropertyGroupName
+        {
+            get { return _propertyGroupName; }
+            set
+            {
+                if (_propertyGroupName == value)
+                    return;
+                _propertyGroupName = value;
+            }
+        }
+
+        /// <summary>
+        /// Updates notifications in functions
+        /// </summary>
+        /// <param name="destinationObjectVM"></param>
+        /// <param name="destinationProperty"></param>
+        public virtual void UpdateNofitications(ElementObjectVM destinationObjectVM, string destinationProperty)
+        {
+            // InputValidationFunction is not passed the notification target here, only the other
+            // four functions are.
             if (UseDefaultValueFunction != null)
                 UseDefaultValueFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
             if (VisibleFunction != null)
@@ -153,100 +208,49 @@ namespace SafePLC.MVVM.Model {
                 EnableFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
             if (ValueValidationFunction != null)
                 ValueValidationFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
-        }
+        }       
 
         /// <summary>
-        /// Sets the property state that will pass to the view model. It is a set of boolean flags.
-        /// <example>The property that uses a dialog will TextBoxButtonVM instead of a TextBoxVM.</example>
+        /// Own flags win as a whole set: if any own flag was set, none of the definition's flags
+        /// are seen, e.g. own AcceptsReturn with definition IsMacAddress gives false for
+        /// IsMacAddress.
         /// </summary>
-        internal enum PropertyFlags {
-            /// <summary>
-            /// Each value is a single bit, so flags can be combined in one integer.
-            /// </summary>
-            None = 0,
-            /// <summary>
-            /// TextBoxVM should receive the flag of AcceptReturn.
-            /// </summary>
-            AcceptsReturn = 1,
-            /// <summary>
-            /// Makes the source update the model and make the document dirty when the change
-            /// is received, without waiting for lost focus. Should only be used for special cases.
-            /// </summary>
-            UpdateSourceOnPropChange = 2,
-            /// <summary>
-            /// After the property value changes, the document will not become dirty.
-            /// This is useful when updating a hidden (or visible) property because of a related change.
-            /// </summary>
-            DoNotMakeDocumentDirty = 4,
-            /// <summary>
-            /// This property would not need to recompile exe.
-            /// i.e. Port Number change doesn't need to recompile exe (but needs to update the device.)
-            /// </summary>
-            DoNotMakeCompilationDirty = 8,
-            /// <summary>
-            /// Property will also be copied when replaced device.
-            /// </summary>
-            CopyAtReplacingDevice = 16,
-            /// <summary>
-            /// For now, this is only used for mac addresses.
-            /// </summary>
-            IsMacAddress = 32,
-            /// <summary>
-            /// This flag causes other properties to update their values when this property updates.
-            /// </summary>
-            UpdateLocalPropertiesOnChange = 64,
-            /// <summary>
-            /// Causes the property grid to update when the property changes.
-            /// </summary>
-            UpdatePropertyGridOnChange = 128,
-            /// <summary>
-            /// Zero-based resource indexing begins index with zero.
-            /// </summary>
-            ZeroBasedResourceIndexing = 256,
-        }
-
-        /// <summary>
-        /// Checks whether this flag is set on the Property Instance or, if no flags were set there, on its definition.
-        /// </summary>
-        public bool IsFlag(PropertyFlags flag) {
-            // Instance flags replace the definition's flags as a whole; they are not merged. For
-            // example, if the definition has 4 | 8 = 12 and the instance has 1, then
-            // IsFlag(DoNotMakeDocumentDirty) is false.
-            if (_flags != null) {
+        public bool IsFlag(PropertyFlags flag)
+        {
+            if (_flags.HasValue)
                 return (_flags.Value & (int)flag) != 0;
-            }
-            return (_definition._flags != null) && (_definition._flags.Value & (int)flag) != 0;
+            else if (_definition._flags.HasValue)
+                return (_definition._flags.Value & (int)flag) != 0;
+            return false;
         }
 
         /// <summary>
-        /// Set (copy) this flag for Property Instance.
+        /// The first set starts from 0, not from the definition's flags, so it replaces the
+        /// inherited set rather than adding to it.
         /// </summary>
-        public void SetFlag(PropertyFlags flag) {
-            // The first flag set starts from zero, not from the definition's flags. From then on
-            // the inherited flags are hidden.
-            if (_flags == null) {
+        public void SetFlag(PropertyFlags flag)
+        {
+            if (!_flags.HasValue)
                 _flags = 0;
-            }
             _flags |= (int)flag;
         }
-
         /// <summary>
-        /// Clears all flags of the Property Instance.
+        /// Sets 0 instead of null, so afterwards IsFlag returns false for every flag and no longer
+        /// falls back to the definition.
         /// </summary>
-        public void ClearFlags() {
-            // This sets zero rather than null. Afterwards no flag is set, and the definition's
-            // flags are no longer consulted.
+        public void ClearFlags()
+        {
             _flags = 0;
         }
 
-        private int? _flags = null;
-
         /// <summary>
-        /// Returns a function that migrates the property from a specific version.
-        /// If the function is not found it returns null value.
+        /// Returns migration function from previous version upto the current one
         /// </summary>
-        public virtual BaseFunction GetMigrationFunction(int fromVersion) {
-            // The base class has no migrations; the typed subclasses look up their own tables.
+        /// <param name="fromVersion">version from which to convert</param>
+        /// <returns></returns>
+        public virtual BaseFunction GetMigrationFunction(int fromVersion)
+        {
+            // The base property has no migrations; typed subclasses override this.
             return null;
         }
     }

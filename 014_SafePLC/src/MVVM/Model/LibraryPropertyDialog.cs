@@ -1,17 +1,29 @@
-using SafePLC.Core;
-using SafePLC;
-
+using System.Collections.Generic;
+using System.Windows;
+using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
-using GalaSoft.MvvmLight.Command;
-using SafePLC.MVVM.Model.Compilation.Code;
-using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.View;
 
-namespace SafePLC.MVVM.Model {
+namespace SafePLC.MVVM.Model
+{
     /// <summary>
-    /// A TextBox display with a button to open a dialog.
+    /// Describes compilation property
     /// </summary>
-    internal class LibraryPropertyDialog : LibraryPropertyString {
+    class LibraryPropertyDialog : LibraryPropertyString
+    {
+        /// <summary>
+        /// A dialog property has the same defaults, migrations and fallback rules as a string
+        /// property; its dialog is the function DllFunction ("namespace.type.method") of the DLL
+        /// DllPath beside the program, handed the data ProvidedDataDef names.
+        /// </summary>
+        public LibraryPropertyDialog()
+        {
+        }
+
+        public string DllPath { get; set; }
+
+        public string DllFunction { get; set; }
+
+        public Dictionary<string, string> ProvidedDataDef { get; } = new Dictionary<string, string>();
     }
 }

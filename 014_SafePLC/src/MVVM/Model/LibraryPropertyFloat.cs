@@ -1,145 +1,119 @@
 using System.Collections.Generic;
-using SafePLC.Core;
-using SafePLC;
-
+using System.Linq;
+using System.Windows;
+using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
-using GalaSoft.MvvmLight.Command;
-using SafePLC.MVVM.Model.Compilation.Code;
-using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.View;
 
-namespace SafePLC.MVVM.Model {
-    internal class LibraryPropertyFloat : LibraryBaseProperty {
-        private FloatFunction _defaultValueFunction;
-        public FloatFunction DefaultValueFunction {
-            get {
-                if (_defaultValueFunction != null)
-                    return _defaultValueFunction;
-                // This reads the definition's field, so inheritance reaches one level only. The
-                // definition must be a LibraryPropertyFloat, or the cast fails.
-                return DefinitionAsLibraryPropertyFloat._defaultValueFunction;
-            }
-            set {
-                _defaultValueFunction = value;
-            }
-        }
+namespace SafePLC.MVVM.Model
+{
+    /// <summary>
+    /// Describes compilation property
+    /// </summary>
+    class LibraryPropertyFloat : LibraryBaseProperty
+    {
 
         /// <summary>
-        /// Minimum and maximum are inherited separately. An instance may set only one of them and
-        /// keep the other from its definition.
+        /// Each function falls back to the definition's function when its own field is null.
         /// </summary>
+        private FloatFunction _defaultValueFunction;
         private FloatFunction _minimumFunction;
-        public FloatFunction MinimumFunction {
-            get {
-                if (_minimumFunction != null)
-                    return _minimumFunction;
-                return DefinitionAsLibraryPropertyFloat._minimumFunction;
-            }
-            set {
-                _minimumFunction = value;
-            }
-        }
-
         private FloatFunction _maximumFunction;
-        public FloatFunction MaximumFunction {
-            get {
-                if (_maximumFunction != null)
-                    return _maximumFunction;
-                return DefinitionAsLibraryPropertyFloat._maximumFunction;
-            }
-            set {
-                _maximumFunction = value;
-            }
-        }
-
         private StringFunction _unitFunction;
-        public StringFunction UnitFunction {
-            get {
-                if (_unitFunction != null)
-                    return _unitFunction;
-                return DefinitionAsLibraryPropertyFloat._unitFunction;
-            }
-            set {
-                _unitFunction = value;
-            }
-        }
-
         private StringFunction _complexFunction;
-        public StringFunction ComplexFunction {
-            get {
-                if (_complexFunction != null)
-                    return _complexFunction;
-                return DefinitionAsLibraryPropertyFloat._complexFunction;
-            }
-            set {
-                _complexFunction = value;
-            }
-        }
 
         private FloatFunction _adaptationFunction;
-        public FloatFunction AdaptationFunction {
-            get {
-                if (_adaptationFunction != null)
-                    return _adaptationFunction;
-                return DefinitionAsLibraryPropertyFloat._adaptationFunction;
-            }
-            set {
-                _adaptationFunction = value;
-            }
-        }
 
-        LibraryPropertyFloat DefinitionAsLibraryPropertyFloat {
-            get { return (LibraryPropertyFloat)_definition; }
-        }
-
+        //a dictionary of migration functions:
+        //in case we changed the final value, say multiplying it by 100
+        //after migration the function of previous version 13 (_migrationFunctions[13]) is applied to (100*current value) causing the correct value is returned
         private Dictionary<int, FloatFunction> _migrationFunctions;
-        public Dictionary<int, FloatFunction> MigrationFunctions {
-            get {
-                return _migrationFunctions;
-            }
-            set {
-                _migrationFunctions = value;
-            }
+
+        public FloatFunction DefaultValueFunction
+        {
+            get { return _defaultValueFunction != null ? _defaultValueFunction : DefinitionAsLibraryPropertyFloat._defaultValueFunction; }
+            set { _defaultValueFunction = value; }
+        }
+        public FloatFunction MinimumFunction
+        {
+            get { return _minimumFunction != null ? _minimumFunction : DefinitionAsLibraryPropertyFloat._minimumFunction; }
+            set { _minimumFunction = value; }
+        }
+        public FloatFunction MaximumFunction
+        {
+            get { return _maximumFunction != null ? _maximumFunction : DefinitionAsLibraryPropertyFloat._maximumFunction; }
+            set { _maximumFunction = value; }
+        }
+        public StringFunction UnitFunction
+        {
+            get { return _unitFunction != null ? _unitFunction : DefinitionAsLibraryPropertyFloat._unitFunction; }
+            set { _unitFunction = value; }
+        }
+        public StringFunction ComplexFunction
+        {
+            get { return _complexFunction != null ? _complexFunction : DefinitionAsLibraryPropertyFloat._complexFunction; }
+            set { _complexFunction = value; }
+        }
+        public FloatFunction AdaptationFunction
+        {
+            get { return _adaptationFunction != null ? _adaptationFunction : DefinitionAsLibraryPropertyFloat._adaptationFunction; }
+            set { _adaptationFunction = value; }
         }
 
         /// <summary>
-        /// The default, minimum, maximum, unit and complex functions, own or inherited, are
-        /// registered after the base ones. A change to any input they watch then reaches the
-        /// destination property.
+        /// Definition as LibraryPropertyFloat
         /// </summary>
-        public override void UpdateNofitications(ElementObjectVM destinationObjectVM, string destinationProperty) {
+        LibraryPropertyFloat DefinitionAsLibraryPropertyFloat { get { return (LibraryPropertyFloat)_definition; } }
+
+        /// <summary>
+        /// Keys are source versions; a null dictionary means only the definition's migrations are
+        /// consulted.
+        /// </summary>
+        public Dictionary<int, FloatFunction> MigrationFunctions
+        {
+            get { return _migrationFunctions; }
+            set { _migrationFunctions= value; }
+        }       
+
+        /// <summary>
+        /// Updates notifications in functions
+        /// </summary>
+        /// <param name="destinationObjectVM"></param>
+        /// <param name="destinationProperty"></param>
+        public override void UpdateNofitications(ElementObjectVM destinationObjectVM, string destinationProperty)
+        {
+            // Only defaults, limits, unit and complex functions are wired here; AdaptationFunction
+            // gets no notification target.
             base.UpdateNofitications(destinationObjectVM, destinationProperty);
 
-            if(DefaultValueFunction != null) 
+            if (DefaultValueFunction != null)
                 DefaultValueFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
-
             if (MinimumFunction != null)
                 MinimumFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
-
             if (MaximumFunction != null)
                 MaximumFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
-
             if (UnitFunction != null)
                 UnitFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
-
             if (ComplexFunction != null)
                 ComplexFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
         }
+        
 
         /// <summary>
-        /// The own table is searched first, then each definition in turn. A property that is its
-        /// own definition ends the search with null, which means no migration exists for that
-        /// version.
+        /// Returns migration function from previous version upto the current one
         /// </summary>
-        public override BaseFunction GetMigrationFunction(int fromVersion) {
-            if (_migrationFunctions != null && _migrationFunctions.ContainsKey(fromVersion)) {
+        /// <param name="fromVersion">version from which to convert</param>
+        /// <returns></returns>
+        public override BaseFunction GetMigrationFunction(int fromVersion)
+        {   
+            // Lookup is by exact version: a value from version 12 does not use a function stored
+            // for 13. Missing here, the definition is asked, and it ends with null at the property
+            // that is its own definition.
+            if (_migrationFunctions != null && _migrationFunctions.ContainsKey(fromVersion))
                 return _migrationFunctions[fromVersion];
-            } else if (this != _definition) {
+            if (this != _definition)
                 return ((LibraryPropertyFloat)_definition).GetMigrationFunction(fromVersion);
-            } else {
-                return null;
-            }
+            return null;
         }
     }
 }

@@ -1,144 +1,119 @@
 using System.Collections.Generic;
-using SafePLC.Core;
-using SafePLC;
-
+using System.Linq;
+using System.Windows;
+using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
-using GalaSoft.MvvmLight.Command;
-using SafePLC.MVVM.Model.Compilation.Code;
-using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.View;
 
-namespace SafePLC.MVVM.Model {
-    internal class LibraryPropertyInt : LibraryBaseProperty {
-        private IntFunction _defaultValueFunction;
-        public IntFunction DefaultValueFunction {
-            get {
-                if (_defaultValueFunction != null)
-                    return _defaultValueFunction;
-                // Only the definition's field is read, so inheritance stops after one level. A
-                // definition that is not a LibraryPropertyInt fails the cast.
-                return DefinitionAsLibraryPropertyInt._defaultValueFunction;
-            }
-            set {
-                _defaultValueFunction = value;
-            }
-        }
-
+namespace SafePLC.MVVM.Model
+{
+    /// <summary>
+    /// Describes compilation property
+    /// </summary>
+    class LibraryPropertyInt : LibraryBaseProperty
+    {
         /// <summary>
-        /// The limits are inherited separately. An instance may override the minimum and still use
-        /// the definition's maximum.
+        /// Each function falls back to the definition's function when its own field is null.
         /// </summary>
+        private IntFunction _defaultValueFunction;
         private IntFunction _minimumFunction;
-        public IntFunction MinimumFunction {
-            get {
-                if (_minimumFunction != null)
-                    return _minimumFunction;
-                return DefinitionAsLibraryPropertyInt._minimumFunction;
-            }
-            set {
-                _minimumFunction = value;
-            }
-        }
-
         private IntFunction _maximumFunction;
-        public IntFunction MaximumFunction {
-            get {
-                if (_maximumFunction != null)
-                    return _maximumFunction;
-                return DefinitionAsLibraryPropertyInt._maximumFunction;
-            }
-            set {
-                _maximumFunction = value;
-            }
-        }
-
         private StringFunction _unitFunction;
-        public StringFunction UnitFunction {
-            get {
-                if (_unitFunction != null)
-                    return _unitFunction;
-                return DefinitionAsLibraryPropertyInt._unitFunction;
-            }
-            set {
-                _unitFunction = value;
-            }
-        }
-
         private StringFunction _complexFunction;
-        public StringFunction ComplexFunction {
-            get {
-                if (_complexFunction != null)
-                    return _complexFunction;
-                return DefinitionAsLibraryPropertyInt._complexFunction;
-            }
-            set {
-                _complexFunction = value;
-            }
-        }
 
         private IntFunction _adaptationFunction;
-        public IntFunction AdaptationFunction {
-            get {
-                if (_adaptationFunction != null)
-                    return _adaptationFunction;
-                return DefinitionAsLibraryPropertyInt._adaptationFunction;
-            }
-            set {
-                _adaptationFunction = value;
-            }
-        }
 
-        LibraryPropertyInt DefinitionAsLibraryPropertyInt {
-            get { return (LibraryPropertyInt)_definition; }
-        }
-
+        //a dictionary of migration functions:
+        //in case we changed the final value, say multiplying it by 100
+        //after migration the function of previous version 13 (_migrationFunctions[13]) is applied to (100*current value) causing the correct value is returned
+        //important limitation: the value has to be integer
         private Dictionary<int, IntFunction> _migrationFunctions;
-        public Dictionary<int, IntFunction> MigrationFunctions {
-            get {
-                return _migrationFunctions;
-            }
-            set {
-                _migrationFunctions = value;
-            }
+
+        public IntFunction DefaultValueFunction
+        {
+            get { return _defaultValueFunction != null ? _defaultValueFunction : DefinitionAsLibraryPropertyInt._defaultValueFunction; }
+            set { _defaultValueFunction = value; }
+        }
+        public IntFunction MinimumFunction
+        {
+            get { return _minimumFunction != null ? _minimumFunction : DefinitionAsLibraryPropertyInt._minimumFunction; }
+            set { _minimumFunction = value; }
+        }
+        public IntFunction MaximumFunction
+        {
+            get { return _maximumFunction != null ? _maximumFunction : DefinitionAsLibraryPropertyInt._maximumFunction; }
+            set { _maximumFunction = value; }
+        }
+        public StringFunction UnitFunction
+        {
+            get { return _unitFunction != null ? _unitFunction : DefinitionAsLibraryPropertyInt._unitFunction; }
+            set { _unitFunction = value; }
+        }
+        public StringFunction ComplexFunction
+        {
+            get { return _complexFunction != null ? _complexFunction : DefinitionAsLibraryPropertyInt._complexFunction; }
+            set { _complexFunction = value; }
+        }
+        public IntFunction AdaptationFunction
+        {
+            get { return _adaptationFunction != null ? _adaptationFunction : DefinitionAsLibraryPropertyInt._adaptationFunction; }
+            set { _adaptationFunction = value; }
         }
 
         /// <summary>
-        /// After the base registrations, each of the default, limit, unit and complex functions
-        /// that is present is registered, so any one of them can react to changes on the
-        /// destination property.
+        /// Definition as LibraryPropertyInt
         /// </summary>
-        public override void UpdateNofitications(ElementObjectVM destinationObjectVM, string destinationProperty) {
+        LibraryPropertyInt DefinitionAsLibraryPropertyInt { get { return (LibraryPropertyInt)_definition; } }
+
+        /// <summary>
+        /// Keys are source versions; a null dictionary means only the definition's migrations are
+        /// consulted.
+        /// </summary>
+        public Dictionary<int, IntFunction> MigrationFunctions
+        {
+            get { return _migrationFunctions; }
+            set { _migrationFunctions = value; }
+        }
+
+
+        /// <summary>
+        /// Updates notifications in functions
+        /// </summary>
+        /// <param name="destinationObjectVM"></param>
+        /// <param name="destinationProperty"></param>
+        public override void UpdateNofitications(ElementObjectVM destinationObjectVM, string destinationProperty)
+        {
+            // Only defaults, limits, unit and complex functions are wired here; AdaptationFunction
+            // gets no notification target.
             base.UpdateNofitications(destinationObjectVM, destinationProperty);
 
-            if(DefaultValueFunction != null) 
+            if (DefaultValueFunction != null)
                 DefaultValueFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
-
             if (MinimumFunction != null)
                 MinimumFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
-
             if (MaximumFunction != null)
                 MaximumFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
-
             if (UnitFunction != null)
                 UnitFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
-
             if (ComplexFunction != null)
                 ComplexFunction.UpdateNofitications(destinationObjectVM, destinationProperty);
-        }
+
+        }       
 
         /// <summary>
-        /// The lookup follows the definition chain from this instance upward. It ends with null at
-        /// a property that is its own definition.
+        /// Returns migration function from previous version upto the current one
         /// </summary>
-        public override BaseFunction GetMigrationFunction(int fromVersion) {
-            if (_migrationFunctions != null && _migrationFunctions.ContainsKey(fromVersion)) {
+        /// <param name="fromVersion">version from which to convert</param>
+        /// <returns></returns>
+        public override BaseFunction GetMigrationFunction(int fromVersion)
+        {
+            // Lookup is by exact version. Missing here, the definition is asked, ending with null
+            // at the property that is its own definition.
+            if (_migrationFunctions != null && _migrationFunctions.ContainsKey(fromVersion))
                 return _migrationFunctions[fromVersion];
-            } else if (this != _definition) {
+            if (this != _definition)
                 return ((LibraryPropertyInt)_definition).GetMigrationFunction(fromVersion);
-            } else {
-                return null;
-            }
+            return null;
         }
     }
 }

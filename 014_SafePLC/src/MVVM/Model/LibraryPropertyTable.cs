@@ -1,56 +1,84 @@
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;
-using SafePLC.MVVM.ViewModel.Document.Base;
 using System;
 
-namespace SafePLC.MVVM.Model {
-    internal class LibraryPropertyTable: LibraryBaseProperty {
-        UndoObservableCollection<ColumnDefinition> _rowTemplate = new UndoObservableCollection<ColumnDefinition>();
+namespace SafePLC.MVVM.Model
+{
+    class LibraryPropertyTable : LibraryBaseProperty
+    {
+        private UndoObservableCollection<ColumnDefinition> _rowTemplate = new UndoObservableCollection<ColumnDefinition>();
 
-        public UndoObservableCollection<ColumnDefinition> RowTemplate {
-            get { return _rowTemplate ; } 
-            set { _rowTemplate = value; }   
+        public UndoObservableCollection<ColumnDefinition> RowTemplate
+        {
+            get { return _rowTemplate; }
+            set { _rowTemplate = value; }
         }
 
-        private int? _maxMaxRowsCount;
+        private Nullable<int> _maxMaxRowsCount;
+        private Nullable<int> _defaultRowsCount;
+        private Nullable<int> _maxMaxColumnsCount;
+        private Nullable<int> _defaultColumnsCount;
 
-        public int? DefaultRowsCount {
-            get {
-                return _defaultRowsCount;
-            }
-            set {
-                // A comparison with null on either side is false, so this check only applies once
-                // both counts are set. For example, with MaxRowsCount 5, setting 7 here throws.
-                if(value > MaxRowsCount) {
-                    throw new System.NotSupportedException("For now DefaultRowCount must not be more than MaxRowsCout!");
+        public Nullable<int> DefaultRowsCount
+        {
+            get { return _defaultRowsCount; }
+            set{
+                // Lifted comparisons are false when either side is null, so the bound is only
+                // enforced when both values are set; with a max of 5, a default of 6 throws but a
+                // default of 6 with no max passes.
+                if(value > MaxRowsCount)
+                {
+                    throw new NotSupportedException("For now DefaultRowCount must not be more than MaxRowsCout!");
                 }
                 _defaultRowsCount = value;
-
             }
+            
         }
-
-        public int? MaxRowsCount {
-            get {
-                return _maxMaxRowsCount;
-            }
-            set {
-                // This mirrors the default check. With DefaultRowsCount 3, setting 2 here throws.
-                // Either count may be set first while the other is still null.
-                if( value < DefaultRowsCount) {
-                    throw new System.NotSupportedException("For now MaxRowCount must not be less than DefaultRowsCout!");
+        public Nullable<int> MaxRowsCount
+        {
+            get { return _maxMaxRowsCount; }
+            set
+            {
+                // Same rule from the other side: with a default of 3, a max of 2 throws, while a
+                // null max is always accepted.
+                if(value < DefaultRowsCount)
+                {
+                    throw new NotSupportedException("For now MaxRowCount must not be less than DefaultRowsCout!");
                 }
                 _maxMaxRowsCount = value;
             }
         }
-
-        int? _defaultRowsCount;
-
-        /// <summary>
-        /// The type string only converts the default value; it is not kept on the column.
-        /// </summary>
-        public void AddColumnToRowTemplate(string type, string defaultValue, string header) {
-            object newDefaultvalue = Utils.GetDefaultValue(type, defaultValue);
-            RowTemplate.Add(new ColumnDefinition() { Header = header, DefaultValue = newDefaultvalue});
+        
+        public Nullable<int> DefaultColumnsCount
+        {
+            get { return _defaultColumnsCount; }
+            set
+            {
+                if (value > MaxColumnsCount)
+                {
+                    throw new NotSupportedException("For now DefaultColumnsCount must not be more than MaxColumnsCount!");
+                }
+                _defaultColumnsCount = value;
+            }
         }
-   }
+        public Nullable<int> MaxColumnsCount
+        {
+            get { return _maxMaxColumnsCount; }
+            set
+            {
+                if (value < DefaultColumnsCount)
+                {
+                    throw new NotSupportedException("For now MaxColumnsCount must not be less than DefaultColumnsCount!");
+                }
+                _maxMaxColumnsCount = value;
+            }
+        }
+        public void AddColumnToRowTemplate(string type, string defaultValue, string header)
+        {
+            // The default text is turned into a typed value by the column type before the column
+            // is appended.
+            var dValue=SafePLC.Core.Utilities.Utils.GetDefaultValue(type, defaultValue);
+            RowTemplate.Add(new SafePLC.Core.Utilities.ColumnDefinition() { Header=header, DefaultValue=dValue });
+        }
+    }
 }

@@ -1,349 +1,385 @@
 using System;
-using System.Linq;
 using System.Collections.Generic;
-using System.Windows;
-using System.Xml;
+using System.Linq;
+using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.Core;
 using SafePLC.Core.Configuration;
-using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.Core.Xml;
+using System.Xml.Linq;
 using SafePLC.MVVM.ViewModel.Document.Base;
+using System.Windows;
 using SafePLC.Core.Utilities;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Takes the element held under Id, or creates one from the library. It then applies path
-    /// replacements and property overrides and passes the element to SaveConfiguration, which does
-    /// nothing in this class.
+    /// Takes the element named by Id, or else creates one from a library object. It then applies
+    /// path replacements and property overrides and hands the element to SaveConfiguration.
     /// </summary>
     class LoadItemInstruction : BaseInstruction
     {
-        public bool UsePresetValues { get { return _usePresetValues; } }
+        private string _id;
+        private string _libraryObjectId;
+        Dictionary<string, string> _overrides = new Dictionary<string, string>();
+        Dictionary<string, string> _propertyPathReplacements = new Dictionary<string, string>();
+        bool _usePresetValues = true;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public bool UsePresetValues
         {
-            object configurationMgr;
-            if (!inputs.TryGetValue("ConfigurationMgr", out configurationMgr) || !(configurationMgr is ConfigurationMgr))
+            get { return _usePresetValues; }
+        }
+
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
+        {
+            object outObject;
+            if (!inputs.TryGetValue("ConfigurationMgr", out outObject) || !(outObject is Core.Configuration.ConfigurationMgr))
             {
                 AddErrorLine(ref error, "Missing Configuration object for writing configuration.");
                 return null;
             }
-
-            object masterDeviceObject;
-            if (!inputs.TryGetValue("MasterDevice", out masterDeviceObject) || !(masterDeviceObject is LogicalDeviceVM))
+            object outLogicalDeviceVM;
+            if (!inputs.TryGetValue("MasterDevice", out outLogicalDeviceVM) || !(outLogicalDeviceVM is LogicalDeviceVM))
             {
                 AddErrorLine(ref error, "Missing MasterDevice object for writing configuration.");
                 return null;
             }
-
-            LogicalDeviceVM masterDevice = (LogicalDeviceVM)masterDeviceObject;
-
-            // Find the item we are writing configuration for.
+            LogicalDeviceVM masterVM = (LogicalDeviceVM)outLogicalDeviceVM;
             LogicalElementVM itemVMasLogicalElementVM = null;
-            // The Id key was registered as null at parse time, so the indexer finds it. A value
-            // that is not a LogicalElementVM counts as absent.
-            if (!string.IsNullOrEmpty(_id) && inputs[_id] != null && inputs[_id] is LogicalElementVM)
+            // Reuses an element that an earlier instruction stored under Id. A non-element value
+            // there is ignored, and a new instance is created.
+            if (!String.IsNullOrEmpty(_id) && inputs[_id] != null && inputs[_id] is LogicalElementVM)
+            {
                 itemVMasLogicalElementVM = (LogicalElementVM)inputs[_id];
+            }
 
             if (itemVMasLogicalElementVM == null)
             {
-                // We want to create the item from library instead.
-
-                // GET LIBRARY OBJECT
                 LibraryObject libraryObject = SafePlcApi.Current.LibraryProvider.GetLibraryObject(_libraryObjectId);
 
-                // Folder entries cannot be instantiated.
                 if (libraryObject == null || libraryObject is LibraryFolder)
                 {
                     AddErrorLine(ref error, "Cannot find library object for library object id: " + _libraryObjectId + ".");
                     return null;
                 }
-                // Exactly one instance must come back from CreateInstances, created at the origin
-                // in the functional scheme.
-                IEnumerable<ObjectM> createdObjects = ElementObjectM.CreateInstances(_libraryObjectId, new Point(0, 0), SchemeTypeM.Functional, false);
+                IEnumerable <ObjectM> instances = ElementObjectM.CreateInstances(_libraryObjectId, new Point(), SchemeTypeM.Functional);
+                instances.Concat(ElementObjectM.CreateInstances(_libraryObjectId, new Point(), SchemeTypeM.FastChannel));
 
-                if (createdObjects == null || createdObjects.Count() == 0)
+                // Exactly one instance must come from the library object. Zero or more than one is
+                // an error.
+                if (instances == null || instances.Count() == 0)
                 {
                     AddErrorLine(ref error, "Cannot cannot create instance of library object with id: " + _libraryObjectId + ".");
                     return null;
                 }
-
-                if (createdObjects.Count() > 1)
+                if (instances.Count() > 1)
                 {
                     AddErrorLine(ref error, "More than 1 instance created by CreateInstances for library object with id: " + _libraryObjectId + ".");
                     return null;
                 }
 
-                ObjectM objectInstanceM = createdObjects.First();
-                Dictionary<ICloneableObj, IObjectVM> replacedVMObjects = new Dictionary<ICloneableObj, IObjectVM>();
-                // replacedVMObjects is only a scratch map for this call.
-                ObjectVM objectInstanceVM = ObjectVM.CreateInstance(objectInstanceM, null, replacedVMObjects, false);
-
-                if (objectInstanceVM == null)
+                ObjectM itemM = instances.First();
+                Dictionary<ICloneableObj, IObjectVM> objectDictionary = new Dictionary<ICloneableObj, IObjectVM>();
+                ObjectVM itemVM = ObjectVM.CreateInstance(itemM, null, objectDictionary);
+                if (itemVM == null)
                 {
                     AddErrorLine(ref error, "Creating VM from M failed for library object with id: " + _libraryObjectId + ".");
                     return null;
                 }
 
-                if (!(objectInstanceVM is LogicalElementVM))
+                if (!(itemVM is LogicalElementVM))
                 {
-                    AddErrorLine(ref error, "Cannot write configuration for type: " + objectInstanceVM.GetType().ToString() + ". Instance was created from library object with id: " + _libraryObjectId + ".");
+                    AddErrorLine(ref error, "Cannot write configuration for type: " + itemVM.GetType().ToString() + ". Instance was created from library object with id: " + _libraryObjectId + ".");
                     return null;
                 }
 
-                itemVMasLogicalElementVM = (LogicalElementVM)objectInstanceVM;
-
-                // SET REPLACEMENTS
+                itemVMasLogicalElementVM = (LogicalElementVM)itemVM;
                 bool needToUpdateProperties = false;
-                // Replacements must be in place before UpdateProperties, which always runs for a
-                // newly created instance.
                 if (!SetPropertyPathReplacements(inputs, itemVMasLogicalElementVM, ref needToUpdateProperties, ref error))
+                {
                     return null;
+                }
 
+                // A fresh instance always gets its properties updated after the replacements are
+                // set.
                 itemVMasLogicalElementVM.UpdateProperties(true);
 
-                // Storing the new instance under Id means a later evaluation with the same Id
-                // reuses it instead of creating another.
-                if (!string.IsNullOrEmpty(_id))
+                if (!String.IsNullOrEmpty(_id))
+                {
                     inputs[_id] = itemVMasLogicalElementVM;
+                }
             }
             else
             {
-                // ItemVM exists, update only replacements.
                 bool needToUpdateProperties = false;
-                // For an existing item, UpdateProperties runs only if a replacement now points to
-                // a different element.
                 if (!SetPropertyPathReplacements(inputs, itemVMasLogicalElementVM, ref needToUpdateProperties, ref error))
+                {
                     return null;
-
+                }
+                // An existing element is updated only when a replacement actually changed.
                 if (needToUpdateProperties)
                 {
                     itemVMasLogicalElementVM.UpdateProperties(true);
                 }
             }
 
-            // SET OVERRIDES
-            foreach (KeyValuePair<string, string> pair in _overrides)
+            foreach (KeyValuePair<string, string> property in _overrides)
             {
-                object propertyValue = EvaluateInput(pair.Value, inputs, ref error);
-                if (propertyValue == null)
-                    AddErrorLine(ref error, "Source for property override is null. " + pair.Value + " is null.");
-                else if (pair.Key.IndexOf("Children[") == 0)
+                // Each override value is an expression evaluated against inputs. A null result
+                // skips that override with an error line, and the loop continues.
+                object resultObj = EvaluateInput(property.Value, inputs, ref error);
+                if (resultObj == null)
                 {
-                    // This is override for the child object. We have to first get to the child object.
+                    AddErrorLine(ref error, "Source for property override is null. " + property.Value + " is null.");
+                    continue;
+                }
+                // Keys starting with Children[ address a child element. The remainder of the path
+                // after the child must name a property that exists on that child.
+                if (property.Key.IndexOf("Children[") == 0)
+                {
                     string restPath;
-                    ElementObjectVM child = itemVMasLogicalElementVM.GetElementObjectFromPropertyPath(pair.Key, out restPath);
-                    if (child == null)
-                        AddErrorLine(ref error, "Cannot found child in property override for: " + pair.Key);
-                    else if (string.IsNullOrEmpty(restPath))
-                        AddErrorLine(ref error, "Rest path is empty in property override for: " + pair.Key);
-                    else if (!child.HasProperty(restPath))
-                        AddErrorLine(ref error, "Missing destination property in property override for: " + pair.Key);
-                    else
-                        child[restPath] = propertyValue;
+                    ElementObjectVM elementObj = itemVMasLogicalElementVM.GetElementObjectFromPropertyPath(property.Key, out restPath);
+                    if (elementObj == null)
+                    {
+                        AddErrorLine(ref error, "Cannot found child in property override for: " + property.Key);
+                        continue;
+                    }
+                    if (String.IsNullOrEmpty(restPath))
+                    {
+                        AddErrorLine(ref error, "Rest path is empty in property override for: " + property.Key);
+                        continue;
+                    }
+                    if (!elementObj.HasProperty(restPath))
+                    {
+                        AddErrorLine(ref error, "Missing destination property in property override for: " + property.Key);
+                        continue;
+                    }
+                    elementObj[restPath] = resultObj;
                 }
                 else
-                    itemVMasLogicalElementVM[pair.Key] = propertyValue;
+                {
+                    itemVMasLogicalElementVM[property.Key] = resultObj;
+                }
             }
 
-            // The CRC function flag is passed as false from this call.
-            SaveConfiguration(masterDevice, itemVMasLogicalElementVM, (ConfigurationMgr)configurationMgr, false, ref error);
+            SaveConfiguration(masterVM, itemVMasLogicalElementVM, (Core.Configuration.ConfigurationMgr)outObject, false, ref error);
 
             return null;
         }
 
         /// <summary>
-        /// Empty here; derived types supply the actual write.
+        /// Empty here. Subclasses supply the actual saving.
         /// </summary>
-        protected virtual void SaveConfiguration(LogicalDeviceVM masterDevice, LogicalElementVM itemVMasLogicalElementVM, ConfigurationMgr configurations, bool callConfigurationCRCFunction, ref string error)
+        protected virtual void SaveConfiguration(LogicalDeviceVM masterDevice, LogicalElementVM itemVMasLogicalElementVM, Core.Configuration.ConfigurationMgr configurations, bool callConfigurationCRCFunction, ref string error)
         {
-    }
-
-    /// <summary>
-    /// Fills this instance rather than a new one, so a derived type can parse into an object of its
-    /// own type.
-    /// </summary>
-    public BaseCode ParseLoadItemInstruction(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
-    {
-      LoadItemInstruction loadItemInstruction = this;
-            loadItemInstruction._xmlPath = SafePLC.Core.Utilities.XmlExtension.GetXmlPath(parentNode);
-
-      XmlAttribute attribute = parentNode.Attributes["LibraryObjectId"];
-      // LibraryObjectId is required even when Id may later resolve to an existing item.
-      if (attribute == null || string.IsNullOrEmpty(attribute.Value))
-      {
-                loadItemInstruction.AddErrorLine(ref error, "Missing LibraryObjectId attribute on parsing WriteItem instruction.");
-        return null;
-      }
-      loadItemInstruction._libraryObjectId = attribute.Value;
-
-      attribute = parentNode.Attributes["Id"];
-      if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
-      {
-        loadItemInstruction._id = attribute.Value;
-        // The Id is registered as null so that the lookup in Evaluate finds the key.
-        inputs[loadItemInstruction._id] = null;
-      }
-
-      attribute = parentNode.Attributes["UsePresetValues"];
-      if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
-      {
-        // Only the exact strings "True" and "False" are accepted. Any other value is reported,
-        // parsing continues, and the previous value (default true) is kept.
-        if (attribute.Value == "True")
-          _usePresetValues = true;
-        else if (attribute.Value == "False")
-          _usePresetValues = false;
-        else
-                    loadItemInstruction.AddErrorLine(ref error, "Unknow value of UsePresetValues attribute. Only True or False are allowed values. Value is: " + attribute.Value);
-      }
-
-      // Parse overrides.
-      XmlElement overrideProperties = parentNode["OverrideProperties"];
-      if (overrideProperties != null)
-      {
-        // Children other than Property are ignored. A repeated Id makes Dictionary.Add throw
-        // ArgumentException.
-        foreach (XmlNode properties in overrideProperties.ChildNodes)
-        {
-          if (properties.Name.Equals("Property"))
-          {
-            if (properties.Attributes["Id"] != null)
-            {
-              string key = properties.Attributes["Id"].Value;
-              if (!string.IsNullOrEmpty(key))
-              {
-                // The override text is an expression that is evaluated with EvaluateInput when the
-                // instruction runs.
-                FillInputs(properties.InnerText, inputs, ref error, loadItemInstruction);
-                                loadItemInstruction._overrides.Add(key, properties.InnerText);
-              }
-              else
-                                loadItemInstruction.AddErrorLine(ref error, "Missing Id attribute of Property xml element in OverrideProperties.");
-            }
-            else
-                            loadItemInstruction.AddErrorLine(ref error, "Missing Id attribute of Property xml element in OverrideProperties.");
-          }
         }
-      }
-      XmlElement propertyPathReplacements = parentNode["PropertyPathReplacements"];
-      if (propertyPathReplacements != null)
-      {
-        foreach (XmlNode properties in propertyPathReplacements.ChildNodes)
+
+        public BaseCode ParseLoadItemInstruction(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-          if (properties.Name.Equals("Replace"))
-          {
-            if (properties.Attributes["Path"] != null)
+            // Parses into the current instance rather than a new one, so subclasses can call this
+            // on themselves.
+            LoadItemInstruction result = this;
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
+
+            XAttribute attr = parentNode.Attribute("LibraryObjectId");
+
+            if (attr == null || String.IsNullOrEmpty(attr.Value))
             {
-              string path = properties.Attributes["Path"].Value;
-              if (!string.IsNullOrEmpty(path))
-              {
-                string value = properties.InnerText;
-                // The value must have the form {name}, and the braces are stripped. For example,
-                // "{Drive.Axis1}" is stored as "Drive.Axis1". A repeated Path makes Dictionary.Add
-                // throw.
-                if (!string.IsNullOrEmpty(value) && value[0] == '{' && value[value.Length - 1] == '}')
+                result.AddErrorLine(ref error, "Missing LibraryObjectId attribute on parsing WriteItem instruction.");
+                return null;
+            }
+            result._libraryObjectId = attr.Value;
+
+            attr = parentNode.Attribute("Id");
+            if (attr != null && !String.IsNullOrEmpty(attr.Value))
+            {
+                result._id = attr.Value;
+                inputs[result._id] = null;
+            }
+
+            attr = parentNode.Attribute("UsePresetValues");
+            if (attr != null && !String.IsNullOrEmpty(attr.Value))
+            {
+                // Only the exact strings True and False are accepted. Any other value logs an
+                // error, keeps the default of true, and parsing continues.
+                if (attr.Value == "True")
                 {
-                  value = value.Substring(1, value.Length - 2);
-                  if (!string.IsNullOrEmpty(value))
-                  {
-                    loadItemInstruction._propertyPathReplacements.Add(path, value);
-                    inputs[value] = null;
-                  }
-                  else
-                                        loadItemInstruction.AddErrorLine(ref error, "Replacement instance is not valid string (it should be {variable_name}) in PropertyPathReplacements.");
+                    _usePresetValues = true;
+                }
+                else if (attr.Value == "False")
+                {
+                    _usePresetValues = false;
                 }
                 else
-                                    loadItemInstruction.AddErrorLine(ref error, "Replacement instance is not valid string (it should be {variable_name}) in PropertyPathReplacements.");
-              }
-              else
-                                loadItemInstruction.AddErrorLine(ref error, "Missing Path attribute of Replace xml element in PropertyPathReplacements.");
+                {
+                    result.AddErrorLine(ref error, "Unknow value of UsePresetValues attribute. Only True or False are allowed values. Value is: " + attr.Value);
+                }
             }
-            else
-                            loadItemInstruction.AddErrorLine(ref error, "Missing Path attribute of Replace xml element in PropertyPathReplacements.");
-          }
+
+            XElement propertiesNode = parentNode.Element("OverrideProperties");
+            if (propertiesNode != null)
+            {
+                foreach (XElement propertyNode in propertiesNode.Elements())
+                {
+                    if (propertyNode.Name.LocalName.Equals("Property"))
+                    {
+                        if (propertyNode.Attribute("Id") != null)
+                        {
+                            string id = propertyNode.Attribute("Id").Value;
+                            if (!String.IsNullOrEmpty(id))
+                            {
+                                // Registers the variables used in the override expression so they
+                                // exist in inputs before the expression is evaluated.
+                                FillInputs(propertyNode.Value, inputs, ref error, this);
+                                // Uses Dictionary.Add, so a duplicate Id in OverrideProperties
+                                // throws.
+                                result._overrides.Add(id, propertyNode.Value);
+                            }
+                            else
+                            {
+                                result.AddErrorLine(ref error, "Missing Id attribute of Property xml element in OverrideProperties.");
+                            }
+                        }
+                        else
+                        {
+                            result.AddErrorLine(ref error, "Missing Id attribute of Property xml element in OverrideProperties.");
+                        }
+                    }
+                }
+            }
+
+            XElement propertyPathReplacementsNode = parentNode.Element("PropertyPathReplacements");
+            if (propertyPathReplacementsNode != null)
+            {
+                foreach (XElement propertyPathReplaceNode in propertyPathReplacementsNode.Elements())
+                {
+                    if (propertyPathReplaceNode.Name.LocalName.Equals("Replace"))
+                    {
+                        if (propertyPathReplaceNode.Attribute("Path") != null)
+                        {
+                            string path = propertyPathReplaceNode.Attribute("Path").Value;
+                            if (!String.IsNullOrEmpty(path))
+                            {
+                                string key = propertyPathReplaceNode.Value;
+                                // The replacement text must have the form {name}. For example,
+                                // {Src.Out} stores Src.Out under the Path key.
+                                if (!String.IsNullOrEmpty(key) && key[0] == '{' && key[key.Length - 1] == '}')
+                                {
+                                    key = key.Substring(1, key.Length - 2);
+                                    if (!String.IsNullOrEmpty(key))
+                                    {
+                                        result._propertyPathReplacements.Add(path, key);
+                                        // Declares the variable, but only the part before a dot is
+                                        // looked up at run time, so for Src.Out the lookup is Src.
+                                        inputs[key] = null;
+                                    }
+                                    else
+                                    {
+                                        result.AddErrorLine(ref error, "Replacement instance is not valid string (it should be {variable_name}) in PropertyPathReplacements.");
+                                    }
+                                }
+                                else
+                                {
+                                    result.AddErrorLine(ref error, "Replacement instance is not valid string (it should be {variable_name}) in PropertyPathReplacements.");
+                                }
+                            }
+                            else
+                            {
+                                result.AddErrorLine(ref error, "Missing Path attribute of Replace xml element in PropertyPathReplacements.");
+                            }
+                        }
+                        else
+                        {
+                            result.AddErrorLine(ref error, "Missing Path attribute of Replace xml element in PropertyPathReplacements.");
+                        }
+                    }
+                }
+            }
+
+            return result;
         }
-      }
 
-      return loadItemInstruction;
-    }
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
+        {
+            LoadItemInstruction newInstance = new LoadItemInstruction();
 
-    public new static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
-    {
-      LoadItemInstruction loadItem = new LoadItemInstruction();
-      return loadItem.ParseLoadItemInstruction(parentNode, inputs, ref error);
-    }
+            return newInstance.ParseLoadItemInstruction(parentNode, inputs, ref error);
+        }
 
+        /// <summary>
+        /// Resolves each replacement variable to a LogicalElementVM and records it on the element.
+        /// Stops with false at the first variable that cannot be resolved.
+        /// </summary>
         private bool SetPropertyPathReplacements(Dictionary<string, object> inputs, LogicalElementVM itemVMasLogicalElementVM, ref bool needToUpdateProperties, ref string error)
         {
-            // With no replacements defined, the item's PropertyPathReplacements is left untouched,
-            // even when it is null.
             if (_propertyPathReplacements.Any())
             {
                 if (itemVMasLogicalElementVM.PropertyPathReplacements == null)
-                    itemVMasLogicalElementVM.PropertyPathReplacements = new Dictionary<string, LogicalElementVM>();
-
-                foreach (KeyValuePair<string, string> pair in _propertyPathReplacements)
                 {
-                    object result;
-                    string variableName = pair.Value;
-                    string restPath = "";
-                    // The split is at the first dot: "Drive.Axis1" gives the variable "Drive" and
-                    // the rest "Axis1". With "Drive." nothing follows the dot, so the whole string
-                    // stays the variable name.
-                    int dotIndex = variableName.IndexOf('.');
-                    if (dotIndex != -1 && variableName.Length > dotIndex + 1)
+                    itemVMasLogicalElementVM.PropertyPathReplacements = new Dictionary<string, LogicalElementVM>();
+                }
+
+                foreach (KeyValuePair<string, string> prPathReplRepl in _propertyPathReplacements)
+                {
+                    object resObj;
+                    string varName = prPathReplRepl.Value;
+                    string pathToProperty = "";
+
+                    int iofDot = varName.IndexOf('.');
+                    // Splits at the first dot. For example, Src.Out gives the variable Src and the
+                    // path Out. A trailing dot, as in Src., keeps the whole text as the variable
+                    // name.
+                    if (iofDot != -1 && varName.Length > iofDot + 1)
                     {
-                        restPath = variableName.Substring(dotIndex + 1);
-                        variableName = variableName.Substring(0, dotIndex);
+                        pathToProperty = varName.Substring(iofDot + 1);
+                        varName = varName.Substring(0, iofDot);
                     }
-                    // The variable must hold a LogicalElementVM. The first failure stops the loop,
-                    // and pairs already applied stay applied.
-                    if (!inputs.TryGetValue(variableName, out result) || !(result is LogicalElementVM))
+
+                    if (!inputs.TryGetValue(varName, out resObj) || !(resObj is LogicalElementVM))
                     {
-                        AddErrorLine(ref error, "Missing replacement instance for replacement: " + pair.Key + " -> " + pair.Value);
+                        AddErrorLine(ref error, "Missing replacement instance for replacement: " + prPathReplRepl.Key + " -> " + prPathReplRepl.Value);
                         return false;
                     }
-                    if (!string.IsNullOrEmpty(restPath))
+
+                    if (!String.IsNullOrEmpty(pathToProperty))
                     {
-                        // A single-segment rest gets ".IDP_" appended, so "Axis1" is resolved as
-                        // "Axis1.IDP_".
-                        if (restPath.IndexOf('.') == -1)
-                            restPath += ".IDP_";
-                        string ignore;
-                        ElementObjectVM newElementObjectVM = ((LogicalElementVM)result).GetElementObjectFromPropertyPath(restPath, out ignore);
-                        if (newElementObjectVM is LogicalElementVM)
-                            result = (LogicalElementVM)newElementObjectVM;
+                        // A single path segment gets .IDP_ appended, so Out is looked up as
+                        // Out.IDP_.
+                        if (pathToProperty.IndexOf('.') == -1)
+                        {
+                            pathToProperty += ".IDP_";
+                        }
+                        string restPart;
+                        ElementObjectVM prop = ((LogicalElementVM)resObj).GetElementObjectFromPropertyPath(pathToProperty, out restPart);
+                        if (prop is LogicalElementVM)
+                        {
+                            resObj = (LogicalElementVM)prop;
+                        }
                         else
                         {
-                            AddErrorLine(ref error, "Missing replacement instance for replacement: " + pair.Key + " -> " + pair.Value);
+                            AddErrorLine(ref error, "Missing replacement instance for replacement: " + prPathReplRepl.Key + " -> " + prPathReplRepl.Value);
                             return false;
                         }
                     }
 
-                    // The comparison is by reference, and only a changed target sets
-                    // needToUpdateProperties. Adding a key that was not present before does not
-                    // set it.
-                    if (itemVMasLogicalElementVM.PropertyPathReplacements.ContainsKey(pair.Key))
+                    if (itemVMasLogicalElementVM.PropertyPathReplacements.ContainsKey(prPathReplRepl.Key))
                     {
-                        if (result != itemVMasLogicalElementVM.PropertyPathReplacements[pair.Key])
+                        if ((LogicalElementVM)resObj != itemVMasLogicalElementVM.PropertyPathReplacements[prPathReplRepl.Key])
                         {
-                            itemVMasLogicalElementVM.PropertyPathReplacements[pair.Key] = (LogicalElementVM)result;
+                            itemVMasLogicalElementVM.PropertyPathReplacements[prPathReplRepl.Key] = (LogicalElementVM)resObj;
                             needToUpdateProperties = true;
                         }
                     }
                     else
-                        itemVMasLogicalElementVM.PropertyPathReplacements.Add(pair.Key, (LogicalElementVM)result);
+                    {
+                        // Adding a new key does not set needToUpdateProperties. Only a changed
+                        // existing mapping sets it.
+                        itemVMasLogicalElementVM.PropertyPathReplacements.Add(prPathReplRepl.Key, (LogicalElementVM)resObj);
+                    }
+
                 }
             }
+
             return true;
         }
-
-        string _libraryObjectId;
-        string _id;
-        Dictionary<string, string> _overrides = new Dictionary<string, string>();
-        Dictionary<string, string> _propertyPathReplacements = new Dictionary<string, string>();
-
-        bool _usePresetValues = true;
     }
 }

@@ -1,26 +1,22 @@
-using System.Windows;
-using SafePLC.Core;
 using System.Runtime.Serialization;
-using SafePLC.Core.UndoFw;
+using SafePLC.Core;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Atribute that means that object is locked to editation, connecting and selection (when in locked container). If this 
-    /// attribute is on Document root, project is locked only for uploading. Parameters of individual object locks can be changed, but
-    /// also unlock task is different for non-safe device.
+    /// Marker attribute recognised only by its type.
     /// </summary>
-    [DataContract]
+    [DataContract(IsReference = false)]
     class LockedObjAttribute : BaseObjAttrib
     {
-        /// <summary>
-        /// No state of its own. The override only narrows the type of the base clone, so the parent
-        /// is remapped in BaseObjAttrib.Clone.
-        /// </summary>
+        
+        #region IRCloneable implementation
+
         public override ICloneableObj Clone(CloneMgr mgr)
         {
-            LockedObjAttribute clone = (LockedObjAttribute)base.Clone(mgr);
-            return clone;
+            return (LockedObjAttribute) base.Clone(mgr);
         }
+
+        #endregion
     }
 }

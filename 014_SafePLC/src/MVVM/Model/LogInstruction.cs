@@ -1,39 +1,30 @@
+using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Common.Code;
-using SafePLC.Core.Utilities;
-using SafePLC.Core.Interfaces;
+using System.Xml.Linq;
+using SafePLC.Core.Xml;
 
 namespace SafePLC.MVVM.Model
 {
-    /// <summary>
-    /// Writes the evaluated body to the application log as a warning. A null result is logged as
-    /// the literal text "null". Evaluate always returns null.
-    /// </summary>
     class LogInstruction : BaseInstruction
     {
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override Object Evaluate(Dictionary<string, Object> inputs, MVVM.ViewModel.Document.LogicalDeviceVM device, MVVM.ViewModel.Document.ObjectVM item, ref string error)
         {
-            var res = EvaluateInputAsString(Right, inputs, ref error);
-            if (res == null) {
-                SafePlcApi.Current.Log.AddWarning("null", true, true, false);
-            } else {
-                SafePlcApi.Current.Log.AddWarning(res.ToString(), true, true, false);
-            }
+            // Logs the evaluated text as a warning; a null result is logged as the literal "null".
+            var txt = EvaluateInputAsString(Right, inputs, ref error);
+            if (txt == null)
+                SafePlcApi.Current.Log.AddWarning("null");
+            else
+                SafePlcApi.Current.Log.AddWarning(txt.ToString());
             return null;
         }
 
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, Object> inputs, ref string error)
         {
-            var instruction = new LogInstruction();
-
-            instruction._xmlPath = parentNode.GetXmlPath();
-
-            instruction.Right = parentNode.InnerText;
-
-            FillInputs(instruction.Right, inputs, ref error, instruction);
-
-            return instruction;
+            var retVal = new LogInstruction();
+            retVal.NodeLocationInfo = parentNode.GetLocationInfo();
+            retVal.Right = parentNode.Value;
+            BaseCode.FillInputs(retVal.Right, inputs, ref error, retVal);
+            return retVal;
         }
     }
 }

@@ -7,44 +7,42 @@ using SafePLC.Core.UndoFw;
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// A connector stores only its library id and its link. Every other attribute is looked up on
-    /// each read from the parent element's library definition.
+    /// A connection point of an element. Almost every attribute is looked up each time it is read,
+    /// from the library definition of the parent element, using LibraryId.
     /// </summary>
-    [DataContract]
-    internal class LogicalConnectorM : ObjectM
+    [DataContract(IsReference = false)]
+    class LogicalConnectorM : ObjectM
     {
+        [DataMember]
+        private readonly string _libraryId;
+        [DataMember]
+        private LogicalConnectorM _linkedConnector;
+
         public LogicalConnectorM(string id)
         {
-            // The id must match a LibraryLogicalConnector.Id in the parent's definition. Otherwise
-            // every derived property returns its fallback value.
             _libraryId = id;
         }
 
         public string LibraryId { get { return _libraryId; } }
-
         /// <summary>
-        /// Nothing is cached. Each read repeats the lookup, so a changed definition is seen at
-        /// once, and every read costs a linear search.
+        /// The getters return null, false or an empty sequence when the connector has no element
+        /// parent, the parent has no logical definition, or the definition has no connector with
+        /// this id.
         /// </summary>
         public string InterfaceType
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if(libConn == null)
-                    return null;
-                return libConn.InterfaceType;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.InterfaceType;
             }
         }
-
         public string LibraryName
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if(libConn == null)
-                    return null;
-                return libConn.Name;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.Name;
             }
         }
 
@@ -52,10 +50,8 @@ namespace SafePLC.MVVM.Model
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if(libConn == null)
-                    return null;
-                return libConn.LabelId;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.LabelId;
             }
         }
 
@@ -63,23 +59,17 @@ namespace SafePLC.MVVM.Model
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if(libConn == null)
-                    return null;
-                return libConn.SignalEnumlId;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.SignalEnumlId;
             }
         }
 
-        /// <summary>
-        /// Booleans fall back to false and sequences to empty when no definition is found. Callers
-        /// can then test and enumerate without null checks.
-        /// </summary>
         public bool IsInput
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                return libConn != null && libConn.IsInput;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector != null && connector.IsInput;
             }
         }
 
@@ -87,10 +77,8 @@ namespace SafePLC.MVVM.Model
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if (libConn == null)
-                    return null;
-                return libConn.SignalType;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.SignalType;
             }
         }
 
@@ -98,10 +86,8 @@ namespace SafePLC.MVVM.Model
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if (libConn == null)
-                    return null;
-                return libConn.TerminalType;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.TerminalType;
             }
         }
 
@@ -109,10 +95,8 @@ namespace SafePLC.MVVM.Model
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if(libConn == null)
-                    return null;
-                return libConn.RedundantModePropertyId;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.RedundantModePropertyId;
             }
         }
 
@@ -120,10 +104,8 @@ namespace SafePLC.MVVM.Model
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if(libConn == null)
-                    return null;
-                return libConn.CorrespRedundantConnectorId;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.CorrespRedundantConnectorId;
             }
         }
 
@@ -131,8 +113,8 @@ namespace SafePLC.MVVM.Model
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                return libConn != null && libConn.IsRedundant;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector != null && connector.IsRedundant;
             }
         }
 
@@ -140,57 +122,44 @@ namespace SafePLC.MVVM.Model
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if (libConn == null)
-                    return null;
-                return libConn.InputOutputPairId;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.InputOutputPairId;
             }
         }
-        
+
         public string ElementTypePropId
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if (libConn == null)
-                    return null;
-                return libConn.ElementTypePropId;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.ElementTypePropId;
             }
         }
 
         public string EnabledPropertyId
         {
-            get
+            get 
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if (libConn == null)
-                    return null;
-                return libConn.EnabledPropertyId;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.EnabledPropertyId;
             }
         }
 
         public string CanConnectOnlyToSameElementAsLogConId
         {
-            get
-            {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if (libConn == null)
-                    return null;
-                return libConn.CanConnectOnlyToSameElementAsLogConId;
+            get 
+            { 
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.CanConnectOnlyToSameElementAsLogConId;
             }
         }
 
-        /// <summary>
-        /// When a definition is found, the sequence comes straight from it.
-        /// </summary>
         public IEnumerable<string> CanConnectOnlyToInterfaceTypes
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if (libConn == null)
-                    return Enumerable.Empty<string>();
-                return libConn.CanConnectOnlyToInterfaceTypes;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? Enumerable.Empty<string>() : connector.CanConnectOnlyToInterfaceTypes;
             }
         }
 
@@ -198,8 +167,17 @@ namespace SafePLC.MVVM.Model
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                return libConn != null && libConn.CanConnectOnlyToMaster;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector != null && connector.CanConnectOnlyToMaster;
+            }
+        }
+
+        public string GetConnectorGroup
+        {
+            get
+            {
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? null : connector.ConnectorGroup;
             }
         }
 
@@ -207,16 +185,10 @@ namespace SafePLC.MVVM.Model
         {
             get
             {
-                LibraryLogicalConnector libConn = GetLibraryConnector();
-                if(libConn == null)
-                    return Enumerable.Empty<string>();
-                return libConn.BlockedForElementsWithCustomAttrib;
+                LibraryLogicalConnector connector = GetLibraryConnector();
+                return connector == null ? Enumerable.Empty<string>() : connector.BlockedForElementsWithCustomAttrib;
             }
         }
-
-        /// <summary>
-        /// Link to another connector. The change is undoable, and equal values are ignored.
-        /// </summary>
         public LogicalConnectorM LinkedConnectorM
         {
             get
@@ -225,70 +197,70 @@ namespace SafePLC.MVVM.Model
             }
             set
             {
-                if(_linkedConnector == value)
-                    return;
-                Undo.OnChangingField(this, "_linkedConnector", _linkedConnector, value);
+                if (_linkedConnector == value) return;
+                Undo.OnChangingField(this, "_linkedConnector", _linkedConnector, value, undoAndSave: true);
                 _linkedConnector = value;
             }
         }
 
         /// <summary>
-        /// This returns the value of the parent's property named by ElementTypePropId only when
-        /// that property exists and is evaluated; otherwise it returns null. The cast throws if
-        /// that value is not a string.
+        /// Gives the element type this connector is limited to only when the parent has that
+        /// dynamic setting and it has been evaluated. Otherwise it returns null.
         /// </summary>
         public string RestrictedElementTypeToConnect
         {
             get
             {
-                LogicalElementM elem = ParentM as LogicalElementM;
-                if(elem != null && elem.HasDynamicProperty(ElementTypePropId))
+                LogicalElementM parent = ParentM as LogicalElementM;
+
+                if (parent != null && parent.HasDynamicProperty(ElementTypePropId))
                 {
-                    BaseProperty prop = elem.Property(ElementTypePropId);
-                    if(prop != null && prop.IsEvaluated)
-                        return (string)prop.Value;
+                    BaseProperty restrictionProperty = parent.Property(ElementTypePropId);
+                    if (restrictionProperty != null && restrictionProperty.IsEvaluated)
+                    {
+                        return (string)restrictionProperty.Value;
+                    }
                 }
                 return null;
             }
         }
 
-        public override ICloneableObj Clone(CloneMgr mgr)
+        public override Core.ICloneableObj Clone(CloneMgr mgr)
         {
-            LogicalConnectorM res = (LogicalConnectorM)base.Clone(mgr);
-            // The linked connector is cloned through the same mgr, so linked connectors copied
-            // together point at each other's clones.
-            res._linkedConnector = (LogicalConnectorM)mgr.Clone(_linkedConnector);
-            return res;
+            var cw = (LogicalConnectorM)base.Clone(mgr);
+            // The linked connector is cloned along with this one, so the copy links to a copy and
+            // not to the original.
+            cw._linkedConnector = (LogicalConnectorM)mgr.Clone(_linkedConnector);
+            return cw;
         }
 
-        /// <summary>
-        /// Returns null when the parent is not an ElementObjectM, the definition is not a
-        /// LibraryLogicalElement, there is no connector list, or no entry has LibraryId. With
-        /// duplicate ids the first match wins.
-        /// </summary>
         public LibraryLogicalConnector GetLibraryConnector()
         {
-            ElementObjectM parentElem = ParentM as ElementObjectM;
-            if (parentElem == null)
-                return null;
-
-            LibraryLogicalElement data = parentElem.GetDefinition() as LibraryLogicalElement;
-            if(data == null)
-                return null;
-            
-            if(data.LogicalConnectors != null)
+            ElementObjectM elementM = ParentM as ElementObjectM;
+            if (elementM == null)
             {
-                LibraryLogicalConnector found = data.LogicalConnectors.FirstOrDefault(c => (c.Id == LibraryId));
-                if(found != null)
-                    return found;
+                return null;
             }
+
+            LibraryLogicalElement logElement = elementM.GetDefinition() as LibraryLogicalElement;
+
+            if (logElement == null)
+            {
+                return null;
+            }
+
+            if (logElement.LogicalConnectors != null)
+            {
+                // When several definitions share the id, the first one wins.
+                var logicalConnector = logElement.LogicalConnectors.FirstOrDefault(c => c.Id == LibraryId);
+
+                if (logicalConnector != null)
+                {
+                    return logicalConnector;
+                }
+            }
+
             return null;
         }
-
-        [DataMember]
-        private readonly string _libraryId;
-
-        [DataMember]
-        private LogicalConnectorM _linkedConnector;
     }
 }

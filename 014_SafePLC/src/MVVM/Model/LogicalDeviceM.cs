@@ -3,100 +3,119 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using SafePLC.Core;
+using SafePLC.Core.Interfaces;
 using SafePLC.Core.UndoFw;
+using SafePLC.Core.Utilities;
 using SafePLC.MVVM.Model.Document.Base;
+using SafePLC.MVVM.Model.Document.Jalsanor;
 using SafePLC.MVVM.Model.ResourceChecker;
-using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Device that is a master, slave or complex device, depending on its instance logical type. It
-    /// can be password-locked, is never hidden, and can be exported to the library only when
-    /// complex.
+    /// Serialized model of a logical device; its kind (master, slave or complex) comes from the
+    /// instance logical type string and decides how encoder lookups, export and save behave.
     /// </summary>
-    [DataContract]
-    class LogicalDeviceM : LogicalElementM, ILibExportableObjectM, ICloneableObj, ILockableObjectM
+    [DataContract(IsReference = false)]
+    class LogicalDeviceM : LogicalElementM, ILibExportableObjectM, ILockableObjectM
     {
+        #region Fields
+
+        [DataMember] private List<EncoderCombinationM> _encoderCombinations;
+        [DataMember] private List<string> _propertiesForReloadEncoderCombs;
+
+        [DataMember] private DeviceConfigurationM _deviceConfiguration = null;
+
+        [DataMember] private string _hashedPassword;
+
+        [DataMember] private string _createdFromLibStoredObjectId;
+
+        [DataMember]
+        private string _lockedBy;
+
+        [DataMember]
+        private DateTime _lockedTime;
+
+        [DataMember] private string _jalsanorUniqueIdentifier = null;
+
+        [DataMember] private JalsanorDeviceM _jalsanorDeviceM = null;
+
+        #endregion Fields
+        #region Methods
+
         public LogicalDeviceM(int version, ElementData elementData, string instanceLogicalType)
             : base(version, elementData, instanceLogicalType)
         {
-            // DevType is not a DataMember, so it is derived here for new devices and again after
-            // deserialization.
+            // DevType is not serialized, so it is derived here and again after deserialization.
             SetDevTypeByInstanceLogicalType();
         }
 
-        /// <summary>
-        /// Deserialization does not run the constructor, so DevType must be recomputed here or it
-        /// would stay at its default.
-        /// </summary>
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {
+            // The DataContract serializer skips the constructor, so DevType must be rebuilt from
+            // InstanceLogicalType or it would stay at its default value.
             SetDevTypeByInstanceLogicalType();
         }
 
+        #endregion Methods
+
+        #region Properties
+
+        public LogicalDeviceTypeM DevType { get; private set; }
+
+        [DataMember] private UndoObservableDictionary<string, string> _foldersNames = new UndoObservableDictionary<string, string>();
+        public UndoObservableDictionary<string, string> FoldersNames
+        { get { return _foldersNames; } }
+
+        public string CustomIconName { get; set; }
+
+        [DataMember]
+        private ResourceCheckerM _resourceChecker = new ResourceCheckerM();
         public ResourceCheckerM ResourceChecker
         {
-            get
-            {
-                return _resourceChecker;
-            }
-        }
-
-        public UndoObservableDictionary<string, string> FoldersNames
-        {
-            get
-            {
-                return _foldersNames;
-            }
+            get { return _resourceChecker; }
         }
 
         public string HashedPassword
         {
-            get
-            {
-                return _hashedPassword;
-            }
+            get { return _hashedPassword; }
             private set
             {
-                if(_hashedPassword == value)
-                    return;
-                Undo.OnChangingField(this, "_hashedPassword", _hashedPassword, value);
+                if (_hashedPassword == value) return;
+                // Every recorded setter first hands the old and new values to the undo framework,
+                // so undo can restore the field; the equality check before it keeps unchanged
+                // writes out of the undo history.
+                Undo.OnChangingField(this, "_hashedPassword", _hashedPassword, value, true, true);
                 _hashedPassword = value;
             }
         }
 
         public string LockedBy
         {
-            get
-            {
-                return _lockedBy;
-            }
+            get { return _lockedBy; }
             private set
             {
-                if(_lockedBy == value)
-                    return;
-                Undo.OnChangingField(this, "_lockedBy", _lockedBy, value);
+                if (_lockedBy == value) return;
+
+                Undo.OnChangingField(this, "_lockedBy", _lockedBy, value, true, true);
                 _lockedBy = value;
             }
         }
 
         public DateTime LockedTime
         {
-            get
-            {
-                return _lockedTime;
-            }
+            get { return _lockedTime; }
             private set
             {
-                if(_lockedTime == value)
-                    return;
-                Undo.OnChangingField(this, "_lockedTime", _lockedTime, value);
+                if (_lockedTime == value) return;
+
+                Undo.OnChangingField(this, "_lockedTime", _lockedTime, value, true, true);
                 _lockedTime = value;
             }
         }
-        
+
         public string CreatedFromLibStoredObjectId
         {
             get
@@ -105,113 +124,148 @@ namespace SafePLC.MVVM.Model
             }
             set
             {
-                if(_createdFromLibStoredObjectId == value)
-                    return;
-                Undo.OnChangingField(this, "_createdFromLibStoredObjectId", _createdFromLibStoredObjectId, value);
+                if (_createdFromLibStoredObjectId == value) return;
+                Undo.OnChangingField(this, "_createdFromLibStoredObjectId", _createdFromLibStoredObjectId, value, true, true);
                 _createdFromLibStoredObjectId = value;
             }
         }
 
-        /// <summary>
-        /// DevType keeps its default when the instance type contains none of the three markers.
-        /// </summary>
-        public LogicalDeviceTypeM DevType { get; private set; }
-        public string CustomIconName { get; set; }
+        public string JalsanorUniqueIdentifier
+        {
+            get { return _jalsanorUniqueIdentifier; }
+            set
+            {
+                if (_jalsanorUniqueIdentifier == value) return;
+
+                Undo.OnChangingField(this, "_jalsanorUniqueIdentifier", _jalsanorUniqueIdentifier, value, true, true);
+                _jalsanorUniqueIdentifier = value;
+            }
+        }
+
+        public JalsanorDeviceM JalsanorDeviceM
+        {
+            get { return _jalsanorDeviceM; }
+            // Unlike the other setters this one records no undo step, so an undo never restores
+            // the previous JalsanorDeviceM.
+            set
+            {
+                if (_jalsanorDeviceM == value) return;
+                _jalsanorDeviceM = value;
+            }
+        }
 
         public List<EncoderCombinationM> EncoderCombinations
         {
-            get
-            {
-                return _encoderCombinations;
-            }
+            get { return _encoderCombinations; }
             private set
             {
-                Undo.OnChangingField(this, "_encoderCombinations", _encoderCombinations, value);
+                Undo.OnChangingField(this, "_encoderCombinations", _encoderCombinations, value, true, true);
                 _encoderCombinations = value;
             }
         }
-        
-        public List<string> PropertiesForReloadEncoderCombs
+
+        /// <summary>
+        /// A master holds no combinations itself; it asks each child device in turn and returns the
+        /// first non-null answer, or null when no slave knows the id.
+        /// </summary>
+        public IEnumerable<Tuple<string, string>> GetEncoderProperties(string encoredId)
+        {
+            if (IsMaster)
+            {
+                IEnumerable<Tuple<string, string>> resultValues = null;
+                foreach (LogicalDeviceM slave in ChildrenM.Where(p => p is LogicalDeviceM))
+                {
+                    resultValues = slave.GetEncoderProperties(encoredId);
+                    if (resultValues != null) return resultValues;
+                }
+                return null;
+            }
+
+            // A device that never received combinations returns null rather than an empty
+            // sequence.
+            if (_encoderCombinations == null) return null;
+            foreach (EncoderCombinationM encoderCombination in _encoderCombinations)
+            {
+                if (encoderCombination.Id.Equals(encoredId)) return encoderCombination.Properties;
+            }
+            return null;
+        }
+
+        public LogicalEncoderCombItemM EncoderCombination
         {
             get
             {
-                return _propertiesForReloadEncoderCombs;
+                // The property value "None" means no combination is chosen; otherwise the matching
+                // item is searched among the siblings under the same parent by library id.
+                if (this["ENCODER_COMBINATIONS_AXIS_1"].Equals("None")) return null;
+                foreach (ObjectM obj in ParentM.ChildrenM)
+                {
+                    LogicalEncoderCombItemM encComb = obj as LogicalEncoderCombItemM;
+                    if (encComb != null && encComb.LibraryLogElement.Id.Equals(this["ENCODER_COMBINATIONS_AXIS_1"])) return encComb;
+                }
+                return null;
             }
+        }
+
+        public List<string> PropertiesForReloadEncoderCombs
+        {
+            get { return _propertiesForReloadEncoderCombs; }
             private set
             {
-                Undo.OnChangingField(this, "_propertiesForReloadEncoderCombs", _propertiesForReloadEncoderCombs, value);
+                Undo.OnChangingField(this, "_propertiesForReloadEncoderCombs", _propertiesForReloadEncoderCombs, value, true, true);
                 _propertiesForReloadEncoderCombs = value;
             }
         }
 
         public DeviceConfigurationM DeviceConfiguration
         {
-            get
-            {
-                return _deviceConfiguration;
-            }
+            get { return _deviceConfiguration; }
             set
             {
                 _deviceConfiguration = value;
             }
         }
 
+        /// <summary>Enumerable of VisualItemM from VisualElementsM.</summary>
         public IEnumerable<VisualItemM> VisualItemsM
         {
-            get
-            {
-                return VisualElementsM.OfType<VisualItemM>();
-            }
+            get { return VisualElementsM.OfType<VisualItemM>(); }
         }
 
         public bool IsDummyDevice
         {
-            get
-            {
-                // This requires the device to have a definition, since the result of GetDefinition
-                // is read directly.
-                return (GetDefinition().Id == "ID_Dev_Dummy");
-            }
+            // GetDefinition is evaluated twice; a missing definition counts as a dummy device too.
+            get { return GetDefinition() == null || GetDefinition().Id == "ID_Dev_Dummy"; }
         }
 
         public bool IsMaster
         {
-            get
-            {
-                return DevType == LogicalDeviceTypeM.Master;
-            }
+            get { return DevType == LogicalDeviceTypeM.Master; }
         }
 
         public bool IsSlave
         {
-            get
-            {
-                return DevType == LogicalDeviceTypeM.Slave;
-            }
+            get { return DevType == LogicalDeviceTypeM.Slave; }
         }
 
         public bool IsComplex
         {
-            get
-            {
-                return DevType == LogicalDeviceTypeM.Complex;
-            }
+            get { return DevType == LogicalDeviceTypeM.Complex; }
         }
 
         public bool IsDecentralSlave
         {
-            get
-            {
-                // A slave whose instance type contains either of the two decentral markers.
-                return (this.DevType == LogicalDeviceTypeM.Slave) && (this.InstanceLogicalType.Contains("SlaveDeviceDecentralAxis") || this.InstanceLogicalType.Contains("SlaveDeviceDecentralIO"));
-            }
+            get { return DevType == LogicalDeviceTypeM.Slave && 
+                        (
+                            InstanceLogicalType.Contains("SlaveDeviceDecentralAxis")
+                            || InstanceLogicalType.Contains("SlaveDeviceDecentralIO")
+                        ); }
         }
 
         public bool CanExportToLibrary
         {
             get
             {
-                // ExportToLibrary checks this first, so only complex devices are ever exported.
                 return DevType == LogicalDeviceTypeM.Complex;
             }
         }
@@ -220,81 +274,93 @@ namespace SafePLC.MVVM.Model
 
         public ExportTreeM ExportTreeM
         {
-            get
-            {
-                // The first ExportTreeM child, or null when there is none.
-                return ChildrenM.OfType<ExportTreeM>().FirstOrDefault();
-            }
+            get { return ChildrenM.OfType<ExportTreeM>().FirstOrDefault(); }
         }
+
+        private void SetDevTypeByInstanceLogicalType()
+        {
+            // The checks run in this order and the first match wins, so a type name containing
+            // both "MasterDevice" and "SlaveDevice" becomes Master; a name matching none leaves
+            // DevType unchanged.
+            if (InstanceLogicalType.Contains("MasterDevice"))
+                DevType = LogicalDeviceTypeM.Master;
+            else if (InstanceLogicalType.Contains("SlaveDevice"))
+                DevType = LogicalDeviceTypeM.Slave;
+            else if (InstanceLogicalType.Contains("ComplexDevice"))
+                DevType = LogicalDeviceTypeM.Complex;
+        }
+        #endregion Properties
 
         public override ICloneableObj Clone(CloneMgr mgr)
         {
-            LogicalDeviceM res = (LogicalDeviceM)base.Clone(mgr);
-            res._resourceChecker = (ResourceCheckerM)mgr.Clone(_resourceChecker);
-            // Folder names are copied into a new dictionary, so editing the clone does not change
-            // the source.
-            res._foldersNames = new UndoObservableDictionary<string, string>();
-            if(_foldersNames != null)
-                foreach(var item in _foldersNames)
-                    res._foldersNames.Add(item.Key, item.Value);
-
+            LogicalDeviceM theClone = (LogicalDeviceM)base.Clone(mgr);
+            theClone._resourceChecker = (ResourceCheckerM)mgr.Clone(_resourceChecker);
+            theClone._foldersNames = new UndoObservableDictionary<string, string>();
+            if (_foldersNames != null)
+            {
+                foreach (var sheetFolderName in _foldersNames)
+                    theClone._foldersNames.Add(sheetFolderName.Key, sheetFolderName.Value);
+            }
+            // This shallow copy is always replaced by the per-item clone below whenever the source
+            // list exists.
             if(_encoderCombinations != null)
-                res._encoderCombinations = _encoderCombinations.ToList();
-
-            // Each combination is cloned through mgr. A null clone is dropped, so the clone's list
-            // can be shorter than the source list.
+                theClone._encoderCombinations = _encoderCombinations.ToList();
             if(_encoderCombinations != null)
             {
-                List<EncoderCombinationM> clones =
-                    new List<EncoderCombinationM>(_encoderCombinations.Count());
-                foreach(EncoderCombinationM item in _encoderCombinations)
+                var encoderCombinationsClone = new List<EncoderCombinationM>(_encoderCombinations.Count());
+                foreach (var item in _encoderCombinations.AsEnumerable())
                 {
-                    EncoderCombinationM clone = (EncoderCombinationM)mgr.Clone(item);
-                    if(clone != null)
-                        clones.Add(clone);
+                    // Items the clone manager returns as null are dropped, so the clone can hold
+                    // fewer combinations than the original.
+                    var clonedItem = (EncoderCombinationM)mgr.Clone(item);
+                    if (clonedItem != null)
+                        encoderCombinationsClone.Add(clonedItem);
                 }
 
-                res._encoderCombinations = clones;
+                theClone._encoderCombinations = encoderCombinationsClone;
             }
-
-            // A fresh list, so the source and the clone do not share reload property names.
             if(_propertiesForReloadEncoderCombs != null)
-                res._propertiesForReloadEncoderCombs =
-                    new List<string>(PropertiesForReloadEncoderCombs);
+                theClone._propertiesForReloadEncoderCombs = PropertiesForReloadEncoderCombs.ToList();
+            // The clone never carries a device configuration; it is rebuilt or set separately.
+            theClone._deviceConfiguration = null;
 
-            // A cloned device starts without a device configuration.
-            res._deviceConfiguration = null;
-            return res;
+
+            return theClone;
+        }
+        public override void BeforeSave()
+        {
+            base.BeforeSave();
+
+            if (IsSlave)
+            {
+                MainVM.Singleton.AddToSlavesLibrary(LibraryLogElement.Id, LibraryLogElement.Path);
+                // A slave whose list was never filled adds no profiles.
+                foreach (var encoderCombination in EncoderCombinations ?? Enumerable.Empty<EncoderCombinationM>())
+                {
+                    MainVM.Singleton.AddProfileToDictionary(LibraryLogElement.Path, encoderCombination.Id); 
+                }
+            }
         }
 
         public void MigrateExportableObjectByLibrary()
         {
         }
 
-        public void AddEncoderCombinations(
-            IEnumerable<EncoderCombinationM> encoderCombinations,
-            IEnumerable<string> propertiesForReloadEncoderCombs)
+        public void AddEncoderCombinations(IEnumerable<EncoderCombinationM> encoderCombinations, IEnumerable<string> propertiesForReloadEncoderCombs)
         {
-            // Both sequences are copied into new lists, so later changes by the caller do not
-            // reach the device. A null argument throws from the List constructor.
             EncoderCombinations = new List<EncoderCombinationM>(encoderCombinations);
             PropertiesForReloadEncoderCombs = new List<string>(propertiesForReloadEncoderCombs);
         }
 
         public bool IsLocked()
         {
+            // A device counts as locked exactly while a password hash is stored.
             return HashedPassword != null;
-        }
-
-        public bool IsHided()
-        {
-            return false;
         }
 
         public void SetPassword(string newPassword, string lockedBy)
         {
-            // Same lock scheme as groups: only the hash is kept, and each field change goes
-            // through Undo.
+            // Only the hash is kept; the plain password is never stored on the device.
             HashedPassword = PasswordHash.CreateHash(newPassword);
             LockedTime = DateTime.Now;
             LockedBy = lockedBy;
@@ -302,160 +368,138 @@ namespace SafePLC.MVVM.Model
 
         public bool ValidatePassword(string password)
         {
-            // A device that is not locked rejects every password.
-            if(HashedPassword == null)
-                return false;
+            // An unlocked device rejects every password, including an empty one.
+            if (HashedPassword == null) return false;
             return PasswordHash.ValidatePassword(password, HashedPassword);
         }
 
         public void ResetPassword()
         {
             HashedPassword = null;
-            LockedTime = default(DateTime);
+            // new DateTime() is DateTime.MinValue, used as the "not locked" time.
+            LockedTime = new DateTime();
             LockedBy = null;
         }
+        
+        #region IExportableObjectM
 
-        /// <summary>
-        /// export device to Library
-        /// </summary>
         public bool ExportToLibrary(out Type exportedLibraryType, bool forceToOverrideExisting = false)
         {
-            // The out type stays null whenever the export is refused before a profile is built.
             exportedLibraryType = null;
-
-            if(! CanExportToLibrary)
+            // Only complex devices export, and only when attached to a root document whose visual
+            // tree the profile is built from.
+            if (!CanExportToLibrary)
+            {
                 return false;
+            }
 
-            // A root document is needed because the profile is built from its visual tree.
-            DocumentM doc = RootDocument;
-            if(doc == null)
+            var rootDoc = RootDocument;
+            if (rootDoc == null)
+            {
                 return false;
+            }
 
-            ComplexProfileM profile = new ComplexProfileM(this, doc.VisualTreeM);
-            return profile.ExportToLibrary(out exportedLibraryType, forceToOverrideExisting);
+            var complexProfile = new ComplexProfileM(this, rootDoc.VisualTreeM);
+            return complexProfile.ExportToLibrary(out exportedLibraryType, forceToOverrideExisting);
         }
 
         public void SetCustomIconForVisuals(string pathToFolder, string nameWithExt)
         {
-            // Unlike a group, a device puts the icon only on its first visual item whose
-            // DropTarget is Wiring.
-            VisualItemM visItem = VisualItemsM.FirstOrDefault(visItem2 => visItem2.DropTarget == SchemeTypeM.Wiring);
-            if(visItem != null)
+            // The custom icon goes on the first visual item placed on the wiring scheme only.
+            VisualItemM visItem = VisualItemsM.FirstOrDefault(visItem_ => visItem_.DropTarget == SchemeTypeM.Wiring);
+            if (visItem != null)
             {
-                PropertyIcon icon = visItem.Property("IDP_Icon") as PropertyIcon;
-                if(icon != null)
+                PropertyIcon propIcon = visItem.Property("IDP_Icon") as PropertyIcon;
+                if (propIcon != null)
                 {
-                    icon.PathToFolder = pathToFolder;
-                    icon.Value = nameWithExt;
+                    propIcon.PathToFolder = pathToFolder;
+                    propIcon.Value = nameWithExt;
                 }
             }
         }
 
-        /// <summary>
-        /// after the model is deserialized it needs to find shared data from Library by unique id
-        /// (example, LibraryItem_Data). this method sets references to these data.
-        /// </summary>
-        public override void SetReferencesToLibraryObjects()
+
+        public override bool SetReferencesToLibraryObjects()
         {
-            base.SetReferencesToLibraryObjects();
-
-            // set path to my custom icon
-            if(CreatedFromLibStoredObjectId != null)
+            if (!base.SetReferencesToLibraryObjects())
             {
-                string logError = null;
-                LibraryStoredObject libraryGroup = SafePlcApi.Current.LibraryProvider.GetParsedLibraryObject(CreatedFromLibStoredObjectId, ref logError) as LibraryStoredObject;
-                if(libraryGroup != null)
-                    SetCustomIconForVisuals(libraryGroup.PathToFolder, libraryGroup.LibraryIcon);
+                return false;
             }
-        }
 
+            // The icon is copied from the library object this device was created from, when it can
+            // still be resolved.
+            if (CreatedFromLibStoredObjectId != null)
+            {
+                string id = null;
+                LibraryStoredObject libStoredObj = SafePlcApi.Current.LibraryProvider.GetParsedLibraryObject(CreatedFromLibStoredObjectId, ref id) as LibraryStoredObject;
+                if (libStoredObj != null)
+                {
+                    SetCustomIconForVisuals(libStoredObj.PathToFolder, libStoredObj.LibraryIcon);
+                }
+            }
+
+            return true;
+        }
+        #endregion IExportableObjectM
+
+        #region Other network support
         public bool IsNetworkSupported(string networkKind)
         {
-            // A device supports a network kind exactly when it has the dynamic property that
-            // NetworkVM names for that kind.
-            string propName = NetworkVM.GetNetworkPropertyName(networkKind);
+            //If a particular property is defined for this device, the network of this type is supported
+            string propName = SafePLC.MVVM.ViewModel.Document.NetworkVM.GetNetworkPropertyName(networkKind);
             return HasDynamicProperty(propName);
         }
+        #endregion Other network support
 
-        /// <summary>
-        /// Lazily yields the sheets owned by this device that sit directly under schemes of the
-        /// root visual tree. The sequence is empty when the device has no root document.
-        /// </summary>
+        #region Utilities
+
         public IEnumerable<SheetM> GetAllMySheets()
         {
-            DocumentM root = RootDocument;
-            if (root == null)
-                yield break;
-
-            foreach (var scheme in root.VisualTreeM.ChildrenM.OfType<SchemeM>())
+            DocumentM rootDoc = RootDocument;
+            // A device not attached to a document has no sheets and yields nothing.
+            if (rootDoc == null) yield break;
+            foreach (var scheme in rootDoc.VisualTreeM.ChildrenM.OfType<SchemeM>())
             {
-                foreach (var sheet in scheme.ChildrenM.OfType<SheetM>())
+                foreach (var sheetM in scheme.ChildrenM.OfType<SheetM>())
                 {
-                    if (sheet.Owner != this)
-                        continue;
-
-                    yield return sheet;
+                    // Only sheets whose Owner is this exact instance are returned; sheets of other
+                    // devices are skipped.
+                    if (sheetM.Owner != this) continue;
+                    yield return sheetM;
                 }
             }
         }
 
-        /// <summary>
-        /// Order matters: "MasterDevice" is tested first, then "SlaveDevice", then "ComplexDevice".
-        /// A type containing several markers takes the first match, and the test is case-sensitive.
-        /// </summary>
-        private void SetDevTypeByInstanceLogicalType()
+        #endregion Utilities
+
+        #region Dynamics properties support
+
+        public Dictionary<string, List<IBaseProperty>> GetDictionaryOfProperties()
         {
-            if(this.InstanceLogicalType.Contains("MasterDevice"))
-            {
-                DevType = LogicalDeviceTypeM.Master;
-                return;
-            }
+            return null;
+        }
 
-            if (this.InstanceLogicalType.Contains("SlaveDevice"))
-            {
-                DevType = LogicalDeviceTypeM.Slave;
-                return;
-            }
+        public List<string> AddProperties(Dictionary<string, List<IBaseProperty>> props)
+        {
+            return null;
+        }
 
-            if(this.InstanceLogicalType.Contains("ComplexDevice"))
-            {
-                DevType = LogicalDeviceTypeM.Complex;
-            }
+        public void ResetProperties()
+        {
+            
+        }
+        #endregion Dynamics properties support
+
+        public bool IsHide()
+        {
+            return false;   // устройства нельзя скрывать
         }
 
         /// <summary>
-        /// The initializer runs only for new devices. A deserialized device gets the stored value,
-        /// or null if none was stored, which Clone allows for.
+        /// Nothing is stored. Devices ignore hide requests.
         /// </summary>
-        [DataMember]
-        private UndoObservableDictionary<string, string> _foldersNames =
-            new UndoObservableDictionary<string, string>();
-
-        [DataMember]
-        private List<EncoderCombinationM> _encoderCombinations;
-
-        [DataMember]
-        private List<string> _propertiesForReloadEncoderCombs;
-
-        [DataMember]
-        private DeviceConfigurationM _deviceConfiguration;
-
-        [DataMember]
-        private string _hashedPassword;
-
-        [DataMember]
-        private string _createdFromLibStoredObjectId;
-
-        [DataMember]
-        private string _lockedBy;
-
-        [DataMember]
-        private DateTime _lockedTime;
-
-        /// <summary>
-        /// The initializer applies only to new devices. Deserialized ones take the stored checker.
-        /// </summary>
-        [DataMember]
-        private ResourceCheckerM _resourceChecker = new ResourceCheckerM();
+        public void SetHide(bool val)
+        {
+        }
     }
 }

@@ -1,55 +1,41 @@
 using System;
-using System.Runtime.Serialization;
 using System.Windows.Media;
-using Xceed.Wpf.Toolkit;
-using SafePLC;
 using SafePLC.Core;
 using SafePLC.Core.UndoFw;
+using System.Runtime.Serialization;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Input terminal for one scheme type. The type is fixed at construction and restored from
-    /// serialized data.
+    /// An input terminal of a given scheme type. Its text colour can be undone.
     /// </summary>
-    [DataContract]
-    class LogicalTerminalInM : LogicalItemM
+    [DataContract(IsReference = false)]
+    internal class LogicalTerminalInM : LogicalItemM
     {
+        [DataMember]
+        private readonly SchemeTypeM _type;
+        [DataMember]
+        private Color _textColor;
+
         public LogicalTerminalInM(int version, ElementData elementData, string instanceLogicalType, SchemeTypeM type)
             : base(version, elementData, instanceLogicalType)
         {
             _type = type;
-            // Only new terminals get the default text colour. A deserialized terminal keeps its
-            // stored colour, because the serializer does not run constructors.
             _textColor = Constants.TextItemDefaultFontColor;
         }
 
-        public SchemeTypeM Type
-        {
-            get
-            {
-                return _type;
-            }
-        }
+        public SchemeTypeM Type { get { return _type; } }
 
         public Color TextColor
         {
-            get
-            {
-                return _textColor;
-            }
-            // This setter has no equality check, so every assignment goes through Undo.
+            get { return _textColor; }
             set
             {
-                Undo.OnChangingField(this, "_textColor", _textColor, value);
+                // There is no equality check here, so setting the same colour still adds an undo
+                // step.
+                Undo.OnChangingField(this, "_textColor", _textColor, value, undoAndSave: true);
                 _textColor = value;
             }
         }
-
-        [DataMember]
-        private readonly SchemeTypeM _type;
-
-        [DataMember]
-        private Color _textColor;
     }
 }

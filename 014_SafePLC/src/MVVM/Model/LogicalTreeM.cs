@@ -1,36 +1,42 @@
 using System.Runtime.Serialization;
 using SafePLC.Core;
-using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.Model.ResourceChecker;
 
 namespace SafePLC.MVVM.Model
 {
-    /// <summary>
-    /// Root of the logical tree. Its resource checker is cloned through the same mgr, so a copied
-    /// tree does not share the original's checker.
-    /// </summary>
-    [DataContract]
+    /// <summary>The logical hierarchy tree.</summary>
+    [DataContract(IsReference = false)]
     class LogicalTreeM : ObjectM
     {
+        /// <summary>
+        /// The resource checker is cloned through the manager so the copy never shares it with the
+        /// original tree.
+        /// </summary>
         public override ICloneableObj Clone(CloneMgr mgr)
         {
-            LogicalTreeM logTreeM = (LogicalTreeM)base.Clone(mgr);
-            logTreeM._resourceChecker = (ResourceCheckerM)mgr.Clone(_resourceChecker);
-            return logTreeM;
+            var theClone = (LogicalTreeM)base.Clone(mgr);
+            theClone._resourceChecker = (ResourceCheckerM)mgr.Clone(_resourceChecker);
+            return theClone;
         }
+
+
+        #region Fields
+
+        [DataMember] private ResourceCheckerM _resourceChecker = new ResourceCheckerM();
+
+        #endregion
+
+        #region Constructor
+
+        public LogicalTreeM()
+        {
+        }
+
+        #endregion
 
         public ResourceCheckerM ResourceChecker
         {
-            get
-            {
-                return _resourceChecker;
-            }
+            get { return _resourceChecker; }
         }
-
-        /// <summary>
-        /// The initializer applies only to new trees. A deserialized tree takes the stored checker.
-        /// </summary>
-        [DataMember]
-        private ResourceCheckerM _resourceChecker = new ResourceCheckerM();
     }
 }

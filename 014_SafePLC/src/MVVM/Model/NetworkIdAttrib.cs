@@ -1,36 +1,38 @@
 using System;
-using System.Windows;
-using SafePLC.Core;
-using SafePLC.Core.UndoFw;
 using System.Runtime.Serialization;
+using SafePLC.Core;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Carries a network identifier. The field is readonly, so it is set only by the constructor,
-    /// and clones keep the same Guid.
+    /// Attribute that links an object to a network by its Guid.
     /// </summary>
-    [DataContract]
+    [DataContract(IsReference = false)]
     class NetworkIdAttrib : BaseObjAttrib
     {
-        [DataMember]
-        readonly Guid _networkId;
-
-        #region Construction
-        #endregion // Construction
-
         public NetworkIdAttrib(Guid networkId)
-            : base()
         {
             _networkId = networkId;
         }
 
-        public Guid NetworkId { get { return _networkId; } }
+        /// <summary>
+        /// Readonly is ignored by the serializer when it restores the value. The Guid is shared
+        /// unchanged by clones.
+        /// </summary>
+        [DataMember]
+        private readonly Guid _networkId;
+        public Guid NetworkId
+        {
+            get { return _networkId; }
+        }
+
+        #region IRCloneable implementation
 
         public override ICloneableObj Clone(CloneMgr mgr)
         {
-            NetworkIdAttrib clone = (NetworkIdAttrib)base.Clone(mgr);
-            return clone;
+            return (NetworkIdAttrib) base.Clone(mgr);
         }
+        #endregion
+
     }
 }

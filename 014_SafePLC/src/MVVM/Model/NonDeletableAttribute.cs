@@ -1,20 +1,21 @@
-using System.Windows;
-using SafePLC.Core;
-using SafePLC.Core.UndoFw;
 using System.Runtime.Serialization;
+using SafePLC.Core;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Marker attribute with no state. Its presence alone carries the meaning.
+    /// Marker attribute: objects carrying it are recognised by type, and it has no data.
     /// </summary>
-    [DataContract]
+    [DataContract(IsReference = false)]
     class NonDeletableAttribute : BaseObjAttrib
-    {
+    {        
+        #region IRCloneable implementation
+
         public override ICloneableObj Clone(CloneMgr mgr)
         {
-            NonDeletableAttribute clone = (NonDeletableAttribute)base.Clone(mgr);
-            return clone;
+            return (NonDeletableAttribute) base.Clone(mgr);
         }
+
+        #endregion
     }
 }

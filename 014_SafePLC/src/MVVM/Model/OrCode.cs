@@ -1,59 +1,68 @@
-using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Utilities;
-using SafePLC.Core;
+using System.Xml.Linq;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.Core.Xml;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Or operator
+    /// Short-circuit OR over child codes; an empty OR is false.
     /// </summary>
-    class OrCode: Code
+    internal class OrCode : Code
     {
-        /// <summary>
-        /// Stops at the first true child, and no children gives false. A null or non-Boolean child
-        /// result adds an error and returns null, even after earlier false children; later children
-        /// are not evaluated.
-        /// </summary>
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        #region Methods
+
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
             if (Codes.Count == 0)
+            {
                 return false;
+            }
             foreach (var code in Codes)
             {
-                object value = code.Evaluate(inputs, ref error);
-                if (value is Boolean)
+                // Break on first true result
+                var res = code.Evaluate(inputs, device, item, ref error);
+                // A null or non-bool part aborts the whole OR with null, even if a later part
+                // would be true.
+                if(res is bool)
                 {
-                    if ((Boolean)value)
-                        return true;
+                    if (!(bool)res)
+                    {
+                        continue;
+                    }
+                    return true;
                 }
                 else
                 {
-                    if (value == null)
+                    if(res == null)
+                    {
                         AddErrorLine(ref error, "Part of Or code return null result.");
+                    }
                     else
-                        AddErrorLine(ref error, "Part of Or code return not bool result. Returned type: " + value.GetType().ToString() + ".");
+                    {
+                        AddErrorLine(ref error, "Part of Or code return not bool result. Returned type: " + res.GetType().ToString() + ".");
+                    }
                     return null;
                 }
             }
             return false;
         }
 
-        public static new BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            OrCode code = new OrCode();
-            code._xmlPath = parentNode.GetXmlPath();
-
-            // Children that fail to parse are left out, so an Or whose children all fail evaluates
-            // to false.
-            foreach (XmlNode node in parentNode.ChildNodes)
+            var result = new OrCode() { NodeLocationInfo = parentNode.GetLocationInfo() };
+            // Children that fail to parse are dropped, so the OR runs over the remaining parts.
+            foreach (var element in parentNode.Elements())
             {
-                BaseCode childCode = BaseCode.Parse(node, inputs, ref error, code);
-                if (childCode != null)
-                    code.Codes.Add(childCode);
+                var resultCode = BaseCode.Parse(element, inputs, ref error, result);
+                if (resultCode != null)
+                {
+                    result.Codes.Add(resultCode);
+                }
             }
-            return code;
+            return result;
         }
+        #endregion
     }
 }

@@ -1,101 +1,101 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Common.Code;
-using SafePLC.Core;
+using System.Linq;
+using System.Xml.Linq;
 using SafePLC.Core.Configuration;
-using SafePLC.Core.Configuration.ConfigurationMappingTask;
-using SafePLC.Core.Module.Provider;
-using SafePLC.Core.Utilities;
-using SafePLC.Core.Utilities.SimplePackage;
+using SafePLC.Core.Xml;
 using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.ViewModel.Document.ConfigurationEditor;
 
 namespace SafePLC.MVVM.Model
 {
-    /// <summary>
-    /// Reads a value from the configuration bytes at a path and stores it in the target variable
-    /// ("Acc" by default).
-    /// </summary>
     class ReadDataInstruction : BaseInstruction
     {
         private string _path;
         private string _targetVariable;
+        private string _targetConfigurationCache;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override Object Evaluate(Dictionary<string, Object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            // The target is cleared first, so an early failure leaves null in it.
-            inputs[_targetVariable] = null;
+            // Cleared first so a failed read leaves null, not a previous value.
+            if (!String.IsNullOrEmpty(_targetVariable))
+                inputs[_targetVariable] = null;
 
-            // Replace {property} values with the inputs.
-
-            var parsedPath = _path;
-
-            // Each "{key}" in the path is replaced by that input's ToString(), and a null value
-            // becomes "null". For example, "Axis[{i}].Speed" with i = 2 gives "Axis[2].Speed".
-            // Non-integer numbers are formatted with the current culture.
-            foreach (KeyValuePair<string, object> pair in inputs) {
-                parsedPath = parsedPath.Replace("{" + pair.Key + "}", pair.Value == null ? "null" : pair.Value.ToString());
-            }
-
-            if (string.IsNullOrEmpty(parsedPath)) {
+            var realPath = _path;
+            // Every "{key}" in the path is replaced with the input's string form, null values
+            // becoming "null"; e.g. "Dev{i}" with i=3 gives "Dev3".
+            foreach (var pair in inputs)
+                realPath = realPath.Replace("{" + pair.Key + "}", pair.Value == null ? "null" : pair.Value.ToString());
+            if(String.IsNullOrEmpty(realPath))
+            {
                 AddErrorLine(ref error, "Resolving configuration path failed");
                 return null;
             }
 
-            object configurationMappingObject;
-            if (!inputs.TryGetValue("ConfigurationMapping", out configurationMappingObject) || !(configurationMappingObject is ConfigurationMapping)) {
+            Object config;
+            if (!inputs.TryGetValue("ConfigurationMapping", out config) || !(config is ConfigurationMapping))
+            {
                 AddErrorLine(ref error, "No Configuration mapping object for reading from configuration.");
                 return null;
             }
 
-            object configurationDataObject;
-            if (!inputs.TryGetValue("ConfigurationData", out configurationDataObject) || !(configurationDataObject is byte[])) {
+            Object data;
+            if (!inputs.TryGetValue("ConfigurationData", out data) || !(data is byte[]))
+            {
                 error += "No data object for writing configuration to.\r\n";
+                // Returns false here where the other checks return null, and appends the text
+                // directly instead of via AddErrorLine.
                 return false;
             }
-            var configurationData = (byte[])configurationDataObject;
 
-            // Whatever GetValue returns is stored, even when it also adds error text.
-            var result = ((ConfigurationMapping) configurationMappingObject).GetValue(configurationData, parsedPath, ref error);
+            var dataToUse = (byte[])data;
+            var configMapper = (ConfigurationMapping) config;
+            var configValue = configMapper.GetValue(dataToUse, realPath, ref error);
 
-            // Write the target into Accumulator or to variable.
- 
-            inputs[_targetVariable] = result;
+            if (!String.IsNullOrEmpty(_targetVariable))
+                inputs[_targetVariable] = configValue;
 
+            // When ToConfigurationCache is set, the value is also cached on the CurrentObject,
+            // which must be an ExportElementVM.
+            if(!String.IsNullOrEmpty(_targetConfigurationCache))
+            {
+                object currentObjObj;
+                inputs.TryGetValue("CurrentObject", out currentObjObj);
+                if(currentObjObj == null || !(currentObjObj is MVVM.ViewModel.Document.Export.ExportElementVM))
+                {
+                    AddErrorLine(ref error, "Missing CurrentObject in inputs, or current object is not ExportElementVM.");
+                    return null;
+                }
+                ((MVVM.ViewModel.Document.Export.ExportElementVM) currentObjObj).SetConfigurationCache(_targetConfigurationCache, configValue);
+            }
             return null;
         }
 
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, Object> inputs, ref string error)
         {
-            var instruction = new ReadDataInstruction();
+            var retVal = new ReadDataInstruction();
+            retVal.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            instruction._xmlPath = parentNode.GetXmlPath();
-
-
-            var pathAttribute = parentNode.Attributes["Path"];
-            // The path comes from the raw attribute Value and must not be empty. A To attribute
-            // that is empty falls back to "Acc".
-            if (pathAttribute != null && !string.IsNullOrEmpty(pathAttribute.Value)) {
-                instruction._path = pathAttribute.Value;
-            } else {
-                instruction.AddErrorLine(ref error, "Path attribute in ReadData instruction missing or empty.");
+            var path = parentNode.Attribute("Path");
+            if (path != null && !String.IsNullOrEmpty(path.Value))
+                retVal._path = path.Value;
+            else
+            {
+                retVal.AddErrorLine(ref error, "Path attribute in ReadData instruction missing or empty.");
                 return null;
             }
 
-            if (parentNode.Attributes["To"] != null) {
-                instruction._targetVariable = parentNode.Attributes["To"].InnerText;
-            }
+            if (parentNode.Attribute("To") != null)
+                retVal._targetVariable = parentNode.Attribute("To").Value;
 
-            if (string.IsNullOrEmpty(instruction._targetVariable)) {
-                instruction._targetVariable = "Acc";
-            }
+            // The "Acc" default applies only when neither To nor ToConfigurationCache is given;
+            // with ToConfigurationCache alone, no variable is written.
+            if (parentNode.Attribute("ToConfigurationCache") != null)
+                retVal._targetConfigurationCache = parentNode.Attribute("ToConfigurationCache").Value;
+            else if(String.IsNullOrEmpty(retVal._targetVariable))
+                retVal._targetVariable = "Acc";
 
-            FillInputs(instruction._path, inputs, ref error, instruction);
-
-            return instruction;
-
+            BaseCode.FillInputs(retVal._path, inputs, ref error, retVal);
+            return retVal;
         }
-
     }
 }

@@ -1,87 +1,88 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Utilities;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.Core;
+using SafePLC.Core.Configuration;
+using SafePLC.Core.Xml;
+using System.Xml.Linq;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Replaces every occurrence of Old with New, either in the string value of the Right
-    /// expression or in Acc. The result is always written to Acc.
+    /// Replaces every occurrence of Old with New, either in the evaluated element text or in Acc.
+    /// The result always goes to Acc.
     /// </summary>
     class ReplaceStringInstruction : BaseInstruction
     {
-        string _oldString = null;
-        string _newString = null;
+        private string _oldString;
+        private string _newString;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            string expressionInstructionValue = null;
+            string inString = null;
             if (Right != null && Right.Length > 0)
             {
-                // If Right evaluates to null, Acc is used as the source instead.
-                expressionInstructionValue = EvaluateInputAsString(Right, inputs, ref error);
+                inString = EvaluateInputAsString(Right, inputs, ref error);
             }
-
-            // Not option to include variable defined on the left side since this would be to overloaded.
-            if (expressionInstructionValue == null)
+            // A null result, either from empty text or from an evaluation that yields null, falls
+            // back to the current Acc.
+            if (inString == null)
             {
-                // The fallback requires Acc to be present and to hold a string.
-                if (inputs["Acc"] is string)
+                if (inputs["Acc"] is String)
                 {
-                    // String.Replace is ordinal and replaces all occurrences. For example, Old="_"
-                    // and New="-" turn "a_b_c" into "a-b-c".
                     inputs["Acc"] = (inputs["Acc"] as string).Replace(_oldString, _newString);
                 }
                 else
                 {
+                    // If Acc is null, the GetType call in this message throws.
                     AddErrorLine(ref error, "Using ReplaceString instruction is allowed only for string. Found: " + inputs["Acc"].GetType().ToString() + ".");
                 }
             }
-            else // There is right side in ReplaceString instruction, which is different then null.
-                inputs["Acc"] = expressionInstructionValue.Replace(_oldString, _newString);
+            else
+            {
+                inputs["Acc"] = inString.Replace(_oldString, _newString);
+            }
 
-                return null;
+            return null;
         }
 
-        new public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static new BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            ReplaceStringInstruction newReplaceStringInstruction = new ReplaceStringInstruction();
-            newReplaceStringInstruction._xmlPath = SafePLC.Core.Utilities.XmlExtension.GetXmlPath(parentNode);
+            ReplaceStringInstruction result = new ReplaceStringInstruction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            if (parentNode.Attributes == null)
+            if (parentNode.Attribute("Old") != null)
             {
-                newReplaceStringInstruction.AddErrorLine(ref error, "Missing Old and New attributes in ReplaceStringInstruction.");
+                result._oldString = parentNode.Attribute("Old").Value;
+            }
+
+            // Old must not be empty, because string.Replace throws on an empty old value. New may
+            // be empty, which deletes the matches.
+            if (String.IsNullOrEmpty(result._oldString))
+            {
+                result.AddErrorLine(ref error, "Old attribute of ReplaceString is missing or empty.");
                 return null;
             }
 
-            if (parentNode.Attributes["Old"] != null)
-                newReplaceStringInstruction._oldString = parentNode.Attributes["Old"].InnerText;
-            // Old must be non-empty because String.Replace throws ArgumentException on an empty
-            // old value.
-            if (String.IsNullOrEmpty(newReplaceStringInstruction._oldString))
+            if (parentNode.Attribute("New") != null)
             {
-                newReplaceStringInstruction.AddErrorLine(ref error, "Old attribute of ReplaceString is missing or empty.");
+                result._newString = parentNode.Attribute("New").Value;
+            }
+
+            if (result._newString == null)
+            {
+                result.AddErrorLine(ref error, "New attribute of ReplaceString is missing.");
                 return null;
             }
 
-            if (parentNode.Attributes["New"] != null)
-                newReplaceStringInstruction._newString = parentNode.Attributes["New"].InnerText;
-            // New may be empty, which simply deletes every occurrence of Old.
-            if (newReplaceStringInstruction._newString == null)
+            result.Right = parentNode.Value;
+
+            if (result.Right != null && result.Right.Length > 0)
             {
-                newReplaceStringInstruction.AddErrorLine(ref error, "New attribute of ReplaceString is missing.");
-                return null;
+                FillInputs(result.Right, inputs, ref error, result);
             }
 
-            // InnerText is never null for a node, so an empty Right means "operate on Acc".
-            newReplaceStringInstruction.Right = parentNode.InnerText;
-            if (newReplaceStringInstruction.Right != null && newReplaceStringInstruction.Right.Length > 0)
-            {
-                FillInputs(newReplaceStringInstruction.Right, inputs, ref error, newReplaceStringInstruction);
-            }
-
-            return newReplaceStringInstruction;
+            return result;
         }
     }
 }

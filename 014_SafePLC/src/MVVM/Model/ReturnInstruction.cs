@@ -1,95 +1,109 @@
-using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Utilities;
-using SafePLC.Core;
+using System.Xml.Linq;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.Core.Xml;
 
 namespace SafePLC.MVVM.Model
 {
-    /// <summary>
-    /// Return code to be used in functions as return value or in If codes
-    /// </summary>
-    class ReturnInstruction : BaseInstruction
+    internal class ReturnInstruction : BaseInstruction
     {
+        #region Methods
+
         /// <summary>
-        /// The current type of Acc decides how Right is evaluated and what type is returned. A null
-        /// Acc returns null without evaluating Right.
+        /// The result takes the type of the current {Acc} value; Right is converted to that type.
         /// </summary>
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            object acc = inputs["Acc"];
-            if (acc == null)
-                return acc;
-            else if (acc.GetType() == typeof(String))
-                return EvaluateInputAsString(Right, inputs, ref error);
-            else if (acc.GetType() == typeof(Boolean))
+            // Throws if "Acc" is not in inputs. A null Acc returns null with no error.
+            object current = inputs["Acc"];
+            if (current == null)
             {
-                Boolean? right = EvaluateInputAsBool(Right, inputs, ref error);
-                if (right == null)
-                    AddErrorLine(ref error, "Cannot evaluate Return as bool. Right side is: " + Right);
-                else
-                    return right.Value;
-            }
-            else if ((acc.GetType() == typeof(Int32)) ||
-                (acc.GetType() == typeof(Int64)) ||
-                (acc.GetType() == typeof(Double)))
-            {
-                // Numbers are evaluated as Double and cast back to Acc's type. The integer casts
-                // truncate toward zero, so 2.7 becomes 2.
-                Double? right = EvaluateInputAsDouble(Right, inputs, ref error);
-                if (right == null)
-                    AddErrorLine(ref error, "Cannot evaluate Return as int. Right side is: " + Right);
-                else
-                {
-                    if (acc.GetType() == typeof(Int32))
-                        return (Int32)right.Value;
-                    else if (acc.GetType() == typeof(Int64))
-                        return (Int64)right.Value;
-                    else if (acc.GetType() == typeof(Double))
-                        return (Double)right.Value;
-                }
+                return current;
             }
             else
-                AddErrorLine(ref error, "Cannot evaluate Return for {Acc}. Type: " + acc.GetType().ToString());
-
-            // Unsupported Acc types and failed conversions end here with null.
+            {
+                var currentType = current.GetType();
+                if (currentType == typeof(string))
+                {
+                    return EvaluateInputAsString(Right, inputs, ref error);
+                }
+                else if (currentType == typeof(bool))
+                {
+                    var val = EvaluateInputAsBool(Right, inputs, ref error);
+                    if (!val.HasValue)
+                    {
+                        AddErrorLine(ref error, "Cannot evaluate Return as bool. Right side is: " + Right);
+                    }
+                    else
+                    {
+                        return val.Value;
+                    }
+                }
+                else if (currentType == typeof(int)
+                    || currentType == typeof(long)
+                    || currentType == typeof(double))
+                {
+                    var val = EvaluateInputAsDouble(Right, inputs, ref error);
+                    if (!val.HasValue)
+                    {
+                        AddErrorLine(ref error, "Cannot evaluate Return as int. Right side is: " + Right);
+                    }
+                    else
+                    {
+                        if (currentType == typeof(int))
+                        {
+                            // The value is truncated toward zero, not rounded: 2.9 returns as 2
+                            // for an int Acc.
+                            return (int)val.Value;
+                        }
+                        else if (currentType == typeof(long))
+                        {
+                            return (long)val.Value;
+                        }
+                        if (currentType == typeof(double))
+                        {
+                            return val.Value;
+                        }
+                    }
+                }
+                else
+                {
+                    AddErrorLine(ref error, "Cannot evaluate Return for {Acc}. Type: " + current.GetType().ToString());
+                }
+            }
             return null;
         }
 
-        public static new BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            ReturnInstruction code = new ReturnInstruction();
-            code._xmlPath = parentNode.GetXmlPath();
-            code.Right = parentNode.InnerText;
-
-            if (code.Right.Trim().Length == 0)
+            var result = new ReturnInstruction() { NodeLocationInfo = parentNode.GetLocationInfo() };
+            result.Right = parentNode.Value;
+            if (result.Right.Trim().Length == 0)
             {
-                code.AddErrorLine(ref error, "Empty ReturnInstruction instruction.");
+                result.AddErrorLine(ref error, "Empty ReturnInstruction instruction.");
                 return null;
             }
-
-            BaseCode.FillInputs(code.Right, inputs, ref error, code);
-
-            return code;
+            BaseCode.FillInputs(result.Right, inputs, ref error, result);
+            return result;
         }
 
         /// <summary>
-        /// Same as Parse, except _xmlPath is not set and the empty-text error names PropertyValue.
+        /// Unlike Parse, NodeLocationInfo is not set here, so errors from this instance carry no
+        /// node location.
         /// </summary>
-        public static BaseCode ParseAsPropertyValueInstruction(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode ParseAsPropertyValueInstruction(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            ReturnInstruction code = new ReturnInstruction();
-            code.Right = parentNode.InnerText;
-
-            if (code.Right.Trim().Length == 0)
+            var result = new ReturnInstruction();
+            result.Right = parentNode.Value;
+            if (result.Right.Trim().Length == 0)
             {
-                code.AddErrorLine(ref error, "Empty PropertyValue instruction.");
+                result.AddErrorLine(ref error, "Empty PropertyValue instruction.");
                 return null;
             }
-
-            BaseCode.FillInputs(code.Right, inputs, ref error, code);
-
-            return code;
+            BaseCode.FillInputs(result.Right, inputs, ref error, result);
+            return result;
         }
+        #endregion
     }
 }

@@ -1,106 +1,101 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
-using System.IO;
+using System.CodeDom.Compiler;
 using System.Linq;
-using System.Reflection;
-using System.Xml;
-using SafePLC.Core.Common.Code;
-using SafePLC.Core;
+using System.Xml.Linq;
 using SafePLC.Core.Utilities.ScriptCompiler;
-using SafePLC.Core.Interfaces;
-using SafePLC.Core.Utilities;
-using SafePLC.Core.Utilities.SimplePackage;
+using System.Reflection;
+using SafePLC.Core.Xml;
+using SafePLC.MVVM.ViewModel.Document;
 
 namespace SafePLC.MVVM.Model
 {
-    /// <summary>
-    /// Wraps a public method compiled from a .cs script file in the library system. Evaluate
-    /// invokes it with a null target, so the method must be static.
-    /// </summary>
-    class ScriptFunction: BaseCode
+    class ScriptFunction : BaseCode
     {
         private MethodInfo _dllFunction;
 
-        public ScriptFunction()
-        {
-
-        }
+        public ScriptFunction() { }
 
         protected ScriptFunction(ScriptFunction src)
         {
             _dllFunction = src._dllFunction;
         }
 
-        #region BaseCode Members
-
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, Object> inputs, ref string error)
         {
+            var retval = new ScriptFunction();
+            retval.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            var res = new ScriptFunction();
-
-            res._xmlPath = parentNode.GetXmlPath();
-
-            if (parentNode.Attributes["File"] == null || string.IsNullOrEmpty(parentNode.Attributes["File"].InnerText)) {
+            if (parentNode.Attribute("File") == null || String.IsNullOrEmpty(parentNode.Attribute("File").Value))
+            {
                 error += "Missing File attribute.\r\n";
                 return null;
             }
-            if (parentNode.Attributes["Function"] == null || string.IsNullOrEmpty(parentNode.Attributes["Function"].InnerText)) {
+
+            if (parentNode.Attribute("Function") == null || String.IsNullOrEmpty(parentNode.Attribute("Function").Value))
+            {
                 error += "Missing Function attribute.\r\n";
                 return null;
             }
-            var attributeDLLPath = parentNode.Attributes["File"].InnerText;
-            var attributeFunc = parentNode.Attributes["Function"].InnerText;
-            // Function must be "Type.Method" and must contain a dot; without one, Substring(0, -1)
-            // throws. Only the last dot splits, so "Ns.Helpers.Calc" gives type "Ns.Helpers" and
-            // method "Calc".
-            var dotPosition = attributeFunc.LastIndexOf('.');
-            var typeName = attributeFunc.Substring(0, dotPosition);
-            var methodName = attributeFunc.Substring(dotPosition + 1);
-            var libraries = SafePlcApi.Current.LibraryProvider.LibrarySystem;
-            // The file must exist in the library system and end in ".cs". The extension check is
-            // case-sensitive.
-            if (libraries == null || !libraries.FileExists(attributeDLLPath) || Path.GetExtension(attributeDLLPath) != ".cs") {
+            var filePath = parentNode.Attribute("File").Value;
+            var funcPath = parentNode.Attribute("Function").Value;
+
+            // Function is "Type.Method"; the last dot splits the two, so a namespace-qualified
+            // type name like "Ns.Type.Method" keeps "Ns.Type" as the type.
+            int lastDot = funcPath.LastIndexOf('.');
+            var objectName = funcPath.Substring(0, lastDot);
+            var functionName = funcPath.Substring(lastDot + 1);
+
+            var sys = SafePlcApi.Current.LibraryProvider.LibrarySystem;
+            // Only existing .cs files inside the library system are compiled.
+            if (sys == null || !sys.FileExists(filePath) || System.IO.Path.GetExtension(filePath) != ".cs")
+            {
                 error += "Script file was not found.\r\n";
                 return null;
             }
 
-            Type type;
-            var compilerError = ScriptCompiler.CompileFileAndGetTypeFromCompiledAssembly(attributeDLLPath, typeName, out type);
-            if (compilerError != null) {
-                // Each compiler error becomes one line prefixed with the file path. Any text
-                // already in error is kept in front.
-                error = compilerError.Cast<object>().Aggregate(error, (current, err) => current + string.Format("Error in {0}: {1}\r\n", attributeDLLPath, err));
+            Type t;
+            var cErrs = ScriptCompiler.CompileFileAndGetTypeFromCompiledAssembly(filePath, objectName, out t);
+            if (cErrs != null)
+            {
+                // Every compiler error is appended with the file path, one line each.
+                error = cErrs.Cast<object>().Aggregate(error, (current, err) => current + string.Format("Error in {0}: {1}\r\n", filePath, err));
                 return null;
             }
 
-            // GetMethod finds public methods only. It throws AmbiguousMatchException if the name
-            // is overloaded.
-            var method = type.GetMethod(methodName);
-            if (method == null) {
+            // Evaluate invokes the method with a null instance, so it must be a public static
+            // method.
+            var func = t.GetMethod(functionName);
+            if (func == null)
+            {
                 error += "Specified function name was not found.\r\n";
                 return null;
             }
 
-            res._dllFunction = method;
-
-            return res;
+            retval._dllFunction = func;
+            return retval;
         }
 
-        /// <param name="inputs"> Input values in the order matching to the function in assembly.</param>
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override Object Evaluate(Dictionary<string, Object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            // Values are passed in the dictionary's enumeration order, and the keys are ignored.
-            // The count and types must fit the method's parameters, or Invoke throws.
-            var invokeInputs = inputs.Select(t => t.Value).ToArray();
-            return _dllFunction.Invoke(null, invokeInputs);
+            // Arguments are passed in dictionary enumeration order, so the script's parameter list
+            // must match the order of the inputs.
+            return _dllFunction.Invoke(null, inputs.Select(t => t.Value).ToArray());
         }
-
+        
         public object Evaluate(params object[] inputs)
         {
-            return _dllFunction.Invoke(null, inputs);
+            try
+            {
+                return _dllFunction.Invoke(null, inputs);
+            }
+            catch(TargetInvocationException)
+            {
+                // A script that throws yields a zero-filled 220-byte array instead of propagating
+                // the exception.
+                return new byte[220];
+            }
         }
-
-        #endregion
+        
     }
 }

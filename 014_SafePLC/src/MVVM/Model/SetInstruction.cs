@@ -1,213 +1,298 @@
-using SafePLC.Core;
-using SafePLC.MVVM.ViewModel.Document.Base;
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Xml;
-using SafePLC.Core.Utilities;
+using System.Xml.Linq;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.MVVM.ViewModel.Document;
+using System;
+using SafePLC.MVVM.ViewModel.Document.Export;
+using SafePLC.Core.Xml;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Instruction to set a value to a variable (Acc by default) or to an object property
+    /// Assigns Right to a variable, to a property of the current object, or to a variable that is
+    /// also copied into the configuration cache.
     /// </summary>
-    class SetInstruction : BaseInstruction
+    internal class SetInstruction : BaseInstruction
     {
-        /// <summary>
-        /// Exactly one target mode applies. With Type "Object", the evaluated object is stored in
-        /// the To variable unchanged. With Property, a property of CurrentObject is set. Otherwise
-        /// a variable is set, which is Acc when To is absent.
-        /// </summary>
-        private String _targetVariable = null;
-        private String _targetType = null;
-        private String _targetProperty = null;
+        #region Variables
+        string _targetVariable;
+        string _targetType;
+        string _targetProperty;
+        string _targetConfigurationCache;
+        #endregion
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        #region Methods
+
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
+            var rightAcc = Right;
+            // With Type="Object" the value is stored unconverted and the property and cache paths
+            // are skipped.
             if (_targetType == "Object")
             {
-                inputs[_targetVariable] = EvaluateInputAsObject(Right, inputs, ref error);
+                // Set value directly as object
+                inputs[_targetVariable] = EvaluateInputAsObject(rightAcc, inputs, ref error);
+                return null;
             }
-            else if (!String.IsNullOrEmpty(_targetProperty))
+
+            // Try to set property values
+            if (!string.IsNullOrEmpty(_targetProperty))
             {
-                // Reading "CurrentObject" needs the key to be present. ConfigurationFunction.Parse
-                // adds it.
-                object value = inputs["CurrentObject"];
-                if (value == null || !(value is ElementObjectVM))
+                inputs.TryGetValue("CurrentObject", out object currentObject);
+                if (currentObject == null || !(currentObject is ElementObjectVM))
                 {
                     AddErrorLine(ref error, "Missing CurrentObject in inputs");
                     return null;
                 }
-
-                ElementObjectVM properties = (ElementObjectVM)value;
-                ElementObjectVM prop = null;
-                BaseProperty targetProp = properties.GetPropertyFromPropertyPath(_targetProperty, out prop, false);
-                if (targetProp == null || prop == null)
+                ElementObjectVM vM = (ElementObjectVM)currentObject;
+                ElementObjectVM targetObject = null;
+                var property = vM.GetPropertyFromPropertyPath(_targetProperty, out targetObject, false);
+                if(property == null || targetObject == null)
                 {
                     AddErrorLine(ref error, "Cannot obtain property from property path: " + _targetProperty);
                     return null;
                 }
 
-                var propValue = targetProp.Value;
-
-                // The target type is taken from the property's current value, so a property
-                // holding null cannot be set.
-                if (propValue == null)
+                var currentPropertyValue = property.Value;
+                // The target type comes from the current value, so a property whose value is null
+                // cannot be set.
+                if(currentPropertyValue == null)
                 {
                     AddErrorLine(ref error, "Cannot obtain property type for property: " + _targetProperty);
                     return null;
                 }
-                Type propType = propValue.GetType();
-
-                // Right is evaluated with the property's type as the requested type, and the result is stored
-                // according to its runtime type.
-                object right = EvaluateInputAsType(Right, inputs, propType, ref error);
-                if (right == null)
-                    AddErrorLine(ref error, "Cannot Set null to property {" + _targetProperty + "}. Right side is: " + Right);
-                else if (right is Boolean?)
+                var targetType = currentPropertyValue.GetType();
+                var rightItem = EvaluateInputAsType(rightAcc, inputs, targetType, ref error);
+                if (rightItem == null)
                 {
-                    prop[targetProp.Id] = ((Boolean?)right).Value;
+                    AddErrorLine(ref error, "Cannot Set null to property {" + _targetProperty + "}. Right side is: " + rightAcc);
                 }
-                else if (right is double?)
+                else if (rightItem is bool?)
                 {
-                    // Casts from Double truncate toward zero, for example 3.9 becomes 3 for Int32.
-                    if (propType == typeof(Int16))
-                        prop[targetProp.Id] = (Int16)((double?)right).Value;
-                    else if (propType == typeof(UInt16))
-                        prop[targetProp.Id] = (UInt16)((double?)right).Value;
-                    else if (propType == typeof(UInt32))
-                        prop[targetProp.Id] = (UInt32)((double?)right).Value;
-                    else if (propType == typeof(Int32))
-                        prop[targetProp.Id] = (Int32)((double?)right).Value;
-                    else if (propType == typeof(Int64))
-                        prop[targetProp.Id] = (Int64)((double?)right).Value;
-                    else if (propType == typeof(double))
-                        prop[targetProp.Id] = (double)((double?)right).Value;
+                    targetObject[property.Id] = ((bool?)rightItem).Value;
+                }
+                else if (rightItem is double?)
+                {
+                    // The double-to-integer casts truncate and are unchecked; out-of-range values
+                    // wrap instead of raising an error.
+                    if (targetType == typeof(short))
+                    {
+                        targetObject[property.Id] = (short)((double?)rightItem).Value;
+                    }
+                    else if (targetType == typeof(ushort))
+                    {
+                        targetObject[property.Id] = (ushort)((double?)rightItem).Value;
+                    }
+                    else if (targetType == typeof(uint))
+                    {
+                        targetObject[property.Id] = (uint)((double?)rightItem).Value;
+                    }
+                    else if (targetType == typeof(int))
+                    {
+                        targetObject[property.Id] = (int)((double?)rightItem).Value;
+                    }
+                    else if (targetType == typeof(long))
+                    {
+                        targetObject[property.Id] = (long)((double?)rightItem).Value;
+                    }
+                    else if (targetType == typeof(double))
+                    {
+                        targetObject[property.Id] = ((double?)rightItem).Value;
+                    }
                     else
-                        AddErrorLine(ref error, "Unknown target type: " + propType.ToString());
+                    {
+                        AddErrorLine(ref error, "Unknown target type: " + targetType.ToString());
+                    }
                 }
                 else
-                    prop[targetProp.Id] = right;
+                {
+                    targetObject[property.Id] = rightItem;
+                }
+                
             }
             else
             {
-                //use modeling type for value, if it's not set, use value of current variable
-                Type targetType = null;
-                // The target type comes first from the default value of the declared Type, then
-                // from the variable's current value, then from AccDefault. This means AccDefault
-                // must hold a non-null value in inputs.
-                if (!String.IsNullOrEmpty(_targetType) && GetDefaultVariableValue(_targetType) != null)
+                // Try to set variable
+                System.Type targetType = null;
+                // Type order: the declared Type, then the type of the existing variable, then the
+                // type of "AccDefault".
+                if (!string.IsNullOrEmpty(_targetType) && GetDefaultVariableValue(_targetType) != null)
+                {
                     targetType = GetDefaultVariableValue(_targetType).GetType();
-                else if (inputs.ContainsKey(_targetVariable) && inputs[_targetVariable] != null)
+                }
+                else if(inputs.ContainsKey(_targetVariable) && inputs[_targetVariable] != null)
+                {
                     targetType = inputs[_targetVariable].GetType();
+                }
                 else
+                {
                     targetType = inputs["AccDefault"].GetType();
-
-                object right = EvaluateInputAsType(Right, inputs, targetType, ref error);
-                // A null result leaves the target unchanged.
-                if (right == null)
-                    AddErrorLine(ref error, "Cannot Set null to {" + _targetVariable + "}. Right side is: " + Right);
-                else if (right is Boolean?)
-                {
-                    inputs[_targetVariable] = ((Boolean?)right).Value;
                 }
-                else if (right is double?)
+                var rightItem = EvaluateInputAsType(rightAcc, inputs, targetType, ref error);
+                if (rightItem == null)
                 {
-                    if (targetType == typeof(Int16))
-                        inputs[_targetVariable] = (Int16)((double?)right).Value;
-                    else if (targetType == typeof(UInt16))
-                        inputs[_targetVariable] = (UInt16)((double?)right).Value;
-                    else if (targetType == typeof(UInt32))
-                        inputs[_targetVariable] = (UInt32)((double?)right).Value;
-                    else if (targetType == typeof(Int32))
-                        inputs[_targetVariable] = (Int32)((double?)right).Value;
-                    else if (targetType == typeof(Int64))
-                        inputs[_targetVariable] = (Int64)((double?)right).Value;
+                    AddErrorLine(ref error, "Cannot Set null to {" + _targetVariable + "}. Right side is: " + rightAcc);
+                }
+                else if(rightItem is bool?)
+                {
+                    inputs[_targetVariable] = ((bool?)rightItem).Value;
+                }
+                else if (rightItem is double?)
+                {
+                    if (targetType == typeof(short))
+                    {
+                        inputs[_targetVariable] = (short)((double?)rightItem).Value;
+                    }
+                    else if (targetType == typeof(ushort))
+                    {
+                        inputs[_targetVariable] = (ushort)((double?)rightItem).Value;
+                    }
+                    else if (targetType == typeof(int))
+                    {
+                        inputs[_targetVariable] = (int)((double?)rightItem).Value;
+                    }
+                    else if (targetType == typeof(uint))
+                    {
+                        inputs[_targetVariable] = (uint)((double?)rightItem).Value;
+                    }
+                    else if (targetType == typeof(long))
+                    {
+                        inputs[_targetVariable] = (long)((double?)rightItem).Value;
+                    }
+                    else if (targetType == typeof(ulong))
+                    {
+                        inputs[_targetVariable] = (ulong)((double?)rightItem).Value;
+                    }
                     else if (targetType == typeof(double))
-                        inputs[_targetVariable] = (double)((double?)right).Value;
+                    {
+                        inputs[_targetVariable] = ((double?)rightItem).Value;
+                    }
                     else
+                    {
                         AddErrorLine(ref error, "Unknown target type: " + targetType.ToString());
+                    }
                 }
                 else
-                    inputs[_targetVariable] = right;
+                {
+                    inputs[_targetVariable] = rightItem;
+                }
+                // The cache receives the value just stored, and only when the set succeeded or
+                // left the previous value in place.
+                if(!string.IsNullOrEmpty(_targetConfigurationCache) && inputs.ContainsKey(_targetVariable))
+                {
+                    inputs.TryGetValue("CurrentObject", out object currentObject);
+                    if (currentObject == null || !(currentObject is ExportElementVM))
+                    {
+                        AddErrorLine(ref error, "Missing CurrentObject in inputs, or current object is not ExportElementVM.");
+                        return null;
+                    }
+                    ((ExportElementVM)currentObject).SetConfigurationCache(_targetConfigurationCache, inputs[_targetVariable]);
+                }
             }
-
-            // Always returns null. The effect is only on inputs or on the object property.
             return null;
         }
 
-        public static new BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            String targetProperty = null;
-            if (parentNode.Attributes["Property"] != null)
-                targetProperty = parentNode.Attributes["Property"].InnerText;
-
-            if (parentNode.Attributes["To"] != null)
+            string property = null;
+            if (parentNode.Attribute("Property") != null)
             {
-                String targetType = null;
-                if (parentNode.Attributes["Type"] != null)
-                    targetType = parentNode.Attributes["Type"].InnerText;
-                return SetInstruction.CreateSetInstructionFromString(parentNode, inputs, ref error, parentNode.Attributes["To"].InnerText, targetType, targetProperty);
+                property = parentNode.Attribute("Property").Value;
             }
-
-            return SetInstruction.CreateSetInstructionFromString(parentNode, inputs, ref error, null, null, targetProperty);
-
-        }
-
-        public static BaseCode CreateSetInstructionFromString(XmlNode parentNode, Dictionary<string, object> inputs, ref string error, String targetVariable = null, String targetType = null, String targetProperty = null)
-        {
-            SetInstruction code = new SetInstruction();
-            code._xmlPath = parentNode.GetXmlPath();
-
-            // To takes precedence over Property, and the Property attribute is then reported and
-            // ignored.
-            if (!String.IsNullOrEmpty(targetVariable))
+            string targetVariable = null;
+            if (parentNode.Attribute("To") != null)
             {
-                if (!String.IsNullOrEmpty(targetProperty))
-                    code.AddErrorLine(ref error, "Property=\"" + targetProperty + "\" attribute is ignored. If you want to set property value you have not use To attribute.");
-                code._targetVariable = targetVariable;
+                targetVariable = parentNode.Attribute("To").Value;
             }
-            else if (!String.IsNullOrEmpty(targetProperty))
+            if (parentNode.Attribute("ToConfigurationCache") != null)
             {
-                if (!String.IsNullOrEmpty(targetType))
+                if(targetVariable == null)
                 {
-                    code.AddErrorLine(ref error, "Type=\"" + targetType + "\" is ignored, it has no effect if target is Property.");
-                    targetType = null;
+                    // A cache-only target gets an internal variable named "_" plus the cache key.
+                    targetVariable = "_" + parentNode.Attribute("ToConfigurationCache").Value;
                 }
-                object pn;
-                // The permission is checked at parse time. Property targets are only accepted when
-                // the inputs hold a Boolean true under AllowToSetPropertyValuesFromCode.
-                if(!inputs.TryGetValue("AllowToSetPropertyValuesFromCode", out pn) || !(pn is Boolean) || !(Boolean)pn)
+            }
+            if (targetVariable != null)
+            {
+                string type = null;
+                if (parentNode.Attribute("Type") != null)
                 {
-                    code.AddErrorLine(ref error, "Cannot change object property: " + targetProperty + " in this scope. Object properties can be changed only in GetDataFromConfiguration functions.");
-                    return null;
+                    type = parentNode.Attribute("Type").Value;
                 }
-
-                code._targetProperty = targetProperty;
+                return SetInstruction.CreateSetInstructionFromString(parentNode, inputs, ref error, targetVariable, type, property);
             }
             else
-                code._targetVariable = "Acc";
-
-            code._targetType = targetType;
-
-            code.Right = parentNode.InnerText;
-
-            // Whitespace-only text is accepted only for Type "String", where it is cleared. Any
-            // other type rejects the instruction.
-            if (code.Right.Trim().Length == 0)
             {
-                if (code._targetType == "String")
-                    code.Right = "";
+                return SetInstruction.CreateSetInstructionFromString(parentNode, inputs, ref error, null, null, property);
+            }
+        }
+
+        public static BaseCode CreateSetInstructionFromString(XElement parentNode, Dictionary<string, object> inputs, ref string error, string targetVariable = null, string targetType = null, string targetProperty = null)
+        {
+            var result = new SetInstruction() { NodeLocationInfo = parentNode.GetLocationInfo() };
+            // To takes priority over Property; with neither, the target is "Acc".
+            if (!string.IsNullOrEmpty(targetVariable))
+            {
+                if (!string.IsNullOrEmpty(targetProperty))
+                {
+                    result.AddErrorLine(ref error, "Property=\"" + targetProperty + "\" attribute is ignored. " +
+                        "If you want to set property value you have not use To attribute.");
+                }
+                result._targetVariable = targetVariable;
+            }
+            else if (!string.IsNullOrEmpty(targetProperty))
+            {
+                if (!string.IsNullOrEmpty(targetType))
+                {
+                    result.AddErrorLine(ref error, "Type=\"" + targetType + "\" is ignored, it has no effect if target is Property.");
+                    targetType = null;
+                }
+                // Property writes are allowed only when inputs hold a bool true under
+                // "AllowToSetPropertyValuesFromCode"; a missing or non-bool entry also rejects the
+                // node.
+                if(!inputs.TryGetValue("AllowToSetPropertyValuesFromCode", out object val) || !(val is bool b) || !b)
+                {
+                    result.AddErrorLine(ref error, "Cannot change object property: " + targetProperty + " in this scope. " +
+                        "Object properties can be changed only in GetDataFromConfiguration functions.");
+                    return null;
+                }
+                result._targetProperty = targetProperty;
+            }
+            else
+            {
+                result._targetVariable = "Acc";
+            }
+            result._targetType = targetType;
+            if (parentNode.Attribute("ToConfigurationCache") != null)
+            {
+                if (!string.IsNullOrEmpty(result._targetProperty))
+                {
+                    result.AddErrorLine(ref error, "Cannot use both Property and ToConfigurationCache. ToConfigurationCache ignored.");
+                }
                 else
                 {
-                    code.AddErrorLine(ref error, "Empty SetInstruction instruction.");
-                    return null;
+                    result._targetConfigurationCache = parentNode.Attribute("ToConfigurationCache").Value;
                 }
             }
 
-            BaseCode.FillInputs(code.Right, inputs, ref error, code);
-
-            return code;
+            result.Right = parentNode.Value;
+            if (result.Right.Trim().Length == 0)
+            {
+                // An empty body is legal only for Type="String", where it sets an empty string.
+                if(result._targetType == "String")
+                {
+                    result.Right = "";
+                }
+                else
+                {
+                    result.AddErrorLine(ref error, "Empty SetInstruction instruction.");
+                    return null;
+                }
+            }
+            BaseCode.FillInputs(result.Right, inputs, ref error, result);
+            return result;
         }
+
+        #endregion
     }
 }

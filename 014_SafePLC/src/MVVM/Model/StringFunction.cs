@@ -1,184 +1,166 @@
 using System;
 using System.Linq;
 using System.Xml;
-
+using System.Xml.Linq;
+using SafePLC.Core.Xml;
 using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-using SafePLC.MVVM.ViewModel.Document.Base;
 
 namespace SafePLC.MVVM.Model
 {
-	internal class StringFunction : BaseFunction
-	{
-		private string _defaultValue = null;
-		private string _propertyReference = null;
+    /// <summary>
+    /// String-valued function; plain text without a single {reference} becomes a constant.
+    /// </summary>
+    internal class StringFunction : BaseFunction
+    {
+        private string _defaultValue;
+        private string _propertyReference;
 
-		/// <summary>
-		/// Same order and error handling as IntFunction.GetIntValue, but failures yield "".
-		/// </summary>
-		public string GetStringValue(ref string error)
-		{
-			if (_defaultValue != null)
-			{
-				return _defaultValue;
-			}
+        public string GetStringValue(ref string error)
+        {
+            if (_defaultValue != null)
+            {
+                return _defaultValue;
+            }
+            if (_propertyReference != null)
+            {
+                if (Inputs.ContainsKey(_propertyReference))
+                {
+                    object outValue = Inputs[_propertyReference];
+                    if (outValue is string)
+                    {
+                        return (string)outValue;
+                    }
+                    if (outValue is int)
+                    {
+                        // Ints are formatted with invariant culture so output does not depend on
+                        // locale.
+                        return outValue.ToStringInvariant();
+                    }
+                    if (outValue is Guid)
+                    {
+                        return outValue.ToString();
+                    }
+                    if (outValue != null)
+                    {
+                        AddErrorLine(ref error, "Input property is " + outValue.GetType() + " which is not supported as string input.");
+                        return "";
+                    }
+                    AddErrorLine(ref error, "Input property is null which is not supported as string input.");
+                    return "";
+                }
+                AddErrorLine(ref error, "Input property " + _propertyReference + " is not in Inputs dictionary");
+                return "";
+            }
+            if (Code != null)
+            {
+                Inputs["Acc"] = "";
+                Inputs["AccDefault"] = "";
+                object codeReturn = Code.Evaluate(Inputs, null, null, ref error);
+                if (codeReturn == null)
+                {
+                    if ((Inputs["Acc"] is string))
+                    {
+                        return (string)Inputs["Acc"];
+                    }
+                    return (string)Inputs["AccDefault"];
+                }
+                else if (codeReturn.GetType() == typeof(string))
+                {
+                    return (string)codeReturn;
+                }
+                // Any other non-null code return is converted with ToString instead of being
+                // reported.
+                return codeReturn.ToString();
+            }
+            if (DllFunction != null)
+            {
+                Inputs["Error"] = "";
+                object codeReturn = null;
+                codeReturn = DllFunction.Invoke(null, new[] { Inputs });
+                if (!string.IsNullOrEmpty(Inputs["Error"] as string))
+                {
+                    AddErrorLine(ref error, (string)Inputs["Error"]);
+                }
+                if (codeReturn == null)
+                {
+                    return "";
+                }
+                if (codeReturn.GetType() == typeof(string))
+                {
+                    return (string)codeReturn;
+                }
+                AddErrorLine(ref error, "DllFunction " + DllFunction.Name + " returned other then string type. Returned type is: " + codeReturn.GetType());
+                return "";
+            }
+            return "";
+        }
 
-			if (_propertyReference != null)
-			{
-				if (Inputs.ContainsKey(_propertyReference))
-				{
-					object value = Inputs[_propertyReference];
-					if (value is string)
-					{
-						return (string)value;
-					}
-					else if (value is int)
-					{
-						// Invariant formatting keeps the text independent of the current culture.
-						return value.ToStringInvariant();
-					}
-					else if (value is Guid)
-					{
-						return value.ToString();
-					}
-					else if (value != null)
-					{
-						AddErrorLine(ref error, "Input property is " + value.GetType() + " which is not supported as string input.");
-						return "";
-					}
-					else
-					{
-						AddErrorLine(ref error, "Input property is null which is not supported as string input.");
-						return "";
-					}
-				}
-				else
-				{
-					AddErrorLine(ref error, "Input property " + _propertyReference + " is not in Inputs dictionary");
-					return "";
-				}
-			}
+        public override object GetValue(ref string error)
+        {
+            return GetStringValue(ref error);
+        }
 
-			if (Code != null)
-			{
-				// Both are reset per call. If the code leaves a non-string in Acc, the empty
-				// AccDefault is returned.
-				Inputs["Acc"] = "";
-				Inputs["AccDefault"] = "";
-				object accObject = Code.Evaluate(Inputs, ref error);
-				if (accObject == null)
-				{
-					if (Inputs["Acc"] is string)
-					{
-						return (string)Inputs["Acc"];
-					}
-					else
-					{
-						return (string)Inputs["AccDefault"];
-					}
-				}
-				if (accObject.GetType() == typeof(string))
-				{
-					return (string)accObject;
-				}
-				// Unlike the int variant, any non-string result is accepted and converted with
-				// ToString.
-				return accObject.ToString();
-			}
+        /// <summary>
+        /// An inline expression given as text (an attribute value), parsed like the text of a Func element.
+        /// </summary>
+        public static StringFunction Parse(string code, ref string error)
+        {
+            return Parse(new XElement("Func", code), ref error);
+        }
 
-			if (DllFunction != null)
-			{
-				Inputs["Error"] = "";
-				object dllFunctionReturn = DllFunction.Invoke(null, new object[] { Inputs });
-				if (!String.IsNullOrEmpty(Inputs["Error"] as string))
-				{
-					// Here the plug-in message is added with the library location, where the int
-					// variant appends it as is.
-					AddErrorLine(ref error, (string)Inputs["Error"]);
-				}
-				if (dllFunctionReturn == null)
-				{
-					return "";
-				}
-				if (dllFunctionReturn.GetType() == typeof(string))
-				{
-					return (string)dllFunctionReturn;
-				}
-				else
-				{
-					AddErrorLine(ref error, "DllFunction " + DllFunction.Name + " returned other then string type. Returned type is: " + dllFunctionReturn.GetType());
-					return "";
-				}
-			}
+        public static StringFunction Parse(XElement parentNode, ref string error)
+        {
+            StringFunction newInstance = new StringFunction();
+            newInstance.NodeLocationInfo = parentNode.GetLocationInfo();
 
-			return "";
-		}
+            if (!parentNode.HasElements && string.IsNullOrEmpty(parentNode.Value))
+            {
+                newInstance.AddErrorLine(ref error, "Empty function definition.");
+            }
+            else if (parentNode.Elements().Any(node => node.NodeType == XmlNodeType.Element))
+            {//Elements parentNode like Code, Execute...
+                XElement childNode = parentNode.Elements().First(t => t.NodeType == XmlNodeType.Element);
+                if (childNode.Name.LocalName == "DllFunction")
+                {
+                    newInstance.DllFunction = LoadDllFunction(childNode, newInstance.Inputs, ref error, newInstance);
+                }
+                else
+                {
+                    newInstance.Code = BaseCode.Parse(childNode, newInstance.Inputs, ref error, newInstance);
+                }
+                if (newInstance.DllFunction == null && newInstance.Code == null)
+                {
+                    newInstance.AddErrorLine(ref error, "Other nodes than Code nodes and DllFunction not yet supported.");
+                }
+            }
+            else
+            {//Everything else is parsed as inline code.
+                string code = parentNode.Value.Trim();
+                if (code.Length == 0)
+                {
+                    newInstance.AddErrorLine(ref error, "Empty function definition.");
+                }
+                    //if expression not contains "{}", return parent simple expression
+                else if (IntFunction.TestForIntExpression(code))
+                {
+                    newInstance._defaultValue = code;
+                }
+                else
+                {
+                    newInstance._propertyReference = code.Substring(1, code.Length - 2);
+                    BaseCode.FillInputs(code, newInstance.Inputs, ref error, newInstance);
+                }
+            }
+            return newInstance;
+        }
 
-		public override object GetValue(ref string error)
-		{
-			return GetStringValue(ref error);
-		}
-
-		public static StringFunction Parse(XmlNode parentNode, ref string error)
-		{
-			StringFunction stringFunction = new StringFunction();
-			stringFunction._xmlPath = parentNode.GetXmlPath();
-
-
-			if (parentNode.ChildNodes.Count == 0)
-			{
-				stringFunction.AddErrorLine(ref error, "Empty function definition.");
-			}
-			else if (!parentNode.ChildNodes.OfType<XmlElement>().Any() && parentNode.ChildNodes.OfType<XmlText>().Any())
-			{
-				string functionStr = parentNode.InnerText.Trim();
-				if (functionStr.Length == 0)
-				{
-					stringFunction.AddErrorLine(ref error, "Empty function definition.");
-				}
-				else if (IntFunction.TestForIntExpression(functionStr))
-				{
-					// Text that is not a single brace-wrapped reference is kept as a literal, with
-					// no parsing or code compilation.
-					stringFunction._defaultValue = functionStr;
-				}
-				else
-				{
-					stringFunction._propertyReference = functionStr.Substring(1, functionStr.Length - 2);
-					BaseCode.FillInputs(functionStr, stringFunction.Inputs, ref error, stringFunction);
-				}
-			}
-			else if (parentNode.ChildNodes.OfType<XmlElement>().Count() == 1)
-			{
-				XmlElement childElement = parentNode.ChildNodes.OfType<XmlElement>().First();
-				if (childElement.Name == "DllFunction")
-				{
-					stringFunction.DllFunction = LoadDllFunction(childElement, stringFunction.Inputs, ref error, stringFunction);
-				}
-				else
-				{
-					stringFunction.Code = BaseCode.Parse(childElement, stringFunction.Inputs, ref error, stringFunction);
-				}
-
-				if (stringFunction.DllFunction == null && stringFunction.Code == null)
-				{
-					stringFunction.AddErrorLine(ref error, "Other nodes than Code nodes and DllFunction not yet supported.");
-				}
-			}
-
-
-			return stringFunction;
-		}
-
-		/// <summary>
-		/// No XML path is set. Because a non-null default is returned first, even an empty input
-		/// yields "" without reaching any error path.
-		/// </summary>
-		public static StringFunction GetSimpleStringFunction(string input)
-		{
-			StringFunction stringFunction = new StringFunction();
-			stringFunction._defaultValue = input;
-			return stringFunction;
-		}
-	}
+        /// <summary>
+        /// Wraps a fixed string; a null input gives a function that then falls through to the empty
+        /// string.
+        /// </summary>
+        public static StringFunction GetSimpleStringFunction(string input)
+        {
+            return new StringFunction() { _defaultValue = input };
+        }
+    }
 }

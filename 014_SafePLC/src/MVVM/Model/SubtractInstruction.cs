@@ -1,87 +1,95 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Utilities;
+using System.Linq;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.Core;
+using SafePLC.Core.Configuration;
+using SafePLC.Core.Xml;
+using System.Xml.Linq;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Subtracts the evaluated Right side from a numeric variable (default Acc) and keeps the
-    /// variable's original type.
+    /// Subtracts the numeric value of the element text from the target variable, which defaults to
+    /// Acc, and keeps the target's type.
     /// </summary>
     class SubtractInstruction : BaseInstruction
     {
-        String _targetVariable;
+        private string _targetVariable;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            // The target must exist in inputs and must not be null.
-            if(!inputs.ContainsKey(_targetVariable))
+            if (!inputs.ContainsKey(_targetVariable))
             {
-                AddErrorLine(ref error, "Missing input variable: {" + _targetVariable + "}");
+                AddErrorLine(ref error, @"Missing input variable: {" + _targetVariable + "}");
                 return null;
             }
 
-            object parameter = inputs[_targetVariable];
+            object val = inputs[_targetVariable];
 
-            if (parameter == null)
+            if (val == null)
             {
                 AddErrorLine(ref error, "{" + _targetVariable + "} is null");
-                return null;
             }
-
-            // Only Int32, Int64 and Double targets are accepted. Types such as UInt32 or Single
-            // are rejected with an error.
-            if (parameter.GetType() == typeof(Int32) || parameter.GetType() == typeof(Int64) || parameter.GetType() == typeof(Double))
+            else if (val.GetType() == typeof(Int32) || val.GetType() == typeof(Int64) || val.GetType() == typeof(Double))
             {
-                double? d2 = EvaluateInputAsDouble(Right, inputs, ref error);
-                if (!d2.HasValue)
+                // The right side is computed as a double. For Int32 and Int64 targets the
+                // difference is cast back, which truncates toward zero: 10 - 2.7 = 7.3 becomes 7.
+                double? valInc = EvaluateInputAsDouble(Right, inputs, ref error);
+
+                if (!valInc.HasValue)
                 {
                     AddErrorLine(ref error, "Cannot Subtract null from {" + _targetVariable + "}. Right side is: " + Right);
-                    return null;
                 }
-
-                // The arithmetic is done in double and the cast truncates toward zero: an Int32 10
-                // minus 2.5 gives 7.5, which is stored as 7.
-                if (parameter.GetType() == typeof(Int32))
-                    inputs[_targetVariable] = (Int32)((Int32)parameter - d2);
-                else if (parameter.GetType() == typeof(Int64))
-                    inputs[_targetVariable] = (Int64)((Int64)parameter - d2);
-                else if (parameter.GetType() == typeof(Double))
-                    inputs[_targetVariable] = ((Double)parameter - d2);
+                else
+                {
+                    if (val.GetType() == typeof(Int32))
+                    {
+                        inputs[_targetVariable] = (Int32)((Int32)val - valInc);
+                    }
+                    else if (val.GetType() == typeof(Int64))
+                    {
+                        inputs[_targetVariable] = (Int64)((Int64)val - valInc);
+                    }
+                    else if (val.GetType() == typeof(Double))
+                    {
+                        inputs[_targetVariable] = (Double)((Double)val - valInc);
+                    }
+                }
             }
             else
             {
-                AddErrorLine(ref error, "Cannot Subtract from {" + _targetVariable + "}. Type: " + parameter.GetType().ToString());
-                return null;
+                AddErrorLine(ref error, "Cannot Subtract from {" + _targetVariable + "}. Type: " + val.GetType().ToString());
             }
-
             return null;
         }
 
-        public static new BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static new BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            SubtractInstruction subtractInstruction = new SubtractInstruction();
-            subtractInstruction._xmlPath = SafePLC.Core.Utilities.XmlExtension.GetXmlPath(parentNode);
+            SubtractInstruction result = new SubtractInstruction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            subtractInstruction.Right = parentNode.InnerText;
+            result.Right = parentNode.Value;
 
-            // A Right side of only whitespace is rejected. Otherwise the text is kept untrimmed.
-            if (subtractInstruction.Right.Trim().Length == 0)
+            // The element text must contain something other than whitespace, because it is the
+            // amount to subtract.
+            if (result.Right.Trim().Length == 0)
             {
-                subtractInstruction.AddErrorLine(ref error, "Empty SubtractInstruction instruction.");
+                result.AddErrorLine(ref error, "Empty SubtractInstruction instruction.");
                 return null;
             }
 
-            if (parentNode.Attributes["To"] != null)
-                subtractInstruction._targetVariable = parentNode.Attributes["To"].InnerText;
+            if (parentNode.Attribute("To") != null)
+            {
+                result._targetVariable = parentNode.Attribute("To").Value;
+            }
             else
-                subtractInstruction._targetVariable = "Acc";
+            {
+                result._targetVariable = "Acc";
+            }
 
-            // Only the variables of the Right side are registered; the To variable is not.
-            FillInputs(subtractInstruction.Right, inputs, ref error, subtractInstruction);
-
-            return subtractInstruction;
+            FillInputs(result.Right, inputs, ref error, result);
+            return result;
         }
     }
 }

@@ -1,178 +1,185 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
+using System.Linq;
+using System.Xml.Linq;
+using System.Windows.Markup;
+using SafePLC.MVVM.ViewModel.Document;
 
 namespace SafePLC.MVVM.Model
 {
-  /// <summary>
-  /// Runs one Code section, chosen by the string form of the evaluated Param expression. If no Case
-  /// matches, the section stored under the key "Default" runs instead.
-  /// </summary>
-  class Switch : BaseCode
-  {
-    string _expression;
-    Dictionary<string, Code> _mapCases = new Dictionary<string, Code>();
+    /// <summary>
+    /// Switch over an input expression, evaluates the code of the matching case or the default
+    /// </summary>
 
-    public override object Evaluate(Dictionary<string, object> inputs, ref string error)
-    {
-      object result = EvaluateInput(_expression, inputs, ref error);
+    class Switch : BaseCode
+    {        
+        /// <summary>
+        /// map of Case values and Codes which are evaluated for the given condition
+        /// </summary>
+        Dictionary<string, Code> _mapCases = new Dictionary<string, Code>(); // map[expression value] : evaluatedCode
 
-        if (result == null)
+        /// <summary>
+        /// Expression over which we are switching
+        /// </summary>
+        string _expression;
+
+        /// <summary>
+        /// Evaluates the code
+        /// </summary>
+        /// <param name="inputs"></param>
+        /// <param name="device"></param>
+        /// <param name="item"></param>
+        /// <param name="error"></param>
+        /// <returns></returns>
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            AddErrorLine(ref error, "No Switch expresion defined.");
-            return null;
+            // The switch value comes from the input parameter named by Param; null means it could
+            // not be resolved.
+            object val = EvaluateInput(_expression, inputs, ref error);
+            if (val == null)
+            {
+                AddErrorLine(ref error, "No Switch expresion defined.");
+                return null;
+            }
+
+            Code testCase;
+            // Cases are matched by the value's ToString text, so value 1 matches Value="1" but not
+            // "1.0".
+            if (_mapCases.TryGetValue(val.ToString(), out testCase) == false)
+            { // try Default
+                // With no match and no Default the result is null without an error line.
+                if (_mapCases.TryGetValue("Default", out testCase) == false)
+                    return null;
+            }
+            // Parse only stores non-empty Code blocks, so this null check is a guard.
+            if (testCase == null)
+            {
+                AddErrorLine(ref error, "No code section for Switch case: " + val.ToString() + " .");
+                return null;                
+            }
+            
+            return testCase.Evaluate(inputs, device, item, ref error);
         }
 
-        Code code = null;
-
-        // Matching uses result.ToString() as an exact, case-sensitive key. For example, an
-        // evaluated 3 matches Value="3" but not Value="03".
-        if (!_mapCases.TryGetValue(result.ToString(), out code))
-            if (!_mapCases.TryGetValue("Default", out code))
-                return null; // No code section to execute could be defined.
-
-        if (code == null)
+        public static new BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            // Creates an error because code was defined (i.e. case was defined) but has no instructions.
-            // This is though an error.
-            AddErrorLine(ref error, "No code section for Switch case: " + result.ToString() + " .");
-            return null;
+            Switch switchCode = new Switch();
+            switchCode.NodeLocationInfo = Core.Xml.XElementExtension.GetLocationInfo(parentNode);
+
+            if (parentNode.HasElements == false)
+            {
+                switchCode.AddErrorLine(ref error, "No <Case> nodes in <Switch> element.");
+                return null;
+            }
+
+            if (parentNode.Attribute("Param") == null)
+            {
+                switchCode.AddErrorLine(ref error, "Missing Param attribute in <Switch> node.");
+                return null;
+            }
+            switchCode._expression = parentNode.Attribute("Param").Value;
+
+            if (String.IsNullOrEmpty(switchCode._expression))
+            {
+                switchCode.AddErrorLine(ref error, "Empty Switch expression.");
+                return null;
+            }
+            // Param must be a braced input reference such as {A40}; a literal would always pick
+            // the same case.
+            if ((!switchCode._expression.StartsWith("{") || !switchCode._expression.EndsWith("}")))
+            {
+                switchCode.AddErrorLine(ref error, "Cannot use constant for Switch expression.");
+                return null;
+            }
+
+            foreach (var node in parentNode.Elements())
+            {
+                // Child elements other than Case and Default are skipped silently.
+                if (node.Name.LocalName == "Case")
+                {
+                    //multiple values possible
+                    string[] values = new string[node.Attributes().Count()];
+                    
+                    // backward compatibility. Original version with only a single value
+                    if (node.Attribute("Value") != null)
+                        values[0] = node.Attribute("Value").Value;
+                    else
+                    {                        
+                    // Value1 = Value2 = ValueN attributes
+                    int index = 0 ;
+                        // Value1, Value2 and so on are read in order and stop at the first gap, so
+                        // Value1 and Value3 without Value2 keep only Value1.
+                        String attName = "Value1";
+                        while (node.Attribute(attName) != null)
+                        {
+                            // The array has one slot per attribute, so extra attributes only leave
+                            // trailing null slots.
+                            values[index++] = node.Attribute(attName).Value;
+                            attName = "Value" + (index + 1);
+                        }
+                    }
+                    // Checks only that a first value exists, since Value or Value1 was not found.
+                    if (values.Length == 0 || values[0]==null)
+                    {
+                        switchCode.AddErrorLine(ref error, "Missing Value attribute in <Case> node of <Switch Param=" + switchCode._expression + ">.");
+                        return null;
+                    }
+                    
+                    // Several values share one parsed Code instance.
+                    var code = BaseCode.Parse(node, inputs, ref error, switchCode);
+                    if (code == null || ((code is Code) == false) || (code as Code).Codes.Count == 0)
+                    {
+                        switchCode.AddErrorLine(ref error, "No code sections in <Case> node of <Switch Param=" + switchCode._expression + ">.");
+                        return null;
+                    }
+
+                    // Unused trailing slots stay null and are skipped.
+                    foreach (string val in values)
+                    {
+                        if (val == null)
+                            continue;
+                        // A value may appear in only one case; a repeat fails the whole switch.
+                        if (switchCode._mapCases.ContainsKey(val))
+                        {
+                            switchCode.AddErrorLine(ref error, "Duplicate node: <Case Value=" + val + "> in <Switch Param=" + switchCode._expression + ">.");
+                            return null;
+                        }
+                        switchCode._mapCases.Add(val, code as Code);
+                    }
+                }
+                else if (node.Name.LocalName == "Default")
+                {
+                    var code = BaseCode.Parse(node, inputs, ref error, switchCode);
+                    if (code == null || ((code is Code) == false) || (code as Code).Codes.Count == 0)
+                    {
+                        switchCode.AddErrorLine(ref error, "No code sections in <Default> node of <Switch Param=" + switchCode._expression + ">.");
+                        return null;
+                    }
+                    // The Default block is stored under the key "Default", so a Case with
+                    // Value="Default" collides with it as a duplicate.
+                    if (switchCode._mapCases.ContainsKey(node.Name.LocalName))
+                    {
+                        switchCode.AddErrorLine(ref error, "Duplicate node: <Default> in <Switch Param=" + switchCode._expression + ">.");
+                        return null;
+                    }
+                    switchCode._mapCases.Add(node.Name.LocalName, code as Code);
+                }
+            }
+
+            // Guards against a switch whose only children were skipped names.
+            if (switchCode._mapCases.Count == 0)
+            {
+                switchCode.AddErrorLine(ref error, "No <Case> nodes in <Switch Expr=" + switchCode._expression + ">.");
+                return null;
+            }
+
+            // parse input parameters
+            
+            FillInputs(switchCode._expression, inputs, ref error, switchCode);//retrieve inner parameters            
+
+            // FillInputs registers the parameters used in Param so they are available when
+            // Evaluate runs.
+            return switchCode;
         }
-
-        return code.Evaluate(inputs, ref error);
-    }
-
-    public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
-    {
-      Switch newSwitch = new Switch();
-      newSwitch._xmlPath = SafePLC.Core.Utilities.XmlExtension.GetXmlPath(parentNode);
-
-            // ChildNodes also counts text and comment nodes, so this only rejects a completely
-            // empty element. A Switch whose children are neither Case nor Default is caught later
-            // by the empty-map check.
-            if (parentNode.ChildNodes.Count == 0)
-            {
-                newSwitch.AddErrorLine(ref error, "No <Case> nodes in <Switch> element.");
-                return null;
-            }
-
-            if (parentNode.Attributes["Param"] == null)
-            {
-                newSwitch.AddErrorLine(ref error, "Missing Param attribute in <Switch> node.");
-                return null;
-            }
-
-            newSwitch._expression = parentNode.Attributes["Param"].InnerText;
-            if (string.IsNullOrEmpty(newSwitch._expression))
-            {
-                newSwitch.AddErrorLine(ref error, "Empty Switch expression.");
-                return null;
-            }
-
-            // The expression must be wrapped in braces, i.e. it must be a variable reference such
-            // as "{Mode}", because a constant would always select the same Case.
-            if(!newSwitch._expression.StartsWith("{") || !newSwitch._expression.EndsWith("}"))
-            {
-                // Sorry folks, need to have this condition in current version.
-                // Later we might decide that allowing constants only for some simple variables might not be harmful.
-                newSwitch.AddErrorLine(ref error, "Cannot use constant for Switch expression.");
-                return null;
-            }
-
-            foreach (XmlNode child in parentNode.ChildNodes)
-              {
-                  if (child.Name == "Case")
-                  {
-                      // For case can be defined one value or multiple values.
-                      // The format of the definition is:
-                      //      <Case Value="value">
-                      //            <-- Code. -->
-                      //        </Case>
-                      // or
-                      //      <Case Value1="value1" Value2="value2" ...>
-                      //            <-- Code. -->
-                      //      </Case>
-                      // With first format single value can be defined.
-                      // With second format multiple values can be defined.
-        string[] value = new string[child.Attributes.Count];
-        // The array is sized by the attribute count, so slots left unfilled stay null and are
-        // skipped when the map is filled. Value takes precedence, and any Value1..ValueN are then
-        // ignored.
-        if(child.Attributes["Value"] != null)
-        {
-                         value[0] = child.Attributes["Value"].InnerText;
-                      }
-                      else
-                      {
-                          int valueCount = 0;
-                          string valueID = "Value1";
-                          // Numbering must be contiguous from Value1. With Value1, Value2 and
-                          // Value4, only the first two are read.
-                          while (child.Attributes[valueID] != null)
-                          {
-                              value[valueCount++] = child.Attributes[valueID].InnerText;
-                              valueID = "Value" + (valueCount + 1).ToString();
-                          }
-                      }
-                      // value[0] is null when the Case has neither a Value nor a Value1 attribute.
-                      if (value.Length == 0 || value[0] == null)
-                      {
-                          newSwitch.AddErrorLine(ref error, "Missing Value attribute in <Case> node of <Switch Param=" + newSwitch._expression + ">.");
-                          return null;
-                      }
-                      BaseCode caseCode = BaseCode.Parse(child, inputs, ref error, newSwitch);
-
-                      if (caseCode == null || !(caseCode is Code) || (caseCode as Code).Codes.Count == 0)
-                      {
-                          newSwitch.AddErrorLine(ref error, "No code sections in <Case> node of <Switch Param=" + newSwitch._expression + ">.");
-                          return null;
-                      }
-                      // Every value of one Case maps to the same Code instance.
-                      foreach (string v in value)
-                      {
-                      if (v == null)
-                          continue;
-                      // A value already used by an earlier Case aborts the whole Switch parse.
-                      if (newSwitch._mapCases.ContainsKey(v))
-                      {
-                              newSwitch.AddErrorLine(ref error, "Duplicate node: <Case Value=" + v + "> in <Switch Param=" + newSwitch._expression + ">.");
-                          return null;
-                      }
-                      newSwitch._mapCases.Add(v, caseCode as Code);
-                  }
-              }
-              else if (child.Name == "Default")
-              {
-                  BaseCode defaultCode = BaseCode.Parse(child, inputs, ref error, newSwitch);
-
-                  if (defaultCode == null || !(defaultCode is Code) || (defaultCode as Code).Codes.Count == 0)
-                  {
-                      newSwitch.AddErrorLine(ref error, "No code sections in <Default> node of <Switch Param=" + newSwitch._expression + ">.");
-                      return null;
-                  }
-                  // Default is stored under the key "Default" in the same map as the case values.
-                  // A Case with Value="Default" and a Default node therefore collide here, and so
-                  // do two Default nodes.
-                  if (newSwitch._mapCases.ContainsKey(child.Name))
-                  {
-                              newSwitch.AddErrorLine(ref error, "Duplicate node: <Default> in <Switch Param=" + newSwitch._expression + ">.");
-                      return null;
-                  }
-                  newSwitch._mapCases.Add(child.Name, defaultCode as Code);
-              }
-          }
-
-          if (newSwitch._mapCases.Count == 0)
-          {
-              newSwitch.AddErrorLine(ref error, "No <Case> nodes in <Switch Expr=" + newSwitch._expression + ">.");
-              return null;
-          }
-
-          // This is reached only when every child parsed without error, so a failed Switch never
-          // registers its expression variables.
-          FillInputs(newSwitch._expression, inputs, ref error, newSwitch);
-
-      return newSwitch;
-    }
     }
 }

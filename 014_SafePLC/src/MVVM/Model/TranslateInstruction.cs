@@ -1,65 +1,75 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Utilities;
+using System.Text;
+using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.Core;
+using SafePLC.Core.Configuration;
+using System.Xml.Linq;
+using SafePLC.Core.Xml;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Replaces a string with its localized text looked up through LocalizationMgr and writes it to
-    /// the To variable (default Acc).
+    /// Replaces the target variable, which defaults to Acc, with its localized string from
+    /// LocalizationMgr. The source is the evaluated element text if present, otherwise the target's
+    /// current value.
     /// </summary>
     class TranslateInstruction : BaseInstruction
     {
-        string _targetVariable;
+        private string _targetVariable;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            string expressionInstructionValue = null;
+            string inString = null;
             if (Right != null && Right.Length > 0)
             {
-                expressionInstructionValue = EvaluateInputAsString(Right, inputs, ref error);
+                inString = EvaluateInputAsString(Right, inputs, ref error);
             }
-
-            if (expressionInstructionValue == null)
+            if (inString == null)
             {
-                // Without a Right side, the target must already hold a string. Otherwise an error
-                // is added and the value stays unchanged.
-                if (inputs.ContainsKey(_targetVariable) && inputs[_targetVariable] is string)
+                if (inputs.ContainsKey(_targetVariable) && inputs[_targetVariable] is String)
                 {
-                    inputs[_targetVariable] = SafePLC.Core.LocalizationMgr.GetString((string)(inputs[_targetVariable]), false);
+                    inputs[_targetVariable] = LocalizationMgr.GetString((inputs[_targetVariable] as string), false);
                 }
                 else
                 {
-                    AddErrorLine(ref error, "Using Translate instruction is allowed only for string. Found: " + (inputs.ContainsKey(_targetVariable) && inputs[_targetVariable] != null ? inputs[_targetVariable].GetType().ToString() : "null") + ".");
+                    // If the target key is missing or null, the message reports null as the found type.
+                    object found;
+                    inputs.TryGetValue(_targetVariable, out found);
+                    AddErrorLine(ref error, "Using Translate instruction is allowed only for string. Found: " + (found == null ? "null" : found.GetType().ToString()) + ".");
                 }
             }
-            else // There is right side in Translate instruction, which is different then null.
-                inputs[_targetVariable] = SafePLC.Core.LocalizationMgr.GetString(expressionInstructionValue, false);
+            else
+            {
+                inputs[_targetVariable] = LocalizationMgr.GetString(inString, false);
+            }
 
             return null;
         }
 
-        new public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static new BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            TranslateInstruction newTranslateInstruction = new TranslateInstruction();
-            newTranslateInstruction._xmlPath = SafePLC.Core.Utilities.XmlExtension.GetXmlPath(parentNode);
+            TranslateInstruction result = new TranslateInstruction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            newTranslateInstruction.Right = parentNode.InnerText; 
+            result.Right = parentNode.Value;
 
-            if (parentNode.Attributes["To"] != null)
-                newTranslateInstruction._targetVariable = parentNode.Attributes["To"].InnerText;
-            // An empty To attribute also falls back to Acc, whereas SubtractInstruction keeps an
-            // empty To as it is.
-            if (String.IsNullOrEmpty(newTranslateInstruction._targetVariable))
-                newTranslateInstruction._targetVariable = "Acc";
-
-            if (newTranslateInstruction.Right != null && newTranslateInstruction.Right.Length > 0)
+            if (parentNode.Attribute("To") != null)
             {
-                FillInputs(newTranslateInstruction.Right, inputs, ref error, newTranslateInstruction);
+                result._targetVariable = parentNode.Attribute("To").Value;
+            }
+            // An empty To attribute also falls back to Acc.
+            if (String.IsNullOrEmpty(result._targetVariable))
+            {
+                result._targetVariable = "Acc";
             }
 
-            return newTranslateInstruction;
+            if (result.Right != null && result.Right.Length > 0)
+            {
+                FillInputs(result.Right, inputs, ref error, result);
+            }
+
+            return result;
         }
     }
 }

@@ -1,118 +1,139 @@
 using System;
 using System.Linq;
-using System.Xml;
-using SafePLC.MVVM.ViewModel.NetworkConfiguration;
+using System.Xml.Linq;
+using System.Reflection;
 using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Model.Library;
-using SafePLC.Core.UndoFw;
-using SafePLC.Core;
-using SafePLC.Core.DebugExport;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-
+using SafePLC.Core.Xml;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Resolves an unsigned value from one source, in this priority: literal default, property
-    /// reference, Code, DllFunction. Each Parse branch sets at most one of them.
+    /// Evaluates to an unsigned integer from one of four sources, checked in order: a literal
+    /// default, a single property reference in braces, parsed code, or a DLL method.
     /// </summary>
     class UIntFunction : BaseFunction
     {
-        #region Members to serialize
-        uint? _defaultValue = null;
-        string _propertyReference = null;
-        #endregion
-
-        public UIntFunction() : base() { }
-
+        private uint? _defaultValue;
+        private string _propertyReference;
 
         /// <summary>
-        /// Every failure path returns 0 and appends error text. A returned 0 is only trustworthy
-        /// when error stayed unchanged.
+        /// Failures append to error and return 0, so a 0 result alone does not mean success.
         /// </summary>
         public uint GetUIntValue(ref string error)
         {
-            if (_defaultValue != null)
-                return _defaultValue.Value;
-
-            if (_propertyReference != null)
+            if (_defaultValue.HasValue)
             {
+                return _defaultValue.Value;
+            }
+            else if (_propertyReference != null)
+            {
+                // The reference is the text inside the braces, for example "{Speed}" gives the key
+                // "Speed".
                 if (Inputs.ContainsKey(_propertyReference))
                 {
-                    object value = Inputs[_propertyReference];
-                    // A string input may be decimal or hexadecimal, as accepted by
-                    // MathUtils.TryParseUIntegerOrHexNumber.
-                    if (value is uint)
-                        return (uint)value;
-                    else if (value is string)
-                    {
-                        uint number;
-                        if (MathUtils.TryParseUIntegerOrHexNumber((string)value, out number))
-                            return number;
+                    object o = Inputs[_propertyReference];
 
-                        AddErrorLine(ref error, "Input property " + _propertyReference + " is string, but value is not int. Value is " + ((value != null) ? value.ToString() : null));
-                        return 0; 
-                    }
-                    else if (value != null)
+                    if (o is uint)
                     {
-                        AddErrorLine(ref error, "Input property " + _propertyReference + " is " + value.GetType().ToString() + " which is not supported as Int input.");
-                        return 0; 
+                        return (uint)o;
+                    }
+                    else if (o is string)
+                    {
+                        uint num;
+                        // A string input is parsed as decimal or hex, so "0x10" and "16" both
+                        // yield 16.
+                        if (MathUtils.TryParseUIntegerOrHexNumber(o as string, out num))
+                        {
+                            return num;
+                        }
+                        else
+                        {
+                            AddErrorLine(ref error, "Input property " + _propertyReference +
+                                                    " is string, but value is not int. Value is " + o);
+
+                            return 0;
+                        }
+                    }
+                    else if (o != null)
+                    {
+                        AddErrorLine(ref error, "Input property " + _propertyReference + " is " + o.GetType() +
+                                                " which is not supported as Int input.");
+
+                        return 0;
                     }
                     else
                     {
-                        AddErrorLine(ref error, "Input property " + _propertyReference + " is null which is not supported as Int input.");
-                        return 0; 
+                        AddErrorLine(ref error, "Input property " + _propertyReference +
+                                                " is null which is not supported as Int input.");
+
+                        return 0;
                     }
                 }
                 else
                 {
                     AddErrorLine(ref error, "Input property " + _propertyReference + " is not in Inputs dictionary");
-                    return 0; 
-                }
-            }
 
-            if (Code != null)
-            {
-                // Acc and AccDefault are reset before each run so results from a previous
-                // evaluation are not reused.
-                Inputs["Acc"] = 0;
-                Inputs["AccDefault"] = 0;
-                var result = Code.Evaluate(Inputs, ref error);
-                
-                // A null result means the code left its value in Acc. Acc is used when it holds an
-                // int, otherwise AccDefault.
-                if (result == null)
-                {
-                    if (Inputs["Acc"] is int)
-                        return (uint)Inputs["Acc"];
-                    else
-                        return (uint)Inputs["AccDefault"];
-                }
-                else if (result.GetType() == typeof(int))
-                    return (uint)result;
-                else
-                    AddErrorLine(ref error, "Code return not int type. Returned type is: " + result.GetType().ToString() + ".");
-            }//code != null
-
-            if (DllFunction != null)//from plugin
-            {
-                // Error is cleared first so the plugin can report through Inputs. Any non-empty
-                // text is appended unchanged to error.
-                Inputs["Error"] = "";
-                // The plugin method is invoked as static, with the Inputs dictionary as its only
-                // argument.
-                var result = DllFunction.Invoke(null, new object[] { Inputs });
-                if (!string.IsNullOrEmpty(Inputs["Error"] as string))
-                    error += (string)Inputs["Error"];
-
-                // A null plugin result yields 0 without an error line.
-                if(result == null)
                     return 0;
-                else if (result.GetType() == typeof(int))
-                    return (uint)result;
-                else
-                    AddErrorLine(ref error, "DllFunction " + DllFunction.Name + " returned other then int type. Returned type is: " + result.GetType().ToString());
+                }
             }
+            else if (Code != null)
+            {
+                // Acc and AccDefault are reset to 0 before each run so a value left by an earlier
+                // evaluation cannot leak into this one.
+                Inputs["Acc"] = (uint)0;
+                Inputs["AccDefault"] = (uint)0;
+                object o = Code.Evaluate(Inputs, null, null, ref error);
+
+                // A null result means the code only wrote to Acc; if Acc no longer holds a uint,
+                // the AccDefault value is used instead.
+                if (o == null)
+                {
+                    if ((Inputs["Acc"] is uint))
+                    {
+                        return (uint)Inputs["Acc"];
+                    }
+
+                    return (uint)Inputs["AccDefault"];
+                }
+
+                if (o.GetType() == typeof(uint))
+                {
+                    return (uint)o;
+                }
+
+                // Execution falls through to the DllFunction branch after this error, so code and
+                // DLL are not exclusive at run time.
+                AddErrorLine(ref error, "Code return not int type. Returned type is: " + o.GetType() + ".");
+            }
+
+            if (DllFunction != null)
+            {
+                // Error is cleared first so that only messages written by this invocation are
+                // reported.
+                Inputs["Error"] = "";
+                object o = DllFunction.Invoke(null, new object[] {Inputs});
+
+                if (!string.IsNullOrEmpty(Inputs["Error"] as string))
+                {
+                    error += (string)Inputs["Error"];
+                }
+
+                if (o == null)
+                {
+                    return 0;
+                }
+
+                // Only a boxed int is accepted here, and it is unboxed as int before conversion,
+                // because a boxed value unboxes only to its exact type.
+                if (o.GetType() == typeof(int))
+                {
+                    return (uint)(int)o;
+                }
+
+                AddErrorLine(ref error, "DllFunction " + DllFunction.Name + " returned other then int type. Returned type is: " + o.GetType());
+                return 0;
+            }
+
             return 0;
         }
 
@@ -121,81 +142,108 @@ namespace SafePLC.MVVM.Model
             return GetUIntValue(ref error);
         }
 
-        #region Parsing
-        /// <summary>
-        /// Return null if node is not usable.
-        /// </summary>
-        public static UIntFunction Parse(XmlNode parentNode, ref string error)
+        public static UIntFunction Parse(XElement parentNode, ref string error)
         {
-            // Problems are reported through error, and the function object is returned on every
-            // path.
-            UIntFunction func = new UIntFunction();
-            func._xmlPath = parentNode.GetXmlPath();
+            UIntFunction result = new UIntFunction();
 
-            if (parentNode.ChildNodes.Count == 0)
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
+
+            // Checked before trimming, so whitespace-only text passes here and is caught by the
+            // length test after Trim.
+            if (!parentNode.HasElements && string.IsNullOrEmpty(parentNode.Value))
             {
-                func.AddErrorLine(ref error, "Empty function definition.");
+                result.AddErrorLine(ref error, "Empty function definition.");
+                return result;
             }
-            else if (!parentNode.ChildNodes.OfType<XmlElement>().Any() && parentNode.ChildNodes.OfType<XmlText>().Any())//only XML text nodes
-            {
-                string funcStr = parentNode.InnerText.Trim();
 
-                if (funcStr.Length == 0)
-                    func.AddErrorLine(ref error, "Empty function definition.");
-                else if (TestForUIntExpression(funcStr))
+            if (parentNode.Elements().Any(node => node.NodeType == System.Xml.XmlNodeType.Element))
+            {
+                // Only the first child element is used, and any later siblings are ignored.
+                XElement dll = parentNode.Elements().First(t => t.NodeType == System.Xml.XmlNodeType.Element);
+
+                if (dll.Name.LocalName == "DllFunction")
                 {
-                    uint resultNumber;
-                    if (MathUtils.TryParseUIntegerOrHexNumber(funcStr, out resultNumber))
-                        func._defaultValue = resultNumber;
+                    result.DllFunction = LoadDllFunction(dll, result.Inputs, ref error, result);
+                }
+                else
+                {
+                    result.Code = BaseCode.Parse(dll, result.Inputs, ref error, result);
+                }
+
+                if (result.DllFunction == null && result.Code == null)
+                {
+                    result.AddErrorLine(ref error, "Other nodes than Code nodes and DllFunction not yet supported.");
+                }
+
+                return result;
+            }
+            else
+            {
+                string value = parentNode.Value.Trim();
+
+                if (value.Length == 0)
+                {
+                    result.AddErrorLine(ref error, "Empty function definition.");
+                    return result;
+                }
+
+                // Both branches run the same parse, so any text that is not exactly one
+                // brace-wrapped reference is tried as a number first and otherwise becomes a set
+                // instruction.
+                if (TestForUIntExpression(value))
+                {
+                    uint num;
+                    if (MathUtils.TryParseIntegerOrHexNumber(value, out num))
+                    {
+                        result._defaultValue = num;
+                    }
                     else
                     {
-                        // A non-numeric expression is compiled from the whole node text into a set
-                        // instruction.
-                        func.Code = SetInstruction.CreateSetInstructionFromString(parentNode, func.Inputs, ref error, null, null, null);
+                        result.Code = SetInstruction.CreateSetInstructionFromString(parentNode, result.Inputs, ref error);
                     }
                 }
-                else//must be property
+                else if (IntFunction.TestForIntExpression(value))
                 {
-                    // For example "{Speed}" becomes "Speed".
-                    func._propertyReference = funcStr.Substring(1, funcStr.Length - 2);//remove {}
-                    BaseCode.FillInputs(funcStr, func.Inputs, ref error, func);
+                    uint num;
+                    if (MathUtils.TryParseIntegerOrHexNumber(value, out num))
+                    {
+                        result._defaultValue = num;
+                    }
+                    else
+                    {
+                        result.Code = SetInstruction.CreateSetInstructionFromString(parentNode, result.Inputs, ref error);
+                    }
                 }
-            }
-            else if (parentNode.ChildNodes.OfType<XmlElement>().Count() == 1)//must be code or DllFunction
-            {
-                XmlElement codeNode = parentNode.ChildNodes.OfType<XmlElement>().First();
-                if (codeNode.Name == "DllFunction")
-                    func.DllFunction = BaseFunction.LoadDllFunction(codeNode, func.Inputs, ref error, func);
                 else
-                    func.Code = BaseCode.Parse(codeNode, func.Inputs, ref error, func);
+                {
+                    // Reached only for text of the form "{name}", so stripping the first and last
+                    // characters leaves the property name.
+                    result._propertyReference = value.Substring(1, value.Length - 2);
+                    BaseCode.FillInputs(value, result.Inputs, ref error, result);
+                }
 
-                if (func.DllFunction == null && func.Code == null)
-                    func.AddErrorLine(ref error, "Other nodes than Code nodes and DllFunction not yet supported.");
+                return result;
             }
-
-            return func;
         }
 
         /// <summary>
-        /// Returns false only for a single property reference: exactly one '{' at the start and one
-        /// '}' at the end. "{A}" gives false, while "{A}+1" and "12" give true.
+        /// Returns false only for a single reference wrapped in one pair of braces, such as "{A}".
+        /// "{A}+1" and "5" return true.
         /// </summary>
         public static bool TestForUIntExpression(string input)
         {
-            char[] chars = input.ToCharArray();
-            if (chars.Count(c => (c == '{')) == 1)
+            if (input.Count(c => c == '{') == 1)
             {
-                if (chars.Count(c => (c == '}')) == 1)
+                if (input.Count(c => c == '}') == 1)
                 {
-                    if (input.IndexOf('{') == 0 &&
-                        input.IndexOf('}') == input.Length - 1)
+                    if (input.IndexOf('{') == 0 && input.IndexOf('}') == input.Length - 1)
                     {
                         return false;
                     }
                 }
             }
+
             return true;
         }
-        #endregion
     }
 }

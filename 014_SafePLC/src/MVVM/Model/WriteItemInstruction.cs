@@ -1,37 +1,29 @@
 using System.Collections.Generic;
-using System.Xml;
-using SafePLC.Core.Configuration;
-using SafePLC.Core.Configuration.AdditionalData;
-using SafePLC.Core.Configuration.ExtraOptions;
-using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Model.Library.LibraryObjects.LibraryProperties.PropertyContent;
-using SafePLC.MVVM.ViewModel.Common.ElectricalCircuitComponent;
+using System.Xml.Linq;
 using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.Core.Configuration;
+using SafePLC.Core.Xml;
 using SafePLC.MVVM.ViewModel.Document;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Save electrical circuit element name, value and additional data to configuration.
+    /// Uses the load-item parsing unchanged and overrides only the save step, so the element is
+    /// written into the configuration tree.
     /// </summary>
-	class WriteItemInstruction : LoadItemInstruction
-	{
-	    /// <summary>
-	    /// Only the save step differs from LoadItemInstruction. Here the element is written into
-	    /// the configuration tree, and UsePresetValues is passed through.
-	    /// </summary>
-	    protected override void SaveConfiguration(LogicalDeviceVM masterDevice, LogicalElementVM itemVMasLogicalElementVM, ConfigurationMgr configurations, bool callConfigurationCRCFunction, ref string error)
-	    {
-			itemVMasLogicalElementVM.WriteToConfigurationInLogicalTree(masterDevice, configurations, callConfigurationCRCFunction, UsePresetValues, ref error);
-	    }
-
-        /// <summary>
-        /// Parsing is identical to LoadItemInstruction.
-        /// </summary>
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+    internal class WriteItemInstruction : LoadItemInstruction
+    {
+        protected override void SaveConfiguration(LogicalDeviceVM masterDevice, LogicalElementVM itemVMasLogicalElementVM, ConfigurationMgr configurations, bool callConfigurationCRCFunction, ref string error)
         {
-            var instruction = new WriteItemInstruction();
-            return instruction.ParseLoadItemInstruction(parentNode, inputs, ref error);
+            // UsePresetValues decides whether preset values are written instead of the current
+            // values.
+            itemVMasLogicalElementVM.WriteToConfigurationInLogicalTree(masterDevice, configurations, callConfigurationCRCFunction, this.UsePresetValues, ref error);
         }
-	}
+
+        public static new BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
+        {
+            WriteItemInstruction retValue = new WriteItemInstruction();
+            return retValue.ParseLoadItemInstruction(parentNode, inputs, ref error);
+        }
+    }
 }

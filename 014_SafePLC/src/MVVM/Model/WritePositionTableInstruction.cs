@@ -1,215 +1,218 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
+using System.Xml.Linq;
+using SafePLC.Core.Xml;
+using SafePLC.Core.Compiler;
+using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.Core.Configuration;
-using SafePLC.Core;
-using SafePLC.Core.Common.Code;
 using SafePLC.Core.Utilities;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Writes position values from a Table input into configuration array entries, either per cell
-    /// in "SMF" mode or one value per row otherwise.
+    /// Script instruction that writes a table variable into configuration data, either as a
+    /// one-dimensional list or, in SMF mode, as a two-dimensional grid.
     /// </summary>
     class WritePositionTableInstruction : BaseInstruction
     {
         private string _path;
         private string _rowCount;
         private string _columnCount;
-        private string _mode; // SMF of the table.
+        private string _mode;
         private string _tableColumnCount;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
             int rowCount = 0;
-            // RowCount must evaluate to a boxed int. Any other type, including a double such as
-            // 4.0, is rejected.
-            var rowCountObject = EvaluateInput(_rowCount, inputs, ref error);
-                if(rowCountObject is int) {
-                    rowCount = (int) rowCountObject;
-                } else {
-                    AddErrorLine(ref error, "RowCount is not integer number. Property path: " + _rowCount);
-                    return null;
-                }
-
-            // RowCount must be at least 1. It bounds both loops below.
-            if (rowCount <= 0) {
-                AddErrorLine(ref error, "RowCount is zero or negative. RowCount: " + rowCount);
+            object result = EvaluateInput(_rowCount, inputs, ref error);
+            if (result is int)
+            {
+                rowCount = (int)result;
+            }
+            else
+            {
+                AddErrorLine(ref error, "RowCount is not integer number. Property path: " + _rowCount);
+                return null;
+            }
+            // A zero or negative count would write nothing, so it is reported as an error instead.
+            if (rowCount <= 0)
+            {
+                AddErrorLine(ref error, "RowCount is zero or negative. RowCount: " + rowCount.ToString());
                 return null;
             }
 
+            // ColumnCount and TableColumnCount are optional; when missing or not an int they stay
+            // 0, and in SMF mode a column count of 0 writes no cells at all.
             int columnCount = 0;
-
-            // ColumnCount is optional. If it is absent or not an int it stays 0, and then SMF mode
-            // writes no cells.
-            if (!string.IsNullOrEmpty(_columnCount)) {
-                var columnCountObject = EvaluateInput(_columnCount, inputs, ref error);
-                if (columnCountObject is int) {
-                    columnCount = (int)columnCountObject;
+            if (!string.IsNullOrEmpty(_columnCount))
+            {
+                result = EvaluateInput(_columnCount, inputs, ref error);
+                if (result is int)
+                {
+                    columnCount = (int)result;
                 }
             }
 
             int tableColumnCount = 0;
-
-            // TableColumnCount is optional, stays 0 when absent or not an int, and is only passed
-            // to GetSMFCellData.
-            if (!string.IsNullOrEmpty(_tableColumnCount)) {
-                var tableColumnCountObject = EvaluateInput(_tableColumnCount, inputs, ref error);
-                if (tableColumnCountObject is int) {
-                    tableColumnCount = (int) tableColumnCountObject;
+            if (!string.IsNullOrEmpty(_tableColumnCount))
+            {
+                result = EvaluateInput(_tableColumnCount, inputs, ref error);
+                if (result is int)
+                {
+                    tableColumnCount = (int)result;
                 }
             }
 
-            // The body must be exactly "{name}", with no surrounding whitespace, naming an input
-            // that holds a Table. If that name is not in the inputs, the indexer throws.
-            Table table = null;
-
-            // Try to get table.
-           
-            if (Right[0] == '{' && Right[Right.Length - 1] == '}') {
-                 table = inputs[Right.Substring(1, Right.Length - 2)] as Table;             
+            SafePLC.Core.Utilities.Table table = null;
+            // The content must be a single variable reference in braces; for example "{Positions}"
+            // looks up the input "Positions". Any other form leaves table null.
+            if ((Right[0] == '{') &&
+                (Right[Right.Length - 1] == '}'))
+            {
+                table = inputs[Right.Substring(1, Right.Length - 2)] as SafePLC.Core.Utilities.Table;
             }
 
-            if (table == null) {
+            if (table == null)
+            {
                 AddErrorLine(ref error, "Input property is not PropertyTable. Property path: " + Right);
                 return null;
             }
 
-            // Replace {property} values with the inputs.
-
-            var parsedPath = _path;
-
-            foreach (KeyValuePair<string, object> pair in inputs) {
-                parsedPath = parsedPath.Replace("{" + pair.Key + "}", pair.Value == null ? "null" : pair.Value.ToString());
+            string path = _path;
+            // Each "{key}" placeholder is replaced by its input's text, or by "null" when the
+            // value is null; for example "Pos[{Axis}]" with Axis = 2 becomes "Pos[2]".
+            foreach (var input in inputs)
+            {
+                path = path.Replace("{" + input.Key + "}", (input.Value == null) ? "null" : input.Value.ToString());
             }
 
-            // The path is resolved with the same "{key}" substitution as the other write
-            // instructions; an empty result stops the write.
-            if (string.IsNullOrEmpty(parsedPath)) {
+            if (string.IsNullOrEmpty(path))
+            {
                 AddErrorLine(ref error, "Resolving configuration path failed");
                 return null;
             }
 
-            object configurationMappingObject;
-            if (!inputs.TryGetValue("ConfigurationMapping", out configurationMappingObject) || !(configurationMappingObject is ConfigurationMapping)) {
+            object mappingObject;	
+            if (!inputs.TryGetValue("ConfigurationMapping", out mappingObject) ||
+                !(mappingObject is ConfigurationMapping))
+            {
                 AddErrorLine(ref error, "No Configuration mapping object for writing configuration to");
                 return null;
             }
 
-            object configurationDataObject;
-            if (!inputs.TryGetValue("ConfigurationData", out configurationDataObject) || !(configurationDataObject is byte[])) {
+            object dataObject;
+            if (!inputs.TryGetValue("ConfigurationData", out dataObject) ||
+                !(dataObject is byte[]))
+            {
                 error += "No data object for writing configuration to.\r\n";
                 return false;
             }
-            var configurationData = (byte[])configurationDataObject;
 
-            object outputDataAreReadOnlyObject;
-            // Only a true bool flag blocks the write. A missing or non-bool flag allows it.
-            if (inputs.TryGetValue("ConfigurationDataAreReadOnly", out outputDataAreReadOnlyObject) && outputDataAreReadOnlyObject is bool &&
-                (bool)outputDataAreReadOnlyObject) {
+            byte[] data = (byte[])dataObject;
+
+            object dataReadOnlyObject;
+            // Export runs set this flag, and writing to the shared data there is refused.
+            if (inputs.TryGetValue("ConfigurationDataAreReadOnly", out dataReadOnlyObject) && 
+                (dataReadOnlyObject is bool) && (bool)dataReadOnlyObject)
+            {
                 AddErrorLine(ref error, "Cannot write to configuration data because they are read only. Probably caused by writing to configuration in export element.");
                 return false;
             }
 
-            // Try to write all values from the table.
-            if (!string.IsNullOrEmpty(_mode) && _mode == "SMF") {
-                    
-                        // Mode must equal "SMF" exactly, case included. Every row-by-column cell
-                        // is visited. For rowCount 2 and columnCount 3, the paths run from
-                        // "P[0][0]" to "P[1][2]".
-                        for (int rowId = 0; rowId < rowCount; rowId++) {
-
-                            for (int columnId = 0; columnId < columnCount; columnId++) {
-                    
-                                var cell = table.GetSMFCellData(rowId, columnId, tableColumnCount);
-                                int posValue = 0;
-                                // Only byte cells count. Zero cells and non-byte cells are
-                                // skipped, so their existing configuration bytes stay as they are.
-                                if (cell is byte) {
-                                    posValue = (byte) cell;
-                                }
-
-                                if (posValue != 0) {
-                                    ((ConfigurationMapping) configurationMappingObject).SetPropertyValue(configurationData, parsedPath + "[" + rowId + "][" + columnId + "]", posValue, ref error);
-                                }
-
-                            }
-                        }
-
-            } else {
-                // Simplified.Leave the rest untouched (otherwise it would destroy valid SMF config.)
-
-                for (int col = 0; col < rowCount; col++) {
-                    // Index runs over table rows 0..rowCount-1, using the first element of each
-                    // row. Rows that are missing, empty or not int are written as 2147483646
-                    // (int.MaxValue - 1).
-                    int posValue = int.MaxValue - 1;
-                    if (col < table.Count && table[col].Count >= 1 && table[col][0] is int) {
-                        posValue = (int) table[col][0];
+            // In SMF mode only non-zero byte cells are written; any other cell type counts as 0
+            // and is skipped, so those positions keep their previous contents.
+            if (!string.IsNullOrEmpty(_mode) && _mode == "SMF")
+            {
+                for (int i = 0; i < rowCount; ++i)
+                {
+                    for (int j = 0; j < columnCount; ++j)
+                    {
+                        object cell = table.GetSMFCellData(i, j, tableColumnCount);
+                        int val = 0;
+                        if (cell is byte)
+                            val = (byte)cell;
+                        if (val != 0)
+                            ((ConfigurationMapping)mappingObject).SetPropertyValue(data, path + "[" + i + "][" + j + "]", val, ref error);
                     }
-                    ((ConfigurationMapping) configurationMappingObject).SetPropertyValue(configurationData, parsedPath + "[" + col + "]", posValue, ref error);
+                }
+            }
+            else
+            {
+                // Every row up to rowCount is written, including rows past the end of the table.
+                for (int i = 0; i < rowCount; ++i)
+                {
+                    // Rows past the end of the table, or rows whose first cell is not an int, get
+                    // Int32.MaxValue - 1 as a filler value.
+                    int val = Int32.MaxValue - 1;
+                    if (i < table.Count && table[i].Count >= 1 && (table[i][0] is int))
+                        val = (int)table[i][0];
+                    ((ConfigurationMapping)mappingObject).SetPropertyValue(data, path + "[" + i + "]", val, ref error);
                 }
             }
 
             return null;
         }
 
-
-        /// <summary>
-        /// Body, Path and RowCount are required. ColumnCount, TableColumnCount and Mode are
-        /// optional.
-        /// </summary>
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            var instruction = new WritePositionTableInstruction();
+            WritePositionTableInstruction result = new WritePositionTableInstruction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            instruction._xmlPath = parentNode.GetXmlPath();
-
-            instruction.Right = parentNode.InnerText;
-
-            if (instruction.Right.Trim().Length == 0) {
-                instruction.AddErrorLine(ref error, "Empty WritePositionTableInstruction instruction.");
+            result.Right = parentNode.Value;
+            if (result.Right.Trim().Length == 0)
+            {
+                result.AddErrorLine(ref error, "Empty WritePositionTableInstruction instruction.");
                 return null;
             }
 
-            var pathAttribute = parentNode.Attributes["Path"];
-            if (pathAttribute != null && !string.IsNullOrEmpty(pathAttribute.Value)) {
-                instruction._path = pathAttribute.Value;
-            } else {
-                instruction.AddErrorLine(ref error, "Path attribute in WritePositionTableInstruction instruction missing or empty.");
+            XAttribute attribute = parentNode.Attribute("Path");
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
+            {
+                result._path = attribute.Value;
+            }
+            else
+            {
+                result.AddErrorLine(ref error, "Path attribute in WritePositionTableInstruction instruction missing or empty.");
                 return null;
             }
 
-            pathAttribute = parentNode.Attributes["RowCount"];
-            if (pathAttribute != null && !string.IsNullOrEmpty(pathAttribute.Value)) {
-                instruction._rowCount = pathAttribute.Value;
-            } else {
-                instruction.AddErrorLine(ref error, "RowCount attribute in WritePositionTableInstruction instruction missing or empty.");
+            attribute = parentNode.Attribute("RowCount");
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
+            {
+                result._rowCount = attribute.Value;
+            }
+            else
+            {
+                result.AddErrorLine(ref error, "RowCount attribute in WritePositionTableInstruction instruction missing or empty.");
                 return null;
             }
 
-            pathAttribute = parentNode.Attributes["ColumnCount"];
-            if (pathAttribute != null && !string.IsNullOrEmpty(pathAttribute.Value)) {
-                instruction._columnCount = pathAttribute.Value;
-            }
-            pathAttribute = parentNode.Attributes["TableColumnCount"];
-            if (pathAttribute != null && !string.IsNullOrEmpty(pathAttribute.Value)) {
-                instruction._tableColumnCount = pathAttribute.Value;
+            attribute = parentNode.Attribute("ColumnCount");
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
+            {
+                result._columnCount = attribute.Value;
             }
 
-            pathAttribute = parentNode.Attributes["Mode"];
-            if (pathAttribute != null && !string.IsNullOrEmpty(pathAttribute.Value)) {
-                instruction._mode = pathAttribute.Value;
+            attribute = parentNode.Attribute("TableColumnCount");
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
+            {
+                result._tableColumnCount = attribute.Value;
             }
 
-            FillInputs(instruction.Right, inputs, ref error, instruction);
-            FillInputs(instruction._path, inputs, ref error, instruction);
+            attribute = parentNode.Attribute("Mode");
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
+            {
+                result._mode = attribute.Value;
+            }
 
-            // Sets "PRESET" to null in the parse inputs, as the other write instructions do.
+            // Registers the variables referenced in the content and path so Evaluate can read
+            // them.
+            BaseInstruction.FillInputs(result.Right, inputs, ref error, result);
+            BaseInstruction.FillInputs(result._path, inputs, ref error, result);
+            // PRESET is registered too, because Evaluate-time lookups of it use the indexer.
             inputs["PRESET"] = null;
 
-            return instruction;
+            return result;
         }
     }
 }

@@ -1,128 +1,136 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
+using System.Xml.Linq;
+using SafePLC.Core.Xml;
+using SafePLC.Core.Compiler;
+using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.Core.Configuration;
-using SafePLC.Core;
-using SafePLC.Core.Common.Code;
-using SafePLC.Core.Utilities;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Writes the evaluated text as a string at a configuration path. In preset mode, when "PRESET"
-    /// is "True" and a Preset attribute exists, the preset text is written instead.
+    /// Script instruction that writes a string, evaluated from the content or, in preset mode, from
+    /// the Preset attribute, into configuration data at a resolved path.
     /// </summary>
     class WriteStringInstruction : BaseInstruction
     {
         private string _path;
         private string _preset;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            bool applyPreset = false;
-
-            // The indexer throws if "PRESET" is absent. Parse adds the key with null.
-            if (inputs["PRESET"] != null && inputs["PRESET"] is string && (string) inputs["PRESET"] == "True") {
-                applyPreset = true;
+            var preset = false;
+            // Preset mode is on only when PRESET holds exactly the string "True"; in that mode the
+            // Preset expression is used when one was given, and otherwise the content is used.
+            if (inputs["PRESET"] != null && inputs["PRESET"] is string && (string)inputs["PRESET"] == "True")
+            {
+                preset = true;
             }
+            string str;
 
-            string text;
-            // Preset mode without a Preset attribute falls back to the body.
-            if (applyPreset && _preset != null) {
-                text = EvaluateInputAsString(_preset, inputs, ref error);
-                if (text == null) {
+            if (preset && _preset != null)
+            {
+                str = EvaluateInputAsString(_preset, inputs, ref error);
+                if (str == null)
+                {
                     AddErrorLine(ref error, "Cannot convert configuration parameter: " + _preset);
                     return null;
                 }
-
-            } else {
-                // Only a null result is rejected; an empty string is written as is.
-                text = EvaluateInputAsString(Right, inputs, ref error);
-                if (text ==null) {
+            }
+            else
+            {
+                str = EvaluateInputAsString(Right, inputs, ref error);
+                if (str == null)
+                {
                     AddErrorLine(ref error, "Cannot convert configuration parameter: " + Right);
                     return null;
                 }
             }
 
-            // Replace {property} values with the inputs.
-
-            var parsedPath = _path;
-
-            // Each "{key}" is replaced by the input's ToString(), and null becomes "null". For
-            // example, "Name[{i}]" with i = 0 gives "Name[0]".
-            foreach (KeyValuePair<string, object> pair in inputs) {
-                parsedPath = parsedPath.Replace("{" + pair.Key + "}", pair.Value == null ? "null" : pair.Value.ToString());
+            string path = _path;
+            // Placeholders are replaced by plain text substitution over all inputs; a value whose
+            // text contains another "{key}" may be replaced again by a later entry.
+            foreach (var input in inputs)
+            {
+                path = path.Replace("{" + input.Key + "}", (input.Value == null) ? "null" : input.Value.ToString());
             }
 
-            if (string.IsNullOrEmpty(parsedPath)) {
+            if (string.IsNullOrEmpty(path))
+            {
                 AddErrorLine(ref error, "Resolving configuration path failed");
                 return null;
             }
 
-            object configurationMappingObject;
-            if (!inputs.TryGetValue("ConfigurationMapping", out configurationMappingObject) || !(configurationMappingObject is ConfigurationMapping)) {
+            object mappingObject;
+            if (!inputs.TryGetValue("ConfigurationMapping", out mappingObject) ||
+                !(mappingObject is ConfigurationMapping))
+            {
                 AddErrorLine(ref error, "No Configuration mapping object for writing configuration to");
                 return null;
             }
 
-            object configurationDataObject;
-            if (!inputs.TryGetValue("ConfigurationData", out configurationDataObject) || !(configurationDataObject is byte[])) {
+            object dataObject;
+            if (!inputs.TryGetValue("ConfigurationData", out dataObject) ||
+                !(dataObject is byte[]))
+            {
                 error += "No data object for writing configuration to.\r\n";
                 return false;
             }
-            var configurationData = (byte[])configurationDataObject;
+            byte[] data = (byte[])dataObject;
 
-            object outputDataAreReadOnlyObject;
-            // Only a true bool flag blocks the write. A missing or non-bool flag allows it.
-            if (inputs.TryGetValue("ConfigurationDataAreReadOnly", out outputDataAreReadOnlyObject) && outputDataAreReadOnlyObject is bool &&
-                (bool)outputDataAreReadOnlyObject) {
+            object dataReadOnlyObject;
+            // GetDataFromConfigurationFunction sets this flag, so writes during that pass are
+            // refused.
+            if (inputs.TryGetValue("ConfigurationDataAreReadOnly", out dataReadOnlyObject) &&
+                (dataReadOnlyObject is bool) && (bool)dataReadOnlyObject)
+            {
                 AddErrorLine(ref error, "Cannot write to configuration data because they are read only. Probably caused by writing to configuration in export element.");
                 return false;
             }
 
-            ((ConfigurationMapping) configurationMappingObject).SetStringValue(configurationData, parsedPath, text, ref error);
-
+            ((ConfigurationMapping)mappingObject).SetStringValue(data, path, str, ref error);
             return null;
         }
 
-
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            var instruction = new WriteStringInstruction();
-                       
-            instruction._xmlPath = parentNode.GetXmlPath();
+            WriteStringInstruction result = new WriteStringInstruction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            // The body must hold non-whitespace text and Path must not be empty. Preset is
-            // optional.
-            instruction.Right = parentNode.InnerText;
-
-            if (instruction.Right.Trim().Length == 0) {
-                instruction.AddErrorLine(ref error, "Empty WriteInt instruction.");
+            result.Right = parentNode.Value;
+            if (result.Right.Trim().Length == 0)
+            {
+                result.AddErrorLine(ref error, "Empty WriteInt instruction.");
                 return null;
             }
 
-            var pathAttribute = parentNode.Attributes["Path"];
-            if (pathAttribute != null && !string.IsNullOrEmpty(pathAttribute.Value)) {
-                instruction._path = pathAttribute.Value;
-            } else {
-                instruction.AddErrorLine(ref error, "Path attribute in WriteInt instruction missing or empty.");
+            XAttribute attribute = parentNode.Attribute("Path");
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
+            {
+                result._path = attribute.Value;
+            }
+            else
+            {
+                result.AddErrorLine(ref error, "Path attribute in WriteInt instruction missing or empty.");
                 return null;
             }
 
-            pathAttribute = parentNode.Attributes["Preset"];
-            if (pathAttribute != null && !string.IsNullOrEmpty(pathAttribute.Value)) {
-                instruction._preset = parentNode.Attributes["Preset"].Value;
-                FillInputs(instruction._preset, inputs, ref error, instruction);
+            // The Preset inputs are registered only when the attribute is present, which matches
+            // Evaluate ignoring a null _preset.
+            attribute = parentNode.Attribute("Preset");
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
+            {
+                result._preset = parentNode.Attribute("Preset").Value;
+                FillInputs(result._preset, inputs, ref error, result);
             }
 
-            FillInputs(instruction.Right, inputs, ref error, instruction);
-            FillInputs(instruction._path, inputs, ref error, instruction);
+            BaseInstruction.FillInputs(result.Right, inputs, ref error, result);
+            BaseInstruction.FillInputs(result._path, inputs, ref error, result);
+	        // Registers PRESET so the indexer read in Evaluate does not throw when the caller
+	        // never sets it.
+	        inputs["PRESET"] = null;
 
-            // Leaves "PRESET" present but null, so preset mode stays off until something sets it
-            // to "True".
-            inputs["PRESET"] = null;
-
-            return instruction;
+            return result;
         }
     }
 }

@@ -1,134 +1,143 @@
 using System;
 using System.Collections.Generic;
-using System.Xml;
+using System.Xml.Linq;
+using SafePLC.Core.Xml;
+using SafePLC.Core.Compiler;
+using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.Core.Configuration;
-using SafePLC.Core;
-using SafePLC.Core.Common.Code;
-using SafePLC.Core.Utilities;
 
 namespace SafePLC.MVVM.Model
 {
     /// <summary>
-    /// Writes a number as uint at a configuration path. When the "PRESET" input is the string
-    /// "True" and a Preset attribute exists, the preset expression is written instead of the body.
+    /// Script instruction that writes a number, evaluated from the content or, in preset mode, from
+    /// the Preset attribute, into configuration data as an unsigned 32-bit value at a resolved
+    /// path.
     /// </summary>
     class WriteUIntInstruction : BaseInstruction
     {
         private string _path;
         private string _preset;
 
-        public override object Evaluate(Dictionary<string, object> inputs, ref string error)
+        public override object Evaluate(Dictionary<string, object> inputs, LogicalDeviceVM device, ObjectVM item, ref string error)
         {
-            bool applyPreset = false;
-
-            // The indexer throws if "PRESET" is absent. Parse adds the key with null, which leaves
-            // preset mode off until something sets it to "True".
-            if (inputs["PRESET"] != null && inputs["PRESET"] is string && (string) inputs["PRESET"] == "True") {
-                applyPreset = true;
+            var preset = false;
+            // Preset mode is on only when PRESET holds exactly the string "True".
+            if (inputs["PRESET"] != null && inputs["PRESET"] is string && (string)inputs["PRESET"] == "True")
+            {
+                preset = true;
             }
+            double? number;
 
-            double? dataNumber;
-            // Preset mode without a Preset attribute falls back to the body.
-            if (applyPreset && _preset != null) {
-                dataNumber = EvaluateInputAsDouble(_preset, inputs, ref error);
-                if (!dataNumber.HasValue) {
+            if (preset && _preset != null)
+            {
+                // The number is evaluated as a double and only converted to UInt32 when it is
+                // written.
+                number = EvaluateInputAsDouble(_preset, inputs, ref error);
+                if (number == null)
+                {
                     AddErrorLine(ref error, "Cannot convert configuration parameter: " + _preset);
                     return null;
                 }
-
-            } else {
-                dataNumber = EvaluateInputAsDouble(Right, inputs, ref error);
-                if (!dataNumber.HasValue) {
+            }
+            else
+            {
+                number = EvaluateInputAsDouble(Right, inputs, ref error);
+                if (number == null)
+                {
                     AddErrorLine(ref error, "Cannot convert configuration parameter: " + Right);
                     return null;
                 }
             }
 
-            // Replace {property} values with the inputs.
-
-            var parsedPath = _path;
-
-            // Each "{key}" is replaced by the input's ToString(), and null becomes "null". For
-            // example, "Out[{n}]" with n = 3 gives "Out[3]".
-            foreach (KeyValuePair<string, object> pair in inputs) {
-                parsedPath = parsedPath.Replace("{" + pair.Key + "}", pair.Value == null ? "null" : pair.Value.ToString());
+            string path = _path;
+            foreach (var input in inputs)
+            {
+                // For example, the path "Cfg.Limit[{Index}]" with Index = 3 resolves to
+                // "Cfg.Limit[3]".
+                path = path.Replace("{" + input.Key + "}", (input.Value == null) ? "null" : input.Value.ToString());
             }
 
-            if (string.IsNullOrEmpty(parsedPath)) {
+            if (string.IsNullOrEmpty(path))
+            {
                 AddErrorLine(ref error, "Resolving configuration path failed");
                 return null;
             }
 
-            object configurationMappingObject;
-            if (!inputs.TryGetValue("ConfigurationMapping", out configurationMappingObject) || !(configurationMappingObject is ConfigurationMapping)) {
+            object mappingObject;	
+            if (!inputs.TryGetValue("ConfigurationMapping", out mappingObject) ||
+                !(mappingObject is ConfigurationMapping))
+            {
                 AddErrorLine(ref error, "No Configuration mapping object for writing configuration to");
                 return null;
             }
 
-            object configurationDataObject;
-            if (!inputs.TryGetValue("ConfigurationData", out configurationDataObject) || !(configurationDataObject is byte[])) {
+            object dataObject;
+            if (!inputs.TryGetValue("ConfigurationData", out dataObject) ||
+                !(dataObject is byte[]))
+            {
                 error += "No data object for writing configuration to.\r\n";
                 return false;
             }
-            var configurationData = (byte[])configurationDataObject;
+            byte[] data = (byte[])dataObject;
 
-            object outputDataAreReadOnlyObject;
-            // Only a true bool flag blocks the write. A missing or non-bool flag allows it.
-            if (inputs.TryGetValue("ConfigurationDataAreReadOnly", out outputDataAreReadOnlyObject) && outputDataAreReadOnlyObject is bool &&
-                (bool)outputDataAreReadOnlyObject) {
+            object dataReadOnlyObject;
+            // Read-only data is refused before any value is converted or written.
+            if (inputs.TryGetValue("ConfigurationDataAreReadOnly", out dataReadOnlyObject) && 
+                (dataReadOnlyObject is bool) && (bool)dataReadOnlyObject)
+            {
                 AddErrorLine(ref error, "Cannot write to configuration data because they are read only. Probably caused by writing to configuration in export element.");
                 return false;
             }
 
-            // The number is cast to uint, which drops the fraction, so 5.9 is written as 5. A
-            // negative or out-of-range double has no defined uint result in an unchecked cast.
-            if (dataNumber.Value < 0 || dataNumber.Value > uint.MaxValue) {
-                AddErrorLine(ref error, "Configuration parameter value out of range for uint: " + dataNumber.Value);
+            if (number < 0 || number > UInt32.MaxValue)
+            {
+                AddErrorLine(ref error, "Value out of range for unsigned 32-bit configuration parameter: " + path);
                 return null;
-            } else {
-                ((ConfigurationMapping) configurationMappingObject).SetPropertyValue(configurationData, parsedPath, (uint) dataNumber.Value, ref error);
             }
-
+            else
+            {
+                ((ConfigurationMapping)mappingObject).SetPropertyValue(data, path, (UInt32)number.Value, ref error);
+            }
             return null;
         }
 
-
-        /// <summary>
-        /// A non-whitespace body and a non-empty Path are required. Preset is optional.
-        /// </summary>
-        public static BaseCode Parse(XmlNode parentNode, Dictionary<string, object> inputs, ref string error)
+        public static BaseCode Parse(XElement parentNode, Dictionary<string, object> inputs, ref string error)
         {
-            var instruction = new WriteUIntInstruction();
+            WriteUIntInstruction result = new WriteUIntInstruction();
+            result.NodeLocationInfo = parentNode.GetLocationInfo();
 
-            instruction._xmlPath = parentNode.GetXmlPath();
-
-            instruction.Right = parentNode.InnerText;
-
-            if (instruction.Right.Trim().Length == 0) {
-                instruction.AddErrorLine(ref error, "Empty WriteInt instruction.");
+            result.Right = parentNode.Value;
+            if (result.Right.Trim().Length == 0)
+            {
+                result.AddErrorLine(ref error, "Empty WriteInt instruction.");
                 return null;
             }
 
-            var pathAttribute = parentNode.Attributes["Path"];
-            if (pathAttribute != null && !string.IsNullOrEmpty(pathAttribute.Value)) {
-                instruction._path = pathAttribute.Value;
-            } else {
-                instruction.AddErrorLine(ref error, "Path attribute in WriteInt instruction missing or empty.");
+            XAttribute attribute = parentNode.Attribute("Path");
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
+            {
+                result._path = attribute.Value;
+            }
+            else
+            {
+                result.AddErrorLine(ref error, "Path attribute in WriteInt instruction missing or empty.");
                 return null;
             }
 
-            pathAttribute = parentNode.Attributes["Preset"];
-            if (pathAttribute != null && !string.IsNullOrEmpty(pathAttribute.Value)) {
-                instruction._preset = parentNode.Attributes["Preset"].Value;
-                FillInputs(instruction._preset, inputs, ref error, instruction);
+            // Preset inputs are registered only when the attribute is present and non-empty.
+            attribute = parentNode.Attribute("Preset");
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
+            {
+                result._preset = parentNode.Attribute("Preset").Value;
+                FillInputs(result._preset, inputs, ref error, result);
             }
 
-            FillInputs(instruction.Right, inputs, ref error, instruction);
-            FillInputs(instruction._path, inputs, ref error, instruction);
-
-            inputs["PRESET"] = null;
-
-            return instruction;
+            BaseInstruction.FillInputs(result.Right, inputs, ref error, result);
+            BaseInstruction.FillInputs(result._path, inputs, ref error, result);
+	        // Registers PRESET so the indexer lookup in Evaluate finds a key.
+	        inputs["PRESET"] = null;
+			
+            return result;
         }
     }
 }

@@ -5,55 +5,57 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
+using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using SafePLC.Core;
 using SafePLC.Core.Commands;
 using SafePLC.Core.Interfaces;
-using SafePLC.Core.ViewModelBaseExtension;
-using SafePLC.MVVM.ViewModel.Document;
-
 
 namespace SafePLC.MVVM.ViewModel
 {
-    class DocumentPropertiesVM : ViewModelBase, IDocumentProperties
+    /// <summary>
+    /// Document properties dialog state: the selected tab and the project's device group.
+    /// </summary>
+    internal class DocumentPropertiesVM : ViewModelBase, IDocumentProperties
     {
         private int _selectedTabIdx;
 
-
-        /// <summary>
-        /// DeviceGroupSettings is built only when a document is open. Otherwise it stays null and
-        /// SetCurrentDevGroup does nothing.
-        /// </summary>
         public DocumentPropertiesVM()
         {
             if (SafePlcApi.Current.MainVM.DocVM != null)
             {
-                Dictionary<string, string> devGroups = SafePlcApi.Current.DeviceGroupDefinitions;
-                if (devGroups == null)
+                var devGroupDefinitions = SafePlcApi.Current.DeviceGroupDefinitions;
+                if (devGroupDefinitions == null)
                 {
-                    devGroups = new Dictionary<string, string>();
+                    // Falls back to a single default group so the view always has an entry to
+                    // select.
+                    devGroupDefinitions = new Dictionary<string, string>();
                 }
-                // An empty group list gets a single "Default" entry, added in place to the
-                // dictionary the API returned.
-                if (!devGroups.Any())
+
+                if (!devGroupDefinitions.Any())
                 {
-                    devGroups.Add("Default", "IDS_Device_Group_Default");
+                    devGroupDefinitions.Add("Default", "IDS_Device_Group_Default");
                 }
-                DeviceGroupSettings = CollectionViewSource.GetDefaultView(devGroups);
-                SetCurrentDevGroup(SafePlcApi.Current.MainVM.DocVM.DeviceGroupId);
-                // Subscribed after the initial selection, so selecting the document's own group
-                // doesn't run the change handler.
+
+                DeviceGroupSettings = CollectionViewSource.GetDefaultView(devGroupDefinitions);
+                // Selects the document's current group before subscribing, so the initial
+                // selection does not trigger a group change.
+                SetCurrentDevGroup(SafePlcApi.Current.MainVM.DocVM.DeviceGroupId, false);
+
                 DeviceGroupSettings.CurrentChanged += DeviceGroupSettingsOnCurrentChanged;
             }
         }
 
-
+        /// <summary>
+        /// Selected tab item in Document Properties dialog.
+        /// </summary>
         public int SelectedTabIdx
         {
             get
             {
                 return _selectedTabIdx;
             }
+
             set
             {
                 _selectedTabIdx = value;
@@ -63,134 +65,139 @@ namespace SafePLC.MVVM.ViewModel
 
         public ICollectionView DeviceGroupSettings { get; private set; }
 
-
-        #region IDocumentProperties
-
         /// <summary>
-        /// Returns false, without sending the expand message, when the device is null or has no
-        /// tab.
+        /// The pages of the dialog: the general page (this) at index 0, then one page per master
+        /// device, in the order ActivateDeviceTab counts them.
         /// </summary>
-        public bool ShowConnectionSettings(LogicalDeviceVM deviceVM)
+        public IEnumerable<object> Tabs
         {
-            if (!ActivateDeviceTab(deviceVM))
+            get
+            {
+                var devices = MainVM.Singleton.DocVM != null
+                    ? MainVM.Singleton.DocVM.LogicalTreeVM.DummyXorMasterDevicesVM.Cast<object>()
+                    : Enumerable.Empty<object>();
+                return new object[] { this }.Concat(devices).ToList();
+            }
+        }
+
+        public bool ShowConnectionSettings(Document.LogicalDeviceVM deviceVM)
+        {
+            if (deviceVM == null)
             {
                 return false;
             }
+
+            var activationResult = ActivateDeviceTab(deviceVM);
+            if (!activationResult)
+            {
+                return false;
+            }
+            
             ExpandConnectionSettings();
             return true;
         }
 
-
-        /// <summary>
-        /// An unknown key leaves the current item as it is. With refresh, the move waits until the
-        /// dispatcher is idle, so a revert issued from inside the CurrentChanged handler runs after
-        /// that change has finished.
-        /// </summary>
         public void SetCurrentDevGroup(string devGroup, bool refresh = false)
         {
             if (DeviceGroupSettings == null)
             {
                 return;
             }
+
             object itemToChange = null;
-            foreach (object item in DeviceGroupSettings)
+            foreach (var item in DeviceGroupSettings)
             {
                 if (item is KeyValuePair<string, string>)
                 {
-                    if (((KeyValuePair<string, string>) item).Key == devGroup)
+                    if (((KeyValuePair<string, string>)item).Key == devGroup)
                     {
                         itemToChange = item;
                         break;
                     }
                 }
             }
+
             if (itemToChange != null)
             {
                 if (refresh)
                 {
+                    // Deferred to ContextIdle so the reverted selection is applied after the
+                    // current change handling ends and is not overridden by it.
                     Application.Current.Dispatcher.BeginInvoke(
                         new Action(() => DeviceGroupSettings.MoveCurrentTo(itemToChange)),
-                        DispatcherPriority.ContextIdle, null);
+                        DispatcherPriority.ContextIdle);
+                    return;
                 }
-                else
-                {
-                    DeviceGroupSettings.MoveCurrentTo(itemToChange);
-                }
+
+                DeviceGroupSettings.MoveCurrentTo(itemToChange);
             }
         }
 
-        #endregion
-
-
-        #region Helpers
-
-        private bool ActivateDeviceTab(LogicalDeviceVM deviceVM)
+        private bool ActivateDeviceTab(Document.LogicalDeviceVM deviceVM)
         {
             if (deviceVM == null)
             {
                 return false;
             }
-            // Tab indices are one above the device list position: the device at position 0 selects
-            // tab 1.
-            int index = MainVM.Singleton.DocVM.LogicalTreeVM.DummyXorMasterDevicesVM.ToList().IndexOf(deviceVM);
-            if (index == -1)
+
+            int idx = MainVM.Singleton.DocVM.LogicalTreeVM.DummyXorMasterDevicesVM.ToList().IndexOf(deviceVM);
+
+            if (idx == -1)
             {
-                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox("Device not found among tabs!");
+                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox("Device not found among tabs!", "IDS_Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
-            SelectedTabIdx = index + 1;
+
+            // Device tabs start at index 1; tab 0 is the general page.
+            SelectedTabIdx = idx + 1;
             return true;
         }
 
         private void ExpandConnectionSettings()
         {
-            Messenger.Default.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage("ExpandConnectionSettings"));
+            var expandMsg = new NotificationMessage("ExpandConnectionSettings");
+            Messenger.Default.Send(expandMsg);
         }
 
-        /// <summary>
-        /// Choosing the group already set does nothing. Confirmation is asked only when real master
-        /// devices exist, and declining reverts the selection to the document's group through the
-        /// deferred path.
-        /// </summary>
         private void DeviceGroupSettingsOnCurrentChanged(object sender, EventArgs e)
         {
-            DocumentVM doc = SafePlcApi.Current.MainVM.DocVM;
-            if (doc == null)
+            var docVM = SafePlcApi.Current.MainVM.DocVM;
+
+            if (docVM == null)
             {
                 return;
             }
+
             if (DeviceGroupSettings.CurrentItem != null)
             {
-                // Items are KeyValuePair entries, and the key is the group id compared with
-                // DeviceGroupId.
-                string s = ((KeyValuePair<string, string>) DeviceGroupSettings.CurrentItem).Key;
-                if (doc.DeviceGroupId != s)
+                string newDeviceGroupId = ((KeyValuePair<string, string>)DeviceGroupSettings.CurrentItem).Key;
+                if (docVM.DeviceGroupId != newDeviceGroupId)
                 {
-                    bool changeIt = true;
-                    var devs = doc.LogicalTreeVM.RealMasterDevicesVM;
-                    if (devs.Any())
+                    bool changeGroup = true;
+                    // Only asks for confirmation when real master devices exist; an empty project
+                    // changes group without a prompt.
+                    if (docVM.LogicalTreeVM.RealMasterDevicesVM.Any() &&
+                        SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetStringFormat("IDS_Device_Group_Changed_DocumentProps", newDeviceGroupId), "IDS_Attention", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                     {
-                        MessageBoxResult res = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetStringFormat("IDS_Device_Group_Changed_DocumentProps", s), "IDS_Attention", MessageBoxButton.YesNo, MessageBoxImage.Question);
-                        if (res != MessageBoxResult.Yes)
-                        {
-                            changeIt = false;
-                        }
+                        changeGroup = false;
                     }
-                    if (changeIt)
+
+                    if (changeGroup)
                     {
-                        if (Commands.ChangeDevGroupCommand.CanExecute(s))
+                        if (Core.Commands.Commands.ChangeDevGroupCommand.CanExecute(newDeviceGroupId))
                         {
-                            Commands.ChangeDevGroupCommand.Execute(s);
+                            Core.Commands.Commands.ChangeDevGroupCommand.Execute(newDeviceGroupId);
+                            return;
                         }
                     }
                     else
                     {
-                        SetCurrentDevGroup(doc.DeviceGroupId, true);
+                        // On refusal the selection is moved back to the document's group, which
+                        // raises CurrentChanged again but finds no difference.
+                        SetCurrentDevGroup(docVM.DeviceGroupId, true);
                     }
                 }
             }
         }
-
-        #endregion
     }
 }

@@ -1,69 +1,51 @@
-using System.CodeDom;
 using System.Linq;
-using IPAddressAdministrator;
 using SafePLC.Core.Diag;
-using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel;
 
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {
     /// <summary>
-    /// Abstract base class for device interface commands.
+    /// Base for commands that act on the device interface currently in focus, whether real or
+    /// dummy.
     /// </summary>
     abstract class DeviceInterfaceBaseCommand : BaseCommand
     {
-        /// <summary>
-        /// Check if any DI is active.
-        /// </summary>
         protected bool IsAnyActiveDiVM
         {
-            get { return this.ActiveDiVM != null; }
+            get { return ActiveDiVM != null; }
         }
 
         /// <summary>
-        /// Check if the active DI belongs to a real (non-dummy) master device.
+        /// Excludes the dummy device used when the project has no real master device.
         /// </summary>
         protected bool IsRealActiveDiVM
         {
-            // A null MasterVM counts as not real.
-            get { return this.ActiveDiVM != null && ActiveDiVM.MasterVM != null && !ActiveDiVM.MasterVM.IsDummyDevice; }
+            get { return ActiveDiVM != null && ActiveDiVM.MasterVM != null && !ActiveDiVM.MasterVM.IsDummyDevice; }
         }
 
-        /// <summary>
-        /// Check if an export dialog is currently open.
-        /// </summary>
         protected bool IsAnyExportDialogShowing
         {
-            get
-            {
-                // True while any dummy or master device is showing its export dialog.
-                return MainVM.DocVM.LogicalTreeVM.DummyXorMasterDevicesVM
-                    .Any(d => d.DeviceInterfaceVM.IsShowingExportDialog);
-            }
+            get { return MainVM.DocVM.LogicalTreeVM != null
+                         && MainVM.DocVM.LogicalTreeVM.DummyXorMasterDevicesVM.Any(d => d.DeviceInterfaceVM.IsShowingExportDialog); }
         }
 
         /// <summary>
-        /// Get DI of logical master device.
+        /// Returns null when no document or logical tree exists, the dummy interface when there are
+        /// no real master devices, and otherwise the active real device.
         /// </summary>
         protected DeviceInterfaceVM ActiveDiVM
         {
             get
             {
-                // With no document open this returns null, which disables every command gated on
-                // IsAnyActiveDiVM or IsRealActiveDiVM.
-                if (MainVM.DocVM == null)
+                if (MainVM.DocVM == null || MainVM.DocVM.LogicalTreeVM == null)
                 {
                     return null;
                 }
-                // If at least one real master device exists, the document's active real interface
-                // is used; otherwise it falls back to the application-wide dummy interface.
-                if (MainVM.DocVM.LogicalTreeVM.RealMasterDevicesVM.Any())
-                {
-                    return MainVM.DocVM.ActiveRealDeviceInterfaceVM;
-                }
-                else
+                if (!MainVM.DocVM.LogicalTreeVM.RealMasterDevicesVM.Any())
                 {
                     return MainVM.DummyDeviceInterfaceVM;
                 }
+                return MainVM.DocVM.ActiveRealDeviceInterfaceVM;
             }
         }
     }

@@ -1,31 +1,29 @@
-using System.CodeDom;
-using System.Windows;
-using IPAddressAdministrator;
-using SafePLC.Core.Diag;
-using SafePLC.MVVM.ViewModel.Document;
-
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {
-    /// <summary>
-    /// Read project via device interface.
-    /// </summary>
-    internal class DeviceInterfaceReadProjectCommand : DeviceInterfaceBaseCommand
+    class DeviceInterfaceReadProjectCommand : DeviceInterfaceBaseCommand
     {
-        /// <inheritdoc />
+        /// <summary>
+        /// Determine whether we can execute the command
+        /// </summary>
+        /// <returns>Can execute the command</returns>
         public override bool CanExecute(object parameter)
         {
-            // Requires a real, non-dummy master device whose interface is initialized and allows
-            // reading.
+            // Uses the same read-submenu conditions as reading the configuration.
             return IsRealActiveDiVM && ActiveDiVM.IsInitialized && ActiveDiVM.CanReadConfigSubmenu();
         }
-        /// <inheritdoc />
+
+        /// <summary>
+        /// Implemented action on execute
+        /// </summary>
+        /// <param name="parameter">Parameter</param>
+        /// <returns>Return value</returns>
         protected override bool OnExecute(object parameter)
         {
-            // Checked again because device state can change after the UI last queried CanExecute.
+            // Re-checks the conditions because the state may have changed since the UI last
+            // queried CanExecute.
             if (!CanExecute(parameter))
-            {
                 return false;
-            }
+
             ActiveDiVM.ReadProject();
             return true;
         }

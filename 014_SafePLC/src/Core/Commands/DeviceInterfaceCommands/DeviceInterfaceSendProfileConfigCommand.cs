@@ -1,21 +1,24 @@
-using SafePLC.Core.Diag;
-using SafePLC.MVVM.ViewModel.Document;
+using SafePLC.MVVM.ViewModel;
 
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {
-    /// <summary>
-    /// Send profile config via device interface.
-    /// </summary>
     class DeviceInterfaceSendProfileConfigCommand : DeviceInterfaceBaseCommand
     {
-        /// <inheritdoc />
+        /// <summary>
+        /// Determine whether we can execute the command
+        /// </summary>
+        /// <returns>Can execute the command</returns>
         public override bool CanExecute(object parameter)
         {
-            // Enabled for any real, non-dummy master device, without the IsInitialized check used
-            // for project read and send.
+            // Any real device qualifies; neither initialization nor a send check is required.
             return IsRealActiveDiVM;
         }
-        /// <inheritdoc />
+
+        /// <summary>
+        /// Implemented action on execute
+        /// </summary>
+        /// <param name="parameter">Parameter</param>
+        /// <returns>Return value</returns>
         protected override bool OnExecute(object parameter)
         {
             ActiveDiVM.SendProfileConfig();

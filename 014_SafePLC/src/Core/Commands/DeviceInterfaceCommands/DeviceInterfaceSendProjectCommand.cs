@@ -1,37 +1,30 @@
-using System.Windows;
-using SafePLC.Core.Diag;
-using SafePLC.MVVM.ViewModel.Document;
-
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {
-    /// <summary>
-    /// Send project via device interface.
-    /// </summary>
     class DeviceInterfaceSendProjectCommand : DeviceInterfaceBaseCommand
     {
-        /// <inheritdoc />
+        /// <summary>
+        /// Determine whether we can execute the command
+        /// </summary>
+        /// <returns>Can execute the command</returns>
         public override bool CanExecute(object parameter)
         {
-            // Requires a real, initialized device interface that allows sending.
+            // Uses the same send-submenu conditions as sending the configuration.
             return IsRealActiveDiVM && ActiveDiVM.IsInitialized && ActiveDiVM.CanSendConfigSubmenu();
         }
-        /// <inheritdoc />
+
+        /// <summary>
+        /// Implemented action on execute
+        /// </summary>
+        /// <param name="parameter">Parameter</param>
+        /// <returns>Return value</returns>
         protected override bool OnExecute(object parameter)
         {
-            if (!this.CanExecute(parameter))
-            {
+            // Re-checks the conditions because the state may have changed since the UI last
+            // queried CanExecute.
+            if (!CanExecute(parameter))
                 return false;
-            }
-            // Sending uses the saved file path. An unsaved project only shows a warning, and the
-            // command still reports success.
-            if (MainVM.CurrentFilePath != null)
-            {
-                ActiveDiVM.SendProject(MainVM.CurrentFilePath);
-            }
-            else
-            {
-                MessageBoxResult result = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox("IDS_Project_Not_Saved", "IDS_Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
-            }
+
+            ActiveDiVM.SendProject();
             return true;
         }
     }

@@ -1,21 +1,25 @@
-using SafePLC.Core.Diag;
-using SafePLC.MVVM.ViewModel.Document;
-
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {
     /// <summary>
-    /// Set device interface to safe mode.
+    /// Class for triggering the safe mode on the device
     /// </summary>
     class DeviceInterfaceTriggerSafeModeCommand : DeviceInterfaceBaseCommand
     {
-        /// <inheritdoc />
+        /// <summary>
+        /// Determine whether we can execute the command
+        /// </summary>
+        /// <returns>Can execute the command</returns>
         public override bool CanExecute(object parameter)
         {
-            // Enabled only for a real master device; the dummy interface is never switched to safe
-            // mode.
+            // Only a real device can be switched into safe mode; the dummy device never qualifies.
             return IsRealActiveDiVM;
         }
-        /// <inheritdoc />
+
+        /// <summary>
+        /// Implemented action on execute
+        /// </summary>
+        /// <param name="parameter">Parameter</param>
+        /// <returns>Return value</returns>
         protected override bool OnExecute(object parameter)
         {
             ActiveDiVM.TriggerSafeMode();

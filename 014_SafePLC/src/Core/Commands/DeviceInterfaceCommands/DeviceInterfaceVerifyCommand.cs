@@ -1,24 +1,28 @@
-using SafePLC.Core.Diag;
-using SafePLC.MVVM.ViewModel.Document;
-
 namespace SafePLC.Core.Commands.DeviceInterfaceCommands
 {
-    /// <summary>
-    /// Verify config via device interface.
-    /// </summary>
     class DeviceInterfaceVerifyCommand : DeviceInterfaceBaseCommand
     {
-        /// <inheritdoc />
+        /// <summary>
+        /// Determine whether we can execute the command
+        /// </summary>
+        /// <returns>Can execute the command</returns>
         public override bool CanExecute(object parameter)
         {
-            // Any interface, including the dummy one, qualifies once it is initialized and its
-            // dialog form has a ConnectClass.
-            return IsAnyActiveDiVM && ActiveDiVM.IsInitialized && ActiveDiVM.DialogFormInst.ConnectClass != null;
+            // Requires a real device whose interface currently allows sending.
+            return IsRealActiveDiVM && ActiveDiVM.CanSendConfig();
         }
-        /// <inheritdoc />
+
+        /// <summary>
+        /// Implemented action on execute
+        /// </summary>
+        /// <param name="parameter">Parameter</param>
+        /// <returns>Return value</returns>
         protected override bool OnExecute(object parameter)
         {
+            // Unlike the other send commands, this one does not re-check its conditions before
+            // running.
             ActiveDiVM.VerifyConfigurations();
+
             return true;
         }
     }

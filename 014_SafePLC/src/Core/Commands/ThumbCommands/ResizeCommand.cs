@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using SafePLC.Core.Commands.ThumbCommands;
 using SafePLC.Core.Utilities;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document;
@@ -8,231 +9,244 @@ using SafePLC.MVVM.ViewModel.Document.Base;
 namespace SafePLC.Core.Commands.ThumbCommands
 {
     /// <summary>
-    ///     Command for moving of safeplc sheet item ONLY USE VIA "ThumbCommands" by ThumbCmd(=>ResizeVM..!)
+    /// Thumb-drag command that resizes one diagram element from whichever edge the thumb's
+    /// alignment names, keeping the element within the sheet limits and above its minimum size.
     /// </summary>
-    internal sealed class ResizeCommand : BaseThumbCommand
+    sealed class ResizeCommand :BaseThumbCommand
     {
-        /// <summary>
-        /// Start size and position, cleared again in OnPostExecute.
-        /// </summary>
-        private Size _firstSize;
-        private Point _firstPosition;
-        /// <summary>
-        ///     ctor
-        /// </summary>
-        public ResizeCommand() : base("Size object")
+        Size _firstSize;
+        Point _firstPosition;
+
+        public ResizeCommand() :base("Size object")
         {
             UseWaitCursor = false;
         }
 
         /// <summary>
-        /// The edge being dragged. Left/Right and Top/Bottom are handled; any other value leaves
-        /// that axis unchanged.
+        /// Define wether we resize horizontally or vertically and wether we align right or left 
+        /// (When we resize on the left part of the object for example)
         /// </summary>
         public HorizontalAlignment HorizontalAlignment { get; set; }
 
+        /// <summary>
+        /// Define wether we resize horizontally or vertically and wether we align Top or Bottom 
+        /// (When we resize on the top part of the object for example)
+        /// </summary>
         public VerticalAlignment VerticalAlignment { get; set; }
 
         /// <summary>
-        ///     Before the command is executed
+        /// Records the element's size and top-left position before the drag so the starting state
+        /// is known for the whole gesture.
         /// </summary>
-        /// <param name="parameter"></param>
-        /// <returns></returns>
         protected override bool OnPreExecute(object parameter)
         {
             if (!base.OnPreExecute(parameter))
                 return false;
 
-            var drag = (VisualElementVM) DraggedElementVm;
-
-            // for later cancellation
-            _firstSize = new Size((double) drag["IDP_Width"], (double) drag["IDP_Height"]);
-            _firstPosition = new Point(drag.AbsLeft, drag.AbsTop);
-
+            VisualElementVM item = (VisualElementVM)DraggedElementVm;
+            _firstSize = new Size((double)item["IDP_Width"], (double)item["IDP_Height"]);
+            _firstPosition = new Point(item.AbsLeft, item.AbsTop);
             return true;
         }
 
         /// <summary>
-        ///     During the command
+        /// The parameter must be a Vector holding the drag delta; a positive X or Y on the left or
+        /// top edge shrinks the element, and on the right or bottom edge it grows it.
         /// </summary>
-        /// <param name="parameter"></param>
-        /// <returns></returns>
         protected override bool OnExecute(object parameter)
         {
-            var delta = (Vector) parameter;
-            var x = delta.X;
-            var y = delta.Y;
-            var firstItem = (VisualElementVM) DraggedElementVm;
-            var modelCore = (ElementObjectM) firstItem.Model;
-            // The minimum size comes from the model's IDP_Height and IDP_Width properties, which
-            // must be PropertyFloat with MinimumCache set.
-            var minHeight = (modelCore.Property("IDP_Height") as PropertyFloat).MinimumCache.Value;
-            var minWidth = (modelCore.Property("IDP_Width") as PropertyFloat).MinimumCache.Value;
-            var hasConnectorMoved = false;
-            double cropSize, minV;
+            var vec = (Vector)parameter;
+            double x = vec.X;
+            double y = vec.Y;
 
-            // For text items, vertical resizing is skipped on corner handles, e.g. Left+Top, so
-            // only the width changes there. Other items always get both axes.
-            if (!(firstItem is VisualTextItemVM) ||
-                (HorizontalAlignment != HorizontalAlignment.Left &&
-                 HorizontalAlignment != HorizontalAlignment.Right)
-                || (VerticalAlignment != VerticalAlignment.Top &&
-                    VerticalAlignment != VerticalAlignment.Bottom))
+            VisualElementVM item = (VisualElementVM)DraggedElementVm;
+            ElementObjectM model = (ElementObjectM) item.Model;
+
+
+            // Both current sizes are read once before any branch, so the horizontal pass uses the
+            // width as it was before the vertical pass ran.
+            double currentHeight = item.Height;
+            double currentWidth = item.Width;
+            double minimumHeight = ((PropertyFloat) model.Property("IDP_Height")).MinimumCache.Value;
+            double minimumWidth = ((PropertyFloat) model.Property("IDP_Width")).MinimumCache.Value;
+
+            bool successfulResize = false;
+
+            double cropNum;
+            double validatedCrop;
+
+            // A text item dragged by a corner skips the vertical pass and is resized only
+            // horizontally; any other element, or a text item dragged by an edge, gets both
+            // passes.
+            if (!(item is VisualTextItemVM) || HorizontalAlignment != HorizontalAlignment.Left &&
+                HorizontalAlignment != HorizontalAlignment.Right ||
+                VerticalAlignment != VerticalAlignment.Top && VerticalAlignment != VerticalAlignment.Bottom)
             {
-                #region vertical
-
                 switch (VerticalAlignment)
                 {
                     case VerticalAlignment.Top:
-                        // Top edge: a positive y shrinks the item from above, but never below
-                        // minHeight. For example, height 100, minimum 20, y 95 gives 80, leaving
-                        // height 20.
-                        minV =
-                            Math.Min(y, firstItem.Height - minHeight);
-                        // The value is rounded to the grid only for items that snap to the grid.
-                        cropSize = firstItem.IsRoundedToGrid ? MathUtils.RoundToSquareSize(minV) : minV;
+                    {
+                        // The crop can never exceed the room left above the minimum height. For
+                        // example, height 100 and minimum 20 cap the crop at 80 even if the mouse
+                        // moves 150.
+                        cropNum = Math.Min(y, currentHeight - minimumHeight);
 
-                        // The top edge cannot go above 0. For example, AbsTop 10 with cropSize -30
-                        // is limited to -10.
-                        if (firstItem.AbsTop + cropSize < 0)
-                            cropSize = -firstItem.AbsTop;
+                        // limit validated crop to position values
+                        validatedCrop = item.IsRoundedToGrid ?
+                                       MathUtils.RoundToSquareSize(cropNum)
+                                       : cropNum;
 
-                        // A change that would leave a height of zero or less is dropped entirely.
-                        if (firstItem.Height - cropSize > 0)
+                        // Stops the top edge at 0. With AbsTop 10 and a crop of -30, the crop
+                        // becomes -10, so the element grows by 10 and its top lands on 0.
+                        if (item.AbsTop + validatedCrop < 0)
+                            validatedCrop = -item.AbsTop;
+
+                        // offset rectangle to simulate crop
+                        // (since crop cannot be lower than 0)
+                        if (currentHeight - validatedCrop > 0)
                         {
-                            //lefttop negativ cropSize correction
-                            if (cropSize < 0)
+                            // Both branches apply the same two changes; only the order differs, so
+                            // Height and AbsTop always move by the same amount and the bottom edge
+                            // stays put.
+                            if (validatedCrop < 0)
                             {
-                                // Both branches apply the same change; only the order of updating
-                                // AbsTop and Height depends on the sign.
-                                firstItem.AbsTop += cropSize;
-                                firstItem.Height = firstItem.Height - cropSize;
+                                item.AbsTop += validatedCrop;
+                                item.Height -= validatedCrop;
                             }
-                            else
+                            else // crop > 0
                             {
-                                firstItem.Height = firstItem.Height - cropSize;
-                                firstItem.AbsTop += cropSize;
+                                item.Height -= validatedCrop;
+                                item.AbsTop += validatedCrop;
                             }
                         }
 
-                        // Any change larger than 1e-5 counts, so connections are re-adjusted once
-                        // after both axes are processed.
-                        if (Math.Abs(cropSize) > 0.00001)
-                            hasConnectorMoved = true;
+                        // A crop of effectively zero means the element did not change, and its
+                        // connections are then left alone.
+                        if (Math.Abs(validatedCrop) > 0.00001)
+                            successfulResize = true;
+                    }
                         break;
-
                     case VerticalAlignment.Bottom:
-                        // Bottom edge: y is negated, so dragging down gives a negative cropSize
-                        // and the item grows.
-                        minV = Math.Min(-y, firstItem.Height - minHeight);
-                        cropSize = firstItem.IsRoundedToGrid ? MathUtils.RoundToSquareSize(minV) : minV;
+                        // RESIZE HEIGHT
+                    {
+                        // The sign is inverted because dragging the bottom edge downward (positive
+                        // Y) must grow the element, which is a negative crop.
+                        cropNum = Math.Min(-y, currentHeight - minimumHeight);
 
-                        // The bottom edge is capped at 1440. For example, AbsTop 1400, height 30
-                        // and cropSize -20 would reach 1450; cropSize becomes -10, so the new
-                        // height is 40 and the bottom sits at 1440.
-                        if (firstItem.AbsTop + firstItem.Height - cropSize > 1440d)
-                        {
-                            cropSize = -1440d + firstItem.AbsTop + firstItem.Height;
-                        }
+                        validatedCrop = item.IsRoundedToGrid ?
+                                       MathUtils.RoundToSquareSize(cropNum)
+                                       : cropNum;
 
-                        // A bottom resize never changes AbsTop.
-                        if (firstItem.Height - cropSize > 0)
-                            firstItem.Height = firstItem.Height - cropSize;
+                        // Stops the bottom edge at 1440. With AbsTop 1400, Height 30 and a crop of
+                        // -20, the crop becomes -10, so the new bottom is exactly 1440.
+                        if (item.AbsTop + item.Height - validatedCrop > 1440)
+                            validatedCrop = item.AbsTop + item.Height - 1440;
 
-                        if (Math.Abs(cropSize) > 0.00001)
-                            hasConnectorMoved = true;
+                        if (currentHeight - validatedCrop > 0)
+                            item.Height -= validatedCrop;
+                        if (Math.Abs(validatedCrop) > 0.00001)
+                            successfulResize = true;
+                    }
                         break;
                 }
-
-                #endregion
             }
 
-            #region horizontal
+            // Runs for every element, whatever the outcome of the vertical pass, so a corner drag
+            // changes both dimensions.
             switch (HorizontalAlignment)
             {
                 case HorizontalAlignment.Left:
-                    // Left edge: follows the same rules as the top edge, using minWidth and a
-                    // lower bound of 0 for AbsLeft.
-                    minV =
-                        Math.Min(x, firstItem.Width - minWidth);
-                    cropSize = firstItem.IsRoundedToGrid ? MathUtils.RoundToSquareSize(minV) : minV;
+                {
+                    // RESIZE WIDTH
+                    cropNum = Math.Min(x, currentWidth - minimumWidth);
 
-                    if (firstItem.AbsLeft + cropSize < 0)
-                        cropSize = -firstItem.AbsLeft;
+                    validatedCrop = item.IsRoundedToGrid ?
+                                   MathUtils.RoundToSquareSize(cropNum)
+                                   : cropNum;
 
-                    if (firstItem.Width - cropSize > 0)
+                    // Stops the left edge at 0, the same way the top edge is stopped in the
+                    // vertical pass.
+                    if (item.AbsLeft + validatedCrop < 0)
+                        validatedCrop = -item.AbsLeft;
+
+                    // offset rectangle to simulate crop
+                    // (since crop cannot be lower than 0)
+                    if (currentWidth - validatedCrop > 0)
                     {
-                        //lefttop negativ cropSize correction
-                        if (cropSize < 0)
+                        // Width and AbsLeft always move by the same amount, so the right edge
+                        // stays fixed while the left edge moves.
+                        if (validatedCrop < 0)
                         {
-                            firstItem.AbsLeft += cropSize;
-                            firstItem.Width = firstItem.Width - cropSize;
+                            item.AbsLeft += validatedCrop;
+                            item.Width -= validatedCrop;
                         }
-                        else
+                        else // crop > 0
                         {
-                            firstItem.Width = firstItem.Width - cropSize;
-                            firstItem.AbsLeft += cropSize;
+                            item.Width -= validatedCrop;
+                            item.AbsLeft += validatedCrop;
                         }
                     }
-
-                    if (Math.Abs(cropSize) > 0.00001)
-                        hasConnectorMoved = true;
+                    if (Math.Abs(validatedCrop) > 0.00001)
+                        successfulResize = true;
+                }
                     break;
 
                 case HorizontalAlignment.Right:
-                    minV =
-                        Math.Min(-x, firstItem.Width - minWidth);
-                    cropSize = firstItem.IsRoundedToGrid ? MathUtils.RoundToSquareSize(minV) : minV;
+                {
+                    // RESIZE WIDTH
+                    cropNum = Math.Min(-x, currentWidth - minimumWidth);
 
-                    // The right edge is capped at 1980. For example, AbsLeft 1900, width 50 and
-                    // cropSize -60 becomes -30, giving width 80 and a right edge at 1980.
-                    if (firstItem.AbsLeft + firstItem.Width - cropSize > 1980d)
-                    {
-                        cropSize = -1980d + firstItem.AbsLeft + firstItem.Width;
-                    }
+                    validatedCrop = item.IsRoundedToGrid ?
+                                   MathUtils.RoundToSquareSize(cropNum)
+                                   : cropNum;
 
-                    if (firstItem.Width - cropSize > 0)
-                        firstItem.Width = firstItem.Width - cropSize;
+                    // Stops the right edge at 1980. With AbsLeft 1950, Width 20 and a crop of -20,
+                    // the crop becomes -10, so the right edge lands exactly on 1980.
+                    if (item.AbsLeft + item.Width - validatedCrop > 1980)
+                        validatedCrop = item.AbsLeft + item.Width - 1980;
 
-                    if (Math.Abs(cropSize) > 0.00001)
-                        hasConnectorMoved = true;
+                    if (currentWidth - validatedCrop > 0)
+                        item.Width -= validatedCrop;
+                    if (Math.Abs(validatedCrop) > 0.00001)
+                        successfulResize = true;
+                }
                     break;
             }
-            #endregion
 
-            // Connections are realigned once, after both axes have been applied.
-            if (hasConnectorMoved)
-                firstItem.AdjustConnectionsToConnectors();
+            // Connections are redrawn only when at least one dimension actually changed.
+            if (successfulResize)
+            {
+                item.AdjustConnectionsToConnectors();
+            }
 
             return true;
         }
 
         /// <summary>
-        ///     After the command is executed (abort state has been considered)
+        /// Once a drag is finished, checks every selected element on the sheet for overlap; an
+        /// aborted drag skips this check.
         /// </summary>
-        /// <param name="parameter"></param>
-        /// <param name="isAborted">!</param>
         protected override void OnPostExecute(object parameter, bool isAborted)
         {
-            // Overlap is checked only on completion; an aborted resize skips the check.
             if (!isAborted)
             {
-                var drag = (VisualElementVM) DraggedElementVm;
-
-                // Without an enclosing SheetVM, no overlap check runs.
-                var sheetVm = drag.GetFirstAncestorAs<SheetVM>();
-
-                if (sheetVm != null)
+                VisualElementVM item = (VisualElementVM) DraggedElementVm;
+                SheetVM logicSheet = item.GetFirstAncestorAs<SheetVM>();
+                if (logicSheet != null)
                 {
-                    // check overlapping
-                    foreach (var el in sheetVm.SelectedVisualElements)
-                        sheetVm.CheckOverlapping1ToAll(el);
+                    foreach (VisualElementVM elem in logicSheet.SelectedVisualElements)
+                    {
+                        // Every selected element is checked, not only the one dragged, so the
+                        // whole selection is covered.
+                        logicSheet.CheckOverlapping1ToAll(elem);
+                    }
                 }
             }
 
+            // Clears the saved start state so nothing from this drag carries into the next one on
+            // this shared instance.
             _firstSize = new Size();
             _firstPosition = new Point();
-
             base.OnPostExecute(parameter, isAborted);
         }
     }

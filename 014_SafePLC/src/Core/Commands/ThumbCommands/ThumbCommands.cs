@@ -1,13 +1,12 @@
 namespace SafePLC.Core.Commands.ThumbCommands
 {
-    internal class ThumbCommands
+    class ThumbCommands
     {
         /// <summary>
-        /// One shared instance per kind. Because DraggedElementVm is write-once until completion,
-        /// only one resize and one move can be in progress at a time.
+        /// These are single shared instances, so any per-drag state on them is reused from one drag
+        /// to the next.
         /// </summary>
         internal static readonly BaseThumbCommand ResizeCommand = new ResizeCommand();
-
         internal static readonly BaseThumbCommand ItemMoveCommand = new ItemMoveCommand();
     }
 }

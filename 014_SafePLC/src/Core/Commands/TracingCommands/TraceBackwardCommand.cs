@@ -1,53 +1,49 @@
-using System.Linq;
+using System.Collections.Generic;
 using System.Windows.Input;
 using SafePLC.Core.Utilities;
-using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
 namespace SafePLC.Core.Commands.TracingCommands
 {
-    /// <summary>
-    ///     safe plc sheet traceback
-    /// </summary>
-    internal class TraceBackwardCommand : BaseCommand
+    class TraceBackwardCommand : BaseCommand
     {
         public TraceBackwardCommand()
         {
-            // The shortcut is Alt+Left; the shown text is built from localized key names.
-            Gesture = new KeyGesture(Key.Left, ModifierKeys.Alt,
-                LocalizationMgr.GetString("IDS_Key_Alt", wantSpace: true) + "+" +
-                LocalizationMgr.GetString("IDS_Key_Left", wantSpace: true));
+            Gesture = new KeyGesture(Key.Left, ModifierKeys.Alt, LocalizationMgr.GetString("IDS_Key_Alt", true) + "+" + LocalizationMgr.GetString("IDS_Key_Left", true));
         }
 
         public override bool CanExecute(object parameter)
         {
-            var p = parameter as VisualElementVM;
-            // "GlobalKeybinding" marks a keyboard call with no element; the target is then taken
-            // from the current selection.
-            if (p == null && parameter as string == "GlobalKeybinding")
-                p = Utils.GetVisEleFromSelectionForTrace();
+            // An element passed directly takes priority; the "GlobalKeybinding" parameter falls
+            // back to the current selection.
+            VisualElementVM parameterElem = parameter as VisualElementVM;
+            if ((parameterElem == null) && (parameter as string == "GlobalKeybinding"))
+            {
+                parameterElem = Utils.GetVisEleFromSelectionForTrace();
+            }
 
-            return p != null && p.CanBeTraced;
+            return ((parameterElem != null) && parameterElem.CanBeTraced);
         }
 
         protected override bool OnExecute(object parameter)
         {
-            var p = parameter as VisualElementVM;
-            if (p == null && parameter as string == "GlobalKeybinding")
-                p = Utils.GetVisEleFromSelectionForTrace();
+            VisualElementVM parameterElem = parameter as VisualElementVM;
+            if ((parameterElem == null) && (parameter as string == "GlobalKeybinding"))
+            {
+                parameterElem = Utils.GetVisEleFromSelectionForTrace();
+            }
 
-            // A TerminalOut with more than one connected element is replaced by the first
-            // connected element whose exact type is VisualItemVM. If none matches, p becomes null
-            // and the command returns false.
-            if (p != null && p.FilterParameter == "TerminalOut" &&
-                p.ConnectedElementsByConnection.Count() > 1)
-                p = p.ConnectedElementsByConnection.Find(item => item.GetType() == typeof(VisualItemVM));
+            if (parameterElem == null)
+                return false;
 
-            if (p == null) return false;
-
-            p.OnTraceBackward();
+            // The list holds what has already been visited during the trace and is filled by the
+            // element; it is discarded once the trace is done.
+            var traced = new List<string>();
+            parameterElem.OnTraceBackward(traced);
+            traced.Clear();
 
             return true;
         }
+
     }
 }

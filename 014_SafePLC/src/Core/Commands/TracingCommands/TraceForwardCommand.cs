@@ -1,50 +1,45 @@
-using System.Linq;
+using System.Collections.Generic;
 using System.Windows.Input;
 using SafePLC.Core.Utilities;
-using SafePLC.MVVM.ViewModel.Document;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
 namespace SafePLC.Core.Commands.TracingCommands
 {
-    /// <summary>
-    ///     safe plc sheet trace forward
-    /// </summary>
-    internal class TraceForwardCommand : BaseCommand
+    class TraceForwardCommand : BaseCommand
     {
         public TraceForwardCommand()
         {
-            // The shortcut is Alt+Right; the shown text is built from localized key names.
-            Gesture = new KeyGesture(Key.Right, ModifierKeys.Alt,
-                LocalizationMgr.GetString("IDS_Key_Alt", wantSpace: true) + "+" +
-                LocalizationMgr.GetString("IDS_Key_Right", wantSpace: true));
+            Gesture = new KeyGesture(Key.Right, ModifierKeys.Alt, LocalizationMgr.GetString("IDS_Key_Alt", true) + "+" + LocalizationMgr.GetString("IDS_Key_Right", true));
         }
 
         public override bool CanExecute(object parameter)
         {
-            var p = parameter as VisualElementVM;
-            // "GlobalKeybinding" marks a keyboard call with no element; the target is then taken
-            // from the current selection.
-            if (p == null && parameter as string == "GlobalKeybinding")
-                p = Utils.GetVisEleFromSelectionForTrace();
+            // Resolves the element the same way OnExecute does, so the keybinding is enabled
+            // exactly when execution can find a target.
+            VisualElementVM parameterElem = parameter as VisualElementVM;
+            if ((parameterElem == null) && (parameter as string == "GlobalKeybinding"))
+            {
+                parameterElem = Utils.GetVisEleFromSelectionForTrace();
+            }
 
-            return p != null && p.CanBeTraced;
+            return ((parameterElem != null) && parameterElem.CanBeTraced);
         }
 
         protected override bool OnExecute(object parameter)
         {
-            var p = parameter as VisualElementVM;
-            if (p == null && parameter as string == "GlobalKeybinding")
-                p = Utils.GetVisEleFromSelectionForTrace();
+            VisualElementVM parameterElem = parameter as VisualElementVM;
+            if ((parameterElem == null) && (parameter as string == "GlobalKeybinding"))
+            {
+                parameterElem = Utils.GetVisEleFromSelectionForTrace();
+            }
+            if (parameterElem == null)
+                return false;
 
-            // A TerminalIn with more than one connected element is replaced by the first connected
-            // element whose exact type is VisualItemVM. If none matches, the command returns
-            // false.
-            if (p != null && p.FilterParameter == "TerminalIn" && p.ConnectedElementsByConnection.Count() > 1)
-                p = p.ConnectedElementsByConnection.Find(item => item.GetType() == typeof(VisualItemVM));
-
-            if (p == null) return false;
-
-            p.OnTraceForward();
+            // The list holds what has already been visited during the trace and is filled by the
+            // element; it is discarded once the trace is done.
+            var traced = new List<string>();
+            parameterElem.OnTraceForward(traced);
+            traced.Clear();
 
             return true;
         }

@@ -1,92 +1,80 @@
-using System;
-using System.Windows;
-using System.Runtime.Serialization;
-using System.Windows.Media;
-using SafePLC.Core;
-using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.Model.Library;
-using SafePLC.Core.Utilities;
-using SafePLC.MVVM.Model.Document;
-
 namespace SafePLC.MVVM.Model.Document
 {
-    [DataContract]
-    class VisualTextItemM : VisualCanvasItemM
+    using System.Runtime.Serialization;
+    using System.Windows;
+    using System.Windows.Media;
+    using SafePLC.Core.UndoFw;
+
+    /// <summary>
+    /// Saved text item
+    /// </summary>
+    [DataContract(IsReference = false)]
+    internal class VisualTextItemM : VisualCanvasItemM
     {
-        #region Member Variables
         /// <summary>
-        /// Font family and weight are serialized as strings. The WPF objects are rebuilt from them
-        /// lazily on first read.
-        /// </summary>
-        [DataMember]
-        String _fontFamilyAsString;
-        [DataMember]
-        String _fontWeightAsString;
-        [DataMember]
-        double _fontSize = DefaultFontSize;
-        [DataMember]
-        double _scaledFontSize = DefaultFontSize;
-        [DataMember]
-        Color _textColor = Constants.TextItemDefaultFontColor;
-        [DataMember]
-        Color _backgroundColor = Constants.TextItemDefaultBackgroundColor;
-        [DataMember]
-        Color _borderColor = Constants.TextItemDefaultBorderColor;
-        [DataMember]
-        double _borderThickness;
-        /// <summary>
-        /// Initial value for both the font size and the scaled font size.
+        /// Also the starting scaled size, so both sizes agree until scaling changes one.
         /// </summary>
         private const double DefaultFontSize = 20;
 
-        /// <summary>
-        /// These two are not serialized. They are null after deserialization until the getters
-        /// rebuild them.
-        /// </summary>
-        FontFamily _fontFamily;
-        FontWeight? _fontWeight;
-        #endregion // Member Variables
+        private FontFamily _fontFamily;
+        private FontWeight? _fontWeight;
 
-        #region Initialization and Cleanup
-        public VisualTextItemM(int version, ElementData elementData, VisualData visualData)
-            : base(version, elementData, visualData)
+        /// <summary>
+        /// Font objects are not serialized directly; these strings carry them and the getters
+        /// rebuild them lazily.
+        /// </summary>
+        [DataMember] private string _fontFamilyAsString;
+        [DataMember] private string _fontWeightAsString;
+        [DataMember] private double _fontSize;
+        [DataMember] private double _scaledFontSize;
+        [DataMember] private Color _textColor;
+        [DataMember] private Color _backgroundColor;
+        [DataMember] private Color _borderColor;
+        [DataMember] private double _borderThickness;
+
+        public VisualTextItemM(int version, ElementData elementData, VisualData visualData) : base(version, elementData, visualData)
         {
-            // The string forms are set together with the objects so that a fresh item serializes
-            // its font.
             _fontFamily = new FontFamily("Segoe UI");
             _fontFamilyAsString = _fontFamily.ToString();
-            _fontWeight = Constants.TextItemDefaultFontWeight;
+            _fontWeight = Core.Constants.TextItemDefaultFontWeight;
             _fontWeightAsString = _fontWeight.ToString();
+            _fontSize = DefaultFontSize;
+            _scaledFontSize = DefaultFontSize;
+            _textColor = Core.Constants.TextItemDefaultFontColor;
+            _backgroundColor = Core.Constants.TextItemDefaultBackgroundColor;
+            _borderColor = Core.Constants.TextItemDefaultBorderColor;
+            _borderThickness = 0;
         }
 
-        public override ICloneableObj Clone(CloneMgr mgr)
+        /// <summary>
+        /// DropTarget is reset on this object, not on the clone, which keeps the value copied from
+        /// the source.
+        /// </summary>
+        public override Core.ICloneableObj Clone(Core.CloneMgr mgr)
         {
-            VisualTextItemM o = (VisualTextItemM)base.Clone(mgr);
-            this.DropTarget = SchemeTypeM.NotDefined;
-            return o;
+            var clone = (VisualTextItemM)base.Clone(mgr);
+            DropTarget = SchemeTypeM.NotDefined;
+            return clone;
         }
-        #endregion // Initialization and Cleanup
-
-        #region Public Properties
 
         public FontFamily FontFamily
         {
             get
             {
-                // After deserialization the cache is null, so the family is rebuilt from the
-                // stored name.
+                // After deserialization _fontFamily is null; it is rebuilt once from the saved
+                // string and cached.
                 if (_fontFamily == null && _fontFamilyAsString != null)
+                {
                     _fontFamily = new FontFamily(_fontFamilyAsString);
+                }
                 return _fontFamily;
             }
-
-            set 
+            set
             {
-                // The old value is read through the getter, so it is rebuilt before undo records
-                // it.
-                Undo.OnChangingProperty(this, "FontFamily", FontFamily, value, true, true);
+                // The getter supplies the old value so undo sees the rebuilt family, not null.
+                Undo.OnChangingProperty(this, nameof(FontFamily), FontFamily, value, true, true);
                 _fontFamily = value;
-                // The value must be non-null, because its name is stored for serialization.
+                // value must not be null here; ToString would throw.
                 _fontFamilyAsString = value.ToString();
             }
         }
@@ -95,29 +83,25 @@ namespace SafePLC.MVVM.Model.Document
         {
             get
             {
-                // Parsing uses the WPF converter with the invariant culture, and only a FontWeight
-                // result is cached.
-                if (_fontWeight == null && !String.IsNullOrEmpty(_fontWeightAsString))
+                // Parsed on first read after loading; an unparsable string leaves the field null.
+                if (_fontWeight == null && !string.IsNullOrEmpty(_fontWeightAsString))
                 {
-                    FontWeightConverter converter = new FontWeightConverter();
+                    var converter = new FontWeightConverter();
                     if (converter.CanConvertFrom(_fontWeightAsString.GetType()))
                     {
-                        Object result = converter.ConvertFromInvariantString(_fontWeightAsString);
-                        if (result is FontWeight)
-                            _fontWeight = (FontWeight)result;
+                        var obj = converter.ConvertFromInvariantString(_fontWeightAsString);
+                        if (obj is FontWeight weight)
+                            _fontWeight = weight;
                     }
                 }
-                // The default is returned without being cached, so parsing is tried again on the
-                // next read.
-                if (_fontWeight == null)
-                    return Constants.TextItemDefaultFontWeight;
-                else
-                    return _fontWeight.Value;
+                // Falls back to the default weight and keeps retrying the parse on later reads.
+                return _fontWeight ?? Core.Constants.TextItemDefaultFontWeight;
             }
-
-            set 
+            set
             {
-                Undo.OnChangingProperty(this, "FontWeight", _fontWeight, value, true, true);
+                // Old value may be null when not yet parsed, so undo could restore an unparsed
+                // state.
+                Undo.OnChangingProperty(this, nameof(FontWeight), _fontWeight, value, true, true);
                 _fontWeight = value;
                 _fontWeightAsString = value.ToString();
             }
@@ -125,65 +109,64 @@ namespace SafePLC.MVVM.Model.Document
 
         public double FontSize
         {
-            get { return _fontSize; }
+            get => _fontSize;
             set
             {
-                // The string names the changed field and must stay equal to it if the field is
-                // renamed.
-                Undo.OnChangingField(this, "_fontSize", _fontSize, value, true, true);
+                // Unlike the cell category, no equality check, so equal assignments still create
+                // undo entries.
+                Undo.OnChangingField(this, nameof(_fontSize), _fontSize, value, true, true);
                 _fontSize = value;
             }
         }
 
         public double ScaledFontSize
         {
-            get { return _scaledFontSize; }
+            get => _scaledFontSize;
             set
             {
-                Undo.OnChangingField(this, "_scaledFontSize", _scaledFontSize, value, true, true);
+                Undo.OnChangingField(this, nameof(_scaledFontSize), _scaledFontSize, value, true, true);
                 _scaledFontSize = value;
             }
         }
 
         public Color TextColor
         {
-            get { return _textColor; }
+            get => _textColor;
             set
             {
-                Undo.OnChangingField(this, "_textColor", _textColor, value, true, true);
+                Undo.OnChangingField(this, nameof(_textColor), _textColor, value, true, true);
                 _textColor = value;
             }
         }
 
         public Color BackgroundColor
         {
-            get { return _backgroundColor; }
+            get => _backgroundColor;
             set
             {
-                Undo.OnChangingField(this, "_backgroundColor", _backgroundColor, value, true, true);
+                Undo.OnChangingField(this, nameof(_backgroundColor), _backgroundColor, value, true, true);
                 _backgroundColor = value;
             }
         }
 
         public Color BorderColor
         {
-            get { return _borderColor; }
+            get => _borderColor;
             set
             {
-                Undo.OnChangingField(this, "_borderColor", _borderColor, value, true, true);
+                Undo.OnChangingField(this, nameof(_borderColor), _borderColor, value, true, true);
                 _borderColor = value;
             }
         }
+
         public double BorderThickness
         {
-            get { return _borderThickness; }
+            get => _borderThickness;
             set
             {
-                Undo.OnChangingField(this, "_borderThickness", _borderThickness, value, true, true);
+                Undo.OnChangingField(this, nameof(_borderThickness), _borderThickness, value, true, true);
                 _borderThickness = value;
             }
         }
-
-        #endregion // Public Properties
     }
 }

@@ -3,210 +3,203 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using SafePLC.Core;
-using SafePLC.MEF;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.ViewModel.Document.Base;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {
     /// <summary>
-    /// Base view-model for one piece of a connection line. It keeps hover highlight, selection and
-    /// visibility, and reports whether the user may delete the piece.
+    /// Base view model for one piece of a connection. It wraps a model, mirrors highlight and
+    /// selection into the sheet and document sets, and deletes through the owning connection.
     /// </summary>
     internal abstract class ConItemVM : INotifyPropertyChanged, ISelectionObj, IDeletableObj
     {
-        #region Class members
+        #region Fields
 
-        private Root _model;
-        private bool _highlighted;
         private bool _isVisible = true;
-        private bool _selected;
-        private ConnectionVM _parent;
 
-        #endregion //Class members
+        private Root _model = null;
+        #endregion
 
-		#region Class constructor(s)
+        #region Constructor
 
+        #region Public Methods
+
+        #endregion
+
+        #region Protected Methods
+
+        /// <param name="model">This must be ConXyzM model object.</param>
         protected ConItemVM(Root model = null)
         {
+            // Assigns through the Model setter so that the model's PropertyChanged subscription is
+            // made.
             Model = model;
+
             _highlighted = false;
             _selected = false;
         }
+        #endregion
 
-        #endregion //Class constructor(s)
+        #endregion
 
-        #region Properties
+        #region Public Events
+
+        #region Object properties which should be publicly accessible from any class
+
+        public event PropertyChangedEventHandler PropertyChanged;
+        #endregion
+
+        #endregion
+
+        // for ISelectionObj
+        #region Public Properties
+
+        #region Public Properties
 
         public ConnectionVM Parent
         {
-            get
-            {
-                return _parent;
-            }
-
-            set
-            {
-                _parent = value;
-            }
+            get { return _parent; }
+            set { _parent = value; }
         }
 
         public virtual bool IsValid
         {
-            get
-            {
-                return Model != null;
-            }
+            get { return Model != null; }
         }
+
+        #region Properties
 
         public Root Model
         {
-            get
-            {
-                return _model;
-            }
-
+            get { return _model; }
             set
             {
-                // Returning early on the same model keeps the handler from being attached twice.
+                // Reassigning the same instance returns early, so the handler is never subscribed
+                // twice.
                 if (_model == value)
                     return;
-
-                // Detach from the old model first so it no longer pushes changes into this
-                // view-model.
+                // Detach from the old model before swapping; otherwise the old model would keep
+                // raising updates into this view model.
                 if (_model != null)
                     _model.PropertyChanged -= OnModelPropertyChanged;
 
                 _model = value;
-
                 if (_model != null)
                     _model.PropertyChanged += OnModelPropertyChanged;
             }
         }
 
-        public virtual bool IsRubberband
-        {
-            get
-            {
-                return false;
-            }
-        }
+        public virtual bool IsRubberband => false;
+        #endregion
 
-        /// <summary>
-        /// Rubberband segments and pieces of preview wires are not hit-testable, so they can never
-        /// be highlighted or selected.
-        /// </summary>
         public bool CanHitTest
         {
             get
             {
-                // No hit test for rubberbands and preview wires.
-                if (Model is RubberbandSegmentM)
+                // Rubberband segments and pieces of a preview connection cannot be hit, so they
+                // cannot be highlighted or selected.
+                if (_model is RubberbandSegmentM)
                     return false;
 
-                var iCon = Model as IConItem;
-                if (iCon != null && iCon.ConnectionM != null && iCon.ConnectionM.IsPreview)
-                    return false;              
+                IConItem conItem = _model as IConItem;
+                if (conItem != null && conItem.ConnectionM != null && conItem.ConnectionM.IsPreview)
+                    return false;  // Preview ConXyz can not be selected.
 
                 return true;
             }
         }
-		
-		public bool UseTolerantSelect => true;
-		
+        #endregion
+
+        // for ISelectionObj
+
+        public bool UseTolerantSelect => true;
+
         public virtual bool IsHighlighted
         {
-            get
-            {
-                return _highlighted;
-            }
+            get { return _highlighted; }
             set
             {
-                // Only switching the highlight on is refused, so an existing highlight can still
-                // be cleared.
+                // Clearing the highlight is still allowed when the item cannot be hit, so a stale
+                // highlight can be removed.
                 if (!CanHitTest && value)
                     return;
 
-                // The sheet's highlight set follows this flag and is only updated when the value
-                // actually changes.
+                // Only a real change touches the sheet's highlight set, keeping set membership in
+                // step with the flag.
                 if (SetField(ref _highlighted, value, nameof(IsHighlighted)))
                 {
                     if (_parent == null || _parent.ConnectionManagerVM == null)
                         return;
 
-                    var sheetVM = _parent.ConnectionManagerVM.ParentVM as SheetVM;
-
+                    var rootDoc = _parent.ConnectionManagerVM.ParentVM as SheetVM;
                     if (_highlighted)
-                        sheetVM.AddToHighlightSet(this);
+                        rootDoc.AddToHighlightSet(this);
                     else
-                        sheetVM.RemoveFromHighlightSet(this);
+                        rootDoc.RemoveFromHighlightSet(this);
                 }
             }
         }
 
         public virtual bool IsSelected
         {
-            get
+            get { return _selected;}
+        set
             {
-                return _selected;
-            }
-            set
-            {
-                // Unlike highlighting, a non-hit-testable item ignores both selecting and
-                // deselecting.
+                // Unlike highlighting, both selecting and deselecting are blocked when the item
+                // cannot be hit.
                 if (!CanHitTest)
                     return;
 
                 if (SetField(ref _selected, value, nameof(IsSelected)))
                 {
-					// Without a connection manager, the selection set of the main document is
-					// used.
-					var document = _parent != null && _parent.ConnectionManagerVM != null ? _parent.ConnectionManagerVM.RootDocument : MainVM.Singleton.DocVM;
-					
-                    if (_selected)
-                        document.AddToSelSet(this);
-                    else
-                        document.RemoveFromSelSet(this);
+                    // Falls back to the main document's selection set when there is no parent
+                    // connection or connection manager.
+                    DocumentVM rootDoc = _parent != null && _parent.ConnectionManagerVM != null ? _parent.ConnectionManagerVM.RootDocument : MainVM.Singleton.DocVM;
 
-                    // Auto-select branch if one end of connection is selected.
+                    if (_selected)
+                        rootDoc.AddToSelSet(this);
+                    else
+                        rootDoc.RemoveFromSelSet(this);
+
                     if (_parent != null)
                     {
-						// Network selection is only added on select. Deselecting leaves the
-						// network selected.
-						if (IsSelected)
-						{
-							NetworkIdAttrib networkAttrib = _parent.ModelAsConnectionM.Attribs.OfType<NetworkIdAttrib>().FirstOrDefault();
-							if (networkAttrib != null)
-							{
-								// The first connected element with a logical element decides the
-								// device. A master device is used directly; otherwise its parent
-								// device is used.
-								VisualElementVM device = _parent.ConnectedElements.FirstOrDefault(obj => obj.LogicalElementVM != null);
-								if (device != null)
-								{
-									LogicalDeviceVM logicalDevice = device.IsMaster ? (LogicalDeviceVM)device.LogicalElementVM : device.LogicalElementVM.ParentDeviceVM;
-									NetworkVM network = logicalDevice.NetworkChildren.FirstOrDefault(net => net.Id == networkAttrib.NetworkId);
-									// If the network is not among the device's own network
-									// children, the whole logical tree is searched by id.
-									if (network == null)
-									{
-										network = logicalDevice.RootDocument.LogicalTreeVM.ChildrenVMReadOnly.OfType<NetworkVM>().FirstOrDefault(net => net.Id == networkAttrib.NetworkId);
-									}
+                        if (this.IsSelected)
+                        {
+                            // On selection, the network named by the connection's NetworkIdAttrib
+                            // is selected too. It is looked up first among the device's networks,
+                            // then among the logical tree's networks.
+                            var connParents =_parent.ModelAsConnectionM.Attribs.OfType<NetworkIdAttrib>().FirstOrDefault();
+                            if (connParents != null)
+                            {
+                                var parentConnection = _parent.ConnectedElements.FirstOrDefault(obj => obj.LogicalElementVM != null);
+                                if (parentConnection != null)
+                                {
+                                    // A master element is the device itself; otherwise its parent
+                                    // device is used.
+                                    var parentDev = parentConnection.IsMaster
+                                        ? (LogicalDeviceVM)parentConnection.LogicalElementVM
+                                        : parentConnection.LogicalElementVM.ParentDeviceVM;
 
-									if (network != null)
-									{
-										network.IsSelected = true;
-									}
-								}
-							}
-						}
-
-                        // The branch follows both select and deselect. It is skipped while
-                        // auto-selection is suspended or when there is no model.
+                                    var network = parentDev.NetworkChildren.FirstOrDefault(net => net.Id ==connParents.NetworkId);
+                                    if (network == null)
+                                    {
+                                        network = parentDev.RootDocument.LogicalTreeVM.ChildrenVMReadOnly.OfType<NetworkVM>().FirstOrDefault(net => net.Id == connParents.NetworkId);
+                                    }
+                                    if (network != null)
+                                    {
+                                        network.IsSelected = true;
+                                    }
+                                }
+                            }
+                        }
+                        // Selecting or deselecting spreads to the rest of the branch unless
+                        // auto-selection is suspended on VisualItemVM.
                         if (IsValid && !VisualItemVM.SuspendConnectionAutoSelection)
                             _parent.SelectBranchOf(this, value);
                     }
                 }
+
             }
         }
 
@@ -214,24 +207,22 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         public bool IsVisible
         {
-            get
-            {
-                return _isVisible;
-            }
+            get { return _isVisible; }
+
             set
             {
-                if (SetField(ref _isVisible, value, nameof(IsVisible)))
-                {
-                    // A hidden item should not stay selected.
-                    if (!_isVisible)
-                        IsSelected = false;
-                }
+                // Hiding an item deselects it so hidden pieces do not stay in the selection set.
+                // Showing it leaves selection as it was.
+                if (SetField(ref _isVisible, value, nameof(IsVisible)) && !_isVisible)
+                    IsSelected = false;
             }
         }
 
+        #region IDeleltableObj properties
+
         /// <summary>
-        /// Any of these vetoes deletion: the item lies on a network-scheme sheet, the parent
-        /// connection refuses deletion, or the item is read-only.
+        /// Pieces on network sheets, pieces of a connection that cannot be deleted, and read-only
+        /// pieces cannot be deleted by the user.
         /// </summary>
         public virtual bool CanBeDeletedByUser
         {
@@ -239,107 +230,120 @@ namespace SafePLC.MVVM.ViewModel.Document
             {
                 if (Parent != null)
                 {
-					if (Parent.ConnectionManagerVM?.GetFirstAncestorAs<SheetVM>()?.SchemeType == SchemeTypeM.Network)
-					{
-						return false;
-					}
-
-					if (!Parent.CanBeDeletedByUser)
+                    if (Parent.ConnectionManagerVM != null)
                     {
-                        return false;
+                        var doc = Parent.ConnectionManagerVM.GetFirstAncestorAs<SheetVM>();
+                        if (doc != null && doc.SchemeType == SchemeTypeM.Network)
+                        {
+                            return false;
+                        }
                     }
+                    if (!Parent.CanBeDeletedByUser)
+                        return false;
                 }
-
                 if (IsReadOnly)
-                {
                     return false;
-                }
-
                 return true;
             }
         }
 
         public bool CanBeDeleted => true;
 
-        public string Name => LocalizationMgr.GetString("IDS_Connection");
+        public string Name => LocalizationMgr.GetString("IDS_Connection", true);
+
 
         public IDeletableObj ObjectToDelete => this;
+        #endregion
 
         public virtual bool IsReadOnly
         {
             get
             {
-                // The item is read-only if its connection is read-only or its model carries a
-                // LockedObjAttribute.
                 if (Parent != null && Parent.IsReadOnly)
-                {
                     return true;
-                }
-
-                if(Model.Attribs.Any(obj => obj is LockedObjAttribute))
-                {
+                // A LockedObjAttribute on the model makes the piece read-only.
+                if (Model.Attribs.Any(obj => obj is LockedObjAttribute))
                     return true;
-                }
-
                 return false;
             }
         }
-        #endregion //Properties
-
-        #region Methods
-
         /// <summary>
-        /// Only this single item is removed, through its connection model. The method reports
-        /// success even when the model is not an IConItem and nothing is deleted.
+        /// Hands this single item to the owning connection model for deletion. An item without a
+        /// connection is left alone, yet true is still returned.
         /// </summary>
         public bool DoDelete()
         {
-            var iCon = Model as IConItem;
-
-            if (iCon != null && iCon.ConnectionM != null)
+            IConItem conItem = Model as IConItem;
+            if (conItem != null && conItem.ConnectionM != null)
             {
-                var delList = new List<IConItem> { iCon };
-                iCon.ConnectionM.Delete(delList);
-            }
+                List<IConItem> toDelete = new List<IConItem>();
+                toDelete.Add(conItem);
 
+                conItem.ConnectionM.Delete(toDelete);
+            }
             return true;
         }
+
+        #endregion
+
+        #region Public Methods
+
+        #region Public Event Invocators
 
         public void RaisePropertyChanged(string propertyName)
         {
             OnPropertyChanged(propertyName);
         }
+        #endregion
 
-        protected abstract void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e);
+        #endregion
 
-        #endregion //Methods
+        #region Events
 
-        #region INotifyPropertyChanged interface
-
-        public event PropertyChangedEventHandler PropertyChanged;
+        #region Event invocators
 
         protected virtual void OnPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
+        #endregion
+
+        #endregion
+
+        #region Private Methods
+
+        #region Private Methods
 
         /// <summary>
-        /// Returns false when the value is unchanged, so callers skip their side effects and no
-        /// notification is raised.
+        /// Returns true only when the value actually changed, so callers run their side effects
+        /// once per real change.
         /// </summary>
         protected bool SetField<T>(ref T field, T value, string propertyName)
         {
-            if (EqualityComparer<T>.Default.Equals(field, value))
-                return false;
-
+            if (EqualityComparer<T>.Default.Equals(field, value)) return false;
             field = value;
             OnPropertyChanged(propertyName);
-
             return true;
         }
+        #endregion
 
-        #endregion //INotifyPropertyChanged interface
+        #endregion
 
+        #region Protected and internal methods
+
+        protected abstract void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e);
+        #endregion
+
+
+        #region Fields
+
+
+        private bool _highlighted, _selected;
+
+        //parent connection within which this vm will be
+        private ConnectionVM _parent;
+
+        #endregion
     }
 }

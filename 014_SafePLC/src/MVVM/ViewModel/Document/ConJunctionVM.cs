@@ -1,58 +1,48 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
-using SafePLC.MVVM.Extras;
+using System.Windows;
 using SafePLC.MVVM.Model;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {
-    [DebuggerDisplay("[ConJunctionVM] pos={IsValid ? ModelAsIConPoint.Pos.ToString() : \"null\"}")]
+    /// <summary>
+    /// View model for a junction dot at a connection point.
+    /// </summary>
+    [DebuggerDisplay("[ConJunctionVM] pos={IsValid ? ModelAsIConPoint.Pos.ToString() : \"null\"}")]  
     internal class ConJunctionVM : ConItemVM
     {
-        #region Class constructor(s)
+        #region Construction
 
-        /// <summary>
-        /// Only a ConPointM is kept as the model. Any other IConPoint leaves Model null, so IsValid
-        /// is false.
-        /// </summary>
         public ConJunctionVM(IConPoint model)
             : base(null)
         {
+            // Only ConPointM models are attached. Any other IConPoint leaves Model null, so
+            // IsValid is false.
             if (model is ConPointM)
                 Model = (ConPointM)model;
         }
+        #endregion
 
-        #endregion //Class constructor(s)
-
-        #region Properties
+        #region Public and Protected Properties
 
         /// <summary>
-        /// The position is shifted by 4, so Pos (10, 20) gives AbsLeft 6 and AbsTop 16.
+        /// The dot's corner sits 4 units left of and above the point; a point at X=100 gives
+        /// AbsLeft 96.
         /// </summary>
-        public double AbsLeft
-        {
-            get
-            {
-                return ModelAsIConPoint.Pos.X - 4d;
-            }
-        }
+        public double AbsLeft => ModelAsIConPoint.Pos.X - 4d;
 
-        public double AbsTop
-        {
-            get
-            {
-                return ModelAsIConPoint.Pos.Y - 4d;
-            }
-        }
+        public double AbsTop => ModelAsIConPoint.Pos.Y - 4d;
 
         public int ZIndex => 5;
+
         public override bool IsRubberband => Model is RubberbandPointM;
 
         public IConPoint ModelAsIConPoint => Model as IConPoint;
 
         /// <summary>
-        /// A junction also shows as highlighted while its attached segment found by
-        /// FindSelectedSegment is highlighted. The setter changes only the junction's own flag.
+        /// A junction counts as highlighted when it is highlighted itself or when the segment
+        /// returned by FindSelectedSegment is. The setter changes only the junction's own flag.
         /// </summary>
         public override bool IsHighlighted
         {
@@ -61,13 +51,12 @@ namespace SafePLC.MVVM.ViewModel.Document
                 if (base.IsHighlighted)
                     return true;
 
-                ConItemVM highlightedSegment = FindSelectedSegment();
-                if (highlightedSegment == null)
+                ConItemVM selected = FindSelectedSegment();
+                if (selected == null)
                     return false;
 
-                return highlightedSegment.IsHighlighted;
+                return selected.IsHighlighted;
             }
-
             set
             {
                 base.IsHighlighted = value;
@@ -75,8 +64,8 @@ namespace SafePLC.MVVM.ViewModel.Document
         }
 
         /// <summary>
-        /// Derived from the segment FindSelectedSegment returns. A highlighted segment is
-        /// preferred, so another selected segment is not consulted.
+        /// Selection is derived the same way: its own flag, else the segment found by
+        /// FindSelectedSegment.
         /// </summary>
         public override bool IsSelected
         {
@@ -85,79 +74,84 @@ namespace SafePLC.MVVM.ViewModel.Document
                 if (base.IsSelected)
                     return true;
 
-                ConItemVM selectedSegment = FindSelectedSegment();
-                if (selectedSegment == null)
+                ConItemVM selected = FindSelectedSegment();
+                if (selected == null)
                     return false;
 
-                return selectedSegment.IsSelected;
+                return selected.IsSelected;
             }
-
             set
             {
                 base.IsSelected = value;
+
             }
         }
 
         /// <summary>
-        /// Builds a new list on every call. Segments without a ConSegmentVM are left out.
+        /// Rebuilt on every read. Segments with no ConSegmentVM in the parent connection are left
+        /// out.
         /// </summary>
         public List<ConSegmentVM> Segments
         {
             get
             {
-                var segs = new List<ConSegmentVM>();
+                var l = new List<ConSegmentVM>();
+
                 for (int i = 0; i < ModelAsIConPoint.SegmentsCount; i++)
                 {
                     var seg = ModelAsIConPoint.GetSegmentAt(i);
-                    var itemVM = Parent.ConItemVMOf(seg) as ConSegmentVM;
-                    if (itemVM != null)
-                    {
-                        segs.Add(itemVM);
-                    }
+                    var segItem = Parent.ConItemVMOf(seg) as ConSegmentVM;
+                    if (segItem != null)
+                        l.Add(segItem);
                 }
-
-                return segs;
+                return l;
             }
         }
 
-        #endregion //Properties
+        #endregion
 
-        #region Methods
+        #region non-public methods
+
+        #region Non-public methods
 
         /// <summary>
-        /// Returns the first highlighted segment at once. Otherwise it returns the last selected
-        /// one, or null.
+        /// Returns the first highlighted segment at once, otherwise the last selected one seen, or
+        /// null. Highlight wins over selection.
         /// </summary>
         protected ConItemVM FindSelectedSegment()
         {
-            ConItemVM selected = null;
+            ConItemVM refVM = null;
             for (int i = 0; i < ModelAsIConPoint.SegmentsCount; i++)
             {
                 var seg = ModelAsIConPoint.GetSegmentAt(i);
-                var itemVM = Parent.ConItemVMOf(seg);
-                if (itemVM != null)
+                var segItem = Parent.ConItemVMOf(seg);
+                if (segItem != null)
                 {
-                    if (itemVM.IsHighlighted)
-                        return itemVM;
-
-                    if (itemVM.IsSelected)
-                        selected = itemVM;
+                    if (segItem.IsHighlighted)
+                    {
+                        return segItem;
+                    }
+                    else if (segItem.IsSelected)
+                    {
+                        refVM = segItem;
+                    }
                 }
             }
-
-            return selected;
+            return refVM;
         }
+        #endregion
+        #endregion
+
+        #region Event handlers
 
         /// <summary>
-        /// Any model change may move the point, so both coordinates are re-announced.
+        /// Every model change re-raises both positions, since both are derived from Pos.
         /// </summary>
         protected override void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             OnPropertyChanged(nameof(AbsLeft));
             OnPropertyChanged(nameof(AbsTop));
         }
-
-        #endregion //Methods
-
+        #endregion
     }
 }

@@ -1,60 +1,49 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.ComponentModel;
-using System.Data;
 using System.Globalization;
 using System.Linq;
-using System.Text;
 using System.Windows;
 using System.Windows.Media;
-using DFL;
-using Device.DeviceData;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using SafePLC.MVVM.Model;
-using SafePLC.MVVM.ViewModel.Browser;
-using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.ViewModel.Library;
-using SafePLC.MVVM.ViewModel.Document.Export;
+using CommonServiceLocator;
 using SafePLC.Core;
 using SafePLC.Core.Diag;
 using SafePLC.Core.Interfaces;
-using SafePLC.Core.Libraries;
+using SafePLC.Core.Migration;
 using SafePLC.Core.Observers;
-using SafePLC.Core.Settings;
 using SafePLC.Core.UndoFw;
 using SafePLC.Core.Utilities;
+using SafePLC.Core.Utilities.UserRights;
+using SafePLC.Core.Settings;
 using SafePLC.MVVM.Messages;
+using SafePLC.MVVM.Model;
 using SafePLC.MVVM.Model.ResourceChecker;
-using System.Windows.Forms;
+using SafePLC.MVVM.ViewModel.Browser;
+using SafePLC.MVVM.ViewModel.Document.Base;
+using SafePLC.MVVM.ViewModel.Document.Export;
+using SafePLC.MVVM.ViewModel.Library;
+using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
+using Point = System.Windows.Point;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {
-    /// <summary>
-    /// View model for an open project. It owns the scheme tabs, the active scheme, master and
-    /// complex devices, the selection set, the property-grid refresh, the library filter, global
-    /// network mode and the password lock. The visual and logical trees are its first two children.
-    /// </summary>
-    internal class DocumentVM : ObjectVM, IDocumentVM, ILockableObjectVM
+    class DocumentVM : ObjectVM, IDocumentVM, ILockableObjectVM
     {
-        #region Cons
-
-        private readonly LibraryVM _libraryVM;
+        #region Commands
 
         public RelayCommand<SchemeTypeM> AddNewSchemeCommand { get; private set; }
         public RelayCommand<LibraryElement> AddTitleItemCommand { get; private set; }
 
-        #endregion
+        #endregion Commands
 
-        #region Public
+        #region Constructors
 
-        /// <summary>
-        /// A new document takes branding and version from the loaded library system. Both are empty
-        /// strings when no library system is loaded.
-        /// </summary>
         public DocumentVM(LibraryVM libraryVM)
-            : this(libraryVM, new DocumentM(libraryVM.LibraryProvider.LibrarySystem != null ? libraryVM.LibraryProvider.LibrarySystem.Branding : "", libraryVM.LibraryProvider.LibrarySystem != null ? libraryVM.LibraryProvider.LibrarySystem.Version : "", PropertiesProvider.DeviceGroupSetting), null, true)
+            : this(libraryVM, new DocumentM(libraryVM.LibraryProvider.LibrarySystem != null ? libraryVM.LibraryProvider.LibrarySystem.Branding : "",
+                                            libraryVM.LibraryProvider.LibrarySystem != null ? libraryVM.LibraryProvider.LibrarySystem.Version : "",
+                                            PropertiesProvider.DeviceGroupSetting), null, true)
         {
         }
 
@@ -63,104 +52,92 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
         }
 
-        #endregion
+        readonly UndoObservableCollection<ObjectVM> _schemes = new UndoObservableCollection<ObjectVM>();
+        int _selectedSchemeIndex = -1;
+        readonly UndoObservableCollection<ISelectionObj> _selectionSet = new UndoObservableCollection<ISelectionObj>(false, false);
 
-        #region Othetrs
-        #region Vars
-
-        private readonly UndoObservableCollection<ObjectVM> _schemes = new UndoObservableCollection<ObjectVM>();
-
-        /// <summary>
-        /// -1 means no scheme is selected.
-        /// </summary>
-        private int _selectedSchemeIndex = -1; 
-   
-        private SchemeVM _activeSchemeVM;
-        private LogicalDeviceVM _activeMasterDevice;
-        private LogicalDeviceVM _activeComplexDevice;
-
-        private readonly UndoObservableCollection<ISelectionObj> _selectionSet = new UndoObservableCollection<ISelectionObj>(false, false);
-
-        private bool _isDocumentDirty;
-        private readonly VisualItemUpdaterObserver _propertyObserver;
-
-        #endregion
-
-        private DocumentVM(LibraryVM libraryVM, DocumentM documentModel, Dictionary<ICloneableObj, IObjectVM> modelToViewModelMap, bool bNewDoc)
+        DocumentVM(LibraryVM libraryVM, DocumentM documentModel, Dictionary<ICloneableObj, IObjectVM> modelToViewModelMap, bool bNewDoc)
             : base(documentModel, modelToViewModelMap, false)
         {
-            // Field changes recorded while the document is built, such as the active scheme, are
-            // grouped under this undo command.
+            // Opens an undo command so the field changes recorded while the document is built are
+            // grouped under their own entry.
             Undo.NewUndoCommand("DocumentVM constructor");
             _propertyObserver = new VisualItemUpdaterObserver(this);
-
             _libraryVM = libraryVM;
-            _selectionSet.CollectionChanged += SelectionSetOnCollectionChanged;
 
+            _selectionSet.CollectionChanged += SelectionSetOnCollectionChanged;
             AddNewSchemeCommand = new RelayCommand<SchemeTypeM>(AddNewScheme);
             AddTitleItemCommand = new RelayCommand<LibraryElement>(AddTitleItemExecute);
 
             LogicalTreeVM.RefreshNetworkSchemeVisibility();
-
-            foreach (var sch in VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
+            LogicalTreeVM.RefreshFastChannelSchemeVisibility();
+            foreach (var scheme in this.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
             {
-                Schemes.Add(sch);
+                Schemes.Add(scheme);
             }
+
+            // The scheme is restored from the saved id first; if that id is missing or unknown,
+            // the first visible scheme is used; with no visible scheme nothing is activated and
+            // the index stays -1.
             SchemeVM activeScheme = null;
-            // The active scheme is restored from the saved id first. Failing that, the first
-            // visible scheme is used. If neither exists, no scheme is active.
-            if (ModelAsDocumentM.ActiveSchemeId.HasValue)
+            if (ModelAsDocumentM.ActiveSchemeId != null)
+            {
                 activeScheme = Schemes.OfType<SchemeVM>().FirstOrDefault(sch => ModelAsDocumentM.ActiveSchemeId == sch.Id);
+            }
 
             if (activeScheme == null)
             {
-                activeScheme = Schemes.OfType<SchemeVM>().FirstOrDefault(sch => sch.IsVisible == true);
+                activeScheme = Schemes.OfType<SchemeVM>().FirstOrDefault(sch => sch.IsVisible);
             }
 
             if (activeScheme != null)
+            {
                 ActiveSchemeVM = activeScheme;
+            }
 
+            // Only a new document gets a placeholder master; a loaded document keeps the devices
+            // its model holds.
             if (bNewDoc)
             {
-                // Only a brand-new document gets the placeholder master. Loaded documents keep the
-                // devices they were saved with.
                 LogicalTreeVM.AddDummyMasterDevice();
             }
 
         }
 
+        /// <summary>
+        /// Connector hit testing is turned on only while at most one logical or canvas item is
+        /// selected, so a multi-selection cannot be rewired by clicking one of its connectors.
+        /// </summary>
         private void SelectionSetOnCollectionChanged(object o, NotifyCollectionChangedEventArgs e)
         {
-            var selectionItems = SelectionSet.Where(i => i is LogicalElementVM || i is VisualCanvasItemVM).ToList();
-            // Connectors stay clickable only while at most one canvas or logical element is
-            // selected. Otherwise, clicking a connector would change a multi-selection.
-            bool bExecInCanvasAloneMode = selectionItems.Count <= 1;
-            var visCanvasItemVMs = new List<VisualCanvasItemVM>();
-            foreach (var item in selectionItems)
+            var selectionList = SelectionSet.Where(i => i is LogicalElementVM || i is VisualCanvasItemVM).ToList();
+            var newEnabled = selectionList.Count <= 1;
+
+            var allConnectorsInSelectedVisuals = new List<VisualCanvasItemVM>();
+            foreach (var selection in selectionList)
             {
-                if (item is LogicalElementVM)
-                    visCanvasItemVMs.AddRange((item as LogicalElementVM).VisualItemsVM);
+                if (selection is LogicalElementVM)
+                    allConnectorsInSelectedVisuals.AddRange((selection as LogicalElementVM).VisualItemsVM);
                 else
-                    visCanvasItemVMs.Add(item as VisualCanvasItemVM);
-            }
-            foreach (var conn in visCanvasItemVMs.SelectMany(i => i.GetAllConnectors()))
-            {
-                conn.CanBeClicked = bExecInCanvasAloneMode;
+                    allConnectorsInSelectedVisuals.Add(selection as VisualCanvasItemVM);
             }
 
-            // The loop above only visits items still in the set. So connectors of a removed
-            // logical element are re-enabled here; otherwise they would stay unclickable after
-            // deselection.
+            foreach (var conn in allConnectorsInSelectedVisuals.SelectMany(i => i.GetAllConnectors()))
+            {
+                conn.CanBeClicked = newEnabled;
+            }
+
+            // Elements taken out of the selection get their connectors re-enabled, since the loop
+            // above only reaches items still selected.
             if (e.Action == NotifyCollectionChangedAction.Remove)
             {
-                foreach (var pair in e.OldItems)
+                foreach (var removedSelection in e.OldItems)
                 {
-                    if (pair is LogicalElementVM)
+                    if (removedSelection is LogicalElementVM)
                     {
-                        var items = (pair as LogicalElementVM).VisualItemsVM;
-                        foreach (var item in items)
+                        foreach (var visItem in (removedSelection as LogicalElementVM).VisualItemsVM)
                         {
-                            foreach (var conn in item.GetAllConnectors())
+                            foreach (var conn in visItem.GetAllConnectors())
                             {
                                 conn.CanBeClicked = true;
                             }
@@ -170,7 +147,9 @@ namespace SafePLC.MVVM.ViewModel.Document
             }
         }
 
-        #region Public accessors
+        #endregion Constructors
+
+        #region Public exposed members
 
         public LibraryVM Library
         {
@@ -179,93 +158,124 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         public UndoObservableCollection<ObjectVM> Schemes
         {
-            get { return _schemes; }
+            get
+            {
+                return _schemes;
+            }
         }
 
         public int SelectedSchemeIndex
         {
-            get { return _selectedSchemeIndex; }
+            get
+            {
+                return _selectedSchemeIndex;
+            }
+
             set
             {
-                // Indexes past the end are ignored. Negative values clear the active scheme.
-                if (value >= Schemes.Count) return;
-                if (_selectedSchemeIndex == value) return;
+                // Indexes at or past the end are ignored, but negative values pass through: -1
+                // means no scheme is selected and clears ActiveSchemeVM below.
+                if (value >= Schemes.Count)
+                    return;
 
-                // A new undo command is opened only when the top of the stack is not already an
-                // active-scheme change. A run of scheme switches therefore undoes as one step.
-                if (UndoRoot.Current.UndoStackTop == null || UndoRoot.Current.UndoStackTop != null && UndoRoot.Current.UndoStackTop.Description != "IDS_Undo_Change_Active_Scheme")
+                if (_selectedSchemeIndex == value)
+                    return;
+
+                // Consecutive scheme switches fold into one undo command: a new command opens only
+                // when the undo stack is empty or its top entry is not a scheme change, so undoing
+                // a run of tab switches restores the scheme that was active before the whole run.
+                if (UndoRoot.Current.UndoStackTop == null ||
+                    (UndoRoot.Current.UndoStackTop != null &&
+                     UndoRoot.Current.UndoStackTop.Description != "IDS_Undo_Change_Active_Scheme"))
                 {
                     Undo.NewUndoCommand("IDS_Undo_Change_Active_Scheme");
                 }
+
+                // The field change is recorded before the assignment so undo can restore the
+                // previous index; it goes through the field, not the property setter, so replaying
+                // it does not re-run this logic.
                 Undo.OnChangingField(this, "_selectedSchemeIndex", _selectedSchemeIndex, value);
                 _selectedSchemeIndex = value;
                 RaisePropertyChanged("SelectedSchemeIndex");
 
                 if (_selectedSchemeIndex < 0)
-                {
                     ActiveSchemeVM = null;
-                    return;
+                else
+                {
+                    // ActiveSchemeVM's setter writes SelectedSchemeIndex back, so this comparison
+                    // stops the two setters from calling each other again once they agree.
+                    if (ActiveSchemeVM != Schemes[_selectedSchemeIndex] as SchemeVM)
+                        ActiveSchemeVM = Schemes[_selectedSchemeIndex] as SchemeVM;
                 }
-                // The ActiveSchemeVM setter writes SelectedSchemeIndex back. The equality checks
-                // here and in that setter stop the two from calling each other forever.
-                if (ActiveSchemeVM != Schemes[_selectedSchemeIndex] as SchemeVM)
-                    ActiveSchemeVM = Schemes[_selectedSchemeIndex] as SchemeVM;
             }
         }
 
         public SchemeVM ActiveSchemeVM
         {
-            get { return _activeSchemeVM; }
+            get
+            {
+                return _activeSchemeVM;
+            }
             private set
             {
-                // This runs even when the same scheme is set again. Any action mode other than
-                // panning is reset whenever a scheme with an active sheet is left or re-entered.
+                // Switching to another scheme drops any pending drawing action on the old sheet;
+                // pan mode is kept because it does not depend on the sheet.
                 if (_activeSchemeVM != null && _activeSchemeVM.ActiveSheetVM != null && new ViewModelLocator().MainVM.ActionMode != ActionModes.PanMode)
+                {
                     new ViewModelLocator().MainVM.ActionMode = ActionModes.None;
+                }
 
                 if (_activeSchemeVM != value)
                 {
                     Undo.OnChangingField(this, "_activeSchemeVM", _activeSchemeVM, value);
                     _activeSchemeVM = value;
+
                     RaisePropertyChanged("ActiveSchemeVM");
                     RaisePropertyChanged("ActiveScheme");
                 }
 
-                // A scheme that is not in Schemes, including null, leaves SelectedSchemeIndex
-                // unchanged.
+                // Keeps the tab index in step with the active scheme; a scheme not in Schemes
+                // leaves the index unchanged.
                 if (Schemes.Contains(_activeSchemeVM))
                 {
-                    int newIndex = Schemes.IndexOf(_activeSchemeVM);
-                    if (SelectedSchemeIndex != newIndex)
-                        SelectedSchemeIndex = newIndex;
+                    int idex = Schemes.IndexOf(_activeSchemeVM);
+                    if (SelectedSchemeIndex != idex)
+                        SelectedSchemeIndex = idex;
                 }
+
                 if (_activeSchemeVM != null && _activeSchemeVM.ActiveSheetVM != null)
                 {
-                    Messenger.Default.Send(new ShowInPropertyGridMessage(_activeSchemeVM.ActiveSheetVM.SelectedVisualElements.FirstOrDefault()) { Identifier = "showComponentInPropertyGrid"});
+                    Messenger.Default.Send(new ShowInPropertyGridMessage(_activeSchemeVM.ActiveSheetVM.SelectedVisualElements.FirstOrDefault()) { Identifier = "showComponentInPropertyGrid" });
                     Messenger.Default.Send(new NotificationMessage("ActiveSheetChanged"));
                 }
 
-                // Setting null keeps the last ActiveSchemeId in the model, so a reload falls back
-                // to that scheme.
+                // Only a non-null scheme is stored as ActiveSchemeId, so clearing the active
+                // scheme keeps the last id in the model and that scheme is restored on reload.
                 if (value != null)
+                {
                     ModelAsDocumentM.ActiveSchemeId = value.Id;
+                }
 
-                // The property grid and library view refresh on every assignment, not only when
-                // the scheme changes.
+                // Runs on every assignment, even an unchanged one, so setting the same scheme
+                // again still refreshes the property grid and the library view.
                 OnActiveSchemeChanged(_activeSchemeVM);
             }
         }
 
         public ISchemeVM ActiveScheme
         {
-            get { return ActiveSchemeVM; }
+            get
+            {
+                return ActiveSchemeVM;
+            }
         }
-        
+
         public SheetVM ActiveSheetVM
         {
             get
             {
-                if (ActiveSchemeVM == null) return null;
+                if (ActiveSchemeVM == null)
+                    return null;
                 return ActiveSchemeVM.ActiveSheetVM;
             }
         }
@@ -274,49 +284,81 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
             get
             {
-                if (ActiveSchemeVM == null) return false;
-                return ActiveSchemeVM.SchemeType == SchemeTypeM.Functional || ActiveSchemeVM.SchemeType == SchemeTypeM.Groups;
+                if (ActiveSchemeVM == null)
+                    return false;
+
+                return (ActiveSchemeVM.SchemeType == SchemeTypeM.Functional || (ActiveSchemeVM.SchemeType == SchemeTypeM.Groups));
+
+            }
+        }
+
+        public bool IsActiveSchemeFastChannel
+        {
+            get
+            {
+                if (ActiveSchemeVM == null)
+                    return false;
+
+                return (ActiveSchemeVM.SchemeType == SchemeTypeM.FastChannel);
+
             }
         }
 
         public LogicalDeviceVM ActiveMasterDevice
         {
-            get { return _activeMasterDevice; }
+            get
+            {
+                return _activeMasterDevice;
+            }
             private set
             {
-                if (_activeMasterDevice == value) return;
-                // Values that are not master devices are ignored without notice.
-                if (value != null && !value.IsMaster) return;
-                 
+                if (_activeMasterDevice == value)
+                    return;
+
+                // Only masters, or null, are accepted; any other device is silently ignored, so
+                // callers must pass a master or go through SetActiveDevices.
+                if ((value != null) && (!value.IsMaster))
+                    return;
+
                 Undo.OnChangingField(this, "_activeMasterDevice", _activeMasterDevice, value);
                 _activeMasterDevice = value;
-
-                MainVM mainVM = new ViewModelLocator().MainVmOrDefault;
-                // The device interface is activated only while the main view is in
-                // device-interface mode.
-                if (_activeMasterDevice != null && mainVM != null && mainVM.IsDeviceInterfaceMode)
+                // MainVmOrDefault can be null while the main window is still being built; the
+                // device interface is only activated when interface mode is on.
+                var mainVM = new ViewModelLocator().MainVmOrDefault;
+                if (_activeMasterDevice != null && mainVM != null)
                 {
-                    if (_activeMasterDevice.DeviceInterfaceVM != null)
+                    if (mainVM.IsDeviceInterfaceMode)
                     {
-                        _activeMasterDevice.DeviceInterfaceVM.OnActivated();
+                        if (_activeMasterDevice.DeviceInterfaceVM != null)
+                        {
+                            _activeMasterDevice.DeviceInterfaceVM.OnActivated();
+                        }
                     }
                 }
-
                 RaisePropertyChanged("ActiveMasterDevice");
                 RaisePropertyChanged("ActiveRealDeviceInterfaceVM");
                 RaisePropertyChanged("ActiveDeviceInterface");
+                // ActiveDeviceInterfaceVM is derived from the active master, so its change is
+                // raised here, through the public raiser.
                 RaisePropertyChangedPublic("ActiveDeviceInterfaceVM");
             }
         }
 
         public LogicalDeviceVM ActiveComplexDevice
         {
-            get { return _activeComplexDevice; }
+            get
+            {
+                return _activeComplexDevice;
+            }
             private set
             {
-                if (_activeComplexDevice == value) return;
-                // Values that are not complex devices are ignored without notice.
-                if (value != null && !value.IsComplex) return;
+                if (_activeComplexDevice == value)
+                    return;
+
+                // Same rule as ActiveMasterDevice: a device that is not complex is dropped without
+                // notice.
+                if ((value != null) && (!value.IsComplex))
+                    return;
 
                 Undo.OnChangingField(this, "_activeComplexDevice", _activeComplexDevice, value);
                 _activeComplexDevice = value;
@@ -328,9 +370,17 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
             get
             {
-                // A dummy master counts as having no real device interface.
-                if (ActiveMasterDevice == null || ActiveMasterDevice.IsDummyDevice) return null;
-                return ActiveMasterDevice.DeviceInterfaceVM;
+                // A placeholder (dummy) master has no real interface, so it reads as null here and
+                // ActiveDeviceInterfaceVM falls back to the shared dummy interface.
+                return ActiveMasterDevice == null || ActiveMasterDevice.IsDummyDevice ? null : ActiveMasterDevice.DeviceInterfaceVM;
+            }
+        }
+
+        public bool IsDeveloperHardlock
+        {
+            get
+            {
+                return SafePlcApi.Current.Hardlock.IsDeveloper();
             }
         }
 
@@ -338,39 +388,40 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
             get
             {
-                // Falls back to the shared dummy interface, so bindings always get an object when
-                // no real master is active.
                 return ActiveRealDeviceInterfaceVM ?? MainVM.Singleton.DummyDeviceInterfaceVM;
             }
         }
 
-        #region IDocument members
-
-        bool _isLocked;
         public bool IsLocked
         {
-            // The document counts as locked if either the session flag is set or the model holds a
-            // password.
-            get { return _isLocked || ModelAsDocumentM.IsLocked(); }
+            get
+            {
+                // Locked means locked for this session or protected by a saved password; setting
+                // false only clears the session flag, and a password-protected model still reads
+                // as locked.
+                return _isLocked || ModelAsDocumentM.IsLocked();
+            }
             set
             {
-                if (value == _isLocked) return;
+                if (value == _isLocked)
+                    return;
+
                 _isLocked = value;
                 OnLockedChanged();
             }
         }
 
-        public bool IsHide
-        {
-            get { return false; }
-        }
-
         public bool HasPassword
         {
-            get { return ModelAsDocumentM.IsLocked(); }
+            get
+            {
+                return ModelAsDocumentM.IsLocked();
+            }
         }
 
-        #endregion // IDocument members
+        #endregion Public exposed members
+
+        #region Public computed instance members
 
         public LogicalTitleVM LogicalTitleVM
         {
@@ -380,54 +431,42 @@ namespace SafePLC.MVVM.ViewModel.Document
             }
         }
 
-        #endregion
-
-        #region Public Methods
-
-        public static bool IsOpening { get; set; }
-        #region Overrides
-
-        public override Type[] SupportedChildTypes
+        public static bool IsOpening
         {
-            get
-            {
-                return new[]
-                       {
-                           typeof (LogicalTreeVM),
-                           typeof(VisualTreeVM),
-                           typeof(LogicalTitleVM)
-                       };
-            }
+            get { return opening; }
+            set { opening = value; }
         }
 
-
-        public string Title
+        public static bool HasEncodersChildrenRequirements
         {
-            get
-            {
-                // An unnamed document shows only the application title.
-                if (string.IsNullOrWhiteSpace(Name))
-                {
-                    return LocalizationMgr.GetString("IDS_Application_Title");
-                }
-                // User name and group are shown only when both are non-blank, as "Name -
-                // User(Group) - Application".
-                if (MainVM.CurrentUser != null && !string.IsNullOrWhiteSpace(MainVM.CurrentUser.Name) && !string.IsNullOrWhiteSpace(MainVM.CurrentUser.Group.Name))
-                {
-                    return string.Format("{0} - {2}({3}) - {1}", Name, LocalizationMgr.GetString("IDS_Application_Title"), MainVM.CurrentUser.Name, MainVM.CurrentUser.Group.Name);
-                }
-                else
-                {
-                    return string.Format("{0} - {1}", Name, LocalizationMgr.GetString("IDS_Application_Title"));
-                }
-            }
+            get { return hasEncoder; }
+            set { hasEncoder = value; }
+        }
+
+        public static bool EncoderChecked
+        {
+            get { return encoderChecked; }
+            set { encoderChecked = value; }
         }
 
         public VisualTreeVM VisualTreeVM
         {
-            // This relies on the child order: the visual tree is at index 0 and the logical tree
-            // at index 1.
-            get { return ChildrenVM.ElementAt(0)  as VisualTreeVM;}
+            // Children are assumed to be in a fixed order: the visual tree at index 0, the logical
+            // tree at index 1.
+            get { return ChildrenVM.ElementAt(0) as VisualTreeVM; }
+        }
+
+        public System.Collections.Specialized.INotifyCollectionChanged ChangeableSchemes
+        {
+            get { return Schemes; }
+        }
+
+        /// <summary>
+        /// Whether the browser shows the PMT export structure (see LogicalTreeVM).
+        /// </summary>
+        public bool IsInPmtStructureMode
+        {
+            get { return LogicalTreeVM != null && LogicalTreeVM.IsInPmtStructureMode; }
         }
 
         public LogicalTreeVM LogicalTreeVM
@@ -435,79 +474,108 @@ namespace SafePLC.MVVM.ViewModel.Document
             get { return ChildrenVM.ElementAt(1) as LogicalTreeVM; }
         }
 
-        #endregion
+        #endregion Public computed instance members
 
-        #region IIconItem Members
+        #region Overridden public members
+
+        public override Type[] SupportedChildTypes
+        {
+            get
+            {
+                return new[] { typeof(LogicalTreeVM), typeof(VisualTreeVM), typeof(LogicalTitleVM) };
+            }
+        }
+
+        public string Title
+        {
+            get
+            {
+                if (string.IsNullOrWhiteSpace(Name))
+                    return LocalizationMgr.GetString("IDS_Application_Title");
+
+                if (MainVM.CurrentUser != null && !string.IsNullOrWhiteSpace(MainVM.CurrentUser.Name) && !string.IsNullOrWhiteSpace(MainVM.CurrentUser.Group.Name))
+                {
+                    return string.Format("{0} - {2}({3}) - {1}", Name, LocalizationMgr.GetString("IDS_Application_Title"), MainVM.CurrentUser.Name, MainVM.CurrentUser.Group.Name);
+                }
+
+                return string.Format("{0} - {1}", Name, LocalizationMgr.GetString("IDS_Application_Title"));
+            }
+        }
 
         public override ImageSource Icon
         {
-            get { return Branding.Icon_Document_16; }
-        }
-
-        #region Document Properties
-        public override string Name
-        {
-            get { return base.Name; }
-            set 
+            get
             {
-                base.Name = value;
-                // The project name is mirrored into the title block, if there is one.
-                if (LogicalTitleVM != null)
-                    LogicalTitleVM.ProjectName = value;
-
+                return Branding.Icon_Document_16;
             }
         }
+
+        public override string Name
+        {
+            get
+            {
+                return base.Name;
+            }
+            set
+            {
+                base.Name = value;
+                if (LogicalTitleVM != null)
+                {
+                    LogicalTitleVM.ProjectName = value;
+                }
+            }
+        }
+
+        #endregion Overridden public members
+
         public DateTime? SavedOnDate
         {
             get
             {
-                DateTime date;
-                // Only round-trip ("O") strings in the invariant culture parse. An empty or
-                // malformed value reads as null.
-                if (!String.IsNullOrEmpty(ModelAsDocumentM.SavedOnDateAsString) && DateTime.TryParseExact(ModelAsDocumentM.SavedOnDateAsString, "O", CultureInfo.InvariantCulture, DateTimeStyles.None, out date)) return date;
+                DateTime parsedResult;
+                if (!string.IsNullOrEmpty(ModelAsDocumentM.SavedOnDateAsString) &&
+                    DateTime.TryParseExact(ModelAsDocumentM.SavedOnDateAsString, "O", CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedResult))
+                {
+                    return parsedResult;
+                }
                 return null;
             }
             set
             {
-                // Null is stored as an empty string, which the getter maps back to null.
                 ModelAsDocumentM.SavedOnDateAsString = value.HasValue ? value.Value.ToString("O") : string.Empty;
                 if (LogicalTitleVM != null)
+                {
                     LogicalTitleVM.Date = value;
-            }
-        }
+                }
 
-        public DateTime? CreationDate
-        {
-            get
-            {
-                DateTime date;
-                if (!String.IsNullOrEmpty(ModelAsDocumentM.CreationDateAsString) && DateTime.TryParseExact(ModelAsDocumentM.CreationDateAsString, "O", CultureInfo.InvariantCulture, DateTimeStyles.None, out date)) return date;
-                return null;
             }
-            set
-            {
-                // This writes the same title-block Date as SavedOnDate, so the title block shows
-                // whichever of the two was set last.
-                ModelAsDocumentM.CreationDateAsString = value.HasValue ? value.Value.ToString("O") : string.Empty;
-                if (LogicalTitleVM != null)
-                    LogicalTitleVM.Date = value;
-            }
-        }
-
-        public string LicenceID
-        {
-            get { return ModelAsDocumentM.LicenceID; }
-            set { ModelAsDocumentM.LicenceID = value; }
         }
 
         public string SavedToFileFullPath
         {
-            get { return ModelAsDocumentM.SavedToFileFullPath; }
+            get
+            {
+                return ModelAsDocumentM.SavedToFileFullPath;
+            }
             set
             {
                 ModelAsDocumentM.SavedToFileFullPath = value;
                 if (LogicalTitleVM != null)
+                {
                     LogicalTitleVM.FilePath = value;
+                }
+            }
+        }
+
+        public string TempFileFullPath
+        {
+            get
+            {
+                return ModelAsDocumentM.TempFileFullPath;
+            }
+            set
+            {
+                ModelAsDocumentM.TempFileFullPath = value;
             }
         }
 
@@ -518,65 +586,112 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         public DocumentM ModelAsDocumentM
         {
-            get { return Model as DocumentM; }
+            get
+            {
+                // The separately assigned model, when present, overrides the model this view model
+                // wraps; all model-backed properties read through here.
+                if (_documentMForDafePMT == null)
+                    return this.Model as DocumentM;
+                return _documentMForDafePMT;
+            }
+            set
+            {
+                _documentMForDafePMT = value;
+            }
         }
-        #endregion // Document Properties
-        #endregion // IIconItem Members
 
-        #region Selection Set
+        #region SelectionSet
+
         public List<ISelectionObj> SelectionSet
         {
-            // Returns a copy. Changing the list does not change the selection; use AddToSelSet or
-            // RemoveFromSelSet.
-            get { return _selectionSet.ToList(); }
+            get
+            {
+                // Returns a copy, so callers can walk it while the selection changes; edits must
+                // go through AddToSelSet and RemoveFromSelSet.
+                return _selectionSet.ToList();
+            }
         }
-        #endregion // Selection Set
+
+        #endregion SelectionSet
+
+        #region Dirty
 
         public bool IsDocumentDirty
         {
             get { return _isDocumentDirty; }
             set
             {
-                if (value == _isDocumentDirty) return;
-                _isDocumentDirty = value;
+                if (value == _isDocumentDirty)
+                    return;
+
+                // While a device configuration is being opened, setting dirty to true stores false
+                // instead, so just opening it does not mark the project as changed.
+                if (value && isExecutingDeviceInterfaceOpenCommand == true)
+                    _isDocumentDirty = false;
+                else
+                    _isDocumentDirty = value;
                 RaisePropertyChanged("IsDocumentDirty");
-                // The auto-recovery timer runs only while there are unsaved changes.
+
+                // The auto-recovery timer follows the stored dirty flag, so it runs only while
+                // there are unsaved changes.
                 MainVM.Singleton.ToggleAutoRecoveryTimer(_isDocumentDirty);
             }
         }
-        
+
         public bool IsCompilationDirty
         {
             get { return ModelAsDocumentM.IsCompilationDirty; }
             set
             {
-                if (value == ModelAsDocumentM.IsCompilationDirty) return;
+                if (value == ModelAsDocumentM.IsCompilationDirty)
+                    return;
+
                 ModelAsDocumentM.IsCompilationDirty = value;
                 RaisePropertyChanged("IsCompilationDirty");
             }
         }
+
+        #endregion Dirty
+
+        #region Global network
 
         public bool IsGlobalNetworkMode
         {
             get { return ModelAsDocumentM.IsGlobalNetworkMode; }
             private set
             {
-                if (value == IsGlobalNetworkMode) return;
-                // The model flag is written first, so masters, schemes and the logical tree read
-                // the new mode in their change handlers.
+                // The early return keeps the masters, schemes and tree from being told about a
+                // mode they already have.
+                if (value == IsGlobalNetworkMode)
+                    return;
+
                 ModelAsDocumentM.IsGlobalNetworkMode = value;
-                
-                foreach (var masterDev in LogicalTreeVM.RealMasterDevicesVM) 
-                    masterDev.OnGlobalNetworkModeChanged();
-                foreach (var currSch in VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
-                    currSch.OnGlobalNetworkModeChanged();
+
+                foreach (var master in LogicalTreeVM.RealMasterDevicesVM)
+                {
+                    master.OnGlobalNetworkModeChanged();
+                }
+
+                foreach (var scheme in this.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
+                {
+                    scheme.OnGlobalNetworkModeChanged();
+                }
+
                 LogicalTreeVM.OnGlobalNetworkModeChanged();
+
                 RaiseGlobalNetworkMode();
 
-                //TI-13710 updateSMMCAddresses whenever the Global network mode properties change
+                // Addresses are recomputed last, after every master has applied the new mode,
+                // because the numbering reads each master's network state.
                 UpdateSMMCAddresses();
             }
         }
+
+
+
+        #endregion Global network
+
+        #region Various instance properties
 
         public string LibraryBranding
         {
@@ -586,13 +701,6 @@ namespace SafePLC.MVVM.ViewModel.Document
         public string LibraryVersion
         {
             get { return ModelAsDocumentM.LibraryVersion; }
-            set { ModelAsDocumentM.LibraryVersion = value; }
-        }
-
-        public bool IsAutoArrangeActivated
-        {
-            get { return ModelAsDocumentM.IsAutoArrangeActivated; }
-            set { ModelAsDocumentM.IsAutoArrangeActivated = value; }
         }
 
         public string DeveloperName
@@ -600,8 +708,10 @@ namespace SafePLC.MVVM.ViewModel.Document
             get { return ModelAsDocumentM.DeveloperName; }
             set
             {
-                // Edits are dropped without an undo entry while the document is locked.
-                if (IsLocked) return;
+                // Edits to a locked document are dropped without any message or undo entry.
+                if (IsLocked)
+                    return;
+
                 Undo.OnChangingProperty(this, "DeveloperName", ModelAsDocumentM.DeveloperName, value);
                 ModelAsDocumentM.DeveloperName = value;
                 RaisePropertyChanged("DeveloperName");
@@ -613,8 +723,9 @@ namespace SafePLC.MVVM.ViewModel.Document
             get { return ModelAsDocumentM.Comment; }
             set
             {
-                if (IsLocked) return;
-                // Edits are dropped without an undo entry while the document is locked.
+                if (IsLocked)
+                    return;
+
                 Undo.OnChangingProperty(this, "Comment", ModelAsDocumentM.Comment, value);
                 ModelAsDocumentM.Comment = value;
                 RaisePropertyChanged("Comment");
@@ -623,13 +734,14 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         public IDeviceInterfaceVM ActiveDeviceInterface
         {
-            get { return ActiveRealDeviceInterfaceVM; }
+            get
+            {
+                return this.ActiveRealDeviceInterfaceVM;
+            }
         }
 
-        DocumentPropertiesVM _documentProperties;
         public DocumentPropertiesVM DocumentPropertiesVM
         {
-            // Created on first use.
             get { return _documentProperties ?? (_documentProperties = new DocumentPropertiesVM()); }
         }
 
@@ -640,15 +752,27 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         public ILogicalTree LogicalTree
         {
-            get { return LogicalTreeVM; }
+            get
+            {
+                return LogicalTreeVM;
+            }
         }
 
         public string DeviceGroupId
         {
-            get { return ModelAsDocumentM.DeviceGroupId; }
+            get
+            {
+                return ModelAsDocumentM.DeviceGroupId;
+            }
             set
             {
-                if (ModelAsDocumentM.DeviceGroupId == value) return;
+                if (ModelAsDocumentM.DeviceGroupId == value)
+                    return;
+
+                // The API's device group is switched before the model value changes, and the
+                // change notification then triggers the library and properties reload in
+                // OnPropertyChanged.
+                SafePlcApi.Current.setDeviceGroup(value);
                 ModelAsDocumentM.DeviceGroupId = value;
                 RaisePropertyChanged("DeviceGroupId");
             }
@@ -664,164 +788,87 @@ namespace SafePLC.MVVM.ViewModel.Document
             get { return ModelAsDocumentM.IsBrowserFiltered; }
             set
             {
-                if (value == ModelAsDocumentM.IsBrowserFiltered) return;
+                if (value == ModelAsDocumentM.IsBrowserFiltered)
+                    return;
                 ModelAsDocumentM.IsBrowserFiltered = value;
                 RaisePropertyChanged("IsBrowserFiltered");
             }
-        }        
-#endregion //Overrides
+        }
+        #endregion Various instance properties
 
-        public override bool GetCanWrite(Core.Utilities.UserRights.User user)
+        #region Overridden public methods
+
+        public override bool GetCanWrite(User user)
         {
-            // A locked document is read-only for every user.
             return base.GetCanWrite(user) && !IsLocked;
         }
 
+        /// Called after the vm and its children are de-serialized, and visual children are added to their schemes.
+
         public override void OnLoaded()
         {
-            // The device group's language is loaded before the base load, so strings looked up
-            // during loading come from that language.
+            // The language for the saved device group is loaded before the base load runs, so
+            // children resolve their strings in the right language.
             SafePlcApi.Current.LocalizationMgr.ReloadLanguage(ModelAsDocumentM.DeviceGroupId);
-            
             base.OnLoaded();
 
             if (ActiveSchemeVM != null && ActiveSchemeVM.ActiveSheetVM != null && ActiveSchemeVM.ActiveSheetVM.Owner != null)
             {
-                // The active master and complex device follow the owner of the sheet that is
-                // active on load.
-                SetActiveDevices(ActiveSchemeVM.ActiveSheetVM.Owner.RootAsMasterDevice);
-            }
-            var librarySys = SafePlcApi.Current.LibraryProvider.LibrarySystem;
-            if (librarySys != null)
-            {
-                string latestLibVersion = librarySys.Version;
-                string libVersion = LibraryVersion;
-                var descendants = CollectAllDirectAndIndirectDescendants();
-                var doc = descendants.OfType<LogicalDeviceVM>().ToList();
-                // A single warning is shown if any master has an EAE or IQI signal whose linked
-                // connector enables the loop-back circuit property, however many such signals
-                // exist.
-                bool loopbackEAE = false;
-                for (int k = 0; k < doc.Count(); k++)
-                {
-
-                    if (doc.ElementAt(k).IsMaster)
-                    {
-                        List<SignalTableRow> preadtable = new List<SignalTableRow>();
-                        preadtable = doc.ElementAt(k).SignalTable.SignalList.Where(o => (o.DeviceConnectorVM.InterfaceType == "EAE" || o.DeviceConnectorVM.InterfaceType == "IQI") && o.DeviceConnectorVM.LinkedConnectorVM != null).ToList();
-                        foreach (var c in preadtable)
-                        {
-                            if (c.DeviceConnectorVM.LinkedConnectorVM.EnabledPropertyId == "IDP_Loop_Back_Circuit")
-                            {
-                                loopbackEAE = true;
-                            }
-                        }
-                    }
-                }
-                if (loopbackEAE)
-                {
-                    SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetString("IDS_Warning_Emu_Connection"), "IDS_New_Library_Version", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                }
-                // Auto-arrange is restored from the document only when a library system is loaded.
-                MainVM.Singleton.IsAutoArrange = RootDocument.IsAutoArrangeActivated;
-            }
-            // collect all terminal and sort (similar as in WriteDocument) in order to not change the order with which the terminals appear in the browser!
-            if (this.RootDocument != null && this.RootDocument.Schemes.Count > 0)
-            {
-                // A scheme whose browser name equals the localized functional-scheme name must
-                // exist here; ElementAt(0) needs at least one.
-                foreach (var child in this.RootDocument.Schemes.Where(o => o.BrowserName == LocalizationMgr.GetString("IDS_Functional_Scheme")).ElementAt(0).ChildrenVM)
-                {
-                    var cList = new List<VisualTerminalInVM>();
-                    List<string> sortList = new List<string>();
-                    //get all the terminals in scheme
-                    var scList = child.ChildrenVM.OfType<VisualTerminalInVM>();
-                    cList.AddRange(scList);
-                    for (int i = 0; i < cList.Count; i++)
-                    {
-                        sortList.Add(cList.ElementAt(i).LogicalTerminalInVM.BrowserName);
-                    }
-                    // Names are compared with the current culture, matching the order the
-                    // terminals had when written.
-                    sortList.Sort((x, y) => string.Compare(x, y));
-                    //rearrange
-                    for (int i = 0; i < cList.Count; i++)
-                    {
-                        // Removing and re-adding moves the terminals behind the other children, in
-                        // sorted name order.
-                        child.ChildrenVM.Remove(cList.ElementAt(i));
-                    }
-                    for (int i = 0; i < sortList.Count; i++)
-                    {
-                        var terminal = cList.First(o => o.LogicalTerminalInVM.BrowserName == sortList.ElementAt(i));
-                        cList.Remove(terminal);
-                        child.ChildrenVM.Add(terminal);
-                    }
-                }
-                // A scheme whose browser name equals the localized groups name must exist here.
-                foreach (var child in this.RootDocument.Schemes.Where(o => o.BrowserName == LocalizationMgr.GetString("IDS_Groups")).ElementAt(0).ChildrenVM)
-                {
-                    var cList = new List<VisualTerminalInVM>();
-                    List<string> sortList = new List<string>();
-                    //get all the terminals in scheme
-                    var scList = child.ChildrenVM.OfType<VisualTerminalInVM>();
-                    cList.AddRange(scList);
-                    for (int i = 0; i < cList.Count; i++)
-                    {
-                        sortList.Add(cList.ElementAt(i).LogicalTerminalInVM.BrowserName);
-                    }
-                    sortList.Sort((x, y) => string.Compare(x, y));
-                    //rearrange
-                    for (int i = 0; i < cList.Count; i++)
-                    {
-                        child.ChildrenVM.Remove(cList.ElementAt(i));
-                    }
-                    for (int i = 0; i < sortList.Count; i++)
-                    {
-                        var terminal = cList.First(o => o.LogicalTerminalInVM.BrowserName == sortList.ElementAt(i));
-                        cList.Remove(terminal);
-                        child.ChildrenVM.Add(terminal);
-                    }
-                }
+                // Makes the owner of the restored active sheet the active master or complex
+                // device, so the device selector matches the restored view.
+                SetActiveDevices(ActiveSchemeVM.ActiveSheetVM.Owner.RootAsMasterDevice); // to update the device selector and make master/complex active
             }
 
-            //TI-13670 Added if statement
+            var librarySystem = SafePlcApi.Current.LibraryProvider.LibrarySystem;
+            if (librarySystem != null)
+            {
+                var newLibVersion = librarySystem.Version;
+                var savedLibVersion = LibraryVersion;
+                // A document saved with another library version is migrated to the loaded library;
+                // with no library system loaded, no migration runs.
+                if (newLibVersion != savedLibVersion)
+                    new Migrator().MigrateDocumentByLibrary(this);
+            }
+
             if (ModelAsDocumentM.LibraryViewSettings != null)
             {
-                // Library view settings saved with the document replace the global instance.
-                // Without saved settings, the current view is kept.
                 LibraryViewSettings.Instance = ModelAsDocumentM.LibraryViewSettings;
                 LibraryViewSettings.Instance.Apply();
             }
         }
-        #endregion
-        #region Schemes
+
+        #endregion Overridden public methods
+
+        #region Public methods
+
         public void SetActiveScheme(SchemeVM schVM)
         {
-            if (schVM == null) return;
-            // Activating the already selected scheme does nothing. A scheme not yet in Schemes is
-            // appended and then selected.
-            if (Schemes.Contains(schVM) && Schemes.IndexOf(schVM) == SelectedSchemeIndex)
-            {
+            if (schVM == null)
                 return;
-            }
 
+            // Nothing happens when the scheme is already the selected tab.
+            if (Schemes.Contains(schVM) && (Schemes.IndexOf(schVM) == SelectedSchemeIndex))
+                return;
+
+            // A scheme that is not yet in Schemes, such as a newly attached one, is added before
+            // it is selected.
             if (!Schemes.Contains(schVM))
             {
                 Schemes.Add(schVM);
             }
-            int newIndex = Schemes.IndexOf(schVM);
-            SelectedSchemeIndex = newIndex;
+
+            var schemeIndex = Schemes.IndexOf(schVM);
+            SelectedSchemeIndex = schemeIndex;
         }
 
         public bool SetActiveScheme(SchemeTypeM schemeType)
         {
-            // Only visible schemes of the type count. Returns false and changes nothing when none
+            // Hidden schemes are skipped; returns false when no visible scheme of that type
             // exists.
-            var sch = Schemes.OfType<SchemeVM>().Where(s => s.SchemeType == schemeType && s.IsVisible).ToList();
-            if (sch.Any())
+            var schList = Schemes.OfType<SchemeVM>().Where(s => s.SchemeType == schemeType && s.IsVisible).ToList();
+            if (schList.Any())
             {
-                SetActiveScheme(sch.First());
+                SetActiveScheme(schList.First());
                 return true;
             }
 
@@ -830,43 +877,36 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         public override void OnChildRequestClose(ObjectVM child)
         {
+            // Moves the selection to a neighbour before removing: the previous tab when closing
+            // the last one, otherwise the next one. After Remove, the tabs after it move down by
+            // one, so the stored index is brought back in step with the active scheme.
             if (child == _activeSchemeVM)
             {
-                // Closing the active scheme selects a neighbour: the previous one if it was last,
-                // otherwise the next one. With one scheme the index becomes -1 and no scheme is
-                // active.
                 if (SelectedSchemeIndex == Schemes.Count - 1)
-                {
-                    SelectedSchemeIndex -= 1;
-                }
+                    SelectedSchemeIndex--;
                 else
-                {
-                    SelectedSchemeIndex += 1;
-                }
+                    SelectedSchemeIndex++;
             }
             Schemes.Remove(child);
-            if (_activeSchemeVM != null && Schemes.Contains(_activeSchemeVM))
+            if (Schemes.Contains(_activeSchemeVM))
                 SelectedSchemeIndex = Schemes.IndexOf(_activeSchemeVM);
         }
 
         public void Close()
         {
+            // Unregister property observer
             if (_propertyObserver != null)
-            {
                 _propertyObserver.UnregisterAll();
-            }
-            // Iterates a copy, so schemes can leave Schemes while they are being closed.
-            var schemesToClose = Schemes.ToList();
 
-            foreach (var scheme in schemesToClose)
+            // Works on a copy because each close command removes its scheme from Schemes.
+            foreach (var obj in Schemes.ToList())
             {
-                (scheme as SchemeVM).CloseCommand.Execute(null);
+                (obj as SchemeVM).CloseCommand.Execute(null);
             }
         }
 
         public void OnActiveSchemeChanged(SchemeVM newActiveScheme)
         {
-            
             UpdatePropertyGrid();
             UpdateLibraryView();
         }
@@ -875,282 +915,307 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
             UpdatePropertyGrid();
         }
-        
-        /// <summary>
-        /// Places a new visual item on a sheet. Returns false when there is no active sheet or no
-        /// sheet fits. Sheets are tried in this order: the preferred sheet, the sheet owned by the
-        /// element's device, then the active or first sheet of the target scheme.
-        /// </summary>
-        public bool InsertVisualChildTo(ObjectVM child, SchemeTypeM target, SheetVM preferredTargetSheetVM = null, bool addPeriferalAlsoToFunctional = false, bool showErrorDialog=false)
-        {
-            var activeSchemeVM = this.ActiveSchemeVM;
-            // An active scheme with an active sheet is a precondition, because parts may fall back
-            // onto the active sheet.
-            if (activeSchemeVM == null || activeSchemeVM.ActiveSheetVM == null) 
-                return false;
 
-            var targetSchemeVM = GetSchemeChildByType(target);
+        /// <summary>
+        /// Decides which sheet a dropped item goes on. An element linked to a logical element goes
+        /// to the sheet owned by its device or parent owner, trying the preferred sheet, then the
+        /// active sheet, then the first matching sheet. A plain canvas item goes to the active
+        /// scheme when it allows it, otherwise to the target scheme. Returns false when nothing
+        /// fits, and also when there is no active sheet at all.
+        /// </summary>
+        public bool InsertVisualChildTo(ObjectVM child, SchemeTypeM target, SheetVM preferredTargetSheetVM = null, bool addPeriferalAlsoToFunctional = false, bool showErrorDialog = false)
+        {
+            var activeScheme = ActiveSchemeVM;
+
+            if (activeScheme == null || activeScheme.ActiveSheetVM == null)
+                return false;
+            SchemeVM targetSchemeVM = GetSchemeChildByType(target);
 
             if (targetSchemeVM != null)
             {
+                #region Library element
+
                 if (child is VisualItemVM && (child as VisualItemVM).LogicalElementVM != null)
                 {
-                    VisualItemVM vi = (VisualItemVM)child;
-                    LogicalElementVM logElementVM = vi.LogicalElementVM;
+                    var visElem = (VisualItemVM)child;
+                    var logElem = visElem.LogicalElementVM;
 
-                    // Peripheral items are left out of the functional scheme unless asked for.
-                    // Skipping them still reports success.
-                    if ((target == SchemeTypeM.Functional) && !addPeriferalAlsoToFunctional && vi.IsPeripheral)
+                    if (target == SchemeTypeM.Functional || target == SchemeTypeM.FastChannel)
                     {
-                        return true;
-                    }
-                    if (target == SchemeTypeM.GlobalNetwork && vi.LogicalElementVM == null)
-                    {
-                        var globalNwSheet = targetSchemeVM.ActiveSheetVM ?? targetSchemeVM.SheetsVM.FirstOrDefault();
-                        if (globalNwSheet != null)
-                            return globalNwSheet.AttachChild(child, showErrorDialog);
+                        // Peripherals are not placed on functional or fast channel schemes unless
+                        // asked; true is returned so the caller treats the skip as done, not
+                        // failed.
+                        if (!addPeriferalAlsoToFunctional &&
+                             visElem.IsPeripheral)
+                            return true;
                     }
 
-                    if (logElementVM is LogicalDeviceVM)
+                    #region Network
+
+                    if (target == SchemeTypeM.GlobalNetwork)
                     {
-                        var logDev = (LogicalDeviceVM)vi.LogicalElementVM;
+                        // if the visual is default network connector (from library network button)
+                        if (visElem.LogicalElementVM == null)
+                        {
+                            // one of two options:
+                            // 1. Global Network exists. (Count >0). Just drop into first sheet visual canvas.
+                            // 2. No global network. (Count == 0). Drop into first sheet visual canvas.
+                            var sheet = targetSchemeVM.ActiveSheetVM ?? targetSchemeVM.SheetsVM.FirstOrDefault();
+                            if (sheet != null)
+                            {
+                                return sheet.AttachChild(child, showErrorDialog);
+                            }
+                        }
+                    }
+
+                    if (logElem is LogicalDeviceVM)
+                    {
+                        var device = (LogicalDeviceVM)visElem.LogicalElementVM;
+
                         if (targetSchemeVM.SchemeType == SchemeTypeM.GlobalNetwork)
                         {
                             if (targetSchemeVM.ActiveSheetVM != null)
-                                return targetSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
-                            else
                             {
-                                var globalNwSheet = targetSchemeVM.SheetsVM.FirstOrDefault();
-                                if (globalNwSheet != null) 
-                                    return globalNwSheet.AttachChild(child, showErrorDialog);
+                                return targetSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
+                            }
+                            var sheet = targetSchemeVM.SheetsVM.FirstOrDefault();
+                            if (sheet != null)
+                            {
+                                return sheet.AttachChild(child, showErrorDialog);
                             }
                         }
                         else
                         {
-                            if (preferredTargetSheetVM != null && targetSchemeVM.ChildrenVMReadOnly.Contains(preferredTargetSheetVM) && preferredTargetSheetVM.Owner == logDev)
+                            // A device's own items may go only onto a sheet that this device owns.
+                            if (preferredTargetSheetVM != null && targetSchemeVM.ChildrenVMReadOnly.Contains(preferredTargetSheetVM) && preferredTargetSheetVM.Owner == device)
                             {
                                 return preferredTargetSheetVM.AttachChild(child, showErrorDialog);
                             }
+
                             foreach (var sheet in targetSchemeVM.ChildrenVMReadOnly.OfType<SheetVM>())
                             {
-                                if (sheet.Owner == logDev)
+                                if (sheet.Owner == device)
                                 {
-                                    // An item already on its device's sheet counts as placed.
+                                    // An item already on the owner sheet counts as inserted, so it
+                                    // is not attached twice.
                                     if (sheet.ChildrenVMReadOnly.Contains(child))
-                                    {
                                         return true;
-                                    }
                                     return sheet.AttachChild(child, showErrorDialog);
                                 }
                             }
                         }
                     }
 
-                    if (logElementVM != null)
+                    if (logElem != null && logElem.ParentDeviceVM != null)
                     {
-                        if (logElementVM.ParentDeviceVM != null)
+                        var visibleElem = (VisualItemVM)child;
+                        var targetSchemes = visibleElem.LibraryDropSchemes; // the schemes this library element can be dropped into
+                        var owner = logElem.ParentSheetOwner;
+                        // No drop list, or an empty one, means the element fits any scheme;
+                        // otherwise the active scheme is tried first and the target scheme second.
+                        if (targetSchemes == null || !targetSchemes.Any() || targetSchemes.Contains(activeScheme.SchemeType))
                         {
-                            /* there are cases, where the object VMs were already created and the target scheme selection is not updated.
-                             * Or also: some parts have no connection to other parts, so such things are dropped in the active scheme.
-                             * In case it is not possible to drop them in the target scheme, they should then be dropped on the active scheme.
-                             * Then in next tick, any available part or device will change the active scheme so that the plc parts also
-                             * get moved there
-                             */
-
-                            var targetSchemes = vi.LibraryDropSchemes;
-                            var parOwner = logElementVM.ParentSheetOwner;
-                            // Parts of a device go to the active scheme if their drop schemes
-                            // allow it or list none. Otherwise they go to the target scheme.
-                            // TargetScheme is set only when the active scheme takes them.
-                            if ((targetSchemes == null || targetSchemes.Length == 0 || targetSchemes.Contains(activeSchemeVM.SchemeType)))
+                            if (preferredTargetSheetVM != null && activeScheme.ChildrenVMReadOnly.Contains(preferredTargetSheetVM) && preferredTargetSheetVM.Owner == owner)
                             {
-                                if (preferredTargetSheetVM != null && activeSchemeVM.ChildrenVMReadOnly.Contains(preferredTargetSheetVM) && preferredTargetSheetVM.Owner == parOwner)
-                                {
-                                    vi.TargetScheme = activeSchemeVM.SchemeType;
-                                    return preferredTargetSheetVM.AttachChild(child, showErrorDialog);
-                                }
-                                if (activeSchemeVM.ActiveSheetVM.Owner == parOwner)
-                                {
-                                    vi.TargetScheme = activeSchemeVM.SchemeType;
-                                    return activeSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
-                                }
-                                var targetSheetVM = activeSchemeVM.ChildrenVMReadOnly.OfType<SheetVM>().FirstOrDefault(sheet => sheet.Owner == parOwner);
-                                if (targetSheetVM != null)
-                                {
-                                    vi.TargetScheme = activeSchemeVM.SchemeType;
-                                    return targetSheetVM.AttachChild(child, showErrorDialog);
-                                }
+                                visibleElem.TargetScheme = activeScheme.SchemeType;
+                                return preferredTargetSheetVM.AttachChild(child, showErrorDialog);
 
-                                if (target == SchemeTypeM.GlobalNetwork)
-                                {
-                                    if (targetSchemeVM.ActiveSheetVM != null) 
-                                        return targetSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
-                                }
                             }
-                            else if (((targetSchemes == null || targetSchemes.Length == 0) || targetSchemes.Contains(targetSchemeVM.SchemeType)))
+                            if (activeScheme.ActiveSheetVM.Owner == owner)
                             {
-                                if (preferredTargetSheetVM != null && targetSchemeVM.ChildrenVMReadOnly.Contains(preferredTargetSheetVM) && preferredTargetSheetVM.Owner == parOwner)
-                                {
-                                    return preferredTargetSheetVM.AttachChild(child, showErrorDialog);
-                                }
-                                if (targetSchemeVM.ActiveSheetVM != null && targetSchemeVM.ActiveSheetVM.Owner == parOwner)
-                                {
-                                    return targetSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
-                                }
-                                var targetSheetVM = targetSchemeVM.ChildrenVMReadOnly.OfType<SheetVM>().FirstOrDefault(sheet => sheet.Owner == parOwner);
-                                if (targetSheetVM != null)
-                                {
-                                    return targetSheetVM.AttachChild(child, showErrorDialog);
-                                }
+                                visibleElem.TargetScheme = activeScheme.SchemeType;
+                                return activeScheme.ActiveSheetVM.AttachChild(child, showErrorDialog);
+                            }
 
-                                if (target == SchemeTypeM.GlobalNetwork)
-                                {
-                                    if (targetSchemeVM.ActiveSheetVM != null) 
-                                        return targetSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
-                                }
+                            var sheet = activeScheme.ChildrenVMReadOnly.OfType<SheetVM>().FirstOrDefault(s => s.Owner == owner);
+                            if (sheet != null)
+                            {
+                                visibleElem.TargetScheme = activeScheme.SchemeType;
+                                return sheet.AttachChild(child, showErrorDialog);
+                            }
+
+                            // On the global network scheme, an element with no sheet of its owner
+                            // falls back to the active network sheet.
+                            if (target == SchemeTypeM.GlobalNetwork && targetSchemeVM.ActiveSheetVM != null)
+                            {
+                                return targetSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
+                            }
+                        }
+                        else if ((!targetSchemes.Any()) || (targetSchemes.Contains(targetSchemeVM.SchemeType)))
+                        {
+                            if (preferredTargetSheetVM != null && targetSchemeVM.ChildrenVMReadOnly.Contains(preferredTargetSheetVM) && preferredTargetSheetVM.Owner == owner)
+                            {
+                                return preferredTargetSheetVM.AttachChild(child, showErrorDialog);
+                            }
+
+                            if (targetSchemeVM.ActiveSheetVM != null && targetSchemeVM.ActiveSheetVM.Owner == owner)
+                            {
+                                return targetSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
+                            }
+
+                            var sheet = targetSchemeVM.ChildrenVMReadOnly.OfType<SheetVM>().FirstOrDefault(s => s.Owner == owner);
+                            if (sheet != null)
+                            {
+                                return sheet.AttachChild(child, showErrorDialog);
+                            }
+
+                            if (target == SchemeTypeM.GlobalNetwork && targetSchemeVM.ActiveSheetVM != null)
+                            {
+                                return targetSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
                             }
                         }
                     }
+
+                    #endregion Network
                 }
+
+                #endregion Library element
+
+                #region Visual element
+
                 else if (child is VisualCanvasItemVM)
                 {
-                    var vi = (VisualCanvasItemVM)child;
-                    var targetSchemes = vi.LibraryDropSchemes;
-                    // Canvas items without a logical element prefer the given sheet, then the
-                    // active sheet, and only then the target scheme's active sheet.
-                    if ((targetSchemes == null || targetSchemes.Length == 0 || targetSchemes.Contains(activeSchemeVM.SchemeType)))
+                    var visibleElem = (VisualCanvasItemVM)child;
+                    var targetSchemes = visibleElem.LibraryDropSchemes; // the schemes this library element can be dropped into
+                    if (targetSchemes == null || !targetSchemes.Any() || targetSchemes.Contains(activeScheme.SchemeType))
                     {
                         if (preferredTargetSheetVM != null)
                         {
-                            vi.TargetScheme = preferredTargetSheetVM.SchemeType;
+                            visibleElem.TargetScheme = preferredTargetSheetVM.SchemeType;
                             return preferredTargetSheetVM.AttachChild(child, showErrorDialog);
                         }
-                        vi.TargetScheme = activeSchemeVM.SchemeType;
-                        return activeSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
+                        visibleElem.TargetScheme = activeScheme.SchemeType;
+                        return activeScheme.ActiveSheetVM.AttachChild(child, showErrorDialog);
                     }
-                    else if (((targetSchemes == null || targetSchemes.Length == 0) || targetSchemes.Contains(targetSchemeVM.SchemeType)))
+                    if ((!targetSchemes.Any()) || (targetSchemes.Contains(targetSchemeVM.SchemeType)))
                     {
-                        if (targetSchemeVM.ActiveSheetVM != null) 
+                        if (targetSchemeVM.ActiveSheetVM != null)
+                        {
                             return targetSchemeVM.ActiveSheetVM.AttachChild(child, showErrorDialog);
+                        }
                     }
                 }
+
+                #endregion Visual element
             }
             return false;
         }
 
+
         public SchemeVM GetSchemeChildByType(SchemeTypeM type)
         {
-            // NotDefined means the active scheme, when there is one.
-            if (type == SchemeTypeM.NotDefined && ActiveSchemeVM != null) return ActiveSchemeVM;
-            return VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>().FirstOrDefault(sch => sch.SchemeType == type);
-        }
-        #endregion
+            // NotDefined means the active scheme, if one exists; otherwise the first scheme whose
+            // type is NotDefined is looked up.
+            if (type == SchemeTypeM.NotDefined && ActiveSchemeVM != null)
+                return ActiveSchemeVM;
 
-        #region Library
+            return this.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>().FirstOrDefault(sch => sch.SchemeType == type);
+        }
+
         public void UpdateLibraryView()
         {
-            // Does nothing while library updating is disabled.
-            if (Library == null || !Library.EnabledUpdating) return;
+            if (Library == null || !Library.EnabledUpdating)
+                return;
 
-            LogicalDeviceVM updatingDevice = null;
+            LogicalDeviceVM activeDevice = null;
+
             if (ActiveSchemeVM != null)
             {
-                // Network schemes filter the library by the master. Other schemes filter by the
-                // active complex device, falling back to the master. With no active scheme, only
-                // the document-wide checker applies.
+                // Network schemes filter the library by the master alone; other schemes use the
+                // active complex device when there is one, since it limits which children can be
+                // dropped.
                 switch (ActiveSchemeVM.SchemeType)
                 {
                     case SchemeTypeM.GlobalNetwork:
                     case SchemeTypeM.Network:
-                        updatingDevice = ActiveMasterDevice;
+                        {
+                            activeDevice = ActiveMasterDevice;
+                        }
                         break;
                     default:
-                        updatingDevice = ActiveComplexDevice ?? ActiveMasterDevice;
+                        {
+                            activeDevice = ActiveComplexDevice ?? ActiveMasterDevice;
+                        }
                         break;
                 }
             }
-            var targetResourceChecker = updatingDevice != null ? updatingDevice.ResourceChecker : null;
-            var instanceLogicalType = updatingDevice != null ? updatingDevice.InstanceLogicalType : null;
-            var supportedChildrenLogTypesForLibrary = updatingDevice != null ? updatingDevice.SupportedChildrenLogTypesForLibrary : null;
-            Library.UpdateView(targetResourceChecker, LogicalTreeVM.ResourceChecker, instanceLogicalType, supportedChildrenLogTypesForLibrary);
+
+            // With no active device, all device-specific filters are null, so the library is
+            // filtered only by the tree-wide resource checker.
+            var resCheckM = activeDevice != null ? activeDevice.ResourceChecker : null;
+            var instanceType = activeDevice != null ? activeDevice.InstanceLogicalType : null;
+            var supportedChildren = activeDevice != null ? activeDevice.SupportedChildrenLogTypesForLibrary : null;
+
+            Library.UpdateView(resCheckM,
+                               LogicalTreeVM.ResourceChecker,
+                               instanceType, supportedChildren);
         }
-        #endregion
 
-        #region navigation
-        public void NavigateToLogElement(LogicalElementVM logElementVM, bool scrollToCenter, SchemeTypeM? preferedSchemeType = null)
+        public void NavigateToLogElement(LogicalElementVM logElementVM, bool scrollToCenter = false, SchemeTypeM? preferedSchemeType = null)
         {
-            if (logElementVM == null) return;
+            if (logElementVM == null)
+                return;
 
-            List<SheetVM> sheetsFound = new List<SheetVM>();
-            // Every sheet showing the element scrolls to it. Only sheets of visible schemes can
-            // become the active one.
-            foreach (var item in logElementVM.VisualItemsVM.Where(i => i.ParentSheetVM != null && i.ParentSchemeVM != null))
+            var schemesBeSelected = new List<SheetVM>();
+            foreach (var visItem in logElementVM.VisualItemsVM.Where(i => i.ParentSheetVM != null && i.ParentSchemeVM != null))
             {
-                SheetVM sheetVM = item.ParentSheetVM; 
-                sheetVM.NavigateToVisualCanvasItem(item, scrollToCenter);
-
-                if (sheetVM.ParentAsScheme.IsVisible) sheetsFound.Add(sheetVM);
+                var sheet = visItem.ParentSheetVM;
+                sheet.NavigateToVisualCanvasItem(visItem, scrollToCenter);
+                if (sheet.ParentAsScheme.IsVisible)
+                    schemesBeSelected.Add(sheet);
             }
 
+            // Assumes an active scheme with an active sheet, since it is used without a null
+            // check.
+            var currentSheet = ActiveSchemeVM.ActiveSheetVM;
 
-            // An active scheme is required here.
-            var activeSheetVM = ActiveSchemeVM.ActiveSheetVM;
-            if (!sheetsFound.Contains(activeSheetVM) || 
-                (preferedSchemeType != null && activeSheetVM.SchemeType != preferedSchemeType))
+            // The view stays where it is when the current sheet already shows the element and
+            // matches any preferred type; otherwise it moves to a visible sheet of the preferred
+            // type, or else the sheet whose scheme type sorts first.
+            if (!(schemesBeSelected.Contains(currentSheet) &&
+                  (!preferedSchemeType.HasValue || (currentSheet.SchemeType == preferedSchemeType.GetValueOrDefault() && preferedSchemeType.HasValue))))
             {
-                // A sheet of the preferred scheme type wins if the element appears there.
-                // Otherwise the sheet whose scheme type has the lowest enum value wins. The active
-                // sheet is kept when it already shows the element and matches any preferred type.
-                var nSheets = preferedSchemeType == null || !sheetsFound.Any(s => s.SchemeType == preferedSchemeType.Value) ?
-                        sheetsFound.OrderBy(s => (int)s.SchemeType).FirstOrDefault() : 
-                        sheetsFound.First(s => s.SchemeType == preferedSchemeType.Value);
-                if (nSheets != null)
+                var newScheme = preferedSchemeType.HasValue && schemesBeSelected.Any(s => s.SchemeType == preferedSchemeType.Value) ? schemesBeSelected.First(s => s.SchemeType == preferedSchemeType.Value) : schemesBeSelected.OrderBy(s => s.SchemeType).FirstOrDefault();
+                if (newScheme != null)
                 {
-                    SetActiveScheme(nSheets.ParentAsScheme);
-                    nSheets.IsActive = true;
+                    SetActiveScheme(newScheme.ParentAsScheme);
+                    newScheme.IsActive = true;
                 }
-            } 
+            }
         }
 
         public bool IsAnyActiveSheet()
         {
             if (ActiveSchemeVM != null && ActiveSchemeVM.ActiveSheetVM != null)
-            {
                 return true;
-            }
             return false;
         }
-        #endregion
 
         public override void OnLanguageChanged()
         {
             base.OnLanguageChanged();
-            // The title includes the localized application name.
             RaisePropertyChanged("Title");
         }
 
-
-        #region Update PropertyGrid in Batch Mode
         /// <summary>
-        /// Nesting depth of batch mode. While it is above zero, grid refreshes are only recorded.
+        /// Calls nest: grid updates asked for while the counter is above zero are noted and done
+        /// once, by the last End call.
         /// </summary>
-        private int _updatePropertyGridBatchModeCounter = 0;
-        private bool _updatePropertyGridCaptured = false;
-
         public void BeginUpdatePropertyGridBatchMode()
         {
             _updatePropertyGridBatchModeCounter++;
         }
 
-        public void EndUpdatePropertyGridBatchMode( )
+        public void EndUpdatePropertyGridBatchMode()
         {
             _updatePropertyGridBatchModeCounter--;
-            // The counter is clamped at zero, so an extra End call cannot leave batch mode stuck.
-            // A recorded refresh runs once, when the outermost End is reached.
+            // The counter is reset to zero, so an extra End call cannot make it negative and block
+            // later updates.
             if (_updatePropertyGridBatchModeCounter <= 0)
             {
                 if (_updatePropertyGridCaptured)
                     UpdatePropertyGrid();
+
                 _updatePropertyGridCaptured = false;
                 _updatePropertyGridBatchModeCounter = 0;
             }
@@ -1158,228 +1223,240 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         public void UpdatePropertyGrid()
         {
-            // if in Batch mode "cache" an UpdatePropertyGrid request and do nothing.
             if (_updatePropertyGridBatchModeCounter > 0)
             {
                 _updatePropertyGridCaptured = true;
                 return;
             }
 
-            var itemsUnfiltered = new HashSet<IBrowserItemVM>();
+            var selObjects = new HashSet<IBrowserItemVM>();
 
-            //TI - 14944 Create a Hashset
             if (ActiveSchemeVM != null && ActiveSchemeVM.ActiveSheetVM != null)
             {
-                foreach (var ele in ActiveSchemeVM.ActiveSheetVM.SelectedVisualElements)
+                foreach (var selEle in ActiveSchemeVM.ActiveSheetVM.SelectedVisualElements)
                 {
-                    itemsUnfiltered.Add(ele);
+                    selObjects.Add(selEle);
                 }
             }
 
-            // More than one object selected on the canvas clears the grid.
-            if (itemsUnfiltered.Count > 1)
+            // With several canvas items selected the grid is cleared, since it shows only one
+            // object.
+            if (selObjects.Count > 1)
             {
                 Messenger.Default.Send(new ShowInPropertyGridMessage(null) { Identifier = "showComponentInPropertyGrid" });
                 return;
             }
-            var items = new List<IBrowserItemVM>();
-            // Browser selection adds to the canvas selection. Visual elements from the browser are
-            // skipped. A logical element is skipped when one of its visuals is already selected,
-            // so one object is not counted twice.
-            BrowserRoot.GetSelectedBrowserDescendants(items);
 
-            foreach (var item in items)
+            var finalSelections = new List<IBrowserItemVM>();
+
+            BrowserRoot.GetSelectedBrowserDescendants(finalSelections);
+            foreach (var sel in finalSelections)
             {
-                if (item is VisualElementVM)
-                {
+                // Browser items are added only when they are not visual elements and not logical
+                // elements of a selected canvas item, so one object is not counted twice and
+                // wrongly turned into a multi-selection.
+                if (sel is VisualElementVM)
                     continue;
-                }
-                if (item is ExportElementVM)
-                {
-                    itemsUnfiltered.Add(item);
-                    
-                }
+                else if (sel is ExportElementVM)
+                    selObjects.Add(sel);
                 else
                 {
-                    var logV = item as LogicalElementVM;
-                    if (logV != null)
+                    var logElement = sel as LogicalElementVM;
+                    if (logElement != null)
                     {
-                        if (!itemsUnfiltered.Any(ele => ele is VisualElementVM && logV.VisualElementsVM.Contains(ele)))
-                        {
-                            itemsUnfiltered.Add(item);
-                        }
+                        var isChild = selObjects.Any(ele => ele is VisualElementVM && logElement.VisualElementsVM.Contains(ele));
+                        if (!isChild)
+                            selObjects.Add(sel);
                     }
                 }
             }
-            if (itemsUnfiltered.Count == 1)
+
+            if (selObjects.Count == 1)
             {
-                var item = itemsUnfiltered.FirstOrDefault();
-                if (item is ElementObjectVM)
+                var selectedVM = selObjects.FirstOrDefault();
+                if (selectedVM is ElementObjectVM)
                 {
-                    // The grid is cleared before the single item is shown.
+                    // Slave visual items have their properties refreshed before they are shown.
+                    if (selectedVM is VisualItemVM && ((VisualItemVM)selectedVM).IsSlave)
+                    {
+                        (selectedVM as ElementObjectVM).UpdatePropertiesInObjectTree();
+                    }
+                    // The grid is cleared first and then filled, so it rebuilds even if the same
+                    // object was shown before.
                     Messenger.Default.Send(new ShowInPropertyGridMessage(null) { Identifier = "showComponentInPropertyGrid" });
-                    Messenger.Default.Send(new ShowInPropertyGridMessage(item as ElementObjectVM) { Identifier = "showComponentInPropertyGrid" });
+                    Messenger.Default.Send(new ShowInPropertyGridMessage(selectedVM as ElementObjectVM) { Identifier = "showComponentInPropertyGrid" });
                     return;
                 }
             }
-            // An empty selection, or more than one object, leaves the grid empty.
             Messenger.Default.Send(new ShowInPropertyGridMessage(null) { Identifier = "showComponentInPropertyGrid" });
         }
-        #endregion
 
         public bool SetGlobalNetworkMode(bool enable, LogicalDeviceVM masterToStayAtDisabling = null)
         {
-            // The mode flag and its SMMC renumbering are applied before any device is added or
-            // removed. A false return leaves the mode already switched.
+            // The mode is set first so masters and schemes already see it while devices are
+            // deleted or added below.
             IsGlobalNetworkMode = enable;
-            var globalNetSchemeVm = VisualTreeVM.GetChildSchemeByType(SchemeTypeM.GlobalNetwork);
+            SchemeVM schGlobalNetworkVM = this.VisualTreeVM.GetChildSchemeByType(SchemeTypeM.GlobalNetwork);
 
-            //TI-14733 Do not reverse the if statement, this will result in bugs.
             if (IsGlobalNetworkMode)
             {
-                var dummyDevice = LogicalTreeVM.GetDummyDevice();
-                if (dummyDevice != null && !dummyDevice.DoDelete())
-                    return false;
-               
-                if (globalNetSchemeVm != null)
+                LogicalDeviceVM dummyDeviceVM = LogicalTreeVM.GetDummyDevice();
+                // Enabling removes the placeholder master; if it cannot be deleted, or the
+                // master-to-master network cannot be dropped, false is returned with the mode
+                // already switched on.
+                if (dummyDeviceVM != null)
+                    if (!dummyDeviceVM.DoDelete())
+                        return false;
+
+                if (schGlobalNetworkVM != null)
                 {
-                    var sheetVM = globalNetSchemeVm.SheetsVM.FirstOrDefault();
+                    var sheetVM = schGlobalNetworkVM.SheetsVM.FirstOrDefault();
                     if (sheetVM != null)
                     {
-                        //TI-14733
-                        var nds = sheetVM.DoLibraryDrop("ID_Network_Master_To_Master", default(Point), false, lTree: LogicalTreeVM);
-                        if (!nds.Any()) return false;
+                        if (!sheetVM.DoLibraryDrop("ID_Network_Master_To_Master", new Point(), false, null, LogicalTreeVM).Any())
+                            return false;
                     }
                 }
-
-
             }
             else
             {
-                // Disabling deletes every real master except the one to keep. A placeholder master
-                // is added if no master remains, and the master-to-master network is removed.
+                // Disabling deletes every real master except the one to keep, and adds a
+                // placeholder when no master is left, so the tree always has a master.
                 foreach (var dev in LogicalTreeVM.RealMasterDevicesVM.Where(dev => dev != masterToStayAtDisabling).ToArray())
+                {
                     dev.DoDelete();
+                }
+
 
                 if (masterToStayAtDisabling != null)
+                {
                     masterToStayAtDisabling.MakeSingleSelected();
-
-                var dummyDevice = LogicalTreeVM.GetDummyDevice();
-                if (dummyDevice == null && !LogicalTreeVM.RealMasterDevicesVM.Any())
+                }
+                if (LogicalTreeVM.GetDummyDevice() == null && !LogicalTreeVM.RealMasterDevicesVM.Any())
+                {
                     LogicalTreeVM.AddDummyMasterDevice();
-                var nwVm = LogicalTreeVM.MasterToMasterNetwork;
-                if (nwVm != null)
-                    nwVm.DoDelete();
-            }
-            // Every remaining master's MasterToMaster network flag follows the mode.
-            foreach (var dev in LogicalTreeVM.RealMasterDevicesVM)
-                dev.SetNetworkEnabled("MasterToMaster", IsGlobalNetworkMode);
+                }
 
-            //TI-14733 must be Global Network and not Wiring
-            if (IsGlobalNetworkMode && globalNetSchemeVm != null)
-            {
-                // Enabling switches the view to the global network scheme.
-                SetActiveScheme(globalNetSchemeVm);
+                var masterToMasterNetwork = LogicalTreeVM.MasterToMasterNetwork;
+                if (masterToMasterNetwork != null)
+                {
+                    masterToMasterNetwork.DoDelete();
+                }
             }
+
+            // The master-to-master network flag follows the mode on every remaining master.
+            foreach (var dev in LogicalTreeVM.RealMasterDevicesVM)
+            {
+                dev.SetNetworkEnabled("MasterToMaster", IsGlobalNetworkMode);
+            }
+
+            if (IsGlobalNetworkMode && schGlobalNetworkVM != null)
+            {
+                SetActiveScheme(schGlobalNetworkVM);
+            }
+
             return true;
         }
 
-        #region Network Mode
         public void RaiseGlobalNetworkMode()
         {
             RaisePropertyChanged("IsGlobalNetworkMode");
             RaisePropertyChanged("BrowserRoot");
         }
-        #endregion
 
         /// <summary>
-        /// Masters with an SMMC address property are numbered from 0 in tree order. Only
-        /// network-enabled masters in global mode take a number; the rest get -1. For example, with
-        /// three masters where only the first and third are enabled, the addresses are 0, -1 and 1.
-        /// With the mode off, all of them get -1.
+        /// Numbers each master whose network is enabled, 0, 1, 2 in tree order. With three masters
+        /// and the second not enabled, they get 0, -1 and 1; -1 marks a master without an address.
+        /// Masters without the address property are skipped and take no number.
         /// </summary>
         public void UpdateSMMCAddresses()
         {
-            var nextAddr = 0;
-            var addInNetwork = IsGlobalNetworkMode;
+            int counter = 0;
+            bool isGlobalNetworkMode = this.IsGlobalNetworkMode;
+
             foreach (var dev in LogicalTreeVM.RealMasterDevicesVM)
             {
                 if (dev.HasDynamicProperty("IDP_LogSMMCMasterAddr"))
                 {
-                    if (addInNetwork && dev.IsNetworkEnabled("MasterToMaster"))
-                        dev["IDP_LogSMMCMasterAddr"] = nextAddr++;
-                    else dev["IDP_LogSMMCMasterAddr"] = -1;
+                    if (isGlobalNetworkMode && dev.IsNetworkEnabled("MasterToMaster"))
+                        dev["IDP_LogSMMCMasterAddr"] = counter++;
+                    else
+                        dev["IDP_LogSMMCMasterAddr"] = -1;
+
                     dev.RaiseAllNamesProperties();
                 }
             }
-            if (addInNetwork && LogicalTreeVM.MasterToMasterNetwork != null)
+
+            if (isGlobalNetworkMode && LogicalTreeVM.MasterToMasterNetwork != null)
+            {
                 LogicalTreeVM.MasterToMasterNetwork.UpdateLocalProperties();
+            }
         }
-        /// <summary>
-        /// A complex device also makes its root master active. A device that is neither complex nor
-        /// master clears both. Every scheme and the library filter are updated only when something
-        /// changed.
-        /// </summary>
+
         public void SetActiveDevices(LogicalDeviceVM masterOrComplexDev)
         {
-            LogicalDeviceVM newMaster = null;
-            LogicalDeviceVM newComplex = null;
+            LogicalDeviceVM newActiveMaster = null;
+            LogicalDeviceVM newActiveComplex = null;
+
             if (masterOrComplexDev != null)
             {
+                // For a complex device its root master becomes the active master too; a device
+                // that is neither master nor complex clears both.
                 if (masterOrComplexDev.IsComplex)
                 {
-                    newComplex = masterOrComplexDev;
-                    newMaster = newComplex.RootAsMasterDevice;
+                    newActiveComplex = masterOrComplexDev;
+                    newActiveMaster = newActiveComplex.RootAsMasterDevice;
                 }
                 else if (masterOrComplexDev.IsMaster)
                 {
-                    newMaster = masterOrComplexDev;
-                    newComplex = null;
+                    newActiveMaster = masterOrComplexDev;
+                    newActiveComplex = null;
                 }
             }
 
-            if (ActiveMasterDevice == newMaster && ActiveComplexDevice == newComplex) //nothing changed
+            if (ActiveMasterDevice == newActiveMaster && ActiveComplexDevice == newActiveComplex)
                 return;
 
-            if (newMaster != null) //set new active devices
+
+            // Master is set before complex, and complex is cleared before master, so at no point
+            // is a complex device active under another master.
+            if (newActiveMaster != null)
             {
-                ActiveMasterDevice = newMaster;
-                ActiveComplexDevice = newComplex;
+                ActiveMasterDevice = newActiveMaster;
+                ActiveComplexDevice = newActiveComplex;
             }
-            else //no device selected, reset active devices
+            else
             {
                 ActiveComplexDevice = null;
                 ActiveMasterDevice = null;
             }
 
-
-            foreach (var sch in VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
+            // Every scheme, visible or not, is told, so each can switch to the sheets of the new
+            // devices.
+            foreach (var sch in this.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
             {
                 sch.OnActiveDeviceForSheetsChanged(ActiveMasterDevice, ActiveComplexDevice);
             }
+
             UpdateLibraryView();
         }
 
-        #region password
         public bool IsSupportedLockingForInstance
         {
             get { return true; }
         }
 
-        public string OldPassword
+        public string OldPassword { get { return null; } }
+
+        public ExportUsersRepositoryVM ExportUsersRepositoryVM
         {
-            get { return null; }
+            get { return _exportUsersRepository; }
+            private set { _exportUsersRepository = value; RaisePropertyChanged("ExportUsersRepositoryVM"); }
         }
 
-        public void Lock(string password,string lockedBy)
+        public void Lock(string password, string lockedBy)
         {
             ModelAsDocumentM.SetPassword(password, lockedBy);
-            OnLockedChanged();
-        }
-
-        public void setHide(bool val)
-        {
-            ModelAsDocumentM.SetHide(val);
             OnLockedChanged();
         }
 
@@ -1388,195 +1465,79 @@ namespace SafePLC.MVVM.ViewModel.Document
             return ModelAsDocumentM.ValidatePassword(password);
         }
 
+        /// <summary>
+        /// The password is cleared only after it validates; a wrong password changes nothing and
+        /// returns false.
+        /// </summary>
         public bool UnLock(string password)
         {
-            // A wrong password returns false and leaves the lock in place.
-            if (!ModelAsDocumentM.ValidatePassword(password)) return false;
+            if (!ModelAsDocumentM.ValidatePassword(password))
+            {
+                return false;
+            }
 
             ModelAsDocumentM.ResetPassword();
             OnLockedChanged();
+
             return true;
         }
-        //TI-13689 Path to show in library on non saved loaded File
+
+        public Dictionary<string, List<IBaseProperty>> GetDictionaryOfProperties()
+        {
+            return null;
+        }
+
+        public List<string> AddProperties(Dictionary<string, List<IBaseProperty>> props)
+        {
+            return null;
+        }
+
+        public void ResetProperties()
+        {
+        }
+
         public override string GetObjectPath()
         {
-            //TI-14280
             if (ParentVM == null)
-            {
-                // A document without a parent reports the fixed path "Document", as an unsaved
-                // document has no other path.
                 return "Document";
-            }
+
             return base.GetObjectPath();
         }
 
-        #endregion
 
-        /******************* 
-        * Migration tool 
-        * Dependencies and Relations between Component...
-        * */
-        public void replaceOldDevices(object myObject, EventArgs myEventArgs)
-        {
-            // The timer is stopped first, so the migration runs once per start.
-            replaceDeviceTimer.Stop();
-            var descendants = CollectAllDirectAndIndirectDescendants();
-            var doc = descendants.OfType<LogicalDeviceVM>();
-            var sheets = descendants.OfType<SheetVM>();
-
-            var wiring = sheets.Where(o => o.SchemeType == SchemeTypeM.Wiring);
-            // The count is re-read every pass and the tree is collected again. Each drop adds
-            // devices, so earlier snapshots would go stale.
-            for (int i = 0; i < doc.Count(); i++)
-            {
-                descendants = CollectAllDirectAndIndirectDescendants();
-                doc = descendants.OfType<LogicalDeviceVM>();
-                sheets = descendants.OfType<SheetVM>();
-                wiring = sheets.Where(o => o.SchemeType == SchemeTypeM.Wiring);
-                var parentSheetNameOfDevice = doc.ElementAt(i).VisualElementsVM.Where(o => o.TargetScheme == SchemeTypeM.Wiring);
-                // Each device needs a visual item targeted at the wiring scheme and a wiring sheet
-                // with that item's sheet name. ElementAt(0) requires both.
-                var findSameSheet = wiring.Where(o => o.Name == parentSheetNameOfDevice.ElementAt(0).ParentSheetVM.Name);
-
-                var logDevice = doc.ElementAt(i);
-                var logName = logDevice.PropertyGridName;
-                if (logDevice.ParentSheetOwner != null)
-                {
-                    var findDevice = findSameSheet.Where(o => o.Owner.RootAsMasterDevice.Name == logDevice.ParentSheetOwner.Name);
-                    // The wiring sheet owned by the device's master is activated, so the drop
-                    // below lands on it.
-                    SetActiveScheme(findDevice.ElementAt(0).ParentAsScheme);
-                    findDevice.ElementAt(0).IsActive = true;
-                    if(logDevice.DefaultNameIDS == "PSC1-E-31-12DI-10DIO")
-                    {
-                        // The replace flag is set only around the drop and is cleared again
-                        // afterwards.
-                        ActiveSheetVM.setReplaceDeviceOnLibUpdate(true);
-                        VisualItemVM parentSheets = logDevice.GetVisualChildForSchemeType(this.ActiveSchemeVM.SchemeType);
-                        // The replacement is dropped at the old device's position in the active
-                        // scheme.
-                        var newDev = ActiveSheetVM.DoLibraryDrop("ID_Dev_PSC1-E-31-12DI-10DIO", new Point(parentSheets.AbsLeft, parentSheets.AbsTop),true);
-                        // The third dropped element takes the old device's name.
-                        if(newDev.ElementAt(2).PropertyGridName != logName)
-                        {
-                            newDev.ElementAt(2).PropertyGridName = logName;
-                        }
-
-                        newDev.Any();
-                        ActiveSheetVM.setReplaceDeviceOnLibUpdate(false);
-                    }
-                    else if (logDevice.DefaultNameIDS == "PSC1-E-33-12DI-6DIO-4RO")
-                    {
-                        ActiveSheetVM.setReplaceDeviceOnLibUpdate(true);
-                        VisualItemVM parentSheets = logDevice.GetVisualChildForSchemeType(this.ActiveSchemeVM.SchemeType);
-                        var newDev = ActiveSheetVM.DoLibraryDrop("ID_Dev_PSC1-E-33-12DI-6DIO-4RO", new Point(parentSheets.AbsLeft, parentSheets.AbsTop), true);
-                        if (newDev.ElementAt(2).PropertyGridName != logName)
-                        {
-                            newDev.ElementAt(2).PropertyGridName = logName;
-                        }
-
-                        newDev.Any();
-                        ActiveSheetVM.setReplaceDeviceOnLibUpdate(false);
-                    }
-                    else if (logDevice.DefaultNameIDS == "PSC1-E-131-12DI-10DIO")
-                    {
-                        ActiveSheetVM.setReplaceDeviceOnLibUpdate(true);
-                        VisualItemVM parentSheets = logDevice.GetVisualChildForSchemeType(this.ActiveSchemeVM.SchemeType);
-                        var newDev = ActiveSheetVM.DoLibraryDrop("ID_Dev_PSC1-E-131-12DI-10DIO", new Point(parentSheets.AbsLeft, parentSheets.AbsTop), true);
-                        if (newDev.ElementAt(2).PropertyGridName != logName)
-                        {
-                            newDev.ElementAt(2).PropertyGridName = logName;
-                        }
-
-                        newDev.Any();
-                        ActiveSheetVM.setReplaceDeviceOnLibUpdate(false);
-                    }
-                    else if (logDevice.DefaultNameIDS == "PSC1-E-133-12DI-6DIO-4RO")
-                    {
-                        ActiveSheetVM.setReplaceDeviceOnLibUpdate(true);
-                        VisualItemVM parentSheets = logDevice.GetVisualChildForSchemeType(this.ActiveSchemeVM.SchemeType);
-                        var newDev = ActiveSheetVM.DoLibraryDrop("ID_Dev_PSC1-E-133-12DI-6DIO-4RO", new Point(parentSheets.AbsLeft, parentSheets.AbsTop), true);
-                        if (newDev.ElementAt(2).PropertyGridName != logName)
-                        {
-                            newDev.ElementAt(2).PropertyGridName = logName;
-                        }
-
-                        newDev.Any();
-                        ActiveSheetVM.setReplaceDeviceOnLibUpdate(false);
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// Returns true if any device placed under a sheet owner has one of the model IDs that
-        /// replaceOldDevices migrates. Both methods must list the same IDs.
-        /// </summary>
-        public bool oldPinConnectionCheck()
-        {
-            var descendants = CollectAllDirectAndIndirectDescendants();
-            var doc = descendants.OfType<LogicalDeviceVM>();
-            for (int i = 0; i < doc.Count(); i++)
-            {
-                LogicalDeviceVM logDevice = doc.ElementAt(i);
-                if (logDevice.ParentSheetOwner != null)
-                {
-                    if (logDevice.DefaultNameIDS == "PSC1-E-31-12DI-10DIO")
-                    {
-                        return true;
-                    }
-                    else if (logDevice.DefaultNameIDS == "PSC1-E-33-12DI-6DIO-4RO")
-                    {
-                        return true;
-                    }
-                    else if (logDevice.DefaultNameIDS == "PSC1-E-131-12DI-10DIO")
-                    {
-                        return true;
-                    }
-                    else if (logDevice.DefaultNameIDS == "PSC1-E-133-12DI-6DIO-4RO")
-                    {
-                        return true;
-                    }
-                }
-            }
-            return false;
-        }
-
-        #region Selection
+        #region SelSet
 
         public bool AddToSelSet(ISelectionObj selObj)
         {
-            // Selection is held at the logical level whenever an object has one.
+            // Visual parts are swapped for their logical selection, so one element takes only one
+            // entry in the set.
             if (selObj.LogicalSelection != null)
                 selObj = selObj.LogicalSelection;
 
-            if (_selectionSet.Contains(selObj)) return false;
+            if (_selectionSet.Contains(selObj))
+                return false;
 
-            // check if there is some parent in the selection set - in this case only the parents should be selected
             var visElement = selObj as VisualElementVM;
-            // An element whose ancestor is already selected is not added, and its own flag is
-            // cleared.
             if (visElement != null)
+            {
+                // Already in parents subtree
                 if (_selectionSet.OfType<ObjectVM>().Any(iter => visElement.IsDescendantOf(iter)))
-                {    
+                {
                     selObj.IsSelected = false;
-                    
                     return false;
                 }
 
-            if (visElement != null)
-            {
-                var children = _selectionSet.OfType<ObjectVM>().Where(iter => iter.IsDescendantOf(visElement)).ToList();
-                // Clearing IsSelected on selected descendants takes them out of the set, so only
-                // the outermost element stays selected.
-                children.ForEach((iter) => iter.IsSelected = false); //TI-13789: this should remove the children from the selection set
+                // Deselect children in subtree
+                _selectionSet.OfType<ObjectVM>().Where(iter => iter.IsDescendantOf(visElement)).ToList().ForEach(iter => iter.IsSelected = false);
             }
 
-            // The newest selection is placed first.
+
+            // New entries go to the front, so the first entry is always the most recent.
             _selectionSet.Insert(0, selObj);
             selObj.IsSelected = true;
 
             SafePlcApi.Current.MainVM.LibraryVM.SetDescriptionContent(null);
+
             return true;
         }
 
@@ -1585,53 +1546,55 @@ namespace SafePLC.MVVM.ViewModel.Document
             if (selObj.LogicalSelection != null)
                 selObj = selObj.LogicalSelection;
 
-            if (!_selectionSet.Contains(selObj)) return;
-
+            if (!_selectionSet.Contains(selObj))
+                return;
             _selectionSet.Remove(selObj);
-            selObj.IsSelected = false;
 
+            selObj.IsSelected = false;
             SafePlcApi.Current.MainVM.LibraryVM.SetDescriptionContent(null);
         }
 
         public void ClearSelSet(Predicate<ISelectionObj> keepSelected = null)
         {
-            if (!_selectionSet.Any()) return;
-            List<ISelectionObj> copyOfSelection = _selectionSet.ToList();
-            foreach (var iter in copyOfSelection)
+            if (!_selectionSet.Any())
+                return;
+
+            foreach (var iter in _selectionSet.ToList())
             {
-                if (keepSelected == null || !keepSelected(iter))
+                if (!(keepSelected != null && keepSelected(iter)))
                     RemoveFromSelSet(iter);
             }
         }
-
 
         public void ClearSelSet(List<ISelectionObj> keepSelected)
         {
-            if (!_selectionSet.Any()) return;
-            List<ISelectionObj> copyOfSelection = _selectionSet.ToList();
-            foreach (var iter in copyOfSelection)
+            if (!_selectionSet.Any())
+                return;
+
+            foreach (var iter in _selectionSet.ToList())
             {
-                // An entry is kept if it is in the list, or if a listed object resolves to it as
-                // its logical selection, as AddToSelSet does.
-                if (!keepSelected.Contains(iter) && !keepSelected.Any(obj => obj.LogicalSelection == iter))
+                // An entry is kept when it is in the list or is the logical selection of a listed
+                // item, which matches the swap done in AddToSelSet.
+                if (!(keepSelected.Contains(iter) || keepSelected.Any(obj => obj.LogicalSelection == iter)))
                     RemoveFromSelSet(iter);
             }
         }
-        #endregion // Selection
 
-        #region Property Observer
+        #endregion SelSet
+
+        #region Observers
 
         public void RegisterToVisualItemObserver(VisualElementVM itemVM)
         {
             if (_propertyObserver != null)
             {
-                // The element and all its visual child items are registered. Unregistering mirrors
-                // this one for one.
                 _propertyObserver.RegisterObject(itemVM);
-                    foreach (var child in itemVM.GetAllDescendantsAs<VisualChildItemVM>())
-                    {
-                        _propertyObserver.RegisterObject(child);
-                    }
+                // Descendant visual children are registered one by one, along with the item, so
+                // changes in nested parts are observed as well.
+                foreach (var obj in itemVM.GetAllDescendantsAs<VisualChildItemVM>())
+                {
+                    _propertyObserver.RegisterObject(obj);
+                }
             }
         }
 
@@ -1640,28 +1603,82 @@ namespace SafePLC.MVVM.ViewModel.Document
             if (_propertyObserver != null)
             {
                 _propertyObserver.UnregisterObject(itemVM);
-                    foreach (var child in itemVM.GetAllDescendantsAs<VisualChildItemVM>())
-                    {
-                        _propertyObserver.UnregisterObject(child);
-                    }
+                foreach (var obj in itemVM.GetAllDescendantsAs<VisualChildItemVM>())
+                {
+                    _propertyObserver.UnregisterObject(obj);
+                }
             }
         }
-        #endregion
+
+        #endregion Observers
+
+        #endregion Public methods
+
+        #region Private static data memebers
+
+        static bool opening;
+        static bool hasEncoder;
+        static bool encoderChecked;
+
+        #endregion Private static data memebers
+
+        #region Private instance data memebers
+
+        readonly LibraryVM _libraryVM;
+        SchemeVM _activeSchemeVM;
+        LogicalDeviceVM _activeMasterDevice;
+        LogicalDeviceVM _activeComplexDevice;
+        DocumentM _documentMForDafePMT = null;
+        bool _isDocumentDirty;
+
+        readonly VisualItemUpdaterObserver _propertyObserver;
+        bool _isLocked;
+
+        int _updatePropertyGridBatchModeCounter;
+        bool _updatePropertyGridCaptured;
+
+        DocumentPropertiesVM _documentProperties ;
+        ExportUsersRepositoryVM _exportUsersRepository;
+
+        string _tempFileName;
+        internal bool isExecutingDeviceInterfaceOpenCommand = false; //for not set dirty if user open configuration
+
+        #endregion Private instance data memebers
+
+        #region Private instance methods
 
         public override string DefaultNameIDS
         {
             get { return "IDS_New_Document"; }
         }
 
+        public string TempFileName
+        {
+            get
+            {
+                if (_tempFileName == null)
+                {
+                    // Made once per instance from the local time, to ten-thousandths of a second,
+                    // so the name stays the same for the life of the document.
+                    _tempFileName = "temp_" + DateTime.Now.ToString("yyyyMMddHHmmssffff");
+                }
+                return _tempFileName;
+            }
+        }
+
         public override string CheckChildForAttach(ObjectVM childVM)
         {
             string res = base.CheckChildForAttach(childVM);
-            if (res != null) return res;
+            if (res != null)
+                return res;
 
-            // A document can hold only one title block.
-            if (childVM is LogicalTitleVM && ChildrenVMReadOnly.OfType<LogicalTitleVM>().Any())
+            // Only one title block is allowed per document.
+            if (childVM != null && childVM is LogicalTitleVM)
             {
-                return LocalizationMgr.GetStringFormat("IDS_Error_Object_Can_Have_One_Instance_Child_Type", Name, childVM.GetType().ToString());
+                if (ChildrenVMReadOnly.OfType<LogicalTitleVM>().Any())
+                {
+                    return LocalizationMgr.GetStringFormat("IDS_Error_Object_Can_Have_One_Instance_Child_Type", Name, childVM.GetType().ToString());
+                }
             }
 
             return null;
@@ -1669,19 +1686,24 @@ namespace SafePLC.MVVM.ViewModel.Document
 
         protected override void OnChildDetached(ObjectVM detachedChild)
         {
-            if (this.ActiveSchemeVM == detachedChild)
+            // Same neighbour rule as OnChildRequestClose, for schemes detached by other means such
+            // as undo.
+            if (ActiveSchemeVM == detachedChild)
             {
-                // Same neighbour rule as in OnChildRequestClose: the previous scheme if the
-                // detached one was last, otherwise the next one.
                 if (SelectedSchemeIndex == Schemes.Count - 1)
+                {
                     SelectedSchemeIndex -= 1;
+                }
                 else
+                {
                     SelectedSchemeIndex += 1;
+                }
             }
-            
             if (Schemes.Contains(detachedChild))
+            {
                 Schemes.Remove(detachedChild);
-            if (_activeSchemeVM != null && Schemes.Contains(_activeSchemeVM))
+            }
+            if (Schemes.Contains(_activeSchemeVM))
                 SelectedSchemeIndex = Schemes.IndexOf(_activeSchemeVM);
         }
 
@@ -1689,14 +1711,15 @@ namespace SafePLC.MVVM.ViewModel.Document
         {
             base.OnPropertyChanged(propertyName);
 
-            // Device group changes update the library and properties even during undo or redo. The
-            // notifications below are skipped then.
             if (propertyName == "DeviceGroupId")
             {
-                Library.OnDeviceGroupChanged(DeviceGroupId);
+                Library.OnDeviceGroupChanged(this.DeviceGroupId);
                 UpdateLibraryView();
-                DocumentPropertiesVM.SetCurrentDevGroup(DeviceGroupId, UndoRoot.Current.IsUndoingOrRedoing);
+                DocumentPropertiesVM.SetCurrentDevGroup(this.DeviceGroupId, UndoRoot.Current.IsUndoingOrRedoing);
             }
+
+            // Title and scheme type flags are not raised again during undo or redo; the device
+            // group reload above still runs.
             if (UndoRoot.Current.IsUndoingOrRedoing)
                 return;
 
@@ -1704,90 +1727,97 @@ namespace SafePLC.MVVM.ViewModel.Document
             {
                 RaisePropertyChanged("Title");
             }
-
             if (propertyName == "ActiveSchemeVM")
             {
                 RaisePropertyChanged("IsActiveSchemeFunctionalOrGroup");
+                RaisePropertyChanged("IsActiveSchemeFastChannel");
             }
         }
 
         protected override bool DoMigrate()
         {
-            // call migrations of all children
+            // Migration runs in passes over all elements: resources, then requirements, then local
+            // properties, then state, so each step sees earlier results on every element.
+            var all = GetAllDescendantsAs<LogicalElementVM>().ToArray();
+            all.ForEach(logE => logE.MigrateResourcesByLibrary());
+            all.ForEach(logE => logE.MigrateRequirementsByLibrary());
 
-            LogicalElementVM[] allLogElVMs = GetAllDescendantsAs<LogicalElementVM>().ToArray();
-            allLogElVMs.ForEach(logE => logE.MigrateResourcesByLibrary());
-            allLogElVMs.ForEach(logE => logE.MigrateRequirementsByLibrary());
-            allLogElVMs.ForEach(logE => logE.UpdateLocalProperties());
-            allLogElVMs.ForEach(logE => logE.RefreshState(false));
+            all.ForEach(logE => logE.UpdateLocalProperties());
+            all.ForEach(logE => logE.RefreshState(false));
+
             return true;
         }
 
-        private void AddNewScheme(SchemeTypeM type)
+        void AddNewScheme(SchemeTypeM type)
         {
             AddScheme(type, true);
         }
 
-        private void AddScheme(SchemeTypeM type, bool bActivate)
+        void AddScheme(SchemeTypeM type, bool bActivate)
         {
             var scheme = new SchemeVM(type);
-            AttachChild(scheme);
 
+            AttachChild(scheme);
             if (bActivate)
                 SetActiveScheme(scheme);
         }
 
-        private void AddTitleItemExecute(LibraryElement chosenTitle)
+        void AddTitleItemExecute(LibraryElement chosenTitle)
         {
             string id = chosenTitle.Id;
 
-
-            if (LogicalTitleVM != null)
+            if (this.LogicalTitleVM != null)
             {
-                // Replacing an existing title block asks for confirmation. Any answer other than
-                // Yes cancels without an undo entry.
-                string message = LocalizationMgr.GetString("IDS_Sure_About_Replace") + "\n\n" + LogicalTitleVM.Name;
-                MessageBoxResult res = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(message, "IDS_Replace", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
-                if (res != MessageBoxResult.Yes)
+                string msg = LocalizationMgr.GetString("IDS_Sure_About_Replace")
+                           + "\n\n" + this.LogicalTitleVM.Name;
+                if (SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(msg, "IDS_Replace",
+                        MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                     return;
             }
 
-            // The undo command is opened before the delete, so removing the old title and adding
-            // the new one undo together.
+            // Deleting the old title and adding the new one fall into one undo command, so one
+            // undo brings back the old title; declining the prompt opens no command.
             Undo.NewUndoCommand("IDS_Undo_Add_Title");
 
-            if (LogicalTitleVM != null)
-                LogicalTitleVM.DoDelete(); // replace the title
+            if (this.LogicalTitleVM != null)
+                this.LogicalTitleVM.DoDelete();
 
-            // New title blocks are placed at a fixed point.
-            var createdViewModels = VisualElementVM.CreateItemViewModel(id, new Point(1980, 1440), SchemeTypeM.NotDefined, this).ToList();
-            // The result is used only when exactly one title item is created. Otherwise nothing is
-            // inserted.
-            if (createdViewModels.Count == 1 && createdViewModels.FirstOrDefault() is VisualTitleItemVM)
-            {
-                VisualTitleItemVM titleItemVM = (VisualTitleItemVM)createdViewModels.First();
-                LogicalTitleVM logTileVM = titleItemVM.LogicalElementVM as LogicalTitleVM;
-                if (logTileVM == null) return;
+            // The title is created at canvas point (1980, 1440) with no scheme type, then put into
+            // the sheets by InsertVisualsIntoSheets.
+            var visItems = VisualElementVM.CreateItemViewModel(id, new Point(1980, 1440.0), SchemeTypeM.NotDefined, this).ToList();
+            // Quits unless the library item creates exactly one title visual with a logical title.
+            if (visItems.Count() != 1 || !(visItems.FirstOrDefault() is VisualTitleItemVM))
+                return;
 
-                logTileVM.UpdateProperties(false);
-                logTileVM.SetVisualChildPattern(titleItemVM);
-                logTileVM.InsertVisualsIntoSheets(this);
-                RaisePropertyChanged("LogicalTitleVM");
-            }
+            var visTitleVM = (VisualTitleItemVM)visItems.First();
+            var logTitleVM = visTitleVM.LogicalElementVM as LogicalTitleVM;
+            if (logTitleVM == null)
+                return;
+
+            logTitleVM.UpdateProperties();
+            logTitleVM.SetVisualChildPattern(visTitleVM);
+            logTitleVM.InsertVisualsIntoSheets(this);
+
+            RaisePropertyChanged("LogicalTitleVM");
         }
+
         private void OnLockedChanged()
         {
-            // The grid is refreshed so its editors reflect the new lock state.
+            // A lock change alters which properties can be edited, so the grid is rebuilt and
+            // every lock-related property is raised.
             UpdatePropertyGrid();
             RaisePropertyChanged("IsLocked");
             RaisePropertyChanged("CanWrite");
             RaisePropertyChanged("HasPassword");
             RaisePropertyChanged("LockedBy");
-            RaisePropertyChanged("IsHide");
         }
-        /// <summary>
-        /// Static, so one timer is shared by all open documents.
-        /// </summary>
-        private static System.Windows.Forms.Timer replaceDeviceTimer;
+
+        #endregion Private instance methods
+
+        public void setHide(bool val)
+        {
+            ModelAsDocumentM.SetHide(val);
+            OnLockedChanged();
+        }
     }
 }

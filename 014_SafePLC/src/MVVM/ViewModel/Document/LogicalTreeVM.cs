@@ -1,84 +1,88 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-
 using SafePLC.Core;
-using SafePLC.Core.Interfaces;
-
 using SafePLC.Core.Commands;
+using SafePLC.Core.Interfaces;
 using SafePLC.Core.UndoFw;
 using SafePLC.MVVM.Model;
 using SafePLC.MVVM.Model.ResourceChecker;
 using SafePLC.MVVM.ViewModel.Document.Base;
-using SafePLC.MVVM.Model.ScopeVariableCheck;
 
 namespace SafePLC.MVVM.ViewModel.Document
 {
-    // View model of logical tree
     internal class LogicalTreeVM : ObjectVM, IHasResourceCheckerVM, ILogicalTree
     {
+        #region Constructor.
+
         /// <summary>
-        /// The tree listens to its own checker so it can rerun auto-connect when resources change.
+        /// The subscription is made only if a checker exists at construction time.
         /// </summary>
         public LogicalTreeVM(LogicalTreeM logicalTreeM, Dictionary<ICloneableObj, IObjectVM> modelToViewModelMap)
-            : base(logicalTreeM, modelToViewModelMap)
+            : base(logicalTreeM, modelToViewModelMap, false)
         {
             if (ResourceChecker != null)
-            {
                 ResourceChecker.ResourceCheckerChangedEvent += ResourceCheckerWasModifiedEvent;
+        }
+
+        #endregion
+
+        #region Public.
+
+        public LogicalTreeM ModelAsLogicalTreeM { get { return (LogicalTreeM) Model; } }
+
+        private bool _isInPmtStructureMode;
+        private Browser.BrowserStructureProvider _pmtStructureProvider;
+
+        /// <summary>
+        /// In PMT structure mode the browser shows the tree as the PMT export groups it (device
+        /// folders with their exportable elements) instead of the logical tree.
+        /// </summary>
+        public bool IsInPmtStructureMode
+        {
+            get { return _isInPmtStructureMode; }
+            set
+            {
+                if (_isInPmtStructureMode == value)
+                    return;
+                _isInPmtStructureMode = value;
+                _pmtStructureProvider = null;
+                RaisePropertyChanged("IsInPmtStructureMode");
+                RaisePropertyChanged("ChildrenForBrowser");
             }
         }
 
         /// <summary>
-        /// Model object as LogicalTreeM
+        /// The PMT export structure in PMT structure mode (when the library system is at hand),
+        /// else the logical tree's children.
         /// </summary>
-        public LogicalTreeM ModelAsLogicalTreeM
-        {
-            get { return (LogicalTreeM)Model; }
-        }
-
-        /// <summary>
-        /// Used ResourceChecker 
-        /// </summary>
-        public ResourceCheckerM ResourceChecker
-        {
-            get { return ModelAsLogicalTreeM.ResourceChecker; }
-        }
-
-        /// <summary>
-        /// Element icon
-        /// </summary>
-        public override ImageSource Icon
-        {
-            get { return Branding.Icon_Network_32; }
-        }
-
-        /// <summary>
-        /// default name of element 
-        /// </summary>
-        public override string DefaultNameIDS
+        public override System.ComponentModel.ICollectionView ChildrenForBrowser
         {
             get
             {
-                // The tree is named after the network mode, which is why the mode change raises
-                // the name properties.
-                if (RootDocument != null && RootDocument.IsGlobalNetworkMode)
-                {
-                    return "IDS_Global_Network";
-                }
-                return "IDS_LogicalTree";
+                var libraryHandler = SafePlcApi.Current.LibraryHandler;
+                if (!IsInPmtStructureMode || libraryHandler == null)
+                    return base.ChildrenForBrowser;
+                if (_pmtStructureProvider == null)
+                    _pmtStructureProvider = new Browser.BrowserStructureProvider(this, libraryHandler.LibrarySystem);
+                return _pmtStructureProvider.GetBrowserStructure(Browser.BrowserStructureTypes.PmtExport);
             }
         }
 
+        public ResourceCheckerM ResourceChecker { get { return ModelAsLogicalTreeM.ResourceChecker; } }
+
+        public override ImageSource Icon { get { return Branding.Icon_Network_32; } }
 
         /// <summary>
-        /// collection of master devices 
-        /// commected to this logical tree
+        /// The display name follows the document's mode. OnGlobalNetworkModeChanged re-raises the
+        /// name properties when the mode flips.
         /// </summary>
+        public override string DefaultNameIDS { get { DocumentVM doc = RootDocument; return doc != null && doc.IsGlobalNetworkMode ? "IDS_Global_Network" : "IDS_LogicalTree"; }}
+
         public IEnumerable<LogicalDeviceVM> MasterDevicesVMWithDummy
         {
             get { return ChildrenVMReadOnly.OfType<LogicalDeviceVM>(); }
@@ -89,1119 +93,754 @@ namespace SafePLC.MVVM.ViewModel.Document
             get { return ChildrenVMReadOnly.OfType<LogicalDeviceVM>().Where(dev => !dev.IsDummyDevice); }
         }
 
-        /// <summary>
-        /// collection of master devices
-        /// commected to this logical tree without dummy
-        /// if this collection is empty return collection
-        /// with dummy device
-        /// </summary>
         public IEnumerable<LogicalDeviceVM> DummyXorMasterDevicesVM
         {
             get
             {
-                IEnumerable<LogicalDeviceVM> realMasterDevices = RealMasterDevicesVM;
-                if (realMasterDevices.Any())
-                {
-                    return realMasterDevices;
-                }
-                else
-                {
-                    return MasterDevicesVMWithDummy;
-                }
+                IEnumerable<LogicalDeviceVM> realDevices = RealMasterDevicesVM;
+                // Real masters when there are any; otherwise all masters, which is the placeholder
+                // if one exists.
+                return realDevices.Any() ? realDevices : MasterDevicesVMWithDummy;
             }
         }
 
-        /// <summary>
-        /// if logical tree containe the device to device
-        /// netowrk return network, else return null
-        /// </summary>
         public NetworkVM MasterToMasterNetwork
         {
-            get
-            {
-                return ChildrenVMReadOnly.OfType<NetworkVM>().FirstOrDefault(net => net.NetworkKind == "MasterToMaster");
-            }
+            // This finds the first child network whose kind is MasterToMaster, or null.
+            get { return ChildrenVMReadOnly.OfType<NetworkVM>().FirstOrDefault(net => net.NetworkKind == "MasterToMaster"); }
         }
+
+        public override bool CanBeDeletedByUser { get { return false; } }
+
+        public override bool IsDocSelSetFriendly { get { return true; } }
+
+        public override Type[] SupportedChildTypes { get { return new[] {typeof (LogicalDeviceVM), typeof (NetworkVM)}; } }
+
+        public IEnumerable<IHasResourceCheckerVM> ObjectsWithResourceChecker { get { return GetObjectsWithResourceChecker().ToArray(); } }
 
         /// <summary>
-        /// return false, because this element can not be deleted from docuent by user
+        /// Copied to an array, so callers get a snapshot of the devices, not a live query.
         /// </summary>
-        public override bool CanBeDeletedByUser
-        {
-            get
-            {
-                return false;
-            }
-        }
+        public ILogicalDeviceVM[] LogicalDevices { get { return DummyXorMasterDevicesVM.Cast<ILogicalDeviceVM>().ToArray(); }}
 
-        /// <summary>
-        /// return true, beacuse this element is friendly to DocumentVM.SeletionSet 
-        /// </summary>
-        public override bool IsDocSelSetFriendly
-        {
-            get
-            {
-                return true;
-            }
-        }
+        #region Overrides.
 
-        /// <summary>
-        /// Returns types of objects, which can be attach to this object
-        /// </summary>
-        public override Type[] SupportedChildTypes
-        {
-            get { return new Type[] { typeof(LogicalDeviceVM), typeof(NetworkVM) }; }
-        }
-
-        /// <summary>
-        /// Returns a snapshot: this tree first, then the real masters. The dummy is never included.
-        /// </summary>
-        public IEnumerable<IHasResourceCheckerVM> ObjectsWithResourceChecker
-        {
-            get { return GetObjectsWithResourceChecker().ToArray(); }
-        }
-
-        public ILogicalDeviceVM[] LogicalDevices
-        {
-            get { return DummyXorMasterDevicesVM.Cast<ILogicalDeviceVM>().ToArray(); }
-        }
-
-        /// <summary>
-        /// Only master devices may be attached directly. Logical elements must also meet their
-        /// requirements against this tree's checker.
-        /// </summary>
         public override string CheckChildForAttach(ObjectVM childVM)
         {
-            string ret = base.CheckChildForAttach(childVM);
+            string errorMessage = base.CheckChildForAttach(childVM);
+            if (errorMessage != null)
+                return errorMessage;
 
-            if(ret != null)
+            LogicalDeviceVM deviceVM = childVM as LogicalDeviceVM;
+            // Only master devices may be direct children; slaves and complex devices belong under
+            // a master.
+            if(deviceVM != null && deviceVM.DevType != LogicalDeviceTypeM.Master)
+                return LocalizationMgr.GetStringFormat("IDS_Error_Object_Can_Have_Types_Of_Children", Name, LocalizationMgr.GetString("IDS_Master_Device", true));
+
+            LogicalElementVM logElementVM = childVM as LogicalElementVM;
+            if (logElementVM != null)
             {
-                return ret;
+                string resError;
+                // The element's requirements are checked against the tree's checker only when a
+                // document with a checker exists.
+                if (RootDocument != null && RootDocument.LogicalTreeVM != null && RootDocument.LogicalTreeVM.ResourceChecker != null && 
+                    !LogicalElementVM.CheckRequirements(RootDocument.LogicalTreeVM, logElementVM, out resError, true))
+                    return resError;
             }
 
-            if (childVM is LogicalDeviceVM && ((LogicalDeviceVM)childVM).DevType != LogicalDeviceTypeM.Master)
-            {
-                return LocalizationMgr.GetStringFormat("IDS_Error_Object_Can_Have_Types_Of_Children", 
-                                                       Name,
-                                                       LocalizationMgr.GetString("IDS_Master_Device", true)
-                                                       );
-            }
-
-            LogicalElementVM logicalChild = childVM as LogicalElementVM;
-
-            // The requirement check is skipped when the document or its checker is not available.
-            if (logicalChild != null && RootDocument != null && RootDocument.LogicalTreeVM != null && RootDocument.LogicalTreeVM.ResourceChecker != null)
-            {
-                string errorMessage;
-                // we need to test if all requirements are met (if some resource does't exists
-                // or if some error apears)
-                if (!LogicalElementVM.CheckRequirements(RootDocument.LogicalTreeVM, logicalChild, out errorMessage, true))
-                {
-                    return errorMessage;
-                }
-            }
             return null;
         }
 
-        /// <summary>
-        /// get the dummy deice from logical tree if exists
-        /// if not exists retrun null
-        /// </summary>
-        /// <returns></returns>
         public LogicalDeviceVM GetDummyDevice()
         {
             return MasterDevicesVMWithDummy.FirstOrDefault(dev => dev.IsDummyDevice);
         }
 
-        /// <summary>
-        /// add new child to logical tree
-        /// </summary>
-        /// <param name="childM"></param>
-        /// <param name="visualChildrenVM"></param>
-        /// <returns></returns>
         public bool AddLogicalElement(LogicalElementM childM, IEnumerable<VisualItemVM> visualChildrenVM)
         {
+            Debug.Assert(childM != null);
             if (childM != null)
             {
-                IEnumerable<LogicalDeviceVM> masters = MasterDevicesVMWithDummy;
+                IEnumerable<LogicalDeviceVM> allMasters = MasterDevicesVMWithDummy;
 
-                //prepare dictionary: keys = models, values = corresponding ViewModels
+                //visual childs are in the DevicesLibrary.
                 Dictionary<ICloneableObj, IObjectVM> dicVisChildren = new Dictionary<ICloneableObj, IObjectVM>();
-
-                foreach (VisualItemVM visChild in visualChildrenVM)
+                // Models from the visual items and all their descendants are keyed together. A
+                // model that appears twice makes Add throw.
+                foreach (VisualItemVM visChildVM in visualChildrenVM)
                 {
-                    dicVisChildren.Add(visChild.Model, visChild);
-
-                    foreach (ObjectVM descendant in visChild.GetAllDescendantsAs<ObjectVM>())
-                    {
-                        dicVisChildren.Add(descendant.Model, descendant);
-                    }
+                    dicVisChildren.Add((ICloneableObj)visChildVM.Model, visChildVM);
+                    foreach (ObjectVM visChildChild in visChildVM.GetAllDescendantsAs<ObjectVM>())
+                        dicVisChildren.Add((ICloneableObj)visChildChild.Model, visChildChild);
                 }
 
-                var logicalDeviceM = childM as LogicalDeviceM;
-                if (logicalDeviceM != null
-                    && logicalDeviceM.DevType == LogicalDeviceTypeM.Master) // child is master device
+                LogicalDeviceM logDeviceM = childM as LogicalDeviceM;
+
+                //Master devices.
+                if (logDeviceM != null && logDeviceM.DevType == LogicalDeviceTypeM.Master)
                 {
-                    var droppedDevModel = (LogicalDeviceM)childM; // device is in tree ...
+                    LogicalDeviceM masterDevM = (LogicalDeviceM)childM;
+                    LogicalDeviceVM dropDevVM = null;
 
-                    LogicalDeviceVM dropMasterDevVM = null;
-
-                    // During a device group change, the device to replace comes from the command,
-                    // not from the drop position.
-                    if(Commands.Commands.ChangeDevGroupCommand.IsExecuting)
+                    if (Commands.ChangeDevGroupCommand.IsExecuting)
                     {
-                        ChangeDevGroupCommand changeDevGroupCommand = (ChangeDevGroupCommand)Commands.Commands.ChangeDevGroupCommand;
-
-                        if(changeDevGroupCommand.JustReplacingDevice != null)
-                        {
-                            dropMasterDevVM = changeDevGroupCommand.JustReplacingDevice;
-                        }
+                        ChangeDevGroupCommand changeGroup = (ChangeDevGroupCommand)Commands.ChangeDevGroupCommand;
+                        if (changeGroup.JustReplacingDevice != null)
+                            dropDevVM = changeGroup.JustReplacingDevice;
                     }
                     else
+                        dropDevVM = FindDeviceOnDropPosition(visualChildrenVM, LogicalDeviceTypeM.Master);
+
+                    // This records whether the target came from the drop or the command, before
+                    // the single-mode rule below may override it.
+                    bool replaceDeviceByMouseDropped = dropDevVM != null;
+                    
+                    if (!RootDocument.IsGlobalNetworkMode)
                     {
-                        // find the master device on the drop position 
-                        //and set it as device to replace
-                       dropMasterDevVM = FindDeviceOnDropPosition(visualChildrenVM, LogicalDeviceTypeM.Master);
+                        // Outside global network mode, the first master (placeholder or real)
+                        // always becomes the target. A single-master document therefore replaces
+                        // its device and never gains a second master this way.
+                        LogicalDeviceVM dummy = allMasters.FirstOrDefault();
+                        if (dummy != null)
+                            dropDevVM = dummy;
                     }
-
-                    // Recorded before local mode redirects the target. It tells whether the user
-                    // dropped onto a device, which decides the default dialog choice.
-                    bool justReplacingDevice = dropMasterDevVM != null;
-
-                    // In local mode the first master, dummy included, is always the target,
-                    // whatever the drop position.
-                    if (!RootDocument.IsGlobalNetworkMode) // local network allows only one master
+                    
+                    bool replaceDevice = false;
+                    if (dropDevVM != null)
                     {
-                        LogicalDeviceVM realMaster = masters.FirstOrDefault();
-
-                        if(realMaster != null)
+                        // No question is asked when a replace or change-group command is running,
+                        // or when the target is the placeholder.
+                        replaceDevice = Commands.ReplaceDeviceCommand.IsExecuting || dropDevVM.IsDummyDevice || Commands.ChangeDevGroupCommand.IsExecuting;
+                        if (!replaceDevice)
                         {
-                            dropMasterDevVM = realMaster;
-                        }
-                    }
-
-                    bool replaceMasterDeivce = false;
-
-                    if (dropMasterDevVM != null)
-                    {
-                        // No confirmation is asked when a replace or group change command is
-                        // running, or when the target is the dummy.
-                        replaceMasterDeivce = Commands.Commands.ReplaceDeviceCommand.IsExecuting 
-                                              || dropMasterDevVM.IsDummyDevice
-                                              || Commands.Commands.ChangeDevGroupCommand.IsExecuting;
-
-                        if(!replaceMasterDeivce)
-                        {
-                            // The choice between replacing and switching to global network is
-                            // offered only with exactly one real master and when both devices
-                            // support MasterToMaster. Otherwise the user confirms the replace.
-                            if(RealMasterDevicesVM.Count() == 1 
-                                && RealMasterDevicesVM.First().IsNetworkSupported("MasterToMaster")
-                                && droppedDevModel.IsNetworkSupported("MasterToMaster"))
+                            //If just there is only one real master device and one device supports the network, offers enable the global network.
+                            if (RealMasterDevicesVM.Count() == 1 && RealMasterDevicesVM.First().IsNetworkSupported("MasterToMaster") && masterDevM.IsNetworkSupported("MasterToMaster"))
                             {
-                                string[] masterActions = new string[2]
-                                {
-                                    LocalizationMgr.GetString("IDS_Replace", true) + " " + dropMasterDevVM.Name,
-                                    LocalizationMgr.GetString("IDS_Enable_Global_Network", true),
-                                };
-
-                                // Dropping onto a device preselects Replace; dropping elsewhere
-                                // preselects global network.
-                                int defaultSelected = justReplacingDevice ? 0 : 1;
-
-                                int? selectedIndex = SafePlcApi.Current.SimpleDialogProvider.
-                                        ShowSingleSelectionListBox("IDS_Select_The_Action",
-                                                                    "IDS_Select_The_Action_You_Want_Perform",
-                                                                    masterActions,
-                                                                    defaultSelected);
-
-                                // Closing the dialog without a choice aborts the drop.
-                                if(selectedIndex == null)
-                                {
+                                string[] actionsStrings = {LocalizationMgr.GetString("IDS_Replace", true) + " " + dropDevVM.Name, LocalizationMgr.GetString("IDS_Enable_Global_Network", true)};
+                                // The preselected entry is 0 (replace) when the drop landed on a
+                                // device, otherwise 1 (enable global network). A null result means
+                                // the dialog was dismissed, and nothing is added.
+                                int? action = SafePlcApi.Current.SimpleDialogProvider.ShowSingleSelectionListBox("IDS_Select_The_Action", "IDS_Select_The_Action_You_Want_Perform", actionsStrings, replaceDeviceByMouseDropped ? 0 : 1);
+                                if (!action.HasValue)
                                     return false;
-                                }
-                                else if(selectedIndex == 0)
-                                {
-                                    replaceMasterDeivce = true;
-
-                                    DocumentVM mainDocument = MainVM.Singleton.DocVM.RootDocument;
-
-                                    if(mainDocument != null)
-                                    {
-                                        string masterDevLibrarayObjId = mainDocument.ActiveMasterDevice.LibraryId;
-                                        // The core library ID is the text before the first "_FW".
-                                        // Example: "ABC_FW12" gives "ABC". An ID without "_FW" is
-                                        // used whole.
-                                        int releaseNameIndex = masterDevLibrarayObjId.IndexOf("_FW");
-
-                                        string masterDevCoreLibId;
-                                        if (releaseNameIndex >= 0)
-                                        {
-                                            masterDevCoreLibId = masterDevLibrarayObjId.Remove(releaseNameIndex);
-                                        }
-                                        else
-                                        {
-                                            masterDevCoreLibId = mainDocument.ActiveMasterDevice.LibraryId;
-                                        }
-
-                                        string droppedDevLibraryObjId = droppedDevModel.ElementData.LibraryObjectId;
-                                        int releaseNameIndex2 = droppedDevLibraryObjId.IndexOf("_FW");
-
-                                        string droppedDevCoreLibId;
-                                        if (releaseNameIndex2 >= 0)
-                                        {
-                                            droppedDevCoreLibId = droppedDevLibraryObjId.Remove(releaseNameIndex2);
-                                        }
-                                        else
-                                        {
-                                            droppedDevCoreLibId = droppedDevModel.ElementData.LibraryObjectId;
-                                        }
-
-                                        // The CRC warning is shown only for the same core device
-                                        // when at least one side carries an "_FW" part. No keeps
-                                        // replaceMasterDeivce false, so the drop goes on to the
-                                        // add branch below.
-                                        if(masterDevCoreLibId == droppedDevCoreLibId
-                                                && (releaseNameIndex >= 0 || releaseNameIndex2 >= 0))
-                                        {
-                                            MessageBoxResult crcResult =
-                                                        SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(
-                                                            "IDS_CRC_Change",
-                                                            "IDS_Replace",
-                                                            MessageBoxButton.YesNo,
-                                                            MessageBoxImage.Exclamation);
-
-                                            if(crcResult == MessageBoxResult.No)
-                                            {
-                                                replaceMasterDeivce = false;
-                                            }
-                                        }
-                                    }
-                                }
-                                else if(selectedIndex == 1)
-                                {
-                                    // If switching to global network fails, the drop is aborted.
-                                    // If it succeeds, the device is added below as an extra
-                                    // master.
-                                    if(!RootDocument.SetGlobalNetworkMode(true, lastRealMaster: null))
-                                    {
-                                        return false;
-                                    }
-                                }
+                                // Picking "enable global network" leaves replaceDevice false, so
+                                // the device is added below as an extra master once the mode is
+                                // on.
+                                if (action.GetValueOrDefault() == 0)
+                                    replaceDevice = true;
+                                else if (action.GetValueOrDefault() == 1 && !RootDocument.SetGlobalNetworkMode(true))
+                                    return false;
                             }
                             else
                             {
-                                string[] msgText = { LocalizationMgr.GetString("IDS_Sure_About_Replace", true) + "\n\n" + dropMasterDevVM.Name };
-
-                                MessageBoxResult answer = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(msgText[0],
-                                                                                                                  "IDS_Replace",
-                                                                                                                  MessageBoxButton.YesNo,
-                                                                                                                  MessageBoxImage.Exclamation);
-                                // Yes replaces. Any other answer leaves replaceMasterDeivce false,
-                                // and the device is then added only if the add branch below
-                                // applies.
-                                if (answer == MessageBoxResult.Yes || answer == MessageBoxResult.OK)
-                                {
-                                    replaceMasterDeivce = true;
-                                }
-                                else if (answer == MessageBoxResult.Cancel)
-                                {
+                                string questionMessage = LocalizationMgr.GetString("IDS_Sure_About_Replace", true) + "\n\n" + dropDevVM.Name;
+                                MessageBoxResult result = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(questionMessage, "IDS_Replace", MessageBoxButton.YesNo, MessageBoxImage.Warning);
+                                // With YesNo buttons, a No answer falls through to the add step.
+                                // That step adds only in global mode or for a placeholder;
+                                // otherwise the method returns false.
+                                if(result == MessageBoxResult.Yes || result == MessageBoxResult.OK)
+                                    replaceDevice = true;
+                                else if (result == MessageBoxResult.Cancel)
                                     return false;
-                                }
                             }
-
-
                         }
                     }
+                    
+                    if (replaceDevice)
+                        return ReplaceMasterDevice(masterDevM, dicVisChildren, dropDevVM);
 
-                    if (replaceMasterDeivce) // but we must replace it
-                    {
-                        return ReplaceMasterDevice(droppedDevModel, dicVisChildren, dropMasterDevVM);
-                    }
-                    else if (RootDocument.IsGlobalNetworkMode || droppedDevModel.IsDummyDevice) // else if network is not local -> can has more master devices
-                    {
-                        return AddMasterDevice(droppedDevModel, dicVisChildren);
-                    }
+                    // In single-device mode, a real master that did not replace anything is not
+                    // added.
+                    if (RootDocument.IsGlobalNetworkMode || masterDevM.IsDummyDevice)
+                        return AddMasterDevice(masterDevM, dicVisChildren);
                 }
-                else if (logicalDeviceM != null 
-                    && logicalDeviceM.DevType == LogicalDeviceTypeM.Slave) // child is slave device
+                    //Slave devices.
+                else if (logDeviceM != null && logDeviceM.DevType == LogicalDeviceTypeM.Slave)
                 {
-                    // slave device can not be dropped at logical tree, if there is no master device
-                    if (masters.Any())
+                    if (allMasters.Any())
                     {
-                        LogicalDeviceVM rootMaster = null;
-                        LogicalDeviceVM dropSlaveDevVM = null;
+                        LogicalDeviceVM rootDev = null;
+                        LogicalDeviceVM dropDevVM = null;
 
-                        if (Commands.Commands.ChangeDevGroupCommand.IsExecuting)
+                        // During a change-group command, the device being replaced and its root
+                        // master come from the command, not from the drop position.
+                        if (Commands.ChangeDevGroupCommand.IsExecuting)
                         {
-                            ChangeDevGroupCommand changeDevGroupCommand = (ChangeDevGroupCommand)Commands.Commands.ChangeDevGroupCommand;
-
-                            if (changeDevGroupCommand.JustReplacingDevice != null)
+                            ChangeDevGroupCommand changeGroup = (ChangeDevGroupCommand) Commands.ChangeDevGroupCommand;
+                            if (changeGroup.JustReplacingDevice != null)
                             {
-                                dropSlaveDevVM = changeDevGroupCommand.JustReplacingDevice;
-                                rootMaster = dropSlaveDevVM.RootAsMasterDevice;
+                                dropDevVM = changeGroup.JustReplacingDevice;
+                                rootDev = dropDevVM.RootAsMasterDevice;
                             }
                         }
                         else
                         {
-                            // Outside a group change, the master is found from the active sheet's
-                            // owner.
                             ISheetOwnerVM owner = RootDocument.ActiveSchemeVM.ActiveSheetVM.Owner;
-
                             if (owner != null)
-                            {
-                                rootMaster = owner.RootAsMasterDevice;
-                            }
-
-                            // find the device on the drop position and set it as
-                            //device to replace
-                            dropSlaveDevVM = FindDeviceOnDropPosition(visualChildrenVM, LogicalDeviceTypeM.Slave);
+                                rootDev = owner.RootAsMasterDevice;
+                            dropDevVM = FindDeviceOnDropPosition(visualChildrenVM, LogicalDeviceTypeM.Slave);
                         }
 
-                        if (rootMaster == null)
+                        bool replaceDevice = false;
+                        if (dropDevVM != null)
                         {
-                            return false;
-                        }
-
-                        bool replaceSlaveDevice = false;
-
-                        // A device group change, a replace command or a library update replaces
-                        // without asking.
-                        if (dropSlaveDevVM != null)
-                        {
-                            replaceSlaveDevice = Commands.Commands.ReplaceDeviceCommand.IsExecuting
-                                                    || Commands.Commands.ChangeDevGroupCommand.IsExecuting
-                                                    || Commands.Commands.ReplaceDeviceCommand.ReplaceDeviceOnLibUpdate;
-                            if (!replaceSlaveDevice)
+                            // Slaves are never swapped silently just because the target is a
+                            // placeholder; without a running command, the user is always asked.
+                            replaceDevice = Commands.ReplaceDeviceCommand.IsExecuting || Commands.ChangeDevGroupCommand.IsExecuting;
+                            if (!replaceDevice)
                             {
-                                string[] msgText = { LocalizationMgr.GetString("IDS_Sure_About_Replace", true) + "\n\n" + dropSlaveDevVM.Name };
-
-                                MessageBoxResult answer =
-                                            SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(msgText[0],
-                                                                                                    "IDS_Replace",
-                                                                                                    MessageBoxButton.YesNoCancel,
-                                                                                                    MessageBoxImage.Exclamation);
-
-                                // Yes replaces, No adds the dropped slave next to the existing
-                                // one, and Cancel aborts.
-                                if (answer == MessageBoxResult.Yes)
-                                {
-                                    replaceSlaveDevice = true;
-                                }
-                                else if (answer == MessageBoxResult.Cancel)
-                                {
+                                string questionMessage = LocalizationMgr.GetString("IDS_Sure_About_Replace", true) + "\n\n" + dropDevVM.Name;
+                                MessageBoxResult result = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(questionMessage, "IDS_Replace", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
+                                if(result == MessageBoxResult.Yes)
+                                    replaceDevice = true;
+                                else if (result == MessageBoxResult.Cancel)
                                     return false;
-                                }
                             }
                         }
+                        LogicalDeviceM slaveDevM = childM as LogicalDeviceM;
+                        if (replaceDevice)
+                            return ReplaceSlaveDevice(rootDev, slaveDevM, dicVisChildren, dropDevVM);
 
-                        var priorityDroppedDevModel = childM as LogicalDeviceM;
-                        if (replaceSlaveDevice) // but we must replace it
-                        {
-                            return ReplaceSlaveDevice(rootMaster, priorityDroppedDevModel, dicVisChildren, dropSlaveDevVM);
-                        }
-                        // else add slave device to tree
-                        LogicalDeviceVM newSlaveDevice = new LogicalDeviceVM(RootDocument, 
-                                                                            priorityDroppedDevModel, 
-                                                                            dicVisChildren);
-                        if(!rootMaster.AttachChild(newSlaveDevice))
-                        {
+                        if (rootDev == null)
                             return false;
-                        }
-
+                        LogicalDeviceVM deviceVM = new LogicalDeviceVM(RootDocument, slaveDevM, dicVisChildren, false);
+                        if (!rootDev.AttachChild(deviceVM, true))
+                            return false;
                         return true;
                     }
                 }
-                else if (logicalDeviceM != null 
-                    && logicalDeviceM.DevType == LogicalDeviceTypeM.Complex) // child is complex device
+                    //Complex devices.
+                else if (logDeviceM != null && logDeviceM.DevType == LogicalDeviceTypeM.Complex)
                 {
-                    // slave device can not be dropped at logical tree, if there is no master device
-                    if (masters.Any())
+                    if (allMasters.Any())
                     {
-                        // complex device has some strict dependatnt devices, so it can be
-                        // added only into right place
                         ISheetOwnerVM owner = RootDocument.ActiveSchemeVM.ActiveSheetVM.Owner;
-
                         if (owner != null)
                         {
-                            LogicalDeviceVM rootMaster = owner.RootAsMasterDevice;
-                            var priorityDroppedDevModel = (LogicalDeviceM)childM;
+                            LogicalDeviceVM rootDev = owner.RootAsMasterDevice;
+                            LogicalDeviceM complexDevM = childM as LogicalDeviceM;
 
-                            // find the device on the drop position and set it as
-                            //device to replace
-                            LogicalDeviceVM dropComplexDevVM = FindDeviceOnDropPosition(visualChildrenVM,
-                                                                                         LogicalDeviceTypeM.Complex);
-                            bool replaceComplexDevice = false;
-                            // A replace is considered only when the dropped model has no
-                            // ComplexProfileCache.
-                            if (dropComplexDevVM != null && priorityDroppedDevModel.ComplexProfileCache == null)
+                            LogicalDeviceVM dropDevVM = FindDeviceOnDropPosition(visualChildrenVM, LogicalDeviceTypeM.Complex);
+                            bool replaceDevice = false;
+                            // Replacement is considered only when the dropped complex device has
+                            // no ComplexProfileCache; otherwise it is always added as a new child.
+                            if (dropDevVM != null && complexDevM.ComplexProfileCache == null)
                             {
-                                replaceComplexDevice = Commands.Commands.ReplaceDeviceCommand.IsExecuting;
-                                if (!replaceComplexDevice)
+                                replaceDevice = Commands.ReplaceDeviceCommand.IsExecuting;
+                                if (!replaceDevice)
                                 {
-                                    string[] msgText = { LocalizationMgr.GetString("IDS_Sure_About_Replace", true) + "\n\n" + dropComplexDevVM.Name };
-
-                                    MessageBoxResult answer =
-                                                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(msgText[0],
-                                                                                                        "IDS_Replace",
-                                                                                                        MessageBoxButton.YesNoCancel,
-                                                                                                        MessageBoxImage.Exclamation);
-
-                                    if (answer == MessageBoxResult.Yes)
-                                    {
-                                        replaceComplexDevice = true;
-                                    }
-                                    else if (answer == MessageBoxResult.Cancel)
-                                    {
+                                    string questionMessage = LocalizationMgr.GetString("IDS_Sure_About_Replace", true) + "\n\n" + dropDevVM.Name;
+                                    MessageBoxResult result = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(questionMessage, "IDS_Replace", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
+                                    if (result == MessageBoxResult.Yes)
+                                        replaceDevice = true;
+                                    else if (result == MessageBoxResult.Cancel)
                                         return false;
-                                    }
                                 }
                             }
-                            if (replaceComplexDevice) // but we must replace it
-                            {
-                                return ReplaceComplexDevice(rootMaster, priorityDroppedDevModel, dicVisChildren, dropComplexDevVM);
-                            }
-                            // else add slave device to tree
-                            LogicalDeviceVM newSlaveDevice = new LogicalDeviceVM(RootDocument,
-                                                                                priorityDroppedDevModel,
-                                                                                dicVisChildren,
-                                                                                true);
+                            if (replaceDevice)
+                                return ReplaceComplexDevice(rootDev, complexDevM, dicVisChildren, dropDevVM);
 
-                            if(!rootMaster.AttachChild(newSlaveDevice))
-                            {
+                            LogicalDeviceVM deviceVM = new LogicalDeviceVM(RootDocument, complexDevM, dicVisChildren, true);
+                            if (!rootDev.AttachChild(deviceVM, true))
                                 return false;
-                            }
                             return true;
                         }
                     }
                 }
-                else if(childM is LogicalItemM)
+                    //Logical items.
+                else if (childM is LogicalItemM)
                 {
-                    SchemeVM activeScheme = RootDocument.ActiveSchemeVM;
-
-                    if (activeScheme == null)
-                    {
+                    SchemeVM schemeVM = RootDocument.ActiveSchemeVM;
+                    if (schemeVM == null)
                         return false;
-                    }
 
-                    // find the best place for logical item
-                    IObjectVM parentOfLogicalItem = null;
+                    //The owner for the char.
+                    IObjectVM owner = null;
+                    if (schemeVM.ActiveSheetVM != null)
+                        owner = RootDocument.ActiveSchemeVM.ActiveSheetVM.Owner;
 
-                    if (activeScheme.ActiveSheetVM != null)
-                    {
-                        parentOfLogicalItem = RootDocument.ActiveSchemeVM.ActiveSheetVM.Owner;
-                    }
+                    // On the global network scheme, a sheet without an owner falls back to the
+                    // active master device.
+                    if (owner == null && schemeVM.SchemeType == SchemeTypeM.GlobalNetwork)
+                        owner = RootDocument.ActiveMasterDevice;
 
-                    // Without a sheet owner, an item can still go to the active master, but only
-                    // on the GlobalNetwork scheme.
-                    if (parentOfLogicalItem == null)
-                    {
-                        if (activeScheme.SchemeType == SchemeTypeM.GlobalNetwork)
-                        {
-                            parentOfLogicalItem = RootDocument.ActiveMasterDevice;
-                        }
-                        else
-                        {
-                            return false;
-                        }
-                    }
-
-                    if (parentOfLogicalItem == null)
-                    {
+                    if (owner == null)
                         return false;
-                    }
 
-                    //create the viewmodel for the model
-                    ObjectVM newViewModel = ObjectVM.CreateInstance(childM, null, dicVisChildren, false);
-                    
-                    // Properties are forced up to date before the attach.
-                    if(newViewModel is ElementObjectVM)
-                    {
-                        ((ElementObjectVM)newViewModel).UpdateProperties(force: true);
-                    }
+                    ObjectVM itemVM = CreateInstance(childM, modelToViewModelMap: dicVisChildren);
+                    // Properties are updated before attaching, so the element enters the tree with
+                    // its current values.
+                    if (itemVM is ElementObjectVM)
+                        ((ElementObjectVM) itemVM).UpdateProperties(true);
 
-                    // If exactly one item is selected and it is an inslot of the same type,
-                    // or an outslot of the same type, we attach the new outslot to that
-                    // inslot (or to the outslot's parent inslot) rather then the parent device.
-                    LogicalTerminalOutVM newViewModelOut = newViewModel as LogicalTerminalOutVM;
-                    if (newViewModelOut != null)
+                    LogicalTerminalOutVM terminalOut = itemVM as LogicalTerminalOutVM;
+                    // The terminal rules below apply only when exactly one object is selected.
+                    if (terminalOut != null && RootDocument.SelectionSet.Count == 1)
                     {
-                        // The new outslot is attached to the selection only when exactly one
-                        // object is selected. The selected inslot, or the selected outslot's
-                        // parent inslot, must have the same Type and room for another child.
-                        // Otherwise it goes to the parent found above.
-                        if (RootDocument.SelectionSet.Count == 1)
+                        //If a terminal out is dropped over terminal in of the same type, add the off as child of in.
+                        LogicalTerminalInVM singleSelectedTerminalIn = RootDocument.SelectionSet.First() as LogicalTerminalInVM;
+                        // An out terminal dropped over an in terminal of the same Type becomes
+                        // that in terminal's child, if it accepts another child.
+                        if (singleSelectedTerminalIn != null && singleSelectedTerminalIn.Type == terminalOut.Type && singleSelectedTerminalIn.CanAttachNextChild())
+                            return singleSelectedTerminalIn.AttachChild(terminalOut, true);
+
+                        //If a terminal out is dropped over terminal out of the same type, add the off as child of the terminal in of the single selected terminal out.
+                        LogicalTerminalOutVM singleSelectedTerminalOut = RootDocument.SelectionSet.First() as LogicalTerminalOutVM;
+                        // An out terminal dropped over a sibling out terminal of the same Type
+                        // goes to that sibling's parent in terminal.
+                        if (singleSelectedTerminalOut != null && singleSelectedTerminalOut.Type == terminalOut.Type)
                         {
-                            LogicalTerminalInVM selectedIn = RootDocument.SelectionSet.First() as LogicalTerminalInVM;
-                            if (selectedIn != null && selectedIn.Type == newViewModelOut.Type && selectedIn.CanAttachNextChild())
-                            {
-                                return selectedIn.AttachChild(newViewModelOut);
-                            }
-
-                            LogicalTerminalOutVM selectedOut = RootDocument.SelectionSet.First() as LogicalTerminalOutVM;
-                            if (selectedOut != null && selectedOut.Type == newViewModelOut.Type)
-                            {
-                                LogicalTerminalInVM selectedInFromOut = selectedOut.ParentVM as LogicalTerminalInVM;
-                                if (selectedInFromOut != null && selectedInFromOut.CanAttachNextChild())
-                                {
-                                    return selectedInFromOut.AttachChild(newViewModelOut);
-                                }
-                            }
-
+                            LogicalTerminalInVM terminalInParent = singleSelectedTerminalOut.ParentVM as LogicalTerminalInVM;
+                            if (terminalInParent != null && terminalInParent.CanAttachNextChild())
+                                return terminalInParent.AttachChild(terminalOut, true);
                         }
                     }
 
-                    bool AddLogOjectAttached = parentOfLogicalItem.AttachChild(newViewModel); // and finally attach it to correct place
+                    bool add = owner.AttachChild(itemVM, true);
+                    // Resource counts are refreshed after attaching, since they are computed from
+                    // the element's dynamic properties.
+                    if (itemVM is LogicalElementVM)
+                        ((LogicalElementVM)itemVM).UpdateAllResourcesCountsByDynamicProperties();
 
-                    // Resource counts are updated after the attach.
-                    if (newViewModel is LogicalElementVM)
-                    {
-                        ((LogicalElementVM)newViewModel).UpdateAllResourcesCountsByDynamicProperties();
-                    }
-
-                    return AddLogOjectAttached;
+                    return add;
                 }
+                    //Logical title.
                 else if (childM is LogicalTitleM)
                 {
-                    ObjectVM newVM = ObjectVM.CreateInstance(childM, null, dicVisChildren, false);
-
-                    // Titles belong to the document, not to this tree.
-                    return RootDocument.AttachChild(newVM);
+                    ObjectVM titleVM = CreateInstance(childM, modelToViewModelMap: dicVisChildren);
+                    return RootDocument.AttachChild(titleVM, true);
                 }
             }
 
             return false;
         }
 
-
-        /// <summary>
-        /// helper method for creating and adding
-        /// the dummy device into parent scheme and into logical tree
-        /// </summary>
         public void AddDummyMasterDevice()
         {
-            // If the library has no dummy device, nothing is added.
             if (!SafePlcApi.Current.LibraryProvider.ContainsLibraryObjectId("ID_Dev_Dummy"))
-            {
                 return;
-            }
-
+            // The placeholder is created from the library at (60, 60) on the Network scheme. The
+            // new view model is then found by scanning the children, because the create call does
+            // not return it. Nothing happens if the library lacks the id.
             VisualElementVM.CreateItemViewModel("ID_Dev_Dummy", new Point(60, 60), SchemeTypeM.Network, RootDocument);
-            // The dummy is looked up after creation because CreateItemViewModel does not return
-            // it.
-            LogicalDeviceVM dummyMasterDevice = MasterDevicesVMWithDummy.FirstOrDefault(dev => dev.IsDummyDevice);
-
-            if (dummyMasterDevice != null)
+            LogicalDeviceVM dummyDev = MasterDevicesVMWithDummy.FirstOrDefault(dev => dev.IsDummyDevice);
+            if (dummyDev != null)
             {
-                dummyMasterDevice.UpdateProperties(true);
-
-                RootDocument?.SetActiveDevices(dummyMasterDevice);
+                dummyDev.UpdateProperties(true);
+                DocumentVM doc = RootDocument;
+                if (doc != null)
+                    doc.SetActiveDevices(dummyDev);
             }
         }
 
         public override void BringToView()
         {
             DocumentVM doc = RootDocument;
-
-            // Only in global mode does the tree have its own scheme to show.
-            if(doc.IsGlobalNetworkMode)
+            if (doc.IsGlobalNetworkMode)
             {
-                SchemeVM netScheme = doc.GetSchemeChildByType(SchemeTypeM.GlobalNetwork);
-
-                if(netScheme != null && netScheme.IsVisible)
-                {
-                    netScheme.BringToView();
-                }
+                SchemeVM schemeVM = doc.GetSchemeChildByType(SchemeTypeM.GlobalNetwork);
+                if (schemeVM != null && schemeVM.IsVisible)
+                    schemeVM.BringToView();
             }
         }
 
         public void OnGlobalNetworkModeChanged()
         {
-            this.RaiseAllNamesProperties();
+            RaiseAllNamesProperties();
         }
 
-        protected override void OnChildrenChanged()
-        {
-            // These properties are derived from the children, so bindings must be refreshed on
-            // every change.
-            base.OnChildrenChanged();
-            RefreshNetworkSchemeVisibility();
-            this.RaisePropertyChanged("RealMasterDevicesVM");
-            this.RaisePropertyChanged("DummyXorMasterDevicesVM");
-            this.RaisePropertyChanged("MasterDevicesVMWithDummy");
-            this.RaisePropertyChanged("ObjectsWithResourceChecker");
-        }
+        #endregion
 
+        #endregion
+
+        #region Protected.
 
         /// <summary>
-        /// handle the detach detivce for GlobalNetwork mode
+        /// Scheme visibility and the device lists depend on which children exist, so all of them
+        /// are refreshed on every change.
         /// </summary>
-        /// <param name="deletedChild"></param>
+        protected override void OnChildrenChanged()
+        {
+            base.OnChildrenChanged();
+
+            RefreshNetworkSchemeVisibility();
+            RefreshFastChannelSchemeVisibility();
+
+            RaisePropertyChanged("RealMasterDevicesVM");
+            RaisePropertyChanged("DummyXorMasterDevicesVM");
+            RaisePropertyChanged("MasterDevicesVMWithDummy");
+            RaisePropertyChanged("ObjectsWithResourceChecker");
+        }
+
         protected override void OnChildDetached(ObjectVM deletedChild)
         {
             base.OnChildDetached(deletedChild);
 
-            if (deletedChild is LogicalElementVM)
+            LogicalElementVM deletedLogChild = deletedChild as LogicalElementVM;
+            if (deletedLogChild != null)
             {
-                //when deleting device - remove all users of deleted device ...
-                LogicalElementM curChildM = ((LogicalElementVM)deletedChild).Model;
-
-                List<string> removedResources = new List<string>();
-
-                // ... even when user has no resource...
-                ResourceChecker.DisconnectUser(curChildM, onlyThoseWithRequiredResource: false, resourceNamesList: removedResources);
-                ResourceChecker.DeleteResourcesFor(curChildM, false, removedResources);
-                ResourceChecker.OnChanged(new ResourceCheckerM.ResourceCheckerChangeType[] { ResourceCheckerM.ResourceCheckerChangeType.DisconnectedUser, ResourceCheckerM.ResourceCheckerChangeType.RemovedResources }, removedResources);
+                //Disconnect its resource users.
+                List<string> changedResNames = new List<string>();
+                // The deleted element's users and owned resources are removed together, then
+                // reported in a single event.
+                ResourceChecker.DisconnectUser(deletedLogChild.Model, false, changedResNames);
+                ResourceChecker.DeleteResourcesFor(deletedLogChild.Model, false, changedResNames);
+                ResourceChecker.OnChanged(new[] {ResourceCheckerM.ResourceCheckerChangeType.DisconnectedUser, ResourceCheckerM.ResourceCheckerChangeType.RemovedResources}, changedResNames);
             }
-            DocumentVM root = RootDocument;
-            // In local mode the tree never stays without a master, so a dummy is created when the
-            // last one goes.
-            if (root != null && !root.IsGlobalNetworkMode && !MasterDevicesVMWithDummy.Any())
-            {
-                // in netowkr is allways dummy device
+
+            DocumentVM doc = RootDocument;
+            Debug.Assert(doc != null);
+            // Outside global network mode, the tree always keeps at least one master, so a
+            // placeholder is created when the last master goes.
+            if(doc != null && !doc.IsGlobalNetworkMode && !MasterDevicesVMWithDummy.Any())
                 AddDummyMasterDevice();
-            }
 
-            //if there is only dummy device in the nerwork, add one sheet for it to each scheme
-            if (MasterDevicesVMWithDummy.Count() == 1)
+            // A placeholder that is the only master gets one sheet per scheme if it owns none, so
+            // the schemes always have a sheet to show.
+            if (MasterDevicesVMWithDummy.Count() == 1 && MasterDevicesVMWithDummy.First().IsDummyDevice)
             {
-                LogicalDeviceVM thisDevice = MasterDevicesVMWithDummy.First();
-
-                if(thisDevice.IsDummyDevice && !thisDevice.GetAllMySheets().Any())
-                {
-                    // if the device doesn't has any sheets, we add one to each scheme
-                    // for the device
-                    thisDevice.AddOneSheetToEachScheme(RootDocument);
-                }
+                LogicalDeviceVM dumDev = MasterDevicesVMWithDummy.First();
+                if (!dumDev.GetAllMySheets().Any())
+                    dumDev.AddOneSheetToEachScheme(RootDocument);
             }
 
-            //if there is only one master device in the network, turn globale network off
-            if(root != null && root.IsGlobalNetworkMode && RealMasterDevicesVM.Count() == 1)
-            {
-                root.SetGlobalNetworkMode(false, RealMasterDevicesVM.First());
-            }
+            //Fix the global network mode.
+            if (doc != null && doc.IsGlobalNetworkMode && RealMasterDevicesVM.Count() == 1)
+                doc.SetGlobalNetworkMode(false, RealMasterDevicesVM.First());
         }
 
         protected override void OnPropertyChanged(string propertyName)
         {
             base.OnPropertyChanged(propertyName);
 
-            // Undo and redo restore the active device themselves, so selection changes are ignored
-            // while they run.
+            // Active devices are not changed while undoing or redoing, so replaying history has no
+            // side effects.
             if (UndoRoot.Current.IsUndoingOrRedoing)
-            {
                 return;
-            }
 
-            // if device is selected, set it as active
-            if (propertyName == "IsSelected" && IsSelected== true)
+            //When the devgroup is selected, no master device can be selected.
+            if (propertyName == "IsSelected" && IsSelected)
             {
                 DocumentVM doc = RootDocument;
-
                 if (doc != null)
-                {
                     doc.SetActiveDevices(null);
-                }
-            }
-        }
-
-        protected override void OnChildrenMoved(IEnumerable<ObjectVM> newItems)
-        {
-            base.OnChildrenMoved(newItems);
-            if (RootDocument != null)
-            {
-                // Module addresses are recalculated after the children are reordered.
-                RootDocument.UpdateSMMCAddresses();
             }
         }
 
         /// <summary>
-        /// create master device and add to logical tree
+        /// Moving children changes their order, so the SMMC addresses are recomputed.
         /// </summary>
-        /// <param name="childM"></param>
-        /// <param name="dicVisChildren"></param>
-        /// <returns></returns>
+        protected override void OnChildrenMoved(IEnumerable<ObjectVM> newItems)
+        {
+            base.OnChildrenMoved(newItems);
+            DocumentVM doc = RootDocument;
+            if (doc != null)
+                doc.UpdateSMMCAddresses();
+        }
+
+        #endregion
+
+        #region Private.
+
         private bool AddMasterDevice(LogicalDeviceM childM, Dictionary<ICloneableObj, IObjectVM> dicVisChildren)
         {
-            LogicalDeviceVM dummyMaster = null;
-
-            // The dummy is taken over only when it is the sole master. The new device then
-            // inherits the dummy's sheets.
-            if (MasterDevicesVMWithDummy.Count() == 1 && MasterDevicesVMWithDummy.First().IsDummyDevice)
-            {
-                dummyMaster = MasterDevicesVMWithDummy.First();
-            }
-
-            // Default elements are added only when no dummy is taken over and the dropped device
-            // is not a dummy added next to real masters. Those are the only two cases that pass
-            // false.
-            bool setAsActive = childM.IsDummyDevice && RealMasterDevicesVM.Any();
-            LogicalDeviceVM newMasterDevice = new LogicalDeviceVM(RootDocument, 
-                                                                    childM, 
-                                                                    dicVisChildren, 
-                                                                    addDefaultElements: dummyMaster != null 
-                                                                                        ? false 
-                                                                                        : !setAsActive);
-
-            if (dummyMaster != null) // if we add new device to device with dummy standard nets
-            {
-                foreach (SchemeVM scheme in RootDocument.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
-                {
-                    foreach (SheetVM sheet in scheme.ChildrenVMReadOnly.OfType<SheetVM>())
-                    {
-                        if (sheet.Owner == dummyMaster)
-                        {
-                            sheet.Owner = newMasterDevice;
-                        }
-                    }
-                }
-            }
-            // The dummy always goes to position 0; other masters are appended.
-            if (newMasterDevice.IsDummyDevice)
-            {
-                if(!AttachChild(newMasterDevice, true, 0))
-                {
-                    return false;
-                }
-            }
-            else if (!AttachChild(newMasterDevice))
-            {
+            if (childM == null)
                 return false;
+
+            LogicalDeviceVM dummyDev = null;
+            // The placeholder is taken over only when it is the sole master.
+            if (MasterDevicesVMWithDummy.Count() == 1 && MasterDevicesVMWithDummy.First().IsDummyDevice)
+                dummyDev = MasterDevicesVMWithDummy.First();
+
+            bool hasAnotherMasterDev = childM.IsDummyDevice && RealMasterDevicesVM.Any();
+            // The last argument is true only when no placeholder is being taken over and a
+            // placeholder is not being added next to real masters.
+            LogicalDeviceVM deviceVM = new LogicalDeviceVM(RootDocument, childM, dicVisChildren, dummyDev == null && !hasAnotherMasterDev);
+            if (dummyDev != null)
+            {
+                //Without any device sheet, to give to the new device.
+                foreach (SchemeVM schemeVM in RootDocument.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
+                    foreach (SheetVM sheetVM in schemeVM.ChildrenVMReadOnly.OfType<SheetVM>())
+                        if(sheetVM.Owner == dummyDev)
+                            sheetVM.Owner = deviceVM;
+            }
+
+            if (deviceVM.IsDummyDevice)
+            {
+                // A placeholder is always inserted at index 0, so it comes first in
+                // MasterDevicesVMWithDummy.
+                if (!AttachChild(deviceVM, true, 0))
+                    return false;
+            }
+            else
+            {
+                if (!AttachChild(deviceVM, true))
+                    return false;
             }
             return true;
         }
 
-        /// <summary>
-        /// create and replcae masterdevice
-        /// </summary>
-        /// <param name="newMasterDeviceM"></param>
-        /// <param name="dicVisChildren"></param>
-        /// <param name="oldMasterDeviceVM"></param>
-        /// <returns></returns>
         private bool ReplaceMasterDevice(LogicalDeviceM newMasterDeviceM, Dictionary<ICloneableObj, IObjectVM> dicVisChildren, LogicalDeviceVM oldMasterDeviceVM)
         {
-            // Order matters here. The connection map and resource map are read from the old device
-            // before anything is moved. Sheets are handed to the new device before it is attached,
-            // at the old device's index. Properties are copied and networks filtered before the
-            // children are captured. The active device is switched before the old device is
-            // deleted. Connectors and resources are restored only after that delete.
+            // The wait cursor is reset only at the end of the method, so an exception in between
+            // leaves it set.
             Mouse.OverrideCursor = Cursors.Wait;
+
+            // Both maps are taken before the new device is attached and the old one deleted,
+            // because deleting the old device drops its links and frees its resource slots, so
+            // they could no longer be read afterwards.
             Dictionary<string, LogicalConnectorVM> connectionMap = GetConnectionMap(oldMasterDeviceVM);
-            var resourcesMap = GetResourcesMap(oldMasterDeviceVM);
+            List<Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>> resourcesMap = GetResourcesMap(oldMasterDeviceVM);
 
-            LogicalDeviceVM newMasterDeviceVM = new LogicalDeviceVM(RootDocument, 
-                                                                    newMasterDeviceM, 
-                                                                    dicVisChildren);
+            LogicalDeviceVM newMasterDeviceVM = new LogicalDeviceVM(RootDocument, newMasterDeviceM, dicVisChildren, false);
 
-            foreach (SchemeVM scheme in RootDocument.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
-            {
-                foreach (SheetVM sheet in scheme.ChildrenVMReadOnly.OfType<SheetVM>())
-                {
-                    if (sheet.Owner == oldMasterDeviceVM)
-                    {
-                        sheet.Owner = newMasterDeviceVM;
-                    }
-                }
-            }
+            //Without any device sheet, to give to the new device.
+            foreach (SchemeVM schemeVM in RootDocument.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
+                foreach (SheetVM sheetVM in schemeVM.ChildrenVMReadOnly.OfType<SheetVM>())
+                    if (sheetVM.Owner == oldMasterDeviceVM)
+                        sheetVM.Owner = newMasterDeviceVM;
 
-            // The new master takes the old one's position in the children list. The old master is
-            // still attached at this point.
+            // The new device goes in at the old device's index, so master order stays the same.
+            // The old device remains a child until DoDelete runs further down.
             bool attached = AttachChild(newMasterDeviceVM, true, ChildrenVM.IndexOf(oldMasterDeviceVM), true);
-
             if (attached)
             {
                 CopyProperties(newMasterDeviceVM, oldMasterDeviceVM);
                 newMasterDeviceVM.UpdateProperties();
 
-                // Networks that the new master cannot use are deleted from the old master first,
-                // so CaptureDeviceChildren moves only the networks that are kept.
                 HandleNetworks(newMasterDeviceVM, oldMasterDeviceVM);
 
                 newMasterDeviceVM.UpdateFreeConnectorsForResourceChecker();
-                IList<LogicalConnectorVM> connectedPeripheralsConnectorsOnSlaves;
-                CaptureDeviceChildren(newMasterDeviceVM, oldMasterDeviceVM, out connectedPeripheralsConnectorsOnSlaves);
+                IList<LogicalConnectorVM> connectedSlavesPeripherals;
+                // Children are moved over before the old device is deleted, so they are carried to
+                // the new device instead of being deleted with it.
+                CaptureDeviceChildren(newMasterDeviceVM, oldMasterDeviceVM, out connectedSlavesPeripherals);
 
-                if (RootDocument.ActiveMasterDevice == oldMasterDeviceVM)
-                {
-                    RootDocument.SetActiveDevices(newMasterDeviceVM);
-                }
+                DocumentVM doc = RootDocument;
+                // The active device is switched before the delete, so the document never points at
+                // a deleted device.
+                if(doc.ActiveMasterDevice == oldMasterDeviceVM)
+                    doc.SetActiveDevices(newMasterDeviceVM);
 
-                // Deleting the old master releases its resource users, via OnChildDetached, before
-                // ResolveResources connects them again.
                 oldMasterDeviceVM.DoDelete();
 
-                // The connectors of slaves that were not captured are offered to the new master
-                // for auto-connect.
-                SetPreferredConnectors(connectionMap, newMasterDeviceVM, 
-                                        newMasterDeviceVM, connectedPeripheralsConnectorsOnSlaves);
+                // This must come after DoDelete. Only then are the old device's counterpart
+                // connectors unlinked, and SetPreferredConnectors accepts a counterpart only when
+                // its LinkedConnectorVM is null.
+                SetPreferredConnectors(connectionMap, newMasterDeviceVM, newMasterDeviceVM, connectedSlavesPeripherals);
+                // Resources are resolved last, once children, networks and connectors are in place
+                // on the new device.
                 ResolveResources(newMasterDeviceVM, resourcesMap, newMasterDeviceVM, oldMasterDeviceVM);
 
-                foreach(LogicalElementVM childItem in
-                        newMasterDeviceVM.ChildrenVMReadOnly.OfType<LogicalElementVM>())
-                {
-                    childItem.RefreshState(true);
-                }
+                foreach (LogicalElementVM logElemVM in newMasterDeviceVM.ChildrenVMReadOnly.OfType<LogicalElementVM>())
+                    logElemVM.RefreshState(true);
             }
 
-            // The wait cursor covers the whole replacement and is cleared on both the success and
-            // the failed-attach path.
             Mouse.OverrideCursor = null;
-
             return attached;
         }
 
-        /// <summary>
-        /// create and replcae complexdevice
-        /// </summary>
-        /// <param name="masterDev"></param>
-        /// <param name="newComplexDeviceM"></param>
-        /// <param name="dicVisChildren"></param>
-        /// <param name="oldComplexDeviceVM"></param>
-        /// <returns></returns>
         private bool ReplaceComplexDevice(LogicalDeviceVM masterDev, LogicalDeviceM newComplexDeviceM, Dictionary<ICloneableObj, IObjectVM> dicVisChildren, LogicalDeviceVM oldComplexDeviceVM)
         {
+            if (masterDev == null)
+                return false;
+
             Mouse.OverrideCursor = Cursors.Wait;
+            
             Dictionary<string, LogicalConnectorVM> connectionMap = GetConnectionMap(oldComplexDeviceVM);
-            var resourcesMap = GetResourcesMap(oldComplexDeviceVM);
+            List<Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>> resourcesMap = GetResourcesMap(oldComplexDeviceVM);
 
-            //disconnect from used resources
-            masterDev.ResourceChecker.DisconnectUser(oldComplexDeviceVM.Model, true, null);
+            // For complex devices, the old device's users are disconnected from the master's
+            // checker before the maps are applied, with true as the flag.
+            masterDev.ResourceChecker.DisconnectUser(oldComplexDeviceVM.Model,true);
 
-            LogicalDeviceVM newComplexDeviceVM = new LogicalDeviceVM(RootDocument, 
-                                                                     newComplexDeviceM, 
-                                                                     dicVisChildren);
+            LogicalDeviceVM newComplexDeviceVM = new LogicalDeviceVM(RootDocument, newComplexDeviceM, dicVisChildren, false);
 
-            foreach (SchemeVM scheme in RootDocument.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
-            {
-                foreach (SheetVM sheet in scheme.ChildrenVMReadOnly.OfType<SheetVM>())
-                {
-                    if (sheet.Owner == oldComplexDeviceVM)
-                    {
-                        sheet.Owner = newComplexDeviceVM;
-                    }
-                }
-            }
+            //Without any device sheet, to give to the new device.
+            foreach (SchemeVM schemeVM in RootDocument.VisualTreeVM.ChildrenVMReadOnly.OfType<SchemeVM>())
+                foreach (SheetVM sheetVM in schemeVM.ChildrenVMReadOnly.OfType<SheetVM>())
+                    if (sheetVM.Owner == oldComplexDeviceVM)
+                        sheetVM.Owner = newComplexDeviceVM;
 
             bool attached = masterDev.AttachChild(newComplexDeviceVM, true, masterDev.ChildrenVM.IndexOf(oldComplexDeviceVM), true);
-
             if (attached)
             {
+                CopyProperties(newComplexDeviceVM, oldComplexDeviceVM);
                 newComplexDeviceVM.UpdateProperties();
+
                 newComplexDeviceVM.UpdateFreeConnectorsForResourceChecker();
+                IList<LogicalConnectorVM> connectedSlavesPeripherals;
+                CaptureDeviceChildren(newComplexDeviceVM, oldComplexDeviceVM, out connectedSlavesPeripherals);
 
-                IList<LogicalConnectorVM> connectedPeripheralsConnectorsOnSlaves;
-                CaptureDeviceChildren(newComplexDeviceVM, oldComplexDeviceVM, out connectedPeripheralsConnectorsOnSlaves);
-
-                DocumentVM docVM = RootDocument;
-                if (docVM != null && docVM.ActiveComplexDevice == oldComplexDeviceVM)
-                {
-                    docVM.SetActiveDevices(newComplexDeviceVM);
-                }
+                DocumentVM doc = RootDocument;
+                if(doc != null && doc.ActiveComplexDevice == oldComplexDeviceVM)
+                    doc.SetActiveDevices(newComplexDeviceVM);
 
                 oldComplexDeviceVM.DoDelete();
 
-                SetPreferredConnectors(connectionMap, newComplexDeviceVM, newComplexDeviceVM, connectedPeripheralsConnectorsOnSlaves);
+                SetPreferredConnectors(connectionMap, newComplexDeviceVM, newComplexDeviceVM, connectedSlavesPeripherals);
                 ResolveResources(newComplexDeviceVM, resourcesMap, newComplexDeviceVM, oldComplexDeviceVM);
 
-                foreach (LogicalElementVM childItem in newComplexDeviceVM.ChildrenVMReadOnly.OfType<LogicalElementVM>())
-                {
-                    childItem.RefreshState(true);
-                }
+                foreach (LogicalElementVM logElemVM in newComplexDeviceVM.ChildrenVMReadOnly.OfType<LogicalElementVM>())
+                    logElemVM.RefreshState(true);
             }
 
             Mouse.OverrideCursor = null;
-
             return attached;
         }
 
-        /// <summary>
-        /// create and replcae slave
-        /// </summary>
-        /// <param name="masterDev"></param>
-        /// <param name="newSlaveDeviceM"></param>
-        /// <param name="dicVisChildren"></param>
-        /// <param name="oldSlaveDeviceVM"></param>
-        /// <returns></returns>
         private bool ReplaceSlaveDevice(LogicalDeviceVM masterDev, LogicalDeviceM newSlaveDeviceM, Dictionary<ICloneableObj, IObjectVM> dicVisChildren, LogicalDeviceVM oldSlaveDeviceVM)
         {
+            if (masterDev == null)
+                return false;
+
             Mouse.OverrideCursor = Cursors.Wait;
+
             Dictionary<string, LogicalConnectorVM> connectionMap = GetConnectionMap(oldSlaveDeviceVM);
-            // Only the resource slots of the master that the old slave owns are recorded.
-            var resourcesMap = GetResourcesMap(masterDev, filterOwner: oldSlaveDeviceVM.Model);
+            // A slave's resources live in its master's checker, so only the master's slots owned
+            // by the old slave's model are captured.
+            List<Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>> resourcesMap = GetResourcesMap(masterDev, oldSlaveDeviceVM.Model);
 
-            // replace the slave device
-            LogicalDeviceVM newSlaveDeviceVM = new LogicalDeviceVM(RootDocument, 
-                                                            newSlaveDeviceM, 
-                                                            dicVisChildren);
+            LogicalDeviceVM newSlaveDeviceVM = new LogicalDeviceVM(RootDocument, newSlaveDeviceM, dicVisChildren, false);
 
-            // The new slave is attached at the old slave's index and checked against its position
-            // while the old slave is still present. The old slave is deleted only if this attach
-            // succeeds.
-            bool attached = masterDev.AttachChildWithPositionCheck(newSlaveDeviceVM, oldSlaveDeviceVM, true, masterDev.ChildrenVM.IndexOf(oldSlaveDeviceVM), true);
-
+            bool attached = masterDev.AttachChild(newSlaveDeviceVM, true, masterDev.ChildrenVM.IndexOf(oldSlaveDeviceVM), true);
             if (attached)
             {
+                CopyProperties(newSlaveDeviceVM, oldSlaveDeviceVM);
                 newSlaveDeviceVM.UpdateProperties();
+
+                // IsReplacing is set only for the duration of the delete.
+                oldSlaveDeviceVM.IsReplacing = true;
                 oldSlaveDeviceVM.DoDelete();
+                oldSlaveDeviceVM.IsReplacing = false;
 
-                SetPreferredConnectors(connectionMap, 
-                                        newSlaveDeviceVM, 
-                                        masterDev,
-                                        null);
+                SetPreferredConnectors(connectionMap, newSlaveDeviceVM, masterDev, null);
 
-                // clears the network 
-                foreach (KeyValuePair<string, LogicalConnectorVM> item in connectionMap)
+                //Ensure to delete all free connectors of slaveVM that doesn't connect any peripheral.
+                foreach (KeyValuePair<string, LogicalConnectorVM> keyAndConVM in connectionMap)
                 {
-                    LogicalConnectorVM oldCon = item.Value;
-
-                    if (oldCon.LinkedConnectorVM == null)
+                    LogicalConnectorVM logConVM = keyAndConVM.Value;
+                    if(logConVM.LinkedConnectorVM == null)
                     {
-                        LogicalItemVM itemVM = oldCon.ParentVM as LogicalItemVM;
-
-                        if (itemVM != null && !masterDev.CanAttachChildTyType(itemVM))
-                        {
-                            itemVM.DoDelete();
-                        }
+                        LogicalItemVM logItemVM = logConVM.ParentVM as LogicalItemVM;
+                        // An unlinked counterpart is deleted only if its item cannot be attached
+                        // directly to the master.
+                        if(logItemVM != null && !masterDev.CanAttachChildTyType(logItemVM))
+                            logItemVM.DoDelete();
                     }
                 }
 
+                newSlaveDeviceVM.UpdateMyPropertyGrid();
+
                 ResolveResources(masterDev, resourcesMap, newSlaveDeviceVM, oldSlaveDeviceVM);
 
-                foreach (LogicalElementVM childItem in masterDev.ChildrenVMReadOnly.OfType<LogicalElementVM>())
-                {
-                    childItem.RefreshState(true);
-                }
+                foreach (LogicalElementVM logElemVM in masterDev.ChildrenVMReadOnly.OfType<LogicalElementVM>())
+                    logElemVM.RefreshState(true);
             }
 
             Mouse.OverrideCursor = null;
-
             return attached;
         }
 
-
-        /// <summary>
-        /// find device on the drop position
-        /// </summary>
-        /// <param name="visualChildrenVM"></param>
-        /// <param name="deviceType"></param>
-        /// <returns></returns>
-        private LogicalDeviceVM FindDeviceOnDropPosition(IEnumerable<VisualItemVM> visualChildrenVM, 
-                                                         LogicalDeviceTypeM deviceType)
+        private LogicalDeviceVM FindDeviceOnDropPosition(IEnumerable<VisualItemVM> visualChildrenVM, LogicalDeviceTypeM deviceType)
         {
             if(RootDocument == null || RootDocument.ActiveSchemeVM == null)
-            {
                 return null;
-            }
 
             SheetVM activeSheet = RootDocument.ActiveSchemeVM.ActiveSheetVM;
-            // The drop point is the top-left of the first dropped visual that targets the active
-            // scheme type. The first device of the wanted type whose bounding box contains that
-            // point is returned.
-            VisualItemVM dropVisual = visualChildrenVM.FirstOrDefault(vis => vis.ModelAsVisualItem.DropTarget == 
-                                                                             RootDocument.ActiveSchemeVM.SchemeType);
 
-            if (dropVisual != null && activeSheet != null)
+            // Only the first visual child whose DropTarget matches the active scheme type is used.
+            // Its absolute top-left corner is the hit point.
+            VisualItemVM child = visualChildrenVM.FirstOrDefault(vis => vis.ModelAsVisualItem.DropTarget == RootDocument.ActiveSchemeVM.SchemeType);
+            if (child != null && activeSheet != null)
             {
-                Point pos = new Point(dropVisual.AbsLeft, dropVisual.AbsTop);
+                Point pos = new Point(child.AbsLeft, child.AbsTop);
 
-                VisualItemVM device = activeSheet.ChildrenVMReadOnly
-                                        .OfType<VisualItemVM>()
-                                        .FirstOrDefault(obj =>  obj.LogicalElementVM is LogicalDeviceVM 
-                                                            && ((LogicalDeviceVM)obj.LogicalElementVM).DevType == deviceType
-                                                            && obj.BoundingBox.Contains(pos));
-                
-                if (device != null)
-                {
-                    return (LogicalDeviceVM)device.LogicalElementVM;
-                }
+                // The first device of the requested type on the active sheet whose bounding box
+                // contains the hit point wins, in sheet child order.
+                VisualItemVM foundDevice = activeSheet.ChildrenVMReadOnly.OfType<VisualItemVM>().FirstOrDefault(obj => obj.LogicalElementVM is LogicalDeviceVM && ((LogicalDeviceVM)obj.LogicalElementVM).DevType == deviceType && obj.BoundingBox.Contains(pos));
+                if (foundDevice != null)
+                    return (LogicalDeviceVM)foundDevice.LogicalElementVM;
             }
-
             return null;
         }
 
-        /// <summary>
-        /// force the netow sheme visibility reresh
-        /// </summary>
         public void RefreshNetworkSchemeVisibility()
         {
-            if (RootDocument == null)
-            {
+            if(RootDocument == null)
                 return;
-            }
 
-            SchemeVM networkScheme = RootDocument.GetSchemeChildByType(SchemeTypeM.Network);
+            SchemeVM schemeVM = RootDocument.GetSchemeChildByType(SchemeTypeM.Network);
+            if(schemeVM != null)
+                schemeVM.OnNetworkModeChanged();
+        }
 
-            if (networkScheme != null)
+        public void RefreshFastChannelSchemeVisibility()
+        {
+            if(RootDocument == null)
+                return;
+
+            SchemeVM schemeVM = RootDocument.GetSchemeChildByType(SchemeTypeM.FastChannel);
+            if (schemeVM != null)
             {
-                networkScheme.OnNetworkModeChanged();
+                schemeVM.OnNetworkModeChanged();
+                // Every item on the fast channel sheets has its state refreshed, since its
+                // validity depends on the current masters.
+                foreach (ObjectVM visSheetVM in schemeVM.ChildrenVM)
+                    foreach (VisualItemVM visItemVM in visSheetVM.ChildrenVM.OfType<VisualItemVM>())
+                        visItemVM.LogicalElementVM.RefreshState(true);
             }
         }
 
-        /// <summary>
-        /// collect the all connected corresponding conectors into hashmap
-        /// there key is netowrk connector ID, value is corresponding connector
-        /// </summary>
-        /// <param name="device"></param>
-        /// <returns></returns>
         private static Dictionary<string, LogicalConnectorVM> GetConnectionMap(LogicalDeviceVM device)
         {
-            // collect the all connected corresponding conectors into hashmap
-            // there key is netowrk connector ID,
-            // value is corresponding connector
+            if (device == null)
+                return null;
+
+            //Save a map of <ConName, LinkedConVM> to report connections when device is replaced.
             Dictionary<string, LogicalConnectorVM> connectionMap = new Dictionary<string, LogicalConnectorVM>(device.LogicalConnectorsVM.Count());
-
-            // Key is the device's own connector library ID and value is the peer it is linked to.
-            // Unlinked connectors are skipped, and when two connectors share an ID only the first
-            // is kept.
-            foreach (LogicalConnectorVM con in device.LogicalConnectorsVM.Where(con => con.LinkedConnectorVM != null))
+            foreach (LogicalConnectorVM conVM in device.LogicalConnectorsVM.Where(con => con.LinkedConnectorVM != null))
             {
-                if (!connectionMap.ContainsKey(con.LibraryId))
-                {
-                    connectionMap.Add(con.LibraryId, con.LinkedConnectorVM);
-                }
+                if (!connectionMap.ContainsKey(conVM.LibraryId))
+                    connectionMap.Add(conVM.LibraryId, conVM.LinkedConnectorVM);
             }
-
             return connectionMap;
         }
 
-        /// <summary>
-        /// filter owner is filter, which filter the consumers
-        /// created acordinity with filter owner
-        /// </summary>
-        /// <param name="ownerFilter"></param>
-        /// <returns></returns>
         private List<Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>> GetResourcesMap(LogicalDeviceVM device, ObjectM ownerFilter = null)
         {
-            // Tuple items: 1 resource name, 2 true when the resource lives in the global checker
-            // of this tree, 3 slot owner, 4 users of the slot, 5 slot position within the same
-            // owner, 6 whether the resource is multi-user.
-            List<Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>> resourcesMap = new List<Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>>();
+            if (device == null)
+                return null;
 
-            // collect the all connected consumers ...
+            List<Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>> resourcesMap = new List<Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>>();
+            //For local resources.
             foreach (ResourceCheckerM.Resource res in device.ResourceChecker.Resources)
             {
-
                 foreach (ResourceCheckerM.ResourceSlot slot in res.OwnerUserSlots)
                 {
                     if (slot.HasAnyUser())
                     {
                         if (ownerFilter == null || slot.Owner == ownerFilter)
                         {
-                            // Position of this slot among the slots of the same owner, not among
-                            // all slots. Example: if the owner holds slots at indices 2, 5 and 7
-                            // and this is index 5, the stored position is 1. ResolveResources uses
-                            // it to pick the matching slot of the new owner.
-                            int slotOwnerPos = res.OwnerUserSlots.Where(s => s.Owner == slot.Owner).ToList().IndexOf(slot);
-                            resourcesMap.Add(new Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>(res.Name, false, slot.Owner, slot.GetAllUsers(), slotOwnerPos, res.IsMultiUser));
+                            // The position is the slot's ordinal among slots with the same owner.
+                            // For example, if an owner's slots sit at overall indexes 1, 4 and 6,
+                            // the slot at 4 gets position 1. ResolveResources maps it to the new
+                            // owner's slot with the same ordinal.
+                            int slotPosition = res.OwnerUserSlots.Where(s => s.Owner == slot.Owner).ToList().IndexOf(slot);
+                            // Tuple fields are: resource name, global flag, slot owner, users,
+                            // ordinal position and IsMultiUser.
+                            resourcesMap.Add(new Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>(res.Name, false, slot.Owner, slot.GetAllUsers(), slotPosition, res.IsMultiUser)); 
                         }
                     }
                 }
             }
 
-            //... and also we need the ServiceUsers
+            // The tree-level (global) checker is scanned as well, with the same filter; its
+            // entries are flagged true.
             if (ResourceChecker != null)
             {
-                foreach(ResourceCheckerM.Resource res in ResourceChecker.Resources)
+                //For global resources.
+                foreach (ResourceCheckerM.Resource res in ResourceChecker.Resources)
                 {
                     foreach (ResourceCheckerM.ResourceSlot slot in res.OwnerUserSlots)
                     {
@@ -1209,564 +848,348 @@ namespace SafePLC.MVVM.ViewModel.Document
                         {
                             if (ownerFilter == null || slot.Owner == ownerFilter)
                             {
-                                int slotOwnerPos = res.OwnerUserSlots.Where(s => s.Owner == slot.Owner).ToList().IndexOf(slot);
-                                resourcesMap.Add(new Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>(res.Name, true, slot.Owner, slot.GetAllUsers(), slotOwnerPos, res.IsMultiUser));
+                                int slotPosition = res.OwnerUserSlots.Where(s => s.Owner == slot.Owner).ToList().IndexOf(slot);
+                                resourcesMap.Add(new Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>(res.Name, true, slot.Owner, slot.GetAllUsers(), slotPosition, res.IsMultiUser));
+
                             }
                         }
                     }
                 }
             }
+
             return resourcesMap;
         }
 
-        /// <summary>
-        /// Moves every slave device, then every other non-connector child, from oldDevice to
-        /// newDevice. Connectors stay behind. The out list gathers the peer connectors that were
-        /// linked to the old device's slaves, so the caller can reconnect them to the new device.
-        /// </summary>
         private static void CaptureDeviceChildren(LogicalDeviceVM newDevice, LogicalDeviceVM oldDevice, out IList<LogicalConnectorVM> connectedPeripheralsConnectorsOnNotCapturedSlaves)
         {
-            bool limitedDevice = false;
-            int limitDevice = 0;
-
+            // The list is created before the null check, so callers always receive a non-null
+            // list.
             connectedPeripheralsConnectorsOnNotCapturedSlaves = new List<LogicalConnectorVM>();
 
-            IEnumerable<ObjectVM> childrenNotConn = oldDevice.ChildrenVMReadOnly.Where(child => !(child is LogicalConnectorVM));
+            if (newDevice == null || oldDevice == null)
+                return;
 
-            List<ObjectVM> children = LogicalElementVM.SortObjectsByResourceDependencies(newDevice, childrenNotConn).ToList();
+            //Get all children except logical connectors.
+            IEnumerable<ObjectVM> children = oldDevice.ChildrenVMReadOnly.Where(child => !(child is LogicalConnectorVM));
 
-            // limitDevice ends up as the number of slave devices among the children, and
-            // limitedDevice is true only when there is at least one. Slaves are removed from the
-            // list before the last loop. So that loop checks the first limitDevice of the
-            // remaining children with CanAttachChild and attaches the rest without a resource
-            // check. Example: 2 slaves and 5 other children means 2 checked attaches and 3
-            // unchecked ones. With no slaves, every child is checked.
-            foreach (LogicalDeviceVM child in children.OfType<LogicalDeviceVM>().ToArray())
+            //Sort items by resource dependencies.
+            List<ObjectVM> sortedChildren = LogicalElementVM.SortObjectsByResourceDependencies(newDevice, children).ToList(); 
+
+            //First, slaves.
+            foreach (LogicalDeviceVM slaveChild in sortedChildren.OfType<LogicalDeviceVM>().ToArray())
             {
-                if(limitedDevice == false)
+                // Slaves the new device cannot take stay on the old device and are deleted with
+                // it.
+                if (newDevice.CanAttachChild(slaveChild))
                 {
-                    limitDevice = children.OfType<LogicalDeviceVM>().ToArray().Count();
-                }
-
-                if (limitDevice > 0)
-                {
-                    limitedDevice = true;
-                }
-            }
-
-            // Slaves that have IDP_LogDevAddr, sorted ascending by that address. The source is a
-            // fixed array, so this sequence does not change while the children list is reordered
-            // below.
-            IOrderedEnumerable<LogicalDeviceVM> ordered = children.OfType<LogicalDeviceVM>().ToArray().Where(o => o.HasDynamicProperty("IDP_LogDevAddr")).OrderBy(o => (int)o["IDP_LogDevAddr"]);
-            int childrenCount = children.Count;
-            // Each addressed slave, in address order, is moved to the end of the list; it is found
-            // by Name. After a move, the non-device items that slid into index j are also rotated
-            // to the end until a device sits at j again. Example: addresses 3 and 1 put the slave
-            // with address 1 before the slave with address 3 at the tail.
-            for (int i = 0; i < ordered.Count(); i++)
-            {
-                for (int j = 0; j < childrenCount; j++)
-                {
-                    
-                    if (children.ElementAt(j).GetType() == typeof(LogicalDeviceVM) && ordered.ElementAt(i).Name == children.ElementAt(j).Name)
-                    {
-                        ObjectVM temp = children.ElementAt(j);
-                        children.RemoveAt(j);
-                        children.Add(temp);
-                        while (children.ElementAt(j).GetType() != typeof(LogicalDeviceVM))
-                        {
-                            temp = children.ElementAt(j);
-                            children.RemoveAt(j);
-                            children.Add(temp);
-                        }
-                    }
-                }
-            }
-
-            bool childMoved = false;
-            // Slaves are moved first and in the order above, before any other child is captured. A
-            // slave the new device rejects stays on the old device and is dropped from the list
-            // either way.
-            foreach(LogicalDeviceVM slaveChild in children.OfType<LogicalDeviceVM>().ToArray())
-            {
-                childMoved = true;
-
-                if(newDevice.CanAttachChild(slaveChild))
-                {
-                    oldDevice.DetachChildWithoutComment(slaveChild);
+                    oldDevice.DetachChild(slaveChild);
                     newDevice.AttachChild(slaveChild, false);
                 }
-                children.Remove(slaveChild);
-            }
-            // This warning is shown whenever the old device had at least one slave, even if none
-            // could be attached.
-            if (childMoved)
-            {
-                SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(LocalizationMgr.GetStringFormat("IDS_Warning_Moduladdress_Changing"),
-                    "IDS_Moduladdress_Changing",
-                    MessageBoxButton.OK,
-                    MessageBoxImage.Exclamation);
+                sortedChildren.Remove(slaveChild);
             }
 
-            // This reads oldDevice.SlaveChildren after the move, so it holds only the slaves that
-            // were not captured. Their linked peers become the list handed back to the caller.
-            IEnumerable<LogicalDeviceVM> devices = oldDevice.SlaveChildren;
+            //Save the connectors on peripherals of old slaves.
+            foreach (LogicalDeviceVM slave in oldDevice.SlaveChildren)
+                foreach (LogicalConnectorVM conVM in slave.LogicalConnectorsVM.Where(con => con.LinkedConnectorVM != null))
+                    connectedPeripheralsConnectorsOnNotCapturedSlaves.Add(conVM.LinkedConnectorVM);
 
-            // collect all peripheral's connectors connected to the slaves
-            foreach (var item in devices)
+            //Then, logical items.
+            foreach (ObjectVM childVM in sortedChildren.ToArray())
             {
-                foreach (var con in item.LogicalConnectorsVM.Where(con => con.LinkedConnectorVM != null))
+                if (newDevice.CanAttachChild(childVM))
                 {
-                    connectedPeripheralsConnectorsOnNotCapturedSlaves.Add(con.LinkedConnectorVM);
+                    //Networkit expenders aren't detached when the devgroup belongs to, it stay as they are after devgroup replacing.
+                    if (!(childVM is NetworkVM && !oldDevice.NetworkChildren.Contains(childVM)))
+                        oldDevice.DetachChild(childVM);
+
+                    newDevice.AttachChild(childVM, false);
+                    childVM.OnCapturedByNewDevice();
+                }
+                sortedChildren.Remove(childVM);
+            }
+        }
+
+        private static void SetPreferredConnectors(Dictionary<string, LogicalConnectorVM> connectionMap, LogicalDeviceVM forDevice, LogicalDeviceVM masterDevice, IEnumerable<LogicalConnectorVM> connectorsToAutoConnect)
+        {
+            //Remove elements that aren't in the circuit.
+            foreach (KeyValuePair<string, LogicalConnectorVM> keyAndConVM in connectionMap.ToArray())
+                if (keyAndConVM.Value.ParentVM == null)
+                    connectionMap.Remove(keyAndConVM.Key);
+
+            //First restore the connections of the connectors with the same id.
+            foreach (LogicalConnectorVM conVM in forDevice.LogicalConnectorsVM)
+            {
+                LogicalConnectorVM linkedConVM;
+                connectionMap.TryGetValue(conVM.LibraryId, out linkedConVM);
+                // A connector with the same LibraryId is preferred only if the old counterpart is
+                // now free and can connect with it.
+                if (linkedConVM != null && linkedConVM.LinkedConnectorVM == null && linkedConVM.CanConnectWith(conVM, false))
+                {
+                    conVM.PreferredConnectorToAutoConnect = linkedConVM;
+                    connectionMap.Remove(conVM.LibraryId);
                 }
             }
 
-            int i1 = 0;
-
-            foreach (ObjectVM child in children.ToArray())
+            //Then try to find connection between any slave connectors and the master.
+            foreach (KeyValuePair<string, LogicalConnectorVM> keyAndConVM in connectionMap.ToArray())
             {
-                if (i1 <= limitDevice - 1 || !limitedDevice)
+                LogicalConnectorVM sourceConVM = keyAndConVM.Value;
+
+                // Each leftover counterpart goes to the first free master connector that is not
+                // already reserved. Because each connector is reserved once, two counterparts
+                // never claim the same connector.
+                IEnumerable<LogicalConnectorVM> availableCons = masterDevice.GetFreeDeviceConnectors(sourceConVM).Where(devCon => devCon.PreferredConnectorToAutoConnect == null);
+                if (availableCons.Any())
                 {
-                    // If the new device refuses a child that goes through the check, the child is
-                    // dropped from the list and left on the old device, so it is deleted along
-                    // with it.
-                    if (newDevice.CanAttachChild(child))
+                    availableCons.First().PreferredConnectorToAutoConnect = sourceConVM;
+                    connectionMap.Remove(keyAndConVM.Key);
+                }
+            }
+
+            //For elements that should be auto connect together.
+            if (connectorsToAutoConnect != null)
+            {
+                //Then try to find connection between any slave connectors and the master.
+                foreach (LogicalConnectorVM sourceConVM in connectorsToAutoConnect)
+                {
+                    // Peripheral connectors whose item was deleted in the meantime have no parent
+                    // and are skipped.
+                    if (sourceConVM.ParentVM != null)
                     {
-                        // A network that is not in oldDevice.NetworkChildren is attached to the
-                        // new device without a detach from the old one.
-                        bool netowrkNotAddedYet = child is NetworkVM
-                                                && !oldDevice.NetworkChildren.Contains(child);
-
-                        if (!netowrkNotAddedYet) // detach all childen except newly created networks
-                        {
-                            oldDevice.DetachChild(child);
-                        }
-                        newDevice.AttachChild(child, false);
-
-                        // handle changed parrent events
-                        child.OnCapturedByNewDevice();
+                        IEnumerable<LogicalConnectorVM> availableCons = masterDevice.GetFreeDeviceConnectors(sourceConVM).Where(devCon => devCon.PreferredConnectorToAutoConnect == null);
+                        if (availableCons.Any())
+                            availableCons.First().PreferredConnectorToAutoConnect = sourceConVM;
                     }
-                    children.Remove(child);
+                }
+            }
+        }
+
+        private void ResolveResources(LogicalDeviceVM masterDevice, IEnumerable<Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>> resourcesMap, LogicalDeviceVM newDevice, LogicalDeviceVM oldDevice)
+        {
+            if (masterDevice == null)
+                return;
+
+            //Connect old users on any enabled and avaiable requirement.
+            ResourceCheckerM localResourceChecker = masterDevice.ResourceChecker;
+            ResourceCheckerM globalResourceChecker = ResourceChecker;
+            List<ObjectM> purgeZombieElements = new List<ObjectM>();
+            List<Tuple<string, ResourceCheckerM, ObjectM>> orphanElements = new List<Tuple<string, ResourceCheckerM, ObjectM>>();
+            List<string> connectChangedLocRes = new List<string>();
+            List<string> connectChangedGloRes = new List<string>();
+            foreach (Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool> resMapItem in resourcesMap.ToArray())
+            {
+                string resName = resMapItem.Item1;
+                bool isGlobalResource = resMapItem.Item2;
+                ObjectM ownerM = resMapItem.Item3;
+                IEnumerable<ObjectM> usersM = resMapItem.Item4;
+                int slotPosition = resMapItem.Item5;
+
+                // Slots that the old device owned are looked up under the new device's model.
+                ObjectM ownerFinalM = ownerM == oldDevice.Model ? newDevice.Model : ownerM;
+
+                ResourceCheckerM resChecker = isGlobalResource ? globalResourceChecker : localResourceChecker;
+
+                if (resChecker.ContainsResource(resName))
+                {
+                    ResourceCheckerM.Resource res = resChecker.GetResource(resName);
+                    List<ResourceCheckerM.ResourceSlot> slotsFromMasterDevice = res.OwnerUserSlots.Where(s => s.Owner == ownerFinalM).ToList();
+                    // If the new owner has fewer slots of this resource than the old slot's
+                    // position, the users become orphans, to be placed in any free slot later.
+                    if (slotPosition < slotsFromMasterDevice.Count && slotPosition >= 0)
+                    {
+                        ResourceCheckerM.ResourceSlot sameTypeSlot = slotsFromMasterDevice[slotPosition];
+                        int slotIndexInRes = res.OwnerUserSlots.IndexOf(sameTypeSlot);
+                        // Users deleted during the replacement have no parent and are ignored.
+                        foreach (ObjectM user in usersM.Where(u => u.ParentM != null))
+                        {
+                            if (!sameTypeSlot.HasUser(user))
+                            {
+                                // A user that does not fit the matching slot is not dropped; it
+                                // becomes an orphan for the later pass.
+                                if (sameTypeSlot.IsSlotFree(user))
+                                {
+                                    res.ConnectUser(user, slotIndexInRes);
+                                    if (resChecker == localResourceChecker)
+                                        connectChangedLocRes.Add(resName);
+                                    else
+                                        connectChangedGloRes.Add(resName);
+                                }
+                                else
+                                    orphanElements.Add(new Tuple<string, ResourceCheckerM, ObjectM>(resName, resChecker, user));
+                            }
+                        }
+                    }
+                    else
+                    {
+                        foreach (ObjectM user in usersM.Where(u => u.ParentM != null))
+                            orphanElements.Add(new Tuple<string, ResourceCheckerM, ObjectM>(resName, resChecker, user));
+                    }
                 }
                 else
                 {
-                    bool netowrkNotAddedYet = child is NetworkVM
-                                                && !oldDevice.NetworkChildren.Contains(child);
-
-                    if (!netowrkNotAddedYet) // detach all childen except newly created networks
+                    foreach (ObjectM user in usersM.Where(u => u.ParentM != null))
                     {
-                        oldDevice.DetachChild(child);
-                    }
-                    newDevice.AttachChildWithoutResourcesCheck(child, false);
-
-                    // handle changed parrent events
-                    child.OnCapturedByNewDevice();
-
-                    children.Remove(child);
-                }
-
-                i1++;
-            }
-        }
-
-
-        /// <summary>
-        /// set preferred connection for slaves with same
-        /// conection point ID
-        /// </summary>
-        /// <param name="connectionMap"></param>
-        /// <param name="forDevice"></param>
-        /// <param name="masterDevice"></param>
-        private static void SetPreferredConnectors(Dictionary<string, LogicalConnectorVM> connectionMap,
-                                                   LogicalDeviceVM forDevice,
-                                                   LogicalDeviceVM masterDevice,
-                                                   IEnumerable<LogicalConnectorVM> connectorsToAutoConnect)
-        {
-            // delete abandoned allready detached connectors from connection map
-            foreach (KeyValuePair<string, LogicalConnectorVM> item in connectionMap.ToArray())
-            {
-                if (item.Value.ParentVM == null)
-                {
-                    connectionMap.Remove(item.Key);
-                }
-            }
-
-            // Pass 1: a new connector gets the old peer with the same library connector ID, if
-            // that peer is now unlinked and compatible. Matched entries are removed so each peer
-            // is used only once.
-            foreach (LogicalConnectorVM c in forDevice.LogicalConnectorsVM)
-            {
-                LogicalConnectorVM oldCon;
-
-                connectionMap.TryGetValue(c.LibraryId, out oldCon);
-
-                if (oldCon != null && oldCon.LinkedConnectorVM == null && oldCon.CanConnectWith(c))
-                {
-                    c.PreferredConnectorToAutoConnect = oldCon;
-                    connectionMap.Remove(c.LibraryId); //remove it so it cant be used vice versa
-                }
-            }
-
-            // trying resolve not mappable connectors
-            foreach (KeyValuePair<string, LogicalConnectorVM> item in connectionMap.ToArray())
-            {
-                LogicalConnectorVM oldCon = item.Value;
-
-                IEnumerable<LogicalConnectorVM> similarFreeMasterConnectors = masterDevice.GetFreeDeviceConnectors(oldCon, true)
-                                                        .Where(devCon => devCon.PreferredConnectorToAutoConnect == null);
-
-                if (similarFreeMasterConnectors.Any())
-                {
-                    similarFreeMasterConnectors.First().PreferredConnectorToAutoConnect = oldCon;
-                    connectionMap.Remove(item.Key);
-                }
-            }
-
-            // Pass 3: the extra connectors are offered the same way, but only those still in the
-            // logical tree. These are not taken out of any map, so one may be chosen more than
-            // once.
-            if (connectorsToAutoConnect != null)
-            {
-                foreach (LogicalConnectorVM conToConn in connectorsToAutoConnect)
-                {
-                    if (conToConn.ParentVM != null) // accept just conectors which are in logical tree
-                    {
-                        IEnumerable<LogicalConnectorVM> possibleFreeMasterCons = masterDevice.GetFreeDeviceConnectors(conToConn, true).Where(devCon => devCon.PreferredConnectorToAutoConnect == null);
-                        if (possibleFreeMasterCons.Any())
+                        //Let's check if the replace is happening due to a devGroup.
+                        if (Commands.ChangeDevGroupCommand.IsExecuting)
                         {
-                            possibleFreeMasterCons.First().PreferredConnectorToAutoConnect = conToConn;
-                        }
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// resolve the resource, which are mapped in resourceMap map
-        /// if some resource with name resName exists, connect all consumers
-        /// to first empty slots of this resource
-        /// </summary>
-        /// <param name="masterDevice"></param>
-        /// <param name="resourcesMap"></param>
-        /// <param name="newDevice"></param>
-        /// <param name="oldDevice"></param>
-        private void ResolveResources(LogicalDeviceVM masterDevice, 
-                                      List<Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool>> resourcesMap, 
-                                      LogicalDeviceVM newDevice, 
-                                      LogicalDeviceVM oldDevice)
-        {
-            bool serviceUserConnectWarning = false;
-
-            ResourceCheckerM localResCheck = masterDevice.ResourceChecker;
-            ResourceCheckerM globalResCheck = ResourceChecker;
-
-            List<ObjectM> modulesToDelete = new List<ObjectM>();
-
-            List<Tuple<string, ResourceCheckerM, ObjectM>> resourcesToConnectBack = new List<Tuple<string, ResourceCheckerM, ObjectM>>(resourcesMap.Count());
-
-            // connect all consumers and servicies to corresponding resource
-            List<string> addedResNamesLocal = new List<string>();
-            List<string> addedResNamesGlobal = new List<string>();
-
-            foreach (Tuple<string, bool, ObjectM, IEnumerable<ObjectM>, int, bool> resInfo in resourcesMap.ToArray())
-            {
-                string resName = resInfo.Item1;
-                bool isServiceUsers = resInfo.Item2;
-                ObjectM ownerM = resInfo.Item3;
-                IEnumerable<ObjectM> consumersM = resInfo.Item4;
-                int ownerPos = resInfo.Item5;
-                bool isMultiUserRes = resInfo.Item6;
-
-                // Slots owned by the replaced device must be looked up under the new device's
-                // model, because the old model no longer owns anything after the replacement.
-                ownerM = ownerM == oldDevice.Model ? newDevice.Model : ownerM;
-
-                // if need conenct to global or local resource checker
-                ResourceCheckerM resCheckUsed = isServiceUsers ? globalResCheck : localResCheck;
-
-                if (resCheckUsed.ContainsResource(resName)) // if there is resource we have to connect to
-                {
-                    ResourceCheckerM.Resource res = resCheckUsed.GetResource(resName);
-                    List<ResourceCheckerM.ResourceSlot> slots = res.OwnerUserSlots.Where(s => s.Owner == ownerM).ToList();
-
-                    // First choice: connect each consumer back to the new owner's slot at the same
-                    // owner-relative position. Consumers whose ParentM is null are skipped because
-                    // they are no longer in the tree.
-                    if (ownerPos < slots.Count && ownerPos >= 0)
-                    {
-                        ResourceCheckerM.ResourceSlot sameOwnerSlot = slots[ownerPos];
-                        int slotForConnectPos = res.OwnerUserSlots.IndexOf(sameOwnerSlot);
-
-                        foreach (ObjectM consumer in consumersM.Where(u => u.ParentM != null))
-                        {
-                            if (!sameOwnerSlot.HasUser(consumer))
+                            LogicalElementM user_xlogElem = user as LogicalElementM;
+                            if (user_xlogElem != null)
                             {
-                                if (sameOwnerSlot.IsSlotFree(consumer))
-                                {
-                                    res.ConnectUser(consumer, slotForConnectPos);
-                                    if (resCheckUsed == localResCheck)
-                                    {
-                                        addedResNamesLocal.Add(resName);
-                                    }
-                                    else
-                                    {
-                                        addedResNamesGlobal.Add(resName);
-                                    }
-                                }
-                                else
-                                {
-                                    // A consumer that does not fit its original slot is kept for
-                                    // the fallback pass, which takes any free slot.
-                                    resourcesToConnectBack.Add(new Tuple<string, ResourceCheckerM, ObjectM>(resName, resCheckUsed, consumer));
-                                }
+                                LibraryRequirement devGroupReq = user_xlogElem.Requirements.FirstOrDefault(req => req.ResourceName == resName);
+                                if (devGroupReq != null && devGroupReq.IsDevGroupRequirement)
+                                    continue;
                             }
                         }
+
+                        // If the resource no longer exists at all, its users cannot stay and are
+                        // deleted.
+                        purgeZombieElements.Add(user);
                     }
-                    else if(oldDevice.InstanceLogicalType == newDevice.InstanceLogicalType)
-                    {
-                        res = resCheckUsed.GetResource(resName);
-                        slots = res.OwnerUserSlots.ToList();
-
-                        // replace with master or expansion that have the same slave count (e.x. D12TN)
-                        if (ownerPos >= 0 && slots.Count > 0 && ownerPos < slots.Count)
-                        {
-                            ResourceCheckerM.ResourceSlot sameOwnerSlot = slots[ownerPos];
-                            int slotForConnectPos = res.OwnerUserSlots.IndexOf(sameOwnerSlot);
-
-                            foreach (ObjectM consumer in consumersM.Where(u => u.ParentM != null))
-                            {
-                                if (!sameOwnerSlot.HasUser(consumer))
-                                {
-                                    if (sameOwnerSlot.IsSlotFree(consumer))
-                                    {
-                                        res.ConnectUser(consumer, slotForConnectPos);
-                                        if (resCheckUsed == localResCheck)
-                                        {
-                                            addedResNamesLocal.Add(resName);
-                                        }
-                                        else
-                                        {
-                                            addedResNamesGlobal.Add(resName);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        resourcesToConnectBack.Add(new Tuple<string, ResourceCheckerM, ObjectM>(resName, resCheckUsed, consumer));
-                                    }
-                                }
-                            }
-                        }
-                    }
-                    else // replace with simple master or expansion (e.x. PZC11R -> D12TN)
-                    {
-                        serviceUserConnectWarning = true;
-
-                        foreach (ObjectM consumer in consumersM.Where(u => u.ParentM != null))
-                        {
-                            resourcesToConnectBack.Add(new Tuple<string, ResourceCheckerM, ObjectM>(resName, resCheckUsed, consumer));
-                        }
-                    }
-                }
-                else // there is no resource to connect to -> delete all device users
-                {
-                    foreach (ObjectM consumer in consumersM.Where(u => u.ParentM != null))
-                    {
-                        if (Commands.Commands.ChangeDevGroupCommand.IsExecuting)
-                        {
-                            LogicalElementM logUser = consumer as LogicalElementM;
-
-                            if (logUser != null)
-                            {
-                                LibraryRequirement req = logUser.Requirements.FirstOrDefault(req1 => req1.ResourceName == resName);
-
-                                if (req != null && req.IsDevGroupRequirement)
-                                {
-                                    continue; // skip reqirements that comes from complex device group
-                                }
-                            }
-                        }
-                        modulesToDelete.Add(consumer);
-                    }
-                }
+                }                               
             }
 
-            if (serviceUserConnectWarning)
+            //Purge zombie elements. It can't stay alone in any device or sheet.
+            foreach (ObjectM zombieM in purgeZombieElements)
             {
-                string[] msgText = { LocalizationMgr.GetString("IDS_Warning_FieldbusBits", true) };
-                MessageBoxResult answer = SafePlcApi.Current.SimpleDialogProvider.ShowMessageBox(msgText[0], "IDS_Replace", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                // Zombies are looked up under the given device only, so users elsewhere are not
+                // deleted here.
+                ObjectVM zombieVM = masterDevice.GetDescendantByModel(zombieM);
+                if (zombieVM != null)
+                    zombieVM.DoDelete();
             }
 
-            // remove bad users
-            foreach (ObjectM module in modulesToDelete)
+            //Connect a free slot for each orphan.
+            foreach (Tuple<string, ResourceCheckerM, ObjectM> orphanTuple in orphanElements)
             {
-                ObjectVM toDelete = masterDevice.GetDescendantByModel(module);
+                string res_name = orphanTuple.Item1;
+                ResourceCheckerM res_checker = orphanTuple.Item2;
+                ObjectM res_user = orphanTuple.Item3;
 
-                if (toDelete != null)
+                //Check if there are any available slot in the checker.
+                if (res_checker.ContainsResource(res_name))
                 {
-                    toDelete.DoDelete();
-                }
-            }
-
-            // Fallback pass: each leftover consumer takes the first free slot of its resource. If
-            // there is no free slot, or the resource is gone, it stays unconnected.
-            foreach (Tuple<string, ResourceCheckerM, ObjectM> resClVMTriple in resourcesToConnectBack)
-            {
-                string resName = resClVMTriple.Item1;
-                ResourceCheckerM resCheckUsed = resClVMTriple.Item2;
-                ObjectM consumer = resClVMTriple.Item3;
-
-                if (resCheckUsed.ContainsResource(resName))
-                {
-                    ResourceCheckerM.Resource res = resCheckUsed.GetResource(resName);
-                    int[] freeSLotsPos = res.GetFreeSlotsPositions(consumer);
-
-                    if (freeSLotsPos.Any())
+                    ResourceCheckerM.Resource res = res_checker.GetResource(res_name);
+                    // Each orphan takes the first free slot. If there is none, it stays
+                    // unconnected.
+                    int[] freeSlotPositions = res.GetFreeSlotsPositions(res_user);
+                    if (freeSlotPositions.Any())
                     {
-                        res.ConnectUser(consumer, freeSLotsPos.First());
-                        if (resCheckUsed == localResCheck)
-                        {
-                            addedResNamesLocal.Add(resName);
-                        }
+                        //Orphan get a free slot.
+                        res.ConnectUser(res_user, freeSlotPositions.First());
+                        if (res_checker == localResourceChecker)
+                            connectChangedLocRes.Add(res_name);
                         else
-                        {
-                            addedResNamesGlobal.Add(resName);
-                        }
+                            connectChangedGloRes.Add(res_name);
                     }
                 }
             }
 
-            // Change events are raised once per checker after all connections are made, not once
-            // per user. The name lists can contain duplicates.
-            if (addedResNamesLocal.Any())
-            {
-                localResCheck.OnChanged(new ResourceCheckerM.ResourceCheckerChangeType[] { ResourceCheckerM.ResourceCheckerChangeType.ConnectedUser }, addedResNamesLocal);
-            }
-            if (addedResNamesGlobal.Any())
-            {
-                globalResCheck.OnChanged(new ResourceCheckerM.ResourceCheckerChangeType[] { ResourceCheckerM.ResourceCheckerChangeType.ConnectedUser }, addedResNamesGlobal);
-            }
+            //Raise check events to update the checker's property dialog.
+            if (connectChangedLocRes.Any())
+                localResourceChecker.OnChanged(new[] { ResourceCheckerM.ResourceCheckerChangeType.ConnectedUser }, connectChangedLocRes);
+            if (connectChangedGloRes.Any())
+                globalResourceChecker.OnChanged(new[] { ResourceCheckerM.ResourceCheckerChangeType.ConnectedUser }, connectChangedGloRes);
 
-            // Last sweep over the master's direct logical items: an item is deleted when it needs
-            // at least one slot of a resource that is now missing from the checker its requirement
-            // points to. Requirements flagged OnlyIfResourceExists never cause a delete.
-            foreach (LogicalItemVM logicalItem in masterDevice.ChildrenVMReadOnly.OfType<LogicalItemVM>().ToArray())
+
+            //Check elements to see it they keep with enough resources to stay.
+            foreach (LogicalItemVM itemVM in masterDevice.ChildrenVMReadOnly.OfType<LogicalItemVM>().ToArray())
             {
-                IEnumerable<LibraryRequirement> requirements = logicalItem.ModelAsLogicalItemM.Requirements;
+                IEnumerable<LibraryRequirement> itemReqs = itemVM.ModelAsLogicalItemM.Requirements;
 
-                bool shouldDelete = false;
-
-                foreach (var requirement in requirements)
+                //Get if any resource isn't present at all to see if the element should be kept alive here.
+                bool itemShouldBeKept = false;
+                // An item is deleted when a requirement that is not conditional on the resource
+                // existing needs more than zero slots and its checker has no such resource.
+                foreach (LibraryRequirement req in itemReqs)
                 {
-                    ResourceCheckerM resChck = requirement.CheckOnRootLogicalTree ? globalResCheck : localResCheck;
-
-                    int itemNeedResourceCount = logicalItem.GetNeededResourceSlotsCountFromRequirement(requirement.ResourceName);
-
-                    if (itemNeedResourceCount > 0 && !requirement.OnlyIfResourceExists && !resChck.ContainsResource(requirement.ResourceName))
-                    {
-                        shouldDelete = true;
-                    }
-
+                    ResourceCheckerM resChecker = req.CheckOnRootLogicalTree ? globalResourceChecker : localResourceChecker;
+                    //Detect if the req isn't always enabled, it has at least one "not previewed if there isn't a resource" config, and there isn't any resource with the same name.
+                    if (itemVM.GetNeededResourceSlotsCountFromRequirement(req.ResourceName) > 0 && !req.OnlyIfResourceExists && !resChecker.ContainsResource(req.ResourceName))
+                        itemShouldBeKept = true;
                 }
-
-                if (shouldDelete)
-                {
-                    logicalItem.DoDelete();
-                }
+                if (itemShouldBeKept)
+                    itemVM.DoDelete();
             }
-
         }
 
-
-        /// <summary>
-        /// copy all propeties of old device to new device
-        /// </summary>
-        /// <param name="newDev"></param>
-        /// <param name="oldDev"></param>
         private static void CopyProperties(LogicalDeviceVM newDev, LogicalDeviceVM oldDev)
         {
-            // Only properties flagged CopyAtReplacingDevice are copied. A non-enum property takes
-            // the old value as is. An enum property takes it only when the value is a string the
-            // new enum offers; otherwise the new device keeps its default.
-            foreach (var prop in oldDev.ModelAsLogicalDeviceM.ElementData.Properties
-                    .Where(prop => prop.Value.LibraryProperty != null 
-                    && prop.Value.LibraryProperty.IsFlag(LibraryBaseProperty.PropertyFlags.CopyAtReplacingDevice))
-                    .Select(prop => prop.Value))
+            if (newDev == null || oldDev == null)
+                return;
+
+            // Only properties flagged CopyAtReplacingDevice are carried over.
+            foreach (BaseProperty commonProp in oldDev.ModelAsLogicalDeviceM.ElementData.Properties.Where(prop => prop.Value.LibraryProperty != null && prop.Value.LibraryProperty.IsFlag(LibraryBaseProperty.PropertyFlags.CopyAtReplacingDevice)).Select(prop => prop.Value))
             {
-                object propValue = oldDev[prop.Id];
+                object oldPropValue = oldDev[commonProp.Id];
 
-                BaseProperty newProp = newDev.ModelAsElementObjectM.Property(prop.Id);
-
+                //Common properties between both devices.
+                BaseProperty newProp = newDev.ModelAsElementObjectM.Property(commonProp.Id);
                 if (newProp != null)
                 {
-                    PropertyEnum newPropEn = newProp as PropertyEnum;
-                    if (newPropEn == null || (propValue is string && newPropEn.HasValue((string)propValue)))
-                    {
-                        newProp.Value = oldDev[prop.Id];
-                    }
+                    //Don't overwrite value if the new device lacks of the value (i.e.: old value is IDS_Enabled, but the master only have the "Equal to three" value, this prop would set blank and the dev wouldn't be granted to be saved)
+                    PropertyEnum propEnum = newProp as PropertyEnum;
+                    // Enum values the new device does not offer are skipped, so the property keeps
+                    // a valid value instead of a blank one.
+                    if (propEnum == null || (oldPropValue is string && propEnum.HasValue((string) oldPropValue)))
+                        newProp.Value = oldDev[commonProp.Id];
                 }
             }
 
-            // Called after the copy so the network scheme reflects the copied network settings.
-            newDev.RootDocument.GetSchemeChildByType(SchemeTypeM.Network).UpdateVisibility();
+            //Refresh the network visibility since some change on a property.
+            if(newDev.IsMaster)
+                newDev.RootDocument.GetSchemeChildByType(SchemeTypeM.Network).UpdateVisibility();
         }
 
-        /// <summary>
-        /// Copy all networks from old device which are supported by new device
-        /// and which arent set to "None"
-        /// </summary>
-        /// <param name="newDev"></param>
-        /// <param name="oldDev"></param>
         private static void HandleNetworks(LogicalDeviceVM newDev, LogicalDeviceVM oldDev)
         {
-            // delete all networks which isnt supported by nwew master
-            // or is set on none
-            foreach (NetworkVM net in oldDev.NetworkChildren.ToArray())
+            if (newDev == null || oldDev == null)
+                return;
+
+            //First disable networks that not exist in the new device.
+            foreach (NetworkVM networkKindOldSelVM in oldDev.NetworkChildren.ToArray())
             {
-                if (newDev.IsNetworkEnabled(net.NetworkKind))
+                // An old network survives only if the new device enables its kind and the kind
+                // property accepts its LibraryId, or the device has no such property.
+                if (newDev.IsNetworkEnabled(networkKindOldSelVM.NetworkKind))
                 {
-                    PropertyEnum networkProp = newDev.GetProperty(NetworkVM.GetNetworkPropertyName(net.NetworkKind)) as PropertyEnum;
-                    if(networkProp == null || networkProp.HasValue(net.LibraryId))
-                    {
+                    PropertyEnum networkKindProp = newDev.GetProperty(NetworkVM.GetNetworkPropertyName(networkKindOldSelVM.NetworkKind)) as PropertyEnum;
+                    if(networkKindProp == null || networkKindProp.HasValue(networkKindOldSelVM.LibraryId))
                         continue;
-                    }
                 }
-                net.DoDelete();
+                networkKindOldSelVM.DoDelete();
             }
 
-            //delete all new networeks whos kind is equal to existing 
-            // networks in new device
-            // (networks are previously copyed from old devcie to new)
-            foreach (NetworkVM net in oldDev.NetworkChildren.SelectMany(oldNetwork => newDev.NetworkChildren.Where(net => net.NetworkKind == oldNetwork.NetworkKind).ToArray()))
-            {
-                net.DoDelete();
-            }
+            //Then delete any network that is on new dev and old dev, to not overlay them.
+            foreach (NetworkVM commonNetwork in oldDev.NetworkChildren.SelectMany(oldNetwork => newDev.NetworkChildren.Where(net => net.NetworkKind == oldNetwork.NetworkKind).ToArray()))
+                commonNetwork.DoDelete();
         }
 
         private IEnumerable<IHasResourceCheckerVM> GetObjectsWithResourceChecker()
         {
+            // The tree itself comes first, then the real masters. The placeholder is never listed.
             yield return this;
-
-            foreach(var masterDev in RealMasterDevicesVM)
-            {
-                yield return masterDev;
-            }
+            foreach (LogicalDeviceVM dev in RealMasterDevicesVM)
+                yield return dev;
         }
 
         private void ResourceCheckerWasModifiedEvent(object sender, ResourceCheckerM.ResourceEventArgs e)
         {
-            // Auto-connect runs again only on changes that can free or create slots. The library
-            // view is refreshed on every change.
-            if (e.ContainsChange(ResourceCheckerM.ResourceCheckerChangeType.AddedResources) ||
-                e.ContainsChange(ResourceCheckerM.ResourceCheckerChangeType.ConditionChangedToTrue) ||
-                e.ContainsChange(ResourceCheckerM.ResourceCheckerChangeType.RemovedResources) ||
-                e.ContainsChange(ResourceCheckerM.ResourceCheckerChangeType.DisconnectedUser))
+            //Connect orphan elements.
+            if (e.ContainsChange(ResourceCheckerM.ResourceCheckerChangeType.AddedResources) || e.ContainsChange(ResourceCheckerM.ResourceCheckerChangeType.ConditionChangedToTrue) ||
+                e.ContainsChange(ResourceCheckerM.ResourceCheckerChangeType.RemovedResources) || e.ContainsChange(ResourceCheckerM.ResourceCheckerChangeType.DisconnectedUser))
             {
-                foreach (LogicalElementVM childItem in ChildrenVMReadOnly.OfType<LogicalElementVM>())
-                {
-                    childItem.AutoConnectRequirements(true, e.ChangedResourcesNames);
-                }
+                foreach (LogicalElementVM child in ChildrenVMReadOnly.OfType<LogicalElementVM>())
+                    child.AutoConnectRequirements(true, e.ChangedResourcesNames, false, true);
             }
-            RootDocument?.UpdateLibraryView();
+
+            //Update the library, devices that don't have enough resource aren't displayed.
+            DocumentVM doc = RootDocument;
+            // The library view is refreshed after any change, since devices without enough
+            // resources are hidden there.
+            if(doc != null)
+                doc.UpdateLibraryView();            
         }
+
+        #endregion
     }
 }

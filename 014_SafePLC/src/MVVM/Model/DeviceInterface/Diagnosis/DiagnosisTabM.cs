@@ -2,292 +2,214 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Windows;
-using System.Xml;
-using SafePLC.Core.Interfaces;
-using SafePLC.Core.UndoFw;
-using SafePLC.MVVM.Commands.Document;
-using SafePLC.MVVM.Helpers;
-using SafePLC.MVVM.Languages;
-using SafePLC.MVVM.Model.Document;
-using SafePLC.MVVM.Model.Document.Base;
-using SafePLC.MVVM.Model.Document.Embedded;
-using SafePLC.MVVM.Model.Document.Functions;
-using SafePLC.MVVM.Model.Document.Properties;
-using SafePLC.MVVM.Model.Document.Resources;
-using SafePLC.Core.Plc;
-using SafePLC.MVVM.Model.Library.Categories;
-using SafePLC.MVVM.Model.Library.LibraryObjects;
-using SafePLC.MVVM.DFL;
-using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.Core.Connection;
-using SafePLC.Core.Utilities;
-using SafePLC.MVVM.ViewModel.DeviceInterface.Diagnosis;
+using System.Xml.Linq;
+using SafePLC.Core;
 using SafePLC.Core.Configuration;
-using AlneZo;
+using SafePLC.Core.Interfaces;
+using SafePLC.Core.Utilities;
+using SafePLC.MVVM.Model.Library.LibraryObjects;
+using SafePLC.MVVM.Model.Library.Categories;
+using SafePLC.MVVM.ViewModel.DeviceInterface.Diagnosis;
 
 namespace SafePLC.MVVM.Model.DeviceInterface.Diagnosis
 {
-    /// <summary>
-    /// Tab driven by a protocol file. A script function fetches raw bytes, and the data definition
-    /// maps names to an offset and a type within those bytes.
-    /// </summary>
-    [DataContract]
-    class DiagnosisTabM : VisualElementM, IDiagnosisTabM
+    [DataContract(IsReference = false)]
+    internal class DiagnosisTabM : VisualElementM, IDiagnosisTabM
     {
-        #region Properties
+        #region Constants
 
         /// <summary>
-        /// Bytes from the last non-null refresh result; null until then.
+        /// Property paths read from Data start with "Data" plus a separator, as in "Data.Speed".
         /// </summary>
-        public Byte[] Data { get; private set; }
-
-        /// <summary>
-        /// Paths are this prefix, then one separator character, then the name. For example,
-        /// "Data.Temp" looks up "Temp".
-        /// </summary>
-        public const String ProtocolPropertyPathPrefix = "Data";
+        public const string ProtocolPropertyPathPrefix = "Data";
 
         #endregion
 
-        #region ctor
+        #region Constructor / Initialization
 
-        public DiagnosisTabM(String protocolFilePath, ElementData elementData, Dictionary<String, TableViewCategory> tableViewCategories)
+        public DiagnosisTabM(
+            string protocolFilePath, 
+            ElementData elementData, 
+            Dictionary<string, TableViewCategory> tableViewCategories)
             : base(0, elementData, new VisualData())
         {
-            // A parse failure is not reported. Parts read before the failure stay set, and parts
-            // after it stay null.
             TryParseProtocolFile(protocolFilePath);
             TableViewCategories = tableViewCategories;
         }
+
         #endregion
 
-        #region methods
+        #region Properties
+
+        public byte[] Data { get; private set; }
+        public ScriptFunction DataFunction { get; set; }
+        public ScriptFunction VisibilityFunction { get; set; }
+        public Dictionary<string, CfgProperty2> DataDefinition { get; set; }        // Key is Property Name
+        public Dictionary<string, TableViewCategory> TableViewCategories { get; set; }
+
+        #endregion
+
+        #region
 
         /// <summary>
-        /// Returns 0 when there is no data, the prefix is missing, the name is unknown or the
-        /// offset lies past the end. A real 0 looks the same.
+        /// Returns 0 when no data has been received yet, when the path lacks the prefix, or when
+        /// the name is not defined. Those cases look the same as a real 0.
         /// </summary>
         public double GetPropertyFromData(string propertyPath)
         {
-            if (Data == null) 
+            if (Data == null)
+            {
                 return 0;
-            
+            }
+
             if (propertyPath.StartsWith(ProtocolPropertyPathPrefix) && Data != null)
             {
-                // Skips 4 + 1 = 5 characters, so "Data.Temp" becomes "Temp".
-                string propertyToGet = new string(propertyPath.Skip(ProtocolPropertyPathPrefix.Length + 1).ToArray());
-                if (this.DataDefinition != null && this.DataDefinition.ContainsKey(propertyToGet))
+                // Skips the prefix and one separator character: "Data.Speed" becomes "Speed".
+                string definition = new string(propertyPath.Skip(ProtocolPropertyPathPrefix.Length + 1).ToArray());
+
+                if (DataDefinition != null && DataDefinition.ContainsKey(definition))
                 {
-                    CfgProperty2 prop = this.DataDefinition[propertyToGet];
-                    return ConvertByteArrayToDouble(Data, prop.Offset, prop.TypeString);
+                    CfgProperty2 offset = DataDefinition[definition];
+                    return ConvertByteArrayToDouble(Data, offset.Offset, offset.TypeString);
                 }
             }
             return 0;
         }
 
+        #endregion
+
+        #region Refresh
+
         public void Refresh(DiagnosisTabVM viewModel)
         {
             if (DataFunction == null)
+            {
                 return;
-            // A null result keeps the previous bytes, so the tab keeps showing the last values
-            // read.
-            Object result = DataFunction.Evaluate(viewModel, viewModel.ConnectClass);
+            }
+
+            // The script runs against the live connection. A null result keeps the previous data.
+            object result = DataFunction.Evaluate(viewModel, viewModel.ConnectClass);
             if (result != null)
+            {
                 Data = (byte[])result;
+            }
         }
 
+        #endregion
+
+        #region Private methods
+
         /// <summary>
-        /// Order matters. DataFunction and VisibilityFunction are set before DataDefinition is
-        /// read, so an early false leaves them set while DataDefinition stays null.
+        /// Any missing file, root or protocol element leaves the tab without functions and
+        /// definitions, and the failure result is ignored by the constructor.
         /// </summary>
         private bool TryParseProtocolFile(string configurationFilePath)
         {
-            if (String.IsNullOrEmpty(configurationFilePath))
+            if (string.IsNullOrEmpty(configurationFilePath))
             {
                 return false;
             }
 
-            var libSys = SafePlcApi.Current.LibraryProvider.LibrarySystem;
-            if (libSys == null || !libSys.FileExists(configurationFilePath))
+            ILibrarySystem librarySystem = SafePlcApi.Current.LibraryProvider.LibrarySystem;
+            if (librarySystem == null || !librarySystem.FileExists(configurationFilePath))
             {
                 return false;
             }
 
-            String reason = string.Empty;
-            // The root element must be named "Root". A load or version failure gives null and ends
-            // parsing.
-            XmlElement root = XmlExtension.LoadXmlWithVersionCheck(null, configurationFilePath, ref reason, "Root");
-            if (root == null)
+            string version = string.Empty;
+            XElement xRoot = SafePLC.Core.Utilities.XmlExtension.LoadXmlWithVersionCheck(null, configurationFilePath, ref version, "Root");
+            if (xRoot == null)
             {
                 return false;
             }
 
-            XmlElement protocoldefElement = root["DiagnosisProtocol"];
-            if (protocoldefElement == null)
+            XElement xProtocol = xRoot.Element("DiagnosisProtocol");
+            if (xProtocol == null)
             {
                 return false;
             }
 
-            XmlElement dataFunctionElement = protocoldefElement["DataFunction"];
-            if (dataFunctionElement != null)
+            XElement xFunction = xProtocol.Element("DataFunction");
+            if (xFunction != null)
             {
-                // A DataFunction element without a ScriptFunction child stops the whole parse, so
-                // the visibility function and data definition are never read.
-                if (dataFunctionElement["ScriptFunction"] == null)
+                // A function element without a ScriptFunction child aborts parsing, and no later
+                // sections are read.
+                if (xFunction.Element("ScriptFunction") == null)
                 {
                     return false;
                 }
-                this.DataFunction = (ScriptFunction)ScriptFunction.Parse(dataFunctionElement["ScriptFunction"], null, ref reason);
+                DataFunction = (ScriptFunction)ScriptFunction.Parse(xFunction.Element("ScriptFunction"), null, ref version);
             }
 
-            XmlElement visibilityFunctionElement = protocoldefElement["VisibilityFunction"];
-            if (visibilityFunctionElement != null)
+            XElement xVisFunction = xProtocol.Element("VisibilityFunction");
+            if (xVisFunction != null)
             {
-                if (visibilityFunctionElement["ScriptFunction"] == null)
+                if (xVisFunction.Element("ScriptFunction") == null)
                 {
                     return false;
                 }
-                this.VisibilityFunction = (ScriptFunction)ScriptFunction.Parse(visibilityFunctionElement["ScriptFunction"], null, ref reason);
+                VisibilityFunction = (ScriptFunction)ScriptFunction.Parse(xVisFunction.Element("ScriptFunction"), null, ref version);
             }
 
-            XmlElement dataDefinitionElement = protocoldefElement["DataDefinition"];
-            if (dataDefinitionElement != null)
+            XElement xDataDefinition = xProtocol.Element("DataDefinition");
+            if (xDataDefinition != null)
             {
-                // The capacity counts every child node, including those skipped below.
-                DataDefinition = new Dictionary<string, CfgProperty2>(dataDefinitionElement.ChildNodes.Count);
-                foreach (XmlNode child in dataDefinitionElement.ChildNodes)
+                // Entries are keyed by element name and need an integer Offset and a System type
+                // name, for example Type="UInt16".
+                DataDefinition = new Dictionary<string, CfgProperty2>(xDataDefinition.Elements().Count());
+
+                foreach (XElement xDefinition in xDataDefinition.Elements())
                 {
-                    // Both Offset and Type attributes are required. Text and comment nodes have no
-                    // attributes and are skipped.
-                    if (child.Attributes != null && child.Attributes["Offset"] != null && child.Attributes["Type"] != null)
+                    if (xDefinition.Attribute("Offset") != null && xDefinition.Attribute("Type") != null)
                     {
-                        Int32 offset;
-                        String typeString = child.Attributes["Type"].Value;
-                        // Type must name a System type: "Int16" resolves System.Int16. A name that
-                        // resolves but is not handled by the converter, such as Double, is still
-                        // accepted and reads as 0.
-                        if (Int32.TryParse(child.Attributes["Offset"].Value, out offset)
-                            && Type.GetType(String.Format("System.{0}", typeString)) != null)
+                        int offset;
+                        string typeString = xDefinition.Attribute("Type").Value;
+                        if (int.TryParse(xDefinition.Attribute("Offset").Value, out offset))
                         {
-                            // A duplicate element name makes Add throw, and the exception leaves
-                            // the constructor.
-                            DataDefinition.Add(child.Name, new CfgProperty2()
+                            // Unknown type names are skipped, but ConvertByteArrayToDouble reads
+                            // only Byte, Int16, UInt16, Int32 and UInt32. Any other System type
+                            // returns 0.
+                            if (Type.GetType(String.Format("System.{0}", typeString)) == null)
                             {
-                                Offset = offset,
-                                TypeString = typeString
-                            });
+                                continue;
+                            }
+
+                            DataDefinition.Add(
+                                xDefinition.Name.LocalName,
+                                new CfgProperty2
+                                {
+                                    Offset = offset,
+                                    TypeString = typeString,
+                                });
                         }
                     }
-
                 }
             }
             return true;
         }
 
-        #endregion // methods
-
-        #region Properties
-
-        public ScriptFunction DataFunction { get; set; }
-        public ScriptFunction VisibilityFunction { get; set; }
-        public Dictionary<String, CfgProperty2> DataDefinition { get; set; }
-
-        // Table View Info
-        public Dictionary<String, TableViewCategory> TableViewCategories { get; set; }
-
-        #endregion
-
-        #region Private Helpers
-
-        /// <summary>
-        /// BitConverter uses the machine's byte order. On little-endian hardware, bytes 0x10 0x00
-        /// at the offset read as Int16 16. Only the start is checked, so a multi-byte value running
-        /// past the end makes BitConverter throw.
-        /// </summary>
         private double ConvertByteArrayToDouble(byte[] array, int start, string typeName)
         {
+            // Only the start index is checked. A multi-byte value that runs past the end makes
+            // BitConverter throw.
             if (start >= array.Length)
             {
-                return 0;
+                return 0.0;
             }
-            // Type names not listed here read as 0.
+
             switch (typeName)
             {
-                case "Byte":
-                    return (Byte)array[start];
-                case "Int16":
-                    return BitConverter.ToInt16(array, start);
-                case "UInt16":
-                    return BitConverter.ToUInt16(array, start);
-                case "Int32":
-                    return BitConverter.ToInt32(array, start);
-                case "UInt32":
-                    return BitConverter.ToUInt32(array, start);
-                default:
-                    return 0;
+                case "Byte": return array[start];
+                // BitConverter uses the machine byte order, which is little-endian on the usual
+                // platform.
+                case "Int16": return BitConverter.ToInt16(array, start);
+                case "UInt16": return BitConverter.ToUInt16(array, start);
+                case "Int32": return BitConverter.ToInt32(array, start);
+                case "UInt32": return BitConverter.ToUInt32(array, start);
             }
+            return 0.0;
         }
-
-        #endregion // Private Helpers
-    }
-
-    #region Function Block Diagnosis
-    /// <summary>
-    /// Function block tab that requests process data directly from the connection, without a
-    /// protocol file.
-    /// </summary>
-    class FunctionBlockM : ObjectM, IDiagnosisTabM
-    {
-        #region Properties
-
-        public Byte[] Data { get; private set; }
 
         #endregion
-
-        #region methods
-
-        public void Refresh(ConnectionClassLibrary.ConnectClass connectClass)
-        {
-            // Data is read only when IsSync is true or an emulator is connected; otherwise the
-            // previous data stays.
-            if (!connectClass.IsSync && !connectClass.isEmulatorConnected())
-                return;
-
-            // Supposed device types are tested first. The connected type is checked only for
-            // Modular after no supposed type matched, and anything else gets the same request as
-            // Compact.
-            if (connectClass.SupposedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Compact", connectClass.DeviceId))
-            {
-                this.Data = connectClass.GetDiagData(DynEnums.ValueOf("Command_Code.FL_PROZESSDATA", connectClass.DeviceId), 220);
-            }
-            else if (connectClass.SupposedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular", connectClass.DeviceId))
-            {
-                this.Data = connectClass.GetDiagData(DynEnums.ValueOf("Command_Code.FL_PROZESSDATA", connectClass.DeviceId), 820);
-            }
-            else if (connectClass.SupposedDeviceType == DynEnums.ValueOf("Connected_Device_Type.SCP", connectClass.DeviceId))
-            {
-                // For SCP and Modular200, Get_AWL_Data is called before the data request, and both
-                // then use the same argument.
-                connectClass.Get_AWL_Data();
-                this.Data = connectClass.GetDiagData(DynEnums.ValueOf("Command_Code.FL_PROZESSDATA", connectClass.DeviceId), 1776);
-            }
-            else if (connectClass.SupposedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular200", connectClass.DeviceId))
-            {
-                connectClass.Get_AWL_Data();
-                this.Data = connectClass.GetDiagData(DynEnums.ValueOf("Command_Code.FL_PROZESSDATA", connectClass.DeviceId), 1776);
-            }
-            else if (connectClass.ConnectedDeviceType == DynEnums.ValueOf("Connected_Device_Type.Modular", connectClass.DeviceId))
-            {
-                this.Data = connectClass.GetDiagData(DynEnums.ValueOf("Command_Code.FL_PROZESSDATA", connectClass.DeviceId), 820);
-            }
-            else
-            {
-                // Civil Compact
-                this.Data = connectClass.GetDiagData(DynEnums.ValueOf("Command_Code.FL_PROZESSDATA", connectClass.DeviceId), 220);
-            }
-        }
-        #endregion // methods
     }
-    #endregion
 }

@@ -1,91 +1,54 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Runtime.Serialization;
-using SafePLC.Core;
-
 namespace SafePLC.MVVM.Model.Document.Base
 {
-    /// <summary>
-    /// All fields are readonly except the connection list. Each connection is a triple of strings.
-    /// </summary>
-    [DataContract]
-    class EncoderCombinationM : ICloneableObj
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Runtime.Serialization;
+    using Core;
+
+    [DataContract(IsReference = false)]
+    internal class EncoderCombinationM : ICloneableObj
     {
-        #region Members
+        [DataMember] private readonly int _axisNumber;
+        [DataMember] private readonly string _id;
 
-        // ctor
-        [DataMember]
-        private readonly int _axisNumber;
-        [DataMember]
-        private readonly String _id;
-        [DataMember]
-        private List<Tuple<String, String, String>> _connections;
+        [DataMember] private List<Tuple<string,string,string>> _connections;
+        [DataMember] private List<Tuple<string, string>> _properties;
 
-        // results
-        [DataMember]
-        private readonly String _propertyValueIsTrueId;
-        [DataMember]
-        private readonly String _propertyValueIsFalseId;
+        [DataMember] private readonly string _propertyValueIsTrueId;
+        [DataMember] private readonly string _propertyValueIsFalseId;
 
-        #endregion
-
-        #region ctor
-
-        public EncoderCombinationM(int axisNumber, String id, IEnumerable<Tuple<String, String, String>> connections, String propertyValueIsTrueId, String propertyValueIsFalseId)
+        public EncoderCombinationM(int axisNumber, string id, IEnumerable<Tuple<string,string,string>> connections, IEnumerable<Tuple<string, string>> properties, string propertyValueIsTrueId, string propertyValueIsFalseId)
         {
             _axisNumber = axisNumber;
             _id = id;
-            // The connections are copied, so later changes to the caller's sequence are not seen.
-            // A null sequence throws here.
-            _connections = new List<Tuple<String, String, String>>(connections);
+            _connections = new List<Tuple<string,string, string>>(connections);
+            _properties = new List<Tuple<string, string>>(properties);
             _propertyValueIsTrueId = propertyValueIsTrueId;
             _propertyValueIsFalseId = propertyValueIsFalseId;
         }
 
-        #endregion
+        public int AxisNumber => _axisNumber;
 
-        #region Public Properties
+        public string Id => _id;
 
-        public int AxisNumber
-        {
-            get { return _axisNumber; }
-        }
+        public IEnumerable<Tuple<string, string, string>> Connections => _connections;
 
-        public string Id
-        {
-            get { return _id; }
-        }
+        public IEnumerable<Tuple<string, string>> Properties => _properties;
 
-        public IEnumerable<Tuple<string, string, string>> Connections
-        {
-            get { return _connections; }
-        }
+        public string PropertyValueIsTrueId => _propertyValueIsTrueId;
 
-        public string PropertyValueIsTrueId
-        {
-            get { return _propertyValueIsTrueId; }
-        }
-
-        public string PropertyValueIsFalseId
-        {
-            get { return _propertyValueIsFalseId; }
-        }
-
-        #endregion
-
-        #region Clone
+        public string PropertyValueIsFalseId => _propertyValueIsFalseId;
 
         public virtual ICloneableObj Clone(CloneMgr mgr)
         {
-            // MemberwiseClone would share the list, so it is copied to keep the clone's
-            // connections independent. The tuples are immutable and stay shared.
-            var result = (EncoderCombinationM)this.MemberwiseClone();
-            result._connections = this._connections.ToList();
-            mgr.AddMap(this, result);
-            return result;
+            // Only _connections gets a new list; _properties stays shared between original and
+            // clone.
+            var clone = (EncoderCombinationM)MemberwiseClone();
+            clone._connections = _connections.ToList();
+            // Mapped after the copy; this object has no references that could lead back to itself.
+            mgr.AddMap(this, clone);
+            return clone;
         }
-
-        #endregion
     }
 }

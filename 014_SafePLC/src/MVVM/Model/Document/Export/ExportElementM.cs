@@ -1,20 +1,44 @@
 using System.Runtime.Serialization;
-using SafePLC.MVVM.Model.Document.Base;
-using SafePLC.MVVM.Model.Document.Properties;
-using SafePLC.MVVM.Model.WorkSpaceObjects.Projects.Reports;
-using SafePLC.Core;
-using SafePLC.Core.Utilities;
-using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.Model.Document;
+
+using SafePLC.Core.UndoFw;
 
 namespace SafePLC.MVVM.Model.Document.Export
 {
     /// <summary>
-    /// Adds no behavior of its own; it only passes the version and element data to ElementObjectM.
+    /// Holds export settings in an undo-tracked cache.
     /// </summary>
-    [DataContract]
-    class ExportElementM : ElementObjectM
+    [DataContract(IsReference = false)]
+    internal class ExportElementM : ElementObjectM
     {
-        public ExportElementM(int version, ElementData elementData) : base(version, elementData) { }
+        public ExportElementM(int version, ElementData elementData)
+            : base(version, elementData)
+        {
+            _configurationCache = new UndoObservableDictionary<string, object>();
+        }
+
+        #region Serilization
+
+        [DataMember]
+        private UndoObservableDictionary<string, object> _configurationCache;
+
+        public UndoObservableDictionary<string, object> ConfigurationCache
+        {
+            get { return _configurationCache; }
+        }
+
+        /// <summary>
+        /// The constructor is not run during DataContract deserialization, so a cache missing from
+        /// older data is created here.
+        /// </summary>
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            if (_configurationCache == null)
+            {
+                _configurationCache = new UndoObservableDictionary<string, object>();
+            }
+        }
+
+        #endregion
     }
 }

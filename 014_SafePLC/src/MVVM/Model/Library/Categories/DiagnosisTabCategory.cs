@@ -1,16 +1,10 @@
-using System;
-using System.Windows;
 namespace SafePLC.MVVM.Model.Library.Categories
 {
-    /// <summary>
-    /// Holds protocol XML as a plain string; nothing here parses it.
-    /// </summary>
-    class DiagnosisTabCategory : BaseCategory
+    internal class DiagnosisTabCategory : BaseCategory
     {
-        #region Members
-
-        public  String Xml { get; set; }
-
-        #endregion
+        /// <summary>
+        /// Not a data member, so it is not kept when the category is serialized.
+        /// </summary>
+        public string Xml { get; set; }
     }
 }

@@ -1,26 +1,21 @@
-using System.Runtime.Serialization;
-using SafePLC.Core.UndoFw;
-
 namespace SafePLC.MVVM.Model.Library.Categories
 {
-    /// <summary>
-    /// A table layout made of rows of cells. Only the row collection is serialized, and the
-    /// property returns that same undo-aware instance.
-    /// </summary>
-    [DataContract]
-    class TableViewCategory : BaseCategory
+    using System.Runtime.Serialization;
+    using SafePLC.Core.UndoFw;
+
+    [DataContract(IsReference = false)]
+    internal class TableViewCategory : BaseCategory
     {
-        #region Public Properties...............................................
+        /// <summary>
+        /// Rows of a library table view; each row holds its cell categories in turn.
+        /// </summary>
+        public UndoObservableCollection<TableViewRowCategory> RowCategories => _rowCategories;
 
-        public UndoObservableCollection<TableViewRowCategory> RowCategories { get { return this._rowCategories; } }
-
-        #endregion // Public Properties
-
-        #region Data............................................................
-
+        /// <summary>
+        /// Serialized through the field so the collection survives a data-contract round trip
+        /// without a public setter.
+        /// </summary>
         [DataMember]
-        UndoObservableCollection<TableViewRowCategory> _rowCategories = new UndoObservableCollection<TableViewRowCategory>();
-
-        #endregion
+        private UndoObservableCollection<TableViewRowCategory> _rowCategories = new UndoObservableCollection<TableViewRowCategory>(false, false);
     }
 }

@@ -1,39 +1,25 @@
-using System;
-using System.Runtime.Serialization;
-using SafePLC.Core.UndoFw;
-
 namespace SafePLC.MVVM.Model.Library.Categories
 {
-    [DataContract]
-    class TableViewCellCategory : BaseCategory
+    using System.Runtime.Serialization;
+    using SafePLC.Core.UndoFw;
+
+    [DataContract(IsReference = false)]
+    internal class TableViewCellCategory : BaseCategory
     {
-        #region Public Properties...............................................
-
-        public String Value
+        [DataMember]
+        private string _value;
+        public string Value
         {
-            get
-            {
-                return _value;
-            }
-
+            get => _value;
             set
             {
-                // Equal values are skipped so that no-op assignments never reach the undo history.
-                if (_value == value) return;
-
-                // The old value is recorded before the field changes, so undo can restore it.
-                Undo.OnChangingField(this, "_value", _value, value);
+                // Skips equal values so no undo entry is recorded for a no-op assignment.
+                if (_value == value)
+                    return;
+                // Records the old value before the field changes, so undo can restore it.
+                Undo.OnChangingField(this, nameof(_value), _value, value, false, false);
                 _value = value;
             }
         }
-
-        #endregion // Public Properties
-
-        #region Data............................................................
-
-        [DataMember]
-        String _value;
-
-        #endregion // Data
     }
 }

@@ -1,25 +1,20 @@
-using System.Runtime.Serialization;
-using SafePLC.Core.UndoFw;
-
 namespace SafePLC.MVVM.Model.Library.Categories
 {
-    /// <summary>
-    /// One table row. Its cells live in an undo-aware collection that is serialized together with
-    /// the row.
-    /// </summary>
-    [DataContract]
-    class TableViewRowCategory : BaseCategory
+    using System.Runtime.Serialization;
+    using SafePLC.Core.UndoFw;
+
+    [DataContract(IsReference = false)]
+    internal class TableViewRowCategory : BaseCategory
     {
-        #region Public Properties...............................................
+        /// <summary>
+        /// Cells of one table row, in column order as held by the collection.
+        /// </summary>
+        public UndoObservableCollection<TableViewCellCategory> CellCategories => _cellCategories;
 
-        public UndoObservableCollection<TableViewCellCategory> CellCategories { get { return this._cellCategories; } }
-
-        #endregion // Public Properties
-
-        #region Data............................................................
-
+        /// <summary>
+        /// Serialized through the field; the property exposes the same collection instance.
+        /// </summary>
         [DataMember]
-        UndoObservableCollection<TableViewCellCategory> _cellCategories = new UndoObservableCollection<TableViewCellCategory>();
-        #endregion // Data
+        private UndoObservableCollection<TableViewCellCategory> _cellCategories = new UndoObservableCollection<TableViewCellCategory>(false, false);
     }
 }

@@ -1,97 +1,64 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using SafePLC.MVVM.Model.Document.Base;
-using SafePLC.MVVM.Model.Document.Export;
-using SafePLC.Core;
-using System.Windows;
-using SafePLC.MVVM.Model.Document.Properties;
-using SafePLC.Core.UndoFw;
-using SafePLC.Core.Utilities;
-using SafePLC.Core.Configuration;
-using SafePLC.MVVM.Model.Document;
-using SafePLC.MVVM.DFL;
-using SafePLC.MVVM.ViewModel.Document;
-using SafePLC.MVVM.Languages;
-using SafePLC.MVVM.Model.Settings;
-using SafePLC.MVVM.Model.DeviceInterface.Diagnosis;
-using SafePLC.MVVM.Model.Library.Categories;
-
 namespace SafePLC.MVVM.Model.Library.LibraryObjects
 {
-    /// <summary>
-    /// Library object describing a diagnosis tab.
-    /// </summary>
-    class LibraryDiagnosisTab : LibraryElement
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows;
+    using Categories;
+    using Document;
+    using DeviceInterface.Diagnosis;
+    using SafePLC.Core;
+    using SafePLC.MVVM.ViewModel.Document;
+
+    internal class LibraryDiagnosisTab :
+        LibraryElement
     {
-        #region Properties
+        public string ProtocolXml { get; set; }
 
         /// <summary>
-        /// Path of the protocol file that DiagnosisTabM parses when each instance is created.
+        /// Clones the library element data first, so the instance never shares it with the library
+        /// item.
         /// </summary>
-        public String ProtocolXml
-        {
-            get;
-            set;
-        }
-
-        #endregion
-
-        #region Public Methods
-
         public ObjectM CreateInstance()
         {
-            CloneMgr mgr = new CloneMgr();
-            // Each instance gets a clone of the element data instead of the library entry's own
-            // object.
-            ElementData tabElementData = (ElementData)mgr.Clone(ElementData);
-            return CreateInstance(null, tabElementData, null, null);
+            var mgr = new CloneMgr(null, true);
+            var elementData = (ElementData)mgr.Clone(ElementData);
+            return CreateInstance(visualData: null, elementData: elementData, logicalParent: null, activeMaster: null);
         }
 
-        protected override ObjectM CreateInstance(VisualData visualData, ElementData elementData, ObjectM logicalParent, SafePLC.MVVM.ViewModel.Document.LogicalDeviceVM activeMaster)
+        protected override ObjectM CreateInstance(VisualData visualData, ElementData elementData, ObjectM logicalParent, LogicalDeviceVM activeMaster)
         {
-            // Returns null without element data, so callers must always pass a clone.
-            if (elementData == null) return null;
-
-            // Categories that are not TableViewCategory stay in the dictionary with a null value
-            // rather than being dropped.
-            Dictionary<String, TableViewCategory> tableViewCategories = LibraryElementData.Categories.ToDictionary(pair => pair.Key, pair => (pair.Value as TableViewCategory));
-
-            DiagnosisTabM tabObject = new DiagnosisTabM(ProtocolXml, elementData, tableViewCategories);
-            return tabObject;
+            // Returns null without element data; callers here always pass a clone.
+            if (elementData == null)
+                return null;
+            // Categories that are not TableViewCategory become null values under their key rather
+            // than being dropped.
+            var categories = LibraryElementData.Categories.ToDictionary(pair => pair.Key, pair => pair.Value as TableViewCategory);
+            return new DiagnosisTabM(ProtocolXml, elementData, categories);
         }
 
         /// <summary>
-        /// This creates the LibraryDiagnosisTabobject instance.
+        /// Always one instance, built on a fresh clone of the element data; placement arguments are
+        /// ignored.
         /// </summary>
-        public override IEnumerable<ObjectM> CreateInstances(LibraryProvider library, Point insertPoint,
-                        SchemeTypeM requestTo, bool preview, ObjectM logicalParent, ObjectM visualParent, ChildCategory childCat, SafePLC.MVVM.ViewModel.Document.LogicalDeviceVM activeMaster)
+        public override IEnumerable<ObjectM> CreateInstances(LibraryProvider library, Point insertPoint, SchemeTypeM requestTo, bool preview, ObjectM logicalParent, ObjectM visualParent, ChildCategory childCat, LogicalDeviceVM activeMaster)
         {
-            CloneMgr mgr = new CloneMgr();
-            ElementData tabElementData = (ElementData)mgr.Clone(ElementData);
-            // The result list holds one entry even when CreateInstance returned null.
-            ObjectM o = CreateInstance(null, tabElementData, null, null);
-            
-            List<ObjectM> created = new List<ObjectM>() { o };
-            return created;
+            var mgr = new CloneMgr(null, true);
+            var elementData = (ElementData)mgr.Clone(ElementData);
+            var instance = CreateInstance(visualData: null, elementData: elementData, logicalParent: null, activeMaster: null);
+            return new List<ObjectM> { instance };
         }
 
         public override FrameworkElement GetDescriptionContent()
         {
-            // This is only called when loading it from the library.
-            // Just don't show a preview while hovering over it
             return null;
         }
 
         /// <summary>
-        /// Categories are read when an instance is created, so one added here reaches only
-        /// instances created afterwards.
+        /// Registers a table category under a key; CreateInstance later passes it to every tab.
         /// </summary>
-        public void AddCategory(String key, TableViewCategory category) 
+        public void AddCategory(string key, TableViewCategory category)
         {
             LibraryElementData.AddCategory(key, category);
         }
-
-        #endregion
     }
 }

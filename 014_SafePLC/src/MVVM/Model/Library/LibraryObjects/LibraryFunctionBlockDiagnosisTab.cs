@@ -1,58 +1,51 @@
-using System.Collections.Generic;
-using System.Linq;
-using System.Windows;
-using AlneZo;
-using SafePLC.MVVM.Model.DeviceInterface.Diagnosis;
-using SafePLC.MVVM.ViewModel.Document;
-
 namespace SafePLC.MVVM.Model.Library.LibraryObjects
 {
-    /// <summary>
-    /// Library entry for the function block diagnosis tab. Every creation path returns a new
-    /// FunctionBlockM, and all arguments are ignored.
-    /// </summary>
-    class LibraryFunctionBlockDiagnosisTab : LibraryObject
-    {
-        #region Public Methods..................................................
+    using System.Collections.Generic;
+    using System.Windows;
+    using Document;
+    using DeviceInterface.Diagnosis;
+    using SafePLC.MVVM.ViewModel.Document;
 
+    internal class LibraryFunctionBlockDiagnosisTab : LibraryObject
+    {
         /// <summary>
-        /// DiagnosisM uses this to build a tab without any library context.
+        /// Stores the offset handed to every function block this item creates.
         /// </summary>
-        public ObjectM CreateInstance() 
+        public LibraryFunctionBlockDiagnosisTab(int _SO)
         {
-            return CreateInstance(null, null, null, null);
+            SarcOffset = _SO;
         }
 
-        #endregion Public Methods
+        public int SarcOffset;
 
-        #region Overrides.........................................
+        /// <summary>
+        /// Creates a block with no visual, element, parent or master context.
+        /// </summary>
+        public ObjectM CreateInstance()
+        {
+            return CreateInstance(visualData: null, elementData: null, logicalParent: null, activeMaster: null);
+        }
 
         protected override ObjectM CreateInstance(VisualData visualData, ElementData elementData, ObjectM logicalParent, LogicalDeviceVM activeMaster)
         {
-            FunctionBlockM element = new FunctionBlockM();
-            return element;
+            // All context arguments are ignored; only SarcOffset shapes the new block.
+            return new FunctionBlockM(SarcOffset);
         }
 
         /// <summary>
-        /// This creates a function block diagnosis tab object
+        /// Always returns exactly one instance, ignoring the insert point, target scheme and
+        /// parents.
         /// </summary>
         public override IEnumerable<ObjectM> CreateInstances(LibraryProvider library, Point insertPoint, SchemeTypeM requestTo, bool preview, ObjectM logicalParent, ObjectM visualParent, ChildCategory childCat, LogicalDeviceVM activeMaster)
         {
-            // Insert point, preview flag, parents and master are ignored; the list always holds
-            // exactly one new object.
-            ObjectM o = CreateInstance(null, null, null, null);
-            
-            List<ObjectM> created = new List<ObjectM>() { o };
-            return created;
+            var instance = CreateInstance(visualData: null, elementData: null, logicalParent: null, activeMaster: null);
+            return new List<ObjectM> { instance };
         }
 
         public override FrameworkElement GetDescriptionContent()
         {
-            // This is only called when loading it from the library.
-            // Just don't show a preview while hovering over it
+            // No description panel is shown for this item.
             return null;
         }
-
-        #endregion // Overrides
     }
 }
