@@ -444,8 +444,8 @@ namespace SafePLC.MVVM.ViewModel.Document
 						return false;
 					}
 
-					// #3658 NOT possible to delete sheet for selected devise with existing logical element (e.g. light sensor in slave device library)
-					// #2519 NOT possible to delete sheet for master device and peripherals even empty (pictures on sheet did not matter)
+					// NOT possible to delete sheet for selected devise with existing logical element (e.g. light sensor in slave device library)
+					// NOT possible to delete sheet for master device and peripherals even empty (pictures on sheet did not matter)
 					if (this.ChildrenVMReadOnly
 						.OfType<VisualItemVM>()
 						.Any(visualItem => visualItem.LogicalElementVM is LogicalDeviceVM))
@@ -453,7 +453,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 						return false;
 					}
 
-					// #3261 NOT possible to delete the last (i.e. first) sheet for master devices
+					// NOT possible to delete the last (i.e. first) sheet for master devices
 					if ((this.SchemeType == SchemeTypeM.Functional) || (this.SchemeType == SchemeTypeM.FastChannel))
 					{
 						if (this.ParentAsScheme != null)
@@ -817,7 +817,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 			// command.
 			Undo.NewUndoCommand(LocalizationMgr.GetStringFormat("IDS_Undo_Move_Item_To_New_Sheet", draggedVisualVM.Name));
 
-			// #3660 - Disconnect moved elements before moving them to a different sheet/parent
+			// Disconnect moved elements before moving them to a different sheet/parent
 			draggedVisualVM.Disconnect();
 			// Remove from old parent and insert into new one at the given index.
 			if (draggedVisualVM.ParentSheetVM != null)
@@ -843,7 +843,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 				return;
 			}
 
-			// SCC #3079 Overlapping sheets.
+			// Overlapping sheets.
 			// Computation of overlapping is only done for the given visual element, i.e.
 			// if (0,0) is overlapping with (1,1) this will be calculated.
 			// If (1,1) is moved to (0,0) afterwards this will NOT be recalculated!
@@ -980,7 +980,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 				scrollToCenter |= !ChildrenVM.OfType<VisualCanvasItemVM>().Any(
 						i => (i.LogicalElementVM != null) && (i != canvasItemVM));
 
-				// #3317 Device in simple wiring sheet centered.
+				// Device in simple wiring sheet centered.
 				MyCanvas.ScrollToItem(canvasItemVM.BoundingBoxExpanded, scrollToCenter || ((canvasItemVM is VisualItemVM) && canvasItemVM.IsMasterOrComplexDev));
 			}
 		}
@@ -1180,7 +1180,6 @@ namespace SafePLC.MVVM.ViewModel.Document
 				new RelayCommand(this.MoveDown, this.CanMoveDown),
 				Branding.Icon_MoveRight_16);
 
-			// #3742
 			if (this.SchemeType == SchemeTypeM.Groups)
 			{
 				// We can close only if the we are in groups scheme.
@@ -1262,7 +1261,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 		{
 			base.OnChildAttached(attachedChild);
 
-			// #4160,#4292: Before setting the TargetScheme for new visual items we should make sure that ParentScheme/RootDocumet/Scheme etc... have been initialized properly
+			// Before setting the TargetScheme for new visual items we should make sure that ParentScheme/RootDocumet/Scheme etc... have been initialized properly
 			//              However, the SheetVM is often created BEFORE it the document is initialized, so the Sheets-Scheme have not been initalized at this time. For this
 			//              reason we use a ImportOpenPostProcessor which will refresh the sheets after init.
 			if (DocumentVM.IsOpening)
@@ -1274,7 +1273,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 			{
 				VisualCanvasItemVM visualItemVM = (VisualCanvasItemVM)attachedChild;
 
-				// #3202 Groups sheets are not initialized as the IdToVM map is too complex to build this case as well...
+				// Groups sheets are not initialized as the IdToVM map is too complex to build this case as well...
 				//       Group sheets need to update the target scheme history map as well, otherwise they cause a crash and
 				//       group sheets are not visible in the groups scheme.
 				if (this.SchemeType == SchemeTypeM.NotDefined && this.ModelAsSheetM.Owner is LogicalGroupM)
@@ -1283,7 +1282,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 					return;
 				}
 
-				// #2522 Possible to disconnect wire from device by drag and drop when two target schemes are possible.
+				// Possible to disconnect wire from device by drag and drop when two target schemes are possible.
 				if(visualItemVM.TargetScheme == SchemeTypeM.NotDefined)
 				{
 					visualItemVM.TargetScheme = this.SchemeType;
@@ -1307,7 +1306,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 
 			if (propertyName == "Name")
 			{
-				// #3159 Updating the title - around the sheet - in the sheet view.
+				// Updating the title - around the sheet - in the sheet view.
 				this.RefreshVisualTitle(null);
 			}
 		}
@@ -1360,7 +1359,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 				return Enumerable.Empty<ObjectVM>();
 			}
 
-			// #3132 Drag and drop - terminals can only be dropped in locations.
+			// Drag and drop - terminals can only be dropped in locations.
 			var parsingErrors = libObj.GetMyAndChildrenParsingErrors();
 			if (!string.IsNullOrEmpty(parsingErrors))
 			{
@@ -1372,7 +1371,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 				return Enumerable.Empty<ObjectVM>();
 			}
 
-			//End of SCC 3132
+			//End of the terminal drop handling
 
 			DocumentVM doc = RootDocument;
 			if (doc == null)
@@ -1388,7 +1387,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 			// Determine target scheme based on current parent scheme (which I should have at this point)
 			SchemeTypeM myScheme = this.ParentVM is SchemeVM ? ((SchemeVM)this.ParentVM).SchemeType : SchemeTypeM.NotDefined;
 
-			// SCC 3191 - custom handling for GroupInterfaces (adding one device does not imply all interface to be added as well)
+			// Custom handling for GroupInterfaces (adding one device does not imply all interface to be added as well)
 			if (libObj.ContainsAnyLogicalType("GroupInput") || libObj.ContainsAnyLogicalType("GroupOutput"))
 			{
 				if ((myScheme == SchemeTypeM.Functional) ||
@@ -1413,7 +1412,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 					}
 				}
 			}
-			// End of SCC 3191
+			// End of the GroupInterfaces handling
 
 			List<ObjectVM> viewModels = VisualElementVM.CreateItemViewModel(droppedObjectId, droppedobjectPos, myScheme, doc)?.ToList();
 			if ((viewModels == null) || !viewModels.Any())
@@ -1422,7 +1421,7 @@ namespace SafePLC.MVVM.ViewModel.Document
 				return Enumerable.Empty<ObjectVM>();
 			}
 
-			// SCC #2585 NetworkConnections are to be added to the MASTER device
+			// NetworkConnections are to be added to the MASTER device
 			foreach (var netVM in viewModels.OfType<NetworkVM>())
 			{
 				// Networks are attached at index 0 of the given owner, or else of the master
