@@ -94,6 +94,20 @@ public class PluginTests
     }
 
     [Fact]
+    public void LimitSpeedOfAnAbsoluteEncoderAxisKeepsItsPositionalMaximum()
+    {
+        // Configurations 64 and 65 both have an absolute encoder on channel B and position
+        // processing, so their positional checks are enabled alike.
+        var values = new Dictionary<string, object> { ["Value"] = 100.0, ["IDP_UseFastChannel"] = false, ["IDP_DEM_Limit_Speed"] = null, ["MyAxis.IDP_Cfg_AxisCfgId"] = 64 };
+        var axis64 = Call("Configuration.RangeCalculator.ZSC_LimitSpeed", values);
+        values["MyAxis.IDP_Cfg_AxisCfgId"] = 65;
+        var axis65 = Call("Configuration.RangeCalculator.ZSC_LimitSpeed", values);
+        Assert.Equal("", axis64["Error"]);
+        Assert.Equal(axis65["Maximum"], axis64["Maximum"]);
+        Assert.Equal(true, axis64["ValueValidation"]);
+    }
+
+    [Fact]
     public void AccelerationOfTheDcsAxisTakesItsUnit()
     {
         var result = Call("Configuration.RangeCalculator.ZSC_AccDCS", new Dictionary<string, object> { ["Value"] = 1.0 });
