@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Ionic.Zip;
 using Prism.Ioc;
 using SafePlc.Common.Localization.Extensions;
 using SafePLC.Common.Gui.Interactions;
@@ -194,6 +195,35 @@ public class ShellTests
             Click("IDS_Control_Save_As", Path.Combine(Path.GetDirectoryName(source), "missing", "x.pmt2"));
             Assert.Contains(ShellSession.Errors, e => e.Contains("Failed to save PMT file"));
             Assert.True(Window.IsEdited);
+        });
+    }
+
+    [Fact]
+    public void AFileWhoseResourcesHoldMoreThanTextsIsNotOpened()
+    {
+        ShellSession.Run(() =>
+        {
+            const string dictionary = "<ResourceDictionary xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" "
+                + "xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\" xmlns:sys=\"clr-namespace:System;assembly=mscorlib\">{0}</ResourceDictionary>";
+            string texts = ShellSession.WriteProject("texts"), button = ShellSession.WriteProject("button");
+            using (var zip = ZipFile.Read(texts))
+            {
+                zip.AddEntry("Resources/Localization/Localization.en-US.xaml", string.Format(dictionary, "<sys:String x:Key=\"ResourceDictionaryName\">Localization-en-US</sys:String>"));
+                zip.Save();
+            }
+            using (var zip = ZipFile.Read(button))
+            {
+                zip.AddEntry("Resources/Localization/Localization.en-US.xaml", string.Format(dictionary, "<Button x:Key=\"IDS_Open\" />"));
+                zip.Save();
+            }
+            Click("IDS_Control_Open", texts);
+            Assert.Equal(texts, Files.Pmt.FilePath);
+            var model = Files.Pmt;
+
+            ShellSession.Errors.Clear();
+            Click("IDS_Control_Open", button);
+            Assert.Contains(ShellSession.Errors, e => e.Contains("Can't open pmt file"));
+            Assert.Same(model, Files.Pmt);
         });
     }
 }

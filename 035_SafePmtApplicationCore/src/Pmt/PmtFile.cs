@@ -329,6 +329,13 @@ namespace SafePmt.Application.Core.Pmt
 					entry.Extract(stream);
 					stream.Position = 0;
 
+					// A resource is a dictionary of texts: other markup would create objects of any type.
+					if (!IsTextsDictionary(stream))
+					{
+						throw new InvalidDataException($"Resource '{entry.FileName}' holds markup other than texts");
+					}
+					stream.Position = 0;
+
 					var xamlReader = new XamlReader();
 					var dictionary = (ResourceDictionary) xamlReader.LoadAsync(stream);
 					var name = Path.GetFileNameWithoutExtension(entry.FileName);
@@ -338,6 +345,34 @@ namespace SafePmt.Application.Core.Pmt
 			}
 
 			return retval;
+		}
+
+		private static bool IsTextsDictionary(Stream stream)
+		{
+			const string presentationNs = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+			const string xamlNs = "http://schemas.microsoft.com/winfx/2006/xaml";
+			const string systemNs = "clr-namespace:System;assembly=mscorlib";
+			const string xmlnsNs = "http://www.w3.org/2000/xmlns/";
+
+			using (var reader = XmlReader.Create(stream, new XmlReaderSettings { CloseInput = false }))
+			{
+				while (reader.Read())
+				{
+					if (reader.NodeType != XmlNodeType.Element)
+						continue;
+					if (!(reader.Depth == 0 ? reader.NamespaceURI == presentationNs && reader.LocalName == "ResourceDictionary"
+						: reader.Depth == 1 && reader.NamespaceURI == systemNs && reader.LocalName == "String"))
+						return false;
+
+					while (reader.MoveToNextAttribute())
+					{
+						if (reader.NamespaceURI != xmlnsNs && (reader.NamespaceURI != xamlNs || reader.LocalName != "Key" || reader.Value.StartsWith("{")))
+							return false;
+					}
+					reader.MoveToElement();
+				}
+			}
+			return true;
 		}
 		
         private static IPmtData GetMetaData(XNode root)
