@@ -243,6 +243,9 @@ namespace LORRITORMergeTool
                 //revalidate Crc32
                 if (wasChanged)
                 {
+                    // Other nodes may share this Module (the source node, the same module chosen
+                    // again), so the renumbered content goes to a copy of this node's own.
+                    node.Tag = ((Module)node.Tag).Copy();
                     ((Module)node.Tag).ModuleContent = updateCRC(node, moduleContent);
                 }
             }
@@ -276,8 +279,8 @@ namespace LORRITORMergeTool
                     if (selectedNodes.Contains(tn))
                     {
                         TreeNode copy = new TreeNode(tn.Text);
-                        // The copy shares the Module object, so renumbering on save changes it for
-                        // the source node too.
+                        // The copy shares the Module object; a renumbering on save gives the copy
+                        // a Module of its own.
                         copy.Tag = tn.Tag;
                         this.selectedModulesTreeView.Nodes.Add(copy);
                     }

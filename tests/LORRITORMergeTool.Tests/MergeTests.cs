@@ -76,7 +76,8 @@ namespace LORRITORMergeTool.Tests
                     return;
                 }
                 // The dialog may start in a folder that is gone: the file's folder is opened first
-                name.Text = inFolder ? file : Path.GetDirectoryName(file);
+                // (a save dialog takes the whole path, and would take a folder as the file name)
+                name.Text = inFolder || ((Button)open.AcceptButton).Text == "Save" ? file : Path.GetDirectoryName(file);
                 inFolder = true;
                 ((Button)open.AcceptButton).PerformClick();
             };
@@ -125,6 +126,22 @@ namespace LORRITORMergeTool.Tests
                 // The slot of the added module's class joins the template's device.
                 Assert.Equal(new[] { "A", "B" }, ((XElement)Get(model, "Devices")).Descendants("Class").Select(c => c.Value).ToArray());
             }
+        }
+
+        [Fact]
+        public void ATemplateModuleChosenAgainIsSavedWithANewIdent()
+        {
+            string template = Write("a.xml", Esi("Drive A", "A", "#x11111111")), saved = Path.Combine(Dir, Guid.NewGuid().ToString("N") + "-out.xml");
+            using (LORRITORForm form = new LORRITORForm(null))
+            {
+                Click(form, "loadLORRITORButton_Click", template);
+                TreeView loaded = (TreeView)typeof(LORRITORForm).GetField("allModulesTreeView", Any).GetValue(form);
+                ((System.Collections.Generic.List<TreeNode>)typeof(LORRITORForm).GetField("selectedNodes", Any).GetValue(form)).Add(loaded.Nodes[0].Nodes[0]);
+                Call(form, "addButton_Click", form, EventArgs.Empty);
+                Assert.Equal(1, Click(form, "saveESIbutton_Click", saved));
+            }
+            Assert.Equal(new[] { "#x6202", "#x6203" }, XElement.Load(saved).Descendants("Module").Where(m => m.Attribute("Crc32") != null)
+                .Select(m => m.Element("Type").Attribute("ModuleIdent").Value).ToArray());
         }
 
         [Fact]

@@ -11,5 +11,10 @@ namespace LORRITORMergeTool.Core {
         public int DeviceSlotId { get; set; }
         public XElement DeviceSlotContent { get; set; }
         public string ModuleContent { get; set; }
+
+        /// <summary>
+        /// A copy whose content can change without changing this one.
+        /// </summary>
+        public Module Copy() { return (Module)MemberwiseClone(); }
     }
 }
