@@ -176,6 +176,28 @@ public class ShellTests
     }
 
     [Fact]
+    public void OpeningOverUnsavedEditsThatFailToSaveKeepsThemOpen()
+    {
+        ShellSession.Run(() =>
+        {
+            string source = ShellSession.WriteProject("unsaved-gone"), other = ShellSession.WriteProject("other");
+            Click("IDS_Control_Open", source);
+            var model = Files.Pmt;
+            Edit(700);
+            File.Delete(source);
+            ShellSession.Errors.Clear();
+
+            ShellSession.User.Answer = ResultOptions.Yes;
+            Click("IDS_Control_Open", other);
+            ShellSession.User.Answer = ResultOptions.No;
+            Assert.Contains(ShellSession.Errors, e => e.Contains("Failed to save PMT file"));
+            Assert.Same(model, Files.Pmt);
+            Assert.Equal(700, Limit.CustomValue);
+            Assert.True(Window.IsEdited);
+        });
+    }
+
+    [Fact]
     public void AFileThatFailsToOpenIsLoggedAndTheOpenFileStaysInUse()
     {
         ShellSession.Run(() =>

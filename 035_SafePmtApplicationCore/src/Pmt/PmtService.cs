@@ -61,6 +61,12 @@ namespace SafePmt.Application.Core.Pmt
 			if (_isUserEditPmt && _interactionHandler.ShowWarningConfirmationMessage(LocalizationManagerExtensions.L("IDS_Application_Title"), LocalizationManagerExtensions.L("IDS_Save_Changes")) == SafePLC.Common.Gui.Interactions.ResultOptions.Yes && SavePmtCommand.CanExecute(null))
 			{
 				SavePmtCommand.Execute(null);
+
+				// A failed save keeps the edits, and the file stays open with them.
+				if (_isUserEditPmt)
+				{
+					return;
+				}
 			}
 
 			var filters = new List<SafePLC.Common.Gui.Interactions.FileFilter>
