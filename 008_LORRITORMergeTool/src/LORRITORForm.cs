@@ -361,6 +361,10 @@ namespace LORRITORMergeTool
                     MessageBox.Show($"Security error.\n\nError message: {ex.Message}\n\n" +
                     $"Details:\n\n{ex.StackTrace}");
                 }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                {
+                    MessageBox.Show($"The file could not be read.\n\nError message: {ex.Message}");
+                }
             }
         }
 
@@ -400,6 +404,10 @@ namespace LORRITORMergeTool
                 {
                     MessageBox.Show($"Security error.\n\nError message: {ex.Message}\n\n" +
                     $"Details:\n\n{ex.StackTrace}");
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                {
+                    MessageBox.Show($"The file could not be read.\n\nError message: {ex.Message}");
                 }
             }
         }

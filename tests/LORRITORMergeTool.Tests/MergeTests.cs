@@ -103,6 +103,19 @@ namespace LORRITORMergeTool.Tests
         }
 
         [Fact]
+        public void AFileThatCannotBeOpenedIsRefusedWithAMessage()
+        {
+            string template = Write("a.xml", Esi("Drive A", "A", "#x11111111")), locked = Write("b.xml", Esi("Drive B", "B", "#x22222222"));
+            using (LORRITORForm form = new LORRITORForm(null))
+            using (new FileStream(locked, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.Equal(1, Click(form, "loadLORRITORButton_Click", locked));
+                Assert.Equal(0, Click(form, "loadLORRITORButton_Click", template));
+                Assert.Equal(1, Click(form, "loadLORRITORModules_Click", locked));
+            }
+        }
+
+        [Fact]
         public void MergeRenumbersDuplicateIdentAndKeepsXmlWellFormed()
         {
             object model = LoadModel(Write("a.xml", Esi("Drive A", "A", "#x11111111")), Write("b.xml", Esi("Drive B", "B", "#x22222222")));
