@@ -619,10 +619,11 @@ namespace ZipLib
         {
             try
             {
-                dirRelPath = GetZipRelPath(dirRelPath, true, true);
+                var relPath = dirRelPath;
+                dirRelPath = GetZipRelPath(relPath, true, true);
                 if (!zip.ContainsEntry(dirRelPath))
                 {
-                    dirRelPath = GetZipRelPath(dirRelPath, true, false);
+                    dirRelPath = GetZipRelPath(relPath, true, false);
                 }
 
                 return GetFileNames(zip, dirRelPath).Where(n => (fileNamePrefix == null || fileNamePrefix == "*" || n.StartsWith(fileNamePrefix)) &&
@@ -638,14 +639,15 @@ namespace ZipLib
         {
             try
             {
-                dirRelPath = GetZipRelPath(dirRelPath, true, true);
+                var relPath = dirRelPath;
+                dirRelPath = GetZipRelPath(relPath, true, true);
                 if (zip.ContainsEntry(dirRelPath))
                 {
                     return GetDirectoryNames(zip, dirRelPath);
                 }
                 else
                 {
-                    dirRelPath = GetZipRelPath(dirRelPath, true, false);
+                    dirRelPath = GetZipRelPath(relPath, true, false);
                     return GetDirectoryNames(zip, dirRelPath);
                 }
             }

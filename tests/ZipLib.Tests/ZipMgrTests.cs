@@ -64,6 +64,18 @@ namespace ZipLib.Tests
         }
 
         [Fact]
+        public void ZipWithoutLibraryFolderIsEnumerated()
+        {
+            using (var zip = new ZipFile())
+            {
+                zip.AddDirectoryByName("Desc/Sub");
+                zip.AddEntry("Desc/desc.de.xaml", "<TextBlock/>");
+                Assert.Equal(new[] { "desc.de.xaml" }, ZipMgr.EnumerateFiles(zip, "Desc", "desc", ".xaml"));
+                Assert.Equal(new[] { "Sub/" }, ZipMgr.EnumerateDirectories(zip, "Desc"));
+            }
+        }
+
+        [Fact]
         public void ChangedZipLibraryIsSavedAndReopened()
         {
             var zipPath = LibraryZip();
