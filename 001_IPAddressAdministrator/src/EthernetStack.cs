@@ -828,7 +828,11 @@ namespace IPAddressAdministrator
             }
             catch (Exception ex) { Console.WriteLine(ex.Message); }
         }
-        public void StartSendListener(string ip)
+        /// <summary>
+        /// A failed open (port in use, no address) is tried again a second later, attempts times
+        /// in all; after that se.u stays null and the send fails with its message.
+        /// </summary>
+        public void StartSendListener(string ip, int attempts = 3)
         {
             IPEndPoint iPEndPoints;
             try
@@ -845,14 +849,14 @@ namespace IPAddressAdministrator
             }
             catch (Exception Exp)
             {
-
+                Console.WriteLine(Exp.Message);
             }
             finally
             {
-                if (se.u == null)
+                if (se.u == null && attempts > 1)
                 {
                     System.Threading.Thread.Sleep(1000);
-                    this.StartSendListener(ip);
+                    this.StartSendListener(ip, attempts - 1);
                 }
                 else
                     iPEndPoints = null;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -73,6 +75,7 @@ namespace IPAddressAdministrator.Tests
         }
     }
 
+    [Collection("AdministratorWindow")]
     public class AdministratorTests : IClassFixture<PeerNetwork>, IDisposable
     {
         readonly PeerNetwork net;
@@ -170,6 +173,48 @@ namespace IPAddressAdministrator.Tests
             Assert.True(PeerNetwork.WaitFor(() => net.Saw("cip set refused")));
             Assert.True(PeerNetwork.WaitFor(() => !Get<System.Windows.Forms.Timer>("enablerTimer").Enabled));
             Assert.NotEqual("Powercycle necessary for the selected Device", Get<ToolStripStatusLabel>("statusLabel").Text);
+        }
+    }
+
+    /// <summary>
+    /// The window without an open adapter, whose DHCP server answers over UDP; it runs on a thread
+    /// of its own, so a reply that never returns fails the test instead of stopping the run.
+    /// </summary>
+    [Collection("AdministratorWindow")]
+    public class UdpDhcpServerTests
+    {
+        [Fact]
+        public void AnOfferWhosePortIsTakenIsGivenUpInsteadOfRetriedForever()
+        {
+            bool returned = false;
+            Thread window = new Thread(() =>
+            {
+                using (UdpClient taken = new UdpClient())
+                using (PSC1_IP_Administrator_Form form = new PSC1_IP_Administrator_Form())
+                using (UdpClient client = new UdpClient())
+                {
+                    // The DHCP client's port, held as another program holds it
+                    taken.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+                    taken.Client.Bind(new IPEndPoint(IPAddress.Any, 68));
+                    form.Show();
+                    Func<string, Control> get = name => (Control)typeof(PSC1_IP_Administrator_Form).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                    get("firstAddressTextBox").Text = "10.252.0.100";
+                    get("dhcpRouterTextBox").Text = get("dnsTextBox").Text = "10.252.0.1";
+                    ((CheckBox)get("dhcpActiveCheckBox")).Checked = true;
+                    byte[] discover = new byte[300];
+                    discover[0] = 1; discover[1] = 1; discover[2] = 6; discover[4] = 0x12; discover[33] = 9;
+                    new byte[] { 0x63, 0x82, 0x53, 0x63, 53, 1, 1, 55, 3, 1, 3, 6, 0xFF }.CopyTo(discover, 236);
+                    client.Send(discover, discover.Length, new IPEndPoint(IPAddress.Loopback, 67));
+                    ListView offers = (ListView)get("offersListView");
+                    // The lease row is written once the reply has returned.
+                    returned = PeerNetwork.WaitFor(() => offers.Items.Count == 1);
+                }
+            });
+            window.IsBackground = true;
+            window.SetApartmentState(ApartmentState.STA);
+            window.Start();
+            Assert.True(window.Join(30000), "the offer never returned");
+            Assert.True(returned);
         }
     }
 
