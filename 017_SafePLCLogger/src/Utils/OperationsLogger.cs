@@ -40,10 +40,10 @@ namespace SafePLCLogger.Utils
                     System.IO.File.Create(_logger.path).Close();
 
 
-                    // Grants Everyone full control so processes under other accounts can append to
-                    // the shared file.
+                    // Grants Everyone read and write, but not delete or a change of the rights, so
+                    // processes under other accounts can append to the shared file.
                     System.Security.AccessControl.FileSecurity fileSecurity = System.IO.File.GetAccessControl(_logger.path);
-                    fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("everyone", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                    fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("everyone", System.Security.AccessControl.FileSystemRights.Read | System.Security.AccessControl.FileSystemRights.Write, System.Security.AccessControl.AccessControlType.Allow));
                     System.IO.File.SetAccessControl(_logger.path, fileSecurity);
                 }
             }
@@ -130,7 +130,7 @@ namespace SafePLCLogger.Utils
                     System.IO.File.Create(path).Close();
 
                     System.Security.AccessControl.FileSecurity fileSecurity = System.IO.File.GetAccessControl(path);
-                    fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("everyone", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                    fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("everyone", System.Security.AccessControl.FileSystemRights.Read | System.Security.AccessControl.FileSystemRights.Write, System.Security.AccessControl.AccessControlType.Allow));
                     System.IO.File.SetAccessControl(path, fileSecurity);
                 }
                 
@@ -149,7 +149,7 @@ namespace SafePLCLogger.Utils
                     using (var file = System.IO.File.Create(path))
                     {
                         System.Security.AccessControl.FileSecurity fileSecurity = System.IO.File.GetAccessControl(path);
-                        fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("everyone", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                        fileSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("everyone", System.Security.AccessControl.FileSystemRights.Read | System.Security.AccessControl.FileSystemRights.Write, System.Security.AccessControl.AccessControlType.Allow));
                         System.IO.File.SetAccessControl(path, fileSecurity);
                     }
                 }
