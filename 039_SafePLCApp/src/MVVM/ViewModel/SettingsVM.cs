@@ -489,6 +489,9 @@ namespace SafePLCApp.MVVM.ViewModel
             object frameworkElement = null;
             try
             {
+                if (!IsDescriptionXamlAllowed(content))
+                    return null;
+
                 frameworkElement = XamlReader.Parse(content);
             }
             catch (XamlParseException xm)
@@ -505,6 +508,40 @@ namespace SafePLCApp.MVVM.ViewModel
             }
 
             return frameworkElement as FrameworkElement;
+        }
+
+        private static readonly string[] DescriptionBlockedElements =
+            { "ObjectDataProvider", "XmlDataProvider", "Frame", "WebBrowser", "ResourceDictionary" };
+
+        private static bool IsDescriptionXamlAllowed(string xaml)
+        {
+            const string presentationNs = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+            const string xamlNs = "http://schemas.microsoft.com/winfx/2006/xaml";
+            const string xmlnsNs = "http://www.w3.org/2000/xmlns/";
+
+            using (var reader = XmlReader.Create(new StringReader(xaml)))
+            {
+                while (reader.Read())
+                {
+                    if (reader.NodeType != XmlNodeType.Element)
+                        continue;
+                    if (reader.NamespaceURI != presentationNs)
+                        return false;
+                    if (DescriptionBlockedElements.Contains(reader.LocalName.Split('.')[0]))
+                        return false;
+
+                    while (reader.MoveToNextAttribute())
+                    {
+                        if (reader.NamespaceURI == xmlnsNs)
+                        {
+                            if (reader.Value != presentationNs && reader.Value != xamlNs)
+                                return false;
+                        }
+                    }
+                    reader.MoveToElement();
+                }
+            }
+            return true;
         }
 
         private bool OnLibraryPathChange(string newValue)
