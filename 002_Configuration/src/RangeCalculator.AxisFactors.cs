@@ -343,7 +343,7 @@ namespace Configuration
 
         /// <summary>
         /// Brings a position cutoff onto the grid of factorPos. A cutoff above the measure distance
-        /// is replaced by measureDistance * factorPos before rounding. Either way the rounded value
+        /// is replaced by measureDistance before rounding. Either way the rounded value
         /// is scaled by factorPos and truncated to int.
         /// </summary>
         private static object NormalizePosition(int unit, int factorPos, int encoderResolution, double cutOff, int measureDistance)
@@ -353,7 +353,7 @@ namespace Configuration
             // scaling.
             if (cutOff > measureDistance)
             {
-                cutOff = ROUND(measureDistance * factorPos, x_10_factorPos, true);
+                cutOff = ROUND(measureDistance, x_10_factorPos, true);
             }
             else
             {

@@ -108,6 +108,16 @@ public class PluginTests
     }
 
     [Fact]
+    public void PositionCutoffAboveTheMeasureDistanceIsCappedAtIt()
+    {
+        // Section length 500 with resolution 1024 gives a position factor of 1000.
+        var values = new Dictionary<string, object> { ["IDP_Cutoff_Threshold_Incr.DefaultValue"] = 10.0, ["IDP_Cutoff_Threshold_Incr"] = 600.0, ["IDP_PositionProcessingEnabled"] = true, ["IDP_Cfg_Unit"] = 0, ["MyEncoder1.IDP_Cfg_Resolution"] = 1024, ["IDP_Cfg_SectionLength"] = 500, ["IDP_ExtendedMesslaenge"] = false };
+        Assert.Equal(500000, Call("Configuration.RangeCalculator.GetAxisCutoffThresholdPos", values)["Result"]);
+        values["IDP_Cutoff_Threshold_Incr"] = 50.0;
+        Assert.Equal(50000, Call("Configuration.RangeCalculator.GetAxisCutoffThresholdPos", values)["Result"]);
+    }
+
+    [Fact]
     public void AccelerationOfTheDcsAxisTakesItsUnit()
     {
         var result = Call("Configuration.RangeCalculator.ZSC_AccDCS", new Dictionary<string, object> { ["Value"] = 1.0 });
