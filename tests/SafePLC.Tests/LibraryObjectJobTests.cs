@@ -103,6 +103,20 @@ namespace SafePLC.Tests
             Assert.False(batchOpen);
         }
 
+        // The group description dialog closed without its create button writes no description and
+        // does not answer OK.
+        [Fact]
+        public void TheGroupDescriptionDialogClosedWithoutCreateDoesNotAnswerOk()
+        {
+            string folder = Path.Combine(CoreSession.TempDir, "Group");
+            Directory.CreateDirectory(folder);
+
+            int result = CoreSession.Dialog.ShowGroupOptionsMessageBox("IDS_Group_Description", "IDS_Warning", Path.Combine(folder, "desc_Pumps"), "Pumps", Path.Combine(folder, "Pumps.png"));
+
+            Assert.NotEqual(1, result);
+            Assert.Empty(Directory.GetFiles(folder));
+        }
+
         // The first tab closed by its close button shows the next one; a click on the tab after
         // that then shows its own scheme.
         [Fact]

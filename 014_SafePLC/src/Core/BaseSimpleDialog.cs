@@ -1329,7 +1329,7 @@ namespace SafePLC.Core
             window.ShowDialog();
             AfterShowing(oldCursor);
 
-            return 1;
+            return ret;
         }
 
         /// <summary>
