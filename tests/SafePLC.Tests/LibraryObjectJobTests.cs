@@ -103,6 +103,16 @@ namespace SafePLC.Tests
             Assert.False(batchOpen);
         }
 
+        // A connector the core makes by code is placed at the offset asked for on its parent's edge,
+        // not at the one its library definition gives.
+        [Fact]
+        public void AConnectorMadeByCodeTakesTheOffsetItIsGiven()
+        {
+            var connector = (ElementObjectM)VisualConnectorM.CreateInstance(true, "Digital", Orientation.Left, 15);
+
+            Assert.Equal(15.0, connector["IDP_ChildrenArrayProp_Offset"]);
+        }
+
         // The group description dialog closed without its create button writes no description and
         // does not answer OK.
         [Fact]

@@ -40,6 +40,11 @@ namespace SafePLC.MVVM.Model
 				visualConnectorM.Property("IDP_ChildrenArrayProp_Orientation").Value = orientation.ToString();
 			}
 
+			if (visualConnectorM.HasDynamicProperty("IDP_ChildrenArrayProp_Offset"))
+			{
+				visualConnectorM.Property("IDP_ChildrenArrayProp_Offset").Value = offset;
+			}
+
 			return visualConnectorM;
 		}
 
