@@ -1045,13 +1045,13 @@ namespace SafePLC.Core
                     reader.XmlResolver = null;
                     // Later Text nodes overwrite earlier ones. In a file written by this method,
                     // the only Text node is the description body, so that is what ends up in the
-                    // box. The line feeds the writer places around the body are stripped, along
-                    // with any line feeds inside it.
+                    // box. The line feeds the writer places around the body are stripped; those
+                    // inside it stay.
                     while (reader.Read())
                     {
                         if (reader.NodeType == XmlNodeType.Text)
                         {
-                            descriptionBoxEN.Text = reader.Value.Replace("\n", string.Empty);
+                            descriptionBoxEN.Text = reader.Value.Trim('\n');
                         }
                     }
                     reader.Close();
@@ -1071,7 +1071,7 @@ namespace SafePLC.Core
                     {
                         if (reader.NodeType == XmlNodeType.Text)
                         {
-                            descriptionBoxDE.Text = reader.Value.Replace("\n", string.Empty);
+                            descriptionBoxDE.Text = reader.Value.Trim('\n');
                         }
                     }
                     reader.Close();
@@ -1092,7 +1092,7 @@ namespace SafePLC.Core
                     {
                         if (reader.NodeType == XmlNodeType.Text)
                         {
-                            descriptionBoxES.Text = reader.Value.Replace("\n", string.Empty);
+                            descriptionBoxES.Text = reader.Value.Trim('\n');
                         }
                     }
                     reader.Close();
@@ -1113,7 +1113,7 @@ namespace SafePLC.Core
                     {
                         if (reader.NodeType == XmlNodeType.Text)
                         {
-                            descriptionBoxPT.Text = reader.Value.Replace("\n", string.Empty);
+                            descriptionBoxPT.Text = reader.Value.Trim('\n');
                         }
                     }
                     reader.Close();
@@ -1134,7 +1134,7 @@ namespace SafePLC.Core
                     {
                         if (reader.NodeType == XmlNodeType.Text)
                         {
-                            descriptionBoxCN.Text = reader.Value.Replace("\n", string.Empty);
+                            descriptionBoxCN.Text = reader.Value.Trim('\n');
                         }
                     }
                     reader.Close();
@@ -1155,7 +1155,7 @@ namespace SafePLC.Core
                     {
                         if (reader.NodeType == XmlNodeType.Text)
                         {
-                            descriptionBoxJP.Text = reader.Value.Replace("\n", string.Empty);
+                            descriptionBoxJP.Text = reader.Value.Trim('\n');
                         }
                     }
                     reader.Close();
