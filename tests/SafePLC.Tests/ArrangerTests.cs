@@ -213,6 +213,30 @@ namespace SafePLC.Tests
             }
         }
 
+        private static VisualConnectorVM Connector()
+        {
+            return new VisualConnectorVM(new VisualConnectorM(1, new ElementData(), null), null);
+        }
+
+        // The arrangers gather one set for each connector pair and leave out a pair they hold
+        // already (conSets.Contains): two peripherals on one device terminal are two pairs.
+        [Fact]
+        public void APairSharingOneConnectorWithAGatheredPairIsGatheredToo()
+        {
+            VisualConnectorVM dev = Connector(), first = Connector(), second = Connector();
+            var conSets = new List<ConnectorSet>();
+            foreach (var pair in new[] { new[] { first, dev }, new[] { second, dev }, new[] { dev, first } })
+            {
+                var set = new ConnectorSet("TopPeripheral");
+                set.AddConnector(pair[0]);
+                set.AddConnector(pair[1]);
+                if (!conSets.Contains(set))
+                    conSets.Add(set);
+            }
+
+            Assert.Equal(new[] { first, second }, conSets.Select(obj => obj.ConnectorsVM.First()));
+        }
+
         [Fact]
         public void AutoArrangeOfABusGroupSheetPutsItsElementsInOneRowInLogicalOrder()
         {

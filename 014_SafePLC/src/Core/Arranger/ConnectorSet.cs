@@ -194,24 +194,24 @@ namespace SafePLC.Core.Arranger
             //先比對Name與Attribute
             if (Name != rhs.Name || Attribute != rhs.Attribute) return false;
 
-            // Counts must match, but the overlap checks below need only one shared item per list,
-            // not identical contents.
+            // Counts must match and every item must be in the other set too, so only sets of the
+            // same contents are equal.
             if (_connectors.Count != rhs._connectors.Count ||
                 _conPnts.Count != rhs._conPnts.Count ||
                 _conBuilders.Count != rhs._conBuilders.Count ||
                 _pnt2Helper.Count != rhs._pnt2Helper.Count)
                 return false;
             
-            if (_connectors.Count != 0 && !_connectors.Any(iter => rhs._connectors.Contains(iter)))
+            if (_connectors.Count != 0 && !_connectors.All(iter => rhs._connectors.Contains(iter)))
                 return false;
 
-            if (_conPnts.Count != 0 && !_conPnts.Any(iter => rhs._conPnts.Contains(iter)))
+            if (_conPnts.Count != 0 && !_conPnts.All(iter => rhs._conPnts.Contains(iter)))
                 return false;
 
-            if (_conBuilders.Count != 0 && !_conBuilders.Any(iter => rhs._conBuilders.Contains(iter)))
+            if (_conBuilders.Count != 0 && !_conBuilders.All(iter => rhs._conBuilders.Contains(iter)))
                 return false;
 
-            if (_pnt2Helper.Values.Count != 0 && !_pnt2Helper.Values.Any(iter => rhs._pnt2Helper.Values.Contains(iter)))
+            if (_pnt2Helper.Values.Count != 0 && !_pnt2Helper.Values.All(iter => rhs._pnt2Helper.Values.Contains(iter)))
                 return false;
 
             return true;
