@@ -1,5 +1,7 @@
 using System;
+using GalaSoft.MvvmLight.Messaging;
 using SafePLC.Core.Commands;
+using SafePLC.MVVM.Messages;
 using SafePLC.MVVM.ViewModel.Document;
 using Xunit;
 
@@ -35,6 +37,30 @@ namespace SafePLC.Tests
             Assert.True(document.IsDocumentDirty);
             Assert.Empty(CoreSession.Dialog.Messages);
             Assert.True(Commands.ChangeDevGroupCommand.TryExecute(group));
+        }
+
+        // A property change refused for want of its object, while the grid is held for another
+        // change, leaves the grid held: its update waits for the end of that change.
+        [Fact]
+        public void ARefusedPropertyChangeLeavesTheGridHeldForTheChangeAround()
+        {
+            DocumentVM document = CoreSession.Main.DocVM;
+            int shown = 0;
+            var recipient = new object();
+            Messenger.Default.Register<ShowInPropertyGridMessage>(recipient, msg => shown++);
+            document.BeginUpdatePropertyGridBatchMode();
+            try
+            {
+                Assert.False(Commands.PropChangeCommand.TryExecute(5));
+                document.UpdatePropertyGrid();
+                Assert.Equal(0, shown);
+            }
+            finally
+            {
+                document.EndUpdatePropertyGridBatchMode();
+                Messenger.Default.Unregister(recipient);
+            }
+            Assert.NotEqual(0, shown);
         }
     }
 }

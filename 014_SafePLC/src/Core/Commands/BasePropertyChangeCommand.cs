@@ -41,8 +41,11 @@ namespace SafePLC.Core.Commands
         #region Overrides        
         protected override bool OnPreExecute(object parameter)
         {
-            // Returning false here also skips base pre execute and batch mode, while post execute
-            // still ends batch mode.
+            // Batch mode begins first, so it is begun whenever post execute ends it, also when
+            // pre execute returns false below.
+            MainVM.DocVM.BeginUpdatePropertyGridBatchMode();
+
+            // Returning false here also skips base pre execute.
             if (Instance == null || string.IsNullOrEmpty(PropertyName))
                 return false;
 
@@ -95,10 +98,8 @@ namespace SafePLC.Core.Commands
                 }
             }
 
-            // Batch mode begins before base pre execute; the matching end is in OnPostExecute,
+            // Batch mode began before base pre execute; the matching end is in OnPostExecute,
             // which runs even when pre execute fails.
-            MainVM.DocVM.BeginUpdatePropertyGridBatchMode();
-
             return base.OnPreExecute(parameter);
         }
 
