@@ -228,14 +228,15 @@ namespace SafePLC.Core.Commands
                                         {
                                             // Bounds checks prevent writing past the slot list or
                                             // reusing free slots once they run out; the counters
-                                            // still advance.
+                                            // advance only with a slot placed, so the next
+                                            // owner's slots follow right behind.
                                             if (slotCounter < toc.OwnerUserSlots.Count() && 
                                                 freeSlotCounter < arranger.freeSlots.Count())
                                             {
                                                 toc.OwnerUserSlots[slotCounter] = arranger.freeSlots[freeSlotCounter];
+                                                freeSlotCounter++;
+                                                slotCounter++;
                                             }
-                                            freeSlotCounter++;
-                                            slotCounter++;
                                         }
                                     }
                                 }
