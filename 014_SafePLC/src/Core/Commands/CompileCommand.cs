@@ -239,6 +239,10 @@ namespace SafePLC.Core.Commands
                                             }
                                         }
                                     }
+                                    // Free slots no share took fill the rest, so no slot stays
+                                    // twice in the list.
+                                    for (; freeSlotCounter < arranger.freeSlots.Count(); freeSlotCounter++, slotCounter++)
+                                        toc.OwnerUserSlots[slotCounter] = arranger.freeSlots[freeSlotCounter];
                                 }
                             }
                         }
