@@ -351,6 +351,51 @@ namespace SMXDeviceInterface.Tests
             Assert.EndsWith("_ValidationReport.pdf", form.MyParentClass.ValidationReportFileName);
         }
 
+        /// <summary>The host's compiler as the export uses it: it keeps the files packed into its layout.</summary>
+        class Compiler : ICompilationHelper
+        {
+            public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+            public ICompilationHelper StaticInstance() { return this; }
+            public bool ContainsFile(string name) { return Files.ContainsKey(name); }
+            public byte[] GetFileFromLayout(string name) { return ContainsFile(name) ? Files[name] : null; }
+            public void PackFileToLayout(string name, byte[] data) { Files[name] = data; }
+            public void AddConfigurationValue(short index, short encoding, int value) { }
+            public void AddStruct(ushort tocIndex, int classId, ushort index, ushort offset, ushort length) { }
+            public void AddTocElement(System.Xml.XmlNode toc, string path, string structName, ushort classId, ushort count) { }
+            public void AddTocValue(ushort tocIndex, int classId, ushort index, ushort offset, ushort encoding, string structPath, double value) { }
+            public void Clear() { }
+            public void ClearPMT() { }
+            public void Compile(string target) { }
+            public string GetLocalizationString(string id) { return id; }
+            public string ShowFileDialogPMT() { return null; }
+            public void SavePMTFile(string path) { }
+            public uint getCRC(byte[] data) { return 0; }
+            public void SetConfigurationCRC() { }
+            public byte[] GetPMTConfig() { return null; }
+        }
+
+        /// <summary>
+        /// The export of the host: a template of the device's parameters (here none) and the
+        /// project's layout with its parameter Limit of Speed 1, exported before as "Speed limit".
+        /// </summary>
+        static Device ExportDevice(Compiler compiler)
+        {
+            Config.FormCase = Config.ShowingCase.Export;
+            Device device = new Device(null) { CompilationHelper = compiler, PMTExportTemplate = new System.Xml.XmlDocument(), PMTExportLayout = new System.Xml.XmlDocument() };
+            device.PMTExportTemplate.LoadXml("<Template/>");
+            device.PMTExportLayout.LoadXml("<Layout><Parameters><Speed Index=\"1\" Parameters=\"Limit\"><EntryIndex>-1</EntryIndex>"
+                + "<PMT><DisplayName>Speed limit</DisplayName></PMT></Speed></Parameters></Layout>");
+            return device;
+        }
+
+        [Fact]
+        public void AParameterOfTheLayoutThatTheTemplateLacksIsExportedAgain()
+        {
+            Compiler compiler = new Compiler();
+            Assert.True(ExportDevice(compiler).evaluateExportToc());
+            Assert.Contains("<DisplayName>Speed limit</DisplayName>", Encoding.Default.GetString(compiler.Files[".pmtexp"]));
+        }
+
         /// <summary>Starts Emulator.exe on the test port with a compact configuration.</summary>
         static Process StartEmulator(int limit = 0)
         {

@@ -140,8 +140,7 @@ namespace SMXDeviceInterface
                         item.NewElementName = getValueFromMapOrDefault(customMap, keyPrefix + "DisplayName", null);
 
                                
-                        // These methods dereference Template and throw for a parameter that has no
-                        // template entry.
+                        // A parameter that has no template entry gets no limits, unit or enum text.
                         item.evaluateMin();
                         item.evaluateMax();
                         item.evaluateUnit();
@@ -510,7 +509,7 @@ namespace SMXDeviceInterface
 
                             // The dependency fields of each item are added to the same TOC index
                             // as the item itself.
-                            if (item.Template.Dependencies != null && item.Template.Dependencies.Count > 0)
+                            if (item.Template != null && item.Template.Dependencies != null && item.Template.Dependencies.Count > 0)
                                 foreach (ExportDependency depend in item.Template.Dependencies)
                                     MyParentClass.CompilationHelper.AddStruct((ushort)item._TocIndex, depend.Classid, (ushort)depend.Index, (ushort)depend.Offset, (ushort)depend.Len);
 
@@ -681,8 +680,7 @@ namespace SMXDeviceInterface
                 Value = evaluate(MyParentClass.ReportGen, _EntryClassId, _EntryIndex, _Offset, (_Encoding + 7) / 8);
                 // Order matters here: first the raw device value is read, then the template
                 // formula is applied, then normalization. Template must be set before Parameter,
-                // otherwise only the raw read value is kept, and GetNormalited would then
-                // dereference a null Template.
+                // otherwise only the raw read value is kept.
                 if (Template != null && Template.Formula != null)
                 {
 
@@ -697,7 +695,7 @@ namespace SMXDeviceInterface
 
         internal Double GetNormalited()
         {
-            if (Template.Normalization == null)
+            if (Template == null || Template.Normalization == null)
                 return Value;
             else
                 return evaluateValueByTemplateFormula(Value, Template.Normalization);
@@ -705,7 +703,7 @@ namespace SMXDeviceInterface
 
         internal Double GetDenormalited()
         {
-            if (Template.Denormalization == null)
+            if (Template == null || Template.Denormalization == null)
                 return Value;
             else
                 return evaluateValueByTemplateFormula(Value, Template.Denormalization);
@@ -722,7 +720,7 @@ namespace SMXDeviceInterface
 
         internal void evaluateMin()
         {
-            if (Template.MinimumNode == null || Template.MinimumNode.ChildNodes.Count == 0)
+            if (Template == null || Template.MinimumNode == null || Template.MinimumNode.ChildNodes.Count == 0)
             {
                 Minimum = (Double?)null;
             }
@@ -793,7 +791,7 @@ namespace SMXDeviceInterface
 
         internal void evaluateMax()
         {
-            if (Template.MaximumNode == null || Template.MaximumNode.ChildNodes.Count == 0)
+            if (Template == null || Template.MaximumNode == null || Template.MaximumNode.ChildNodes.Count == 0)
             {
                 Maximum = (Double?)null;
             }
@@ -821,7 +819,7 @@ namespace SMXDeviceInterface
 
         internal void evaluateUnit()
         {
-            if (Template.Unit == null || Template.Unit.ChildNodes.Count == 0)
+            if (Template == null || Template.Unit == null || Template.Unit.ChildNodes.Count == 0)
             {
                 Unit = ("");
             }
@@ -847,7 +845,7 @@ namespace SMXDeviceInterface
 
         internal void evaluateEnumValue()
         {
-            if (Template.EnumTypeValues == null || Template.EnumTypeValues.Count == 0)
+            if (Template == null || Template.EnumTypeValues == null || Template.EnumTypeValues.Count == 0)
             {
                 EnumTypeValue = (null);
             }
