@@ -396,6 +396,20 @@ namespace SMXDeviceInterface.Tests
             Assert.Contains("<DisplayName>Speed limit</DisplayName>", Encoding.Default.GetString(compiler.Files[".pmtexp"]));
         }
 
+        [Fact]
+        public void TheExportWindowOpensOnTheParametersOfItsLayout()
+        {
+            ExportDialogForm export = ExportDevice(new Compiler()).ShowExportDialog();
+            try
+            {
+                TreeView tree = Get<TreeView>(export, "ElementstreeView");
+                tree.SelectedNode = tree.Nodes[0];
+                Assert.Equal("Speed 1", tree.SelectedNode.Text);
+                Assert.Equal("Speed limit", Get<DataGridView>(export, "ParametersdataGridView").Rows[0].Cells["Name"].Value);
+            }
+            finally { export.Dispose(); }
+        }
+
         /// <summary>Starts Emulator.exe on the test port with a compact configuration.</summary>
         static Process StartEmulator(int limit = 0)
         {

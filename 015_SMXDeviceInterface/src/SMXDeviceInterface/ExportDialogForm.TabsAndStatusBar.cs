@@ -393,11 +393,12 @@ namespace SMXDeviceInterface
 
         /// <summary>
         /// The form is hidden and shown again with the main window as owner, so it stays attached
-        /// to that window.
+        /// to that window. Shown is handled once, as Windows raises it (Mono raises it on every
+        /// Show).
         /// </summary>
         private void DialogForm_Shown(object sender, EventArgs e)
         {
-
+            Shown -= DialogForm_Shown;
             this.Hide();
 
             Show(MyParentClass.MainWindow());
