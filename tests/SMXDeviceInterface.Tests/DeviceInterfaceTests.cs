@@ -410,6 +410,23 @@ namespace SMXDeviceInterface.Tests
             finally { export.Dispose(); }
         }
 
+        [Fact]
+        public void DeactivatingTheSelectedParameterOfTheExportWindowLeavesItInactive()
+        {
+            ExportDialogForm export = ExportDevice(new Compiler()).ShowExportDialog();
+            try
+            {
+                TreeView tree = Get<TreeView>(export, "ElementstreeView");
+                tree.SelectedNode = tree.Nodes[0];
+                DataGridView grid = Get<DataGridView>(export, "ParametersdataGridView");
+                Assert.True((bool)grid.Rows[0].Cells["Active"].Value);
+                grid.Rows[0].Selected = true;
+                Get<ToolStripMenuItem>(export, "deactivateSelectedToolStripMenuItem").PerformClick();
+                Assert.False((bool)grid.Rows[0].Cells["Active"].Value);
+            }
+            finally { export.Dispose(); }
+        }
+
         /// <summary>Starts Emulator.exe on the test port with a compact configuration.</summary>
         static Process StartEmulator(int limit = 0)
         {

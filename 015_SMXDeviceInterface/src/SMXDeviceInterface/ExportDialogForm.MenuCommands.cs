@@ -765,6 +765,13 @@ namespace SMXDeviceInterface
                 return;
             activeParams = new List<int>();
             Activatableparamils = new List<Parameter>();
+            // Each selected row is switched once, however many of its cells are selected.
+            foreach (DataGridViewCell dgc in ParametersdataGridView.SelectedCells)
+                if (!activeParams.Contains(dgc.RowIndex))
+                {
+                    activeParams.Add(dgc.RowIndex);
+                    ActiveParamsExp.Find(item => item.RowID == dgc.RowIndex).Active = State;
+                }
             ActiveParamsExp = null;
 
             ElementstreeView_AfterSelect(null, null);
