@@ -194,9 +194,9 @@ namespace SMXDeviceInterface
                         if (ConnectClass.UploadRaw(
                             tmp,
                             DynEnums.ValueOf("Command_Code.DS_PMT_VALOT", DeviceId)
-                            ) == DynEnums.ValueOf("Upload_State.Success", DeviceId)
+                            ) != DynEnums.ValueOf("Upload_State.Success", DeviceId)
                         )
-                            State = UploadState.Success;
+                            State = UploadState.Error;
 
                         if (isExport)
                         {
@@ -239,9 +239,9 @@ namespace SMXDeviceInterface
                         Marshal.Copy(structPointer2, pmtCommand.StopModeSendPacket.Data, 0, Marshal.SizeOf(tmp_CrcPmt));
                         Marshal.FreeHGlobal(structPointer2);
 
-                        // This overwrites any earlier result, including the zero-layout upload.
-                        // The returned state reflects only this final command.
-                        if (ConnectClass.SendCommand(ref pmtCommand) == DynEnums.ValueOf("Command_State.Success", DeviceId))
+                        // Success only when the configuration and the zero layout were sent as
+                        // well; a failed earlier step stays a failure.
+                        if (ConnectClass.SendCommand(ref pmtCommand) == DynEnums.ValueOf("Command_State.Success", DeviceId) && State == UploadState.Success)
                             State = UploadState.Success;
                         else
                             State = UploadState.Error;
