@@ -432,7 +432,8 @@ namespace SMXDeviceInterface
             if (def_root[head_def.Name] == null)
                 return;
 
-            string att_val = node_.Attributes["Struct"].Value;
+            // A node created above carries no Struct attribute; the head's own structure is used then.
+            string att_val = node_.Attributes["Struct"] != null ? node_.Attributes["Struct"].Value : head_def.Name;
             int offset = 0;
             if (def_root[att_val] == null)
                 return;
