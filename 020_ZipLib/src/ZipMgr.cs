@@ -922,7 +922,7 @@ namespace ZipLib
                 .Where(e => e.FileName.StartsWith(dirRelPath))
                 .Where(e => e.FileName.LastIndexOf("/", StringComparison.InvariantCulture) ==
                             dirRelPath.LastIndexOf("/", StringComparison.InvariantCulture))
-                .Select(e => e.FileName.Replace(dirRelPath, ""))
+                .Select(e => dirRelPath.Length > 0 ? e.FileName.Replace(dirRelPath, "") : e.FileName)
                 .ToList();
         }
 

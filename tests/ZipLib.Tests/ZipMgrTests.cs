@@ -72,6 +72,8 @@ namespace ZipLib.Tests
                 zip.AddEntry("Desc/desc.de.xaml", "<TextBlock/>");
                 Assert.Equal(new[] { "desc.de.xaml" }, ZipMgr.EnumerateFiles(zip, "Desc", "desc", ".xaml"));
                 Assert.Equal(new[] { "Sub/" }, ZipMgr.EnumerateDirectories(zip, "Desc"));
+                zip.AddEntry("a.xml", "<A/>");
+                Assert.Equal(new[] { "a.xml" }, ZipMgr.EnumerateFiles(zip, "", null, "*"));
             }
         }
 
