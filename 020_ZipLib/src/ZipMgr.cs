@@ -808,7 +808,7 @@ namespace ZipLib
 
             foreach (var entry in zip.ToList())
             {
-                entry.Extract(basePath);
+                entry.Extract(basePath, ExtractExistingFileAction.OverwriteSilently);
             }
         }
 

@@ -117,6 +117,16 @@ namespace ZipLib.Tests
             }
         }
 
+        [Fact]
+        public void SameArchiveIsExtractedTwice()
+        {
+            var zipPath = LibraryZip();
+            string error = "", xml = "";
+            ZipMgr.ExtractJALSANORZip(zipPath, PathOf("tmp"), ref error, ref xml);
+            Assert.NotNull(ZipMgr.ExtractJALSANORZip(zipPath, PathOf("tmp"), ref error, ref xml));
+            Assert.Equal("", error);
+        }
+
         static string Text(Stream stream)
         {
             if (stream == null)
