@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text;
+using LibraryProviderAccessInterface;
 using SafePLC.LibraryDataProvider.Shared.Client;
 using SafePLC.LibraryDataProvider.Shared.Connection;
 using SafePLC.LibraryDataProvider.Tests;
@@ -57,6 +58,19 @@ namespace SafePLC.LibraryDataProvider.Shared.Tests
                 Assert.Throws<HttpException>(() => client.GetStringData("Devices/missing.xml"));
                 Assert.Equal(8, client.GetLibraryStructure().Length);
                 Assert.False(server.HasExited);
+            }
+        }
+
+        [Fact]
+        public void Request_without_a_type_gets_the_unexpected_message_code_and_the_server_goes_on()
+        {
+            using (new ServerProcess())
+            {
+                var communication = new Communication(new ZmqConnection(new ZmqSettings()));
+
+                var error = Assert.Throws<HttpException>(() => communication.SendAndReceive(new Request()));
+                Assert.EndsWith("ErrorUnexpectedMessage", error.Error);
+                Assert.True(new LibraryProviderClient().Register("", TestLibrary.Create()));
             }
         }
     }

@@ -77,6 +77,16 @@ namespace SafePLC.LibraryDataProvider.Shared.Server
                 return;
             }
 
+            // A request type the executor does not serve has no response to pack.
+            if (response == null)
+            {
+                socket.SendFrame(new Envelope
+                {
+                    Confirm = ConfirmationCode.ErrorUnexpectedMessage
+                }.ToByteArray());
+                return;
+            }
+
             stopWatch.Stop();
             long time = stopWatch.ElapsedMilliseconds;
 
