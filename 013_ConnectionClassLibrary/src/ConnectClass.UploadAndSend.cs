@@ -1024,9 +1024,9 @@ namespace ConnectionClassLibrary
             if ((buf == null) || (buf.Length == 0)) return false;
 
             Response.StartSign = (byte)buf[0];
-            // The packet counter is read little-endian from bytes 1 and 2, so it overlaps
-            // CommandAck at byte 2. The multi-byte fields after it are read big-endian.
-            Response.Packet_Counter = (UInt16)System.BitConverter.ToUInt16(buf, 1);
+            // The packet counter is byte 1 alone, as the DCS request sends only the low byte of
+            // its counter; CommandAck follows at byte 2. The multi-byte fields are read big-endian.
+            Response.Packet_Counter = (UInt16)buf[1];
             Response.CommandAck = (byte)(buf[2]);
             Response.Betriebsart = (byte)(buf[3]);
             Response.AlarmCode = (ushort)(buf[4] << 8);

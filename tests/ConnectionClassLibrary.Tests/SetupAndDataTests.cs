@@ -57,6 +57,20 @@ namespace ConnectionClassLibrary.Tests
             }
         }
 
+        [Fact]
+        public void DcsAnswerKeepsTheBlockCounterApartFromTheAck()
+        {
+            var frame = new byte[32];
+            frame[1] = 5;
+            frame[2] = 0x41;
+            var response = new ConnectionConfig.RecievePacket();
+            var connect = new ConnectClass(null, false);
+            connect.ConvertReceive_DCS_Packet(frame, ref response);
+            connect.Flush();
+            Assert.Equal(5, response.Packet_Counter);
+            Assert.Equal(0x41, response.CommandAck);
+        }
+
         /// <summary>
         /// Commands and acks travel as one byte: every command that an ack table answers must be
         /// a byte, and so must its ack, or the reply can never be matched.
