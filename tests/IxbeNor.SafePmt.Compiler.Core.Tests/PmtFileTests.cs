@@ -1,9 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using IxbeNor.SafePmt.Compiler.Core;
 using IxbeNor.SafePmt.Compiler.Core.Exceptions;
 using IxbeNor.SafePmt.Compiler.Core.Localization;
+using IxbeNor.SafePmt.Compiler.Parser;
 using TocExtractor;
 using Xunit;
 
@@ -93,5 +96,24 @@ public class PmtFileTests : IDisposable
         CompilationResult result = Create(normalization: "Scale", variables: "<Variable Name=\"Scale\" Formula=\"{Value}-400+100\" />").Compile(_dir);
         Assert.True(result.IsSuccessful);
         Assert.Equal(200u, BitConverter.ToUInt32(File.ReadAllBytes(Path.Combine(_dir, "PMTValues.bin")), 12));
+    }
+
+    [Fact]
+    public void AnInnerFormulaPartKeepsItsFractionUnderADecimalCommaCulture()
+    {
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var parser = new ExprParser();
+            parser.AddVariableMarks("{", "}");
+            parser.AddVariable("a", 1);
+            parser.AddVariable("b", 0.5);
+            Assert.Equal(2.5, parser.Parse("{a}+{b}+{a}"));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 }

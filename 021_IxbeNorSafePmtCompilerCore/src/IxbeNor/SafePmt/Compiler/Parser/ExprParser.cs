@@ -209,9 +209,9 @@ namespace IxbeNor.SafePmt.Compiler.Parser
             var innerExpressions = getAllInnerExpr(ReplaceLastOccurrence(_innerPartRegex.Replace(expression, "", 1), "}", ""));
             foreach (Match innerExpression in innerExpressions)
             {
-                // The number is inserted using the current culture's ToString format, which the
-                // tokenizer must read back in the same way.
-                expression = expression.Replace(innerExpression.Value, Parse(innerExpression.Value).ToString());
+                // The number is inserted in the invariant format, the one the tokenizer reads back,
+                // so a decimal comma of the current culture cannot split it as an argument list.
+                expression = expression.Replace(innerExpression.Value, Parse(innerExpression.Value).ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
             List<ExprToken> outTokens = new List<ExprToken>();
             Tokenize(expression, outTokens);
