@@ -588,6 +588,8 @@ namespace TocExtractor {
                     // Only "#define NAME VALUE" with exactly three tokens is recorded. The define
                     // line is blanked either way.
                     if (splittedSubstring.Length == 3) {
+                        // A value in parentheses, such as '(8u)', is read without them
+                        splittedSubstring[2] = splittedSubstring[2].Trim('(', ')');
                         // Cut 'u'
                         if (splittedSubstring[2].EndsWith("u") || splittedSubstring[2].EndsWith("U")) {
                             // A lone "u" value is left as it is, and it then fails to parse.

@@ -130,4 +130,15 @@ public class TocHeadTests
         Assert.Equal(3, parser.Structs["S"].Size);
         Assert.Equal(2, parser.Structs["S"].DataList.Count);
     }
+
+    [Fact]
+    public void HeaderParserReadsAParenthesisedDefineAsArrayLength()
+    {
+        string output = null;
+        var parser = new CHeaderParser();
+        parser.ParseFromString("#define N (2u)\ntypedef struct\n{\n    unsigned short b[N];\n    unsigned char c;\n} S;\n", ref output);
+
+        Assert.Equal(5, parser.Structs["S"].Size);
+        Assert.Equal(4, parser.Structs["S"].DataList[1].Offset);
+    }
 }
