@@ -2,9 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using Ionic.Zip;
+using Microsoft.Extensions.Options;
+using Prism.Events;
 using Prism.Ioc;
 using SafePlc.Common.Localization.Extensions;
+using SafePLC.Common;
 using SafePLC.Common.Gui.Interactions;
+using SafePLC.Common.Logger.Interfaces;
 using SafePLC.Core;
 using SafePmt.Application.Application;
 using SafePmt.Application.Core.Infrastructure.Extensions;
@@ -246,6 +250,19 @@ public class ShellTests
             Click("IDS_Control_Open", button);
             Assert.Contains(ShellSession.Errors, e => e.Contains("Can't open pmt file"));
             Assert.Same(model, Files.Pmt);
+        });
+    }
+
+    [Fact]
+    public void AMissingStartupFileIsLoggedAndTheFileServiceStillStarts()
+    {
+        ShellSession.Run(() =>
+        {
+            ShellSession.Errors.Clear();
+            var options = Options.Create(new CommonModuleOptions { StartupFilePath = Path.Combine(ShellSession.Dir, "missing.pmt2") });
+            var files = new PmtService(ShellSession.User, Program.Resolve<IEventAggregator>(), Program.Resolve<ILoggerFactory>(), options);
+            Assert.Null(files.Pmt);
+            Assert.Contains(ShellSession.Errors, e => e.Contains("Can't open pmt file"));
         });
     }
 }

@@ -156,13 +156,13 @@ namespace SafePmt.Application.Core.Pmt
 		
 		private void OpenPmtFile(string filePath)
 		{
-			if (!File.Exists(filePath))
-			{
-				throw new FileNotFoundException($"File '{filePath}' is not found");
-			}
-			
 			try
 			{
+				if (!File.Exists(filePath))
+				{
+					throw new FileNotFoundException($"File '{filePath}' is not found");
+				}
+
 				_openedPmtFile = PmtFile.Load(filePath);
 
 				if (_openedPmtFile == null)
