@@ -924,16 +924,16 @@ namespace Emulator
 
 		/// <summary>
 		/// Position, speed and direction windows for 16 instances, enabled by the word signal 103 *
-		/// 256 + signal 102. Every call evaluates all instances; offset only picks the byte
-		/// returned. There is no latched copy, so the result follows the current cycle and has no
-		/// reset.
+		/// 256 + signal 102. Each call evaluates the eight instances from offset (0 or 8) and
+		/// returns their byte. There is no latched copy, so the result follows the current cycle
+		/// and has no reset.
 		/// </summary>
 		internal byte DriveSCA(int offset)
 		{
-			Functions.PSCOutRegister = ushort.MaxValue;
-			ushort bitMask = 1;
+			Functions.PSCOutRegister |= (ushort)(255 << offset);
+			ushort bitMask = (ushort)(1 << offset);
 			uint enableSignals = this.EmulatorForm.CoreCycle.getSignalValue(103, true) * 256U + this.EmulatorForm.CoreCycle.getSignalValue(102, true);
-			for (uint index = 0U; index < 16U; index++)
+			for (uint index = (uint)offset; index < (uint)offset + 8U; index++)
 			{
 				byte axisNumber = (byte)(this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.PSC[(int)index].Axis + 1);
 				int position = (int)this.EmulatorForm.CoreCycle.getAxisRelPosition(axisNumber);
