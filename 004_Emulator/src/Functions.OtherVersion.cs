@@ -1383,9 +1383,9 @@ namespace Emulator
     /// <returns>PSC-out-register.</returns>
     internal byte DriveSCA(int offset)
     {
-      // All 16 PSC bits start at 1 each cycle. A channel that fails any enabled check clears its
-      // own bit.
-      PSCOutRegister = 0xFFFF;
+      // The eight PSC bits from offset (0 or 8) start at 1 each cycle. A channel that fails any
+      // enabled check clears its own bit.
+      PSCOutRegister |= (ushort)(0xFF << offset);
       uint mask, bitmaske;
       int derzeitige_position;
       int akt_speed;
@@ -1398,7 +1398,7 @@ namespace Emulator
       // The set of active PSC channels. A channel whose bit is 0 is not checked, keeps its output
       // bit at 1, and has its overspeed buffer cleared.
       mask = this.EmulatorForm.CoreCycle.getSignalValue(103, true) * 256u + this.EmulatorForm.CoreCycle.getSignalValue(102, true);
-      for (uint PSC_channel_number = 0; PSC_channel_number < 16; PSC_channel_number++)
+      for (uint PSC_channel_number = (uint)offset; PSC_channel_number < offset + 8; PSC_channel_number++)
       {
         // CoreCycle axis numbers are 1-based, so configuration axis 0 is read as axis 1.
         axis_no = (byte)(this.EmulatorForm.SMX.Config.AchsBG[0].Supervision.PSC[PSC_channel_number].Axis + 1);
