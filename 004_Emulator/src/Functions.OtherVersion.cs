@@ -861,8 +861,9 @@ namespace Emulator
     /// <returns>Powerup status.</returns>
     public uint A_TesteRueckmeldung(uint EMU_ID, uint powerstatus)
     {
-      // Returns 0 when the feedback matches the expected state and 1 otherwise. This follows the
-      // TM state-machine convention, where 0 leads to the fault state 9 in A_EMU_Task.
+      // Returns 0 when the feedback contradicts the expected state and 1 otherwise: for powerstatus
+      // 0 at least one configured feedback input must be set, for 1 none may be. A result of 0
+      // leads to the fault state 9 in A_EMU_Task.
       uint ret = 1;
       uint rein_1,rein_2;
       byte newPAC_2 = this.EmulatorForm.CoreCycle.getSignalValue(16, false);
@@ -1006,7 +1007,7 @@ namespace Emulator
                 }
                 else
                 {
-                  if (A_TesteRueckmeldung(channel, 0) == 0)
+                  if (A_TesteRueckmeldung(channel, 1) == 0)
                   { /* Test ob Abschaltung vorhanden */
                     tm_new_emu = 9;
                   }
