@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -167,9 +168,11 @@ namespace SafePLC.Tests
         // library under a master that takes encoders (the program's scripted drops), and put onto
         // the functional sheet as the drop of its browser item puts it (a drag, which has no data
         // without WPF). The sheet's arranger, run as the visual item updater runs it, connects the
-        // encoder's output to the axis' input.
-        [Fact]
-        public void ArrangingAFunctionalSheetConnectsTheEncoderToItsAxis()
+        // encoder's output to the axis' input, once; the fast channel sheet does the same.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ArrangingAFunctionalSheetConnectsTheEncoderToItsAxis(bool fastChannel)
         {
             Dispose();
             string library = PropertiesProvider.LibraryNewDocumentFullPath;
@@ -181,7 +184,7 @@ namespace SafePLC.Tests
                 DocumentVM doc = main.DocVM;
                 doc.SelectedSchemeIndex = doc.Schemes.IndexOf(doc.GetSchemeChildByType(SchemeTypeM.Network));
                 Assert.True(Commands.DropCommand.TryExecute("Drop;Effects=Move;LibraryId=ID_Dev_Encoder;PositionX=120;PositionY=120"));
-                SchemeVM functional = doc.GetSchemeChildByType(SchemeTypeM.Functional);
+                SchemeVM functional = doc.GetSchemeChildByType(fastChannel ? SchemeTypeM.FastChannel : SchemeTypeM.Functional);
                 doc.SelectedSchemeIndex = doc.Schemes.IndexOf(functional);
                 Assert.True(Commands.DropCommand.TryExecute("Drop;Effects=Move;LibraryId=ID_Enc_Comb;PositionX=300;PositionY=300"));
 
@@ -189,7 +192,7 @@ namespace SafePLC.Tests
                 SheetVM sheet = functional.ActiveSheetVM;
                 var combination = doc.LogicalTreeVM.GetAllDescendantsAs<LogicalItemVM>().Single(obj => obj.IsLogTypeOf("EncoderCombination"));
                 Assert.True(combination.CanDropToFunctionalSheet(sheet.Owner));
-                var item = (VisualItemVM)combination.GetVisualElementForSchemeType(SchemeTypeM.Functional);
+                var item = (VisualItemVM)combination.GetVisualElementForSchemeType(sheet.SchemeType);
                 Assert.True(sheet.AttachChild(item, true));
                 VisualConnectorVM[] cons = item.GetAllConnectors().OrderBy(obj => obj.IsInput).ToArray();
                 Assert.Null(cons[0].ConnectionVM);
@@ -198,12 +201,15 @@ namespace SafePLC.Tests
                 arranger.PreInitialize();
                 arranger.AddElement(combination, true);
                 arranger.SetupArranger(arranger.CanArrange(true));
+                int built = 0;
+                ((INotifyCollectionChanged)sheet.ConnectionManagerVM.ModelAsConnectionManager.Connections).CollectionChanged += (s, e) => built += e.NewItems?.Count ?? 0;
                 arranger.UpdateConnections();
 
                 Assert.True(cons[0].ParentVisualElementVMWithLogElement.LogicalElementVM.IsLogTypeOf("EncoderPeripheral"));
                 Assert.True(cons[1].ParentVisualElementVMWithLogElement.LogicalElementVM.IsLogTypeOf("Axis"));
                 Assert.NotNull(cons[0].ConnectionVM);
                 Assert.Equal(cons, cons[0].ConnectionVM.Connectors.OrderBy(obj => obj.IsInput));
+                Assert.Equal(1, built);
             }
             finally
             {

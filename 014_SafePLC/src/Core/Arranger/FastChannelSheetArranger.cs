@@ -10,7 +10,7 @@ namespace SafePLC.Core.Arranger
     /// Sheet Arranger for the Fast Channel
     /// </summary>
     //-----------------------------------------------------------------------
-    internal class FastChannelSheetArranger : FunctionalSheetArranger
+    internal class FastChannelSheetArranger : SheetArranger
     {
         public FastChannelSheetArranger(SheetVM sheet)
             : base(sheet)
