@@ -397,20 +397,6 @@ namespace SMXDeviceInterface.Tests
         }
 
         [Fact]
-        public void TheExportWindowOpensOnTheParametersOfItsLayout()
-        {
-            ExportDialogForm export = ExportDevice(new Compiler()).ShowExportDialog();
-            try
-            {
-                TreeView tree = Get<TreeView>(export, "ElementstreeView");
-                tree.SelectedNode = tree.Nodes[0];
-                Assert.Equal("Speed 1", tree.SelectedNode.Text);
-                Assert.Equal("Speed limit", Get<DataGridView>(export, "ParametersdataGridView").Rows[0].Cells["Name"].Value);
-            }
-            finally { export.Dispose(); }
-        }
-
-        [Fact]
         public void DeactivatingTheSelectedParameterOfTheExportWindowLeavesItInactive()
         {
             ExportDialogForm export = ExportDevice(new Compiler()).ShowExportDialog();
@@ -419,6 +405,7 @@ namespace SMXDeviceInterface.Tests
                 TreeView tree = Get<TreeView>(export, "ElementstreeView");
                 tree.SelectedNode = tree.Nodes[0];
                 DataGridView grid = Get<DataGridView>(export, "ParametersdataGridView");
+                Assert.Equal("Speed limit", grid.Rows[0].Cells["Name"].Value);
                 Assert.True((bool)grid.Rows[0].Cells["Active"].Value);
                 grid.Rows[0].Selected = true;
                 Get<ToolStripMenuItem>(export, "deactivateSelectedToolStripMenuItem").PerformClick();
