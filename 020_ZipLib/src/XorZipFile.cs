@@ -148,11 +148,10 @@ namespace ZipLib
             try
             {
                 // For a target containing ".splib", an existing Library/library.splib relative to
-                // the working directory is copied as is. File.Copy throws if the target already
-                // exists, and the exception is reported through error.
+                // the working directory is copied as is, over a target that already exists.
                 if (targetZipPath.Contains(".splib") && File.Exists("Library/library.splib"))
                 {
-                    File.Copy("Library/library.splib", targetZipPath);
+                    File.Copy("Library/library.splib", targetZipPath, true);
                     return true;
                 }
 

@@ -101,10 +101,10 @@ namespace ZipLib
             try
             {
                 // When the target ends in .splib and a library.splib exists relative to the
-                // working directory, that file is copied as is and the source zip is not read.
+                // working directory, that file is copied as is, over a target that exists, and the source zip is not read.
                 if (targetZipPath.Contains(".splib") && File.Exists(@"Library/library.splib"))
                 {
-                    File.Copy(@"Library/library.splib", targetZipPath);
+                    File.Copy(@"Library/library.splib", targetZipPath, true);
                     return true;
                 }
                 else

@@ -110,7 +110,23 @@ namespace ZipLib.Tests
             using (var xorZip = new XorZipFile(zipPath))
                 Assert.True(xorZip.LibraryToZip(PathOf("export2.zip"), ref error), error);
 
-            foreach (var export in new[] { "export1.zip", "export2.zip" })
+            // A .splib export copies the working folder's library.splib, also over a file that exists.
+            var cwd = Environment.CurrentDirectory;
+            Directory.CreateDirectory(PathOf("Library"));
+            File.Copy(zipPath, PathOf("Library/library.splib"));
+            File.WriteAllText(PathOf("export3.splib"), "old");
+            File.WriteAllText(PathOf("export4.splib"), "old");
+            Environment.CurrentDirectory = _dir;
+            try
+            {
+                using (var zip = ZipMgr.GetZipFile(zipPath))
+                    Assert.True(ZipMgr.LibraryToZip(zip, PathOf("export3.splib"), ref error), error);
+                using (var xorZip = new XorZipFile(zipPath))
+                    Assert.True(xorZip.LibraryToZip(PathOf("export4.splib"), ref error), error);
+            }
+            finally { Environment.CurrentDirectory = cwd; }
+
+            foreach (var export in new[] { "export1.zip", "export2.zip", "export3.splib", "export4.splib" })
             {
                 Assert.Equal("<TextBlock Text='Bibliothek'/>", ZipMgr.GetLibraryDescriptionXamlText(PathOf(export), "fr", "de", ref error));
                 Assert.Equal("<Info Version='3'/>", Text(ZipMgr.GetStreamFromZip(PathOf(export), "library_info.xml", ref error)));
